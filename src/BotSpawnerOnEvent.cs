@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using BattleMechs.Client.STE.ClientServerCommand;
+using Game.Actor;
+using Game.Coroutines;
+using Game.Damage;
+using Game.HUD;
+using Game.HUD.Settings;
+using Game.Match;
+using Game.Network;
+using Game.Reinforcements;
+using Game.UI;
+using UI;
+using UI.HUD;
+using UI.ItemSelector;
+using UI.Screens;
+using UI.Settings;
+using UI.Shop;
+using UI.Sound;
+using UI.Window;
+using UnityEngine;
+
+
+public class BotSpawnerOnEvent : BotSpawnerWhenDestroyed
+{
+	private List<IBot> _bots = new List<IBot>();
+	
+	protected override void Start()
+	{
+		_viewID = StartViewID;
+	}
+
+	/// <summary>
+	/// Grows or shrinks the managed bots to count. Surplus bots are destroyed oldest first.
+	/// </summary>
+	public void Spawn(int count)
+	{
+		if (count >= _bots.Count)
+		{
+			for (int i = _bots.Count; i < count; i++)
+			{
+				SpawnNewBot();
+				_bots.Add(_bot);
+			}
+		}
+		else
+		{
+			while (_bots.Count > count)
+			{
+				// Destruct alone removes the bot; this subclass's override never spawns a
+				// replacement.
+				var damageCont = Game.Common.Iface.FindIface<IDamageController>(_bots[0]) as IDamageController;
+				damageCont.Destruct(new DamageInfo());
+				_bots.RemoveAt(0);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Overrides the base behaviour so that destroyed bots are not respawned here.
+	/// </summary>
+	protected override void BotDestructed(IDamageController arg1, DamageInfo arg2)
+	{
+		arg1.DestructedEvent -= BotDestructed;
+	}
+}

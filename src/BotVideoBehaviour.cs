@@ -1,0 +1,8 @@
+using Bots.BehaviourControl;
+using UnityEngine;
+
+/// <summary>
+/// Bot video behaviour component.
+/// </summary>
+public class BotVideoBehaviour : MonoBehaviour, IBotVideoBehaviour {
+}

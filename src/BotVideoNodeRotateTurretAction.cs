@@ -1,0 +1,8 @@
+using Bots.BehaviourControl;
+using UnityEngine;
+
+/// <summary>
+/// Turret rotation node.
+/// </summary>
+public class BotVideoNodeRotateTurretAction : BaseBotVideoNodeAction {
+}

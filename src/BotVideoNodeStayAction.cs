@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Stay action node.
+/// </summary>
+public class BotVideoNodeStayAction : BaseBotVideoNodeAction {
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Game.Actor;
+using Game.Common;
+using Game.Equipment;
+
+namespace Game.ActorNetwork
+{
+  public class NetEquipmentDamage : NetDamage
+  {
+    private const byte shieldParamsKey = 0;
+    [SerializeField]
+    private MonoBehaviour _equipmentComponent;
+
+    public override void OnActorStart()
+    {
+      IEquipment iface = this._equipmentComponent as IEquipment ?? this.gameObject.FindIface<IEquipment>();
+      // Target id is the slot index plus 2, which keeps values 0 and 1 free. Without equipment it
+      // falls back to 1.
+      this.targetId = iface != null ? iface.slotIndex + 2 : 1;
+      // The base sets _damageCalculatedOnServer and damageController, which the code below reads.
+      base.OnActorStart();
+      if (iface == null || !this._damageCalculatedOnServer)
+        return;
+      bool isManagingShields = false;
+      AnimatedEquipment animatedEquipment = this.gameObject.FindIface<AnimatedEquipment>();
+      if ((UnityEngine.Object) animatedEquipment != (UnityEngine.Object) null)
+        isManagingShields = animatedEquipment.IsManagingShields;
+      Dictionary<byte, object> dictionary = new Dictionary<byte, object>()
+      {
+        {
+          (byte) 1,
+          (object) this.damageController.maxHP
+        },
+        {
+          (byte) 2,
+          (object) 0
+        },
+        {
+          (byte) 3,
+          (object) 0
+        },
+        {
+          (byte) 4,
+          (object) true
+        },
+        {
+          (byte) 5,
+          (object) isManagingShields
+        },
+        {
+          (byte) 6,
+          (object) false
+        }
+      };
+      // Stores the item's initial HP and shield settings under key 0, so they travel with the
+      // item's custom properties.
+      iface.SetCustomProperty((byte) 0, dictionary);
+    }
+  }
+}

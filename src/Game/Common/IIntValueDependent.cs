@@ -1,0 +1,7 @@
+namespace Game.Common
+{
+	public interface IIntValueDependent
+	{
+		int intValue { set; }
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Game.Common
+{
+	public interface IObservableCollection<T>
+	{
+		event Action<CollectionChangeInfo<T>, IObservableCollection<T>> ChangedEvent;
+	}
+}

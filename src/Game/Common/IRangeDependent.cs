@@ -1,0 +1,8 @@
+namespace Game.Common
+{
+	public interface IRangeDependent
+	{
+		float min { set; }
+		float max { set; }
+	}
+}

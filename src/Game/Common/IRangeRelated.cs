@@ -1,0 +1,8 @@
+namespace Game.Common
+{
+	public interface IRangeRelated
+	{
+		float min { get; }
+		float max { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Game.Common
+{
+	public interface IReadOnlyCollection<T>
+	{
+		int count { get; }
+
+		T this[int index] { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Game.Common
+{
+	public interface IStartable
+	{
+		void Start();
+	}
+}

@@ -1,0 +1,7 @@
+namespace Game.Common
+{
+    public interface IVerticalMetrics
+    {
+        void GetVerticalOffsets(out float topOffset, out float bottomOffset);
+    }
+}

@@ -1,0 +1,11 @@
+using Game.Logger;
+
+namespace Game.Core
+{
+	public interface IMatchStorageService
+	{
+		IMatchInfo LastMatchInfo { get; }
+		void SetLastMatchInfo(IMatchInfo matchInfo);
+		void Clear();
+	}
+}

@@ -1,0 +1,10 @@
+namespace Game.Damage
+{
+	public enum DamageResult
+	{
+		Ignored,
+		Damaged,
+		Destructed,
+		Healed
+	}
+}

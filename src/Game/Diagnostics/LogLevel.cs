@@ -1,0 +1,10 @@
+namespace Game.Diagnostics
+{
+	public enum LogLevel
+	{
+		Assert,
+		Error,
+		Warning,
+		Log
+	}
+}

@@ -1,0 +1,7 @@
+namespace Game.Environment
+{
+	public interface IMapZonesController
+	{
+		void AddZones(MapZone[] zones);
+	}
+}

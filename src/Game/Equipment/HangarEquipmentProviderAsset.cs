@@ -1,0 +1,14 @@
+using Game.Extensions;
+using Game.Resource;
+using UnityEngine;
+
+namespace Game.Equipment
+{
+    /// <summary>
+    /// An asset, created from the editor menu, that provides loadable IHangarEquipment resources.
+    /// </summary>
+    [CreateAssetMenu(fileName = "HangarEquipmentProviderAsset", menuName = "Equipment/HangarEquipmentProviderAsset")]
+    public class HangarEquipmentProviderAsset : LoadableResourceProviderAsset<IHangarEquipment>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace Game.Equipment
+{
+    public interface IEquipmentComponent
+    {
+        IEquipment Equipment
+        {
+            get;
+            set;
+        }
+    }
+}

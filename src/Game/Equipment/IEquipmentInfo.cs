@@ -1,0 +1,15 @@
+namespace Game.Equipment
+{
+    public interface IEquipmentInfo
+    {
+        string GetEquipmentName();
+
+        string GetEquipmentDesc();
+
+        EquipmentFlags GetSuitFlags();
+
+        float GetEnergyRequirements();
+
+        float GetWeightRequirements();
+    }
+}

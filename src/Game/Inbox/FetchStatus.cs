@@ -1,0 +1,8 @@
+namespace Game.Inbox
+{
+	public enum FetchStatus
+	{
+		Success,
+		Failure
+	}
+}

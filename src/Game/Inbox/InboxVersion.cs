@@ -1,0 +1,8 @@
+namespace Game.Inbox
+{
+	public enum InboxVersion
+	{
+		V1,
+		V2
+	}
+}

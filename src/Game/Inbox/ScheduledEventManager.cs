@@ -1,0 +1,94 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Game.Inbox
+{
+    public abstract class ScheduledEventManager<T> : InboxListener<T> where T : ScheduledEvent
+    {
+        /// <summary>
+        /// Seconds added to each wait so the check lands just after the boundary instead of just
+        /// before it.
+        /// </summary>
+        private const float Epsilon = 0.1f; // 100 ms
+
+        private Dictionary<T, Coroutine> _trackedEvents;
+
+        protected override void Launch()
+        {
+            base.Launch();
+            _trackedEvents = new Dictionary<T, Coroutine>();
+        }
+
+        protected override void Finish()
+        {
+            _trackedEvents = null;
+            base.Finish();
+        }
+
+        protected override void AttachObject(T obj)
+        {
+            base.AttachObject(obj);
+            // The status is set before subscribing, so attaching raises no handler call.
+            obj.UpdateStatus(ServerTimeUtils.currentServerTime);
+            obj.OnStatusUpdated += OnScheduledEventStatusUpdated;
+
+            ScheduleStatusUpdating(obj);
+        }
+
+        protected override void DetachObject(T obj)
+        {
+            obj.OnStatusUpdated -= OnScheduledEventStatusUpdated;
+            StopStatusTracking(obj);
+            base.DetachObject(obj);
+        }
+
+        private void ScheduleStatusUpdating(T obj)
+        {
+            ScheduledEventStatus status = obj.Status;
+            // Closed events are no longer tracked; otherwise wait for the next boundary.
+            if (status != ScheduledEventStatus.CLOSED)
+            {
+                // Schedule updating at the right time point
+                long timePoint = status == ScheduledEventStatus.NOT_STARTED ? obj.ShowAt : obj.HideAt;
+                // Times are in milliseconds: 5000 ms ahead waits 5.1 s, and a point already past
+                // waits 0.1 s.
+                Coroutine coro = Game.Core.ApplicationContext.CoroutineRunner.Start(
+                    StatusUpdateWaiting(
+                        obj,
+                        Mathf.Max(((timePoint - ServerTimeUtils.currentServerTime) / 1000.0f) + Epsilon, Epsilon)));
+
+                // Add throws if this object already has a pending coroutine.
+                _trackedEvents.Add(obj, coro);
+            }
+        }
+
+        private void StopStatusTracking(T obj)
+        {
+            Coroutine coro;
+            if (_trackedEvents.TryGetValue(obj, out coro))
+            {
+                _trackedEvents.Remove(obj);
+                Game.Core.ApplicationContext.CoroutineRunner.Stop(coro);
+            }
+        }
+
+        private void OnScheduledEventStatusUpdated(ScheduledEvent obj)
+        {
+            OnScheduledEventStatusUpdated((T)obj);
+        }
+
+        private IEnumerator StatusUpdateWaiting(T obj, float time)
+        {
+            yield return new WaitForSeconds(time);
+
+            // Removed before rescheduling so the Add in ScheduleStatusUpdating can reuse the key.
+            _trackedEvents.Remove(obj);
+            obj.UpdateStatus(ServerTimeUtils.currentServerTime);
+
+            ScheduleStatusUpdating(obj);
+        }
+
+        protected abstract void OnScheduledEventStatusUpdated(T obj);
+    }
+}

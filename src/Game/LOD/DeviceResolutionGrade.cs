@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Game.LOD
+{
+	public enum DeviceResolutionGrade
+	{
+		SD,
+		HD,
+		UHD
+	}
+}

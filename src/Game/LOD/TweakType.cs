@@ -1,0 +1,8 @@
+namespace Game.LOD
+{
+	public enum TweakType
+	{
+		GPUAndResolution,
+		DeviceName
+	}
+}

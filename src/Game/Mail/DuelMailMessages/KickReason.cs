@@ -1,0 +1,8 @@
+namespace Game.Mail.DuelMailMessages
+{
+    public enum KickReason
+    {
+		ByOtherPeer,
+		ByLeader,
+    }
+}

@@ -1,0 +1,5 @@
+namespace Game.Mail {
+    public class GarageSlotUnlockedMailMessge : MailMessage {
+        public GarageSlotUnlockedMailMessge():  base(StorageType.IMMEDIATE_NOTIFICATION, GenMessageId(typeof(GarageSlotUnlockedMailMessge).ToString())){}
+    }
+}

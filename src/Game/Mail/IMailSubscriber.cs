@@ -1,0 +1,7 @@
+namespace Game.Mail
+{
+	public interface IMailSubscriber<T>
+	{
+		void MailReceived(T message);
+	}
+}

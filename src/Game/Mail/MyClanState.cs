@@ -1,0 +1,8 @@
+namespace Game.Mail
+{
+    public enum MyClanState
+    {
+        GotClan,
+        LeftClan
+    }
+}

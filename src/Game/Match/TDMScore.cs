@@ -1,0 +1,8 @@
+namespace Game.Match
+{
+    public class TDMScore
+    {
+        public int Allies;
+        public int Enemies;
+    }
+}

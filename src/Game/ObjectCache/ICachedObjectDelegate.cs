@@ -1,0 +1,7 @@
+namespace Game.ObjectCache
+{
+	public interface ICachedObjectDelegate
+	{
+		void OnActivate();
+	}
+}

@@ -1,0 +1,11 @@
+namespace Game.Offers
+{
+    public enum OfferItemType
+    {
+        Currency,
+        Equip,
+        Mech,
+        Premium,
+        Shards,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Game.Offers
+{
+    public enum OfferManagerState
+    {
+        Stopped,
+        Running,
+    }
+}

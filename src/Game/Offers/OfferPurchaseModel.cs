@@ -1,0 +1,9 @@
+namespace Game.Offers
+{
+    public enum OfferPurchaseModel
+    {
+        ByReal,
+        ByInGameCurrency,
+        Undefined,
+    }
+}

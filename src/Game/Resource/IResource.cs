@@ -1,0 +1,7 @@
+namespace Game.Resource
+{
+	public interface IResource
+	{
+		string id { get; }
+	}
+}

@@ -1,0 +1,16 @@
+using Game.Core;
+using ResourceSystem.Utils;
+using System;
+using UnityEngine;
+
+namespace Game.Resource
+{
+	public interface IResourceSource
+    {
+        string id { get; }
+
+        UnityEngine.Object GetPrefabObject();
+
+        IResource Make();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Game.Team
+{
+	public interface ISquadMember
+	{
+		string SquadId { get; set; }
+		bool IsInMySquad { get; set; }
+	}
+}

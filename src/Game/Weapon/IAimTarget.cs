@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Game.Weapon
+{
+    public interface IAimTarget
+    {
+        Vector3 aimPoint
+        {
+            get;
+        }
+
+        bool canBeAimed();
+    }
+}

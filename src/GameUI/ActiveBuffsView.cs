@@ -1,0 +1,62 @@
+using System;
+using BattleMechs.Client.Message.Buff;
+using UnityEngine;
+
+namespace GameUI
+{
+    public class ActiveBuffsView : BattleView, IActiveBuffsView
+    {
+        [SerializeField] private RectTransform _scrollContent;
+        [SerializeField] private GameObject _initial;
+        
+        public event EventHandler OnCancelClickEvent;
+        
+        private IBattlePresenter _presenter;
+
+        private void Awake()
+        {
+            _presenter = new ActiveBuffsPresenter(this);
+            _presenter.Init();
+        }
+
+        public void OnCancelButtonClick()
+        {
+            if (OnCancelClickEvent != null) OnCancelClickEvent(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The template is cloned once per buff and then hidden. The clones are never cleared here,
+        /// so each call adds another set of rows.
+        /// </summary>
+        public void FillList(ClientBuffInfo[] buffs)
+        {
+            if(buffs == null)
+                return;
+
+            for (var i = 0; i < buffs.Length; i++)
+            {
+                var obj = Instantiate(_initial, _scrollContent, false) as GameObject;
+                obj.name = "item-" + i;
+                var comp = obj.GetComponent<ActiveBuffsListElement>();
+                if (comp != null)
+                {
+                    comp.Setup(buffs[i]);
+                }
+                else
+                {
+                    // A clone without the list element component is destroyed.
+                    Destroy(obj);
+                }
+            }
+            _initial.SetActive(false);
+        }
+
+        /// <summary>
+        /// Back behaves like the cancel button, so the presenter handles it.
+        /// </summary>
+        public override void HandleBackClick()
+        {
+            OnCancelButtonClick();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using Game.Core;
+using UnityEngine;
+
+namespace GameUI
+{
+	public class BankScratchCardsInfo : MonoBehaviour
+	{
+		public void ShowMore()
+		{
+			MenuContext.ShowScratchCardsPopupSignal.Dispatch();
+		}
+
+		private void Awake()
+		{
+			// Hidden when the money controller is unsupported or the scratch-card service turns
+			// the notice off; this is checked once, on Awake.
+			bool flag = !ApplicationContext.MoneyController.IsSupported();
+			base.gameObject.SetActive(!flag && MenuContext.ScratchCardsService.ShowScratchCardsInfo);
+		}
+	}
+}

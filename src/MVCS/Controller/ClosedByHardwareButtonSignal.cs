@@ -1,0 +1,9 @@
+namespace MVCS.Controller {
+	using strange.extensions.signal.impl;
+
+    /// <summary>
+    /// Carries no payload.
+    /// </summary>
+    public class ClosedByHardwareButtonSignal : Signal {
+    }
+}

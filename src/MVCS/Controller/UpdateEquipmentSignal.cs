@@ -1,0 +1,9 @@
+namespace MVCS.Controller {
+    using strange.extensions.signal.impl;
+
+    /// <summary>
+    /// Triggers a reload of the garage and then the equipment.
+    /// </summary>
+    public class UpdateEquipmentSignal : Signal {
+	}
+}

@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+namespace MVCS.Services.Happenings
+{
+    public class WinnersLogUpdated : Signal
+    {
+        
+    }
+}

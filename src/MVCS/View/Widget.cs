@@ -1,0 +1,31 @@
+namespace MVCS.View
+{
+    using Solvovel.App.Components.Links;
+    using Solvovel.App.Utils.DisposableManagement;
+    using UnityEngine;
+
+    /// <summary>
+    /// Base for view widgets; owns a link node rooted at its own transform and disposes its
+    /// bindings when destroyed.
+    /// </summary>
+    public abstract class Widget : MonoBehaviour
+    {
+        protected LinkNode _ = new LinkNode();
+
+        /// <summary>
+        /// Only the first call sets the root; later calls keep the existing one.
+        /// </summary>
+        protected void SetRoot()
+        {
+            if (_.Root == null)
+            {
+                _.SetRoot(gameObject.transform);
+            }
+        }
+
+        protected virtual void OnDestroy()
+        {
+            this.DisposeBy();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using Game;
+using Game.Resource;
+
+public class MechConfigProviderAsset : LoadableResourceProviderAsset<Game.MechConfigurator>
+{
+}

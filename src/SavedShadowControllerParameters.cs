@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct SavedShadowControllerParameters
+{
+	public Camera _camera;
+	public Light _light;
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace Scripts.Utils
+{
+    public static class BasicClassesUtils
+    {
+        /// <summary>
+        /// Parents the new object and then resets its local transform, so it sits at the parent's
+        /// origin.
+        /// </summary>
+        public static Transform CreateTransform(string name, Transform parent = null)
+        {
+            var obj = new GameObject(name);
+            obj.transform.parent = parent;
+            obj.transform.ResetLocal();
+            return obj.transform;
+        }
+    }
+}

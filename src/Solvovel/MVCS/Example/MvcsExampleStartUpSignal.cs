@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+namespace Solvovel.MVCS.Example
+{
+	public class MvcsExampleStartUpSignal : Signal
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using Game.Shards;
+using UnityEngine;
+
+public static class SpriteUtils
+{
+	public static void SetSprite(string key, GameObject icon)
+	{
+		key.Change(icon);
+	}
+
+	/// <summary>
+	/// All shard currencies share the single "shards" sprite key.
+	/// </summary>
+	public static void SetCurrencySprite(Price.CurrencyType type, GameObject icon)
+	{
+		(type.IsShard() ? "shards" : type.ToString()).Change(icon);
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty type with only a constructor.
+/// </summary>
+public class Stretcher {
+
+	public Stretcher () {
+	
+	}
+}

@@ -1,0 +1,145 @@
+using ZENRIVAN.ResourceSystem.Infrastructure;
+using System;
+namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
+{
+	/// <summary>
+	/// Forwards every event, state property and action to InnerRequest, so handlers and state
+	/// follow whichever request is currently set.
+	/// </summary>
+	public class LoadSubAssetRequestWrapper<TResourceType> : LoadSubAssetRequest<TResourceType> where TResourceType : class
+	{
+		public LoadSubAssetRequest<TResourceType> InnerRequest
+		{
+			get;
+			private set;
+		}
+		public override event Action Completed
+		{
+			add
+			{
+				this.InnerRequest.Completed += value;
+			}
+			remove
+			{
+				this.InnerRequest.Completed -= value;
+			}
+		}
+		public override event Action Canceled
+		{
+			add
+			{
+				this.InnerRequest.Canceled += value;
+			}
+			remove
+			{
+				this.InnerRequest.Canceled -= value;
+			}
+		}
+		public override event Action<RequestPriority> PriorityChanged
+		{
+			add
+			{
+				this.InnerRequest.PriorityChanged += value;
+			}
+			remove
+			{
+				this.InnerRequest.PriorityChanged -= value;
+			}
+		}
+		public override OnProgress OnProgress
+		{
+			get
+			{
+				return this.InnerRequest.OnProgress;
+			}
+			set
+			{
+				this.InnerRequest.OnProgress = value;
+			}
+		}
+		public override Exception Error
+		{
+			get
+			{
+				return this.InnerRequest.Error;
+			}
+		}
+		public override RequestPriority Priority
+		{
+			get
+			{
+				return this.InnerRequest.Priority;
+			}
+			set
+			{
+				this.InnerRequest.Priority = value;
+			}
+		}
+		public override bool IsCanceled
+		{
+			get
+			{
+				return this.InnerRequest.IsCanceled;
+			}
+		}
+		public override bool IsInProgress
+		{
+			get
+			{
+				return this.InnerRequest.IsInProgress;
+			}
+			// Empty setters: state is read from the inner request, so base-class writes to these
+			// flags are discarded.
+			protected set
+			{
+			}
+		}
+		public override bool IsFinished
+		{
+			get
+			{
+				return this.InnerRequest.IsFinished;
+			}
+			protected set
+			{
+			}
+		}
+		public override bool Success
+		{
+			get
+			{
+				return this.InnerRequest.Success;
+			}
+		}
+		public override bool HasErrors
+		{
+			get
+			{
+				return this.InnerRequest.HasErrors;
+			}
+		}
+		/// <summary>
+		/// The base gets the inner request's response, progress, priority and load mode only to
+		/// satisfy its constructor; later reads go to InnerRequest.
+		/// </summary>
+		public LoadSubAssetRequestWrapper(LoadSubAssetRequest<TResourceType> loadSubAssetRequest) : base(loadSubAssetRequest.Response, loadSubAssetRequest.OnProgress, loadSubAssetRequest.Priority, loadSubAssetRequest.LoadMode)
+		{
+			this.InnerRequest = loadSubAssetRequest;
+		}
+		public override void ProcessRequest()
+		{
+			this.InnerRequest.ProcessRequest();
+		}
+		public override void Cancel()
+		{
+			this.InnerRequest.Cancel();
+		}
+		/// <summary>
+		/// Event handlers subscribed before this call remain on the previous inner request.
+		/// </summary>
+		public void SetInnerRequest(LoadSubAssetRequest<TResourceType> loadSubAssetRequest)
+		{
+			this.InnerRequest = loadSubAssetRequest;
+		}
+	}
+}
