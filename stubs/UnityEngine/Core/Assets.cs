@@ -1,0 +1,547 @@
+// Stand-in for the Unity engine (UnityEngine): textures, sprites, materials, shaders and meshes as plain holders of their values.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444 = 13,
+        BGRA32 = 14, RHalf = 15, RGHalf = 16, RGBAHalf = 17, RFloat = 18, RGFloat = 19, RGBAFloat = 20, YUY2 = 21,
+        DXT1Crunched = 28, DXT5Crunched = 29, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33,
+        ETC_RGB4 = 34, ATC_RGB4 = 35, ATC_RGBA8 = 36, EAC_R = 41, EAC_R_SIGNED = 42, EAC_RG = 43, EAC_RG_SIGNED = 44,
+        ETC2_RGB = 45, ETC2_RGBA1 = 46, ETC2_RGBA8 = 47, ASTC_RGB_4x4 = 48, ASTC_RGBA_4x4 = 54, ETC_RGB4_3DS = 60, ETC_RGBA8_3DS = 61
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8,
+        DefaultHDR = 9, ARGB64 = 10, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, ARGBInt = 17,
+        RGInt = 18, RInt = 19, BGRA32 = 20, RGB111110Float = 22, RG32 = 23, RGBAUShort = 24, RG16 = 25
+    }
+
+    public enum RenderTextureReadWrite
+    {
+        Default = 0,
+        Linear = 1,
+        sRGB = 2
+    }
+
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
+        Mirror = 2,
+        MirrorOnce = 3
+    }
+
+    public enum SpriteMeshType
+    {
+        FullRect = 0,
+        Tight = 1
+    }
+
+    public enum SpritePackingMode
+    {
+        Tight = 0,
+        Rectangle = 1
+    }
+
+    public class Texture : Object
+    {
+        private int widthValue;
+        private int heightValue;
+
+        public virtual int width { get { return widthValue; } set { widthValue = value; } }
+        public virtual int height { get { return heightValue; } set { heightValue = value; } }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; } = 1;
+        public float mipMapBias { get; set; }
+        public Vector2 texelSize { get { return new Vector2(width == 0 ? 0f : 1f / width, height == 0 ? 0f : 1f / height); } }
+
+        public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
+    }
+
+    public class Texture2D : Texture
+    {
+        private Color32[] pixels;
+        private byte[] encoded;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        {
+            this.width = width;
+            this.height = height;
+            format = textureFormat;
+            mipmapCount = mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
+            pixels = new Color32[Math.Max(0, width * height)];
+        }
+
+        public TextureFormat format { get; private set; }
+        public int mipmapCount { get; private set; }
+        public bool alphaIsTransparency { get; set; }
+
+        public static Texture2D whiteTexture { get { return Filled(new Color32(255, 255, 255, 255)); } }
+        public static Texture2D blackTexture { get { return Filled(new Color32(0, 0, 0, 255)); } }
+
+        private static Texture2D Filled(Color32 c)
+        {
+            Texture2D t = new Texture2D(4, 4);
+            for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = c;
+            return t;
+        }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (pixels.Length == 0) return Color.clear;
+            x = Mathf.Clamp(x, 0, width - 1);
+            y = Mathf.Clamp(y, 0, height - 1);
+            return pixels[y * width + x];
+        }
+
+        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= width || y >= height) return;
+            pixels[y * width + x] = color;
+        }
+
+        public Color[] GetPixels()
+        {
+            Color[] r = new Color[pixels.Length];
+            for (int i = 0; i < r.Length; i++) r[i] = pixels[i];
+            return r;
+        }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] r = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
+            return r;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i];
+        }
+
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++)
+                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+        }
+
+        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i];
+        }
+
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+        public void Compress(bool highQuality) { }
+
+        public bool Resize(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color32[Math.Max(0, width * height)];
+            return true;
+        }
+
+        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
+        {
+            this.format = format;
+            return Resize(width, height);
+        }
+
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+
+        // Keeps the bytes it was given; there is no image decoder in the stand-in.
+        public bool LoadImage(byte[] data) { return LoadImage(data, false); }
+
+        public bool LoadImage(byte[] data, bool markNonReadable)
+        {
+            if (data == null || data.Length == 0) return false;
+            encoded = (byte[])data.Clone();
+            return true;
+        }
+
+        public void LoadRawTextureData(byte[] data) { encoded = data == null ? null : (byte[])data.Clone(); }
+
+        public byte[] GetRawTextureData() { return encoded != null ? (byte[])encoded.Clone() : new byte[pixels.Length * 4]; }
+
+        public byte[] EncodeToPNG() { return encoded != null ? (byte[])encoded.Clone() : new byte[0]; }
+
+        public byte[] EncodeToJPG() { return EncodeToPNG(); }
+
+        public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+            this.format = format;
+        }
+
+        public static RenderTexture active { get; set; }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+        public int antiAliasing { get; set; } = 1;
+        public bool useMipMap { get; set; }
+        public bool autoGenerateMips { get; set; } = true;
+        public bool isPowerOfTwo { get; set; }
+        public bool enableRandomWrite { get; set; }
+
+        private bool created;
+
+        public bool Create() { created = true; return true; }
+        public void Release() { created = false; }
+        public bool IsCreated() { return created; }
+        public void DiscardContents() { }
+        public void MarkRestoreExpected() { }
+
+        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer, format); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return new RenderTexture(width, height, depthBuffer, format, readWrite); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
+        {
+            RenderTexture rt = new RenderTexture(width, height, depthBuffer, format, readWrite);
+            rt.antiAliasing = antiAliasing;
+            return rt;
+        }
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
+
+    public sealed class Sprite : Object
+    {
+        private Sprite() { }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect { get { return rect; } }
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Vector4 border { get; private set; }
+        public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
+        public bool packed { get { return false; } }
+        public Texture2D associatedAlphaSplitTexture { get { return null; } }
+        public Vector2[] uv { get { return new Vector2[0]; } }
+        public Vector2[] vertices { get { return new Vector2[0]; } }
+        public ushort[] triangles { get { return new ushort[0]; } }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero); }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) { return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero); }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
+        {
+            if (texture == null) return null;
+            Sprite s = new Sprite();
+            s.texture = texture;
+            s.rect = rect;
+            s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+            s.pixelsPerUnit = pixelsPerUnit;
+            s.border = border;
+            return s;
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, int> propertyIds = new Dictionary<string, int>();
+        private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+        private static readonly Dictionary<string, object> globals = new Dictionary<string, object>();
+
+        private Shader(string shaderName) { name = shaderName; }
+
+        public bool isSupported { get { return true; } }
+        public int maximumLOD { get; set; } = -1;
+        public static int globalMaximumLOD { get; set; } = -1;
+        public int renderQueue { get { return 2000; } }
+
+        // Every shader name finds a holder: the device's shaders are not part of the scripts.
+        public static Shader Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            Shader s;
+            if (!shaders.TryGetValue(name, out s))
+            {
+                s = new Shader(name);
+                shaders[name] = s;
+            }
+            return s;
+        }
+
+        public static int PropertyToID(string name)
+        {
+            int id;
+            if (!propertyIds.TryGetValue(name, out id))
+            {
+                id = propertyIds.Count + 1;
+                propertyIds[name] = id;
+            }
+            return id;
+        }
+
+        internal static string IdToName(int id)
+        {
+            foreach (KeyValuePair<string, int> p in propertyIds)
+                if (p.Value == id) return p.Key;
+            return "#" + id;
+        }
+
+        public static void SetGlobalFloat(string name, float value) { globals[name] = value; }
+        public static void SetGlobalFloat(int nameID, float value) { globals[IdToName(nameID)] = value; }
+        public static void SetGlobalInt(string name, int value) { globals[name] = (float)value; }
+        public static void SetGlobalColor(string name, Color value) { globals[name] = value; }
+        public static void SetGlobalColor(int nameID, Color value) { globals[IdToName(nameID)] = value; }
+        public static void SetGlobalVector(string name, Vector4 value) { globals[name] = value; }
+        public static void SetGlobalVector(int nameID, Vector4 value) { globals[IdToName(nameID)] = value; }
+        public static void SetGlobalMatrix(string name, Matrix4x4 value) { globals[name] = value; }
+        public static void SetGlobalMatrix(int nameID, Matrix4x4 value) { globals[IdToName(nameID)] = value; }
+        public static void SetGlobalTexture(string name, Texture value) { globals[name] = value; }
+        public static void SetGlobalTexture(int nameID, Texture value) { globals[IdToName(nameID)] = value; }
+
+        public static float GetGlobalFloat(string name)
+        {
+            object v;
+            return globals.TryGetValue(name, out v) && v is float ? (float)v : 0f;
+        }
+
+        public static void EnableKeyword(string keyword) { globals["keyword:" + keyword] = true; }
+        public static void DisableKeyword(string keyword) { globals.Remove("keyword:" + keyword); }
+        public static bool IsKeywordEnabled(string keyword) { return globals.ContainsKey("keyword:" + keyword); }
+        public static void WarmupAllShaders() { }
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private readonly HashSet<string> keywords = new HashSet<string>();
+
+        public Material(Shader shader) { this.shader = shader; }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            foreach (KeyValuePair<string, object> p in source.values) values[p.Key] = p.Value;
+            foreach (string k in source.keywords) keywords.Add(k);
+            renderQueue = source.renderQueue;
+            name = source.name;
+        }
+
+        [Obsolete("Creating materials from shader source string is no longer supported.")]
+        public Material(string contents) { shader = Shader.Find(contents); }
+
+        public Shader shader { get; set; }
+
+        public int renderQueue { get; set; } = 2000;
+
+        public int passCount { get { return 1; } }
+
+        public string[] shaderKeywords
+        {
+            get { return new List<string>(keywords).ToArray(); }
+            set
+            {
+                keywords.Clear();
+                if (value != null) foreach (string k in value) keywords.Add(k);
+            }
+        }
+
+        public bool enableInstancing { get; set; }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
+        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
+
+        private T Get<T>(string key, T fallback)
+        {
+            object v;
+            return values.TryGetValue(key, out v) && v is T ? (T)v : fallback;
+        }
+
+        public bool HasProperty(string name) { return values.ContainsKey(name) || name == "_Color" || name == "_MainTex"; }
+        public bool HasProperty(int nameID) { return HasProperty(Shader.IdToName(nameID)); }
+
+        public void SetFloat(string name, float value) { values[name] = value; }
+        public void SetFloat(int nameID, float value) { SetFloat(Shader.IdToName(nameID), value); }
+        public float GetFloat(string name) { return Get(name, 0f); }
+        public float GetFloat(int nameID) { return GetFloat(Shader.IdToName(nameID)); }
+        public void SetInt(string name, int value) { values[name] = (float)value; }
+        public void SetInt(int nameID, int value) { SetInt(Shader.IdToName(nameID), value); }
+        public int GetInt(string name) { return (int)Get(name, 0f); }
+        public int GetInt(int nameID) { return GetInt(Shader.IdToName(nameID)); }
+        public void SetColor(string name, Color value) { values[name] = value; }
+        public void SetColor(int nameID, Color value) { SetColor(Shader.IdToName(nameID), value); }
+        public Color GetColor(string name) { return Get(name, name == "_Color" ? Color.white : Color.clear); }
+        public Color GetColor(int nameID) { return GetColor(Shader.IdToName(nameID)); }
+        public void SetVector(string name, Vector4 value) { values[name] = value; }
+        public void SetVector(int nameID, Vector4 value) { SetVector(Shader.IdToName(nameID), value); }
+        public Vector4 GetVector(string name) { return Get(name, Vector4.zero); }
+        public Vector4 GetVector(int nameID) { return GetVector(Shader.IdToName(nameID)); }
+        public void SetMatrix(string name, Matrix4x4 value) { values[name] = value; }
+        public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Shader.IdToName(nameID), value); }
+        public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
+        public void SetTexture(string name, Texture value) { values[name] = value; }
+        public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IdToName(nameID), value); }
+        public Texture GetTexture(string name) { return Get<Texture>(name, null); }
+        public Texture GetTexture(int nameID) { return GetTexture(Shader.IdToName(nameID)); }
+        public void SetTextureOffset(string name, Vector2 value) { values[name + "_ST.offset"] = value; }
+        public void SetTextureOffset(int nameID, Vector2 value) { SetTextureOffset(Shader.IdToName(nameID), value); }
+        public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
+        public void SetTextureScale(string name, Vector2 value) { values[name + "_ST.scale"] = value; }
+        public void SetTextureScale(int nameID, Vector2 value) { SetTextureScale(Shader.IdToName(nameID), value); }
+        public Vector2 GetTextureScale(string name) { return Get(name + "_ST.scale", Vector2.one); }
+        public void SetFloatArray(string name, float[] values) { this.values[name] = values; }
+        public void SetVectorArray(string name, Vector4[] values) { this.values[name] = values; }
+        public void SetColorArray(string name, Color[] values) { this.values[name] = values; }
+        public void SetOverrideTag(string tag, string val) { values["tag:" + tag] = val; }
+        public string GetTag(string tag, bool searchFallbacks) { return Get<string>("tag:" + tag, ""); }
+        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return Get("tag:" + tag, defaultValue); }
+        public bool SetPass(int pass) { return true; }
+
+        public void EnableKeyword(string keyword) { keywords.Add(keyword); }
+        public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
+        public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
+
+        public void CopyPropertiesFromMaterial(Material mat)
+        {
+            foreach (KeyValuePair<string, object> p in mat.values) values[p.Key] = p.Value;
+        }
+
+        public void Lerp(Material start, Material end, float t)
+        {
+            color = Color.Lerp(start.color, end.color, t);
+        }
+    }
+
+    public sealed class Mesh : Object
+    {
+        private Vector3[] verticesValue = new Vector3[0];
+        private int[] trianglesValue = new int[0];
+
+        public Mesh() { }
+
+        public Vector3[] vertices { get { return (Vector3[])verticesValue.Clone(); } set { verticesValue = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
+        public int[] triangles { get { return (int[])trianglesValue.Clone(); } set { trianglesValue = value == null ? new int[0] : (int[])value.Clone(); } }
+        public Vector3[] normals { get; set; } = new Vector3[0];
+        public Vector4[] tangents { get; set; } = new Vector4[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+        public Vector2[] uv2 { get; set; } = new Vector2[0];
+        public Vector2[] uv3 { get; set; } = new Vector2[0];
+        public Vector2[] uv4 { get; set; } = new Vector2[0];
+        public Color[] colors { get; set; } = new Color[0];
+        public Color32[] colors32 { get; set; } = new Color32[0];
+        public Bounds bounds { get; set; }
+        public int vertexCount { get { return verticesValue.Length; } }
+        public int subMeshCount { get; set; } = 1;
+        public bool isReadable { get { return true; } }
+
+        public void Clear() { Clear(true); }
+
+        public void Clear(bool keepVertexLayout)
+        {
+            verticesValue = new Vector3[0];
+            trianglesValue = new int[0];
+            normals = new Vector3[0];
+            tangents = new Vector4[0];
+            uv = uv2 = uv3 = uv4 = new Vector2[0];
+            colors = new Color[0];
+            colors32 = new Color32[0];
+        }
+
+        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
+        public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(verticesValue); }
+        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
+        public void SetTangents(List<Vector4> inTangents) { tangents = inTangents.ToArray(); }
+        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
+        public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
+        public void SetUVs(int channel, List<Vector2> uvs)
+        {
+            Vector2[] a = uvs.ToArray();
+            if (channel == 0) uv = a; else if (channel == 1) uv2 = a; else if (channel == 2) uv3 = a; else uv4 = a;
+        }
+        public void SetTriangles(int[] triangles, int submesh) { this.triangles = triangles; }
+        public void SetTriangles(List<int> triangles, int submesh) { this.triangles = triangles.ToArray(); }
+        public int[] GetTriangles(int submesh) { return triangles; }
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { triangles = indices; }
+        public int[] GetIndices(int submesh) { return triangles; }
+
+        public void RecalculateBounds()
+        {
+            if (verticesValue.Length == 0)
+            {
+                bounds = new Bounds(Vector3.zero, Vector3.zero);
+                return;
+            }
+            Vector3 min = verticesValue[0], max = verticesValue[0];
+            foreach (Vector3 v in verticesValue)
+            {
+                min = Vector3.Min(min, v);
+                max = Vector3.Max(max, v);
+            }
+            Bounds b = new Bounds();
+            b.SetMinMax(min, max);
+            bounds = b;
+        }
+
+        public void RecalculateNormals()
+        {
+            Vector3[] n = new Vector3[verticesValue.Length];
+            for (int i = 0; i + 2 < trianglesValue.Length; i += 3)
+            {
+                int a = trianglesValue[i], b = trianglesValue[i + 1], c = trianglesValue[i + 2];
+                Vector3 fn = Vector3.Cross(verticesValue[b] - verticesValue[a], verticesValue[c] - verticesValue[a]);
+                n[a] += fn;
+                n[b] += fn;
+                n[c] += fn;
+            }
+            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
+            normals = n;
+        }
+
+        public void RecalculateTangents() { }
+        public void MarkDynamic() { }
+        public void UploadMeshData(bool markNoLongerReadable) { }
+        public void Optimize() { }
+    }
+
+    public enum MeshTopology
+    {
+        Triangles = 0,
+        Quads = 2,
+        Lines = 3,
+        LineStrip = 4,
+        Points = 5
+    }
+}
