@@ -1,0 +1,316 @@
+// Stand-in for the Unity engine (UnityEngine.UI): the layout interfaces, LayoutElement, the layout
+// groups, ContentSizeFitter, AspectRatioFitter and LayoutRebuilder. The groups hold their settings
+// and do not arrange their children; a content size fitter sizes its rect to the preferred or
+// minimum size of the layout elements on it.
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public interface ILayoutElement
+	{
+		void CalculateLayoutInputHorizontal();
+		void CalculateLayoutInputVertical();
+		float minWidth { get; }
+		float preferredWidth { get; }
+		float flexibleWidth { get; }
+		float minHeight { get; }
+		float preferredHeight { get; }
+		float flexibleHeight { get; }
+		int layoutPriority { get; }
+	}
+
+	public interface ILayoutController
+	{
+		void SetLayoutHorizontal();
+		void SetLayoutVertical();
+	}
+
+	public interface ILayoutGroup : ILayoutController
+	{ }
+
+	public interface ILayoutSelfController : ILayoutController
+	{ }
+
+	public interface ILayoutIgnorer
+	{
+		bool ignoreLayout { get; }
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	[ExecuteInEditMode]
+	public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
+	{
+		[SerializeField] private bool m_IgnoreLayout;
+		[SerializeField] private float m_MinWidth = -1;
+		[SerializeField] private float m_MinHeight = -1;
+		[SerializeField] private float m_PreferredWidth = -1;
+		[SerializeField] private float m_PreferredHeight = -1;
+		[SerializeField] private float m_FlexibleWidth = -1;
+		[SerializeField] private float m_FlexibleHeight = -1;
+		[SerializeField] private int m_LayoutPriority = 1;
+
+		protected LayoutElement()
+		{ }
+
+		public virtual bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
+		public virtual void CalculateLayoutInputHorizontal() { }
+		public virtual void CalculateLayoutInputVertical() { }
+		public virtual float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
+		public virtual float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
+		public virtual float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
+		public virtual float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
+		public virtual float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
+		public virtual float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
+		public virtual int layoutPriority { get { return m_LayoutPriority; } set { m_LayoutPriority = value; } }
+	}
+
+	[DisallowMultipleComponent]
+	[ExecuteInEditMode]
+	[RequireComponent(typeof(RectTransform))]
+	public abstract class LayoutGroup : UIBehaviour, ILayoutElement, ILayoutGroup
+	{
+		[SerializeField] protected RectOffset m_Padding = new RectOffset();
+		[SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
+
+		protected LayoutGroup()
+		{ }
+
+		public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+		public TextAnchor childAlignment { get { return m_ChildAlignment; } set { m_ChildAlignment = value; } }
+
+		public virtual void CalculateLayoutInputHorizontal() { }
+		public abstract void CalculateLayoutInputVertical();
+		public virtual float minWidth { get { return padding.horizontal; } }
+		public virtual float preferredWidth { get { return padding.horizontal; } }
+		public virtual float flexibleWidth { get { return -1; } }
+		public virtual float minHeight { get { return padding.vertical; } }
+		public virtual float preferredHeight { get { return padding.vertical; } }
+		public virtual float flexibleHeight { get { return -1; } }
+		public virtual int layoutPriority { get { return 0; } }
+		public abstract void SetLayoutHorizontal();
+		public abstract void SetLayoutVertical();
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		[SerializeField] protected float m_Spacing;
+		[SerializeField] protected bool m_ChildForceExpandWidth = true;
+		[SerializeField] protected bool m_ChildForceExpandHeight = true;
+		[SerializeField] protected bool m_ChildControlWidth = true;
+		[SerializeField] protected bool m_ChildControlHeight = true;
+
+		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+		public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
+		public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
+		public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
+		public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		protected HorizontalLayoutGroup()
+		{ }
+
+		public override void CalculateLayoutInputVertical() { }
+		public override void SetLayoutHorizontal() { }
+		public override void SetLayoutVertical() { }
+	}
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+		protected VerticalLayoutGroup()
+		{ }
+
+		public override void CalculateLayoutInputVertical() { }
+		public override void SetLayoutHorizontal() { }
+		public override void SetLayoutVertical() { }
+	}
+
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
+		public enum Axis { Horizontal = 0, Vertical = 1 }
+		public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
+
+		[SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
+		[SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
+		[SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
+		[SerializeField] protected Vector2 m_Spacing = Vector2.zero;
+		[SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
+		[SerializeField] protected int m_ConstraintCount = 2;
+
+		protected GridLayoutGroup()
+		{ }
+
+		public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
+		public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
+		public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
+		public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
+		public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
+
+		/// <summary>
+		/// At least 1.
+		/// </summary>
+		public int constraintCount
+		{
+			get { return m_ConstraintCount; }
+			set { m_ConstraintCount = Mathf.Max(1, value); }
+		}
+
+		public override void CalculateLayoutInputVertical() { }
+		public override void SetLayoutHorizontal() { }
+		public override void SetLayoutVertical() { }
+	}
+
+	[ExecuteInEditMode]
+	[RequireComponent(typeof(RectTransform))]
+	public class ContentSizeFitter : UIBehaviour, ILayoutSelfController
+	{
+		public enum FitMode
+		{
+			Unconstrained,
+			MinSize,
+			PreferredSize
+		}
+
+		[SerializeField] protected FitMode m_HorizontalFit = FitMode.Unconstrained;
+		[SerializeField] protected FitMode m_VerticalFit = FitMode.Unconstrained;
+
+		protected ContentSizeFitter()
+		{ }
+
+		public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; } }
+		public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; } }
+
+		public virtual void SetLayoutHorizontal()
+		{
+			HandleSelfFittingAlongAxis(0);
+		}
+
+		public virtual void SetLayoutVertical()
+		{
+			HandleSelfFittingAlongAxis(1);
+		}
+
+		/// <summary>
+		/// Sizes the rect to the largest minimum or preferred size that a layout element on this
+		/// object gives for the axis.
+		/// </summary>
+		private void HandleSelfFittingAlongAxis(int axis)
+		{
+			FitMode fitting = axis == 0 ? horizontalFit : verticalFit;
+			var rectTransform = GetComponent<RectTransform>();
+			if (fitting == FitMode.Unconstrained || rectTransform == null)
+				return;
+			float size = 0f;
+			foreach (var component in GetComponents<Component>())
+			{
+				var element = component as ILayoutElement;
+				var behaviour = component as Behaviour;
+				if (element == null || (behaviour != null && !behaviour.isActiveAndEnabled))
+					continue;
+				float value;
+				if (fitting == FitMode.MinSize)
+					value = axis == 0 ? element.minWidth : element.minHeight;
+				else
+					value = Mathf.Max(axis == 0 ? element.minWidth : element.minHeight, axis == 0 ? element.preferredWidth : element.preferredHeight);
+				size = Mathf.Max(size, value);
+			}
+			rectTransform.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
+		}
+	}
+
+	[ExecuteInEditMode]
+	[RequireComponent(typeof(RectTransform))]
+	[DisallowMultipleComponent]
+	public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
+	{
+		public enum AspectMode
+		{
+			None,
+			WidthControlsHeight,
+			HeightControlsWidth,
+			FitInParent,
+			EnvelopeParent
+		}
+
+		[SerializeField] private AspectMode m_AspectMode = AspectMode.None;
+		[SerializeField] private float m_AspectRatio = 1;
+
+		protected AspectRatioFitter()
+		{ }
+
+		public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
+		public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
+
+		public virtual void SetLayoutHorizontal() { }
+		public virtual void SetLayoutVertical() { }
+	}
+
+	public class LayoutRebuilder
+	{
+		/// <summary>
+		/// Nothing lays the canvas out at the end of a frame here, so a mark does nothing; code that
+		/// needs the layout calls ForceRebuildLayoutImmediate.
+		/// </summary>
+		public static void MarkLayoutForRebuild(RectTransform rect)
+		{ }
+
+		/// <summary>
+		/// Runs the layout pass over rect and its active children as the engine does: each
+		/// element's horizontal inputs (children first), then the controllers' horizontal layout
+		/// (parents first), then the same vertically.
+		/// </summary>
+		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+		{
+			if (layoutRoot == null)
+				return;
+			ForEachInputChildrenFirst(layoutRoot, e => e.CalculateLayoutInputHorizontal());
+			ForEachControllerParentsFirst(layoutRoot, c => c.SetLayoutHorizontal());
+			ForEachInputChildrenFirst(layoutRoot, e => e.CalculateLayoutInputVertical());
+			ForEachControllerParentsFirst(layoutRoot, c => c.SetLayoutVertical());
+		}
+
+		private static List<T> ActiveComponents<T>(Transform t) where T : class
+		{
+			var result = new List<T>();
+			if (!t.gameObject.activeInHierarchy)
+				return result;
+			foreach (var component in t.GetComponents<Component>())
+			{
+				var behaviour = component as Behaviour;
+				if (behaviour != null && !behaviour.isActiveAndEnabled)
+					continue;
+				if (component is T item)
+					result.Add(item);
+			}
+			return result;
+		}
+
+		private static void ForEachInputChildrenFirst(Transform t, System.Action<ILayoutElement> action)
+		{
+			for (int i = 0; i < t.childCount; i++)
+				ForEachInputChildrenFirst(t.GetChild(i), action);
+			foreach (var element in ActiveComponents<ILayoutElement>(t))
+				action(element);
+		}
+
+		private static void ForEachControllerParentsFirst(Transform t, System.Action<ILayoutController> action)
+		{
+			var controllers = ActiveComponents<ILayoutController>(t);
+			foreach (var controller in controllers)
+			{
+				if (controller is ILayoutSelfController)
+					action(controller);
+			}
+			foreach (var controller in controllers)
+			{
+				if (!(controller is ILayoutSelfController))
+					action(controller);
+			}
+			for (int i = 0; i < t.childCount; i++)
+				ForEachControllerParentsFirst(t.GetChild(i), action);
+		}
+	}
+}

@@ -1,0 +1,240 @@
+// Stand-in for the Unity engine (UnityEngine.UI): Selectable, the base of the controls, and its
+// Navigation and SpriteState settings. It keeps interactable and the selection; the transitions
+// draw nothing.
+using System;
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	[Serializable]
+	public struct Navigation : IEquatable<Navigation>
+	{
+		[Flags]
+		public enum Mode
+		{
+			None = 0,
+			Horizontal = 1,
+			Vertical = 2,
+			Automatic = 3,
+			Explicit = 4
+		}
+
+		[SerializeField] private Mode m_Mode;
+		[SerializeField] private Selectable m_SelectOnUp;
+		[SerializeField] private Selectable m_SelectOnDown;
+		[SerializeField] private Selectable m_SelectOnLeft;
+		[SerializeField] private Selectable m_SelectOnRight;
+
+		public Mode mode { get { return m_Mode; } set { m_Mode = value; } }
+		public Selectable selectOnUp { get { return m_SelectOnUp; } set { m_SelectOnUp = value; } }
+		public Selectable selectOnDown { get { return m_SelectOnDown; } set { m_SelectOnDown = value; } }
+		public Selectable selectOnLeft { get { return m_SelectOnLeft; } set { m_SelectOnLeft = value; } }
+		public Selectable selectOnRight { get { return m_SelectOnRight; } set { m_SelectOnRight = value; } }
+
+		public static Navigation defaultNavigation
+		{
+			get { return new Navigation { m_Mode = Mode.Automatic }; }
+		}
+
+		public bool Equals(Navigation other)
+		{
+			return mode == other.mode
+				&& selectOnUp == other.selectOnUp
+				&& selectOnDown == other.selectOnDown
+				&& selectOnLeft == other.selectOnLeft
+				&& selectOnRight == other.selectOnRight;
+		}
+	}
+
+	[Serializable]
+	public struct SpriteState : IEquatable<SpriteState>
+	{
+		[SerializeField] private Sprite m_HighlightedSprite;
+		[SerializeField] private Sprite m_PressedSprite;
+		[SerializeField] private Sprite m_DisabledSprite;
+
+		public Sprite highlightedSprite { get { return m_HighlightedSprite; } set { m_HighlightedSprite = value; } }
+		public Sprite pressedSprite { get { return m_PressedSprite; } set { m_PressedSprite = value; } }
+		public Sprite disabledSprite { get { return m_DisabledSprite; } set { m_DisabledSprite = value; } }
+
+		public bool Equals(SpriteState other)
+		{
+			return highlightedSprite == other.highlightedSprite
+				&& pressedSprite == other.pressedSprite
+				&& disabledSprite == other.disabledSprite;
+		}
+	}
+
+	[SelectionBase]
+	[DisallowMultipleComponent]
+	public class Selectable : UIBehaviour,
+		IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
+		ISelectHandler, IDeselectHandler
+	{
+		private static readonly List<Selectable> s_List = new List<Selectable>();
+
+		[SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
+		[SerializeField] private SpriteState m_SpriteState;
+		[SerializeField] private bool m_Interactable = true;
+		[SerializeField] private Graphic m_TargetGraphic;
+
+		private bool isPointerInside;
+		private bool isPointerDown;
+
+		protected Selectable()
+		{ }
+
+		/// <summary>
+		/// Every active and enabled Selectable, in the order they were enabled.
+		/// </summary>
+		public static List<Selectable> allSelectables
+		{
+			get { return s_List; }
+		}
+
+		public Navigation navigation
+		{
+			get { return m_Navigation; }
+			set { m_Navigation = value; }
+		}
+
+		public SpriteState spriteState
+		{
+			get { return m_SpriteState; }
+			set { m_SpriteState = value; }
+		}
+
+		public Graphic targetGraphic
+		{
+			get { return m_TargetGraphic; }
+			set { m_TargetGraphic = value; }
+		}
+
+		/// <summary>
+		/// Turning it off while selected gives up the selection.
+		/// </summary>
+		public bool interactable
+		{
+			get { return m_Interactable; }
+			set
+			{
+				if (m_Interactable == value)
+					return;
+				m_Interactable = value;
+				if (!m_Interactable && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+					EventSystem.current.SetSelectedGameObject(null);
+			}
+		}
+
+		public Image image
+		{
+			get { return m_TargetGraphic as Image; }
+			set { m_TargetGraphic = value; }
+		}
+
+		/// <summary>
+		/// Interactable, and no CanvasGroup above it turns interaction off.
+		/// </summary>
+		public virtual bool IsInteractable()
+		{
+			if (!m_Interactable)
+				return false;
+			for (var t = transform; t != null; t = t.parent)
+			{
+				foreach (var group in t.GetComponents<CanvasGroup>())
+				{
+					if (!group.enabled)
+						continue;
+					if (!group.interactable)
+						return false;
+					if (group.ignoreParentGroups)
+						return true;
+				}
+			}
+			return true;
+		}
+
+		protected bool IsPressed()
+		{
+			return IsActive() && isPointerInside && isPointerDown;
+		}
+
+		protected override void Awake()
+		{
+			if (m_TargetGraphic == null)
+				m_TargetGraphic = GetComponent<Graphic>();
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			s_List.Add(this);
+		}
+
+		protected override void OnDisable()
+		{
+			s_List.Remove(this);
+			isPointerInside = false;
+			isPointerDown = false;
+			base.OnDisable();
+		}
+
+		public virtual void Select()
+		{
+			if (EventSystem.current == null || EventSystem.current.alreadySelecting)
+				return;
+			EventSystem.current.SetSelectedGameObject(gameObject);
+		}
+
+		public virtual void OnMove(AxisEventData eventData)
+		{
+			Selectable next = null;
+			switch (eventData.moveDir)
+			{
+				case MoveDirection.Up: next = m_Navigation.selectOnUp; break;
+				case MoveDirection.Down: next = m_Navigation.selectOnDown; break;
+				case MoveDirection.Left: next = m_Navigation.selectOnLeft; break;
+				case MoveDirection.Right: next = m_Navigation.selectOnRight; break;
+			}
+			if (m_Navigation.mode == Navigation.Mode.Explicit && next != null && next.IsActive())
+			{
+				eventData.selectedObject = next.gameObject;
+				eventData.Use();
+			}
+		}
+
+		/// <summary>
+		/// A left press on an interactable control selects it when navigation allows.
+		/// </summary>
+		public virtual void OnPointerDown(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left)
+				return;
+			if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
+				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+			isPointerDown = true;
+		}
+
+		public virtual void OnPointerUp(PointerEventData eventData)
+		{
+			if (eventData.button != PointerEventData.InputButton.Left)
+				return;
+			isPointerDown = false;
+		}
+
+		public virtual void OnPointerEnter(PointerEventData eventData)
+		{
+			isPointerInside = true;
+		}
+
+		public virtual void OnPointerExit(PointerEventData eventData)
+		{
+			isPointerInside = false;
+		}
+
+		public virtual void OnSelect(BaseEventData eventData) { }
+
+		public virtual void OnDeselect(BaseEventData eventData) { }
+	}
+}
