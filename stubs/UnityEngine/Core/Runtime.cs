@@ -251,14 +251,6 @@ namespace UnityEngine
         ChineseTraditional = 41, Unknown = 42
     }
 
-    public enum ThreadPriority
-    {
-        Low = 0,
-        BelowNormal = 1,
-        Normal = 2,
-        High = 4
-    }
-
     public static class Application
     {
         private static string persistentPath;
@@ -431,15 +423,6 @@ namespace UnityEngine
         Windowed = 3
     }
 
-    public struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
-    }
-
     public sealed class SleepTimeout
     {
         public const int NeverSleep = -1;
@@ -520,6 +503,7 @@ namespace UnityEngine
         public static int processorFrequency { get { return 2000; } }
         public static string processorType { get { return "ARM64"; } }
         public static int maxTextureSize { get { return 4096; } }
+        public static Rendering.GraphicsDeviceType graphicsDeviceType { get { return Rendering.GraphicsDeviceType.OpenGLES3; } }
         public static bool supportsShadows { get { return true; } }
         public static bool supportsImageEffects { get { return true; } }
         public static bool supportsRenderTextures { get { return true; } }
