@@ -306,7 +306,7 @@ namespace UnityEngine
                     found.Add(new KeyValuePair<RuntimeInitializeLoadType, MethodInfo>(a.loadType, m));
                 }
             }
-            foreach (KeyValuePair<RuntimeInitializeLoadType, MethodInfo> p in found.OrderBy(p => (int)p.Key))
+            foreach (KeyValuePair<RuntimeInitializeLoadType, MethodInfo> p in found.OrderBy(p => LoadOrder(p.Key)))
             {
                 if (p.Key == RuntimeInitializeLoadType.AfterSceneLoad)
                 {
@@ -314,6 +314,18 @@ namespace UnityEngine
                     continue;
                 }
                 InvokeStatic(p.Value);
+            }
+        }
+
+        private static int LoadOrder(RuntimeInitializeLoadType type)
+        {
+            switch (type)
+            {
+                case RuntimeInitializeLoadType.SubsystemRegistration: return 0;
+                case RuntimeInitializeLoadType.AfterAssembliesLoaded: return 1;
+                case RuntimeInitializeLoadType.BeforeSplashScreen: return 2;
+                case RuntimeInitializeLoadType.BeforeSceneLoad: return 3;
+                default: return 4;
             }
         }
 

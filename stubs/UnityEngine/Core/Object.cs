@@ -306,7 +306,7 @@ namespace UnityEngine
                 if (t.Assembly == typeof(Object).Assembly && (t == typeof(Transform))) break;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (IsDelegateHolder(f.FieldType)) continue;
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true) || t.Assembly == typeof(Object).Assembly;
                     if (!serialized) continue;
@@ -340,7 +340,7 @@ namespace UnityEngine
 
         private static bool IsPlainSerializable(Type type)
         {
-            return type.IsClass && type.IsSerializable && type != typeof(string) && !typeof(Object).IsAssignableFrom(type)
+            return type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type != typeof(string) && !typeof(Object).IsAssignableFrom(type)
                 && type.Assembly != typeof(object).Assembly && !type.IsArray;
         }
 

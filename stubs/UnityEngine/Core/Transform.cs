@@ -41,6 +41,9 @@ namespace UnityEngine
             return children[index];
         }
 
+        [Obsolete("use Transform.childCount instead.")]
+        public int GetChildCount() { return children.Count; }
+
         internal Transform[] ChildrenSnapshot() { return children.ToArray(); }
 
         public IEnumerator GetEnumerator() { return ChildrenSnapshot().GetEnumerator(); }
