@@ -66,6 +66,50 @@ namespace UnityEngine.UI
 		}
 	}
 
+	[Serializable]
+	public struct ColorBlock : IEquatable<ColorBlock>
+	{
+		[SerializeField] private Color m_NormalColor;
+		[SerializeField] private Color m_HighlightedColor;
+		[SerializeField] private Color m_PressedColor;
+		[SerializeField] private Color m_DisabledColor;
+		[SerializeField] private float m_ColorMultiplier;
+		[SerializeField] private float m_FadeDuration;
+
+		public Color normalColor { get { return m_NormalColor; } set { m_NormalColor = value; } }
+		public Color highlightedColor { get { return m_HighlightedColor; } set { m_HighlightedColor = value; } }
+		public Color pressedColor { get { return m_PressedColor; } set { m_PressedColor = value; } }
+		public Color disabledColor { get { return m_DisabledColor; } set { m_DisabledColor = value; } }
+		public float colorMultiplier { get { return m_ColorMultiplier; } set { m_ColorMultiplier = value; } }
+		public float fadeDuration { get { return m_FadeDuration; } set { m_FadeDuration = value; } }
+
+		public static ColorBlock defaultColorBlock
+		{
+			get
+			{
+				return new ColorBlock
+				{
+					m_NormalColor = new Color32(255, 255, 255, 255),
+					m_HighlightedColor = new Color32(245, 245, 245, 255),
+					m_PressedColor = new Color32(200, 200, 200, 255),
+					m_DisabledColor = new Color32(200, 200, 200, 128),
+					m_ColorMultiplier = 1f,
+					m_FadeDuration = 0.1f
+				};
+			}
+		}
+
+		public bool Equals(ColorBlock other)
+		{
+			return normalColor == other.normalColor
+				&& highlightedColor == other.highlightedColor
+				&& pressedColor == other.pressedColor
+				&& disabledColor == other.disabledColor
+				&& colorMultiplier == other.colorMultiplier
+				&& fadeDuration == other.fadeDuration;
+		}
+	}
+
 	[SelectionBase]
 	[DisallowMultipleComponent]
 	public class Selectable : UIBehaviour,
@@ -75,6 +119,7 @@ namespace UnityEngine.UI
 		private static readonly List<Selectable> s_List = new List<Selectable>();
 
 		[SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
+		[SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] private SpriteState m_SpriteState;
 		[SerializeField] private bool m_Interactable = true;
 		[SerializeField] private Graphic m_TargetGraphic;
@@ -97,6 +142,12 @@ namespace UnityEngine.UI
 		{
 			get { return m_Navigation; }
 			set { m_Navigation = value; }
+		}
+
+		public ColorBlock colors
+		{
+			get { return m_Colors; }
+			set { m_Colors = value; }
 		}
 
 		public SpriteState spriteState
