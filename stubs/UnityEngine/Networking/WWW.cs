@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): WWW (with ThreadPriority, and AssetBundle and
+// Stand-in for the Unity engine (UnityEngine): WWW (with AssetBundle and
 // AssetBundleRequest, which find nothing), doing real HTTP through System.Net.Http (and
 // reading file:// URLs from disk). The request starts when the object is made; isDone turns true
 // when the reply has come; text, bytes, error and responseHeaders then hold the reply, as the
@@ -145,14 +145,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(data, 3, data.Length - 3);
             return Encoding.UTF8.GetString(data);
         }
-    }
-
-    public enum ThreadPriority
-    {
-        Low = 0,
-        BelowNormal = 1,
-        Normal = 2,
-        High = 4
     }
 
     public class AssetBundle : Object

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Camera and CameraClearFlags. The camera keeps its settings
 // and does the engine's projection maths; Render() draws nothing.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
