@@ -60,8 +60,10 @@ namespace UnityEngine
 
         public void Play(string stateName) { Play(StringToHash(stateName), -1); }
         public void Play(int stateNameHash) { Play(stateNameHash, -1); }
+        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer); }
 
-        void Play(int stateNameHash, int layer)
+        // Layer -1 means the first layer that has the state; with no controller that is layer 0.
+        public void Play(int stateNameHash, int layer)
         {
             var info = new AnimatorStateInfo { shortNameHash = stateNameHash, fullPathHash = stateNameHash };
             _states[layer < 0 ? 0 : layer] = info;

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode, Cursor and
-// CursorLockMode. There is no device here: no key, button, axis or touch is ever down.
+// Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode, Cursor, CursorLockMode
+// and Resolution. There is no device here: no key, button, axis or touch is ever down.
 namespace UnityEngine
 {
     public static class Input
@@ -81,5 +81,17 @@ namespace UnityEngine
         None = 0,
         Locked = 1,
         Confined = 2
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+
+        public override string ToString()
+        {
+            return string.Format("{0} x {1} @ {2}Hz", width, height, refreshRate);
+        }
     }
 }

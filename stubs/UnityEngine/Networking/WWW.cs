@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): WWW (with AssetBundle and
+// Stand-in for the Unity engine (UnityEngine): WWW (with ThreadPriority, and AssetBundle and
 // AssetBundleRequest, which find nothing), doing real HTTP through System.Net.Http (and
 // reading file:// URLs from disk). The request starts when the object is made; isDone turns true
 // when the reply has come; text, bytes, error and responseHeaders then hold the reply, as the
@@ -52,6 +52,18 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders
         {
             get { return isDone ? _responseHeaders : new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase); }
+        }
+
+        // A new texture each time it is read, holding the reply's image, as the engine gives it.
+        public Texture2D texture
+        {
+            get
+            {
+                var result = new Texture2D(2, 2);
+                if (isDone)
+                    result.LoadImage(_bytes);
+                return result;
+            }
         }
 
         // Bundles are the engine's own format, which cannot be read here.
@@ -145,6 +157,14 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(data, 3, data.Length - 3);
             return Encoding.UTF8.GetString(data);
         }
+    }
+
+    public enum ThreadPriority
+    {
+        Low = 0,
+        BelowNormal = 1,
+        Normal = 2,
+        High = 4
     }
 
     public class AssetBundle : Object
