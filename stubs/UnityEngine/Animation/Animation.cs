@@ -15,6 +15,7 @@ namespace UnityEngine
         float _time;
         float _speed = 1f;
         float _since;
+        bool _playing;
 
         internal AnimationState(AnimationClip clip)
         {
@@ -22,7 +23,6 @@ namespace UnityEngine
         }
 
         public AnimationClip clip { get; private set; }
-        internal bool playing { get; private set; }
 
         public float length { get { return clip.length; } }
 
@@ -34,36 +34,50 @@ namespace UnityEngine
 
         public float time
         {
-            get { return playing ? _time + (Time.time - _since) * _speed : _time; }
+            get
+            {
+                Refresh();
+                return _playing ? _time + (Time.time - _since) * _speed : _time;
+            }
             set { _time = value; _since = Time.time; }
         }
 
-        internal bool isPlaying
+        internal bool playing
         {
             get
             {
-                if (!playing)
-                    return false;
-                float t = time;
-                return _speed >= 0f ? t < length : t > 0f;
+                Refresh();
+                return _playing;
             }
         }
 
         internal void Start()
         {
             _since = Time.time;
-            playing = true;
+            _playing = true;
         }
 
         internal void Halt()
         {
-            playing = false;
+            _playing = false;
             _time = 0f;
+        }
+
+        // As in the engine, a state that has run past its clip stops and is rewound.
+        void Refresh()
+        {
+            if (!_playing)
+                return;
+            float t = _time + (Time.time - _since) * _speed;
+            if (_speed >= 0f ? t >= length : t <= 0f)
+                Halt();
         }
     }
 
     public class Animation : Behaviour
     {
+        // The clips are the component's settings (copied with it); their play states are its own.
+        List<AnimationClip> _clips = new List<AnimationClip>();
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
         AnimationClip _clip;
 
@@ -73,8 +87,8 @@ namespace UnityEngine
             set
             {
                 _clip = value;
-                if (value != null && !_states.ContainsKey(value.name))
-                    _states[value.name] = new AnimationState(value);
+                if (value != null && !_clips.Contains(value))
+                    _clips.Add(value);
             }
         }
 
@@ -83,7 +97,14 @@ namespace UnityEngine
             get
             {
                 AnimationState state;
-                return _states.TryGetValue(name, out state) ? state : null;
+                if (_states.TryGetValue(name, out state))
+                    return state;
+                AnimationClip found = _clips.Find(c => c != null && c.name == name);
+                if (found == null)
+                    return null;
+                state = new AnimationState(found);
+                _states[name] = state;
+                return state;
             }
         }
 
@@ -93,7 +114,7 @@ namespace UnityEngine
             {
                 foreach (var state in _states.Values)
                 {
-                    if (state.isPlaying)
+                    if (state.playing)
                         return true;
                 }
                 return false;
@@ -103,7 +124,7 @@ namespace UnityEngine
         public bool IsPlaying(string name)
         {
             var state = this[name];
-            return state != null && state.isPlaying;
+            return state != null && state.playing;
         }
 
         public AnimationClip GetClip(string name)
@@ -128,12 +149,8 @@ namespace UnityEngine
                 if (other != state && other.playing)
                     other.Halt();
             }
-            if (!state.isPlaying)
-            {
-                if (state.playing)
-                    state.Halt();
+            if (!state.playing)
                 state.Start();
-            }
             return true;
         }
 
