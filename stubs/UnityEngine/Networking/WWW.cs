@@ -54,6 +54,18 @@ namespace UnityEngine
             get { return isDone ? _responseHeaders : new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase); }
         }
 
+        // A new texture each time it is read, holding the reply's image, as the engine gives it.
+        public Texture2D texture
+        {
+            get
+            {
+                var result = new Texture2D(2, 2);
+                if (isDone)
+                    result.LoadImage(_bytes);
+                return result;
+            }
+        }
+
         // Bundles are the engine's own format, which cannot be read here.
         public AssetBundle assetBundle { get { return null; } }
 
