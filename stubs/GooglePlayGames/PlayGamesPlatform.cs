@@ -16,10 +16,14 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames
 {
+	using System;
 	using GooglePlayGames.BasicApi;
+	using UnityEngine.SocialPlatforms;
 
-	public class PlayGamesPlatform
+	public class PlayGamesPlatform : ISocialPlatform
 	{
+		private readonly ILocalUser _localUser = new UnityEngine.SocialPlatforms.Impl.LocalUser();
+
 		private static PlayGamesPlatform _instance;
 
 		public static PlayGamesPlatform Instance
@@ -35,7 +39,24 @@ namespace GooglePlayGames
 		/// <summary>Makes Play Games the social platform; it never signs anybody in.</summary>
 		public static PlayGamesPlatform Activate()
 		{
+			UnityEngine.Social.Active = Instance;
 			return Instance;
+		}
+
+		/// <summary>The signed-in player: never authenticated, Authenticate reports failure.</summary>
+		public ILocalUser localUser
+		{
+			get { return _localUser; }
+		}
+
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
+				callback(false);
+		}
+
+		public void ShowAchievementsUI()
+		{
 		}
 
 		public void SignOut()

@@ -126,6 +126,10 @@ public static class PhotonNetwork
 	{
 	}
 
+	public static void RemoveRPCs(PhotonView targetPhotonView)
+	{
+	}
+
 	public static void Disconnect()
 	{
 		networkingPeer.Disconnect();
