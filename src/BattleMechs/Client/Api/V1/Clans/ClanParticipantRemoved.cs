@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Clans
+{
+	[ProtoContract]
+	public class ClanParticipantRemoved
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace BattleMechs.Client.Api.V1.Clans
+{
+	public enum ClanPropsFieldState
+	{
+		Unchanged,
+		Validation,
+		Valid,
+		Invalid,
+	}
+}

@@ -1,0 +1,12 @@
+namespace BattleMechs.Client.Api.V1.Clans
+{
+	public enum ClanRole
+	{
+		None,
+		Unknown,
+		Member,
+		Officer,
+		Admin,
+		Owner,
+	}
+}

@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Api.V1.Clans
+{
+	public enum ClanValidationResult
+	{
+		OK,
+		Valid,
+		NonUnique,
+		Forbidden,
+		OFFENSIVE,
+	}
+}

@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Duels
+{
+	[ProtoContract]
+	public class GetDuelRequest
+	{
+		[ProtoMember(1)]
+		public string DuelId { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Api.V1.Duels
+{
+	public enum Relation
+	{
+		Any,
+		Friend,
+		ClanMember,
+		History,
+		LastBattleMember,
+	}
+}

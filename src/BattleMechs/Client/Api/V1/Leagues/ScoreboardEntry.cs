@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Leagues
+{
+	[ProtoContract]
+	public class ScoreboardEntry
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Matchmaking2
+{
+	[ProtoContract]
+	public class GameRoomInfo
+	{
+	}
+}

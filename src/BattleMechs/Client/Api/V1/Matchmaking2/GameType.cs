@@ -1,0 +1,21 @@
+namespace BattleMechs.Client.Api.V1.Matchmaking2
+{
+	/// <summary>
+	/// Kind of game a room runs; the code names several kinds under more than one spelling.
+	/// </summary>
+	public enum GameType
+	{
+		Regular,
+		Quick,
+		PVP,
+		DEFAULT,
+		BOT_GAME,
+		BOTS,
+		Practice,
+		Skirmish,
+		SKIRMISH,
+		Squad,
+		Duel,
+		BM_GT_CUSTOM,
+	}
+}

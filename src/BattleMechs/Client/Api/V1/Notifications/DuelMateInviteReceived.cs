@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Notifications
+{
+	[ProtoContract]
+	public class DuelMateInviteReceived
+	{
+	}
+}

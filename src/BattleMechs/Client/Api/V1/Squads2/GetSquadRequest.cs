@@ -1,0 +1,11 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Squads2
+{
+	[ProtoContract]
+	public class GetSquadRequest
+	{
+		[ProtoMember(1)]
+		public string SquadId { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Api.V1.Squads2
+{
+	public enum Relation
+	{
+		Friend,
+		ClanMember,
+		Clanmate,
+		Teammate,
+		History,
+	}
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Game
+{
+	public enum FinishResult
+	{
+		Victory,
+		Lose,
+	}
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Game
+{
+	[ProtoContract]
+	public class ResurrectionProgressionStep
+	{
+	}
+}
