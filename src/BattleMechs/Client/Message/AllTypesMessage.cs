@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class AllTypesMessage
+    {
+        public Collection<EquipmentFullTypeMessage> equipmentTypes;
+        public Collection<MechFullTypeMessage> mechTypes;
+    }
+}

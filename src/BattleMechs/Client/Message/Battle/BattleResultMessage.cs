@@ -1,0 +1,18 @@
+using BattleMechs.Client.Message.Chest;
+
+namespace BattleMechs.Client.Message.Battle
+{
+    public class BattleResultMessage
+    {
+        public BattleChestStatusMessage BattleChestStatusMessage;
+        public LeagueResultMessage League;
+        public long[] TeamScores;
+        public Reward availablePremium;
+        public bool complete;
+        public int ownScores;
+        public QuestList questList;
+        public Reward repair;
+        public Collection<Reward> rewards;
+        public Collection<ScoreLineMessage> scores;
+    }
+}

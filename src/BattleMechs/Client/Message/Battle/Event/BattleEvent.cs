@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Battle.Event
+{
+    public class BattleEvent
+    {
+        public long millis;
+    }
+}

@@ -1,0 +1,13 @@
+namespace BattleMechs.Client.Message.Battle.Event
+{
+    public enum BattleResult
+    {
+        VICTORY,
+        DEFEAT,
+        DRAW,
+        WIN,
+        LOSE,
+        Win,
+        BattleWon,
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message.Battle
+{
+    public class FestivalMultiplierMessage
+    {
+        public string Currency;
+        public int Multiplier;
+    }
+}

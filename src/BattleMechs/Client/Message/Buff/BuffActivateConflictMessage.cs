@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message.Buff
+{
+    public class BuffActivateConflictMessage
+    {
+        public IdWithString CurrentBuffId;
+        public IdWithString NewBuffId;
+    }
+}

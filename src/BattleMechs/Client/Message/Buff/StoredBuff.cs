@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message.Buff
+{
+    public class StoredBuff
+    {
+        public int Amount;
+        public string id;
+    }
+}

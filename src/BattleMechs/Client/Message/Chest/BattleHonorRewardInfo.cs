@@ -1,0 +1,10 @@
+namespace BattleMechs.Client.Message.Chest
+{
+    public class BattleHonorRewardInfo
+    {
+        public bool Acquired;
+        public int Honor;
+        public int Position;
+        public string RewardType;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Chest
+{
+    public class WalletUpdateMessage
+    {
+        public Collection<IdWithLong> CurrentContent;
+    }
+}

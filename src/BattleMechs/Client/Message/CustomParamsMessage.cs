@@ -1,0 +1,87 @@
+using BattleMechs.Client.Message.Gacha;
+
+namespace BattleMechs.Client.Message
+{
+    public class CustomParamsMessage
+    {
+        public int AutospawnDurationSec;
+        public bool AutospawnForResurrectionTokens;
+        public bool BattleChestsEnabled;
+        public int BotTeamDestructionTimeout;
+        public int BuffAvailableFromLevel;
+        public int ClanGiftUiAvailableAfterMinutes;
+        public bool ClanLeagueEnabled;
+        public Collection<IdWithLong> ClanLeagueToQuestNumber;
+        public int ClanParticipantMinLevel;
+        public bool ClanQuestsEnabled;
+        public GarageBadgesSettings GarageBadgesSettings;
+        public HangarPresetsConfig HangarPresetsConfig;
+        public HUDMessage HudParameters;
+        public int LeagueAvailableSinceLevel;
+        public string LegalUrl;
+        public double MinimalHP;
+        public bool NewBotsMatching;
+        public int RecommendedClansPosition;
+        public bool RegularChestsEnabled;
+        public object /*??*/ ScratchCardsConfigMessage;
+        public bool ServerBalanceDataEnabled;
+        public bool SevenDaysActivityScoresEnabled;
+        public bool ShardsFeatureEnabled;
+        public ShardsInfoMessage ShardsInfoMessage;
+        public bool ShowPreloaderTutorial;
+        public string SkirmishDescription;
+        public bool VideoAdEnabled;
+        public bool VisibleCaptureZonesEnabled;
+        public bool alwaysShowContactButton;
+        public BotGameDamageModifiers botGameDamageModifiers;
+        public float botStartDelay;
+        public Collection<float> botWaitTimings;
+        public bool clansDisabled;
+        public bool disableChat;
+        public bool disableShare;
+        public bool disabledMatchesWithPlayersBeforeBots;
+        public bool dreamSquadApprequestBatchEnabled;
+        public bool dreamSquadEnabled;
+        public int dreamSquadInviteeReward;
+        public int duelAvailableSinceLevel;
+        public bool duelEnabled;
+        public float gameMaxOpenTimeMillis;
+        public string helpdesk;
+        public bool inBattleAtOnce;
+        public bool itemsSaleEnabled;
+        public int laboratoryAvailableSince;
+        public bool leaguesUIDisabled;
+        public int maxGamesWithBots;
+        public int maxNameLength;
+        public int maxQuestAdditionalCount;
+        public int minNameLength;
+        public object /*??*/ modes;
+        public Collection<long> nDayWinSoft;
+        public int newsFromLevel;
+        public object /*??*/ noRobotsViewModePrompt;
+        public bool notShowLabButton;
+        public bool notShowQuestsButton;
+        public int platoonAvailableSince;
+        public bool playerFacebookNameShowToAll;
+        public int premium499cDays;
+        public int premium999cDays;
+        public int premiumPercentage;
+        public int premiumPopupLevel;
+        public int premiumPopupRepeat;
+        public int premiumProlongateThreshold;
+        public int questsAvailableSince;
+        public int renamePriceHard;
+        public int showNDayBonusBarFromLevel;
+        public int showNDayBonusBarToLevel;
+        public int showNDayBonusTimerFromLevel;
+        public int showNDayBonusTimerToLevel;
+        public bool showTutorial;
+        public bool skinsEnabled;
+        public int skipUpgradeHard;
+        public int skipUpgradeTime;
+        public double speedHackAllowedInaccuracy;
+        public int speedHackClientBarrier;
+        public int suggestionsAvailableSince;
+        public bool useLegacyProducts;
+    }
+}

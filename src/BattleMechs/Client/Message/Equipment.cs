@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Message
+{
+    public class Equipment
+    {
+        public string id;
+        public int level;
+        public string mechId;
+        public int rank;
+        public int slotNumber;
+    }
+}

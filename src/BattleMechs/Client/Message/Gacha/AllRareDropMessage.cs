@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Gacha
+{
+    public class AllRareDropMessage
+    {
+        public Collection<RareItemsDropMessage> List;
+    }
+}

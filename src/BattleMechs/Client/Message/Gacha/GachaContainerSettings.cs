@@ -1,0 +1,28 @@
+using BattleMechs.Client.Message.Gacha.Reward;
+
+namespace BattleMechs.Client.Message.Gacha
+{
+    public class GachaContainerSettings
+    {
+        public string ChestType;
+        public string Description;
+        public int ExcludeCount;
+        public long FromTime;
+        public string GachaViewType;
+        public string Id;
+        public bool IsNew;
+        public Collection<RewardItemMessage> Items;
+        public LotteryLabelMessage Label;
+        public string LotteryStyleId;
+        public object /*??*/ Monopoly;
+        public string Name;
+        public CurrencyCount OpenPrice;
+        public int Order;
+        public IdWithLong ResetPrice;
+        public Collection<GachaRewardMessage> Rewards;
+        public bool ShowInCarousel;
+        public long ToTime;
+        public string TrackId;
+        public VideoAdStateMessage VideoAd;
+    }
+}

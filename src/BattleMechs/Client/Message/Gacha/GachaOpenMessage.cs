@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Gacha
+{
+    public class GachaOpenMessage
+    {
+        public byte Count;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Gacha
+{
+    public class GarageBadgesSettings
+    {
+        public Collection<GarageBadgeMessage> GarageBadgeMessages;
+    }
+}

@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Message.Gacha.Reward
+{
+    public enum Rarity
+    {
+        NORMAL,
+        COMMON,
+        Uncommon,
+        VeryRare,
+        Rare,
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Gacha
+{
+    public class VideoAdWatchedMessage
+    {
+        public string Placement;
+    }
+}

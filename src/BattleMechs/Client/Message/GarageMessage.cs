@@ -1,0 +1,17 @@
+using BattleMechs.Client.Message.Festival;
+
+namespace BattleMechs.Client.Message
+{
+    public class GarageMessage
+    {
+        public Collection<FestivalInfoMessage> Festivals;
+        public CustomParamsMessage customParamsMessage;
+        public GarageMessage fullPlayer;
+        public GarageReward garageReward;
+        public int labBadge;
+        public long lastQuestModificationTime;
+        public ProductListMessage products;
+        public object /*??*/ timeMessage;
+        public AllTypesMessage types;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace BattleMechs.Client.Message
+{
+    public class GetClanRequestsOfMembershipResponse
+    {
+        public List<ClanRequestsOfMembership> Requests;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace BattleMechs.Client.Message
+{
+    public class GetPlayerInvitesToClanResponse
+    {
+        public List<PlayerInviteToClan> Invites;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class IdWithString
+    {
+        public string id;
+        public string value;
+    }
+}

@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Message
+{
+    public class IdWithType
+    {
+        public AnalyticBundle analyticBundle;
+        public string id;
+        public int level;
+        public int rank;
+        public string typeId;
+    }
+}

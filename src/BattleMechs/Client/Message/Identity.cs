@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class Identity
+    {
+        public string identityId;
+        public string identityType;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class LoginErrorMessage
+    {
+        public string helpdesk;
+        public PlayerSupportInfo supportInfo;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Offer.Item
+{
+    public class OfferItemPremiumMessage
+    {
+        public long duration;
+    }
+}

@@ -1,0 +1,6 @@
+namespace BattleMechs.Client.Message.Offer
+{
+    public class OfferListMessage
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace BattleMechs.Client.Message.Popup
+{
+    public class PopupMessage
+    {
+        public object /*??*/ Art;
+        public PopupStyle Style;
+        public string description;
+        public string id;
+        public Collection<string> sourceIds;
+        public string title;
+    }
+}

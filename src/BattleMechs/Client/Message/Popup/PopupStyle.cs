@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message.Popup
+{
+    public enum PopupStyle
+    {
+        PlainScroll,
+        BigBanner,
+    }
+}

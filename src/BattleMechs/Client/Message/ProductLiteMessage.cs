@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Message
+{
+    public class ProductLiteMessage
+    {
+        public int amount;
+        public bool disabledByServer;
+        public string price;
+        public string productType;
+        public string sku;
+    }
+}

@@ -1,0 +1,10 @@
+namespace BattleMechs.Client.Message
+{
+    public enum RenameError
+    {
+        Length,
+        Notunique,
+        Forbidden,
+        Invalid,
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message
+{
+    public class RenameResponse
+    {
+        public Collection<RenameError> errors;
+    }
+}

@@ -1,0 +1,11 @@
+namespace BattleMechs.Client.Message
+{
+    /// <summary>
+    /// Store the client was built for.
+    /// </summary>
+    public enum Store
+    {
+        VK,
+        facebook
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class StringToString
+    {
+        public string key;
+        public bool value;
+    }
+}

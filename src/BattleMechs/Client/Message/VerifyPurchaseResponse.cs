@@ -1,0 +1,21 @@
+using BattleMechs.Client.Message.Offer.Item;
+
+namespace BattleMechs.Client.Message
+{
+    public class VerifyPurchaseResponse
+    {
+        public Collection<IdWithLong> Shards;
+        public VideoAdStateMessage VideoAd;
+        public int deltaHard;
+        public int deltaSoft;
+        public Collection<IdWithLong> festivalMoney;
+        public long hardCount;
+        public long influenceCount;
+        public Collection<SlotsKeyValuePair> items;
+        public Collection<OfferItemMessage> offerItems;
+        public long premiumUntil;
+        public GarageMessage questList;
+        public long rpCount;
+        public long softCount;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class VideoAdStateMessage
+    {
+        public bool Available;
+        public int BattlesLeft;
+    }
+}
