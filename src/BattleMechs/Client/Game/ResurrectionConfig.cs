@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Game
@@ -5,5 +6,7 @@ namespace BattleMechs.Client.Game
 	[ProtoContract]
 	public class ResurrectionConfig
 	{
+		[ProtoMember(1)]
+		public List<ResurrectionProgressionStep> ResurrectionProgression { get; set; }
 	}
 }

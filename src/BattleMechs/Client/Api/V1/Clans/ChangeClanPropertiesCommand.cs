@@ -1,3 +1,4 @@
+using BattleMechs.Client.Message;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Api.V1.Clans
@@ -5,5 +6,17 @@ namespace BattleMechs.Client.Api.V1.Clans
 	[ProtoContract]
 	public class ChangeClanPropertiesCommand
 	{
+		[ProtoMember(1)]
+		public StringProperty NewName { get; set; }
+		[ProtoMember(2)]
+		public StringProperty NewAbbreviation { get; set; }
+		[ProtoMember(3)]
+		public StringProperty NewSlogan { get; set; }
+		[ProtoMember(4)]
+		public IntProperty NewCandidateMinimalRating { get; set; }
+		[ProtoMember(5)]
+		public StringProperty CountryFlag { get; set; }
+		[ProtoMember(6)]
+		public BoolProperty HideAtRecommendedClans { get; set; }
 	}
 }

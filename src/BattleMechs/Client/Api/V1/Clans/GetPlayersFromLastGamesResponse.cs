@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using BattleMechs.Client.Api.V1.Players;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Api.V1.Clans
@@ -5,5 +7,7 @@ namespace BattleMechs.Client.Api.V1.Clans
 	[ProtoContract]
 	public class GetPlayersFromLastGamesResponse
 	{
+		[ProtoMember(1)]
+		public List<PlayerFromLastBattle> Players { get; set; }
 	}
 }

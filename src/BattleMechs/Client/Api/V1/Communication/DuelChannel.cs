@@ -3,7 +3,15 @@ using ProtoBuf;
 namespace BattleMechs.Client.Api.V1.Communication
 {
 	[ProtoContract]
-	public class DuelChannel
+	public class DuelChannel : Channel
 	{
+		public DuelChannel()
+		{
+		}
+
+		public DuelChannel(string id)
+		{
+			Id = id;
+		}
 	}
 }

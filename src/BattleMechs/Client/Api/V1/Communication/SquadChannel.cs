@@ -3,7 +3,15 @@ using ProtoBuf;
 namespace BattleMechs.Client.Api.V1.Communication
 {
 	[ProtoContract]
-	public class SquadChannel
+	public class SquadChannel : Channel
 	{
+		public SquadChannel()
+		{
+		}
+
+		public SquadChannel(string id)
+		{
+			Id = id;
+		}
 	}
 }

@@ -5,5 +5,9 @@ namespace BattleMechs.Client.Api.V1.Festival
 	[ProtoContract]
 	public class ClanLevelProgressionStep
 	{
+		[ProtoMember(1)]
+		public long Exp { get; set; }
+		[ProtoMember(2)]
+		public long Capacity { get; set; }
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Api.V1.Inbox
@@ -5,5 +6,7 @@ namespace BattleMechs.Client.Api.V1.Inbox
 	[ProtoContract]
 	public class RemoveCommand
 	{
+		[ProtoMember(1)]
+		public List<string> MessagesIds { get; set; }
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Api.V1.Leagues
@@ -5,5 +6,7 @@ namespace BattleMechs.Client.Api.V1.Leagues
 	[ProtoContract]
 	public class DivisionScoreboard
 	{
+		[ProtoMember(1)]
+		public List<ScoreboardEntry> Scoreboard { get; set; }
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Api.V1.Leagues
@@ -5,5 +6,11 @@ namespace BattleMechs.Client.Api.V1.Leagues
 	[ProtoContract]
 	public class EndSeasonTransaction
 	{
+		[ProtoMember(1)]
+		public DivisionLite PreviousSeasonDivision { get; set; }
+		[ProtoMember(2)]
+		public SeasonRewardTransaction Transaction { get; set; }
+		[ProtoMember(3)]
+		public DateTime CurrentSeasonEndAt { get; set; }
 	}
 }

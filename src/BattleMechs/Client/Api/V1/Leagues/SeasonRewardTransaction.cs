@@ -1,0 +1,19 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Leagues
+{
+	[ProtoContract]
+	public class SeasonRewardTransaction
+	{
+		[ProtoMember(1)]
+		public long? RewardHard { get; set; }
+		[ProtoMember(2)]
+		public long? RewardSoft { get; set; }
+		[ProtoMember(3)]
+		public long? RewardWp { get; set; }
+		[ProtoMember(4)]
+		public string Payload { get; set; }
+		[ProtoMember(5)]
+		public string Signature { get; set; }
+	}
+}
