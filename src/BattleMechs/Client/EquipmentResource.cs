@@ -3,7 +3,7 @@ namespace BattleMechs.Client
 	using System;
 	using BattleMechs.Client.Api.V1.Duels;
 	using BattleMechs.Client.Message;
-	using Game.Core;
+	using global::Game.Core;
 	using RestClient;
 	using RSG;
 	using RSG.Promises;

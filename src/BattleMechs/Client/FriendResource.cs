@@ -5,7 +5,7 @@ namespace BattleMechs.Client
 	using BattleMechs.Client.Api.V1.Clans;
 	using BattleMechs.Client.Api.V1.Players;
 	using BattleMechs.Client.Message;
-	using Game.Core;
+	using global::Game.Core;
 	using RestClient;
 	using RSG;
 	using RSG.Promises;

@@ -13,7 +13,7 @@ namespace BattleMechs.Client
 		/// Posts an empty object instead of using a GET, so the request still has a body to
 		/// serialize.
 		/// </summary>
-		public Game.Core.Holder GetLab(Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder GetLab(Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			return DoPost("get", new object(), action, onError);
 		}
@@ -22,7 +22,7 @@ namespace BattleMechs.Client
 		/// The analytics bundle is attached only when a source is given; a null or empty source
 		/// sends the price alone.
 		/// </summary>
-		public Game.Core.Holder AddSimple(int price, string source, Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder AddSimple(int price, string source, Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			var message = new BeanWithInt(price);
 			if (!string.IsNullOrEmpty(source))
@@ -32,7 +32,7 @@ namespace BattleMechs.Client
 			return DoPost("addsimple", message, action, onError);
 		}
 
-		public Game.Core.Holder AddPremium(int price, string source, Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder AddPremium(int price, string source, Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			var message = new BeanWithInt(price);
 			if (!string.IsNullOrEmpty(source))
@@ -46,12 +46,12 @@ namespace BattleMechs.Client
 		/// The research id is sent as a string id along with the UI source, unlike Absorb, which
 		/// sends it as a long.
 		/// </summary>
-		public Game.Core.Holder Boost(long researchId, string sourceUI, Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder Boost(long researchId, string sourceUI, Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			return DoPost("boost", BeanWithId.getMessage(researchId.ToString(), sourceUI), action, onError);
 		}
 
-		public Game.Core.Holder Absorb(long researchId, Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder Absorb(long researchId, Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			return DoPost("absorb", new BeanWithLong(researchId), action, onError);
 		}
@@ -59,12 +59,12 @@ namespace BattleMechs.Client
 		/// <summary>
 		/// The cheat endpoints use the same path prefix and response type as the normal calls.
 		/// </summary>
-		public Game.Core.Holder CheatSkip(long researchId, Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder CheatSkip(long researchId, Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			return DoPost("cheat/skip", new BeanWithLong(researchId), action, onError);
 		}
 
-		public Game.Core.Holder CheatLevelUp(Action<LaboratoryMessage> action, ErrorCallback onError)
+		public global::Game.Core.Holder CheatLevelUp(Action<LaboratoryMessage> action, ErrorCallback onError)
 		{
 			return DoPost("cheat/levelup", new object(), action, onError);
 		}

@@ -35,7 +35,7 @@ namespace BattleMechs.Client
 			}
 			loginMessage.identityType = AbstractResource.IdentityType;
 			loginMessage.pushId = AbstractResource.PushId;
-			loginMessage.locale = Localization.Language;
+			loginMessage.locale = global::Game.Localization.Localization.Language;
 			loginMessage.store = AbstractResource.Store.ToString();
 			loginMessage.dateTime = DateTime.Now.ToString("o");
 			// The lowest bit of the timestamp is cleared and then set to 1 only when
@@ -90,13 +90,13 @@ namespace BattleMechs.Client
 		        }
 		    }
 
-			Localization.Initialize(localizationManifestContent, LoadMode.Local, response =>
+			global::Game.Localization.Localization.Initialize(localizationManifestContent, LoadMode.Local, response =>
 			{
 				callback.Invoke();
 
 			    if (localizationManifestContent != null)
 			    {
-			        Localization.Initialize(localizationManifestContent, LoadMode.Remote,
+			        global::Game.Localization.Localization.Initialize(localizationManifestContent, LoadMode.Remote,
 			            simpleResponse => { }, silent: true);
 			    }
 			},

@@ -1,57 +1,96 @@
-// Namespaces that callers import (temporary, trimmed at the end)
-namespace BattleMechs.Client.Api { }
-namespace BattleMechs.Client.Api.Clan { }
-namespace BattleMechs.Client.Api.Info { }
-namespace BattleMechs.Client.Api.Info.Entities { }
-namespace BattleMechs.Client.Api.V1 { }
-namespace BattleMechs.Client.Api.V1.ApiCommon { }
-namespace BattleMechs.Client.Api.V1.Arena { }
-namespace BattleMechs.Client.Api.V1.Battle { }
-namespace BattleMechs.Client.Api.V1.Battles { }
-namespace BattleMechs.Client.Api.V1.Clans { }
-namespace BattleMechs.Client.Api.V1.Communication { }
-namespace BattleMechs.Client.Api.V1.Duel { }
-namespace BattleMechs.Client.Api.V1.Duels { }
-namespace BattleMechs.Client.Api.V1.Equipments { }
-namespace BattleMechs.Client.Api.V1.Festival { }
-namespace BattleMechs.Client.Api.V1.Inbox { }
-namespace BattleMechs.Client.Api.V1.Leaderboards { }
-namespace BattleMechs.Client.Api.V1.Leagues { }
-namespace BattleMechs.Client.Api.V1.Matchmaking2 { }
-namespace BattleMechs.Client.Api.V1.Mechs { }
-namespace BattleMechs.Client.Api.V1.Mechs2 { }
-namespace BattleMechs.Client.Api.V1.Missions { }
-namespace BattleMechs.Client.Api.V1.Notifications { }
-namespace BattleMechs.Client.Api.V1.Offers { }
-namespace BattleMechs.Client.Api.V1.Players { }
-namespace BattleMechs.Client.Api.V1.Profile { }
-namespace BattleMechs.Client.Api.V1.Quests { }
-namespace BattleMechs.Client.Api.V1.Reminder { }
-namespace BattleMechs.Client.Api.V1.Robots { }
-namespace BattleMechs.Client.Api.V1.Rooms { }
-namespace BattleMechs.Client.Api.V1.Server { }
-namespace BattleMechs.Client.Api.V1.Squads { }
-namespace BattleMechs.Client.Api.V1.Squads2 { }
-namespace BattleMechs.Client.Api.V1.Support { }
-namespace BattleMechs.Client.Api.V1.Team { }
-namespace BattleMechs.Client.Api.V1.Tournaments { }
-namespace BattleMechs.Client.Api.V1.Weapons { }
-namespace BattleMechs.Client.Api.V2.Combats { }
-namespace BattleMechs.Client.Collections { }
-namespace BattleMechs.Client.Defines { }
-namespace BattleMechs.Client.Deserializer { }
-namespace BattleMechs.Client.Field { }
-namespace BattleMechs.Client.Game { }
-namespace BattleMechs.Client.GraphQL { }
-namespace BattleMechs.Client.Localization { }
-namespace BattleMechs.Client.Messages { }
-namespace BattleMechs.Client.Model { }
-namespace BattleMechs.Client.Model.BattleServices { }
-namespace BattleMechs.Client.Model.Entity.Map { }
-namespace BattleMechs.Client.Request { }
-namespace BattleMechs.Client.STE.ClientServerCommand { }
-namespace BattleMechs.Client.Server.Load { }
-namespace BattleMechs.Client.Socnet { }
-namespace BattleMechs.Client.TDM { }
-namespace Common.Message { }
-namespace Common.Message.Api.V1.Duels { }
+// Namespaces that the code imports, with no types of their own yet.
+namespace BattleMechs.Client.Api.Clan
+{
+}
+
+namespace BattleMechs.Client.Api.Info
+{
+}
+
+namespace BattleMechs.Client.Api.Info.Entities
+{
+}
+
+namespace BattleMechs.Client.Api.V1.ApiCommon
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Arena
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Battle
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Battles
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Duel
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Equipments
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Leaderboards
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Mechs
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Mechs2
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Missions
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Offers
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Profile
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Quests
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Reminder
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Robots
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Rooms
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Squads
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Team
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Tournaments
+{
+}
+
+namespace BattleMechs.Client.Api.V1.Weapons
+{
+}
+
+namespace BattleMechs.Client.Api.V2.Combats
+{
+}

@@ -7,7 +7,7 @@ namespace BattleMechs.Client.Api.V1.Leagues
 	public class EndSeasonTransaction
 	{
 		[ProtoMember(1)]
-		public DivisionLite PreviousSeasonDivision { get; set; }
+		public DivisionInfo PreviousSeasonDivision { get; set; }
 		[ProtoMember(2)]
 		public SeasonRewardTransaction Transaction { get; set; }
 		[ProtoMember(3)]

@@ -19,7 +19,7 @@ namespace BattleMechs.Client.Api.V1.Leagues
 		[ProtoMember(6)]
 		public DivisionChange ChangeDivision { get; set; }
 		[ProtoMember(7)]
-		public DivisionLite PreviousDivision { get; set; }
+		public DivisionInfo PreviousDivision { get; set; }
 		[ProtoMember(8)]
 		public SeasonEndReward PreviousSeasonEndReward { get; set; }
 	}
