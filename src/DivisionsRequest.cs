@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BattleMechs.Client.Api.V1.Leagues;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Requests;
 

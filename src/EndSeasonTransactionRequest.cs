@@ -1,6 +1,5 @@
 using System;
 using BattleMechs.Client.Api.V1.Leagues;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Requests;
 

@@ -6,7 +6,6 @@ using Game.Core;
 using Scripts.Messages;
 using Scripts.Utils;
 using Scripts.View;
-using BattleMechs.Client.RestApiClient;
 using System.Linq;
 
 /// <summary>

@@ -8,7 +8,6 @@ using BattleMechs.Client;
 using System;
 using Game.Core;
 using Scripts.Utils;
-using BattleMechs.Client.RestApiClient;
 using Game.Resource;
 using Game.Common;
 using Game.Damage;

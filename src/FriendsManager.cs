@@ -8,7 +8,6 @@ using Game.Timer;
 using Scripts.Utils;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using BattleMechs.Client.Api;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Players;

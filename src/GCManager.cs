@@ -8,7 +8,6 @@ using Scripts.Utils;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using GameUI;
 
 public class GCManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.Mail.PlayerGarageMessageUpdated>, Game.Mail.IMailSubscriber<Game.Mail.InternalMailMessage>, Game.Mail.IMailSubscriber<ScreenChangedMessage>

@@ -2,7 +2,6 @@ using System;
 
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 
 using Game.Core;
 using Game.Mail;

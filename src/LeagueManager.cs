@@ -5,7 +5,6 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Leagues;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Battle;
-using BattleMechs.Client.RestApiClient;
 using Scripts.Utils;
 using Game.Core;
 using Game.Mail;

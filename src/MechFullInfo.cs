@@ -6,7 +6,6 @@ using System.Linq;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
-using BattleMechs.Client.RestApiClient;
 
 using Game.Core;
 using Game.Core.Eventbus.Data;

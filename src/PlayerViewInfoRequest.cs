@@ -2,7 +2,6 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using Game.Core;
 using Game.Requests;
-using BattleMechs.Client.RestApiClient;
 
 public class PlayerViewInfoRequest : Game.Requests.Request<PlayerViewMessage, PlayerViewInfoRequest>
 {

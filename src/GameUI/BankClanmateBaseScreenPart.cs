@@ -1,4 +1,3 @@
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Mail;
 using Scripts.Console;

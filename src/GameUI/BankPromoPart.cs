@@ -1,5 +1,4 @@
 using System.Collections;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Scripts.Console;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;

@@ -5,7 +5,6 @@ using Game.Snapshot;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using UnityEngine;
 using UnityEngine.UI;
 using Scripts.Utils;

@@ -1,6 +1,5 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using Game.Mail;
 using UnityEngine;
 

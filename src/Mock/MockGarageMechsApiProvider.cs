@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Data.Layers.ApiProviders.Interfaces;
 using Solvovel.App.Utils.Extensions;

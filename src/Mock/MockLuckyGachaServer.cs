@@ -8,7 +8,6 @@ using Game.Core;
 using Newtonsoft.Json.Utilities;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
-using BattleMechs.Client.RestApiClient;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;

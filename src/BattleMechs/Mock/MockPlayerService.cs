@@ -2,7 +2,6 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Chest;
 using BattleMechs.Client.Message.Gacha;
-using BattleMechs.Client.RestApiClient;
 using BattleMechs.Mock;
 
 using Game.Core;

@@ -5,7 +5,6 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Notifications;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;

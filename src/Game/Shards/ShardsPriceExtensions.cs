@@ -1,7 +1,6 @@
 using System.Linq;
 using BattleMechs.Client.Api.Info;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Rewards;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BattleMechs.Client.Api.Info.Entities;
 using BattleMechs.Client.Message;
-using BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Localization;
 using Game.Rewards;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BattleMechs.Client.Message.Battle;
-using BattleMechs.Client.Message.Store;
 using GameUI;
 using Game.Core;
 using Solvovel.App.Utils.Extensions;
