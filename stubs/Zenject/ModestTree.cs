@@ -1,0 +1,15 @@
+// Stand-in for Zenject's helper library ModestTree (namespace ModestTree): the string Join
+// extension this code calls.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ModestTree
+{
+	public static class LinqExtensions
+	{
+		public static string Join(this IEnumerable<string> values, string separator)
+		{
+			return string.Join(separator, values.ToArray());
+		}
+	}
+}
