@@ -283,56 +283,35 @@ namespace Zenject
 		public void Inject(object injectable)
 		{
 			var objectType = injectable.GetType();
-			var hierarchy = new List<Type>();
-			for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
+			var info = InjectTypeInfo.Get(objectType);
+			foreach (var field in info.Fields)
 			{
-				hierarchy.Insert(0, t);
-			}
-			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
-				| BindingFlags.DeclaredOnly;
-			foreach (var type in hierarchy)
-			{
-				foreach (var field in type.GetFields(flags))
+				var attribute = field.GetCustomAttribute<InjectAttribute>();
+				var value = Resolve(new InjectContext(field.FieldType, attribute.Id, objectType, attribute.Optional));
+				if (value != null || !attribute.Optional)
 				{
-					var attribute = field.GetCustomAttribute<InjectAttribute>();
-					if (attribute != null)
-					{
-						var value = Resolve(new InjectContext(field.FieldType, attribute.Id, objectType, attribute.Optional));
-						if (value != null || !attribute.Optional)
-						{
-							field.SetValue(injectable, value);
-						}
-					}
-				}
-				foreach (var property in type.GetProperties(flags))
-				{
-					var attribute = property.GetCustomAttribute<InjectAttribute>();
-					if (attribute != null)
-					{
-						var value = Resolve(new InjectContext(property.PropertyType, attribute.Id, objectType, attribute.Optional));
-						if (value != null || !attribute.Optional)
-						{
-							property.SetValue(injectable, value);
-						}
-					}
+					field.SetValue(injectable, value);
 				}
 			}
-			foreach (var type in hierarchy)
+			foreach (var property in info.Properties)
 			{
-				foreach (var method in type.GetMethods(flags))
+				var attribute = property.GetCustomAttribute<InjectAttribute>();
+				var value = Resolve(new InjectContext(property.PropertyType, attribute.Id, objectType, attribute.Optional));
+				if (value != null || !attribute.Optional)
 				{
-					if (method.IsDefined(typeof(InjectAttribute), false))
-					{
-						var args = method.GetParameters().Select(p => ResolveParameter(p, objectType)).ToArray();
-						try
-						{
-							method.Invoke(injectable, args);
-						}
-						catch (TargetInvocationException e)
-						{
-							throw new ZenjectException(string.Format("Error in inject method '{0}.{1}'.", type, method.Name), e.InnerException);
-						}
-					}
+					property.SetValue(injectable, value);
+				}
+			}
+			foreach (var method in info.Methods)
+			{
+				var args = method.GetParameters().Select(p => ResolveParameter(p, objectType)).ToArray();
+				try
+				{
+					method.Invoke(injectable, args);
+				}
+				catch (TargetInvocationException e)
+				{
+					throw new ZenjectException(string.Format("Error in inject method '{0}.{1}'.", method.DeclaringType, method.Name), e.InnerException);
 				}
 			}
 		}
@@ -389,6 +368,49 @@ namespace Zenject
 		}
 
 		#endregion
+	}
+
+	/// <summary>
+	/// The [Inject] members of a type, base class members first; found once per type.
+	/// </summary>
+	internal class InjectTypeInfo
+	{
+		private static readonly Dictionary<Type, InjectTypeInfo> Cache = new Dictionary<Type, InjectTypeInfo>();
+
+		public readonly List<FieldInfo> Fields = new List<FieldInfo>();
+		public readonly List<PropertyInfo> Properties = new List<PropertyInfo>();
+		public readonly List<MethodInfo> Methods = new List<MethodInfo>();
+
+		public static InjectTypeInfo Get(Type type)
+		{
+			InjectTypeInfo info;
+			lock (Cache)
+			{
+				if (!Cache.TryGetValue(type, out info))
+				{
+					info = new InjectTypeInfo(type);
+					Cache[type] = info;
+				}
+			}
+			return info;
+		}
+
+		private InjectTypeInfo(Type type)
+		{
+			var hierarchy = new List<Type>();
+			for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+			{
+				hierarchy.Insert(0, t);
+			}
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
+				| BindingFlags.DeclaredOnly;
+			foreach (var t in hierarchy)
+			{
+				Fields.AddRange(t.GetFields(flags).Where(f => f.IsDefined(typeof(InjectAttribute), false)));
+				Properties.AddRange(t.GetProperties(flags).Where(p => p.IsDefined(typeof(InjectAttribute), false)));
+				Methods.AddRange(t.GetMethods(flags).Where(m => m.IsDefined(typeof(InjectAttribute), false)));
+			}
+		}
 	}
 
 	internal class InjectContext
