@@ -18,6 +18,7 @@ using Solvovel.App.Utils.Extensions;
 using Player;
 
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace GameUI
 {

@@ -124,7 +124,7 @@ namespace Mock
 
 			var origContainer = _oringinSettings.Gachas.Find(x => x.Id == containerId);
 			
-			var containerIndex = _currentSettings.Gachas.IndexOf(x => x.Id == containerId);
+			var containerIndex = _currentSettings.Gachas.FindIndex(x => x.Id == containerId);
 			// Replaces the container with a fresh copy of the original, so position and prices
 			// return to their starting values.
 			_currentSettings.Gachas[containerIndex] = Clone(origContainer);

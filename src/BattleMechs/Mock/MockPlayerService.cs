@@ -11,6 +11,7 @@ using MVCS.Services.Player;
 using Scripts.Utils;
 
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace BattleMechs.Mock
 {

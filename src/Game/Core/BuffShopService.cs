@@ -23,9 +23,9 @@ namespace Game.Core {
   /// re-polls status when the earliest active buff expires.
   /// </summary>
   public class BuffShopService : IBuffShopService, IDisposable, IInitializable, IMailSubscriber<QuestFinishedMailMessage> {
-    [Inject] private IBuffShopResource _client;
-    [Inject] private IScreenManager _screenManager;
-    [Inject(Id = MVCSInstallerKeys.ContextContainer)]
+    [Zenject.Inject] private IBuffShopResource _client;
+    [Zenject.Inject] private IScreenManager _screenManager;
+    [Zenject.Inject(Id = MVCSInstallerKeys.ContextContainer)]
     private DiContainer _container;
 
     private Coroutine _coroutine;

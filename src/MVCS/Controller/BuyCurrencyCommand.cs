@@ -5,6 +5,7 @@ namespace MVCS.Controller {
     using System.Collections.Generic;
     using UI_2._0.Popups;
     using Zenject;
+    using InjectAttribute = Zenject.InjectAttribute;
     using Price;
 	using Solvovel.App.Utils.Extensions;
 	using GameUI;

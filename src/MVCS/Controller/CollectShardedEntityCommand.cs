@@ -2,6 +2,7 @@ namespace MVCS.Controller {
 	using System;
 	using Solvovel.App.MVCS.Commands;
 	using Zenject;
+	using InjectAttribute = Zenject.InjectAttribute;
 	using GameUI;
 	using Game.Core;
 	using GameUI.Upgrade.ShardsPopups;

@@ -4,6 +4,7 @@ using Game.Core;
 using Game.Mail;
 using strange.extensions.signal.impl;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services
 {

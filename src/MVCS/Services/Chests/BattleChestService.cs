@@ -10,6 +10,7 @@ using MVCS.View.Chest.Battle;
 using RSG;
 using RestClient;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services.Chests {
     public class BattleChestService : IBattleChestService, IInitializable, IDisposable {

@@ -12,6 +12,7 @@ using RestClient;
 using RSG;
 using UnityEngine;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services.Chests
 {

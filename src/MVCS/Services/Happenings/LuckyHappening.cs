@@ -11,6 +11,7 @@ using Solvovel.App.MVCS.Installer;
 using RSG;
 using Scripts.Utils;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services.Happenings
 {
@@ -39,7 +40,7 @@ namespace MVCS.Services.Happenings
 		{
 			// The selected reward is sent by position inside the container, not by its id.
 			var targetBox = GachaContainers.Find(x => x.Id == containerId);
-			var index = targetBox.Rewards.IndexOf(x => x.Id == itemId);
+			var index = targetBox.Rewards.FindIndex(x => x.Id == itemId);
 			var presetType = _gachaEventSettings.GachaPresetType;
 
 			return _api

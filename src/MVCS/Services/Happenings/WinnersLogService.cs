@@ -11,6 +11,7 @@ using StrangePlayerService = MVCS.Services.Player.PlayerService;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 using Random = UnityEngine.Random;
 using BattleMechs.Client.Message;
 namespace MVCS.Services.Happenings

@@ -5,6 +5,7 @@ using Game.Core;
 using Game.Logs;
 using BattleMechs.Client.Message.Festival;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 using strange.extensions.signal.impl;
 
 namespace MVCS.Services.Player

@@ -2,6 +2,7 @@ using Game.Core;
 using MVCS.Controller;
 using RSG;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services.Player
 {

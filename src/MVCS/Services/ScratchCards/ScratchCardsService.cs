@@ -10,6 +10,7 @@ using Solvovel.App.Utils.Extensions;
 using ServiceExtensions;
 using UnityEngine;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services.ScratchCards
 {

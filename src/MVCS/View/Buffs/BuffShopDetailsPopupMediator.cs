@@ -3,6 +3,7 @@ using Solvovel.App.MVCS.Mediation;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.View.Buffs
 {

@@ -13,6 +13,7 @@ using Solvovel.App.Utils.Extensions;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.View.Buffs
 {

@@ -12,6 +12,7 @@ using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using IScreenManager = MVCS.Services.IScreenManager;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.View.Chest
 {

@@ -21,6 +21,7 @@ namespace MVCS.View.Chest {
 	using UnityEngine;
 	using Game.Common;
 	using Zenject;
+	using InjectAttribute = Zenject.InjectAttribute;
 	using MVCS.View.Chest.Widgets;
 
 	/// <summary>

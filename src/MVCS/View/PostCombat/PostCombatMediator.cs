@@ -23,6 +23,7 @@ namespace MVCS.View.PostCombat
 	using strange.extensions.signal.impl;
 	using UnityEngine;
 	using Zenject;
+	using InjectAttribute = Zenject.InjectAttribute;
 	using Game.Controller.Requests.Duel;
 	using GameUI;
 

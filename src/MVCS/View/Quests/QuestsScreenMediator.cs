@@ -20,6 +20,7 @@ using strange.extensions.signal.impl;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 using RSG;
 using RestClient;
 using MVCS.View.Quests.Clan;

@@ -7,6 +7,7 @@ using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine.Advertisements;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.View.Upgrade
 {

@@ -4,6 +4,7 @@ using Game.Core;
 using Game.Mail;
 using MVCS.Services.Player;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.Services.Happenings.Containers
 {

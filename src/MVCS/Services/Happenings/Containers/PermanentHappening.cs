@@ -8,6 +8,7 @@ using MVCS.Services.Player;
 using Solvovel.App.Utils.Extensions;
 using RSG;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 namespace MVCS.Services.Happenings.Containers
 {
     /// <summary>

@@ -30,6 +30,7 @@ using MVCS.View.ViewModels.Common;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.View.Gacha.List
 {

@@ -27,6 +27,7 @@ using Scripts.Utils;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace MVCS.View.Gacha.Lottery
 {
@@ -188,7 +189,7 @@ namespace MVCS.View.Gacha.Lottery
         {
             // The index is -1 when no reward has this id. ShowReceivedReward then falls back to
             // the id the server returned.
-            _selectedIndex = CollectionUtils.IndexOf(_viewModel.Rewards, x => x.Message.Id == itemId);
+            _selectedIndex = _viewModel.Rewards.FindIndex(x => x.Message.Id == itemId);
             // Read before the request, because UpdateContainerInfo rebuilds Rewards from the
             // server data. Afterwards the count of available rewards no longer reflects this open.
             _isLastReward = _viewModel.IsLastReward;
@@ -235,7 +236,7 @@ namespace MVCS.View.Gacha.Lottery
         {
             string rewardId = _receivedReward.Rewards[0].Id;
             if (_selectedIndex == -1)
-                _selectedIndex = CollectionUtils.IndexOf(_viewModel.Rewards, x => x.Message.Id == rewardId);
+                _selectedIndex = _viewModel.Rewards.FindIndex(x => x.Message.Id == rewardId);
 
             // The wallet is credited only after the popup and the received mark have played. The
             // shard progress update comes after that credit so it reads the new balance.

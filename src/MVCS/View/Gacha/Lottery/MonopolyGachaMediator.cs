@@ -17,6 +17,7 @@ namespace MVCS.View.Gacha.Lottery
 	using Solvovel.App.Utils.Extensions;
 	using UnityEngine;
 	using Zenject;
+	using InjectAttribute = Zenject.InjectAttribute;
 
 	public class MonopolyGachaMediator : LotteryGachaMediator, IMailSubscriber<AppQuitMessage>
 	{
@@ -63,7 +64,7 @@ namespace MVCS.View.Gacha.Lottery
 			var rewardId = ((List<GachaRewardMessage>)_receivedReward.Rewards)[0].Id;
 			if (_selectedIndex == -1)
 			{
-				_selectedIndex = _viewModel.Rewards.IndexOf(x => x.Message.Id == rewardId);
+				_selectedIndex = _viewModel.Rewards.FindIndex(x => x.Message.Id == rewardId);
 			}
 
 			// The wallet is applied only after the card animation, so balances do not change

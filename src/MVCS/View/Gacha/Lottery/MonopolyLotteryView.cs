@@ -26,6 +26,7 @@ namespace MVCS.View.Gacha.Lottery
     using System.Collections.Generic;
     using UnityEngine;
     using Zenject;
+    using InjectAttribute = Zenject.InjectAttribute;
 
     /// <summary>
     /// Board-style draw: a dice roll moves the chip over the start cell plus the prize cells,

@@ -11,6 +11,7 @@ namespace MVCS.View.Gacha.Lottery
     using System.Collections.Generic;
     using UnityEngine;
     using Zenject;
+    using InjectAttribute = Zenject.InjectAttribute;
 
     /// <summary>
     /// Spinning-wheel draw: a highlight steps over the AVAILABLE items, slowing down along a curve,

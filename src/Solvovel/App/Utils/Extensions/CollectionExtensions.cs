@@ -110,7 +110,7 @@ namespace Solvovel.App.Utils.Extensions
         public static int IndexOfOrDefault<TSource>(this List<TSource> list, TSource value, int defaultResult)
                 where TSource : IEquatable<TSource>
         {
-            var index = CollectionUtils.IndexOf(list, value, EqualityComparer<TSource>.Default);
+            var index = list.IndexOf(value);
             return index == -1 ? defaultResult : index;
         }
 
