@@ -9,8 +9,6 @@ namespace UnityEngine.EventSystems
 	{
 		private static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
-		[SerializeField] private GameObject m_FirstSelected;
-		[SerializeField] private bool m_sendNavigationEvents = true;
 		[SerializeField] private int m_DragThreshold = 10;
 
 		private GameObject m_CurrentSelected;
@@ -30,22 +28,10 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		public bool sendNavigationEvents
-		{
-			get { return m_sendNavigationEvents; }
-			set { m_sendNavigationEvents = value; }
-		}
-
 		public int pixelDragThreshold
 		{
 			get { return m_DragThreshold; }
 			set { m_DragThreshold = value; }
-		}
-
-		public GameObject firstSelectedGameObject
-		{
-			get { return m_FirstSelected; }
-			set { m_FirstSelected = value; }
 		}
 
 		public GameObject currentSelectedGameObject
@@ -88,16 +74,6 @@ namespace UnityEngine.EventSystems
 			raycastResults.Clear();
 		}
 
-		public bool IsPointerOverGameObject()
-		{
-			return false;
-		}
-
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			return false;
-		}
-
 		protected override void OnEnable()
 		{
 			base.OnEnable();
@@ -118,8 +94,6 @@ namespace UnityEngine.EventSystems
 			eventData.pointerId = -1;
 			eventData.position = position;
 			eventData.pressPosition = position;
-			eventData.pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = position };
-			eventData.pointerPressRaycast = eventData.pointerCurrentRaycast;
 			return eventData;
 		}
 
@@ -131,13 +105,10 @@ namespace UnityEngine.EventSystems
 		{
 			var eventData = NewPointer(target, position);
 			eventData.eligibleForClick = true;
-			eventData.clickTime = Time.unscaledTime;
-			eventData.clickCount = 1;
 			var pressed = ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler);
 			if (pressed == null)
 				pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
 			eventData.pointerPress = pressed;
-			eventData.rawPointerPress = target;
 			return eventData;
 		}
 
@@ -153,7 +124,6 @@ namespace UnityEngine.EventSystems
 				ExecuteEvents.Execute(eventData.pointerPress, eventData, ExecuteEvents.pointerClickHandler);
 			eventData.eligibleForClick = false;
 			eventData.pointerPress = null;
-			eventData.rawPointerPress = null;
 		}
 
 		/// <summary>

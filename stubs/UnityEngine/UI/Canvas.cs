@@ -4,13 +4,6 @@ using System;
 
 namespace UnityEngine
 {
-	public enum RenderMode
-	{
-		ScreenSpaceOverlay = 0,
-		ScreenSpaceCamera = 1,
-		WorldSpace = 2
-	}
-
 	public interface ICanvasRaycastFilter
 	{
 		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
@@ -18,20 +11,9 @@ namespace UnityEngine
 
 	public sealed class Canvas : Behaviour
 	{
-		public delegate void WillRenderCanvases();
-
-		public static event WillRenderCanvases willRenderCanvases;
-
-		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public float scaleFactor { get; set; } = 1f;
-		public float referencePixelsPerUnit { get; set; } = 100f;
 		public bool pixelPerfect { get; set; }
-		public float planeDistance { get; set; } = 100f;
-		public bool overrideSorting { get; set; }
-		public int sortingOrder { get; set; }
-		public int sortingLayerID { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 
 		/// <summary>
 		/// True when no canvas above this one in the hierarchy.
@@ -45,28 +27,11 @@ namespace UnityEngine
 			}
 		}
 
-		public Canvas rootCanvas
-		{
-			get
-			{
-				Canvas root = this;
-				for (var t = transform.parent; t != null; t = t.parent)
-				{
-					var canvas = t.GetComponent<Canvas>();
-					if (canvas != null)
-						root = canvas;
-				}
-				return root;
-			}
-		}
-
 		/// <summary>
-		/// Raises willRenderCanvases, as the engine does before it lays out and draws.
+		/// Nothing is laid out or drawn, so there is nothing to bring up to date.
 		/// </summary>
 		public static void ForceUpdateCanvases()
-		{
-			willRenderCanvases?.Invoke();
-		}
+		{ }
 	}
 
 	public sealed class CanvasGroup : Behaviour, ICanvasRaycastFilter
@@ -81,7 +46,6 @@ namespace UnityEngine
 
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 
 		public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
 		{

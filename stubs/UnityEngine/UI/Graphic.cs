@@ -10,8 +10,6 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
-		protected static Material s_DefaultUI;
-
 		[SerializeField] protected Material m_Material;
 		[SerializeField] private Color m_Color = Color.white;
 		[SerializeField] private bool m_RaycastTarget = true;
@@ -20,16 +18,9 @@ namespace UnityEngine.UI
 		[NonSerialized] private Canvas m_Canvas;
 
 		[NonSerialized] protected UnityAction m_OnDirtyLayoutCallback;
-		[NonSerialized] protected UnityAction m_OnDirtyVertsCallback;
-		[NonSerialized] protected UnityAction m_OnDirtyMaterialCallback;
 
 		protected Graphic()
 		{ }
-
-		public static Material defaultGraphicMaterial
-		{
-			get { return s_DefaultUI; }
-		}
 
 		public virtual Color color
 		{
@@ -69,14 +60,9 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual Material defaultMaterial
-		{
-			get { return defaultGraphicMaterial; }
-		}
-
 		public virtual Material material
 		{
-			get { return m_Material != null ? m_Material : defaultMaterial; }
+			get { return m_Material; }
 			set
 			{
 				if (m_Material == value)
@@ -112,21 +98,14 @@ namespace UnityEngine.UI
 				m_OnDirtyLayoutCallback();
 		}
 
+		/// <summary>
+		/// The vertices would be built again before drawing; nothing is drawn here.
+		/// </summary>
 		public virtual void SetVerticesDirty()
-		{
-			if (!IsActive())
-				return;
-			if (m_OnDirtyVertsCallback != null)
-				m_OnDirtyVertsCallback();
-		}
+		{ }
 
 		public virtual void SetMaterialDirty()
-		{
-			if (!IsActive())
-				return;
-			if (m_OnDirtyMaterialCallback != null)
-				m_OnDirtyMaterialCallback();
-		}
+		{ }
 
 		protected override void OnEnable()
 		{

@@ -24,12 +24,8 @@ namespace UnityEngine.UI
 		[SerializeField] private Sprite m_Sprite;
 		[System.NonSerialized] private Sprite m_OverrideSprite;
 		[SerializeField] private Type m_Type = Type.Simple;
-		[SerializeField] private bool m_PreserveAspect;
-		[SerializeField] private bool m_FillCenter = true;
 		[SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
 		[Range(0, 1)] [SerializeField] private float m_FillAmount = 1f;
-		[SerializeField] private bool m_FillClockwise = true;
-		[SerializeField] private int m_FillOrigin;
 
 		protected Image()
 		{ }
@@ -67,18 +63,6 @@ namespace UnityEngine.UI
 			set { if (m_Type != value) { m_Type = value; SetVerticesDirty(); } }
 		}
 
-		public bool preserveAspect
-		{
-			get { return m_PreserveAspect; }
-			set { if (m_PreserveAspect != value) { m_PreserveAspect = value; SetVerticesDirty(); } }
-		}
-
-		public bool fillCenter
-		{
-			get { return m_FillCenter; }
-			set { if (m_FillCenter != value) { m_FillCenter = value; SetVerticesDirty(); } }
-		}
-
 		public FillMethod fillMethod
 		{
 			get { return m_FillMethod; }
@@ -87,7 +71,6 @@ namespace UnityEngine.UI
 				if (m_FillMethod == value)
 					return;
 				m_FillMethod = value;
-				m_FillOrigin = 0;
 				SetVerticesDirty();
 			}
 		}
@@ -108,18 +91,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool fillClockwise
-		{
-			get { return m_FillClockwise; }
-			set { if (m_FillClockwise != value) { m_FillClockwise = value; SetVerticesDirty(); } }
-		}
-
-		public int fillOrigin
-		{
-			get { return m_FillOrigin; }
-			set { if (m_FillOrigin != value) { m_FillOrigin = value; SetVerticesDirty(); } }
-		}
-
 		public override Texture mainTexture
 		{
 			get
@@ -129,15 +100,11 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual void OnBeforeSerialize() { }
-
 		/// <summary>
-		/// Brings the serialized values back into range, as the engine does after loading.
+		/// Brings the fill back into range, as the engine does after loading.
 		/// </summary>
 		public virtual void OnAfterDeserialize()
 		{
-			if (m_FillOrigin < 0)
-				m_FillOrigin = 0;
 			m_FillAmount = Mathf.Clamp01(m_FillAmount);
 		}
 
@@ -196,7 +163,6 @@ namespace UnityEngine.UI
 	public class RawImage : MaskableGraphic
 	{
 		[SerializeField] private Texture m_Texture;
-		[SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
 		protected RawImage()
 		{ }
@@ -219,30 +185,5 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public Rect uvRect
-		{
-			get { return m_UVRect; }
-			set
-			{
-				if (m_UVRect == value)
-					return;
-				m_UVRect = value;
-				SetVerticesDirty();
-			}
-		}
-
-		/// <summary>
-		/// Sizes the rect to the texture's pixel size times the uv rect.
-		/// </summary>
-		public override void SetNativeSize()
-		{
-			var tex = mainTexture;
-			if (tex == null || rectTransform == null)
-				return;
-			int w = Mathf.RoundToInt(tex.width * uvRect.width);
-			int h = Mathf.RoundToInt(tex.height * uvRect.height);
-			rectTransform.anchorMax = rectTransform.anchorMin;
-			rectTransform.sizeDelta = new Vector2(w, h);
-		}
 	}
 }

@@ -24,13 +24,6 @@ namespace UnityEngine.UI
 			Custom
 		}
 
-		public enum LineType
-		{
-			SingleLine,
-			MultiLineSubmit,
-			MultiLineNewline
-		}
-
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string>
 		{ }
@@ -42,11 +35,9 @@ namespace UnityEngine.UI
 		[SerializeField] protected Text m_TextComponent;
 		[SerializeField] protected Graphic m_Placeholder;
 		[SerializeField] private ContentType m_ContentType = ContentType.Standard;
-		[SerializeField] private LineType m_LineType = LineType.SingleLine;
 		[SerializeField] private int m_CharacterLimit;
 		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-		[SerializeField] private bool m_ReadOnly;
 		[SerializeField] protected string m_Text = string.Empty;
 
 		private bool m_AllowInput;
@@ -77,9 +68,6 @@ namespace UnityEngine.UI
 		}
 
 		public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
-		public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-		public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
-		public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
 
 		/// <summary>
 		/// 0 means no limit; a lower limit cuts the text at once.
@@ -109,24 +97,13 @@ namespace UnityEngine.UI
 			set { SetText(value, true); }
 		}
 
-		public int caretPosition
-		{
-			get { return m_CaretSelectPosition; }
-			set
-			{
-				m_CaretPosition = m_CaretSelectPosition = Mathf.Clamp(value, 0, m_Text.Length);
-			}
-		}
-
 		private void SetText(string value, bool sendCallback)
 		{
-			if (m_Text == value)
-				return;
 			value = value ?? string.Empty;
 			if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit)
 				value = value.Substring(0, m_CharacterLimit);
-			if (m_LineType == LineType.SingleLine)
-				value = value.Replace("\n", "").Replace("\t", "");
+			if (m_Text == value)
+				return;
 			m_Text = value;
 			if (m_CaretPosition > m_Text.Length)
 				m_CaretPosition = m_CaretSelectPosition = m_Text.Length;
@@ -149,13 +126,6 @@ namespace UnityEngine.UI
 			}
 			if (m_Placeholder != null)
 				m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
-		}
-
-		public void MoveTextStart(bool shift)
-		{
-			m_CaretSelectPosition = 0;
-			if (!shift)
-				m_CaretPosition = 0;
 		}
 
 		public void MoveTextEnd(bool shift)

@@ -95,16 +95,8 @@ namespace UnityEngine.UI
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		[SerializeField] protected float m_Spacing;
-		[SerializeField] protected bool m_ChildForceExpandWidth = true;
-		[SerializeField] protected bool m_ChildForceExpandHeight = true;
-		[SerializeField] protected bool m_ChildControlWidth = true;
-		[SerializeField] protected bool m_ChildControlHeight = true;
 
 		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-		public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { m_ChildForceExpandWidth = value; } }
-		public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { m_ChildForceExpandHeight = value; } }
-		public bool childControlWidth { get { return m_ChildControlWidth; } set { m_ChildControlWidth = value; } }
-		public bool childControlHeight { get { return m_ChildControlHeight; } set { m_ChildControlHeight = value; } }
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -129,25 +121,10 @@ namespace UnityEngine.UI
 
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-		public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-
-		[SerializeField] protected Corner m_StartCorner = Corner.UpperLeft;
-		[SerializeField] protected Axis m_StartAxis = Axis.Horizontal;
-		[SerializeField] protected Vector2 m_CellSize = new Vector2(100, 100);
-		[SerializeField] protected Vector2 m_Spacing = Vector2.zero;
-		[SerializeField] protected Constraint m_Constraint = Constraint.Flexible;
 		[SerializeField] protected int m_ConstraintCount = 2;
 
 		protected GridLayoutGroup()
 		{ }
-
-		public Corner startCorner { get { return m_StartCorner; } set { m_StartCorner = value; } }
-		public Axis startAxis { get { return m_StartAxis; } set { m_StartAxis = value; } }
-		public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-		public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-		public Constraint constraint { get { return m_Constraint; } set { m_Constraint = value; } }
 
 		/// <summary>
 		/// At least 1.
@@ -226,22 +203,11 @@ namespace UnityEngine.UI
 	[DisallowMultipleComponent]
 	public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
 	{
-		public enum AspectMode
-		{
-			None,
-			WidthControlsHeight,
-			HeightControlsWidth,
-			FitInParent,
-			EnvelopeParent
-		}
-
-		[SerializeField] private AspectMode m_AspectMode = AspectMode.None;
 		[SerializeField] private float m_AspectRatio = 1;
 
 		protected AspectRatioFitter()
 		{ }
 
-		public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
 		public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
 
 		public virtual void SetLayoutHorizontal() { }

@@ -12,23 +12,9 @@ namespace UnityEngine.UI
 	[ExecuteInEditMode]
 	[DisallowMultipleComponent]
 	[RequireComponent(typeof(RectTransform))]
-	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler,
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler,
 		IScrollHandler, ILayoutElement, ILayoutGroup
 	{
-		public enum MovementType
-		{
-			Unrestricted,
-			Elastic,
-			Clamped
-		}
-
-		public enum ScrollbarVisibility
-		{
-			Permanent,
-			AutoHide,
-			AutoHideAndExpandViewport
-		}
-
 		[Serializable]
 		public class ScrollRectEvent : UnityEvent<Vector2>
 		{ }
@@ -36,14 +22,8 @@ namespace UnityEngine.UI
 		[SerializeField] private RectTransform m_Content;
 		[SerializeField] private bool m_Horizontal = true;
 		[SerializeField] private bool m_Vertical = true;
-		[SerializeField] private MovementType m_MovementType = MovementType.Elastic;
-		[SerializeField] private float m_Elasticity = 0.1f;
 		[SerializeField] private bool m_Inertia = true;
-		[SerializeField] private float m_DecelerationRate = 0.135f;
-		[SerializeField] private float m_ScrollSensitivity = 1.0f;
 		[SerializeField] private RectTransform m_Viewport;
-		[SerializeField] private Scrollbar m_HorizontalScrollbar;
-		[SerializeField] private Scrollbar m_VerticalScrollbar;
 		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		private Vector2 m_Velocity;
@@ -57,14 +37,8 @@ namespace UnityEngine.UI
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-		public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
 		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
-		public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
@@ -151,7 +125,7 @@ namespace UnityEngine.UI
 			m_Velocity[axis] = 0f;
 		}
 
-		protected virtual void SetContentAnchoredPosition(Vector2 position)
+		private void SetContentAnchoredPosition(Vector2 position)
 		{
 			if (m_Content == null)
 				return;
@@ -201,17 +175,11 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
-			m_Velocity = Vector2.zero;
-		}
-
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left || !IsActive())
 				return;
+			m_Velocity = Vector2.zero;
 			m_Dragging = true;
 		}
 
@@ -242,7 +210,7 @@ namespace UnityEngine.UI
 				delta.y = delta.x;
 			if (m_Horizontal && !m_Vertical && Mathf.Abs(delta.y) > Mathf.Abs(delta.x))
 				delta.x = delta.y;
-			SetContentAnchoredPosition(m_Content.anchoredPosition + delta * m_ScrollSensitivity);
+			SetContentAnchoredPosition(m_Content.anchoredPosition + delta);
 		}
 
 		public virtual void CalculateLayoutInputHorizontal() { }

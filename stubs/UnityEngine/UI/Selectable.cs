@@ -21,16 +21,8 @@ namespace UnityEngine.UI
 		}
 
 		[SerializeField] private Mode m_Mode;
-		[SerializeField] private Selectable m_SelectOnUp;
-		[SerializeField] private Selectable m_SelectOnDown;
-		[SerializeField] private Selectable m_SelectOnLeft;
-		[SerializeField] private Selectable m_SelectOnRight;
 
 		public Mode mode { get { return m_Mode; } set { m_Mode = value; } }
-		public Selectable selectOnUp { get { return m_SelectOnUp; } set { m_SelectOnUp = value; } }
-		public Selectable selectOnDown { get { return m_SelectOnDown; } set { m_SelectOnDown = value; } }
-		public Selectable selectOnLeft { get { return m_SelectOnLeft; } set { m_SelectOnLeft = value; } }
-		public Selectable selectOnRight { get { return m_SelectOnRight; } set { m_SelectOnRight = value; } }
 
 		public static Navigation defaultNavigation
 		{
@@ -39,11 +31,7 @@ namespace UnityEngine.UI
 
 		public bool Equals(Navigation other)
 		{
-			return mode == other.mode
-				&& selectOnUp == other.selectOnUp
-				&& selectOnDown == other.selectOnDown
-				&& selectOnLeft == other.selectOnLeft
-				&& selectOnRight == other.selectOnRight;
+			return mode == other.mode;
 		}
 	}
 
@@ -51,18 +39,12 @@ namespace UnityEngine.UI
 	public struct SpriteState : IEquatable<SpriteState>
 	{
 		[SerializeField] private Sprite m_HighlightedSprite;
-		[SerializeField] private Sprite m_PressedSprite;
-		[SerializeField] private Sprite m_DisabledSprite;
 
 		public Sprite highlightedSprite { get { return m_HighlightedSprite; } set { m_HighlightedSprite = value; } }
-		public Sprite pressedSprite { get { return m_PressedSprite; } set { m_PressedSprite = value; } }
-		public Sprite disabledSprite { get { return m_DisabledSprite; } set { m_DisabledSprite = value; } }
 
 		public bool Equals(SpriteState other)
 		{
-			return highlightedSprite == other.highlightedSprite
-				&& pressedSprite == other.pressedSprite
-				&& disabledSprite == other.disabledSprite;
+			return highlightedSprite == other.highlightedSprite;
 		}
 	}
 
@@ -73,17 +55,13 @@ namespace UnityEngine.UI
 		[SerializeField] private Color m_HighlightedColor;
 		[SerializeField] private Color m_PressedColor;
 		[SerializeField] private Color m_DisabledColor;
-		[SerializeField] private float m_ColorMultiplier;
-		[SerializeField] private float m_FadeDuration;
 
 		public Color normalColor { get { return m_NormalColor; } set { m_NormalColor = value; } }
 		public Color highlightedColor { get { return m_HighlightedColor; } set { m_HighlightedColor = value; } }
 		public Color pressedColor { get { return m_PressedColor; } set { m_PressedColor = value; } }
 		public Color disabledColor { get { return m_DisabledColor; } set { m_DisabledColor = value; } }
-		public float colorMultiplier { get { return m_ColorMultiplier; } set { m_ColorMultiplier = value; } }
-		public float fadeDuration { get { return m_FadeDuration; } set { m_FadeDuration = value; } }
 
-		public static ColorBlock defaultColorBlock
+		internal static ColorBlock defaultColorBlock
 		{
 			get
 			{
@@ -92,9 +70,7 @@ namespace UnityEngine.UI
 					m_NormalColor = new Color32(255, 255, 255, 255),
 					m_HighlightedColor = new Color32(245, 245, 245, 255),
 					m_PressedColor = new Color32(200, 200, 200, 255),
-					m_DisabledColor = new Color32(200, 200, 200, 128),
-					m_ColorMultiplier = 1f,
-					m_FadeDuration = 0.1f
+					m_DisabledColor = new Color32(200, 200, 200, 128)
 				};
 			}
 		}
@@ -104,16 +80,14 @@ namespace UnityEngine.UI
 			return normalColor == other.normalColor
 				&& highlightedColor == other.highlightedColor
 				&& pressedColor == other.pressedColor
-				&& disabledColor == other.disabledColor
-				&& colorMultiplier == other.colorMultiplier
-				&& fadeDuration == other.fadeDuration;
+				&& disabledColor == other.disabledColor;
 		}
 	}
 
 	[SelectionBase]
 	[DisallowMultipleComponent]
 	public class Selectable : UIBehaviour,
-		IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
+		IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
 		ISelectHandler, IDeselectHandler
 	{
 		private static readonly List<Selectable> s_List = new List<Selectable>();
@@ -199,8 +173,6 @@ namespace UnityEngine.UI
 						continue;
 					if (!group.interactable)
 						return false;
-					if (group.ignoreParentGroups)
-						return true;
 				}
 			}
 			return true;
@@ -236,23 +208,6 @@ namespace UnityEngine.UI
 			if (EventSystem.current == null || EventSystem.current.alreadySelecting)
 				return;
 			EventSystem.current.SetSelectedGameObject(gameObject);
-		}
-
-		public virtual void OnMove(AxisEventData eventData)
-		{
-			Selectable next = null;
-			switch (eventData.moveDir)
-			{
-				case MoveDirection.Up: next = m_Navigation.selectOnUp; break;
-				case MoveDirection.Down: next = m_Navigation.selectOnDown; break;
-				case MoveDirection.Left: next = m_Navigation.selectOnLeft; break;
-				case MoveDirection.Right: next = m_Navigation.selectOnRight; break;
-			}
-			if (m_Navigation.mode == Navigation.Mode.Explicit && next != null && next.IsActive())
-			{
-				eventData.selectedObject = next.gameObject;
-				eventData.Use();
-			}
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
+	public class Slider : Selectable, IDragHandler
 	{
 		public enum Direction
 		{
@@ -21,7 +21,6 @@ namespace UnityEngine.UI
 		public class SliderEvent : UnityEvent<float>
 		{ }
 
-		[SerializeField] private RectTransform m_FillRect;
 		[SerializeField] private RectTransform m_HandleRect;
 		[SerializeField] private Direction m_Direction = Direction.LeftToRight;
 		[SerializeField] private float m_MinValue;
@@ -33,7 +32,6 @@ namespace UnityEngine.UI
 		protected Slider()
 		{ }
 
-		public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
 		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
 		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
 
@@ -140,14 +138,9 @@ namespace UnityEngine.UI
 			float step = eventData.delta[axis] / length;
 			normalizedValue = Mathf.Clamp01(normalizedValue + (reverseValue ? -step : step));
 		}
-
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-		{
-			eventData.useDragThreshold = false;
-		}
 	}
 
-	public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler, IInitializePotentialDragHandler
+	public class Scrollbar : Selectable, IBeginDragHandler, IDragHandler
 	{
 		public enum Direction
 		{
@@ -251,11 +244,6 @@ namespace UnityEngine.UI
 				return;
 			float step = eventData.delta[axis] / free;
 			value = Mathf.Clamp01(value + (reverseValue ? -step : step));
-		}
-
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-		{
-			eventData.useDragThreshold = false;
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
 		[SerializeField] private int m_MinSize = 10;
 		[SerializeField] private int m_MaxSize = 40;
 		[SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
-		[SerializeField] private bool m_AlignByGeometry;
 		[SerializeField] private bool m_RichText = true;
 		[SerializeField] private HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
 		[SerializeField] private VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
@@ -42,7 +41,7 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public TextGenerator cachedTextGeneratorForLayout
+		private TextGenerator cachedTextGeneratorForLayout
 		{
 			get { return m_TextCacheForLayout ?? (m_TextCacheForLayout = new TextGenerator()); }
 		}
@@ -85,22 +84,10 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool supportRichText
-		{
-			get { return m_RichText; }
-			set { if (m_RichText != value) { m_RichText = value; SetVerticesDirty(); SetLayoutDirty(); } }
-		}
-
 		public bool resizeTextForBestFit
 		{
 			get { return m_BestFit; }
 			set { if (m_BestFit != value) { m_BestFit = value; SetVerticesDirty(); SetLayoutDirty(); } }
-		}
-
-		public int resizeTextMinSize
-		{
-			get { return m_MinSize; }
-			set { if (m_MinSize != value) { m_MinSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
 		}
 
 		public int resizeTextMaxSize
@@ -115,28 +102,10 @@ namespace UnityEngine.UI
 			set { if (m_Alignment != value) { m_Alignment = value; SetVerticesDirty(); SetLayoutDirty(); } }
 		}
 
-		public bool alignByGeometry
-		{
-			get { return m_AlignByGeometry; }
-			set { if (m_AlignByGeometry != value) { m_AlignByGeometry = value; SetVerticesDirty(); } }
-		}
-
 		public int fontSize
 		{
 			get { return m_FontSize; }
 			set { if (m_FontSize != value) { m_FontSize = value; SetVerticesDirty(); SetLayoutDirty(); } }
-		}
-
-		public HorizontalWrapMode horizontalOverflow
-		{
-			get { return m_HorizontalOverflow; }
-			set { if (m_HorizontalOverflow != value) { m_HorizontalOverflow = value; SetVerticesDirty(); SetLayoutDirty(); } }
-		}
-
-		public VerticalWrapMode verticalOverflow
-		{
-			get { return m_VerticalOverflow; }
-			set { if (m_VerticalOverflow != value) { m_VerticalOverflow = value; SetVerticesDirty(); SetLayoutDirty(); } }
 		}
 
 		public float lineSpacing
@@ -151,7 +120,7 @@ namespace UnityEngine.UI
 			set { if (m_FontStyle != value) { m_FontStyle = value; SetVerticesDirty(); SetLayoutDirty(); } }
 		}
 
-		public float pixelsPerUnit
+		private float pixelsPerUnit
 		{
 			get
 			{
@@ -168,7 +137,6 @@ namespace UnityEngine.UI
 			settings.resizeTextMinSize = m_MinSize;
 			settings.resizeTextMaxSize = m_MaxSize;
 			settings.textAnchor = m_Alignment;
-			settings.alignByGeometry = m_AlignByGeometry;
 			settings.scaleFactor = pixelsPerUnit;
 			settings.color = color;
 			settings.font = m_Font;

@@ -50,8 +50,6 @@ namespace UnityEngine
 			this.name = name;
 		}
 
-		public int fontSize { get; set; }
-		public bool dynamic { get; set; } = true;
 	}
 
 	[Serializable]
@@ -89,7 +87,6 @@ namespace UnityEngine
 		public float scaleFactor;
 		public FontStyle fontStyle;
 		public TextAnchor textAnchor;
-		public bool alignByGeometry;
 		public bool resizeTextForBestFit;
 		public int resizeTextMinSize;
 		public int resizeTextMaxSize;
@@ -108,18 +105,13 @@ namespace UnityEngine
 		public TextGenerator()
 		{ }
 
-		public TextGenerator(int initialCapacity)
-		{ }
-
 		/// <summary>
 		/// The font size the last generation used; with best fit it is the largest size, from the
 		/// maximum down to the minimum, at which the text fits the extents.
 		/// </summary>
 		public int fontSizeUsedForBestFit { get; private set; }
 
-		public int lineCount { get; private set; }
-
-		public bool Populate(string str, TextGenerationSettings settings)
+		internal bool Populate(string str, TextGenerationSettings settings)
 		{
 			str = str ?? string.Empty;
 			int size = settings.fontSize;
@@ -134,7 +126,6 @@ namespace UnityEngine
 				}
 			}
 			fontSizeUsedForBestFit = size;
-			lineCount = settings.font != null ? Lines(str, settings, size).Count : 0;
 			return settings.font != null;
 		}
 

@@ -2,7 +2,6 @@
 // raises onValueChanged; switching one on in a group switches the others off.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -10,17 +9,10 @@ namespace UnityEngine.UI
 {
 	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
 	{
-		public enum ToggleTransition
-		{
-			None,
-			Fade
-		}
-
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool>
 		{ }
 
-		public ToggleTransition toggleTransition = ToggleTransition.Fade;
 		public Graphic graphic;
 
 		[SerializeField] private ToggleGroup m_Group;
@@ -156,20 +148,6 @@ namespace UnityEngine.UI
 		public bool AnyTogglesOn()
 		{
 			return m_Toggles.Find(x => x.isOn) != null;
-		}
-
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			return m_Toggles.Where(x => x.isOn);
-		}
-
-		public void SetAllTogglesOff()
-		{
-			bool oldAllowSwitchOff = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (var toggle in m_Toggles.ToArray())
-				toggle.isOn = false;
-			m_AllowSwitchOff = oldAllowSwitchOff;
 		}
 	}
 }
