@@ -11,8 +11,8 @@ namespace UnityEngine.EventSystems
 
 		[SerializeField] private int m_DragThreshold = 10;
 
-		private GameObject m_CurrentSelected;
-		private bool m_SelectionGuard;
+		[System.NonSerialized] private GameObject m_CurrentSelected;
+		[System.NonSerialized] private bool m_SelectionGuard;
 
 		public static EventSystem current
 		{

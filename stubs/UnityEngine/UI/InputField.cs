@@ -40,7 +40,7 @@ namespace UnityEngine.UI
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		[SerializeField] protected string m_Text = string.Empty;
 
-		private bool m_AllowInput;
+		[NonSerialized] private bool m_AllowInput;
 		protected int m_CaretPosition;
 		protected int m_CaretSelectPosition;
 

@@ -27,9 +27,9 @@ namespace UnityEngine.UI
 		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
 		private Vector2 m_Velocity;
-		private bool m_Dragging;
+		[NonSerialized] private bool m_Dragging;
 		private Vector2 m_HeldPosition;
-		private Vector2 m_PrevPosition;
+		[NonSerialized] private Vector2 m_PrevPosition;
 
 		protected ScrollRect()
 		{ }

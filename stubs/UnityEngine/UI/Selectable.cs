@@ -98,8 +98,8 @@ namespace UnityEngine.UI
 		[SerializeField] private bool m_Interactable = true;
 		[SerializeField] private Graphic m_TargetGraphic;
 
-		private bool isPointerInside;
-		private bool isPointerDown;
+		[NonSerialized] private bool isPointerInside;
+		[NonSerialized] private bool isPointerDown;
 
 		protected Selectable()
 		{ }
