@@ -11,7 +11,7 @@ namespace GameUI
 		public FontStyleParameters style;
 
 		private Text _text;
-		private Shadow _shadow;
+		private UnityEngine.UI.Shadow _shadow;
 		private Outline _outline;
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace GameUI
 
 			if(_shadow == null)
 			{
-				_shadow = GetComponent<Shadow>();
+				_shadow = GetComponent<UnityEngine.UI.Shadow>();
 			}
 
 			// A fully transparent colour means no shadow: the existing component is disabled, not
@@ -54,7 +54,7 @@ namespace GameUI
 			{
 				if(_shadow == null)
 				{
-					_shadow = gameObject.AddComponent<Shadow>();
+					_shadow = gameObject.AddComponent<UnityEngine.UI.Shadow>();
 				}
 				_shadow.enabled = true;
 				_shadow.effectColor = shadowParam.color;
