@@ -1,3 +1,5 @@
+using BattleMechs.Client.Api.V1.Clans;
+using BattleMechs.Client.Api.V1.Players;
 namespace BattleMechs.Client.Message
 {
     public class CreateClanResponse

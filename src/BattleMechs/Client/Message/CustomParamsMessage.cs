@@ -4,6 +4,8 @@ namespace BattleMechs.Client.Message
 {
     public class CustomParamsMessage
     {
+        public int maxQuestFreeSkips;
+        public bool tutorialQuestsEnabled;
         public int AutospawnDurationSec;
         public bool AutospawnForResurrectionTokens;
         public bool BattleChestsEnabled;

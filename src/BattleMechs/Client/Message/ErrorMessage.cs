@@ -5,6 +5,7 @@ namespace BattleMechs.Client.Message
     /// </summary>
     public class ErrorMessage
     {
+        public string error;
         public string code;
         public string message;
     }

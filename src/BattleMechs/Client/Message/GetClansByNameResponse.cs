@@ -2,6 +2,6 @@ namespace BattleMechs.Client.Message
 {
     public class GetClansByNameResponse
     {
-        public Collection<Clan> Clans;
+        public Collection<Api.V1.Clans.Clan> Clans;
     }
 }

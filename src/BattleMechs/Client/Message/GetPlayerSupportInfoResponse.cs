@@ -1,7 +1,8 @@
+using BattleMechs.Client.Api.V1.Support;
 namespace BattleMechs.Client.Message
 {
     public class GetPlayerSupportInfoResponse
     {
-        public object /*??*/ Info;
+        public PlayerSupportInfo Info;
     }
 }

@@ -1,7 +1,9 @@
+using BattleMechs.Client.Api.V1.Clans;
+using BattleMechs.Client.Api.V1.Players;
 namespace BattleMechs.Client.Message
 {
     public class GetPlayersFromLastGamesResponse
     {
-        public object /*??*/ Players;
+        public Collection<PlayerFromLastBattle> Players;
     }
 }

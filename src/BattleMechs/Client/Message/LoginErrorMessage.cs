@@ -1,3 +1,4 @@
+using BattleMechs.Client.Api.V1.Support;
 namespace BattleMechs.Client.Message
 {
     public class LoginErrorMessage

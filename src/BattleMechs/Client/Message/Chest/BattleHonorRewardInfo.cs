@@ -2,6 +2,7 @@ namespace BattleMechs.Client.Message.Chest
 {
     public class BattleHonorRewardInfo
     {
+        public bool Hidden;
         public bool Acquired;
         public int Honor;
         public int Position;

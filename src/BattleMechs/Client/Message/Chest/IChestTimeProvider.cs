@@ -2,5 +2,6 @@ namespace BattleMechs.Client.Message.Chest
 {
     public interface IChestTimeProvider
     {
+        long NextChestDelta { get; }
     }
 }

@@ -1,7 +1,8 @@
+using BattleMechs.Client.Message.Gacha.Reward;
 namespace BattleMechs.Client.Message.Chest
 {
     public class WalletUpdateMessage
     {
-        public Collection<IdWithLong> CurrentContent;
+        public Collection<ContentItemInfo> CurrentContent;
     }
 }

@@ -2,6 +2,9 @@ namespace BattleMechs.Client.Message.Gacha
 {
     public class GachaOpenMessage
     {
+        public string ContainerId;
+        public string PresetType;
+        public int SelectedIndex;
         public byte Count;
     }
 }
