@@ -25,7 +25,7 @@ namespace BattleMechs.Client.Message
         public bool NewBotsMatching;
         public int RecommendedClansPosition;
         public bool RegularChestsEnabled;
-        public object /*??*/ ScratchCardsConfigMessage;
+        public ScratchCardsConfigMessage ScratchCardsConfigMessage;
         public bool ServerBalanceDataEnabled;
         public bool SevenDaysActivityScoresEnabled;
         public bool ShardsFeatureEnabled;
@@ -57,10 +57,10 @@ namespace BattleMechs.Client.Message
         public int maxNameLength;
         public int maxQuestAdditionalCount;
         public int minNameLength;
-        public object /*??*/ modes;
+        public ModesMessage modes;
         public Collection<long> nDayWinSoft;
         public int newsFromLevel;
-        public object /*??*/ noRobotsViewModePrompt;
+        public LevelRangeMessage noRobotsViewModePrompt;
         public bool notShowLabButton;
         public bool notShowQuestsButton;
         public int platoonAvailableSince;

@@ -11,7 +11,7 @@ namespace BattleMechs.Client.Message
         public int labBadge;
         public long lastQuestModificationTime;
         public ProductListMessage products;
-        public object /*??*/ timeMessage;
+        public TimeMessage timeMessage;
         public AllTypesMessage types;
     }
 }

@@ -3,7 +3,7 @@ namespace BattleMechs.Client.Message
     public class InboxMessage
     {
         public Collection<IdWithType> equipments;
-        public object /*??*/ eventInfo;
+        public EventInfoMessage eventInfo;
         public string id;
         public Collection<MechRewardMessage> mechs;
         public Collection<StringToString> parameters;

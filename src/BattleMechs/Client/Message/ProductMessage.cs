@@ -2,7 +2,7 @@ namespace BattleMechs.Client.Message
 {
     public class ProductMessage
     {
-        public object /*??*/ localizedPrices;
+        public Collection<LocalizedPriceMessage> localizedPrices;
         public double price;
         public string sku;
     }

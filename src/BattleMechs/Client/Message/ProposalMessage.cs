@@ -7,7 +7,7 @@ namespace BattleMechs.Client.Message
         public long playerEndShow;
         public long playerStartShow;
         public string ppId;
-        public object /*??*/ reward;
+        public ProposalRewardMessage reward;
         public bool showFirstPromo;
         public bool showSecondPromo;
         public bool showThirdPromo;

@@ -9,7 +9,7 @@ namespace BattleMechs.Client.Message
         public string descriptionKey;
         public long duration;
         public int firstReadTime;
-        public object /*??*/ goalInfo;
+        public GoalInfo goalInfo;
         public Collection<TutorialHighlights> highlights;
         public string id;
         public Collection<string> labels;

@@ -2,6 +2,6 @@ namespace BattleMechs.Client.Message.Config
 {
     public class ConfigurationMessage
     {
-        public object /*??*/ Localization;
+        public LocalizationConfigMessage Localization;
     }
 }

@@ -14,9 +14,9 @@ namespace BattleMechs.Client.Message.Gacha
         public Collection<RewardItemMessage> Items;
         public LotteryLabelMessage Label;
         public string LotteryStyleId;
-        public object /*??*/ Monopoly;
+        public MonopolyContainerSettings Monopoly;
         public string Name;
-        public CurrencyCount OpenPrice;
+        public IdWithLong OpenPrice;
         public int Order;
         public IdWithLong ResetPrice;
         public Collection<GachaRewardMessage> Rewards;

@@ -2,7 +2,7 @@ namespace BattleMechs.Client.Message.Popup
 {
     public class PopupMessage
     {
-        public object /*??*/ Art;
+        public PopupArtMessage Art;
         public PopupStyle Style;
         public string description;
         public string id;

@@ -2,7 +2,7 @@ namespace BattleMechs.Client.Message.balance
 {
     public class BalanceMessage
     {
-        public object /*??*/ Data;
+        public BalanceDataMessage Data;
         public string Signature;
     }
 }

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Config
+{
+    public class LocalizationConfigMessage
+    {
+        public string Url;
+    }
+}

@@ -1,0 +1,9 @@
+namespace BattleMechs.Client.Message
+{
+    public class ProposalRewardMessage
+    {
+        public long dronHardSummary;
+        public string dronType;
+        public long soft;
+    }
+}
