@@ -2,6 +2,6 @@ namespace BattleMechs.Client.Message
 {
     public class AllDronsInfoMessage
     {
-        public AllDronsInfoMessage drons;
+        public Collection<DronInfoMessage> drons;
     }
 }

@@ -10,5 +10,14 @@ namespace BattleMechs.Client.Message
         }
 
         public string id;
+
+        public BeanWithId()
+        {
+        }
+
+        public BeanWithId(string id)
+        {
+            this.id = id;
+        }
     }
 }

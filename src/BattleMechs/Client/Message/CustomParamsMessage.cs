@@ -79,8 +79,8 @@ namespace BattleMechs.Client.Message
         public int showNDayBonusTimerToLevel;
         public bool showTutorial;
         public bool skinsEnabled;
-        public int skipUpgradeHard;
-        public int skipUpgradeTime;
+        public Collection<int> skipUpgradeHard;
+        public Collection<int> skipUpgradeTime;
         public double speedHackAllowedInaccuracy;
         public int speedHackClientBarrier;
         public int suggestionsAvailableSince;

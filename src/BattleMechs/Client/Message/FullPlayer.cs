@@ -2,13 +2,14 @@ using BattleMechs.Client.Message.Chest;
 
 namespace BattleMechs.Client.Message
 {
-    public class FullPlayer
+    public class FullPlayer : AbstractMessage
     {
         public BattleChestInfoLite BattleChestInfoLite;
         public string CountryFlag;
         public int HangarPresetsCount;
         public Collection<IdWithLong> Shards;
         public int currentLevelThreshold;
+        public Collection<DoneUpgrade> doneUpgrades;
         public Collection<Equipment> equipment;
         public int experience;
         public Collection<IdWithLong> festivalMoney;

@@ -8,6 +8,7 @@ namespace BattleMechs.Client.Message
         public int hardFastUpgradeCost;
         public int hardPrice;
         public int hardUpgradeCost;
+        public string id;
         public int influencePrice;
         public int leagueScore;
         public int minPlayerLevel;

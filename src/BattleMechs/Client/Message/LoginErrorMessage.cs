@@ -1,8 +1,9 @@
 using BattleMechs.Client.Api.V1.Support;
 namespace BattleMechs.Client.Message
 {
-    public class LoginErrorMessage
+    public class LoginErrorMessage : ErrorMessage
     {
+        public string EulaUrl;
         public string helpdesk;
         public PlayerSupportInfo supportInfo;
     }

@@ -7,7 +7,7 @@ namespace BattleMechs.Client.Message
         public int hardFastUpgradeCost;
         public int hardUpgradeCost;
         public string id;
-        public Collection<SlotsKeyValuePair> itemId;
+        public string itemId;
         public int level;
         public int matchmakingLevel;
         public int presetIndex;

@@ -8,6 +8,7 @@ namespace BattleMechs.Client.Message
         public long modeFinish;
         public string modeName;
         public long modeStart;
+        public bool NewMode;
         public string modeType;
     }
 }

@@ -5,7 +5,7 @@ namespace BattleMechs.Client.Message
         public Collection<PresetMechEquip> Equip;
         public string Id;
         public bool IsAlive;
-        public Collection<SlotsKeyValuePair> ItemId;
+        public string ItemId;
         public int Level;
         public int PresetIndex;
         public int Rank;

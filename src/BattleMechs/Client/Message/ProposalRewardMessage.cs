@@ -4,6 +4,8 @@ namespace BattleMechs.Client.Message
     {
         public long dronHardSummary;
         public string dronType;
+        public long hard;
+        public long premium;
         public long soft;
     }
 }

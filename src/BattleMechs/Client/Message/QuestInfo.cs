@@ -16,7 +16,7 @@ namespace BattleMechs.Client.Message
         public byte modificationMillis;
         public string name;
         public string nameKey;
-        public PlayerRewardMessage reward;
+        public QuestRewardMessage reward;
         public int skipPrice;
         public int sortWeight;
         public string tab;

@@ -9,7 +9,7 @@ namespace BattleMechs.Client.Message
         public long NextUpdate;
         public VideoAdStateMessage VideoAd;
         public int freeSkips;
-        public GarageMessage quests;
+        public Collection<QuestInfo> quests;
         public int skipPrice;
     }
 }

@@ -5,14 +5,15 @@ namespace BattleMechs.Client.Message
     public class RewardItemMessage
     {
         public long DeltaRoyalTokens;
-        public Collection<IdWithLong> Shards;
+        public IdWithLong Shards;
+        public string chestId;
         public long deltaFestival;
         public long deltaHard;
         public long deltaSoft;
         public int equipmentLevel;
         public int equipmentRank;
         public string equipmentType;
-        public string itemType;
+        public UpgradeType itemType;
         public int mechLevel;
         public int mechRank;
         public string mechType;

@@ -2,5 +2,6 @@ namespace BattleMechs.Client.Message
 {
     public class ShardsInfoMessage
     {
+        public Collection<ShardInfoMessage> List;
     }
 }

@@ -14,7 +14,7 @@ namespace BattleMechs.Client.Message
         public Collection<SlotsKeyValuePair> items;
         public Collection<OfferItemMessage> offerItems;
         public long premiumUntil;
-        public GarageMessage questList;
+        public QuestList questList;
         public long rpCount;
         public long softCount;
     }

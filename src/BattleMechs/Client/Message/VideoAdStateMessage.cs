@@ -4,5 +4,7 @@ namespace BattleMechs.Client.Message
     {
         public bool Available;
         public int BattlesLeft;
+        public int RegularChestBoostMinutes;
+        public int UpgradeMinutes;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BattleMechs.Client.Message.Chest;
 
 namespace BattleMechs.Client.Message.Battle
@@ -12,7 +13,7 @@ namespace BattleMechs.Client.Message.Battle
         public int ownScores;
         public QuestList questList;
         public Reward repair;
-        public Collection<Reward> rewards;
+        public List<Reward> rewards;
         public Collection<ScoreLineMessage> scores;
     }
 }

@@ -1,6 +1,6 @@
 namespace BattleMechs.Client.Message.Buff
 {
-    public class BuffActivateConflictMessage
+    public class BuffActivateConflictMessage : ErrorMessage
     {
         public IdWithString CurrentBuffId;
         public IdWithString NewBuffId;

@@ -2,6 +2,6 @@ namespace BattleMechs.Client.Message.Chest
 {
     public interface IChestTimeProvider
     {
-        long NextChestDelta { get; }
+        float NextChestDelta { get; }
     }
 }

@@ -1,12 +1,7 @@
 namespace BattleMechs.Client.Message.Chest
 {
-    public class RegularChestInfoLite
+    public class RegularChestInfoLite : ChestInfoLite
     {
-        public string Capacity;
-        public string ChestType;
-        public int CurrentCount;
-        public float OpenDuration;
-        public long ServerDeltaTime;
         public VideoAdStateMessage VideoAdStateMessage;
     }
 }

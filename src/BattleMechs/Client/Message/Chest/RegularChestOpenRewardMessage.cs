@@ -2,7 +2,7 @@ namespace BattleMechs.Client.Message.Chest
 {
     public class RegularChestOpenRewardMessage
     {
-        public RegularChestInfoLite ChestInfoLite;
+        public ChestInfoLite ChestInfoLite;
         public WalletUpdateMessage WalletUpdateMessage;
     }
 }

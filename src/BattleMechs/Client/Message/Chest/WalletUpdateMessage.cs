@@ -3,6 +3,7 @@ namespace BattleMechs.Client.Message.Chest
 {
     public class WalletUpdateMessage
     {
+        public Collection<ContentItemInfo> ContentDelta;
         public Collection<ContentItemInfo> CurrentContent;
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BattleMechs.Client.Message.Gacha.Reward;
 
 namespace BattleMechs.Client.Message.Gacha
@@ -11,7 +12,7 @@ namespace BattleMechs.Client.Message.Gacha
         public string GachaViewType;
         public string Id;
         public bool IsNew;
-        public Collection<RewardItemMessage> Items;
+        public List<RewardItemMessage> Items;
         public LotteryLabelMessage Label;
         public string LotteryStyleId;
         public MonopolyContainerSettings Monopoly;

@@ -1,10 +1,14 @@
+using System.Collections.Generic;
+
 namespace BattleMechs.Client.Message.Gacha
 {
     public class GachaOpenMessage
     {
         public string ContainerId;
+        public List<string> ExcludedItemIds;
         public string PresetType;
         public int SelectedIndex;
-        public byte Count;
+        public VideoAdWatchedMessage VideoAd;
+        public int Count;
     }
 }

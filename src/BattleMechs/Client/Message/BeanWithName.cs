@@ -1,0 +1,16 @@
+namespace BattleMechs.Client.Message
+{
+    public class BeanWithName
+    {
+        public string name;
+        
+        public BeanWithName()
+        {
+        }
+        
+        public BeanWithName(string name)
+        {
+            this.name = name;
+        }
+    }
+}

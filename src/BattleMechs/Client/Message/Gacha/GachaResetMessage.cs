@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message.Gacha
+{
+    public class GachaResetMessage
+    {
+        public string ContainerId;
+        public string PresetType;
+    }
+}

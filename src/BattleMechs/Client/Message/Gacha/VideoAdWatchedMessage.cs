@@ -1,7 +1,0 @@
-namespace BattleMechs.Client.Message.Gacha
-{
-    public class VideoAdWatchedMessage
-    {
-        public string Placement;
-    }
-}

@@ -1,9 +1,0 @@
-using BattleMechs.Client.Api.V1.Clans;
-using BattleMechs.Client.Api.V1.Players;
-namespace BattleMechs.Client.Message
-{
-    public class GetPlayersFromLastGamesResponse
-    {
-        public Collection<PlayerFromLastBattle> Players;
-    }
-}

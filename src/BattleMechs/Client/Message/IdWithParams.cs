@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class IdWithParams
+    {
+        public string id;
+        public Collection<IdWithString> parameters;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message
+{
+    public class IntBean
+    {
+        public int value;
+    }
+}

@@ -1,7 +1,0 @@
-namespace BattleMechs.Client.Message
-{
-    public class PlayerGameInfo
-    {
-        public Collection<PresetMech> MechsPresets;
-    }
-}
