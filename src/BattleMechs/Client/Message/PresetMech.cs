@@ -7,7 +7,7 @@ namespace BattleMechs.Client.Message
         public bool IsAlive;
         public string ItemId;
         public int Level;
-        public int PresetIndex;
+        public int? PresetIndex;
         public int Rank;
         public string SkinId;
         public int SlotNumber;

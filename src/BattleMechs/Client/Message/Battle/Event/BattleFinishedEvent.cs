@@ -1,6 +1,6 @@
 namespace BattleMechs.Client.Message.Battle.Event
 {
-    public class BattleFinishedEvent
+    public class BattleFinishedEvent : BattleEvent
     {
         public FinishType finishType;
         public int foreignTeamScore;

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Battle.Event
+{
+    public class FlagInstalledEvent : BattleEvent
+    {
+        public string baseId;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Battle.Event
+{
+    public class FlagStolenEvent : BattleEvent
+    {
+        public string baseId;
+    }
+}
