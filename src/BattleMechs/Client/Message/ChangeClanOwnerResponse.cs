@@ -1,5 +1,8 @@
+using ProtoBuf;
+
 namespace BattleMechs.Client.Message
 {
+    [ProtoContract]
     public class ChangeClanOwnerResponse
     {
     }

@@ -1,7 +1,11 @@
+using ProtoBuf;
+
 namespace BattleMechs.Client.Message
 {
+    [ProtoContract]
     public class GetClansByNameResponse
     {
+        [ProtoMember(1)]
         public Collection<Api.V1.Clans.Clan> Clans;
     }
 }

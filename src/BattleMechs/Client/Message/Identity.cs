@@ -4,5 +4,15 @@ namespace BattleMechs.Client.Message
     {
         public string identityId;
         public string identityType;
+
+        public Identity()
+        {
+        }
+
+        public Identity(string identityType, string identityId)
+        {
+            this.identityType = identityType;
+            this.identityId = identityId;
+        }
     }
 }

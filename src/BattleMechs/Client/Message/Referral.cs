@@ -1,11 +1,19 @@
+using ProtoBuf;
+
 namespace BattleMechs.Client.Message
 {
+    [ProtoContract]
     public class Referral
     {
+        [ProtoMember(1)]
         public bool Influence;
+        [ProtoMember(2)]
         public ClanProfileWrapper Invitee;
+        [ProtoMember(3)]
         public double RegisterTime;
+        [ProtoMember(4)]
         public string SocialId;
+        [ProtoMember(5)]
         public string Store;
     }
 }

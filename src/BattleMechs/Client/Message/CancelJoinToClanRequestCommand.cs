@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Message
+{
+    [ProtoContract]
+    public class CancelJoinToClanRequestCommand
+    {
+        [ProtoMember(1)]
+        public long ClanId { get; set; }
+        [ProtoMember(2)]
+        public string Source { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Message
+{
+    [ProtoContract]
+    public class GetPlayersFromLastGamesRequest
+    {
+    }
+}
