@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message
+{
+    public class FriendList
+    {
+        public Collection<Friend> friends;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class IntPair
+    {
+        public int key;
+        public int value;
+    }
+}
