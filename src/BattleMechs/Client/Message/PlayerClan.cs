@@ -1,4 +1,3 @@
-using BattleMechs.Client.Api.V1.Clans;
 using ProtoBuf;
 
 namespace BattleMechs.Client.Message
@@ -10,7 +9,7 @@ namespace BattleMechs.Client.Message
     public class PlayerClan
     {
         [ProtoMember(1)]
-        public Clan Details;
+        public BattleMechs.Client.Api.V1.Clans.Clan Details;
         [ProtoMember(2)]
         public string RoleId;
     }

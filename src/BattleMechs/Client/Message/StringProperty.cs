@@ -23,7 +23,7 @@ namespace BattleMechs.Client.Message
             return new StringProperty { IsSpecified = true, Value = value };
         }
 
-        public static explicit operator StringProperty(string value)
+        public static implicit operator StringProperty(string value)
         {
             return With(value);
         }
