@@ -4,6 +4,8 @@ namespace BattleMechs.Client.Message
 {
     public class CustomParamsMessage
     {
+        public int maxQuestFreeSkips;
+        public bool tutorialQuestsEnabled;
         public int AutospawnDurationSec;
         public bool AutospawnForResurrectionTokens;
         public bool BattleChestsEnabled;
@@ -23,7 +25,7 @@ namespace BattleMechs.Client.Message
         public bool NewBotsMatching;
         public int RecommendedClansPosition;
         public bool RegularChestsEnabled;
-        public object /*??*/ ScratchCardsConfigMessage;
+        public ScratchCardsConfigMessage ScratchCardsConfigMessage;
         public bool ServerBalanceDataEnabled;
         public bool SevenDaysActivityScoresEnabled;
         public bool ShardsFeatureEnabled;
@@ -55,10 +57,10 @@ namespace BattleMechs.Client.Message
         public int maxNameLength;
         public int maxQuestAdditionalCount;
         public int minNameLength;
-        public object /*??*/ modes;
+        public ModesMessage modes;
         public Collection<long> nDayWinSoft;
         public int newsFromLevel;
-        public object /*??*/ noRobotsViewModePrompt;
+        public LevelRangeMessage noRobotsViewModePrompt;
         public bool notShowLabButton;
         public bool notShowQuestsButton;
         public int platoonAvailableSince;
@@ -77,8 +79,8 @@ namespace BattleMechs.Client.Message
         public int showNDayBonusTimerToLevel;
         public bool showTutorial;
         public bool skinsEnabled;
-        public int skipUpgradeHard;
-        public int skipUpgradeTime;
+        public Collection<int> skipUpgradeHard;
+        public Collection<int> skipUpgradeTime;
         public double speedHackAllowedInaccuracy;
         public int speedHackClientBarrier;
         public int suggestionsAvailableSince;

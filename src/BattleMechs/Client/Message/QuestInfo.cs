@@ -9,14 +9,14 @@ namespace BattleMechs.Client.Message
         public string descriptionKey;
         public long duration;
         public int firstReadTime;
-        public object /*??*/ goalInfo;
+        public GoalInfo goalInfo;
         public Collection<TutorialHighlights> highlights;
         public string id;
         public Collection<string> labels;
         public byte modificationMillis;
         public string name;
         public string nameKey;
-        public PlayerRewardMessage reward;
+        public QuestRewardMessage reward;
         public int skipPrice;
         public int sortWeight;
         public string tab;

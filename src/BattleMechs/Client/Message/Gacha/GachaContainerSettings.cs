@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BattleMechs.Client.Message.Gacha.Reward;
 
 namespace BattleMechs.Client.Message.Gacha
@@ -11,12 +12,12 @@ namespace BattleMechs.Client.Message.Gacha
         public string GachaViewType;
         public string Id;
         public bool IsNew;
-        public Collection<RewardItemMessage> Items;
+        public List<RewardItemMessage> Items;
         public LotteryLabelMessage Label;
         public string LotteryStyleId;
-        public object /*??*/ Monopoly;
+        public MonopolyContainerSettings Monopoly;
         public string Name;
-        public CurrencyCount OpenPrice;
+        public IdWithLong OpenPrice;
         public int Order;
         public IdWithLong ResetPrice;
         public Collection<GachaRewardMessage> Rewards;

@@ -1,7 +1,14 @@
+using System.Collections.Generic;
+
 namespace BattleMechs.Client.Message.Gacha
 {
     public class GachaOpenMessage
     {
-        public byte Count;
+        public string ContainerId;
+        public List<string> ExcludedItemIds;
+        public string PresetType;
+        public int SelectedIndex;
+        public VideoAdWatchedMessage VideoAd;
+        public int Count;
     }
 }

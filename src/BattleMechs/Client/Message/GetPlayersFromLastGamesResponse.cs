@@ -1,7 +1,0 @@
-namespace BattleMechs.Client.Message
-{
-    public class GetPlayersFromLastGamesResponse
-    {
-        public object /*??*/ Players;
-    }
-}
