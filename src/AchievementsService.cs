@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BattleMechs.Server.Regeneration;
 using Game.Actor;
 using Game.Core;
 using Game.Damage;
@@ -9,7 +8,6 @@ using Game.Mail;
 using Game.Match;
 using Game.Team;
 using Game.Weapon;
-using Reminders;
 using UnityEngine;
 using BattleMechs.Client.Message.Battle;
 

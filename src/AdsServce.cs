@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using Game;
 using Game.Core;
-using Game.Gui;
 using Game.LOD;
 using Game.Mail;
 using Scripts.Utils;

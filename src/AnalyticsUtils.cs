@@ -3,14 +3,12 @@ using Server = Balance.Server.BattleResult;
 using Game.Network;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Game.Null;
 using System;
 using Game.Core;
 using Game.LOD;
 using Game.Logger;
 using MiniJSON;
 using System.Collections.Generic;
-using Game.Size;
 using Scripts.Utils.Extensions;
 using ZENRIVAN.NativeServices;
 using Game.Localization;
@@ -18,10 +16,7 @@ using ZENRIVAN.Logs;
 using Game.Match;
 using Game.Utils;
 using System.IO;
-using ClientCommons;
-using Game.Network.MessageHandlers.ChatHandlers;
 using ZENRIVAN.ResourceSystem;
-using Balance.Battle;
 
 public class AnalyticsUtils : PausableController 
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleMechs.Mechanics.Stats;
 using Game.Actor;
 using Game.Common;
 using Game.Weapon;

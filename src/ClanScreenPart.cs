@@ -3,7 +3,6 @@ using Game.Core;
 using Game.Localization;
 using Game.Mail;
 using BattleMechs.Client.Message;
-using Game.Mail.ClanMailMessages;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using BattleMechs.Client.Api.Clan;
 using BattleMechs.Client.Api.V1.Festival;
 using Game.Core;
 using GameUI;
-using PS;
 using UnityEngine;
 using UnityEngine.UI;
 

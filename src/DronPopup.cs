@@ -1,16 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameUI;
-using Game.Dependencies;
 using System.Collections;
 using Game.Mail;
 using Game.Core;
-using Game.Analytics;
-using Game.Analytics.Events;
-using Game.Annotations;
 using Game.Utils;
 using Game.Localization;
-using Game.Scripts.GameUI;
 
 /// <summary>
 /// Shows one drone's state and re-renders whenever a DronMailMessage arrives for the same drone id.

@@ -1,7 +1,4 @@
-using Game.Analytics;
-using Game.Annotations;
 using Game.Core;
-using Game.Dependencies;
 using Game.Localization;
 using Game.Mail;
 using GameUI;

@@ -1,11 +1,7 @@
-using Game.Analytics;
-using Game.Annotations;
 using Game.Core;
-using Game.Dependencies;
 using Game.Localization;
 using Game.Mail;
 using GameUI;
-using Lists;
 using PromoController;
 using System.Collections;
 using System.Collections.Generic;

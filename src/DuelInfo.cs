@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using ApiManager;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Duels;
 using Common;
 using Common.Message.Api.V1.Duels;
-using Game.Character;
 using Game.Core;
 using Game.Mail;
 using Game.Mail.DuelMailMessages;
-using PlayerList;
 using Scripts.Utils.Extensions;
 using DuelPlayer = Common.Message.Api.V1.Duels.DuelPlayer;
 

@@ -1,4 +1,3 @@
-using BattleMechs.Mechanics.Stats;
 
 /// <summary>
 /// Counts purchases whose TypeId contains one of the ids, or every purchase when no ids are given.

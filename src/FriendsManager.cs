@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Game.Core;
-using Game.Timer;
 using Scripts.Utils;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Game.Core;
-using Game.Timer;
 using Game.Mail;
 using Game.Localization;
 using Scripts.Utils;

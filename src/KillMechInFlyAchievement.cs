@@ -1,6 +1,4 @@
-using BattleMechs.Mechanics.Stats;
 using Common;
-using MechDynamicLogic;
 using UnityEngine;
 using Game.Actor;
 using Game.Common;

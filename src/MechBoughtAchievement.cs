@@ -1,4 +1,3 @@
-using BattleMechs.Mechanics.Stats;
 
 public class MechBoughtAchievement : BaseGameAchievement
 {

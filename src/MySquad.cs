@@ -8,7 +8,6 @@ using Game.Mail;
 using BattleMechs.Client.Api.V1.Squads2;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using BattleMechs.Client.Api.V1.Clans;
-using Scripts.Squads;
 
 /// <summary>
 /// Local view of the player's own squad. Slot 0 of the server state is always treated as the

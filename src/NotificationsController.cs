@@ -1,7 +1,6 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using Game.Core;
-using Game.Core.Social;
 using Game.Localization;
 using Game.Mail;
 using Scripts.Utils;

@@ -1,4 +1,3 @@
-using BattleMechs.Mechanics.Stats;
 using UnityEngine;
 
 public class PlayerBattleResultPosAchievement : BaseGameAchievement

@@ -6,13 +6,10 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 
 using Game.Core;
-using Game.Core.ResourceManagement;
 using Game.Mail;
 using GameUI;
 
 using UnityEngine;
-using GoldMiner;
-using PS;
 
 
 /// <summary>

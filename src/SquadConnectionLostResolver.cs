@@ -1,6 +1,5 @@
 using GameUI;
 
-using BattleMechs.Data;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Squads;
 using BattleMechs.Client.Api.V1.Duels;

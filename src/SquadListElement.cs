@@ -6,8 +6,6 @@ using BattleMechs.Client.Api.V1.Players;
 using BattleMechs.Client.Api.V1.Squads2;
 using BattleMechs.Client.Message;
 using Game.Core;
-using Game.Data.Player;
-using Game.Data.Player.Data;
 using Game.Localization;
 using GameUI;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using Game.Core;
 using Game.Mail;
 using Game.Team;
-using Scripts.Logic.UI.Screens.Squad;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Squads2;
 using BattleMechs.Client.Message;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BattleMechs.Client.Message;
 using GameUI;
-using Solvovel.GameUI;
 
 public class SquadNotificationPopup : UniversalPopup
 {

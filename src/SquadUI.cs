@@ -3,13 +3,11 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using BattleMechs.Client.Message;
 using Game.Core;
-using Game.Core.HangarControllers;
 using Game.Localization;
 using Game.Mail;
 using GameUI;
 using MVCS.View.Buffs;
 using Solvovel.App.Utils.Extensions;
-using PS.DataProviders.UserData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Game.Mail;
 using GameUI;
 using Scripts.Utils;
-using Game.UI.Menu;
 
 /// <summary>
 /// Keeps the tutorial quests from the quest list and answers which UI element ids need a pointer.

@@ -6,7 +6,6 @@ using Scripts.Utils;
 using BattleMechs.Client.Message;
 using Game.Mail;
 using BattleMechs.Client.Message.Player;
-using Scripts.GameUI;
 using BattleMechs.Client.Message.Chest;
 using Game.Shards;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Players;
 using BattleMechs.Client.Api.V1.Squads2;
-using Core;
 using Game.Core;
 using Game.Localization;
 using Game.Logger;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 using OnePF;
-using BattleMechs.ServiceClient.API;
 using Game.Standalone;
 using Facebook.Unity;
 using Game.Core;

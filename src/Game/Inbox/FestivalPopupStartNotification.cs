@@ -1,5 +1,4 @@
 using Game.Core;
-using ServerCommonsSerializer;
 using GameUI;
 
 namespace Game.Inbox

@@ -1,6 +1,5 @@
 using System;
 using Game.Inbox.Notifications;
-using World;
 
 namespace Game.Inbox
 {

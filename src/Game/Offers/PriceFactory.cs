@@ -1,5 +1,4 @@
 using BattleMechs.Client.Message.Offer.Price;
-using GameUI.Offers;
 using UnityEngine;
 
 namespace Game.Offers

@@ -2,7 +2,6 @@ using System.Linq;
 using BattleMechs.Client.Api.Info;
 using BattleMechs.Client.Message;
 using Game.Core;
-using Game.Rewards;
 
 namespace Game.Shards
 {

@@ -5,7 +5,6 @@ using BattleMechs.Client.Api.Info.Entities;
 using BattleMechs.Client.Message;
 using Game.Core;
 using Game.Localization;
-using Game.Rewards;
 using Solvovel.App.Utils.Extensions;
 
 namespace Game.Shards

@@ -7,8 +7,6 @@ using SimpleJson;
 using UnityEngine;
 using UnityEngine.UI;
 using GameUI;
-using ArchUI;
-using World;
 
 namespace Game.Inbox.UI
 {

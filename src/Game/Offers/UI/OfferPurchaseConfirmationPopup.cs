@@ -1,5 +1,4 @@
 using System;
-using Game.GameUI;
 using UnityEngine;
 using UnityEngine.UI;
 
