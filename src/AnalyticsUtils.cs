@@ -9,7 +9,6 @@ using Game.LOD;
 using Game.Logger;
 using MiniJSON;
 using System.Collections.Generic;
-using Scripts.Utils.Extensions;
 using ZENRIVAN.NativeServices;
 using Game.Localization;
 using ZENRIVAN.Logs;

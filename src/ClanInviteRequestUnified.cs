@@ -8,7 +8,7 @@ using BattleMechs.Client.Api.V1.Players;
 /// </summary>
 public class ClanInviteRequestUnified
 {
-    public Player 
+    public BattleMechs.Client.Api.V1.Players.Player 
         PlayerTarget,
         PlayerSender;
     

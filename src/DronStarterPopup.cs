@@ -1,8 +1,9 @@
+using JetBrains.Annotations;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;
 using GameUI;
-using PromoController;
+using static PromoController;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -7,7 +7,6 @@ using Common.Message.Api.V1.Duels;
 using Game.Core;
 using Game.Mail;
 using Game.Mail.DuelMailMessages;
-using Scripts.Utils.Extensions;
 using DuelPlayer = Common.Message.Api.V1.Duels.DuelPlayer;
 
 public class DuelInfo

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Game.Core;
 using Game.Mail;
+using DuelMailMessages = Game.Mail.DuelMailMessages;
 using Game.Logger;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Duels;

@@ -20,7 +20,7 @@ public class MySquad : ISquad, Game.Mail.IMailSubscriber<SquadNotificationReceiv
     private SquadResources _squadAPI;
     private bool _currentLeadershipStatus;
     private Squad _squadInstance;
-    private Scripts.Squads.ISquadEventsListener _squadEventsListener;
+    private ISquadEventsListener _squadEventsListener;
     private Game.Core.Holder _resolvingHolder;
     private string _squadId;
     private Game.Core.Holder _refreshHolder;

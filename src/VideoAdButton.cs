@@ -6,7 +6,6 @@ using Game.Localization;
 using Game.Mail;
 using JetBrains.Annotations;
 using Solvovel.App.Utils.Extensions;
-using Scripts.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -8,7 +8,6 @@ using BattleMechs.Client.Api.V1.Festival;
 using BattleMechs.Client.Message;
 using UnityEngine;
 using GameLog = Game.Logs.LoggersRepository;
-using Player = Game.Player;
 using SubLogger = Game.Logs.SubLogger;
 
 namespace Game.Clan

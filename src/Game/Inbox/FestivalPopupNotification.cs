@@ -2,7 +2,6 @@ namespace Game.Inbox
 {
     using System.Collections.Generic;
     using GameUI;
-    using Price;
     using Scripts.Utils;
     using UnityEngine;
     using MVCS.Services.Happenings;

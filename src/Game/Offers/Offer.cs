@@ -8,14 +8,6 @@ using Game.Mail;
 
 namespace Game.Offers
 {
-    public enum OfferState
-    {
-        Delayed,
-        Current,
-        Expired,
-        Invalidated,
-    }
-
     /// <summary>
     /// Wraps one server offer message; the derived fields are rebuilt in AttachData and cleared in
     /// DetachData.
