@@ -8,7 +8,6 @@ using Game.Mail;
 using BattleMechs.Client.Api.V1.Squads2;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using BattleMechs.Client.Api.V1.Clans;
-using Scripts.Squads;
 
 /// <summary>
 /// Local view of the player's own squad. Slot 0 of the server state is always treated as the
@@ -21,7 +20,7 @@ public class MySquad : ISquad, Game.Mail.IMailSubscriber<SquadNotificationReceiv
     private SquadResources _squadAPI;
     private bool _currentLeadershipStatus;
     private Squad _squadInstance;
-    private Scripts.Squads.ISquadEventsListener _squadEventsListener;
+    private ISquadEventsListener _squadEventsListener;
     private Game.Core.Holder _resolvingHolder;
     private string _squadId;
     private Game.Core.Holder _refreshHolder;
