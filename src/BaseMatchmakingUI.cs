@@ -5,7 +5,6 @@ using Game.Localization;
 using Game.Mail;
 using Game.UI.MatchMaking.Tooltip;
 using GameUI;
-using GameUI.Quests.Events;
 using ZENRIVAN.NativeServices;
 using Scripts.Utils;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using BattleMechs.Client.Message;
-using BattleMechs.Common.Model;
 
 public struct CurrencyCount : IEquatable<CurrencyCount>
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Game.Logs;
 using Game.Mail;
 using GameUI;
-using Price;
+using static Price;
 using UnityEngine;
 
 /// <summary>

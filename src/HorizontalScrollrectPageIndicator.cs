@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Game.BmgAccessor;
 
 /// <summary>
 /// Keeps one toggle per page of a horizontal scroll, copied from the hidden "#pin" prototype.

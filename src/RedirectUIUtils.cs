@@ -2,7 +2,6 @@ using BattleMechs.Client.Message.Battle;
 using BattleMechs.Client.Message.Server;
 using GameUI;
 using Game.Core;
-using Game.Invasion;
 using Game.Localization;
 using Game.Match;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Game.Mail;
-using Price;
+using static Price;
 using UnityEngine;
 
 /// <summary>

@@ -4,14 +4,13 @@ using BattleMechs.Client.Message;
 
 using Game.Core;
 using Game.Localization;
-using Game.Telemetry;
 
 using GameUI;
 
 using UnityEngine;
 using UnityEngine.UI;
 
-public class SetMinRatingPopup : Window
+public class SetMinRatingPopup : GameUI.Window
 {
 	[SerializeField]
 	private InputField _ratingInput;

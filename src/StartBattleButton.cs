@@ -1,5 +1,4 @@
 using Game.Core;
-using Game.Data.Player;
 using Game.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using Game.Core;
-using Game.Data.Player;
 using UnityEngine;
 using UnityEngine.UI;
 

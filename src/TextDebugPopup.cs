@@ -1,5 +1,4 @@
 using System;
-using Solvovel.GameUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -11,7 +11,6 @@ using BattleMechs.Client.Api.V1;
 using BattleMechs.Client.Api.V1.Leagues;
 using BattleMechs.Client.Api.V2.Combats;
 using BattleMechs.Client.Message;
-using UI.Clipboard;
 using BattleMechs.Client.Message.Gacha.Reward;
 using Definitions;
 using Game.Localization;

@@ -1,6 +1,5 @@
 using Game.Core;
 using Game.Mail;
-using Scripts.Console;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using Game.Core;
-using Game.Loading;
 using Game.Localization;
 
 using UnityEngine;

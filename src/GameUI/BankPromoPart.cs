@@ -1,6 +1,5 @@
 using System.Collections;
 using Game.Core;
-using Scripts.Console;
 using UnityEngine;
 using UnityEngine.UI;
 

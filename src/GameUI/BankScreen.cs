@@ -1,11 +1,6 @@
 using UnityEngine;
-using BattleMechs.CommonPlatform.Data;
-using Game.Banks;
 using Game.Core;
 using UnityEngine.UI;
-using BattleMechs.CommonPlatform.Data.BonusItems;
-using BattleMechs.CommonPlatform.DataProviders;
-using BattleMechs.UI;
 
 namespace GameUI
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Game.Core;
 using Game.Mail;
 using Game.Match;
-using Game.UI.Menu;
 using Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,11 +4,9 @@ using BattleMechs.Client.Api.V1.Squads;
 using BattleMechs.Client.Message;
 using Game.Core;
 using Game.Localization;
-using Solvovel.GameUI;
 using Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using _Scripts._Scripts.GameUI.Squad;
 
 namespace GameUI
 {

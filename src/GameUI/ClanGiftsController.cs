@@ -1,14 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Game.Service;
-using Common.RMI;
-using Game.Social;
 using GameUI;
-using Lib.Async;
 using Battlehub.Utils;
 using Game.Core;
-using Game.Common.SocialNetwork;
-using PlayerServicesUtilities;
 using UnityEngine;
 using Game.Localization;
 using Game.Mail;

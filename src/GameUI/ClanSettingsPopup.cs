@@ -1,4 +1,3 @@
-using GameUI.ClanUtils;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using strange.extensions.signal.impl;

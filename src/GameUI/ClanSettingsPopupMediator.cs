@@ -9,6 +9,7 @@
  using Solvovel.App.Utils.Extensions;
  using Scripts.Utils;
  using Zenject;
+ using InjectAttribute = Zenject.InjectAttribute;
 
  namespace GameUI {
     public class ClanSettingsPopupMediator : IMediator {

@@ -1,6 +1,5 @@
 using System;
 using BattleMechs.Client.Api.V1.Clans;
-using Solvovel.GameUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using Game.Core;
 using Game.Localization;
-using Game.Telemetry;
 
 using UnityEngine;
 

@@ -1,17 +1,8 @@
-using Assets.Scripts.Game.Common;
-using Game.Chat;
-using Game.Clans;
 using Game.Core;
-using Game.Garage;
 using Game.Localization;
 using Game.Mail;
-using Game.Social;
-using PlayerServicesUtilities;
 using UnityEngine;
-using Game.Audio;
-using GarageCommon.Meta;
 using Battlehub.Utils;
-using Game.ExternalPackages;
 using UISounds = Game.Audio.UISounds;
 
 

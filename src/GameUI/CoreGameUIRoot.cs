@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Game.Core;
-using Game.ExternalPackages;
 
 namespace GameUI
 {

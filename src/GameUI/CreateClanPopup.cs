@@ -1,7 +1,6 @@
 using System.Collections;
 using BattleMechs.Client.Api;
 using BattleMechs.Client.Api.V1.Clans;
-using GameUI.ClanUtils;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using UnityEngine.UI;

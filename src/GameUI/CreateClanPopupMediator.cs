@@ -4,9 +4,7 @@ using BattleMechs.Client.Message;
 
 using Game.Core;
 using Game.Localization;
-using Game.Telemetry;
 
-using GameUI.Wallet;
 
 using MVCS.Services;
 using MVCS.Services.Player;
@@ -15,9 +13,10 @@ using Solvovel.App.MVCS.Mediation;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 
-using Player;
 
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
+using static Player;
 
 namespace GameUI
 {

@@ -4,7 +4,6 @@ using Game.Core;
 using Game.Mail;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.ExternalPackages;
 
 namespace GameUI
 {

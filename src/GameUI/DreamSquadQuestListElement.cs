@@ -1,9 +1,7 @@
 namespace GameUI
 {
-    using Assets.Scripts.UI.Popups;
     using BattleMechs.Client.Message;
     using Game.Core;
-    using PS.Facebook;
     using UnityEngine;
     using UnityEngine.UI;
     using Game.Localization;

@@ -5,7 +5,6 @@ namespace GameUI
     using BattleMechs.Client.Message;
     using Game.Core;
     using Game.Localization;
-    using Game.Sound;
     using Scripts.Utils;
     using System;
     using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using BattleMechs.Client.Message;
-using Core;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;

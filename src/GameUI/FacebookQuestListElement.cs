@@ -4,7 +4,6 @@ namespace GameUI
     using BattleMechs.Client;
     using BattleMechs.Client.Message;
     using Game.Core;
-    using PS.Facebook;
     using UnityEngine;
     using UnityEngine.UI;
     using Game.Localization;

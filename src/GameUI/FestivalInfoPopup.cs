@@ -1,10 +1,8 @@
-using DataBase;
 using Game.Core;
 using Game.Inbox;
 using MVCS.Services.Happenings.Containers;
 using Solvovel.App.Utils;
 using Solvovel.App.Utils.Extensions;
-using Scripts.UI;
 using Scripts.Utils;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 
 using BattleMechs.Client.Message;
 
-using Game.Chat;
 using Game.Localization;
 using Game.Mail;
 using Solvovel.App.Utils;

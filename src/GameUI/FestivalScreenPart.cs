@@ -11,7 +11,7 @@ using Game.Localization;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
-using Price;
+using static Price;
 
 namespace GameUI
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Game.Core;
-using Price;
+using static Price;
 using Solvovel.App.Utils.Extensions;
 using MVCS.Services.Happenings;
 using MVCS.Services.Happenings.Containers;

@@ -1,5 +1,4 @@
 using BattleMechs.Client.Message;
-using Game.Chat;
 using Solvovel.App.Utils;
 using UnityEngine;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Game.Actor;
-using Game.Core.Config;
-using GameHud;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using ClientCommons;
 using Game.Core;
 using Game.Core.Balance;
 using Game.Mail;

@@ -1,7 +1,7 @@
 using Game.Core;
 using UnityEngine;
 using UnityEngine.UI;
-using Price;
+using static Price;
 
 namespace GameUI {
     /// <summary>

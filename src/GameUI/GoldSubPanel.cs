@@ -1,6 +1,6 @@
 using Game.Core;
 using Game.UI;
-using Price;
+using static Price;
 
 namespace GameUI 
 {

@@ -6,10 +6,6 @@ using UnityEngine.UI;
 
 using Festivals;
 using Game.Core;
-using Game.Core.Utils;
-using Game.Core.Utils.TimeMachine;
-using Game.Events;
-using Game.Inventory.VOs;
 using Game.Localization;
 using Solvovel.App.Utils.Extensions;
 using Game.Mail;
@@ -17,11 +13,8 @@ using MVCS.Services.Happenings;
 using MVCS.Services.Happenings.Containers;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Defines;
-using Game.Inventory.Materials;
 
 using MaterialPrice = Game.Inventory.Materials.MaterialPrice;
-using Game.ResourceSystem;
-using Game.ResourceSystem.Repositories.UI;
 
 namespace GameUI
 {

@@ -1,5 +1,4 @@
 using Game.Damage;
-using Game.Debugging;
 using UnityEngine;
 
 namespace GameUI

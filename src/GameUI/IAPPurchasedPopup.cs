@@ -1,4 +1,3 @@
-using Solvovel.MVCS.Commands;
 using UnityEngine;
 using UnityEngine.UI;
 

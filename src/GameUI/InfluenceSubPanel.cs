@@ -1,5 +1,5 @@
 using Game.UI;
-using Price;
+using static Price;
 
 namespace GameUI
 {

@@ -8,7 +8,6 @@ using Game.Mail;
 using System;
 using Game.Localization;
 using System.Collections.Generic;
-using BattleMechs.RestClient.Commons;
 
 namespace GameUI
 {

@@ -1,6 +1,5 @@
 using BattleMechs.Client.Api.V1.Leagues;
 using Game.Core;
-using Game.UI.Controls;
 using UnityEngine;
 
 namespace GameUI

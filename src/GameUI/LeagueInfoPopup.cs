@@ -5,10 +5,10 @@ using BattleMechs.Client.Message.Gacha.Reward;
 using MVCS.View.Chest.Widgets;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Utils.Extensions;
-using Scripts.Utils.Extensions;
+using static Scripts.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using Extensions = Scripts.Utils.Extensions.Extensions;
+using Extensions = Scripts.Utils.Extensions;
 
 namespace GameUI
 {

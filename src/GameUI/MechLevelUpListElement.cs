@@ -1,5 +1,4 @@
 using BattleMechs.Client;
-using BattleMechs.UI;
 using Game.Localization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using Game.Core;
 using GameUI;
 using UnityEngine;
-using MVCS.Model;
 using MVCS.Controller;
 
 namespace GameUI

@@ -6,7 +6,7 @@ using Facebook.Unity;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;
-using GCManager;
+using static GCManager;
 using Photon;
 using Scripts.Utils;
 using UnityEngine;

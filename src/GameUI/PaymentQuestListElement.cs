@@ -3,7 +3,6 @@ namespace GameUI
     using BattleMechs.Client.Message;
     using Game.Core;
     using Game.Localization;
-    using Game.Network.Service.Main;
     using Solvovel.App.Utils;
     using Solvovel.App.Utils.DisposableManagement;
     using UnityEngine;

@@ -3,7 +3,6 @@ using BattleMechs.Client.Api.V1.Clans;
 
 using Game.Core;
 using Game.Localization;
-using Game.Telemetry;
 
 using UnityEngine;
 

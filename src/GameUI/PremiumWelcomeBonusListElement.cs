@@ -1,4 +1,3 @@
-using BattleMechs.UI;
 using Game.Localization;
 using UnityEngine;
 using UnityEngine.UI;

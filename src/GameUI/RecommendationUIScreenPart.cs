@@ -1,14 +1,12 @@
 using System;
 using Game.Core;
 using Game.Mail;
-using Game.Components.Controllers;
 using Game.Localization;
 using Game.Utils;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.Consumables;
 using UnityEngine.Advertisements;
 
 namespace GameUI

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine.UI;
-using BattleMechs.UI;
 using UnityEngine;
 
 namespace GameUI

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Game;
 using Game.Core;
-using Game.Core.CoreGameUI;
-using Game.Core.Social;
 using Game.LOD;
 using Game.Logger;
 using Game.Mail;

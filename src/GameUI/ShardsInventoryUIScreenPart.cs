@@ -1,6 +1,5 @@
 using UnityEngine;
 using Game.Core;
-using Game.FSM;
 using UnityEngine.UI;
 
 namespace GameUI

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Game.Core;
-using Price;
+using static Price;
 
 namespace GameUI
 {

@@ -3,9 +3,7 @@ namespace GameUI
     using System.Collections;
     using Game.Core;
     using Game.Localization;
-    using Game.Servo;
     using Game.Shards;
-    using Scripts.UI;
     using Scripts.Utils;
     using UnityEngine;
     using UnityEngine.UI;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Game.Core;
 using Game.UI;
-using Price;
+using static Price;
 
 namespace GameUI
 {

@@ -2,7 +2,6 @@ using System;
 
 namespace GameUI
 {
-    using Game.Spectator;
     using Game.Match;
     using Game.Core;
 

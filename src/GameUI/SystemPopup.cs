@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 using Game.Core;
 using Game.Localization;
-using Game.Tutorial;
 
 namespace GameUI
 {

@@ -5,7 +5,6 @@ namespace GameUI
     using BattleMechs.Client.Message;
     using Game.Core;
     using Game.Localization;
-    using Game.Network.Service.Main;
     using Solvovel.App.Utils;
     using UnityEngine;
     using UnityEngine.UI;

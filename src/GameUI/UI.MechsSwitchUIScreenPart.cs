@@ -3,18 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BattleMechs.Client.Message;
-using Game.BidBlend;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;
 using Game.Resource;
 using Game.Skin;
-using GameUI.MechDetails.Common.Info;
-using GameUI.MechDetails.New;
-using GameUI.SkinScreens;
-using GameUI.Utils;
 using Scripts.Utils;
-using UITABS.Pick;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System;
 using Game.Core;
 using Game.Localization;
 using Solvovel.App.Utils.Extensions;
-using Solvovel.GameUI;
-using Solvovel.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

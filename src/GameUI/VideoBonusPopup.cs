@@ -1,7 +1,7 @@
 using System;
 
 using Game.Localization;
-using Scripts.Utils.Extensions;
+using static Scripts.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

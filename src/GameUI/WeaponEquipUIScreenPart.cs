@@ -8,7 +8,7 @@ using Game.Core;
 using Game.Localization;
 using Game.Mail;
 using Game.Shards;
-using Price;
+using static Price;
 using UnityEngine;
 using UnityEngine.UI;
 

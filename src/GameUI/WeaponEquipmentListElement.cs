@@ -1,6 +1,4 @@
 using Game.Localization;
-using PS;
-using Ratatouille;
 using UnityEngine;
 using UnityEngine.UI;
 

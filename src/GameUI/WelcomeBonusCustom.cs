@@ -1,5 +1,4 @@
 using Game.Mail;
-using Solvovel.GameUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,6 @@ namespace GameUI
     using BattleMechs.Client.Message;
     using Game.Core;
     using Game.Mail;
-    using Game.Network.Service.Main;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using BattleMechs.UI;
 using Game;
 using Game.Core;
 using Game.Localization;

@@ -1,7 +1,7 @@
 namespace UI.Utils
 {
     using Game.Mail;
-    using GCManager;
+using static GCManager;
     using UnityEngine;
 
     /// <summary>

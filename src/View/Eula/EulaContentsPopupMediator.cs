@@ -1,5 +1,4 @@
 using System;
-using Solvovel.App.MVCS.Controller.MediatedCommands;
 using RSG;
 using Zenject;
 

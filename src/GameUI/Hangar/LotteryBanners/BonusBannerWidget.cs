@@ -1,7 +1,6 @@
 using BattleMechs.Client.Message;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components;
-using Solvovel.Common.Extensions;
 using UnityEngine.UI;
 using Game.Localization;
 

@@ -9,6 +9,7 @@ using Scripts.Utils;
 using UI_2._0.Popups;
 using UnityEngine;
 using Zenject;
+using InjectAttribute = Zenject.InjectAttribute;
 
 namespace UI_2._0.Popups
 {

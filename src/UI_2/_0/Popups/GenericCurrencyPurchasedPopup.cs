@@ -1,4 +1,3 @@
-using Game.Bank;
 using Solvovel.App.Components.Links;
 using Game.Core;
 using Game.Localization;

@@ -3,7 +3,6 @@ using UnityEngine;
 using frame8.Logic.Misc.Visual.UI.MyScrollViewAdapter;
 using UnityEngine.UI;
 using frame8.Logic.Misc.Visual.UI;
-using PS.Collections.Extension;
 using UnityEngine.EventSystems;
 using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
 using Scripts.Utils;

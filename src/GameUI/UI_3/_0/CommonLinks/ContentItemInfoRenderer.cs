@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using MVCS.View.Gacha.Lottery.Widgets;
 using Solvovel.App.Components.Links.Common;
-using MVCS.View.Ingame.PointKeeping.View.Widgets;
 using BattleMechs.Client.Message.Buff;
 using System.Xml.Serialization;
 using BattleMechs.Client.Message.Shards;
