@@ -9,7 +9,6 @@ using Game.Skin;
 using GameUI;
 using UnityEngine;
 using UnityEngine.UI;
-using Logger = Solvovel.App.Utils.Logger;
 
 /// <summary>
 /// Scrollable list of the skins one mech can choose from; it reacts to skin mail.

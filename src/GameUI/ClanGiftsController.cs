@@ -6,7 +6,6 @@ using Game.Core;
 using UnityEngine;
 using Game.Localization;
 using Game.Mail;
-using CommandProcessor = Game.Core.CommandProcessor;
 
 
 namespace GameUI

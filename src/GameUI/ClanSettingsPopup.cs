@@ -1,3 +1,4 @@
+using ClanUtils;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using strange.extensions.signal.impl;

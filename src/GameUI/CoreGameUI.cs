@@ -3,7 +3,6 @@ using Game.Localization;
 using Game.Mail;
 using UnityEngine;
 using Battlehub.Utils;
-using UISounds = Game.Audio.UISounds;
 
 
 namespace GameUI
@@ -73,8 +72,8 @@ namespace GameUI
                 DialogType = UniversalPopupParameters.PopupType.DialogWithoutResources,
                 Buttons = new ButtonForPopupParameters[]
                 {
-                    new ButtonForPopupParameters{ Text = Localization.GetText("OK", true), OnClick = onOk, Sound = Game.Audio.UISounds.Click },
-                    new ButtonForPopupParameters{ Text = Localization.GetText("CANCEL", true), Decision = ButtonDecisionColor.Good, OnClick = onCancel, Sound = Game.Audio.UISounds.Cancel }
+                    new ButtonForPopupParameters{ Text = Localization.GetText("OK", true), OnClick = onOk, Sound = UISounds.Click },
+                    new ButtonForPopupParameters{ Text = Localization.GetText("CANCEL", true), Decision = ButtonDecisionColor.Good, OnClick = onCancel, Sound = UISounds.Cancel }
                 }
             };
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using BattleMechs.Client.Api;
 using BattleMechs.Client.Api.V1.Clans;
+using ClanUtils;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using UnityEngine.UI;

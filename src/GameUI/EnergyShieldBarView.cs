@@ -1,4 +1,6 @@
-using GameUI.Tools;
+using BoolViewDelegates = GameUI.Tools.BoolViewDelegates;
+using DelayedViewDelegates = GameUI.Tools.DelayedViewDelegates;
+using ValueViewDelegates = GameUI.Tools.ValueViewDelegates;
 
 namespace GameUI
 {

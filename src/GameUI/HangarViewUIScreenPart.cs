@@ -14,7 +14,6 @@ using MVCS.Services.Happenings.Containers;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Defines;
 
-using MaterialPrice = Game.Inventory.Materials.MaterialPrice;
 
 namespace GameUI
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
 using Game.Utils;
 using Game.Localization;
