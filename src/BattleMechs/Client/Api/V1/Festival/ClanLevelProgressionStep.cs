@@ -1,0 +1,13 @@
+using ProtoBuf;
+
+namespace BattleMechs.Client.Api.V1.Festival
+{
+	[ProtoContract]
+	public class ClanLevelProgressionStep
+	{
+		[ProtoMember(1)]
+		public long Exp { get; set; }
+		[ProtoMember(2)]
+		public long Capacity { get; set; }
+	}
+}

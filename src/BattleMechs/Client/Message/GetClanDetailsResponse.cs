@@ -1,0 +1,9 @@
+using BattleMechs.Client.Api.V1.Clans;
+using BattleMechs.Client.Api.V1.Players;
+namespace BattleMechs.Client.Message
+{
+    public class GetClanDetailsResponse
+    {
+        public ClanWithParticipants Clan;
+    }
+}
