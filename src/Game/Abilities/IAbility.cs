@@ -6,13 +6,12 @@ using Game.Actor;
 /// </summary>
 public delegate void WillStartAbilityDelegate(ref bool isStartDenied);
 
-namespace Game.Abilities
+/// <summary>
+/// A mech's ability as the mech and its UI see it: the name and icon of the enabled one.
+/// </summary>
+public interface IAbility
 {
-	public enum AbilityStateWithDurationType
-	{
-		Unknown,
-		Fixed,
-		Duration,
-		Cooldown
-	}
+	string GetAbilityName();
+
+	string GetAbilityIcon();
 }
