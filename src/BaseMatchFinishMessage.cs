@@ -4,7 +4,7 @@ using Game.Match;
 using Game.Mail;
 using UnityEngine;
 using UnityEngine.UI;
-using KOHGame;
+using static KOHGame;
 
 
 /// <summary>

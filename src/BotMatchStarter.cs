@@ -62,7 +62,7 @@ public class BotMatchStarter : IServerMatchmaker {
         }
         GoToMatch(new GameRoomInfo {
             GameMode = gamdeMode,
-            GameType = GameType.Regular,
+            GameType = GameType.Quick,
             Location = _mapName
         },
             ApplicationContext.RuntimeStorageService.MatchMakingAnalyticsSource);

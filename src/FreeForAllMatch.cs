@@ -10,7 +10,7 @@ using Game.Team;
 using Game.Match;
 using Game.Match.FreeForAll;
 using Game.Match.Models;
-using KOHGame;
+using static KOHGame;
 using UnityEngine;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 using Scripts.Utils;

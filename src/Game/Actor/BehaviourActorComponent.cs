@@ -1,11 +1,10 @@
-using Game.Common;
 using UnityEngine;
 
 namespace Game.Actor
 {
     /// <summary>
-    /// An engine component that is part of an actor: on Awake it joins the actor found on its
-    /// object or its parents (unless that actor is already destructed), and leaves it on destroy.
+    /// An engine component that is part of an actor: setting actor links it into that actor's
+    /// component list; it leaves the actor when destroyed.
     /// </summary>
     public class BehaviourActorComponent : MonoBehaviour, IActorComponent
     {
@@ -24,15 +23,6 @@ namespace Game.Actor
         public IActorComponent nextComponent { get; set; }
 
         public IActorComponent prevComponent { get; set; }
-
-        protected virtual void Awake()
-        {
-            if (_actor != null)
-                return;
-            var owner = Iface.FindIface<IActor>(gameObject) ?? GetComponentInParent<Actor>();
-            if (owner != null && owner.actorState != ActorState.Destructed)
-                actor = owner;
-        }
 
         protected virtual void OnDestroy()
         {

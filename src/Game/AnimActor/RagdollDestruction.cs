@@ -2,7 +2,7 @@ using Game.Common;
 using Game.Actor;
 using Game.Damage;
 using UnityEngine;
-using MechBinds;
+using static Game.MechBinds;
 using Game.ParticleEffects;
 using Game.MeshTools;
 
@@ -16,7 +16,7 @@ namespace Game.AnimActor
 		[SerializeField, Tooltip("If (null) try get MechBinds.ExplosionEffect value.")] public GameObject _mechPartsForExplosionPrefab;
 		[SerializeField]                                                                public int        _bakeLODIndex = 2;
 
-		public void UpdateBinds(MechBinds.MechBinds binds)
+		public void UpdateBinds(Game.MechBinds binds)
 		{
 			if(binds == null) return;
 			if(_ragdollPrefab == null) _ragdollPrefab = binds.RagdollPrefab;
@@ -24,7 +24,7 @@ namespace Game.AnimActor
 
 		void Awake()
 		{
-			MechBinds.MechBinds mechRef = MechBinds.MechBinds.GetMechBinds(this.gameObject);
+			Game.MechBinds mechRef = Game.MechBinds.GetMechBinds(this.gameObject);
 			UpdateBinds(mechRef);
 
 			IActor act = Game.Common.Iface.FindIface<IActor>(gameObject);

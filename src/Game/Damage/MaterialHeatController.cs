@@ -1,5 +1,5 @@
 using UnityEngine;
-using MechBinds;
+using static Game.MechBinds;
 using Game.Common;
 using Game.LOD;
 

@@ -25,7 +25,7 @@ namespace Game.DebugUI
 
 		private TargetController _targetController;
 
-		private Camera _camera;
+		private UnityEngine.Camera _camera;
 
         private void Awake()
 		{

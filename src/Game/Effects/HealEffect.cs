@@ -1,4 +1,4 @@
-using MechBinds;
+using static Game.MechBinds;
 using Game.Common;
 using Game.Core;
 using Game.Damage;
@@ -34,7 +34,7 @@ namespace Game.Effects
 		/// Binds must arrive before OnEnable runs, or the effect disables itself. The Healed
 		/// handler is removed in OnDestroy.
 		/// </summary>
-		public void UpdateBinds(MechBinds.MechBinds binds)
+		public void UpdateBinds(Game.MechBinds binds)
 		{
 			_renderer = binds.SkinnedMechRender;
 			if (_renderer == null)

@@ -14,7 +14,7 @@ namespace Game.LOD
             LightUpdated,
         }
 
-        public ShadowsParamsUpdated(Camera camera, Light shLight, ParamUpdated par,
+        public ShadowsParamsUpdated(UnityEngine.Camera camera, Light shLight, ParamUpdated par,
             StorageType stType = StorageType.IMMEDIATE_NOTIFICATION)
             : base(stType, GenMessageId("ShParams"))
         {
@@ -23,7 +23,7 @@ namespace Game.LOD
             param = par;
         }
 
-        public Camera cam { get; protected set; }
+        public UnityEngine.Camera cam { get; protected set; }
         public Light light { get; protected set; }
         public ParamUpdated param { get; protected set; }
     }

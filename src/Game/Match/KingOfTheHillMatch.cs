@@ -9,7 +9,7 @@ using Game.Network;
 using Game.StatusEffects;
 using Game.Team;
 using UnityEngine;
-using KOHGame;
+using static KOHGame;
 using BattleMechs.Client.Game;
 using ExitGames.Client.Photon;
 using Hashtable = ExitGames.Client.Photon.Hashtable;

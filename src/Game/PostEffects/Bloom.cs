@@ -19,7 +19,7 @@ namespace Game.PostEffects
 	public class Bloom : MonoBehaviour, IMailSubscriber <QualityChangedMail>
 	{
 		private RenderTexture	_savedTarget	= null;
-		private Camera			_camera			= null;
+		private UnityEngine.Camera			_camera			= null;
 		private int 			_width			= 0;
 		private int 			_height			= 0;
 		private RenderTexture 	_mainPassTexture= null;
@@ -77,7 +77,7 @@ namespace Game.PostEffects
 
 		private void Activate()
 		{				
-			_camera = this.GetComponent <Camera>();
+			_camera = this.GetComponent <UnityEngine.Camera>();
 			SetLOD( ApplicationContext.QualityService.GetQualityProperties<BloomProperties>(), CommonQuality.currentRenderedWidth, CommonQuality.currentRenderedHeight );
 		}
 

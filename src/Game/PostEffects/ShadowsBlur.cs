@@ -16,12 +16,12 @@ namespace Game.PostEffects
 	[AddComponentMenu("Game/Post Effects/ShadowsBlur")]
 	public class ShadowsBlur : MonoBehaviour, IMailSubscriber<QualityChangedMail>, IMailSubscriber<ShadowsParamsUpdated>
 	{
-		public	Camera		ScreenShadowsCamera;
+		public	UnityEngine.Camera		ScreenShadowsCamera;
 		public	Shader		ShadowReceiverShader;
 
 		bool			_isRealtime		= true;
 
-		private Camera					_worldCamera	= null;
+		private UnityEngine.Camera					_worldCamera	= null;
 		private ShadowsProperties		_props			= null;
 		private RenderTexture 			_shadowmap		= null;
 		private Texture2D				_pcfFilterTexture = null;
@@ -221,7 +221,7 @@ namespace Game.PostEffects
 			ScreenShadowsCamera.aspect = _worldCamera.aspect;
 		}
 
-		public void SetWorldCamera( Camera cam )
+		public void SetWorldCamera( UnityEngine.Camera cam )
 		{
 			_worldCamera = cam;
 			if (_worldCamera == null)

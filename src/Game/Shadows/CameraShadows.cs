@@ -10,7 +10,7 @@ namespace Game.Shadows
 		public	ShadowCollector		defaultShadowCollector;
 
 		private ShadowController	_shadowController;
-		private Camera				_camera;
+		private UnityEngine.Camera				_camera;
 		private bool				_isStarted			= false;
 
 		private void Start()
@@ -42,7 +42,7 @@ namespace Game.Shadows
 		{
 			if (defaultShadowCollector != null)
 			{
-				_camera = this.GetComponent<Camera>();
+				_camera = this.GetComponent<UnityEngine.Camera>();
 				if (_camera != null)
 				{
 					// Пока придётся запустить, дабы осуществить переключение на удвоенное разрешение теней на Unity 5.

@@ -22,7 +22,7 @@ namespace Game.Snapshot
 
         private void Update()
         {
-            Camera cam = _canvas.worldCamera;
+            UnityEngine.Camera cam = _canvas.worldCamera;
             if (cam != null)
             {
                 Vector2 realSize;

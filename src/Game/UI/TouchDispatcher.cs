@@ -60,7 +60,7 @@ namespace Game.UI
 
 		private Dictionary<GameObject, TouchDispatcher.Subscription> _subscriptionMap;
 
-		public Camera camera
+		public UnityEngine.Camera camera
 		{
 			get;
 			private set;
@@ -112,7 +112,7 @@ namespace Game.UI
 		private void Awake()
 		{
 			this._subscriptionMap = new Dictionary<GameObject, TouchDispatcher.Subscription>();
-			this.camera = base.GetComponent<Camera>();
+			this.camera = base.GetComponent<UnityEngine.Camera>();
 			TouchDispatcher.instance = this;
 		}
 

@@ -4,7 +4,7 @@ using ExitGames.Client.Photon;
 using Game.ActorNetwork;
 using Game.Common;
 using Game.StatusEffects;
-using KOHGame;
+using static KOHGame;
 
 namespace Game.Match.Models {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using KOHGame;
+using static KOHGame;
 using Scripts.Utils;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;

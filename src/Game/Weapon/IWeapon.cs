@@ -1,0 +1,18 @@
+using System;
+using Game.Actor;
+
+namespace Game.Weapon
+{
+    public interface IWeapon : IActorRelated
+    {
+        event Action<IActor, IActor, IWeapon> ActorChangedEvent;
+
+        WeaponType WeaponType { get; }
+
+        WeaponDamageType WeaponDamageType { get; }
+
+        float Damage { get; }
+
+        float HealLimitFactor { get; }
+    }
+}

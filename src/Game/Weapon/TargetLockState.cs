@@ -1,0 +1,11 @@
+namespace Game.Weapon
+{
+    public enum TargetLockState
+    {
+        Disabled,
+        NoTarget,
+        Unlocked,
+        Locking,
+        Locked
+    }
+}
