@@ -1,0 +1,8 @@
+using BattleMechs.Client.Message.Gacha.Reward;
+namespace BattleMechs.Client.Message.Chest
+{
+    public class WalletUpdateMessage
+    {
+        public Collection<ContentItemInfo> CurrentContent;
+    }
+}
