@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using GameUI;
-using Price;
+using static Price;
 
 
 

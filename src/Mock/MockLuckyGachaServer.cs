@@ -13,7 +13,7 @@ using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Client.Message.Gacha.Reward;
 using BattleMechs.Mock;
-using Price;
+using static Price;
 using Random = System.Random;
 
 namespace Mock

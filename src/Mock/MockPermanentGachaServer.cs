@@ -4,7 +4,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Mock;
-using Price;
+using static Price;
 using Solvovel.App.Utils.Extensions;
 
 namespace Mock

@@ -5,7 +5,7 @@ namespace MVCS.Controller {
     using System.Collections.Generic;
     using UI_2._0.Popups;
     using Zenject;
-    using Price;
+    using static Price;
 	using Solvovel.App.Utils.Extensions;
 	using GameUI;
 	using Game.Localization;

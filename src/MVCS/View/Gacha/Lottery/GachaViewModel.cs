@@ -6,7 +6,7 @@ using MVCS.Services.Happenings;
 using MVCS.Services.Happenings.Containers;
 using MVCS.View.ItemRewards.Cards.Shards;
 using Solvovel.App.Utils.Extensions;
-using Price;
+using static Price;
 using MVCS.View.Gacha.Lottery.Widgets;
 using Game.Shards;
 using Game.Core;

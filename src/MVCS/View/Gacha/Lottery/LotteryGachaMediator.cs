@@ -21,7 +21,7 @@ using Solvovel.App.MVCS.Mediation;
 using Solvovel.App.Utils;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
-using Price;
+using static Price;
 using RSG;
 using Scripts.Utils;
 using strange.extensions.signal.impl;

@@ -11,7 +11,7 @@ namespace MVCS.View.Gacha.Lottery
 	using JetBrains.Annotations;
 	using MVCS.View.Gacha.Popup.Reset;
 	using Newtonsoft.Json.Utilities;
-	using Price;
+	using static Price;
 	using Solvovel.App.Utils;
 	using Solvovel.App.Utils.DisposableManagement;
 	using Solvovel.App.Utils.Extensions;

@@ -1,0 +1,10 @@
+namespace MVCS.Services.Happenings
+{
+	/// <summary>
+	/// Shows the happenings' pending popups.
+	/// </summary>
+	public interface IHappeningPopupNotificationService
+	{
+		void TryShowPopups();
+	}
+}
