@@ -6,7 +6,7 @@ namespace MVCS.Controller {
     using UI_2._0.Popups;
     using Zenject;
     using InjectAttribute = Zenject.InjectAttribute;
-    using Price;
+    using static Price;
 	using Solvovel.App.Utils.Extensions;
 	using GameUI;
 	using Game.Localization;
