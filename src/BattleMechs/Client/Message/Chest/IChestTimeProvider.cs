@@ -1,0 +1,7 @@
+namespace BattleMechs.Client.Message.Chest
+{
+    public interface IChestTimeProvider
+    {
+        long NextChestDelta { get; }
+    }
+}
