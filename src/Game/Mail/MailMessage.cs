@@ -1,6 +1,5 @@
 namespace Game.Mail
 {
-    using PS.Patterns;
     using System;
 
     /// <summary>

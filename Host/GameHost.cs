@@ -1,0 +1,241 @@
+// The start as a reusable piece: sets the data folders, starts the stand-in server and points the
+// build config at it (as settings: the production values in src/ stay as they are), runs the
+// [RuntimeInitializeOnLoadMethod] methods, registers the scenes the code loads with the bootstrap
+// objects they hold, loads the first scene and runs frames. The program (HostProgram) and the
+// tests use it alike.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	public sealed class GameHost : IDisposable
+	{
+		/// <summary>The first scene of the build (build index 0): the expansion-file check.</summary>
+		public const string FirstScene = "Start";
+		public const string BlankScene = "Blank";
+		public const string MenuScene = "Menu";
+
+		private static Assembly _game;
+
+		private readonly List<string> _log = new List<string>();
+		private readonly object _logLock = new object();
+
+		/// <summary>The stand-in server the client talks to.</summary>
+		public StandInServer Server { get; private set; }
+
+		/// <summary>Application.persistentDataPath of this run.</summary>
+		public string DataPath { get; private set; }
+
+		/// <summary>The game's log so far (every Debug.Log* line, with its type).</summary>
+		public IList<string> Log
+		{
+			get { lock (_logLock) return _log.ToArray(); }
+		}
+
+		/// <summary>The game's assembly (src/).</summary>
+		public static Assembly Game
+		{
+			get { return _game ?? (_game = Assembly.Load(new AssemblyName("Program"))); }
+		}
+
+		private GameHost()
+		{
+		}
+
+		/// <summary>
+		/// Prepares a fresh start: resets the engine loop, sets the data folders (dataPath, or a new
+		/// temporary folder), starts the stand-in server answering first from repliesFolder (or the
+		/// shipped replies alone when null), then from the shipped replies, and points the build
+		/// config and the hangar address at it. Nothing of the game runs yet: call Boot.
+		/// </summary>
+		public static GameHost Create(string repliesFolder = null, string dataPath = null)
+		{
+			var host = new GameHost();
+			EngineLoop.Reset();
+			host.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "mech-client-host", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(host.DataPath);
+			Application.persistentDataPath = host.DataPath;
+			Application.dataPath = Path.Combine(host.DataPath, "data");
+
+			Application.logMessageReceivedThreaded += host.OnLog;
+
+			string shipped = StandInServer.ShippedReplies;
+			object config = Game.GetType("BuildSettings.BuildInfo", true).GetProperty("CurrentConfig").GetValue(null);
+			string key = ConfigValue(config, "ProfileA") + ConfigValue(config, "ProfileB") + ConfigValue(config, "ProfileC") + ConfigValue(config, "ProfileD");
+			host.Server = repliesFolder == null
+				? StandInServer.Start(shipped, key)
+				: StandInServer.Start(repliesFolder, key, shipped);
+			config.GetType().GetField("ProfileApiUrl").SetValue(config, host.Server.ApiUrl);
+			return host;
+		}
+
+		/// <summary>
+		/// Runs the [RuntimeInitializeOnLoadMethod] methods, registers the scenes and loads the first
+		/// scene (it loads at the start of the next frame).
+		/// </summary>
+		public void Boot()
+		{
+			EngineLoop.RunRuntimeInitializeMethods(Game);
+			RegisterScenes();
+			SceneManager.LoadScene(FirstScene);
+		}
+
+		/// <summary>Runs frames until the condition holds (true) or maxFrames have run (false).</summary>
+		public bool RunUntil(Func<bool> condition, int maxFrames)
+		{
+			return EngineLoop.RunUntil(() => condition() || EngineLoop.HasQuit, maxFrames) && !EngineLoop.HasQuit || condition();
+		}
+
+		/// <summary>Runs frames until the player's profile has loaded (true) or maxFrames have run.</summary>
+		public bool RunUntilPlayerLoaded(int maxFrames)
+		{
+			return RunUntil(() => PlayerLoaded, maxFrames);
+		}
+
+		/// <summary>Creates, boots and runs until the player has loaded.</summary>
+		public static GameHost BootToLoadedPlayer(string repliesFolder = null, string dataPath = null, int maxFrames = 600)
+		{
+			GameHost host = Create(repliesFolder, dataPath);
+			host.Boot();
+			host.RunUntilPlayerLoaded(maxFrames);
+			return host;
+		}
+
+		/// <summary>Player.isLoaded.</summary>
+		public bool PlayerLoaded
+		{
+			get { return (bool)PlayerProperty("isLoaded"); }
+		}
+
+		/// <summary>Player.id (from the server's reply).</summary>
+		public string PlayerId
+		{
+			get { return (string)PlayerProperty("id"); }
+		}
+
+		/// <summary>Player.name (from the server's reply).</summary>
+		public string PlayerName
+		{
+			get { return (string)PlayerProperty("name"); }
+		}
+
+		/// <summary>True when a line of the game's log so far holds the text.</summary>
+		public bool LogContains(string text)
+		{
+			lock (_logLock)
+				return _log.Exists(l => l.Contains(text));
+		}
+
+		public void Dispose()
+		{
+			Application.logMessageReceivedThreaded -= OnLog;
+			if (Server != null)
+				Server.Dispose();
+			Server = null;
+		}
+
+		private void OnLog(string condition, string stackTrace, LogType type)
+		{
+			string line = type == LogType.Log ? condition : type + ": " + condition;
+			if (type == LogType.Exception)
+				line += Environment.NewLine + stackTrace;
+			lock (_logLock)
+				_log.Add(line);
+		}
+
+		private static string ConfigValue(object config, string field)
+		{
+			return (string)config.GetType().GetField(field).GetValue(config);
+		}
+
+		private static object PlayerProperty(string name)
+		{
+			Type player = Game.GetType("Player", true);
+			return player.GetProperty(name, BindingFlags.Public | BindingFlags.Static).GetValue(null);
+		}
+
+		// --- scenes ---
+
+		private static void RegisterScenes()
+		{
+			SceneManager.RegisterBuilder(FirstScene, BuildFirstScene);
+			SceneManager.RegisterBuilder(BlankScene, () => { });
+			SceneManager.RegisterBuilder(MenuScene, BuildMenuScene);
+		}
+
+		private static void BuildFirstScene()
+		{
+			GameObject go = Inactive("ObbCheckAndDownload");
+			Component obb = Add(go, "ObbCheckAndDownload");
+			Set(obb, "nextScene", MenuScene);
+			go.SetActive(true);
+		}
+
+		private static void BuildMenuScene()
+		{
+			// Scene objects are deserialized with their values before any wakes; the scene
+			// context wakes first (it injects the others).
+			GameObject contextObject = Inactive("SceneContext");
+			Component installer = Add(contextObject, "MVCS.Contexts.MenuInstaller");
+			Set(installer, "_obsoleteContextName", "MenuContext");
+			Component context = contextObject.AddComponent(typeof(Zenject.SceneContext));
+			Set(context, "_monoInstallers", new List<Zenject.MonoInstaller> { (Zenject.MonoInstaller)installer });
+
+			GameObject garage = Inactive("GarageLoader");
+			Add(garage, "GameUI.GarageLoader");
+
+			GameObject resources = Inactive("ResourcesInit");
+			Component network = Add(resources, "Game.Network.NetworkManager");
+			Component init = Add(resources, "ResourcesInit");
+			Set(init, "_networkManager", network);
+
+			GameObject uiRoot = Inactive("UIRoot");
+			Add(uiRoot, "CoreGameUIRoot");
+
+			contextObject.SetActive(true);
+			resources.SetActive(true);
+			uiRoot.SetActive(true);
+			garage.SetActive(true);
+		}
+
+		private static GameObject Inactive(string name)
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			return go;
+		}
+
+		private static Component Add(GameObject go, string typeName)
+		{
+			Type type = Game.GetType(typeName, false);
+			if (type == null)
+			{
+				Debug.LogError("Host: the game has no " + typeName + " (not built yet)");
+				return null;
+			}
+			return go.AddComponent(type);
+		}
+
+		// Sets a serialized field, as the scene file would.
+		private static void Set(Component component, string field, object value)
+		{
+			if (component == null)
+				return;
+			for (Type t = component.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					f.SetValue(component, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(component.GetType().FullName, field);
+		}
+	}
+}
