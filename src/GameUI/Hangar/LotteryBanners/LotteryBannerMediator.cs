@@ -9,7 +9,7 @@ using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 using Zenject;
-using Happening = MVCS.Services.Happenings.Containers.LuckyHappening;
+using Happening = MVCS.Services.Happenings.LuckyHappening;
 
 namespace GameUI.Hangar.LotteryBanners {
   /// <summary>
