@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Game.Mail;
-using Price;
+using static Price;
 using UnityEngine;
 
 /// <summary>

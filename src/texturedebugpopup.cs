@@ -1,4 +1,3 @@
-using Solvovel.GameUI;
 using UnityEngine;
 using UnityEngine.UI;
 

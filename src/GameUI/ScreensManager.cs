@@ -507,7 +507,7 @@ namespace GameUI
             if (screen.ResourcePanelSettings != null)
             {
                 DestroyResourcePanel();
-                _resourcePanel = ResourcePanelFactoryUtils.Create(screen.ResourcePanelSettings);
+                _resourcePanel = ResourcePanelFactoryUtils.Create(screen.ResourcePanelSettings, screen);
                 _resourcePanel.SetParent(_rectTransform);
                 _rectTransform.SetAsLastSibling();
             }
