@@ -1,11 +1,9 @@
-using Game.Analytics;
-using Game.Annotations;
+using JetBrains.Annotations;
 using Game.Core;
-using Game.Dependencies;
 using Game.Localization;
 using Game.Mail;
 using GameUI;
-using PromoController;
+using static PromoController;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
