@@ -1,0 +1,11 @@
+using System;
+using ZENRIVAN.Common.Responses;
+
+namespace ZENRIVAN.Common.Localization
+{
+	/// <summary>Loads the table of texts of a language.</summary>
+	public interface ILanguageProvider
+	{
+		void LoadLocalization(string languageKey, Action<ObjectResponse<LocalizationTable>> onResponse);
+	}
+}
