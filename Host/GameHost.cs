@@ -109,7 +109,7 @@ namespace Host
 		/// <summary>Player.isLoaded.</summary>
 		public bool PlayerLoaded
 		{
-			get { return (bool)PlayerProperty("isLoaded"); }
+			get { return Game.GetType("Player", false) != null && (bool)PlayerProperty("isLoaded"); }
 		}
 
 		/// <summary>Player.id (from the server's reply).</summary>
