@@ -1,4 +1,4 @@
-using GameUI.ClanUtils;
+using ClanUtils;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using strange.extensions.signal.impl;

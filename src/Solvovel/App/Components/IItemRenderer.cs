@@ -1,10 +1,10 @@
 namespace Solvovel.App.Components
 {
-	/// <summary>
-	/// Renders one data value.
-	/// </summary>
-	public interface IItemRenderer<TData>
-	{
-		void SetData(TData data);
-	}
+    /// <summary>
+    /// Renders one data value; data groups create one per entry and hand it its value.
+    /// </summary>
+    public interface IItemRenderer<TData>
+    {
+        void SetData(TData data);
+    }
 }
