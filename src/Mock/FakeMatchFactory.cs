@@ -12,7 +12,6 @@ using BattleMechs.Client.Message.Battle.Event;
 using BattleMechs.Client.Message.Meta;
 using BattleMechs.Client.Message.Room;
 using BattleMechs.RestClient.Mock;
-using Scripts.Actions.News;
 using BattleMechs.Client.Api.V1.Leagues;
 using BattleMechs.Client.Message.battle.League;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using Game.Core;
-using Game.Data.Layers.ApiProviders.Interfaces;
 using Solvovel.App.Utils.Extensions;
 using Scripts.Utils;
 

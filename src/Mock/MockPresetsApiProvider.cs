@@ -2,19 +2,11 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Mock;
 
-using Date;
 using Game.Core;
-using Game.Data.Layers.ApiProviders;
-using Game.Data.Layers.ApiProviders.Interfaces;
 
-using MVCS.Services.Chest;
-using MVCS.Services.Statistics;
 using Solvovel.App.Utils.Extensions;
-using PS.Utils;
 using Scripts.Utils;
 
-using UIA.Utils;
-using UIS.Scripts.Utils;
 using UnityEngine;
 
 using Zenject;

@@ -1,5 +1,4 @@
 using Game.Core;
-using Game.Core.Models.GarageItem;
 using MVCS.Services.Player;
 
 namespace Mock

@@ -8,7 +8,6 @@ using BattleMechs.Client.Message.AdminPanel.Info;
 using BattleMechs.Client.Message.battle.League;
 using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Client.Api.V1.Matchmaking2;
-using Game.Common.AdminPanel.Ui;
 using Game.Core;
 using Random = System.Random;
 

@@ -12,11 +12,7 @@ namespace MVCS.Controller {
 	using Game.Localization;
 	using Game.Core;
 	using Game.Shards;
-	using GameUI.Upgrade.ShardsPopups;
 	using BattleMechs.Client;
-	using GameUI.ShardsPopups;
-	using Game.View.ShardsPopups;
-	using Solvovel.App.Utils.Event;
 
 	/// <summary>
 	/// Opens the place to buy the given currency. Hard and soft currency go to the bank, WP to the

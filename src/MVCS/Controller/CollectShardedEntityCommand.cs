@@ -5,9 +5,7 @@ namespace MVCS.Controller {
 	using InjectAttribute = Zenject.InjectAttribute;
 	using GameUI;
 	using Game.Core;
-	using GameUI.Upgrade.ShardsPopups;
 	using Game.Shards;
-	using Game.View.ShardsPopups;
 	using Services;
     using Services.Player;
 

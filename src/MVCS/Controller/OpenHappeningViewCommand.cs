@@ -4,14 +4,8 @@ namespace MVCS.Controller {
 	using GameUI;
 	using Services.Happenings;
 	using Services.Happenings.Containers;
-	using Services.Happenings.Repositories;
 	using Model;
 	using Solvovel.App.Utils.Extensions;
-	using GameUI.Profile;
-	using Contexts.GUI;
-	using UI_2._0.War;
-	using GameUI.Clans;
-	using View.CurrencyDistribution;
 
 
 	/// <summary>

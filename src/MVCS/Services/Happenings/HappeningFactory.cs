@@ -1,4 +1,3 @@
-using MVCS.Installer;
 using Zenject;
 
 namespace MVCS.Services.Happenings

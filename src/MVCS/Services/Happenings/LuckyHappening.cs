@@ -5,7 +5,6 @@ using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Client.Message.Popup;
 using Game.Core;
 using MVCS.Model;
-using MVCS.View.Gacha.LotteryGacha;
 using MVCS.View.Gacha.LotteryStartPopup;
 using Solvovel.App.MVCS.Installer;
 using RSG;

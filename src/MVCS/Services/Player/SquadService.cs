@@ -1,5 +1,4 @@
 using BattleMechs.Client.Message;
-using BattleMechs.Common.Message;
 using System;
 using Game.Core;
 using Game.Logs;

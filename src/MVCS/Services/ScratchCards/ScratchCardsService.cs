@@ -2,7 +2,6 @@ using System;
 using Game.Core;
 using Game.Logs;
 using Game.Mail;
-using MVCS.Model.Wallet;
 using MVCS.Services.Player;
 using MVCS.View.ScratchCards.ScratchCardsPopup;
 using Solvovel.App.Utils.DisposableManagement;

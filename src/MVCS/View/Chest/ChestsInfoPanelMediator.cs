@@ -1,6 +1,5 @@
 using System;
 using BattleMechs.Client.Message.Chest;
-using Common.Chests;
 using Game.Common;
 using Game.Core;
 using Game.Localization;

@@ -1,5 +1,4 @@
 using BattleMechs.Client.Message.Chest;
-using Common.Chests;
 using Game.Core;
 using MVCS.View.Chest.Widgets;
 using Solvovel.App.Components.Links;

@@ -6,17 +6,14 @@ namespace MVCS.View.Chest {
 	using BattleMechs.Client.Message.Gacha.Reward;
 	using Controller;
 	using GameUI;
-	using Utils;
 	using Solvovel.App.Utils.DisposableManagement;
 	using Solvovel.App.Utils.Extensions;
 	using RSG;
 	using Services.Chests;
 	using strange.extensions.signal.impl;
-	using Solvovel.Core.Db.Room;
 	using Game.Core;
 	using Solvovel.App.MVCS.Mediation;
 	using Game.Mail;
-	using Analytics;
 	using Game.Logs;
 	using UnityEngine;
 	using Game.Common;

@@ -4,7 +4,6 @@ using Game.Core;
 using Game.Mail;
 using Game.Mail.DuelMailMessages;
 using MVCS.Services.Duel;
-using Scripts.Client;
 using Scripts.Utils;
 using GameUI;
 using UnityEngine;

@@ -1,12 +1,7 @@
 namespace MVCS.View.PostCombat
 {
-	using Controller.Requests;
-	using GameMechanicsLogic;
 	using BattleMechs.Client.Message.Duel;
 	using MVCS.Services.Player;
-	using MVCS.View.PlayerProfile;
-	using Event;
-	using External;
 	using Game.Core;
 	using Game.Localization;
 	using Solvovel.App.Utils.Extensions;

@@ -1,6 +1,5 @@
 namespace MVCS.View.PostCombat
 {
-	using Controller.Requests;
 	using Game.Localization;
 	using GameUI;
 

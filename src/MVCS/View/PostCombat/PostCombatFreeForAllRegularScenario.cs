@@ -1,6 +1,5 @@
 using Game.Core;
 using Game.Logger;
-using Scripts.UI;
 
 namespace MVCS.View.PostCombat
 {

@@ -1,30 +1,23 @@
 namespace MVCS.View.PostCombat
 {
-	using Game.Controller.Requests;
 	using Game.Core;
-	using Game.Core.Helpers;
 	using Game.Localization;
 	using Game.Logger;
 	using Game.Logs;
-	using Game.ProtoGame;
-	using Game.UI.Utils;
 	using MVCS.Controller;
 	using MVCS.Model;
 	using MVCS.Services;
 	using MVCS.Services.Chests;
-	using MVCS.Services.MailBox;
 	using System;
 	using Solvovel;
 	using Solvovel.App.MVCS.Mediation;
 	using Solvovel.App.Utils.DisposableManagement;
 	using Solvovel.App.Utils.Extensions;
-	using Solvovel.Common;
 	using RSG;
 	using strange.extensions.signal.impl;
 	using UnityEngine;
 	using Zenject;
 	using InjectAttribute = Zenject.InjectAttribute;
-	using Game.Controller.Requests.Duel;
 	using GameUI;
 
 	/// <summary>

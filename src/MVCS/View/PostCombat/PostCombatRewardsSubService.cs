@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Message.Battle;
-using Game.Extensions;
 using Game.Logger;
 using Game.Logs;
 using MVCS.Services.Player;

@@ -2,7 +2,6 @@ using System;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Message;
-using Common.Connection;
 using Game.Core;
 using Game.Mail;
 using MVCS.Services.Player;

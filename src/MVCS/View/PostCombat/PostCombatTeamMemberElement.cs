@@ -1,11 +1,8 @@
 using System;
 using BattleMechs.Client.Api.V1.Clans;
-using BattleMechs.Dictionaries;
 using Game.Localization;
 using GameUI;
-using GameUI.Tutorial;
 using JetBrains.Annotations;
-using MVCS.View.Clan;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;

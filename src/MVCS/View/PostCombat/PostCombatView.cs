@@ -2,9 +2,7 @@ namespace MVCS.View.PostCombat
 {
 	using Game.Core;
 	using Game.Localization;
-	using Game.UI.Utils;
 	using MVCS.View.Chest.Widgets;
-	using MVCS.View.Effects;
 	using GameUI;
 	using strange.extensions.signal.impl;
 	using UnityEngine;

@@ -1,4 +1,3 @@
-using GameUI.ItemRenderers;
 using Solvovel.App.Components;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components.Links.Common;

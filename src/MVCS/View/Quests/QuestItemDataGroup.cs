@@ -5,7 +5,6 @@ using BattleMechs.Client.Message.Gacha.Reward;
 using Game.Core;
 using Game.Localization;
 using GameUI;
-using GameUI.ItemRenderers.UI_3_0;
 using GameUI.UI_3._0.CommonLinks;
 using Solvovel.App.Components;
 using Solvovel.App.Components.Links;

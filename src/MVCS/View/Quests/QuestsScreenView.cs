@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using BattleMechs.Client.Message;
-using BattleMechs.Utils;
-using Engine.Client;
 using Game.Core;
 using Game.Localization;
-using GameLogic.Client.Protocol.JsonRpc.Messages;
 using GameUI;
 using Solvovel.App.Components;
 using Solvovel.App.Components.Links.Common;

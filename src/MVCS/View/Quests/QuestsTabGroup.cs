@@ -1,7 +1,5 @@
 using System;
 using Game.Localization;
-using GameUI.ItemRenderers;
-using GameUI.ItemRenderers.UI_3_0;
 using Solvovel.App.Components;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components.Links.DataGroup;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Game.Core;
-using GameUI.ItemRenderers;
-using GameUI.ItemRenderers.UI_3_0;
 using Solvovel.App.Components;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components.Links.Common;

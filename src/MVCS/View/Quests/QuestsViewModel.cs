@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha.Reward;
-using BattleMechs.Utils;
 using Game.Core;
 using Solvovel.App.Utils;
 using Solvovel.App.Utils.Extensions;

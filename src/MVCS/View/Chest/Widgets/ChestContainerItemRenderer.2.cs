@@ -7,7 +7,6 @@ using Game.Core;
 using Game.Localization;
 using GameUI;
 using MVCS.Services.Chests;
-using MVCS.Utils;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components.Links.Common;
 using Solvovel.App.Components.Links.DataGroup;

@@ -1,14 +1,8 @@
 using BattleMechs.Client.Message.Chest;
 using Game.Core;
-using GameUI.Localization;
-using MVCS.Data.Cards;
-using MVCS.Model.Items;
 using MVCS.Services.Chests;
-using MVCS.Services.Cost;
-using MVCS.Services.Items;
 using Solvovel.App.Components.Links.DataGroup;
 using Solvovel.App.Utils.Extensions;
-using Solvovel.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 

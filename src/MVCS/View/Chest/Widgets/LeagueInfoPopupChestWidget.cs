@@ -5,7 +5,6 @@ using Game.Core;
 using Game.Localization;
 using GameUI;
 using MVCS.Services.Chests;
-using MVCS.Utils;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Game.Core;
 using GameUI.Hangar.LotteryBanners;
 using MVCS.Controller;
 using MVCS.Services.Happenings.Containers;
-using MVCS.Services.Resources;
 using Solvovel.App.Components;
 using Solvovel.App.Components.Links.Common;
 using Solvovel.App.Components.Links.DataGroup;

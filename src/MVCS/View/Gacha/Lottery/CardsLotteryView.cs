@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha.Reward;
 using Game.Core;
-using Game.Core.GameUtils;
 using Game.Localization;
 using Game.Mail;
 using MVCS.View.Gacha.Lottery.Widgets;

@@ -4,7 +4,6 @@ using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Client.Message.Gacha.Reward;
 using MVCS.Services.Happenings;
 using MVCS.Services.Happenings.Containers;
-using MVCS.View.ItemRewards.Cards.Shards;
 using Solvovel.App.Utils.Extensions;
 using static Price;
 using MVCS.View.Gacha.Lottery.Widgets;

@@ -8,15 +8,12 @@ namespace MVCS.View.Gacha.Lottery
     using MVCS.Services;
     using MVCS.View.Gacha.Lottery.Widgets;
     using MVCS.View.Gacha.Lottery.Widgets.LapProgress;
-    using MVCS.View.Gacha.Lottery.Widgets.MonopolyControllers;
     using Newtonsoft.Json.Utilities;
     using Solvovel.App.Components.Links;
     using Solvovel.App.Components.Links.Common;
     using Solvovel.App.Utils;
     using Solvovel.App.Utils.DisposableManagement;
     using Solvovel.App.Utils.Extensions;
-    using Solvovel.App.Utils.MVCS;
-    using Solvovel.UISystem.Navigation;
     using RSG;
     using Scripts.Utils;
     using Scripts.Utils.Extensions;

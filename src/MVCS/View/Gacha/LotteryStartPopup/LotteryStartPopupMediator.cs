@@ -1,6 +1,5 @@
 namespace MVCS.View.Gacha.LotteryStartPopup
 {
-	using MVCS.Context;
 	using MVCS.Controller;
 	using MVCS.Model;
 	using MVCS.Services.Happenings;

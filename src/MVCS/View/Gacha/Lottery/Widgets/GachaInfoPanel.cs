@@ -1,15 +1,10 @@
 using System;
-using Game.Api.Interface;
-using Game.Chat;
 using Game.Core;
-using Game.Core.Config;
 using Game.Localization;
-using Game.Sale;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components.Links.Common;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
-using Solvovel.App.Utils.Screen;
 using RSG;
 using strange.extensions.signal.impl;
 using UnityEngine;

@@ -6,7 +6,6 @@ using Solvovel.App.Components.Links.Common;
 using Solvovel.App.Components.Links.DataGroup;
 using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
-using Solvovel.City.Utils;
 using Game.Core;
 using strange.extensions.signal.impl;
 using UnityEngine;
