@@ -1,5 +1,5 @@
 namespace MVCS.Controller {
-    using global::Price;
+    using static global::Price;
     using strange.extensions.signal.impl;
 
     /// <summary>

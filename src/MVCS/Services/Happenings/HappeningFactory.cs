@@ -1,3 +1,4 @@
+using MVCS.Services.Happenings.Containers;
 using Zenject;
 
 namespace MVCS.Services.Happenings

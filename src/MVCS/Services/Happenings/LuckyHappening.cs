@@ -5,6 +5,7 @@ using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Client.Message.Popup;
 using Game.Core;
 using MVCS.Model;
+using MVCS.Services.Happenings.Containers;
 using MVCS.View.Gacha.LotteryStartPopup;
 using Solvovel.App.MVCS.Installer;
 using RSG;

@@ -6,7 +6,6 @@ using JetBrains.Annotations;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using ClanPlayerProfileWrapper = Game.Server.Clan.ClanPlayerProfileWrapper;
 
 namespace MVCS.View.PostCombat
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Gacha.Reward;
 using Game.Core;
 using Game.Localization;
 using GameUI;

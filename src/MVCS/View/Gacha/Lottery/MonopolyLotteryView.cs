@@ -16,7 +16,7 @@ namespace MVCS.View.Gacha.Lottery
     using Solvovel.App.Utils.Extensions;
     using RSG;
     using Scripts.Utils;
-    using Scripts.Utils.Extensions;
+    using static Scripts.Utils.Extensions;
     using strange.extensions.signal.impl;
     using System;
     using System.Collections;
