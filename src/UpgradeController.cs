@@ -477,6 +477,31 @@ public class UpgradeController : PausableController
 	}
 
 	/// <summary>
+	/// Speeds up the item's running upgrade for a watched video ad; the server's upgrade state is
+	/// applied as for a start, without resetting the clock.
+	/// </summary>
+	public Holder UpgardeByVideo(IUpgradableItem item, VideoAdInGame placement, Action<IUpgradableItem> onSuccess, ErrorCallback onError)
+	{
+		UpgradeByVideoDelegate handler = null;
+		if (item is MechFullInfo)
+		{
+			handler = RestApiClient.MechResource.UpgradeByVideo;
+		}
+		else if (item is EquipmentFullInfo)
+		{
+			handler = RestApiClient.EquipmentResource.UpgradeByVideo;
+		}
+
+		return handler(item.Id, placement,
+			res =>
+			{
+				MenuContext.VideoAdStateService.Apply(res);
+				OnUpgradeStartSuccess(res, onSuccess, onError, false);
+			},
+			onError);
+	}
+
+	/// <summary>
 	/// Replaces any earlier entry for the same item in the local upgrade list, so each item has at
 	/// most one entry. The list is then re-evaluated to schedule the fetch. When isStarted is true,
 	/// the client clock is synced to the server start time before remaining times are computed.

@@ -5,6 +5,6 @@ namespace Solvovel.App.Components
 	/// </summary>
 	public interface ISelectable
 	{
-		void SetSelection(bool isSelected);
+		void SetSelection(bool select);
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using BattleMechs.Client.Message.Gacha;
 
 namespace MVCS.Services.Happenings.Containers
@@ -5,7 +6,7 @@ namespace MVCS.Services.Happenings.Containers
 	/// <summary>
 	/// A timed event built from the garage badge the server sends for it.
 	/// </summary>
-	public interface IHappening
+	public interface IHappening : IDisposable
 	{
 		HappeningSettings Settings { get; }
 
