@@ -1,5 +1,4 @@
 using Game.UI;
-using Game.UI.Menu;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

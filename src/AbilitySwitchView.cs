@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using Game.Mail;
-using Base.Serializables;
 
 /// <summary>
 /// Same as AbilityView, but while processing it shows the reload panel rather than the processing

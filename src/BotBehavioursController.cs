@@ -1,13 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.ObjectModel;
-using Game.MapResource;
 using Game.Mail;
 using Game.Match;
-using Game.Voice;
-using Game.Time;
 using System.Collections.Generic;
-using Game.AI;
 using Game.Team;
 using Game.Core;
 

@@ -1,14 +1,9 @@
-using Game.Data;
-using Game.MapResource;
 using Game.Match;
 using Game.Resource;
 using System.Collections;
 using Game.Core;
 using UnityEngine;
-using Game.AI;
-using Game.Time;
 using System.Collections.Generic;
-using Game.Gui;
 using Game.Team;
 
 public class BotMasterController : MonoBehaviour {

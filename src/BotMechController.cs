@@ -6,26 +6,17 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.AI;
 using Game.Actor;
-using Game.Actor.ActorControllers;
-using BattleMechs.Data;
 using Game.Core;
 using BattleMechs.Client.Message;
 using Game.Damage;
 using Game.ActorNetwork;
-using BattleMechs.Server.Common;
-using Game.Colliders;
 using Game.Equipment;
 using Game.Resource;
 using Game.Weapon;
 using BattleMechs.Client.STE.ClientServerCommand;
 using Game.Match;
-using Game.Tutorial;
 using Game.Common;
-using Game.Core.Status;
-using TutRuntimeData = Game.Match.RuntimeData.TutorialRuntimeData;
 using Game.Utils;
-using BattleMechs.Data.ConstDefs;
-using BattleMechs.Data.Shared;
 
 /// <summary>
 /// Bot driver for one mech: equips it from the configured slots, routes mech events to the public

@@ -1,22 +1,11 @@
 using BattleMechs.Client.STE.ClientServerCommand;
 using Game.Actor;
-using Game.Coroutines;
 using Game.Damage;
 using Game.Equipment;
-using Game.HUD;
-using Game.HUD.Settings;
 using Game.Match;
 using Game.Network;
-using Game.Reinforcements;
 using Game.UI;
 using UI;
-using UI.HUD;
-using UI.ItemSelector;
-using UI.Screens;
-using UI.Settings;
-using UI.Shop;
-using UI.Sound;
-using UI.Window;
 using UnityEngine;
 
 // BotSpawnerWhenDestroyed - Spawner generate new bot when old died.

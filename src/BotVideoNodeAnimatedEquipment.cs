@@ -1,4 +1,3 @@
-using Bots.BehaviourControl;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Game.Core.Modes;
 using UnityEngine;
 using Game.Match;
 using Game.Mail;

@@ -1,12 +1,10 @@
 using UnityEngine;
 using System.Collections;
-using PS.UI;
 using GameUI;
 using UnityEngine.UI;
 using Game.Core;
 using Game.Localization;
 using Game.Actor;
-using Game.UI.Common;
 using Game.Match;
 
 /// <summary>

@@ -11,14 +11,11 @@ using Game.Skin;
 using Game.Core;
 using Game.Equipment;
 using Game.Weapon;
-using Game.AbilityMech;
-using Game.Rescue;
 using Game.ActorTools;
 using Game.Resource;
 using Game.Damage;
 using Game.StatusEffects;
 using Game.Localization;
-using Game.Common.ProtoBufHelpers;
 using GameUI;
 
 [AddComponentMenu("Game/Mech/Mech")]

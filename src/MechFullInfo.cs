@@ -8,12 +8,7 @@ using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
 
 using Game.Core;
-using Game.Core.Eventbus.Data;
-using Game.Core.Events;
-using Game.GameEvents;
 using Game.Resource;
-using Game.Result;
-using Game.Service;
 using Game.Utils;
 
 using GameUI;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using Game.Actor;
 using BattleMechs.Client.Message;
-using BattleMechs.Core.Utils;
 using Game.Core;
 using Game.Match;
 using Game.Team;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Game.Session;
 
 public static class SpawnPanelUtilities
 {

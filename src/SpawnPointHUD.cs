@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Game.Mail;
-using Game.UI.ScreenNavigation;
 
 /// <summary>
 /// Shows the spawn button for one capture zone only while the local team holds it captured;

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Game.Actor;
 using Game.Core;
-using Game.Core.Client;
 using GameUI;
 using Game.Mail;
 using Game.Match;

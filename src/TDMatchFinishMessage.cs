@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections;
-using PS.UI;
 using GameUI;
 using UnityEngine.UI;
 using Game.Core;
 using Game.Localization;
 using Game.Actor;
 using Game.Match;
-using Game.UI.Common;
 
 /// <summary>
 /// Team deathmatch variant: kill or time texts only, and also handles connection loss.

@@ -2,9 +2,7 @@ using System;
 using UnityEngine;
 using Game.Team;
 using Game.Actor;
-using Game.Input;
 using Game.Match;
-using Game.UI.Common;
 using Game.Weapon;
 using Game.Damage;
 

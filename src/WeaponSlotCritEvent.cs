@@ -5,8 +5,6 @@ using Game.MeshTools;
 using Game.Weapon;
 using Game.Actor;
 using Game.ParticleEffects;
-using Game.Audio;
-using ParticlePlayer = Game.ParticleEffects.ParticlePlayer;
 
 [Serializable]
 public class WeaponSlotCritEvent : ICritEvent {

@@ -3,9 +3,7 @@ using Game.Damage;
 
 
 using Game.Common;
-using Game.AI;
 using Game.ActorNetwork;
-using Game.ResourceManagement;
 
 
 namespace Game.Actor

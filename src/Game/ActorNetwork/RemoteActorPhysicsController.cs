@@ -1,5 +1,4 @@
 using UnityEngine;
-using Game.CoreSingleton;
 using Game.Actor;
 using Game.Match;
 using Game.Common;

@@ -1,5 +1,4 @@
 using Game.Common;
-using Game.Common.Net.Serialization;
 using UnityEngine;
 
 namespace Game.Damage

@@ -3,7 +3,6 @@ using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Battle.Stats;
 using Game.Actor;
 using Game.Actor.Components;
-using Game.Common.Net.Serialization;
 using Game.Equipment;
 using Game.Mail;
 using Game.Secure;

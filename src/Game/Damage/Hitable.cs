@@ -1,6 +1,5 @@
 using Game.Actor;
 using Game.Common;
-using Game.Common.Net.Serialization;
 using Game.Secure;
 using Game.Weapon;
 using UnityEngine;

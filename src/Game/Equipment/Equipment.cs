@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using Game.Actor;
 using Game.ObjectCache;
 using Game.Common;
-using Game.Extensions;
-using Game.Loading;
 using Game.LOD;
 using Game.Diagnostics;
-using Game.Pilot;
 using Game.Damage;
 
 namespace Game.Equipment

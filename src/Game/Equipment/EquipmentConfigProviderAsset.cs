@@ -1,4 +1,3 @@
-using Game.Extensions;
 using Game.Resource;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Game.Core;
-using Game.Profiling;
 using ZENRIVAN.NativeServices;
 
 namespace Game.LOD

@@ -4,7 +4,6 @@ using Game.Common;
 using Game.Match;
 using UnityEngine;
 using Game.Core;
-using Utils.Extensions;
 
 namespace Game.LOD 
 {

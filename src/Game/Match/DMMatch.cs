@@ -1,13 +1,8 @@
 using UnityEngine;
 using Game.Core;
-using Game.Core.Loading;
 using Game.Mail;
-using Game.Mech;
-using Game.Player;
-using Game.Profile;
 using Game.Team;
 using Game.Network;
-using Game.Ui.Common;
 using Scripts.Utils;
 
 using NMTechTable = Game.Network.Hashtable;

@@ -1,11 +1,6 @@
-using BattleMechs.Scripts.Game.Skills;
 using Game.Actor;
-using Game.ScoreAnnouncer;
-using Game.SignalSystem;
-using Game.Skill;
 using Game.Team;
 #if !(UNITY_METRO || UNITY_WP8)
-using System.Runtime.Remoting.Messaging;
 #endif
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using Game.Common;
 using Game.Damage;
 using Game.Logger;
 using Game.Mail;
-using Game.Skill;
 using Game.Team;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using Solvovel.App.Utils.Extensions;
 
 using BattleMechs.Client.Api.V1.Clans;
 
-using Game.Snapshot.Rewards;
 using Game.Core;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using Game.Common;
 using Game.Damage;
 using System;
 using UnityEngine;
-using WeaponCommon.Weapon;
 
 namespace Game.Weapon
 {

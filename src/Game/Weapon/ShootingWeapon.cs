@@ -1,7 +1,5 @@
 using System.Collections;
 using BattleMechs.Client.Message.balance;
-using DataTable;
-using Game.Balance;
 using Game.Equipment;
 using Game.Secure;
 using UnityEngine;

@@ -5,12 +5,10 @@ using UnityEngine;
 
 using Game.Common;
 using Game.Actor;
-using Game.Player;
 using Game.AnimActor;
 using Game.Team;
 using Game.Damage;
 using Game.Equipment;
-using Game.Skins;
 
 namespace Game.Weapon
 {

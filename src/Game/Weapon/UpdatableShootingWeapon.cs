@@ -4,7 +4,6 @@ using Game.AnimActor;
 using Game.Common;
 using Game.Actor;
 using Game.Damage;
-using Game.Player;
 using Game.Equipment;
 using Game.Weapon;
 

@@ -1,7 +1,6 @@
 using Game.Actor;
 using Game.Common;
 using Game.Damage;
-using Game.ExceptionUtils;
 using Game.LOD;
 using UnityEngine;
 

@@ -1,7 +1,4 @@
 using System;
-using BattleMechs.Scripts.Game.Base;
-using BattleMechs.Scripts.Game.Controllablies.MechBuilding;
-using BattleMechs.Scripts.Game.Creatures.Player;
 using Game.Actor;
 using Game.Core;
 using Scripts.Utils;

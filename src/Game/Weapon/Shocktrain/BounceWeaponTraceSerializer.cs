@@ -4,7 +4,6 @@ using Game.ActorNetwork;
 using Game.Actor;
 using Game.Common;
 using Game.Damage;
-using Scripts.Game.PhotonSerializer;
 using UnityEngine;
 
 namespace Game.Weapon.Shocktrain

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using Game.Actor;
 using Game.ActorNetwork;
 using Game.ActorTools;
-using Game.ClanQuest;
 using Game.Common;
 using Game.Core;
 using Game.Damage;
-using Game.Effects.Instant;
-using Game.Unit;
 using Scripts.Utils;
 using UnityEngine;
 

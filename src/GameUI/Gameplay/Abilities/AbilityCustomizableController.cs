@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using System;
 using Game.Abilities.States;
 using Scripts.Utils;
-using Game.Components;
 
 namespace GameUI.Gameplay.Abilities
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using Game.Actor;
 using Game.Common;
 using Game.Core;
-using Game.Debugging;
 using Game.Logs;
 using Game.StatusEffects;
 using Solvovel.App.Utils.DisposableManagement;

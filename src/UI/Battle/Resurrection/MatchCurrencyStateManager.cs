@@ -2,7 +2,6 @@ using Game.Actor;
 using Game.Core;
 using Game.Match;
 using Game.Mail;
-using Game.PropertySystem;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 

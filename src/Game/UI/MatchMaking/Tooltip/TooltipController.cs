@@ -1,4 +1,3 @@
-using Game.Core.Client;
 using UnityEngine;
 
 namespace Game.UI.MatchMaking.Tooltip
