@@ -1,3 +1,4 @@
+using Bots.BehaviourControl;
 using UnityEngine;
 
 /// <summary>

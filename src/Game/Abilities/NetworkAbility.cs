@@ -2,6 +2,7 @@ using UnityEngine;
 using Game.Common;
 using Game.ActorNetwork;
 using Game.Damage;
+using Game.Equipment;
 using Game.Match;
 using Game.Mutator;
 using Scripts.Utils;

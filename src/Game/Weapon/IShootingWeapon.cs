@@ -28,7 +28,7 @@ namespace Game.Weapon
         void UpdateShotTime(int serverTime);
         event Action<int, bool, IShootingWeapon> ShootingStateChangedEvent;
 
-        float ammo { get; set; }
+        float ammo { get; }
         float ammoConsumptionPerShot { get; }
         float ammoCapacity { get; }
         bool isReloading { get; }
