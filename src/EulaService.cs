@@ -151,7 +151,7 @@ public class EulaService : Service
     {
         var promise = new Promise<EulaDocument>();
 
-        var request = RSHelper.ResourceSystem.LoadExternal(new CustomLoadableContent("eula-manifest", url),
+        var request = RSHelper.ResourceSystem.LoadExternal<EulaManifest>(new CustomLoadableContent("eula-manifest", url),
             manifestResponse =>
             {
                 // Ignores late callbacks once the promise has already been settled or cancelled.
@@ -191,7 +191,7 @@ public class EulaService : Service
     {
         var promise = new Promise<string>();
 
-        var request = RSHelper.ResourceSystem.LoadExternal(new CustomLoadableContent("eula-doc", info.DownloadUrl, info.HashCode),
+        var request = RSHelper.ResourceSystem.LoadExternal<DocumentResource>(new CustomLoadableContent("eula-doc", info.DownloadUrl, info.HashCode),
             eulaResponse =>
             {
                 if (promise.CurState != PromiseState.Pending)

@@ -1,9 +1,5 @@
 using System;
 using Game.Core;
-using Game.Core.Actors;
-using Game.Core.Actors.Config;
-using Game.Core.Actors.Skins;
-using Game.Gui.MechHangar;
 using Game.Network;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -1,16 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.Ads;
-using Game.Cheers;
 using Game.Core;
 using Game.Resource;
-using Rendering.PostProcess;
 using Scripts.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Profile = Game.Profile;
 
 namespace Game.Level
 {

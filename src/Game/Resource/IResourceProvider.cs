@@ -2,7 +2,6 @@ using Game.Core;
 using Game.Match;
 using Game.Mutator;
 using Game.UI;
-using ResourceSystem.Utils;
 using System;
 using UnityEngine;
 

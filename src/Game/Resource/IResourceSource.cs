@@ -1,5 +1,4 @@
 using Game.Core;
-using ResourceSystem.Utils;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using ZENRIVAN.Common.Responses;
 
 namespace ZENRIVAN.Common.Localization
@@ -7,5 +8,7 @@ namespace ZENRIVAN.Common.Localization
 	public interface ILanguageProvider
 	{
 		void LoadLocalization(string languageKey, Action<ObjectResponse<LocalizationTable>> onResponse);
+
+		HashSet<string> GetSupportedLanguages();
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using ZENRIVAN.ResourceSystem.Common;
+using ZENRIVAN.ResourceSystem.Infrastructure;
 
 namespace ZENRIVAN.Common.Responses
 {

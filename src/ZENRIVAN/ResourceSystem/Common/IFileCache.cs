@@ -1,3 +1,4 @@
+using ZENRIVAN.ResourceSystem.Infrastructure;
 using UnityEngine;
 
 namespace ZENRIVAN.ResourceSystem.Common

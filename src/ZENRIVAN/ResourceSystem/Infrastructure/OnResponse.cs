@@ -1,6 +1,6 @@
 using ZENRIVAN.Common.Responses;
 
-namespace ZENRIVAN.ResourceSystem.Common
+namespace ZENRIVAN.ResourceSystem.Infrastructure
 {
 	/// <summary>Called when a request ends, with its outcome.</summary>
 	public delegate void OnResponse(SimpleResponse response);

@@ -1,4 +1,4 @@
-namespace ZENRIVAN.ResourceSystem.Common
+namespace ZENRIVAN.ResourceSystem.Infrastructure
 {
 	/// <summary>Progress of a load, from 0 to 1.</summary>
 	public delegate void OnProgress(float progress);

@@ -1,4 +1,4 @@
-namespace ZENRIVAN.ResourceSystem.Common
+namespace ZENRIVAN.ResourceSystem.Infrastructure
 {
 	/// <summary>Order in which queued requests are started: higher first.</summary>
 	public enum RequestPriority
