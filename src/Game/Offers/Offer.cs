@@ -176,7 +176,7 @@ namespace Game.Offers
         /// </summary>
         public bool UpdatePrices(MoneyController.Product realProduct, MoneyController.Product fakeProduct)
         {
-            if (_purchaseModel != OfferPurchaseModel.Money)
+            if (_purchaseModel != OfferPurchaseModel.ByReal)
             {
                 return false;
             }
@@ -285,7 +285,7 @@ namespace Game.Offers
                 _fakePrice = prices.Fake;
                 _purchaseModel = prices.PurchaseModel;
                 _discount = prices.Discount;
-                if (_purchaseModel == OfferPurchaseModel.Money && _realPrice != null)
+                if (_purchaseModel == OfferPurchaseModel.ByReal && _realPrice != null)
                 {
                     // Money offers expect the real price to be a Real so that its SKU can be read.
                     var real = _realPrice as Real;

@@ -9,13 +9,14 @@ namespace BattleMechs.Client.Message.Offer
         public int disabledLevel;
         public int discount;
         public long duration;
-        public long firstReadTime;
+        public long? firstReadTime;
         public bool hasFrame;
         public string id;
         public Collection<OfferItemMessage> items;
         public int maxBuyCount;
         public OfferPriceMessage price;
         public int requiredLevel;
+        public long startTime;
         public Collection<int> template;
         public string type;
     }

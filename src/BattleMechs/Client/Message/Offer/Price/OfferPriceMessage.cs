@@ -2,7 +2,7 @@ namespace BattleMechs.Client.Message.Offer.Price
 {
     public class OfferPriceMessage
     {
-        public OfferPriceMessage realPrice;
-        public OfferPriceMessage virtualPrice;
+        public OfferPriceRealMessage realPrice;
+        public OfferPriceVirtualMessage virtualPrice;
     }
 }

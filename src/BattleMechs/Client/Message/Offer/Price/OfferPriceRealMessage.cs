@@ -2,7 +2,7 @@ namespace BattleMechs.Client.Message.Offer.Price
 {
     public class OfferPriceRealMessage
     {
-        public OfferPriceMessage VirtualPrice;
+        public OfferPriceVirtualMessage VirtualPrice;
         public string fakeSKU;
         public string realSKU;
     }
