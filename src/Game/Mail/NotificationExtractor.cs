@@ -23,6 +23,8 @@ namespace Game.Mail
         private static readonly Dictionary<NotificationType, Type> ProtoTypes = new Dictionary<NotificationType, Type>
         {
             { NotificationType.SquadInviteReceived, typeof(SquadInviteReceived) },
+            { NotificationType.GameRoomCreated, typeof(BattleMechs.Client.Message.GameRoomCreated) },
+            { NotificationType.KickedFromMatchmaking, typeof(BattleMechs.Client.Message.KickedFromMatchmaking) },
             { NotificationType.SQUAD_CHANGED, typeof(SquadChanged) },
             { NotificationType.KICKED_FROM_SQUAD, typeof(KickedFromSquad) },
             { NotificationType.CLAN_PARTICIPANT_REGISTERED, typeof(ClanParticipantRegistered) },
