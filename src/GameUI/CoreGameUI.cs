@@ -1,18 +1,8 @@
-using Assets.Scripts.Game.Common;
-using Game.Chat;
-using Game.Clans;
 using Game.Core;
-using Game.Garage;
 using Game.Localization;
 using Game.Mail;
-using Game.Social;
-using PlayerServicesUtilities;
 using UnityEngine;
-using Game.Audio;
-using GarageCommon.Meta;
 using Battlehub.Utils;
-using Game.ExternalPackages;
-using UISounds = Game.Audio.UISounds;
 
 
 namespace GameUI
@@ -82,8 +72,8 @@ namespace GameUI
                 DialogType = UniversalPopupParameters.PopupType.DialogWithoutResources,
                 Buttons = new ButtonForPopupParameters[]
                 {
-                    new ButtonForPopupParameters{ Text = Localization.GetText("OK", true), OnClick = onOk, Sound = Game.Audio.UISounds.Click },
-                    new ButtonForPopupParameters{ Text = Localization.GetText("CANCEL", true), Decision = ButtonDecisionColor.Good, OnClick = onCancel, Sound = Game.Audio.UISounds.Cancel }
+                    new ButtonForPopupParameters{ Text = Localization.GetText("OK", true), OnClick = onOk, Sound = UISounds.Click },
+                    new ButtonForPopupParameters{ Text = Localization.GetText("CANCEL", true), Decision = ButtonDecisionColor.Good, OnClick = onCancel, Sound = UISounds.Cancel }
                 }
             };
 

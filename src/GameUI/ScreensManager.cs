@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Game;
 using Game.Core;
-using Game.Core.CoreGameUI;
-using Game.Core.Social;
 using Game.LOD;
 using Game.Logger;
 using Game.Mail;
@@ -509,7 +507,7 @@ namespace GameUI
             if (screen.ResourcePanelSettings != null)
             {
                 DestroyResourcePanel();
-                _resourcePanel = ResourcePanelFactoryUtils.Create(screen.ResourcePanelSettings);
+                _resourcePanel = ResourcePanelFactoryUtils.Create(screen.ResourcePanelSettings, screen);
                 _resourcePanel.SetParent(_rectTransform);
                 _rectTransform.SetAsLastSibling();
             }
