@@ -36,7 +36,7 @@ namespace Game.Inbox
             _history.AssignFileName(Path.Combine(Application.persistentDataPath, "inbox_" + Player.id + ".json"));
             if (!_history.Load())
                 _history.Clear();
-            if (_history.RemoveOutdatedRecords(ServerTimeUtils.NowTimestamp()))
+            if (_history.RemoveOutdatedRecords(ServerTimeUtils.currentServerTime))
                 _history.Save();
 
             Launched = true;
@@ -140,7 +140,7 @@ namespace Game.Inbox
             }
 
             Diff diff = _history.Apply(records);
-            _history.RemoveOutdatedRecords(ServerTimeUtils.NowTimestamp());
+            _history.RemoveOutdatedRecords(ServerTimeUtils.currentServerTime);
             _history.Save();
             MailMessenger.AddMessageToInbox(new FetchFinished(this, FetchStatus.Success, diff));
         }

@@ -238,7 +238,7 @@ namespace Game.Offers
 
         private static long Now
         {
-            get { return ServerTimeUtils.NowTimestamp(); }
+            get { return ServerTimeUtils.currentServerTime; }
         }
 
         private static bool IsShown(IOffer offer)
