@@ -2,6 +2,7 @@ namespace Game.Inbox
 {
     using System.Collections.Generic;
     using GameUI;
+    using static Price;
     using Scripts.Utils;
     using UnityEngine;
     using MVCS.Services.Happenings;
