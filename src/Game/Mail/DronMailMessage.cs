@@ -1,4 +1,3 @@
-using OfferAgregator;
 using UpsightSDK.Ads;
 
 namespace Game.Mail

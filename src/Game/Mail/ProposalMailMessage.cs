@@ -1,4 +1,3 @@
-using OfferAgregator;
 
 namespace Game.Mail {
     /// <summary>
