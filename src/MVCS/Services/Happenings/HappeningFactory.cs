@@ -1,4 +1,4 @@
-using MVCS.Installer;
+using MVCS.Services.Happenings.Containers;
 using Zenject;
 
 namespace MVCS.Services.Happenings
