@@ -1,6 +1,4 @@
 using BattleMechs.Client.Api.V1.Players;
-using Game.Core.Service.Features.DataManager;
-using Game.Core.Service.Features.Player.ChestRulesService;
 using Game.Localization;
 using Scripts.Utils;
 using UnityEngine;

@@ -10,7 +10,6 @@ using Game.Core;
 using GameUI;
 using Scripts.Utils;
 using Game.Mail;
-using GameUI.Extensions;
 using BattleMechs.Client.Api.V1;
 
 
