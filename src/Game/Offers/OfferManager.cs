@@ -7,8 +7,8 @@ using BattleMechs.Client.Message.Offer;
 using BattleMechs.Client.Message.Popup;
 using Game.Core;
 using Game.Mail;
+using Game.Requests;
 using Offers;
-using Scripts.Utils;
 using UnityEngine;
 
 namespace Game.Offers
@@ -26,11 +26,13 @@ namespace Game.Offers
         IMailSubscriber<OfferPurchaseFinished>
     {
         private const string NewOffersNotification = "NEW_OFFERS";
+        private const int ListRetryCount = 2;
+        private static readonly float[] ListTimeouts = { 1f, 5f };
 
         private readonly List<Offer> _offers = new List<Offer>();
         private readonly List<Popup> _popups = new List<Popup>();
 
-        private Holder _listHolder;
+        private OfferListRequest _listRequest;
         private Coroutine _updateCoroutine;
 
         public OfferManagerState State { get; private set; }
@@ -55,8 +57,7 @@ namespace Game.Offers
             MailMessenger.Unsubscribe<TriggeredOfferMailMessage>(this);
             MailMessenger.Unsubscribe<ProductsUpdatedMailMessage>(this);
             MailMessenger.Unsubscribe<OfferPurchaseFinished>(this);
-            _listHolder.SafeRelease();
-            _listHolder = null;
+            Request.Stop(ref _listRequest);
             StopUpdates();
             _offers.Clear();
             _popups.Clear();
@@ -65,15 +66,17 @@ namespace Game.Offers
         }
 
         /// <summary>
-        /// Asks the server for the offers again; a request already running is left to finish.
+        /// Asks the server for the offers again (with retries); a request already running is left
+        /// to finish.
         /// </summary>
         public void LoadOffers()
         {
-            if (_listHolder != null)
+            if (_listRequest != null && _listRequest.IsActive())
             {
                 return;
             }
-            _listHolder = RestApiClient.OfferResource.GetOfferList(OnOffersLoaded, OnOffersLoadFailed);
+            _listRequest = new OfferListRequest(OnOffersLoaded, OnOffersLoadFailed, ListRetryCount, ListTimeouts);
+            _listRequest.Start();
         }
 
         public List<IOffer> GetOffersByType(string type)
@@ -252,9 +255,10 @@ namespace Game.Offers
             return _offers.Find(o => o.Id == id);
         }
 
-        private void OnOffersLoaded(OfferListMessage message)
+        private void OnOffersLoaded(OfferListRequest request)
         {
-            _listHolder = null;
+            _listRequest = null;
+            OfferListMessage message = request.Response;
             _offers.Clear();
             _popups.Clear();
 
@@ -284,9 +288,9 @@ namespace Game.Offers
             MailMessenger.AddMessageToInbox(new PopupCollectionUpdated());
         }
 
-        private void OnOffersLoadFailed(int status, ResponseError error, ErrorMessage message)
+        private void OnOffersLoadFailed(OfferListRequest request)
         {
-            _listHolder = null;
+            _listRequest = null;
         }
 
         private List<IOffer> FindPopupOffers(PopupMessage popupMessage)

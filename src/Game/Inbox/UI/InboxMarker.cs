@@ -40,7 +40,7 @@ namespace Game.Inbox.UI
         {
             HideLoadingIcon();
 
-            if (message.Status == Requests.RequestStatus.Success)
+            if (message.Status == FetchStatus.Success)
             {
                 var diff = message.Diff;
 
