@@ -154,7 +154,6 @@ namespace Game.Offers
             }
 
             RestApiClient.OfferResource.MarkAsRead(toMark, null, onSuccess, onFailure);
-            MailMessenger.AddMessageToInbox(new OffersMarkedAsRead());
             OnCollectionChanged();
         }
 
