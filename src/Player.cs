@@ -5,29 +5,14 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using Launcher;
-using Launcher.Utils;
-using Project.Scripts.Runtime.Networking;
-using Scripts.Runtime.Utils;
-using ClientCommons;
 using GameUI;
 
-using Solvovel.Platform.Extensions;
-using Core;
 using ZENRIVAN.NativeServices;
-using Scripts.Model;
 using Scripts.Utils;
-using DevConsole;
 using Solvovel.App.Utils.Extensions;
-using Core.Common;
-using Core.Common.Utils;
-using Launcher.Config;
-using Launcher.Core;
 
-using Client.Hangar.Utils;
 using Game.Core;
 using Game.Mail;
-using Scripts.Utils.Extensions;
 using ZENRIVAN.Logs;
 
 using BattleMechs.Client;
@@ -46,8 +31,6 @@ using BattleMechs.Client.Message.Session;
 using BattleMechs.Client.Message.Upgrade;
 using Game.Equipment;
 
-using Core.Registry;
-using Scripts.Utils.Services;
 using BattleMechs.Client.Message.Festival;
 
 public static class Player

@@ -1,7 +1,6 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using Game.Mail;
-using ServiceContracts;
 using UnityEngine;
 using BattleMechs.Client.Api.V1.Server;
 

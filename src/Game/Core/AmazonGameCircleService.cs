@@ -1,10 +1,4 @@
-using BattleMechs.Server.Player;
 using Game.Actor;
-using Game.Analytics;
-using Game.Core.FusionHost;
-using Game.Core.Loader;
-using Game.Core.Migration;
-using Game.Gateway;
 using Game.Mail;
 using Game.Match;
 using UnityEngine;

@@ -1,18 +1,16 @@
 using BattleMechs.Client;
 using ExitGames.Client.Photon;
 using Game.Common;
+using Game.Core.Balance;
 using Game.Level;
 using Game.LOD;
 using Game.LOD.BPV;
 using Game.Match;
 using Game.Mail;
-using Game.Mail.Cleaners;
-using Game.Matchmaking;
-using Game.Music;
 using Game.Network;
-using Game.QualitySettings;
-using Game.Sounds;
+using Game.Offers;
 using Game.Utils;
+using GameUI;
 using Tasks;
 using UnityEngine;
 

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using GooglePlayGames.Native.PInvoke;
-using NoFate.BootStrapper;
-using PlatformApiV1Clan;
 using UnityEngine;
 
 namespace Game.Core {

@@ -6,7 +6,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Buff;
 using Game.Mail;
-using GameUI.ScreensManager;
+using static GameUI.ScreensManager;
 using MVCS.Services;
 using MVCS.Services.Player;
 using MVCS.View.Buffs;

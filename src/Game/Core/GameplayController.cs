@@ -1,5 +1,4 @@
 using System;
-using Lib.AccountServer.ServerApiExchange;
 using ZENRIVAN.NativeServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,3 @@
-using Game.Template;
 using System;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
 using Game.Actor;
-using Game.Logic;
 
 namespace Game.Core
 {

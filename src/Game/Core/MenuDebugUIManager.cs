@@ -12,7 +12,6 @@ using BattleMechs.Client.Api.V1.Weapons;
 using BattleMechs.Client.Api.V1.Team;
 using BattleMechs.Client.Api.V1.Rooms;
 using BattleMechs.Client.Api.V1.Battles;
-using Game.Battle;
 using BattleMechs.Client.Collections;
 
 namespace Game.Core {

@@ -3,7 +3,6 @@ using BattleMechs.Client.Game;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
 using Game.Actor;
-using Game.Logic;
 
 namespace Game.Core
 {

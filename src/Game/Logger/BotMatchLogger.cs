@@ -6,7 +6,6 @@ using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Parameter;
 using BattleMechs.Client.Message.Battle;
 using BattleMechs.Client.Message.Battle.Event;
-using Core;
 using Game.Actor;
 using Game.Common;
 using Game.Damage;

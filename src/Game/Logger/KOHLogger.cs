@@ -3,7 +3,7 @@ namespace Game.Logger
     using System.Collections.Generic;
     using BattleMechs.Client.Message.Battle;
     using BattleMechs.Client.Message.Battle.Event;
-    using BattleMechs.Client.RestApiClient;
+    using static BattleMechs.Client.RestApiClient;
     using Game.Core;
     using Game.Match;
     using JsonFx.Json;

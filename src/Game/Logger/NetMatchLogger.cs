@@ -10,18 +10,13 @@ using Game.Actor;
 using Game.ActorNetwork;
 using Game.Common;
 using Game.Core;
-using Game.CurrencyManagement;
 using Game.Damage;
 using Game.Equipment;
-using Game.LeaguesLogic;
 using Game.Match;
 using Game.Match.Services.Models;
 using Game.Team;
 using Game.Weapon;
 using UnityEngine;
-using Game.Quests.Views.Cells;
-using Game.Quests.Utils;
-using Game.BattleChest.Services;
 namespace Game.Logger
 {
 	/// <summary>

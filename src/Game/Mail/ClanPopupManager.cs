@@ -9,7 +9,6 @@ using Game.Core;
 using Game.Localization;
 using Game.Mail;
 using GameUI;
-using Scripts.Refactored.MonoServices.ResilientService;
 using UnityEngine;
 
 namespace Game.Mail

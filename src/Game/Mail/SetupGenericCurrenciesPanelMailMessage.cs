@@ -2,7 +2,7 @@ namespace Game.Mail
 {
 	using System.Collections.Generic;
 	using System.Linq;
-	using Price;
+	using static Price;
 	using Solvovel.App.Utils.Extensions;
 
 	/// <summary>

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using BattleMechs.Data;
 using Game;
 using Game.Core;
 using Game.Mail;
 using GameUI;
-using Gui;
 
 namespace Game.Mail {
   public class WelcomeBonusMailMessage : TwoStepDispatchedMail {

@@ -3,7 +3,6 @@ using System.Linq;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using BattleMechs.Client.Message;
 using Game.ClientCommons.Extensions;
-using Solvovel.App.GameContent.Reactive;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 

@@ -1,8 +1,5 @@
 using UnityEngine;
 using ExitGames.Client.Photon;
-using Game.Core.Logger;
-using Game.Scripts.Matchmaking;
-using Game.Scripts.Matchmaking.LogEvents;
 
 namespace Game.Core.NetworkSatistic
 {
