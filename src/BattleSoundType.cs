@@ -1,21 +1,20 @@
 /// <summary>
-/// The battle UI sounds; the sound provider holds a clip for each.
+/// The battle UI sounds that a PlaySoundMailMessage asks for; BattleUISoundProvider maps each to its clip.
 /// </summary>
 public enum BattleSoundType
 {
-	None = 0,
-	Countdown,
-	CountdownStart,
-	SpawnClick,
-	AbilityIsReady,
-	BeaconNeutral,
-	BeaconCapturedMine,
-	BeaconCapturedEnemy,
-	MatchFinishVictory,
-	MatchFinishDefeat,
-	MatchFinishDraw,
-	MatchFinishFirst,
-	MatchFinishSecond,
-	MatchFinishThird,
-	MatchFinishLooser
+    AbilityIsReady,
+    BeaconCapturedEnemy,
+    BeaconCapturedMine,
+    BeaconNeutral,
+    Countdown,
+    CountdownStart,
+    MatchFinishVictory,
+    MatchFinishDefeat,
+    MatchFinishDraw,
+    MatchFinishFirst,
+    MatchFinishSecond,
+    MatchFinishThird,
+    MatchFinishLooser,
+    SpawnClick
 }
