@@ -48,12 +48,12 @@ namespace RSG
 	{
 		PromiseState CurState { get; }
 
-		IPromise Then(Action<PromisedT> onResolved);
+		IPromise<PromisedT> Then(Action<PromisedT> onResolved);
 		IPromise Then(Func<PromisedT, IPromise> onResolved);
 		IPromise<ConvertedT> Then<ConvertedT>(Func<PromisedT, IPromise<ConvertedT>> onResolved);
 		IPromise<ConvertedT> Then<ConvertedT>(Func<PromisedT, ConvertedT> transform);
 		IPromise<PromisedT> Catch(Action<Exception> onRejected);
-		IPromise<PromisedT> Finally(Action onComplete);
+		IPromise Finally(Action onComplete);
 		void Done();
 		void Done(Action<PromisedT> onResolved);
 		void Done(Action<PromisedT> onResolved, Action<Exception> onRejected);
@@ -400,10 +400,13 @@ namespace RSG
 			AddHandlers(value => onResolved((PromisedT)value), onRejected);
 		}
 
-		public IPromise Then(Action<PromisedT> onResolved)
+		/// <summary>
+		/// The result resolves with the same value once the callback has run.
+		/// </summary>
+		public IPromise<PromisedT> Then(Action<PromisedT> onResolved)
 		{
-			var result = new Promise();
-			Subscribe(v => { if (Try(() => onResolved(v), result.Reject)) result.Resolve(); }, result.Reject);
+			var result = new Promise<PromisedT>();
+			Subscribe(v => { if (Try(() => onResolved(v), result.Reject)) result.Resolve(v); }, result.Reject);
 			return result;
 		}
 
@@ -441,11 +444,11 @@ namespace RSG
 			return result;
 		}
 
-		public IPromise<PromisedT> Finally(Action onComplete)
+		public IPromise Finally(Action onComplete)
 		{
-			var result = new Promise<PromisedT>();
+			var result = new Promise();
 			Subscribe(
-				v => { if (Try(() => onComplete(), result.Reject)) result.Resolve(v); },
+				v => { if (Try(() => onComplete(), result.Reject)) result.Resolve(); },
 				ex => { if (Try(() => onComplete(), result.Reject)) result.Reject(ex); });
 			return result;
 		}
