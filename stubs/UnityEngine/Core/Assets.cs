@@ -448,36 +448,80 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         private Vector3[] verticesValue = new Vector3[0];
-        private int[] trianglesValue = new int[0];
+        private List<int[]> subMeshes = new List<int[]> { new int[0] };
+        private Vector3[] normalsValue = new Vector3[0];
+        private Vector4[] tangentsValue = new Vector4[0];
+        private Vector2[] uvValue = new Vector2[0], uv2Value = new Vector2[0], uv3Value = new Vector2[0], uv4Value = new Vector2[0];
+        private Color[] colorsValue = new Color[0];
+        private BoneWeight[] boneWeightsValue = new BoneWeight[0];
+        private Matrix4x4[] bindposesValue = new Matrix4x4[0];
 
         public Mesh() { }
 
-        public Vector3[] vertices { get { return (Vector3[])verticesValue.Clone(); } set { verticesValue = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
-        public int[] triangles { get { return (int[])trianglesValue.Clone(); } set { trianglesValue = value == null ? new int[0] : (int[])value.Clone(); } }
-        public Vector3[] normals { get; set; } = new Vector3[0];
-        public Vector4[] tangents { get; set; } = new Vector4[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector2[] uv2 { get; set; } = new Vector2[0];
-        public Vector2[] uv3 { get; set; } = new Vector2[0];
-        public Vector2[] uv4 { get; set; } = new Vector2[0];
-        public Color[] colors { get; set; } = new Color[0];
-        public Color32[] colors32 { get; set; } = new Color32[0];
+        // As in the engine, each channel is read and written as a copy, and null clears it.
+        private static T[] Copy<T>(T[] value) { return value == null ? new T[0] : (T[])value.Clone(); }
+
+        public Vector3[] vertices { get { return Copy(verticesValue); } set { verticesValue = Copy(value); } }
+        public Vector3[] normals { get { return Copy(normalsValue); } set { normalsValue = Copy(value); } }
+        public Vector4[] tangents { get { return Copy(tangentsValue); } set { tangentsValue = Copy(value); } }
+        public Vector2[] uv { get { return Copy(uvValue); } set { uvValue = Copy(value); } }
+        public Vector2[] uv2 { get { return Copy(uv2Value); } set { uv2Value = Copy(value); } }
+        public Vector2[] uv3 { get { return Copy(uv3Value); } set { uv3Value = Copy(value); } }
+        public Vector2[] uv4 { get { return Copy(uv4Value); } set { uv4Value = Copy(value); } }
+        public BoneWeight[] boneWeights { get { return Copy(boneWeightsValue); } set { boneWeightsValue = Copy(value); } }
+        public Matrix4x4[] bindposes { get { return Copy(bindposesValue); } set { bindposesValue = Copy(value); } }
+
+        // Colors are one channel, read as floats or as bytes.
+        public Color[] colors { get { return Copy(colorsValue); } set { colorsValue = Copy(value); } }
+        public Color32[] colors32
+        {
+            get { return Array.ConvertAll(colorsValue, c => (Color32)c); }
+            set { colorsValue = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); }
+        }
+
+        // All sub-meshes' indices in order; setting them makes a mesh of one sub-mesh.
+        public int[] triangles
+        {
+            get
+            {
+                List<int> all = new List<int>();
+                foreach (int[] sub in subMeshes) all.AddRange(sub);
+                return all.ToArray();
+            }
+            set
+            {
+                subMeshes.Clear();
+                subMeshes.Add(Copy(value));
+            }
+        }
+
         public Bounds bounds { get; set; }
         public int vertexCount { get { return verticesValue.Length; } }
-        public int subMeshCount { get; set; } = 1;
         public bool isReadable { get { return true; } }
+
+        public int subMeshCount
+        {
+            get { return subMeshes.Count; }
+            set
+            {
+                if (value < 0) throw new ArgumentException("subMeshCount can't be negative");
+                while (subMeshes.Count < value) subMeshes.Add(new int[0]);
+                if (subMeshes.Count > value) subMeshes.RemoveRange(value, subMeshes.Count - value);
+            }
+        }
 
         public void Clear() { Clear(true); }
 
         public void Clear(bool keepVertexLayout)
         {
             verticesValue = new Vector3[0];
-            trianglesValue = new int[0];
-            normals = new Vector3[0];
-            tangents = new Vector4[0];
-            uv = uv2 = uv3 = uv4 = new Vector2[0];
-            colors = new Color[0];
-            colors32 = new Color32[0];
+            subMeshes = new List<int[]> { new int[0] };
+            normalsValue = new Vector3[0];
+            tangentsValue = new Vector4[0];
+            uvValue = uv2Value = uv3Value = uv4Value = new Vector2[0];
+            colorsValue = new Color[0];
+            boneWeightsValue = new BoneWeight[0];
+            bindposesValue = new Matrix4x4[0];
         }
 
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
@@ -491,11 +535,74 @@ namespace UnityEngine
             Vector2[] a = uvs.ToArray();
             if (channel == 0) uv = a; else if (channel == 1) uv2 = a; else if (channel == 2) uv3 = a; else uv4 = a;
         }
-        public void SetTriangles(int[] triangles, int submesh) { this.triangles = triangles; }
-        public void SetTriangles(List<int> triangles, int submesh) { this.triangles = triangles.ToArray(); }
-        public int[] GetTriangles(int submesh) { return triangles; }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { triangles = indices; }
-        public int[] GetIndices(int submesh) { return triangles; }
+
+        private void CheckSubMesh(int submesh)
+        {
+            if (submesh < 0 || submesh >= subMeshes.Count)
+                throw new IndexOutOfRangeException("Failed setting triangles. Submesh index is out of bounds.");
+        }
+
+        public void SetTriangles(int[] triangles, int submesh) { CheckSubMesh(submesh); subMeshes[submesh] = Copy(triangles); }
+        public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
+        public int[] GetTriangles(int submesh) { CheckSubMesh(submesh); return Copy(subMeshes[submesh]); }
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetTriangles(indices, submesh); }
+        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
+
+        // Joins the instances' meshes into this one, moved by their matrices when asked; with
+        // mergeSubMeshes all indices make one sub-mesh, else each instance gives a sub-mesh.
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
+        {
+            List<Vector3> v = new List<Vector3>(), n = new List<Vector3>();
+            List<Vector4> t = new List<Vector4>();
+            List<Vector2> u = new List<Vector2>(), u2 = new List<Vector2>(), u3 = new List<Vector2>(), u4 = new List<Vector2>();
+            List<Color> c = new List<Color>();
+            bool hasN = false, hasT = false, hasU = false, hasU2 = false, hasU3 = false, hasU4 = false, hasC = false;
+            List<int[]> subs = new List<int[]>();
+            List<int> merged = new List<int>();
+            foreach (CombineInstance ci in combine)
+            {
+                Mesh m = ci.mesh;
+                if (m == null) continue;
+                int offset = v.Count, count = m.verticesValue.Length;
+                Matrix4x4 mat = useMatrices ? ci.transform : Matrix4x4.identity;
+                Matrix4x4 normalMat = mat.inverse.transpose;
+                foreach (Vector3 p in m.verticesValue) v.Add(mat.MultiplyPoint(p));
+                hasN |= Channel(m.normalsValue, count, n, x => normalMat.MultiplyVector(x).normalized, Vector3.zero);
+                hasT |= Channel(m.tangentsValue, count, t, x =>
+                {
+                    Vector3 d = mat.MultiplyVector(new Vector3(x.x, x.y, x.z)).normalized;
+                    return new Vector4(d.x, d.y, d.z, x.w);
+                }, Vector4.zero);
+                hasU |= Channel(m.uvValue, count, u, x => x, Vector2.zero);
+                hasU2 |= Channel(m.uv2Value, count, u2, x => x, Vector2.zero);
+                hasU3 |= Channel(m.uv3Value, count, u3, x => x, Vector2.zero);
+                hasU4 |= Channel(m.uv4Value, count, u4, x => x, Vector2.zero);
+                hasC |= Channel(m.colorsValue, count, c, x => x, Color.white);
+                int[] src = m.subMeshes[0];
+                int[] moved = new int[src.Length];
+                for (int i = 0; i < src.Length; i++) moved[i] = src[i] + offset;
+                if (mergeSubMeshes) merged.AddRange(moved); else subs.Add(moved);
+            }
+            Clear();
+            verticesValue = v.ToArray();
+            if (hasN) normalsValue = n.ToArray();
+            if (hasT) tangentsValue = t.ToArray();
+            if (hasU) uvValue = u.ToArray();
+            if (hasU2) uv2Value = u2.ToArray();
+            if (hasU3) uv3Value = u3.ToArray();
+            if (hasU4) uv4Value = u4.ToArray();
+            if (hasC) colorsValue = c.ToArray();
+            subMeshes = mergeSubMeshes || subs.Count == 0 ? new List<int[]> { merged.ToArray() } : subs;
+            RecalculateBounds();
+        }
+
+        // Adds one mesh's channel, or default values where the mesh lacks it; tells whether it had it.
+        private static bool Channel<T>(T[] source, int count, List<T> into, Func<T, T> map, T missing)
+        {
+            bool has = source.Length == count && count > 0;
+            for (int i = 0; i < count; i++) into.Add(has ? map(source[i]) : missing);
+            return has;
+        }
 
         public void RecalculateBounds()
         {
@@ -518,16 +625,19 @@ namespace UnityEngine
         public void RecalculateNormals()
         {
             Vector3[] n = new Vector3[verticesValue.Length];
-            for (int i = 0; i + 2 < trianglesValue.Length; i += 3)
+            foreach (int[] sub in subMeshes)
             {
-                int a = trianglesValue[i], b = trianglesValue[i + 1], c = trianglesValue[i + 2];
-                Vector3 fn = Vector3.Cross(verticesValue[b] - verticesValue[a], verticesValue[c] - verticesValue[a]);
-                n[a] += fn;
-                n[b] += fn;
-                n[c] += fn;
+                for (int i = 0; i + 2 < sub.Length; i += 3)
+                {
+                    int a = sub[i], b = sub[i + 1], c = sub[i + 2];
+                    Vector3 fn = Vector3.Cross(verticesValue[b] - verticesValue[a], verticesValue[c] - verticesValue[a]);
+                    n[a] += fn;
+                    n[b] += fn;
+                    n[c] += fn;
+                }
             }
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            normals = n;
+            normalsValue = n;
         }
 
         public void RecalculateTangents() { }

@@ -395,10 +395,30 @@ namespace UnityEngine
         private Vector2 sizeDeltaValue = new Vector2(100f, 100f);
         private Vector2 pivotValue = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin { get { return anchorMinValue; } set { anchorMinValue = value; } }
-        public Vector2 anchorMax { get { return anchorMaxValue; } set { anchorMaxValue = value; } }
-        public Vector2 sizeDelta { get { return sizeDeltaValue; } set { sizeDeltaValue = value; } }
+        public Vector2 anchorMin { get { return anchorMinValue; } set { Vector2 size = rect.size; anchorMinValue = value; SizeChanged(size); } }
+        public Vector2 anchorMax { get { return anchorMaxValue; } set { Vector2 size = rect.size; anchorMaxValue = value; SizeChanged(size); } }
+        public Vector2 sizeDelta { get { return sizeDeltaValue; } set { Vector2 size = rect.size; sizeDeltaValue = value; SizeChanged(size); } }
         public Vector2 pivot { get { return pivotValue; } set { pivotValue = value; } }
+
+        // As the engine does, a change of the rect's size is sent to the object's behaviours as
+        // OnRectTransformDimensionsChange, and to the children whose stretched size follows it.
+        private void SizeChanged(Vector2 oldSize)
+        {
+            Vector2 newSize = rect.size;
+            if (newSize == oldSize) return;
+            if (gameObject != null && gameObject.activeInHierarchy)
+            {
+                foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+                    if (mb.awakened && !mb.destroyed) MessageCache.Call(mb, "OnRectTransformDimensionsChange");
+            }
+            for (int i = 0; i < childCount; i++)
+            {
+                RectTransform child = GetChild(i) as RectTransform;
+                if (child == null) continue;
+                Vector2 stretch = child.anchorMaxValue - child.anchorMinValue;
+                child.SizeChanged(Vector2.Scale(oldSize, stretch) + child.sizeDeltaValue);
+            }
+        }
 
         public Vector2 anchoredPosition
         {
@@ -489,14 +509,11 @@ namespace UnityEngine
             int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
             bool end = edge == Edge.Top || edge == Edge.Right;
             float anchorValue = end ? 1f : 0f;
-            Vector2 amin = anchorMin, amax = anchorMax;
-            amin[axis] = anchorValue;
-            amax[axis] = anchorValue;
-            anchorMin = amin;
-            anchorMax = amax;
-            Vector2 sd = sizeDelta;
-            sd[axis] = size;
-            sizeDelta = sd;
+            Vector2 oldSize = rect.size;
+            anchorMinValue[axis] = anchorValue;
+            anchorMaxValue[axis] = anchorValue;
+            sizeDeltaValue[axis] = size;
+            SizeChanged(oldSize);
             Vector2 ap = anchoredPosition;
             ap[axis] = end ? -inset - size * (1f - pivot[axis]) : inset + size * pivot[axis];
             anchoredPosition = ap;
