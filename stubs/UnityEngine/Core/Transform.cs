@@ -56,6 +56,8 @@ namespace UnityEngine
             for (Transform t = newParent; t != null; t = t.parentRef)
                 if (t == (object)this) return;
             bool wasActive = gameObject.activeInHierarchy;
+            RectTransform rt = this as RectTransform;
+            Vector2 oldSize = rt != null ? rt.rect.size : Vector2.zero;
             Vector3 wp = position;
             Quaternion wr = rotation;
             Vector3 ws = lossyScale;
@@ -78,6 +80,7 @@ namespace UnityEngine
             }
             hasChanged = true;
             ParentChanged();
+            if (rt != null) rt.SizeChanged(oldSize);
             bool isActive = gameObject.activeInHierarchy;
             if (wasActive && !isActive)
             {
@@ -402,7 +405,7 @@ namespace UnityEngine
 
         // As the engine does, a change of the rect's size is sent to the object's behaviours as
         // OnRectTransformDimensionsChange, and to the children whose stretched size follows it.
-        private void SizeChanged(Vector2 oldSize)
+        internal void SizeChanged(Vector2 oldSize)
         {
             Vector2 newSize = rect.size;
             if (newSize == oldSize) return;
