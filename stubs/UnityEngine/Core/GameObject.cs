@@ -390,14 +390,19 @@ namespace UnityEngine
 
         // --- destruction ---
 
+        internal bool destroying;
+
         internal override void DestroyNow()
         {
             if (destroyed) return;
+            destroying = true;
             if (activeInHierarchy) RunDeactivation();
             foreach (Transform child in transformRef.ChildrenSnapshot()) child.gameObject.DestroyNow();
             foreach (Component c in ComponentList.ToArray())
                 if (!(c is Transform)) c.DestroyNow();
+            Transform oldParent = transformRef.parent;
             transformRef.DetachFromParent();
+            if (oldParent != null) oldParent.ChildrenChanged();
             destroyed = true;
             transformRef.destroyed = true;
             EngineLoop.Unregister(this);

@@ -56,6 +56,7 @@ namespace UnityEngine
             for (Transform t = newParent; t != null; t = t.parentRef)
                 if (t == (object)this) return;
             bool wasActive = gameObject.activeInHierarchy;
+            Transform oldParent = parentRef;
             RectTransform rt = this as RectTransform;
             Vector2 oldSize = rt != null ? rt.rect.size : Vector2.zero;
             Vector3 wp = position;
@@ -81,6 +82,8 @@ namespace UnityEngine
             hasChanged = true;
             ParentChanged();
             if (rt != null) rt.SizeChanged(oldSize);
+            if (oldParent != null) oldParent.ChildrenChanged();
+            if (newParent != null) newParent.ChildrenChanged();
             bool isActive = gameObject.activeInHierarchy;
             if (wasActive && !isActive)
             {
@@ -113,6 +116,14 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
                 if (mb.awakened) MessageCache.Call(mb, "OnTransformParentChanged");
+        }
+
+        // As the engine does, a transform that gains or loses a child tells its behaviours.
+        internal void ChildrenChanged()
+        {
+            if (gameObject.destroying || !gameObject.activeInHierarchy) return;
+            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+                if (mb.awakened && !mb.destroyed) MessageCache.Call(mb, "OnTransformChildrenChanged");
         }
 
         public bool IsChildOf(Transform p)
