@@ -154,6 +154,7 @@ namespace Game.Offers
             }
 
             RestApiClient.OfferResource.MarkAsRead(toMark, null, onSuccess, onFailure);
+            MailMessenger.AddMessageToInbox(new OffersMarkedAsRead());
             OnCollectionChanged();
         }
 

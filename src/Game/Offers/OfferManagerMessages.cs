@@ -15,4 +15,15 @@ namespace Game.Offers
 
         public OfferManagerState State { get; private set; }
     }
+
+    /// <summary>
+    /// Sent when offers were marked as read, so badges can be recounted.
+    /// </summary>
+    public class OffersMarkedAsRead : MailMessage
+    {
+        public OffersMarkedAsRead()
+            : base(StorageType.IMMEDIATE_NOTIFICATION, GenMessageId(typeof(OffersMarkedAsRead).ToString()))
+        {
+        }
+    }
 }
