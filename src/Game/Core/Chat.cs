@@ -132,8 +132,13 @@ namespace Game.Core
 				return false;
 
 			string lastId = _records.Count > 0 ? _records[0].Id : null;
-			_historyHolder = RestApiClient.CommunicationResource.GetPersistentMessages(_channel, MaxMessages, lastId,
-				OnHistoryLoaded, OnHistoryFailed);
+			bool answered = false;
+			Holder request = RestApiClient.CommunicationResource.GetPersistentMessages(_channel, MaxMessages, lastId,
+				envelops => { answered = true; OnHistoryLoaded(envelops); },
+				(status, error, message) => { answered = true; OnHistoryFailed(status, error, message); });
+			// An answer given at once has already ended the load.
+			if (!answered)
+				_historyHolder = request;
 			return true;
 		}
 
@@ -149,9 +154,11 @@ namespace Game.Core
 			if (OnMessagesSendLaunched != null)
 				OnMessagesSendLaunched(this);
 
-			_sendHolder = RestApiClient.CommunicationResource.PublishChatMessage(_channel, text,
+			bool answered = false;
+			Holder request = RestApiClient.CommunicationResource.PublishChatMessage(_channel, text,
 				message =>
 				{
+					answered = true;
 					_sendHolder = null;
 					if (OnMessagesSendFinished != null)
 						OnMessagesSendFinished(this);
@@ -160,13 +167,17 @@ namespace Game.Core
 				},
 				(status, error, errorMessage) =>
 				{
+					answered = true;
 					_sendHolder = null;
 					if (OnMessagesSendFinished != null)
 						OnMessagesSendFinished(this);
 					if (onFailure != null)
 						onFailure(this);
 				});
-			holder = _sendHolder;
+			// An answer given at once has already ended the send.
+			if (!answered)
+				_sendHolder = request;
+			holder = request;
 			return true;
 		}
 
