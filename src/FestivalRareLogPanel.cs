@@ -55,7 +55,7 @@ public class FestivalRareLogPanel : MonoBehaviour {
         // The inspector list is folded into one flag value, so the presets are expected to be flag
         // values.
         SupportedPresets.ForEach(x => { _supportedPresets |= x; });
-        Core.MenuContext.HappeningWinners.WinnersLogUpdated.MapListener(WinnerLogUpdatedHandler).DisposeWith(this);
+        Game.Core.MenuContext.HappeningWinners.WinnersLogUpdated.MapListener(WinnerLogUpdatedHandler).DisposeWith(this);
         var logButton = gameObject.GetComponentInChildren<Button>();
         if (logButton != null) {
             logButton.onClick.MapListener(LogClickHandler).DisposeWith(this);
@@ -66,8 +66,8 @@ public class FestivalRareLogPanel : MonoBehaviour {
         if (!_isInteractable || _lastShowedItem == null) {
             return;
         }
-        var happening = Core.MenuContext.Happenings.GetHappeningByPreset<IHappening>(_lastShowedItem.Preset);
-        happening.May(Core.MenuContext.OpenHappeningViewSignal.Dispatch);
+        var happening = Game.Core.MenuContext.Happenings.GetHappeningByPreset<IHappening>(_lastShowedItem.Preset);
+        happening.May(Game.Core.MenuContext.OpenHappeningViewSignal.Dispatch);
     }
 
     private void OnDestroy() {
@@ -115,7 +115,7 @@ public class FestivalRareLogPanel : MonoBehaviour {
             RescheduleUpdate();
             return;
         }
-        _lastShowedItem = Core.MenuContext.HappeningWinners.GetNext(supportedPresets);
+        _lastShowedItem = Game.Core.MenuContext.HappeningWinners.GetNext(supportedPresets);
         var drop = _lastShowedItem.May(it => it.Drop);
         var hasDrop = drop != null;
         // An empty log hides the whole panel; OnDisable then stops the rotation, so it resumes
@@ -124,7 +124,7 @@ public class FestivalRareLogPanel : MonoBehaviour {
             gameObject.TrySetActive(false);
             return;
         }
-        var happening = Core.MenuContext.Happenings.GetActiveHappeningByPreset<IHappening>(_lastShowedItem.Preset);
+        var happening = Game.Core.MenuContext.Happenings.GetActiveHappeningByPreset<IHappening>(_lastShowedItem.Preset);
         if (happening == null) {
             RescheduleUpdate();
             return;
@@ -151,7 +151,7 @@ public class FestivalRareLogPanel : MonoBehaviour {
     }
 
     private bool CanShowLogs() {
-        var active = Core.MenuContext.Happenings.GetActiveTypes();
+        var active = Game.Core.MenuContext.Happenings.GetActiveTypes();
         return SupportedPresets.Any(x => active.Contains(x));
     }
 

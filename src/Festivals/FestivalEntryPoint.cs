@@ -39,7 +39,7 @@ namespace Festivals {
         public void UpdateState() {
             // Re-read on every call, so enabling the object again picks up a happening that
             // started or ended meanwhile.
-            _happening = Core.MenuContext.Happenings.GetByEntryPoint(EntryPointId);
+            _happening = Game.Core.MenuContext.Happenings.GetByEntryPoint(EntryPointId);
             var isApllyable = IsApplyableForHappening();
             // Deactivating here runs OnDisable, which stops any running countdown.
             gameObject.SetActive(isApllyable);

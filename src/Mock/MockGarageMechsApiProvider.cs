@@ -13,7 +13,7 @@ namespace Mock
 	{
 		public void Load(Action onSuccess, Action<PlayerRequestFailInfo> onFail)
 		{
-			MechResource.Info(mechsList =>
+			RestApiClient.MechResource.Info(mechsList =>
 			{
 				ResetMechs(mechsList.mechs);
 				onSuccess.SafeInvoke();

@@ -23,6 +23,21 @@ namespace MVCS.View
             }
         }
 
+        protected GameObject GetGameObject(string reference)
+        {
+            return _.GetGameObject(reference);
+        }
+
+        protected T GetComponent<T>(string reference) where T : Component
+        {
+            return _.GetComponent<T>(reference);
+        }
+
+        protected T RequireLinks<T>(string reference) where T : LinkNode, new()
+        {
+            return _.RequireLinks<T>(reference);
+        }
+
         protected virtual void OnDestroy()
         {
             this.DisposeBy();

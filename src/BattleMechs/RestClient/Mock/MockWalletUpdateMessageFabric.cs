@@ -8,12 +8,12 @@ namespace BattleMechs.RestClient.Mock
 		public static RegularChestOpenRewardMessage Generate()
         {
 			var result = new RegularChestOpenRewardMessage();
-			result.ChestInfoLite = new ChestInfoLite();
-			result.ChestInfoLite.ChestType = "GOLD";
-			result.ChestInfoLite.CurrentCount = 2;
-			result.ChestInfoLite.Capacity = 5;
+			result.RegularChestInfoLite = new RegularChestInfoLite();
+			result.RegularChestInfoLite.ChestType = "GOLD";
+			result.RegularChestInfoLite.CurrentCount = 2;
+			result.RegularChestInfoLite.Capacity = 5;
 			// The value is set 14,400,000 ms, which is 4 hours, past the current server time.
-			result.ChestInfoLite.ServerDeltaTime = ServerTimeUtils.currentServerTime + 14400000;
+			result.RegularChestInfoLite.ServerDeltaTime = ServerTimeUtils.currentServerTime + 14400000;
             // This assumes the constructor creates WalletUpdateMessage; it is not created here.
             result.WalletUpdateMessage.CurrentContent = MockChestStatusFabric.GenerateContentItemInfos();
 			result.WalletUpdateMessage.ContentDelta = MockChestStatusFabric.GenerateContentItemInfos();

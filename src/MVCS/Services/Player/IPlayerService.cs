@@ -17,6 +17,6 @@ namespace MVCS.Services.Player
 
 		FullPlayer FullPlayerData { get; }
 
-		List<FestivalInfoMessage> FestivalInfos { get; }
+		List<FestivalInfoMessage> FestivalInfos { get; set; }
 	}
 }

@@ -71,7 +71,7 @@ namespace MVCS.View.Quests
             _data.Clear();
             _data.AddRange(data);
 
-            Items.ForEach(x => Destroy(x.gameObject));
+            Items.ForEach(x => Object.Destroy(x.gameObject));
             Items.Clear();
 
             for (int i = 0; i < data.Count; i++)
