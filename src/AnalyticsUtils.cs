@@ -1,5 +1,4 @@
 using BattleMechs.Client.Message;
-using Server = Balance.Server.BattleResult;
 using Game.Network;
 using UnityEngine;
 using UnityEngine.Advertisements;
