@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using Game.Core;
-using Scripts.Messages;
 using Scripts.Utils;
-using Scripts.View;
 using System.Linq;
 
 /// <summary>
