@@ -391,6 +391,27 @@ public class EquipmentAdapter
 		                                      });
 	}
 
+	/// <summary>
+	/// Refreshes one owned item from the server: the cached record is replaced (or added) and the
+	/// caller gets the item's new full info.
+	/// </summary>
+	public void UpdateItemInfo(string equipmentId, Action<EquipmentFullInfo> onSuccess, ErrorCallback onFail)
+	{
+		EquipmentResource.Get(equipmentId, (Equipment updated) =>
+			{
+				int index = _serverEquipment.FindIndex(e => e.id == updated.id);
+				if (index >= 0)
+					_serverEquipment[index] = updated;
+				else
+					_serverEquipment.Add(updated);
+				onSuccess.SafeInvoke(GetEquipmentFullInfo(updated));
+			},
+			(int errCode, ResponseError rerr, ErrorMessage emsg) =>
+			{
+				onFail.SafeInvoke(errCode, rerr, emsg);
+			});
+	}
+
 	public void UnequipItem(string mechId, int slot, Action onSuccess, Action<PlayerRequestFailInfo> onFail)
 	{
 		EquipmentFullInfo eq = GetEquipmentInSlot(mechId, slot);

@@ -30,6 +30,7 @@ using BattleMechs.Client.Message.Purchase;
 using BattleMechs.Client.Message.Session;
 using BattleMechs.Client.Message.Upgrade;
 using Game.Equipment;
+using Equipment = BattleMechs.Client.Message.Equipment;
 
 using BattleMechs.Client.Message.Festival;
 

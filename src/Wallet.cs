@@ -367,6 +367,24 @@ public class Wallet : Service
         if (UISoundsController.instance != null) UISoundsController.instance.PlaySound(UISounds.BuyResearchGold);
     }
 
+    /// <summary>
+    /// Asks the server what the bank's conversion of the soft amount costs in hard currency.
+    /// </summary>
+    public Holder GetBankSoftConversionCost(long scAmount, Action<int> onSuccess, Action<PlayerRequestFailInfo> onFail)
+    {
+        return RestApiClient.PlayerResource.BankPrice(scAmount, cost => onSuccess.SafeInvoke(cost),
+            (errCode, rerr, emsg) => onFail.SafeInvoke(RestClientUtils.GetFailInfo(errCode, rerr, emsg)));
+    }
+
+    /// <summary>
+    /// Asks the server the hard currency cost of each influence amount, by amount.
+    /// </summary>
+    public Holder GetConversionInfluenceCost(List<int> amounts, Action<Dictionary<int, int>> onSuccess, Action<PlayerRequestFailInfo> onFail)
+    {
+        return RestApiClient.PlayerResource.PricesInfluence(amounts, costs => onSuccess.SafeInvoke(costs),
+            (errCode, rerr, emsg) => onFail.SafeInvoke(RestClientUtils.GetFailInfo(errCode, rerr, emsg)));
+    }
+
     public Holder ConvertHardToInfluence(long scAmount, string reason, Action onSuccess, Action<PlayerRequestFailInfo> onFail)
     {
         Holder ret = RestApiClient.PlayerResource.ConvertInfluence(scAmount, reason, string.Empty,

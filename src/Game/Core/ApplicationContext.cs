@@ -13,6 +13,7 @@ using Game.Utils;
 using GameUI;
 using Tasks;
 using UnityEngine;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace Game.Core
 {

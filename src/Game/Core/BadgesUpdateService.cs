@@ -7,6 +7,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using GooglePlayGames.Native.PInvoke;
 using UnityEngine;
+using ClanNotificationType = BattleMechs.Client.Api.V1.NotificationType;
 
 namespace Game.Core {
     /// <summary>

@@ -413,9 +413,9 @@ namespace Game.Core
 		void OnMyClanStateChanged(MyClanState myClanState)
 		{
 			long clanID = Undefined;
-			// Any state other than ENTER, or a missing controller or clan instance, closes the
+			// Any state other than GotClan, or a missing controller or clan instance, closes the
 			// clan chat.
-			if ((myClanState == MyClanState.ENTER) &&
+			if ((myClanState == MyClanState.GotClan) &&
 				(MenuContext.ClanController != null) &&
 				(MenuContext.ClanController.MyClanInstance != null))
 			{

@@ -14,7 +14,7 @@ namespace Game.Core {
 
         private Dictionary<string, PlayerProfile> _profiles = new Dictionary<string, PlayerProfile>();
 
-        public GetPlayersInfoMockRequest(List<string> ids, OnSuccess onSuccess, OnFailure onFailure, int retryCount = -1)
+        public GetPlayersInfoMockRequest(List<string> ids, OnSuccess onSuccess, OnFailure onFailure = null, int retryCount = -1)
             : base(ids, onSuccess, onFailure, retryCount) {
 
             // A duplicate entry here would make Dictionary.Add throw while the request is being

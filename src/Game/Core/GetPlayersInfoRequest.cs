@@ -17,7 +17,7 @@ namespace Game.Core {
         /// The id list is stored by reference, so later changes by the caller affect what gets
         /// requested.
         /// </summary>
-        public GetPlayersInfoRequest(List<string> ids, OnSuccess onSuccess, OnFailure onFailure, int retryCount = -1)
+        public GetPlayersInfoRequest(List<string> ids, OnSuccess onSuccess, OnFailure onFailure = null, int retryCount = -1)
             : base(onSuccess, onFailure, retryCount, TIMEOUTS) {
             _ids = ids;
         }

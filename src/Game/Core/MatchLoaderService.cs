@@ -9,6 +9,7 @@ using GameUI;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using UnityEngine;
+using Message = BattleMechs.Client.Message;
 
 namespace Game.Core
 {

@@ -25,7 +25,7 @@ namespace Game.Core {
 
         public override void Begin() {
             // Throws if the "UI/MenuDebugUI" prefab is missing, because Instantiate receives null.
-            _canvas = MonoBehaviour.Instantiate(Resources.Load<GameObject>("UI/MenuDebugUI"));
+            _canvas = UnityEngine.MonoBehaviour.Instantiate(Resources.Load<GameObject>("UI/MenuDebugUI"));
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Game.Core
             private readonly string _signature;
 
             public RegisterTransactionRequest(string profileInboxId, string payload, string signature, OnSuccess onSuccess, OnFailure onFailure, int retryCount)
-                : base(onSuccess, onFailure, retryCount)
+                : base(onSuccess, onFailure, retryCount, null)
             {
                 _profileInboxId = profileInboxId;
                 _payload = payload;

@@ -235,6 +235,14 @@ namespace Game.Core
             loaded.SafeInvoke();
         }
     
+        /// <summary>
+        /// Calls done once the pending unload of unused resources has finished.
+        /// </summary>
+        public void WaitForUnload(Action done)
+        {
+            ApplicationContext.CoroutineRunner.Start(WaitForUnloadCoroutine(done));
+        }
+
         private System.Collections.IEnumerator WaitForUnloadCoroutine(Action done)
         {
             while (_needUnload)

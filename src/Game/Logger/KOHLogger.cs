@@ -36,19 +36,19 @@ namespace Game.Logger
             MatchCustomParams = new Dictionary<string, string>();
 
             INetworkMatch match = null;
-            if (Match.Match.instance is KOHMatch)
+            if (Game.Match.Match.instance is KOHMatch)
             {
-                match = (KOHMatch)Match.Match.instance;
+                match = (KOHMatch)Game.Match.Match.instance;
                 _matchType = MatchType.KOH;
             }
-            else if (Match.Match.instance is KingOfTheHillMatch)
+            else if (Game.Match.Match.instance is KingOfTheHillMatch)
             {
-                match = (KingOfTheHillMatch)Match.Match.instance;
+                match = (KingOfTheHillMatch)Game.Match.Match.instance;
                 _matchType = MatchType.KingOfTheHill;
             }
-            else if (Match.Match.instance is FreeForAllMatch)
+            else if (Game.Match.Match.instance is FreeForAllMatch)
             {
-                match = (FreeForAllMatch)Match.Match.instance;
+                match = (FreeForAllMatch)Game.Match.Match.instance;
                 _matchType = MatchType.FreeForAll;
 
 				// Only free-for-all matches report their naming mode as a custom parameter.
@@ -137,23 +137,23 @@ namespace Game.Logger
             var friendsScore = -1;
             var enemiesScore = -1;
 
-            if (Match.Match.instance is KOHMatch)
+            if (Game.Match.Match.instance is KOHMatch)
             {
-                var koh = Match.Match.instance as KOHMatch;
+                var koh = Game.Match.Match.instance as KOHMatch;
                 reason = koh.kohGame.finishReason;
                 friendsScore = koh.kohGame.friendsScore;
                 enemiesScore = koh.kohGame.foesScore;
             }
-            else if (Match.Match.instance is KingOfTheHillMatch)
+            else if (Game.Match.Match.instance is KingOfTheHillMatch)
             {
-                var koh = Match.Match.instance as KingOfTheHillMatch;
+                var koh = Game.Match.Match.instance as KingOfTheHillMatch;
                 reason = koh.KingOfTheHillModel.FinishReason;
                 friendsScore = koh.KingOfTheHillModel.FriendsScore;
                 enemiesScore = koh.KingOfTheHillModel.EnemiesScore;
             }
-            else if (Match.Match.instance is FreeForAllMatch)
+            else if (Game.Match.Match.instance is FreeForAllMatch)
             {
-                var koh = Match.Match.instance as FreeForAllMatch;
+                var koh = Game.Match.Match.instance as FreeForAllMatch;
                 reason = koh.FreeForAllModel.FinishReason;
             }
 

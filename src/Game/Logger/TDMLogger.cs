@@ -38,7 +38,7 @@ namespace Game.Logger
 
 			// Only a TDMMatch carries the match id; without one the log keeps no id and the later
 			// result request has no id to send.
-			var tdmMatch = Match.Match.instance as TDMMatch;
+			var tdmMatch = Game.Match.Match.instance as TDMMatch;
 			if (tdmMatch == null)
 			{
 				Debug.LogError("[TDMLogger] null tdm match");
@@ -109,7 +109,7 @@ namespace Game.Logger
 		{
 			// Finish reasons are read as KOHGame values; any other reason leaves finishType at its
 			// default.
-			var kohMatch = Match.Match.GetInstance<TDMMatch>();
+			var kohMatch = Game.Match.Match.GetInstance<TDMMatch>();
 
 			var matchEvent = new BattleFinishedEvent
 			{

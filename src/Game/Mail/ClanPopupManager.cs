@@ -37,7 +37,7 @@ namespace Game.Mail
         {
             // Errors are ignored, so a failed lookup shows no popup at all.
             ErrorCallback err = (status, code, mes) => {};
-            FriendResource.GetFriendsInfo(playersList,
+            RestApiClient.FriendResource.GetFriendsInfo(playersList,
             resp =>
             {
                 List<String> notifnames = new List<String>();
@@ -68,7 +68,7 @@ namespace Game.Mail
         void DelayedNotificationMyClanId(ClanNotificationPopup.ClanStateChangeEvents noteType)
         {
             ErrorCallback err = (status, code, mes) => {};
-            FriendResource.GetFriendsInfo(new List<string> { Player.id },
+            RestApiClient.FriendResource.GetFriendsInfo(new List<string> { Player.id },
             resp =>
             {
                 // Reads the clan name from the first returned player, which is the local player,

@@ -20,6 +20,15 @@ namespace Game.Mail
             Id = id;
         }
 
+        /// <summary>
+        /// A message that needs no id of its own gets a fresh one from its type name.
+        /// </summary>
+        public MailMessage(StorageType storage)
+        {
+            MailType = storage;
+            Id = GenMessageId(GetType().ToString());
+        }
+
         public virtual void OnMarkedAsRead(Action onSuccess, Action onError)
         {
         }

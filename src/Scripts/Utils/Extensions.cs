@@ -181,6 +181,17 @@ namespace Scripts.Utils {
             return value;
         }
 
+        /// <summary>
+        /// Copies the other dictionary's entries in, an entry of the other replacing one with the same
+        /// key; a null other leaves the dictionary as it is.
+        /// </summary>
+        public static void Merge<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, Dictionary<TKey, TValue> other) {
+            if (other == null)
+                return;
+            foreach (var pair in other)
+                dictionary[pair.Key] = pair.Value;
+        }
+
         #endregion
 
         #region GameObject

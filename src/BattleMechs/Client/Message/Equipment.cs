@@ -4,6 +4,7 @@ namespace BattleMechs.Client.Message
     {
         public string id;
         public int level;
+        public int matchmakingLevel;
         public string mechId;
         public int rank;
         public int slotNumber;

@@ -15,7 +15,7 @@ namespace BattleMechs.Client.Message
         public Collection<IdWithLong> festivalMoney;
         public int freeRenames;
         public int hangarSlotsCount;
-        public long hardMoney;
+        public int hardMoney;
         public Collection<string> helpdeskGroups;
         public Collection<InboxMessage> inboxMessages;
         public long influence;

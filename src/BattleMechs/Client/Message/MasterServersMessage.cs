@@ -2,6 +2,6 @@ namespace BattleMechs.Client.Message
 {
     public class MasterServersMessage
     {
-        public Collection<string> servers;
+        public Collection<StringToServerAddress> servers;
     }
 }

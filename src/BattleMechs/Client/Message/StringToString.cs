@@ -3,6 +3,6 @@ namespace BattleMechs.Client.Message
     public class StringToString
     {
         public string key;
-        public bool value;
+        public string value;
     }
 }

@@ -9,9 +9,9 @@ namespace BattleMechs.Client.Message
         public int deltaHard;
         public int deltaSoft;
         public Collection<IdWithLong> festivalMoney;
-        public long hardCount;
+        public int hardCount;
         public long influenceCount;
-        public Collection<SlotsKeyValuePair> items;
+        public Collection<StringToIdWithType> items;
         public Collection<OfferItemMessage> offerItems;
         public long premiumUntil;
         public QuestList questList;

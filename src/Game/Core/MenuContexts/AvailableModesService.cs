@@ -191,7 +191,7 @@ namespace Game.Core.MenuContexts
             foreach (var x in newModes)
             {
                 var state = x.GetState(now);
-                if (state == ModeParamsExtension.ModeParamsState.Future)
+                if (state == ModeParamsExtension.ModeParamsState.NotStarted)
                 {
                     var startTime = (x.modeStart - now) / 1000 + 1;
                     if (waitTime > startTime)

@@ -39,5 +39,7 @@ namespace BattleMechs.Client.Api.V1
 		ClanJoinRequestFromOtherPlayerAccepted,
 		ClanJoinRequestFromOtherPlayerRejected,
 		ClanJoinInviteCanceledByClan,
+		CLAN_APPLICATION_ACCEPTED,
+		CLAN_GREETING_MESSAGE,
 	}
 }

@@ -75,6 +75,17 @@ namespace Solvovel.App.Utils.Extensions
         }
 
         /// <summary>
+        /// Appends the items in their order, as List.AddRange does, to any list.
+        /// </summary>
+        public static void AddRange<TType>(this IList<TType> contaner, IEnumerable<TType> items)
+        {
+            foreach (var item in items)
+            {
+                contaner.Add(item);
+            }
+        }
+
+        /// <summary>
         /// Fixed seed 0: the sequence repeats on every run, and it is shared across all callers.
         /// </summary>
         private static readonly Random Random = new Random(0);

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class ServerAddress
+    {
+        public string host;
+        public int port;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class StringToIdWithType
+    {
+        public string key;
+        public IdWithType value;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BattleMechs.Client.Message
+{
+    public class StringToServerAddress
+    {
+        public string key;
+        public ServerAddress value;
+    }
+}
