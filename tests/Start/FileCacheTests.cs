@@ -18,7 +18,7 @@ namespace Tests.Start
 		{
 			EngineLoop.Reset();
 			// As the first scene does before any load.
-			ZENRIVAN.Common.Unity.UnityThreadHelper.EnsureHelper();
+			UnityThreadHelper.EnsureHelper();
 			Directory.CreateDirectory(Path.Combine(_folder, "texts"));
 		}
 

@@ -38,7 +38,7 @@ namespace Game.Network
 
         public virtual void ForceFinish(ForceFinishReason reason)
         {
-            PeerTaskFailReason taskFailReason = reason == ForceFinishReason.TIMEOUT ? PeerTaskFailReason.Timeout : PeerTaskFailReason.ForceFinish;
+            PeerTaskFailReason taskFailReason = reason == ForceFinishReason.TIMEOUT ? PeerTaskFailReason.Timeout : PeerTaskFailReason.ForceFail;
             // This only reports failure; subclasses decide whether to undo anything.
             FailCallback(taskFailReason);
         }

@@ -86,7 +86,7 @@ namespace Game.Requests
 
         public sealed override void Start()
         {
-            if (State != State.INIT)
+            if (State != State.CREATED)
             {
                 return;
             }

@@ -48,7 +48,7 @@ namespace ZENRIVAN.ResourceSystem.Extensions.LanguageProvider
                     {
                         // Initialising with null manifest content is how the failed main provider
                         // is reset.
-                        MainLanguageProvider.Initialize(null, response => { });
+                        MainLanguageProvider.Initialize((CustomLoadableContent)null, response => { });
 
                         var errorMessage = $"Main provider initialization error. Main language provider reseted. Error : {mainProviderInitializationResponse.Error}";
                         errorsMessages.AppendLine(errorMessage);
