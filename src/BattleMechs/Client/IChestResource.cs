@@ -1,6 +1,5 @@
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Request;
-using Messages.Response;
 
 namespace BattleMechs.Client
 {
