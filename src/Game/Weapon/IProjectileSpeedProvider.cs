@@ -1,0 +1,7 @@
+namespace Game.Weapon
+{
+	public interface IProjectileSpeedProvider
+	{
+		float projectileSpeed { get; }
+	}
+}

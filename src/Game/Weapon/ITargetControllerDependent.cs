@@ -1,0 +1,7 @@
+namespace Game.Weapon
+{
+	public interface ITargetControllerDependent
+	{
+		ITargetController targetController { set; }
+	}
+}
