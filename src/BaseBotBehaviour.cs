@@ -1,5 +1,4 @@
 using Game.Common;
-using Game.Components;
 using UnityEngine;
 
 /// <summary>

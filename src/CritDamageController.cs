@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Game.Actor;
 using Game.ActorNetwork;
-using Game.ActorNetwork.RPCQueue;
 using Game.Common;
 using Game.Damage;
 using Game.ParticleEffects;

@@ -12,6 +12,7 @@ using Game.Resource;
 using Game.Common;
 using Game.Damage;
 using Game.Utils;
+using Equipment = BattleMechs.Client.Message.Equipment;
 
 /// <summary>
 /// Equipment item view model that merges server balance, server type data, the player's owned

@@ -4,7 +4,6 @@ using Game.Weapon;
 using Game.Actor;
 using Game.Audio;
 using Game.LOD;
-using ParticlePlayer = Game.ParticleEffects.ParticlePlayer;
 
 /// <summary>
 /// Compounds the turret's rotation speed once per crit stage, stepping through speedMultipliers in

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameUI;
 using Game.AnimActor;
-using Game.AbilityMech;
 using Game.Core;
 
 namespace Game
