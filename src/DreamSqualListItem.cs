@@ -1,5 +1,4 @@
 using Game.Core;
-using Game.Core.FacebookService;
 using GameUI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using Game.Core;
 using Game.Localization;
 using Game.Mail;
 using Game.Mail.DuelMailMessages;
-using Scripts.Core.Notifications.Layers;
 using UnityEngine;
 
 /// <summary>

@@ -8,7 +8,6 @@ using GameUI;
 using System;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using Scripts.Core.Notifications.Layers;
 using UnityEngine;
 using UnityEngine.UI;
 

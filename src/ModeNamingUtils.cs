@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.Popups.Message;
 using GameUI;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Game.Core;
 using GameUI;
-using Solvovel.GameUI;
 using Solvovel;
-using Solvovel.Math;
 using UnityEngine;
 using UnityEngine.UI;
 
