@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BattleMechs.Client;
+using BattleMechs.Client.Api.V1;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Notifications;
 using BattleMechs.Client.Api.V1.Squads2;

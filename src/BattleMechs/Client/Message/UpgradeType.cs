@@ -7,6 +7,7 @@ namespace BattleMechs.Client.Message
         ITEM,
         ROBOT,
         UPGRADE_TYPE_KEEPER,
+        UPGRADE_TYPE_EQUIPMENT = EQUIPMENT,
         Equipment,
         Mech,
         equipment,
