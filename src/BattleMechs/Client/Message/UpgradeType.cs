@@ -7,10 +7,10 @@ namespace BattleMechs.Client.Message
         ITEM,
         ROBOT,
         UPGRADE_TYPE_KEEPER,
-        UPGRADE_TYPE_EQUIPMENT = EQUIPMENT,
         Equipment,
         Mech,
         equipment,
         mech,
+        UPGRADE_TYPE_EQUIPMENT = EQUIPMENT,
     }
 }
