@@ -11,5 +11,6 @@ namespace BattleMechs.Client.Message
         Mech,
         equipment,
         mech,
+        UPGRADE_TYPE_EQUIPMENT = EQUIPMENT,
     }
 }
