@@ -3,14 +3,9 @@ using BattleMechs.Client.Api.V1.Arena;
 using BattleMechs.Client.Api.V1.Mechs2;
 using BattleMechs.Client.Localization;
 using BattleMechs.Client.Message;
-using BattleMechs.Data;
-using Game.Battle;
 using Game.Core;
-using Game.Core.Scene;
 using Game.Localization;
 using Game.Utils;
-using Hydra.HydraCommon.Services;
-using HydraCommon.PropertyTypes;
 using UnityEngine;
 using UnityEngine.UI;
 

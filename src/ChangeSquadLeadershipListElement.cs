@@ -1,5 +1,4 @@
 using UnityEngine;
-using ClientCommonsSerializer;
 using BattleMechs.Client.Api.V1.Squads2;
 using UnityEngine.UI;
 

@@ -1,16 +1,11 @@
 using System;
-using BMLib.Tln;
 using Common;
 using Common.Message;
 using Game.Core;
-using Game.Determinate;
 using Game.Localization;
 using Game.Mail;
-using Game.Menus;
 using Game.Utils;
 using GameUI;
-using Scripts.Network;
-using Scripts.Network.ServerProxy.Queue;
 using Scripts.Utils;
 using UnityEngine;
 using BattleMechs.Client.Api.V1.Reminder;

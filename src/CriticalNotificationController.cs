@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Scripts.Utility.UI.Slide;
 using Game.Mail;
 using Game.Damage;
 using Game.Actor;

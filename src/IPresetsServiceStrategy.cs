@@ -1,7 +1,6 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1;
 using BattleMechs.Client.Message;
-using Client.Messages;
 using Game.UI;
 using UnityEngine;
 using Game;

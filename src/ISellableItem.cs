@@ -1,6 +1,5 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
-using Client.Messages;
 using ProtoBuf;
 
 public interface ISellableItem

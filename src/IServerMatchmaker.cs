@@ -1,5 +1,4 @@
 using BattleMechs.Client.Api.V1.Matchmaking2;
-using Hangar.Menu;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using System;
-using LobbyClientExample;
 using UnityEngine;
 using BattleMechs.Client;
 using Solvovel;

@@ -1,4 +1,3 @@
-using Game.Match.Duel;
 
 public class MatchPresetsServiceDuelStrategy : MatchPresetsServiceRegularStrategy
 {

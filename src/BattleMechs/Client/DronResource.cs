@@ -1,8 +1,6 @@
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Reports;
 using BattleMechs.Client.Messages;
-using BattleMechs.Messages.Message;
-using ClientCommons.Serializer;
 using System;
 using Game.Core;
 

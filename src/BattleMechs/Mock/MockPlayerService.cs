@@ -5,7 +5,6 @@ using BattleMechs.Client.Message.Gacha;
 using BattleMechs.Mock;
 
 using Game.Core;
-using Game.Data.Layers.ApiProviders.Interfaces;
 
 using MVCS.Services.Player;
 using Scripts.Utils;

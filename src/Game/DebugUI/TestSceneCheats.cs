@@ -1,4 +1,3 @@
-using Scripts.Gui;
 using UnityEngine;
 
 namespace Game.DebugUI {
