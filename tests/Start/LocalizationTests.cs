@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using ZENRIVAN.Common.Localization;
+using ZENRIVAN.Common.Responses;
+using ZENRIVAN.ResourceSystem.Common;
+using ZENRIVAN.ResourceSystem.Implementation;
+using Localization = Game.Localization.Localization;
+using FileInfo = ZENRIVAN.ResourceSystem.Common.FileInfo;
+
+namespace Tests.Start
+{
+	/// <summary>Localization loaded as the first scene loads it, and the rules of looking texts up.</summary>
+	[Collection("Engine")]
+	public class LocalizationTests
+	{
+		public LocalizationTests()
+		{
+			EngineLoop.Reset();
+			UnityThreadHelper.EnsureHelper();
+		}
+
+		/// <summary>The shipped localization files (src/StreamingAssets), found from the test's folder up.</summary>
+		private static string ShippedFolder()
+		{
+			for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+			{
+				string candidate = Path.Combine(dir.FullName, "src", "StreamingAssets");
+				if (Directory.Exists(candidate))
+					return candidate;
+			}
+			throw new DirectoryNotFoundException("src/StreamingAssets");
+		}
+
+		/// <summary>Puts a shipped file into the resource system's cache, as a download lands there.</summary>
+		private static void Cache(string shippedFile)
+		{
+			string relative = Path.GetRelativePath(ShippedFolder(), shippedFile).Replace('\\', '/');
+			int delimiter = relative.IndexOf("_hashCode=", StringComparison.Ordinal);
+			var info = new FileInfo(relative.Substring(0, delimiter), relative.Substring(delimiter + "_hashCode=".Length), string.Empty);
+			string download = Path.Combine(Path.GetTempPath(), "start-loc-" + Guid.NewGuid().ToString("N"));
+			File.Copy(shippedFile, download);
+			RSHelper.FileCache.Add(download, info);
+			if (File.Exists(download))
+				File.Delete(download);
+		}
+
+		[Fact]
+		public void TheShippedTableLoadsAndAKeyIsLookedUp()
+		{
+			ResourceSystemTests.InitResourceSystem();
+			foreach (string file in Directory.GetFiles(ShippedFolder(), "*", SearchOption.AllDirectories))
+				Cache(file);
+
+			SimpleResponse response = null;
+			CustomLoadableContent manifest = Localization.GetCachedLocalizationManifestContent(RSHelper.FileCache.WriteFileCache);
+			Localization.Initialize(manifest, LoadMode.Concurrent, r => response = r, "LocalizationConfig", true);
+			ResourceSystemTests.RunUntil(() => response != null);
+
+			Assert.NotNull(response);
+			Assert.True(response.Success, response.Error == null ? null : response.Error.ToString());
+			Assert.True(Localization.IsInitialized);
+			Assert.Equal("en", Localization.Language);
+			Assert.Contains("en", Localization.GetSupportedLanguages());
+			Assert.Equal("This version of the game is out of date. Please update it.", Localization.GetText("error/invalid_version", false));
+			Assert.Equal("The servers are under maintenance for 5 minutes.", Localization.GetFormattedText("Server maintance during {0}", "5 minutes"));
+			// A key the table lacks reads as itself.
+			Assert.Equal("no/such/key", Localization.GetText("no/such/key", false));
+		}
+
+		private static LocalizationProvider Provider(string language, string defaultLanguage)
+		{
+			Resources.Register("Tests/Languages/en", new TextAsset("msgid \"greeting\"\nmsgstr \"Hello\"\n\nmsgid \"farewell\"\nmsgstr \"Bye, {0}\"\n"));
+			Resources.Register("Tests/Languages/de", new TextAsset("msgid \"greeting\"\nmsgstr \"Hallo\"\n"));
+			var provider = new LocalizationProvider(new SyncResourcesLanguageProvider("Tests/Languages"));
+			SimpleResponse response = null;
+			provider.Initialize(language, defaultLanguage, r => response = r);
+			Assert.True(response.Success, response.Error == null ? null : response.Error.ToString());
+			return provider;
+		}
+
+		[Fact]
+		public void AKeyTheLanguageLacksIsTakenFromTheDefaultLanguage()
+		{
+			var provider = Provider("de", "en");
+
+			Assert.Equal("de", provider.Language);
+			Assert.Equal("Hallo", provider.GetLocalization("greeting", false));
+			Assert.Equal("HALLO", provider.GetLocalization("greeting", true));
+			Assert.Equal("Bye, Ann", provider.GetFormattedLocalization("farewell", "Ann"));
+			Assert.True(provider.HasLocalization("farewell"));
+			Assert.False(provider.HasLocalization("missing"));
+		}
+
+		[Fact]
+		public void AMissingKeyGoesToTheHandler()
+		{
+			var provider = Provider("en", "en");
+			Assert.Equal(string.Empty, provider.GetLocalization("missing", false));
+
+			provider.MissedLocalizationKeyHandler = key => "[" + key + "]";
+			Assert.Equal("[missing]", provider.GetLocalization("missing", false));
+		}
+
+		[Fact]
+		public void ALanguageThatCannotLoadIsAnErrorAndTheOldLanguageStays()
+		{
+			var provider = Provider("de", "en");
+			string changedTo = null;
+			provider.LanguageChanged += language => changedTo = language;
+
+			SimpleResponse failed = null;
+			provider.SetLanguage("fr", r => failed = r);
+			Assert.True(failed.HasErrors);
+			Assert.Equal("de", provider.Language);
+			Assert.Null(changedTo);
+
+			provider.SetLanguage(null, r => { });
+			Assert.Equal("en", provider.Language);
+			Assert.Equal("en", changedTo);
+			Assert.Equal("Hello", provider.GetLocalization("greeting", false));
+		}
+	}
+}

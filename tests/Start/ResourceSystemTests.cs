@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Xunit;
+using ZENRIVAN.Common.Responses;
+using ZENRIVAN.ResourceSystem.Common;
+using ZENRIVAN.ResourceSystem.DefaultImplementations;
+using ZENRIVAN.ResourceSystem.Implementation;
+using ZENRIVAN.ResourceSystem.Infrastructure;
+using ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider;
+using ZENRIVAN.ResourceSystem.ResourceProviders.ExternalResourceProvider;
+using ZENRIVAN.ResourceSystem.ResourceProviders.ExternalResourceProvider.Infrastructure;
+using RS = ZENRIVAN.ResourceSystem.ResourceSystem;
+
+namespace Tests.Start
+{
+	/// <summary>The resource system reading files of its cache, as the start uses it (RSHelper), through the engine loop.</summary>
+	[Collection("Engine")]
+	public class ResourceSystemTests : IDisposable
+	{
+		private readonly string _folder = Path.Combine(Path.GetTempPath(), "start-rs-" + Guid.NewGuid().ToString("N"));
+
+		public ResourceSystemTests()
+		{
+			EngineLoop.Reset();
+			UnityThreadHelper.EnsureHelper();
+			Directory.CreateDirectory(_folder);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(_folder, true);
+		}
+
+		private class Note
+		{
+			public string Text;
+		}
+
+		private class NoteCreator : IResourceCreator
+		{
+			public object Create(byte[] data)
+			{
+				return new Note { Text = Encoding.UTF8.GetString(data) };
+			}
+		}
+
+		/// <summary>Starts the resource system as the first scene does (once a run) and waits for it.</summary>
+		internal static void InitResourceSystem()
+		{
+			bool done = false;
+			RSHelper.InitResourceSystem(() => done = true);
+			for (int i = 0; i < 400 && !done; i++)
+			{
+				EngineLoop.Step();
+				System.Threading.Thread.Sleep(5);
+			}
+			Assert.True(done, "the resource system did not start");
+		}
+
+		internal static void RunUntil(Func<bool> condition)
+		{
+			for (int i = 0; i < 400 && !condition(); i++)
+			{
+				EngineLoop.Step();
+				System.Threading.Thread.Sleep(5);
+			}
+		}
+
+		private string Download(string text)
+		{
+			string file = Path.Combine(_folder, Guid.NewGuid().ToString("N"));
+			File.WriteAllText(file, text);
+			return file;
+		}
+
+		[Fact]
+		public void ReadsACachedFileThroughTheResourceSystem()
+		{
+			InitResourceSystem();
+			var provider = RSHelper.GetProvider<ExternalResourceProvider>();
+			provider.SetResourceCreator<Note>(new NoteCreator());
+			var content = new CustomLoadableContent("note-" + Guid.NewGuid().ToString("N"), string.Empty, "v1");
+			RSHelper.FileCache.Add(Download("hello from the cache"), provider.FileCacheFileInfoProvider.GetFileInfo(content));
+
+			ObjectResponse<Note> response = null;
+			RSHelper.ResourceSystem.LoadExternal<Note>(content, r => response = r, null, RequestPriority.Normal, LoadMode.Local);
+			RunUntil(() => response != null);
+
+			Assert.NotNull(response);
+			Assert.True(response.Success, response.Error == null ? null : response.Error.ToString());
+			Assert.Equal("hello from the cache", response.Object.Text);
+			Assert.True(provider.IsInCache(content));
+		}
+
+		private ExternalResourceProvider NewProvider(RS resourceSystem)
+		{
+			var cache = new FileCache(_folder, UnityEngine.ThreadPriority.Normal, FileCache.FileCacheMode.ReadWrite);
+			cache.Initialize(false);
+			var provider = new ExternalResourceProvider(new RemoteFileLoader(), cache, new FileCacheFileInfoProvider());
+			provider.SetResourceCreator<Note>(new NoteCreator());
+			resourceSystem.Bind(provider);
+			return provider;
+		}
+
+		private CustomLoadableContent Put(ExternalResourceProvider provider, string key, string text)
+		{
+			var content = new CustomLoadableContent(key, string.Empty, "v1");
+			provider.FileCache.Add(Download(text), provider.FileCacheFileInfoProvider.GetFileInfo(content));
+			return content;
+		}
+
+		[Fact]
+		public void AFileNeitherCachedNorDownloadableIsAnError()
+		{
+			var resourceSystem = new RS(4);
+			NewProvider(resourceSystem);
+
+			ObjectResponse<Note> local = null, byDefault = null;
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("absent", string.Empty, "v1"), r => local = r, null, RequestPriority.Normal, LoadMode.Local);
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("absent", string.Empty, "v1"), r => byDefault = r);
+
+			Assert.True(local.HasErrors);
+			Assert.True(byDefault.HasErrors);
+		}
+
+		[Fact]
+		public void WaitingRequestsStartHighestPriorityFirst()
+		{
+			var resourceSystem = new RS(1);
+			var provider = NewProvider(resourceSystem);
+			var order = new List<string>();
+			foreach (var key in new[] { "first", "low", "high" })
+				Put(provider, key, key);
+
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("first", string.Empty, "v1"), r => order.Add(r.Object.Text));
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("low", string.Empty, "v1"), r => order.Add(r.Object.Text), null, RequestPriority.Low);
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("high", string.Empty, "v1"), r => order.Add(r.Object.Text), null, RequestPriority.High);
+			Assert.Equal(1, resourceSystem.ActiveRequestsCount);
+			Assert.Equal(2, resourceSystem.WaitingRequestsCount);
+			RunUntil(() => order.Count == 3);
+
+			Assert.Equal(new[] { "first", "high", "low" }, order);
+		}
+
+		[Fact]
+		public void ALoadedObjectIsKeptInMemoryUnlessTheLoadSaysNoCached()
+		{
+			var resourceSystem = new RS(4);
+			var provider = NewProvider(resourceSystem);
+			var content = Put(provider, "kept", "kept");
+
+			var loaded = new List<Note>();
+			resourceSystem.LoadExternal<Note>(content, r => loaded.Add(r.Object));
+			RunUntil(() => loaded.Count == 1);
+			resourceSystem.LoadExternal<Note>(content, r => loaded.Add(r.Object));
+			resourceSystem.LoadExternal<Note>(content, r => loaded.Add(r.Object), null, RequestPriority.Normal, LoadMode.NoCached);
+			RunUntil(() => loaded.Count == 3);
+
+			Assert.Same(loaded[0], loaded[1]);
+			Assert.NotSame(loaded[0], loaded[2]);
+			Assert.Equal("kept", loaded[2].Text);
+		}
+
+		[Fact]
+		public void AConcurrentLoadTakesAnyCachedVersion()
+		{
+			var resourceSystem = new RS(4);
+			var provider = NewProvider(resourceSystem);
+			Put(provider, "versioned", "old text");
+
+			ObjectResponse<Note> exact = null, any = null;
+			var newer = new CustomLoadableContent("versioned", string.Empty, "v2");
+			resourceSystem.LoadExternal<Note>(newer, r => exact = r, null, RequestPriority.Normal, LoadMode.Local);
+			resourceSystem.LoadExternal<Note>(newer, r => any = r, null, RequestPriority.Normal, LoadMode.Concurrent);
+			RunUntil(() => exact != null && any != null);
+
+			Assert.True(exact.HasErrors);
+			Assert.Equal("old text", any.Object.Text);
+		}
+
+		[Fact]
+		public void AnAssetTheBuildLacksLoadsAsNullAndARegisteredOneStaysInMemory()
+		{
+			var resourceSystem = new RS(4);
+			var assets = new AssetsProviderWithMemoryCache();
+			resourceSystem.Bind(assets);
+			var text = new TextAsset("registered");
+			Resources.Register("Tests/registered-text", text);
+
+			ObjectResponse<TextAsset> absent = null, present = null;
+			assets.LoadAsset<TextAsset>("Tests/absent-text", null, r => absent = r);
+			assets.LoadAsset<TextAsset>("Tests/registered-text", null, r => present = r);
+
+			Assert.True(absent.Success);
+			Assert.Null(absent.Object);
+			Assert.False(assets.IsInMemory("Tests/absent-text"));
+			Assert.Same(text, present.Object);
+			Assert.True(assets.IsInMemory("Tests/registered-text"));
+			assets.UnloadUnused();
+			Assert.False(assets.IsInMemory("Tests/registered-text"));
+		}
+	}
+}
