@@ -25,7 +25,7 @@ namespace MVCS.Services.Player
 
         public void Leave()
         {
-            PlayerContext.SquadManager.Leave();
+            PlayerContext.SquadManager.Leave(null, null);
         }
     }
 }

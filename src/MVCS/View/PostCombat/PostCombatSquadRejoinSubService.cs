@@ -91,7 +91,7 @@ namespace MVCS.View.PostCombat
 		{
 			Debug.LogError( $"{status} ; {code}" );
 			// After a failed rejoin the player leaves the squad before the failure is reported.
-			PlayerContext.SquadManager.Leave();
+			PlayerContext.SquadManager.Leave(null, null);
 			OnResetSquad();
 		}
 		

@@ -10,5 +10,6 @@ namespace BattleMechs.Client.Message.Gacha
         public int SelectedIndex;
         public VideoAdWatchedMessage VideoAd;
         public int Count;
+        public string HappeningId;
     }
 }
