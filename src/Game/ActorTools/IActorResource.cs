@@ -1,11 +1,12 @@
+using Game.Actor;
 using Game.Resource;
 
 namespace Game.ActorTools
 {
 	/// <summary>
-	/// A resource that makes an actor (a mech), as ResourceUtils.MakeMech and the mech provider asset hand it out.
+	/// An actor made from a loadable resource (a mech prefab).
 	/// </summary>
-	public interface IActorResource : IResource
+	public interface IActorResource : IActor, IResource
 	{
 	}
 }
