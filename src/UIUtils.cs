@@ -308,7 +308,7 @@ public static class UIUtils
         return "-";
     }
 
-    public static string GetFormatedStringForBigValues(long value)
+    public static string GetFormatedStringForBigValues(this long value)
     {
         // Uses the current culture's group separator; the replacement gives spaces only where that
         // separator is a comma.
@@ -349,7 +349,7 @@ public static class UIUtils
         return value > MaxForResourcePanel ? GetStringForBigValues(value, RoundRule.Floor) : GetFormatedStringForBigValues(value);
     } 
 
-    public static void SetValueToText(Text text, string value)
+    public static void SetValueToText(this Text text, string value)
     {
         if (text != null)
         {

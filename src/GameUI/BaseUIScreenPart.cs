@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 using Scripts.Utils;
 
@@ -13,7 +14,7 @@ namespace GameUI
       /// <summary>
       /// Показать подэкран.
       /// </summary>
-      public virtual void Show( Action onFinallyShowed )
+      public virtual void Show( Action onFinallyShowed = null )
       {
          OnShowActions();
 
@@ -32,7 +33,7 @@ namespace GameUI
       /// <summary>
       /// Спрятать подэкран.
       /// </summary>
-      public virtual void Hide( Action onFinallyHided, bool deactivateOnAnimationFinish )
+      public virtual void Hide( Action onFinallyHided, bool deactivate = false )
       {
          OnHideActions();
 
@@ -40,7 +41,7 @@ namespace GameUI
          {
             OnScreenHided();
             onFinallyHided.SafeInvoke();
-         }, deactivateOnAnimationFinish );
+         }, deactivate );
       }
 
       /// <summary>
@@ -54,6 +55,14 @@ namespace GameUI
          OnScreenHided();
 
          Deactivate();
+      }
+
+      /// <summary>
+      /// Lets a screen part switch the menu to another screen.
+      /// </summary>
+      public static void Show( ScreensManager.Screens screen, Dictionary<string, string> payload = null )
+      {
+         UIScreen.Show( screen, payload );
       }
 
       public virtual void Activate()
@@ -74,7 +83,7 @@ namespace GameUI
          OnScreenHided();
       }
 
-      public virtual void Close( Action onFinallyClosed )
+      public virtual void Close( Action onFinallyClosed = null )
       {
          Hide();
 

@@ -63,7 +63,7 @@ namespace GameUI
 
         #endregion
 
-		public UniversalPopup ShowQuitApplicationPopup (System.Action onOk, System.Action onCancel)
+		public UniversalPopup ShowQuitApplicationPopup (System.Action onOk, System.Action onCancel = null)
 		{
             var parameters = new UniversalPopupParameters
             {

@@ -68,18 +68,29 @@ namespace GameUI
 			}
 		}
 
-		public IEnumerator CaptureScreen(Action onFinish, RawImage imageToReplace, bool blur = true)
+		public IEnumerator CaptureScreen(Action onFinish, RawImage imageToReplace, bool blur = true, bool flipY = false)
 		{
-			return CaptureScreen(onFinish, imageToReplace.texture as RenderTexture,blur);
+			return CaptureScreen(onFinish, imageToReplace.texture as RenderTexture,blur, flipY);
 		}
 
-		public IEnumerator CaptureScreen(Action onFinish, RenderTexture imageToReplace, bool blur = true)
+		public IEnumerator CaptureScreen(Action onFinish, RenderTexture imageToReplace, bool blur = true, bool flipY = false)
 		{
 			// ReadPixels needs the frame to be fully rendered, so this waits for end of frame.
 			yield return new WaitForEndOfFrame();
 
 			var backBuffer = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 			backBuffer.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+			if (flipY)
+			{
+				// Rows are swapped top to bottom for targets that sample the image upside down.
+				for (int y = 0; y < backBuffer.height / 2; y++)
+				{
+					int mirrored = backBuffer.height - 1 - y;
+					Color[] row = backBuffer.GetPixels(0, y, backBuffer.width, 1);
+					backBuffer.SetPixels(0, y, backBuffer.width, 1, backBuffer.GetPixels(0, mirrored, backBuffer.width, 1));
+					backBuffer.SetPixels(0, mirrored, backBuffer.width, 1, row);
+				}
+			}
 			backBuffer.Apply();
 
 			if (blur)

@@ -188,7 +188,7 @@ namespace GameUI
             });
         }
 
-        public bool ShowPrevScreen(bool useFade) 
+        public bool ShowPrevScreen(bool useFade = true) 
         {
             // Entries equal to the current screen are skipped and dropped; returns false when the
             // stack runs out.

@@ -36,7 +36,7 @@ namespace GameUI
             MenuContext.CoreGameUI.UIRoot.ScreensManager.ShowScreen(screen, payload);
         }
         
-        public override void Show(Action onFinallyShowed)
+        public override void Show(Action onFinallyShowed = null)
         {
             // Parts are activated before showing. The pixel-perfect value is saved before the
             // screen appears so that Hide can restore it.
