@@ -237,7 +237,7 @@ public class EquipmentAdapter
 	}
 
 	public List<EquipmentFullInfo> GetFreeEquipment(string mechId, int slotIndex, int allowedFlags,
-	                                                bool addItemFromSlot, bool ignoreShopItems)
+	                                                bool addItemFromSlot = true, bool ignoreShopItems = false)
 	{
 		List<EquipmentFullInfo> equipment = new List<EquipmentFullInfo>();
 		EquipmentFullInfo slotEquipmentInfo = null;
@@ -395,7 +395,7 @@ public class EquipmentAdapter
 	/// Refreshes one owned item from the server: the cached record is replaced (or added) and the
 	/// caller gets the item's new full info.
 	/// </summary>
-	public void UpdateItemInfo(string equipmentId, Action<EquipmentFullInfo> onSuccess, ErrorCallback onFail)
+	public void UpdateItemInfo(string equipmentId, Action<EquipmentFullInfo> onSuccess, ErrorCallback onFail = null)
 	{
 		EquipmentResource.Get(equipmentId, (Equipment updated) =>
 			{

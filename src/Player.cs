@@ -342,7 +342,7 @@ public static class Player
 		set {_selectedSlotIdx = value;}
 	}
 
-	public static void OfferUpgrade( System.Action<SuggestionMessage> onOk, ErrorCallback onError) 
+	public static void OfferUpgrade( System.Action<SuggestionMessage> onOk, ErrorCallback onError = null) 
 	{
 		RestApiClient.CommonResource.Suggestion(
 			// success
@@ -540,7 +540,7 @@ public static class Player
 			return _customParamsData != null && level >= serverCustomParamsData.laboratoryAvailableSince && !serverCustomParamsData.notShowLabButton; }
 	}
 
-	public static void GetFreePremium(Action<VerifyPurchaseResponse> action, ErrorCallback onError) { RestApiClient.PlayerResource.AcceptABTest(action, onError); }
+	public static void GetFreePremium(Action<VerifyPurchaseResponse> action, ErrorCallback onError = null) { RestApiClient.PlayerResource.AcceptABTest(action, onError); }
 
 	public static CustomParamsMessage CustomParamsData{ 
 		get { return _customParamsData; }
@@ -1204,7 +1204,7 @@ public static class Player
 		SetPlayerData(player);
 	}
 	
-	public static void LoadLightInfo(Action playerLoaded, Action<PlayerRequestFailInfo> playerLoadFailedEvent) {
+	public static void LoadLightInfo(Action playerLoaded = null, Action<PlayerRequestFailInfo> playerLoadFailedEvent = null) {
 		if (_waitResponse) {
 			if (playerLoadFailedEvent != null) {
 				playerLoadFailedEvent(new PlayerRequestFailInfo(PlayerRequestFailReason.NetworkError));

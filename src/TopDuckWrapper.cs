@@ -185,7 +185,7 @@ public class Price
     /// Only positive amounts get an entry, so a zero or negative price in one currency leaves no
     /// key. Festival money and shards are merged in afterwards.
     /// </summary>
-    public Price(int sc, int hc, int wp, int influence = 0, Dictionary<CurrencyType, long> fm = null, Dictionary<Price.CurrencyType, long> shards = null)
+    public Price(int sc, int hc, int wp = 0, int influence = 0, Dictionary<CurrencyType, long> fm = null, Dictionary<Price.CurrencyType, long> shards = null)
     {
         Money = new Dictionary<CurrencyType, long>();
 
@@ -202,6 +202,24 @@ public class Price
     /// their value.
     /// </summary>
     public bool IsValid { get { return Money.Count > 0; } }
+
+    /// <summary>
+    /// The hard currency amount; setting it sets the entry, as Set does.
+    /// </summary>
+    public long Hard
+    {
+        get { return Get(CurrencyType.HARD); }
+        set { Set(CurrencyType.HARD, value); }
+    }
+
+    /// <summary>
+    /// The soft currency amount; setting it sets the entry, as Set does.
+    /// </summary>
+    public long Soft
+    {
+        get { return Get(CurrencyType.SOFT); }
+        set { Set(CurrencyType.SOFT, value); }
+    }
 
     public bool Has(CurrencyType type)
     {

@@ -368,6 +368,15 @@ public class Wallet : Service
     }
 
     /// <summary>
+    /// Asks the server what converting the soft amount costs in hard currency.
+    /// </summary>
+    public Holder GetSoftConversionCost(long scAmount, Action<int> onSuccess, Action<PlayerRequestFailInfo> onFail)
+    {
+        return RestApiClient.PlayerResource.Price(scAmount, cost => onSuccess.SafeInvoke(cost),
+            (errCode, rerr, emsg) => onFail.SafeInvoke(RestClientUtils.GetFailInfo(errCode, rerr, emsg)));
+    }
+
+    /// <summary>
     /// Asks the server what the bank's conversion of the soft amount costs in hard currency.
     /// </summary>
     public Holder GetBankSoftConversionCost(long scAmount, Action<int> onSuccess, Action<PlayerRequestFailInfo> onFail)

@@ -58,6 +58,14 @@ namespace Game.Core
 		[Inject] public static RuntimeStorageService RuntimeStorageService;
 		[Inject] public static RenderImageCacheService RenderImageCacheService;
 
+		/// <summary>
+		/// True in a development build: extra diagnostics are logged.
+		/// </summary>
+		public static bool IsDeveloperMode
+		{
+			get { return Debug.isDebugBuild; }
+		}
+
 		public ApplicationContext()
 		{
 		}

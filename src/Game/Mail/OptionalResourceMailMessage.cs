@@ -11,5 +11,9 @@ namespace Game.Mail {
     public OptionalResourceMailMessage(params Price.CurrencyType[] currencies) : base(StorageType.IMMEDIATE_NOTIFICATION, GenMessageId(typeof(OptionalResourceMailMessage).ToString())) {
       Currencies = new HashSet<Price.CurrencyType>(currencies);
     }
+
+    public OptionalResourceMailMessage(IEnumerable<Price.CurrencyType> currencies) : base(StorageType.IMMEDIATE_NOTIFICATION, GenMessageId(typeof(OptionalResourceMailMessage).ToString())) {
+      Currencies = new HashSet<Price.CurrencyType>(currencies);
+    }
   }
 }

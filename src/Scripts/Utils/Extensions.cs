@@ -364,6 +364,13 @@ namespace Scripts.Utils {
             
             return p;
         }
+
+        public static Price ToPrice(this long priceLong, Price.CurrencyType currencyType) {
+            Price p = new Price();
+            p.Set(currencyType, priceLong);
+
+            return p;
+        }
     }
 
 }
