@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using Solvovel.App.Components.Links;
+using RSG;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 
@@ -88,7 +89,7 @@ namespace Solvovel.App.Utils.DisposableManagement
         /// Отменяет операцию в случае отсутствия исполнителя связанного с объектом.
         /// </summary>
         /// <param name="master">Игровой объект, ресурсы которого требуется освободить.</param>
-        public static void DisposeBy(MonoBehaviour master)
+        public static void DisposeBy(this MonoBehaviour master)
         {
             IDisposeProvider key = master.gameObject.GetComponent<ComponentDisposeProvider>();
             // Does nothing when the object never had a provider attached.
@@ -101,10 +102,24 @@ namespace Solvovel.App.Utils.DisposableManagement
         /// Отменяет операцию в случае отсутствия исполнителя связанного с объектом.
         /// </summary>
         /// <param name="master">Модель игрового объекта, ресурсы которого требуется освободить.</param>
-        public static void DisposeBy(LinkNode master)
+        public static void DisposeBy(this LinkNode master)
         {
             IDisposeProvider key = master.Root.gameObject.GetComponent<ComponentDisposeProvider>();
             key.May(DisposeBy);
+        }
+
+        /// <summary>
+        /// Cancels the promise when the game object is destroyed, so a chain started for a view
+        /// stops with it. A promise settled by then is left as it is.
+        /// </summary>
+        /// <param name="promise">The promise to cancel.</param>
+        /// <param name="master">The object whose destruction cancels it.</param>
+        /// <returns>The promise.</returns>
+        public static T CancelWith<T>(this T promise, MonoBehaviour master)
+            where T : ICancelable
+        {
+            new DeferredDisposable(promise.Cancel).DisposeWith(master);
+            return promise;
         }
 
         /// <summary>
