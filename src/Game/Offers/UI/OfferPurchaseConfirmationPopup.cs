@@ -1,4 +1,5 @@
 using System;
+using GameUI;
 using UnityEngine;
 using UnityEngine.UI;
 
