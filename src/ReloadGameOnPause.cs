@@ -103,7 +103,7 @@ public class ReloadGameOnPause : MonoBehaviour, IMailSubscriber<HelpshiftStatusM
 
     public void MailReceived(HelpshiftStatusMailMessage message)
     {
-        if (message.Status == HelpshiftStatusMailMessage.HelpshiftStatus.SessionBegan)
+        if (message.Status == HelpshiftStatusMailMessage.HelpshiftStatus.SessionStarted)
         {
             _helpshiftSessionStarted = true;
         }
