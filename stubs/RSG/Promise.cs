@@ -1,5 +1,5 @@
 // Stand-in for RSG promises (C-Sharp-Promise, namespace RSG), with the cancel support this code
-// calls (ICancelable.Cancel, Promise.Canceled). Settling runs the callbacks once, in the order they
+// calls (ICancelable.Cancel, Promise.Canceled, OnCancel). Settling runs the callbacks once, in the order they
 // were added; a callback added to a settled promise runs at once. A rejection that reaches Done with
 // no handler raises Promise.UnhandledException. A canceled promise never settles: later
 // Resolve/Reject calls are ignored and its callbacks are dropped.
@@ -70,8 +70,24 @@ namespace RSG
 		private object _value;
 		private Exception _error;
 		private bool _canceled;
+		private Action _onCancel;
 
 		public PromiseState CurState { get; private set; }
+
+		/// <summary>
+		/// Runs the action when the pending promise is canceled (at once when it already is).
+		/// </summary>
+		public void OnCancel(Action onCancel)
+		{
+			if (_canceled)
+			{
+				onCancel();
+			}
+			else if (CurState == PromiseState.Pending)
+			{
+				_onCancel += onCancel;
+			}
+		}
 
 		protected void Settle(PromiseState state, object value, Exception error)
 		{
@@ -134,6 +150,12 @@ namespace RSG
 			}
 			_canceled = true;
 			_handlers.Clear();
+			var onCancel = _onCancel;
+			_onCancel = null;
+			if (onCancel != null)
+			{
+				onCancel();
+			}
 		}
 
 		/// <summary>
