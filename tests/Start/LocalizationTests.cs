@@ -121,5 +121,69 @@ namespace Tests.Start
 			Assert.Equal("en", changedTo);
 			Assert.Equal("Hello", provider.GetLocalization("greeting", false));
 		}
+
+		private static CustomLoadableContent CacheManifest(ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache cache, string key, string json)
+		{
+			var content = new CustomLoadableContent(key, string.Empty, Guid.NewGuid().ToString("N"));
+			string file = Path.Combine(Path.GetTempPath(), "start-loc-" + Guid.NewGuid().ToString("N"));
+			File.WriteAllText(file, json);
+			cache.Add(file, new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCacheFileInfoProvider().GetFileInfo(content));
+			return content;
+		}
+
+		[Fact]
+		public void ALanguageIsFoundWhateverItsCaseAndTheDefaultProviderServesWhatTheMainCannot()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "start-loc-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				var cache = new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache(folder, UnityEngine.ThreadPriority.Normal,
+					ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache.FileCacheMode.ReadWrite);
+				cache.Initialize(false);
+				var resourceSystem = new ZENRIVAN.ResourceSystem.ResourceSystem(4);
+				resourceSystem.Bind(new ZENRIVAN.ResourceSystem.ResourceProviders.ExternalResourceProvider.ExternalResourceProvider(
+					new ZENRIVAN.ResourceSystem.DefaultImplementations.RemoteFileLoader(), cache,
+					new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCacheFileInfoProvider()));
+				var languages = new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.FallbackResourceSystemLanguageProvider(resourceSystem,
+					new ZENRIVAN.ResourceSystem.JSONResourceCreator<ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.LocalizationManifest>(new Newtonsoft.Json.JsonSerializerSettings()),
+					new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.Implementations.POEditorLocalizationCreator());
+				// The default manifest lists English and German, kept in the cache; the main one
+				// lists German with no file anywhere.
+				var en = new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.LanguageInfo("en", string.Empty, "e1");
+				var de = new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.LanguageInfo("de", string.Empty, "d1");
+				foreach (var pair in new[] { Tuple.Create(en, "msgid \"greeting\"\nmsgstr \"Hello\"\n"), Tuple.Create(de, "msgid \"greeting\"\nmsgstr \"Hallo\"\n") })
+				{
+					string file = Path.Combine(folder, Guid.NewGuid().ToString("N"));
+					File.WriteAllText(file, pair.Item2);
+					cache.Add(file, new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCacheFileInfoProvider().GetFileInfo(pair.Item1));
+				}
+				var defaultManifest = CacheManifest(cache, "defaultManifest",
+					"{\"en\":{\"language\":\"en\",\"downloadUrl\":\"\",\"versionCode\":\"e1\"},\"de\":{\"language\":\"de\",\"downloadUrl\":\"\",\"versionCode\":\"d1\"}}");
+				var mainManifest = CacheManifest(cache, "mainManifest",
+					"{\"DE\":{\"language\":\"DE\",\"downloadUrl\":\"\",\"versionCode\":\"missing\"}}");
+				string failedLanguage = null;
+				languages.MainProviderErrorOccured += (language, error) => failedLanguage = language;
+
+				SimpleResponse initialized = null;
+				languages.Initialize(defaultManifest, mainManifest, LoadMode.Local, r => initialized = r);
+				ResourceSystemTests.RunUntil(() => initialized != null);
+				Assert.True(initialized.Success, initialized.Error == null ? null : initialized.Error.ToString());
+				// Language queries follow the main manifest once it is up, whatever the case.
+				Assert.True(languages.IsSupportedLanguage(" de "));
+				Assert.False(languages.IsSupportedLanguage("en"));
+
+				ObjectResponse<LocalizationTable> table = null;
+				languages.LoadLocalization("De", r => table = r);
+				ResourceSystemTests.RunUntil(() => table != null);
+
+				Assert.True(table.Success, table.Error == null ? null : table.Error.ToString());
+				Assert.Equal("Hallo", table.Object["greeting"]);
+				Assert.Equal("De", failedLanguage);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }

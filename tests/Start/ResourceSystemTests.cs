@@ -182,6 +182,37 @@ namespace Tests.Start
 		}
 
 		[Fact]
+		public void ADownloadedFileLandsInTheCacheAndIsReadFromItAfterwards()
+		{
+			string replies = Path.Combine(_folder, "replies");
+			Directory.CreateDirectory(Path.Combine(replies, "texts"));
+			File.WriteAllText(Path.Combine(replies, "texts", "greeting.xml"), "hello over the wire");
+			var resourceSystem = new RS(4);
+			var provider = NewProvider(resourceSystem);
+			CustomLoadableContent content;
+			ObjectResponse<Note> downloaded = null;
+			using (var server = GameServer.StandInServer.Start(replies, "key"))
+			{
+				content = new CustomLoadableContent("greeting", server.ApiUrl + "/texts/greeting", "v1");
+				Assert.False(provider.IsInCache(content));
+				resourceSystem.LoadExternal<Note>(content, r => downloaded = r);
+				RunUntil(() => downloaded != null);
+			}
+
+			Assert.NotNull(downloaded);
+			Assert.True(downloaded.Success, downloaded.Error == null ? null : downloaded.Error.ToString());
+			Assert.Equal("hello over the wire", downloaded.Object.Text);
+			Assert.True(provider.IsInCache(content));
+
+			// With the server gone and the object forgotten, the cached file still answers.
+			provider.UnloadAll();
+			ObjectResponse<Note> cached = null;
+			resourceSystem.LoadExternal<Note>(content, r => cached = r, null, RequestPriority.Normal, LoadMode.Local);
+			RunUntil(() => cached != null);
+			Assert.Equal("hello over the wire", cached.Object.Text);
+		}
+
+		[Fact]
 		public void AnAssetTheBuildLacksLoadsAsNullAndARegisteredOneStaysInMemory()
 		{
 			var resourceSystem = new RS(4);
