@@ -36,35 +36,35 @@ namespace MVCS.View.Chest {
         //------
         private Text HeaderText {
             get {
-                return GetComponent<Text>("#header");
+                return _.GetComponent<Text>("#header");
             }
         }
 
         //------
         private Text TooltipText {
             get {
-                return GetComponent<Text>("#helpText");
+                return _.GetComponent<Text>("#helpText");
             }
         }
 
         //------
         private ButtonLinks BackButton {
             get {
-                return RequireLinks<ButtonLinks>("#backButton");
+                return _.RequireLinks<ButtonLinks>("#backButton");
             }
         }
 
         //------
         private LeagueDescriptionWidget LeagueInfo {
             get {
-                return GetComponent<LeagueDescriptionWidget>("#leagueWidget");
+                return _.GetComponent<LeagueDescriptionWidget>("#leagueWidget");
             }
         }
 
         //------
         private ChestContainerDataGroup ChestContainerDataGroup {
             get {
-                return RequireLinks<ChestContainerDataGroup>("#chestDataGroup");
+                return _.RequireLinks<ChestContainerDataGroup>("#chestDataGroup");
             }
         }
 
@@ -73,21 +73,21 @@ namespace MVCS.View.Chest {
             get {
                 // Same link as ChestContainerDataGroup; the ScrollRect on that object drives
                 // paging for both arrows.
-                return GetComponent<ScrollRect>("#chestDataGroup");
+                return _.GetComponent<ScrollRect>("#chestDataGroup");
             }
         }
 
         //------
         private HorizontalScrollrectPageSwitcher PageSwitcherLeft {
             get {
-                return GetComponent<HorizontalScrollrectPageSwitcher>("#leftArrow");
+                return _.GetComponent<HorizontalScrollrectPageSwitcher>("#leftArrow");
             }
         }
 
         //------
         private HorizontalScrollrectPageSwitcher PageSwitcherRight {
             get {
-                return GetComponent<HorizontalScrollrectPageSwitcher>("#rightArrow");
+                return _.GetComponent<HorizontalScrollrectPageSwitcher>("#rightArrow");
             }
         }
 

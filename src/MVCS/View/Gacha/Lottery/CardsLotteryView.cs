@@ -67,72 +67,72 @@ namespace MVCS.View.Gacha.Lottery
 
         public virtual LuckyGachaDataGroup CardsDataGroup
         {
-            get { return this.RequireLinks<LuckyGachaDataGroup>("#itemsDataGroup"); }
+            get { return _.RequireLinks<LuckyGachaDataGroup>("#itemsDataGroup"); }
         }
 
         private Animator CardsAnimator
         {
-            get { return this.GetComponent<Animator>("#itemsDataGroup"); }
+            get { return _.GetComponent<Animator>("#itemsDataGroup"); }
         }
 
         private GameObject InteractionLocker
         {
-            get { return this.GetGameObject("#interactionLocker"); }
+            get { return _.GetGameObject("#interactionLocker"); }
         }
 
         private Text ActionLabel
         {
-            get { return this.GetComponent<Text>("#actionInfoLabel"); }
+            get { return _.GetComponent<Text>("#actionInfoLabel"); }
         }
 
         private CurrencyItemRenderer OpenPrice
         {
-            get { return this.RequireLinks<CurrencyItemRenderer>("#openPrice"); }
+            get { return _.RequireLinks<CurrencyItemRenderer>("#openPrice"); }
         }
 
         private ButtonLinks BackButton
         {
-            get { return this.RequireLinks<ButtonLinks>("#backButton"); }
+            get { return _.RequireLinks<ButtonLinks>("#backButton"); }
         }
 
         private CurrencyCountButton BuyCurrencyButton
         {
-            get { return this.RequireLinks<CurrencyCountButton>("#buyCurrencyButton"); }
+            get { return _.RequireLinks<CurrencyCountButton>("#buyCurrencyButton"); }
         }
 
         private ExcludeWidgetLinks ExcludeWidget
         {
-            get { return this.RequireLinks<ExcludeWidgetLinks>("#excludeWidget"); }
+            get { return _.RequireLinks<ExcludeWidgetLinks>("#excludeWidget"); }
         }
 
         private RemainingRewardsWidget RemainingRewards
         {
-            get { return this.RequireLinks<RemainingRewardsWidget>("#gameState"); }
+            get { return _.RequireLinks<RemainingRewardsWidget>("#gameState"); }
         }
 
         private FadeInOutAnimation InGameStateVisibilityAnimation
         {
-            get { return this.RequireLinks<FadeInOutAnimation>("#gameState"); }
+            get { return _.RequireLinks<FadeInOutAnimation>("#gameState"); }
         }
 
         protected GachaInfoPanel GachaInfoPanel
         {
-            get { return this.RequireLinks<GachaInfoPanel>("#resetInfoPanel"); }
+            get { return _.RequireLinks<GachaInfoPanel>("#resetInfoPanel"); }
         }
 
         private Text TimerText
         {
-            get { return this.GetComponent<Text>("#timer"); }
+            get { return _.GetComponent<Text>("#timer"); }
         }
 
         private Text GachaContainerName
         {
-            get { return this.GetComponent<Text>("#gachaContaInerName"); }
+            get { return _.GetComponent<Text>("#gachaContaInerName"); }
         }
 
         private ShardProgressLinks ShardProgress
         {
-            get { return this.RequireLinks<ShardProgressLinks>("#shardProgress"); }
+            get { return _.RequireLinks<ShardProgressLinks>("#shardProgress"); }
         }
 
         protected override void OnRegister()

@@ -42,7 +42,7 @@ namespace MVCS.View.Gacha.Lottery
 
 			_onBuyResourceBySubPanel.MapListener(BuyResourceBySubPanelHandler).DisposeWith(_view);
 			_closedByHardwareButtonSignal.MapListener(ClosedByHardwareButtonHandler).DisposeWith(_view);
-			MailMessenger.Subscribe(this);
+			MailMessenger.Subscribe<AppQuitMessage>(this);
 		}
 
 		private void AnimationSkippedHandler()
@@ -92,7 +92,7 @@ namespace MVCS.View.Gacha.Lottery
 		{
 			// Unsubscribe first so a late quit message cannot change the reason while it is being
 			// tracked.
-			MailMessenger.Unsubscribe(this);
+			MailMessenger.Unsubscribe<AppQuitMessage>(this);
 			TrackExitEvent();
 
 			base.OnRemove();

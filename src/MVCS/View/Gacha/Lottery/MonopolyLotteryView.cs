@@ -57,41 +57,41 @@ namespace MVCS.View.Gacha.Lottery
         private bool _isSkipped;
 
         private MonopolyAnimationController AnimationController
-            => GetComponent<MonopolyAnimationController>(RootKey);
+            => _.GetComponent<MonopolyAnimationController>(LinkNode.RootKey);
 
         #endregion
 
         #region Links
 
         public override LuckyGachaDataGroup CardsDataGroup
-            => RequireLinks<MonopolyGachaDataGroup>("#itemsDataGroup");
+            => _.RequireLinks<MonopolyGachaDataGroup>("#itemsDataGroup");
 
         public LapProgressWidget LapProgressWidget
-            => RequireLinks<LapProgressWidget>("#lapProgress");
+            => _.RequireLinks<LapProgressWidget>("#lapProgress");
 
         private TextLinks StepToFinish
-            => RequireLinks<TextLinks>("#stepToFinish");
+            => _.RequireLinks<TextLinks>("#stepToFinish");
 
         public StartCellWidget StartCell
-            => RequireLinks<StartCellWidget>("#start");
+            => _.RequireLinks<StartCellWidget>("#start");
 
         public Animator StartCellAnimator
-            => GetComponent<Animator>("#start#item");
+            => _.GetComponent<Animator>("#start#item");
 
         public ChipWidget PositionMarker
-            => RequireLinks<ChipWidget>("#positionMarker");
+            => _.RequireLinks<ChipWidget>("#positionMarker");
 
         public FadeInOutAnimation MiddleBlockAnimator
-            => RequireLinks<FadeInOutAnimation>("#middleView");
+            => _.RequireLinks<FadeInOutAnimation>("#middleView");
 
         private WaitButtonLinks RollButton
-            => RequireLinks<WaitButtonLinks>("#middleView#roll-button");
+            => _.RequireLinks<WaitButtonLinks>("#middleView#roll-button");
 
         private ButtonLinks SkipAnimationButton
-            => RequireLinks<ButtonLinks>("#skip-animation-button");
+            => _.RequireLinks<ButtonLinks>("#skip-animation-button");
 
         private CurrencyItemRenderer RollPrice
-            => RequireLinks<CurrencyItemRenderer>("#middleView#roll-button#pricePanel");
+            => _.RequireLinks<CurrencyItemRenderer>("#middleView#roll-button#pricePanel");
 
         private DiceWidget DiceWidget
             => RequireComponent<DiceWidget>("#middleView#dice-widget");

@@ -45,10 +45,10 @@ namespace MVCS.View.Gacha.Lottery
         #region Links
 
         private WaitButtonLinks RollButton
-            => RequireLinks<WaitButtonLinks>("#gameState");
+            => _.RequireLinks<WaitButtonLinks>("#gameState");
 
         private CurrencyItemRenderer RollPrice
-            => RequireLinks<CurrencyItemRenderer>("#gameState#buttonContent#pricePanel");
+            => _.RequireLinks<CurrencyItemRenderer>("#gameState#buttonContent#pricePanel");
 
         #endregion
 

@@ -236,7 +236,7 @@ namespace Solvovel.App.Components.Links
 		/// <summary>
 		/// Throws if no root was set.
 		/// </summary>
-		public void SetVisible(bool isVisible)
+		public void SetVisible(bool isVisible = true)
 		{
 			Root.TrySetActive(isVisible);
 		}
