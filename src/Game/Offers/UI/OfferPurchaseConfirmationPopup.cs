@@ -1,6 +1,8 @@
 using System;
+using GameUI;
 using UnityEngine;
 using UnityEngine.UI;
+using GameUI;
 
 namespace Game.Offers.UI
 {
