@@ -144,7 +144,7 @@ public class FestivalRareLogPanel : MonoBehaviour {
             case "SHARD":
                 // Shards get the icon of what they build, either a robot or equipment, rather than
                 // a generic shard icon.
-                iconId = Core.PlayerContext.ShardsService.IsMechShard(item.ContentItemInfo.Id) ? "MECH" : "EQUIP";
+                iconId = Game.Core.PlayerContext.ShardsService.IsMechShard(item.ContentItemInfo.Id) ? "MECH" : "EQUIP";
                 break;
         }
         ChangeIconById.Change(iconId, Icon.gameObject);

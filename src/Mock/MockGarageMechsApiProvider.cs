@@ -28,7 +28,7 @@ namespace Mock
 			{
 				// The added mech is a random existing mech, not one built from mechClassId, and
 				// the same instance is appended again to the mech list.
-				MechMessage newMech = CollectionExtensions.GetRandom(Player.Mechs);
+				MechMessage newMech = Solvovel.App.Utils.Extensions.CollectionExtensions.GetRandom(Player.Mechs);
 				RemoveLocalMechFromSlot(presetIndex, garageSlotIdx);
 				Player.ServerPlayerData.mechs.Add(newMech);
 				onSuccess.SafeInvoke(newMech);

@@ -1,6 +1,7 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;
+using BattleMechs.Client.Message.Gacha.Reward;
 using BattleMechs.Client.Message.Festival;
 using Mock;
 using MVCS.Services.Player;

@@ -9,11 +9,9 @@ namespace MVCS.Services.Chests
 	/// <summary>
 	/// Regular chests: status, opening and skipping the wait by a video ad.
 	/// </summary>
-	public interface IChestService
+	public interface IChestService : IChestTimeProvider
 	{
 		bool RegularChestsEnabled { get; }
-
-		float NextChestDelta { get; }
 
 		IPromise<RegularChestOpenRewardMessage> OpenAll();
 

@@ -127,11 +127,11 @@ namespace MVCS.View.Chest {
 		}
 
 		private void ShowVideoAd(RegularChestOpenRewardMessage message) {
-			PlayerContext.AdsService.ShowAd(Placement, () => _chestService.SkipByAd(Placement));
+			PlayerContext.AdsService.ShowAd(Placement, () => _chestService.SkipByAd(Placement), _ => { });
 		}
 
 		private void ShowVideoAd(ChestRewardMessageWrapper chestReward) {
-			PlayerContext.AdsService.ShowAd(Placement, () => _chestService.SkipByAd(Placement));
+			PlayerContext.AdsService.ShowAd(Placement, () => _chestService.SkipByAd(Placement), _ => { });
 		}
 
 		void RefreshChestStatus() {

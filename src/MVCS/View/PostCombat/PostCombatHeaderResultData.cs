@@ -49,7 +49,7 @@ namespace MVCS.View.PostCombat
 			{
 				case Game.Match.MatchType.FreeForAll:
 					// Free-for-all uses place and frags rather than the win or loss result.
-					SetData( matchInfo.MyPlaceInFFA(), matchInfo.MyFragsInFFA() );
+					SetData( MatchUIUtils.MyPlaceInFFA(matchInfo), MatchUIUtils.MyFragsInFFA(matchInfo) );
 					break;
 				default:
 					SetData( matchInfo.battleResult.Result );

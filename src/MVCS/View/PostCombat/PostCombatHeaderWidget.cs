@@ -58,7 +58,7 @@ namespace MVCS.View.PostCombat
 		public void UpdateTDMScores()
 		{
 			_scoreTDMBackground.SetActive( true );
-			SetTDMScores( ApplicationContext.MatchStorage.LastMatchInfo.GetTDMScore() );
+			SetTDMScores( MatchUIUtils.GetTDMScore(ApplicationContext.MatchStorage.LastMatchInfo) );
 		}
 		
 		public void MailReceived( TDMScoreChangeMessage message )

@@ -37,7 +37,7 @@ namespace MVCS.View.PostCombat
 				// Duel takes precedence over the squad flag when choosing the post type.
 				var type = match.MmType == MatchMakingType.Duel
 					? PostInfo.PostType.PostcombatDuel
-					: isSquadMatch ? PostInfo.PostType.PostcombatSquad : PostInfo.PostType.PostcombatPvp;
+					: isSquadMatch ? PostInfo.PostType.PostcombatSquad : PostInfo.PostType.Postcombat;
 
 				// The request is cleared before the callback runs, so Cancel from inside the
 				// callback does nothing.

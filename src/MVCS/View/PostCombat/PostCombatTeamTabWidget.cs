@@ -3,6 +3,7 @@ using BattleMechs.Client.Message.Battle;
 using Game.Localization;
 using Game.Logger;
 using Game.Logs;
+using GameUI;
 using UnityEngine;
 
 namespace MVCS.View.PostCombat

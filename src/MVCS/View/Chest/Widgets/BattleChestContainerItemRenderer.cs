@@ -14,6 +14,7 @@ namespace MVCS.View.Chest.Widgets {
     using UnityEngine;
     using UnityEngine.UI;
     using BattleMechs.Client.Message.Gacha.Reward;
+    using MVCS.Services.Chests;
 
     /// <summary>
     /// One battle chest card: honour requirement, progress bar, lock or opened state, and a reward

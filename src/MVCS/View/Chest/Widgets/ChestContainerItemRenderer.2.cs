@@ -118,9 +118,7 @@ namespace MVCS.View.Chest.Widgets
             UpdateReward();
             UpdateArrow();
 
-            // The cast assumes Reward is an AChestRewardMessage; any other type gives null and the
-            // Status read throws.
-            var reward = Data.Reward as AChestRewardMessage;
+            var reward = Data.Reward;
             switch (reward.Status)
             {
                 case "OPENED":

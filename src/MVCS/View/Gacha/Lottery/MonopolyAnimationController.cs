@@ -82,11 +82,11 @@ namespace MVCS.View.Gacha.Lottery
 
 			_monopolyView.CardsDataGroup.Items.ForEach(x =>
 			{
-				((MonopolyGachaItemRenderer)x).SetCurrentPosition(visible: false);
+				((MonopolyGachaItemRenderer)x).SetCurrentPosition(isCurrentPosition: false);
 				x.SetVisible(false);
 			});
 
-			_monopolyView.StartCell.SetCurrentPosition(visible: false);
+			_monopolyView.StartCell.SetCurrentPosition(isCurrentPosition: false);
 			_monopolyView.StartCell.Root.gameObject.SetActive(false);
 
 			_monopolyView.LapProgressWidget.ProgressState.Items.ForEach(x => x.Reward.SetVisible(false));

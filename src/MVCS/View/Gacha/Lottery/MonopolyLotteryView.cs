@@ -94,7 +94,7 @@ namespace MVCS.View.Gacha.Lottery
             => _.RequireLinks<CurrencyItemRenderer>("#middleView#roll-button#pricePanel");
 
         private DiceWidget DiceWidget
-            => RequireComponent<DiceWidget>("#middleView#dice-widget");
+            => _.RequireComponent<DiceWidget>("#middleView#dice-widget");
 
         #endregion
 

@@ -69,7 +69,7 @@ namespace MVCS.View.Gacha.Lottery.Widgets {
             UnknownState.May(x => {
                 // The id is read from Data at click time, so SetData must have run before the card
                 // can be clicked.
-                x.OnClick.MapListener(() => OnItemOpen.Dispatch(((CommonRewardMessage)Data.Message).Id)).DisposeWith(this);
+                x.OnClick.MapListener(() => OnItemOpen.Dispatch(Data.Message.Id)).DisposeWith(this);
             });
             VisibleState.OnClick.MapListener(OnItemExclude.Dispatch).DisposeWith(this);
             VisibleState.OnInfo.MapListener(OnItemInfo.Dispatch).DisposeWith(this);

@@ -73,7 +73,7 @@ namespace MVCS.View.Gacha.Lottery.Widgets.LapProgress
 			var isInProgress = lapProgress.Count > modelCurrentLap;
 			if(shouldUpgrade)
 			{
-				var overrideProgress = new List<LapProgressData>();
+				IList<LapProgressData> overrideProgress = new List<LapProgressData>();
 				foreach (LapProgressData it in lapProgress)
 				{
 					LapProgressData overrideData = it.Clone();
