@@ -145,7 +145,7 @@ namespace Mock
             var ret = string.Empty;
             try
             {
-                ret = SerializationUtils<FakeMatchInfo>.SerializeXml(info);
+                ret = SerializationUtils<FakeMatchInfo>.SerializeXml(info, null);
             }
             catch (Exception)
             {
@@ -159,7 +159,7 @@ namespace Mock
         /// </summary>
         public static FakeMatchInfo Deserialize(string contents)
         {
-            return SerializationUtils<FakeMatchInfo>.DeserializeXmlString(contents);
+            return SerializationUtils<FakeMatchInfo>.DeserializeXmlString(contents, null);
         }
 
         #endregion
