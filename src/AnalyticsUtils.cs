@@ -15,6 +15,8 @@ using Game.Match;
 using Game.Utils;
 using System.IO;
 using ZENRIVAN.ResourceSystem;
+using Scripts.Utils;
+using Math = System.Math;
 
 public class AnalyticsUtils : PausableController 
 {

@@ -105,5 +105,6 @@ public enum VideoAdInGame
     GachaOpenChest = 6,
     RegularChestSkip = 7,
     BattleChestIncreaseReward = 8,
-    PostcombatBattleChestTabReward = 9
+    PostcombatBattleChestTabReward = 9,
+    SimpleAd = 10
 }

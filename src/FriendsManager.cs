@@ -238,7 +238,7 @@ public class FriendsManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.
     {
         if(_friendsIdentities.Count > 0)
         {
-            FriendResource.Find(_friendsIdentities, ResolveSocialIdentifiersSuccess, ResolveSocialIdentifiersFailure);
+            RestApiClient.FriendResource.Find(_friendsIdentities, ResolveSocialIdentifiersSuccess, ResolveSocialIdentifiersFailure);
         }
         else
         {

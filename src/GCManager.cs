@@ -101,7 +101,7 @@ public class GCManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.Mail.
             if (MenuContext.CoreGameUI.UIRoot != null && 
                 MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen != null) 
             {
-                if (MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.ScreenType != ScreenType.HANGAR) 
+                if (MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.ScreenType != ScreensManager.Screens.Garage) 
                 {
                     return;
                 }
@@ -235,7 +235,7 @@ public class GCManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.Mail.
                 return;
             }
 
-            _holderFind = FriendResource.Find(
+            _holderFind = RestApiClient.FriendResource.Find(
                 new System.Collections.Generic.List<Identity>()
                     {
                         new Identity() { identityType = SocialName(), identityId = Social.localUser.id} 
@@ -340,7 +340,7 @@ public class GCManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.Mail.
             onFail.SafeInvoke(RestClientUtils.GetFailInfo(errCode, err, emsg));
         };
 
-        _holderLogin = SessionResource.Login(eulaService.EulaChecked, sloccess, eloccess);
+        _holderLogin = RestApiClient.SessionResource.Login(eulaService.EulaChecked, sloccess, eloccess);
     }
 
     public string SocialNameUI()

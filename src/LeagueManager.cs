@@ -267,7 +267,7 @@ public class LeagueManager : Service
     /// </summary>
     public Holder RegisterSeasonReward()
     {
-        Holder returnData = TransactionResource.Register(null, EndSeasonTransaction.Transaction.Payload, 
+        Holder returnData = RestApiClient.TransactionResource.Register(null, EndSeasonTransaction.Transaction.Payload, 
             EndSeasonTransaction.Transaction.Signature,
             (vpr) =>
             {
@@ -314,7 +314,7 @@ public class LeagueManager : Service
     public Holder GetScoreboardForPlayers(List<string> playerIds, Action<DivisionScoreboard> onSuccess,
         ErrorCallback onFail)
     {
-        return LeagueResource.GetPlayersScoreboard(playerIds, onSuccess, onFail);
+        return RestApiClient.LeagueResource.GetPlayersScoreboard(playerIds, onSuccess, onFail);
     }
 
     public PlayerSeasonState GetSeasonState(ScoreboardEntry scoreboardEntry)

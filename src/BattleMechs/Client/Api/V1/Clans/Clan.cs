@@ -7,7 +7,7 @@ namespace BattleMechs.Client.Api.V1.Clans
 	public class Clan
 	{
 		[ProtoMember(1)]
-		public string Id { get; set; }
+		public long Id { get; set; }
 		[ProtoMember(2)]
 		public string Name { get; set; }
 		[ProtoMember(3)]
