@@ -241,6 +241,31 @@ public class Price
         Money[type] = value;
     }
 
+    /// <summary>
+    /// The hard-currency amount, as the server's prices name it; like the constructor, only a
+    /// positive amount keeps an entry.
+    /// </summary>
+    public long Hard
+    {
+        get { return Get(CurrencyType.HARD); }
+        set { SetPositive(CurrencyType.HARD, value); }
+    }
+
+    /// <summary>The soft-currency amount, as the server's prices name it.</summary>
+    public long Soft
+    {
+        get { return Get(CurrencyType.SOFT); }
+        set { SetPositive(CurrencyType.SOFT, value); }
+    }
+
+    private void SetPositive(CurrencyType type, long value)
+    {
+        if (value > 0)
+            Money[type] = value;
+        else
+            Money.Remove(type);
+    }
+
     public static CurrencyType CurrencyTypeByString(string typeId)
     {
         return CurrencyType.Generic(typeId);
