@@ -227,7 +227,7 @@ public class ClanScreenPart : GameUI.BaseUIScreenPart, IMailSubscriber<HangarCli
                 _noClanTabController.gameObject.SetActive(false);
                 _clanMemberTabController.gameObject.SetActive(true);
 
-                bool amIManagement = MenuContext.ClanController.MyClanInstance.MyRole > RoleInClan.Member;
+                bool amIManagement = MenuContext.ClanController.MyClanInstance.MyRole > BattleMechs.Client.Api.V1.Clans.ClanRole.Member;
                 if (amIManagement)
                 {
                     MenuContext.ClanController.MyClanInstance.UpdateClanInvitesAndRequestsUnified();

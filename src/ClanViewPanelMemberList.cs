@@ -59,7 +59,7 @@ public class ClanViewPanelMemberList : ClanViewPanelElementListBase, IDataProvid
 
         // The search shortcut appears only for small clans (3 rows or fewer) and only when the
         // player's role is above Pending.
-        _searchPlayersShortcut.SetActive(_clanData.Count <= MaxMemberCountForHint && Game.Core.MenuContext.ClanController.MyClanInstance.MyRole > ClanUserRole.Pending);
+        _searchPlayersShortcut.SetActive(_clanData.Count <= MaxMemberCountForHint && Game.Core.MenuContext.ClanController.MyClanInstance.MyRole > ClanRole.Unknown);
         _capacityPanel.TryShowClanExpansion();
         _clanCountry.SetCountry(Game.Core.MenuContext.ClanController.MyClanInstance.CountryFlag);
         _eventPanel.TryShowClanExpansion();

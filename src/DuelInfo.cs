@@ -17,7 +17,9 @@ public class DuelInfo
         TeamLeaderPendingInvite,    //лидер команды, но еще не получил инвайт
         TeamLeader,                 //лидер команды
         Member,                     //рядовой участник
-        None                        //не в дуэли
+        None,                       //не в дуэли
+        Master = DuelMaster,
+        Leader = DuelMaster
     }
 
     public string Id { get; private set; }

@@ -385,7 +385,7 @@ public class DuelManager : Service,
             });
     }
 
-    public Holder CancelMateInvite(string playerId, Action onSuccess, ErrorCallback onFail)
+    public Holder CancelMateInvite(string playerId, Action onSuccess = null, ErrorCallback onFail = null)
     {
         return RestApiClient.DuelsResource
             .CancelMateInvite(Duel.Id, playerId, () =>
@@ -398,7 +398,7 @@ public class DuelManager : Service,
             });
     }
 
-    public Holder CancelOpponentInvite(Action onSuccess, ErrorCallback onFail)
+    public Holder CancelOpponentInvite(Action onSuccess = null, ErrorCallback onFail = null)
     {
         return RestApiClient.DuelsResource
             .CancelOpponentInvite(Duel.Id, () =>
@@ -411,7 +411,7 @@ public class DuelManager : Service,
             });
     }
 
-    public Holder KickMate(string playerId, Action onSuccess, ErrorCallback onFail)
+    public Holder KickMate(string playerId, Action onSuccess = null, ErrorCallback onFail = null)
     {
         return RestApiClient.DuelsResource
             .KickMate(Duel.Id, playerId, () =>

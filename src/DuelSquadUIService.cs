@@ -43,7 +43,7 @@ public class DuelSquadUIService : Game.Core.Service,
 	{
 		get
 		{
-			return (PlayerContext.DuelManager.Duel.MyRole == MechBinds.DuelRole.Master &&
+			return (PlayerContext.DuelManager.Duel.MyRole == DuelInfo.Role.DuelMaster &&
 				    (PlayerContext.DuelManager.Duel.Team2 == null || PlayerContext.DuelManager.Duel.Team2.Slots == null) &&
 				    (SelectedTeamNumber == SecondTeam));
 		}
@@ -72,7 +72,7 @@ public class DuelSquadUIService : Game.Core.Service,
 		// Once the opponent team has slots, the master is switched to the first team; otherwise
 		// the current selection is kept.
 		if ((PlayerContext.DuelManager.Duel != null) &&
-			PlayerContext.DuelManager.Duel.MyRole == MechBinds.DuelRole.Master && 
+			PlayerContext.DuelManager.Duel.MyRole == DuelInfo.Role.DuelMaster && 
 			PlayerContext.DuelManager.Duel.Team2 != null && 
 			PlayerContext.DuelManager.Duel.Team2.Slots != null)
 		{

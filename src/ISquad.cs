@@ -55,7 +55,7 @@ public interface ISquad
 
 	Game.Core.Holder LeaveMatchmaking(Action onCancelSuccess,ErrorCallback onCancelFailed); 
 
-	Game.Core.Holder Refresh(Action onRefreshSuccess, ErrorCallback onSquadGetFailed);
+	Game.Core.Holder Refresh(Action onRefreshSuccess = null, ErrorCallback onSquadGetFailed = null);
 	
 	/// <summary>
 	/// The exception: Leave's failure callback is a plain Action with no error details.

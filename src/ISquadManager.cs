@@ -22,7 +22,7 @@ public interface ISquadManager
 
 	Game.Core.Holder Join(string squadId, Action onJoinSuccess,ErrorCallback onJoinFailed);
 	
-	Game.Core.Holder Invite(string playerID, Relation relation, Action onSuccess, ErrorCallback onInviteFailed);
+	Game.Core.Holder Invite(string playerID, Relation relation, Action onSuccess, ErrorCallback onInviteFailed = null);
 
 	/// <summary>
 	/// reason defaults to null, so callers may reject an invite without giving one.
@@ -32,7 +32,7 @@ public interface ISquadManager
 	/// <summary>
 	/// As with ISquad.Leave, failure here is a plain Action without error details.
 	/// </summary>
-	Game.Core.Holder Leave(Action onSuccess, Action onCancelInviteFailed);
+	Game.Core.Holder Leave(Action onSuccess = null, Action onCancelInviteFailed = null);
 
 	Game.Core.Holder RejoinAfterBattle(Action onRejoinSuccess, ErrorCallback onRejoinFailed);
 	

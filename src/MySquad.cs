@@ -208,7 +208,7 @@ public class MySquad : ISquad, Game.Mail.IMailSubscriber<SquadNotificationReceiv
         return result;
     }
 
-    public Game.Core.Holder Refresh(Action onRefreshSuccess, ErrorCallback onSquadGetFailed)
+    public Game.Core.Holder Refresh(Action onRefreshSuccess = null, ErrorCallback onSquadGetFailed = null)
     {
         // Callers get their own holder so that releasing it stops their callbacks without
         // cancelling the server request itself.

@@ -76,7 +76,7 @@ public class PromoPanel : MonoBehaviour
 			// The drone button needs a live state and the DRON_TYPE type; the badge depends only
 			// on a pending reward.
 			var hasMessage = value != null && value.State != DronController.DronState.INACTIVE && value.State != DronController.DronState.EXPIRED;
-			_dron.gameObject.SetActive(hasMessage && value.Info.dronType == DronController.DRON_TYPE);
+			_dron.gameObject.SetActive(hasMessage && value.Info.dronType == DronController.DRON_GOLDMINER_ID);
 			
 			var isGoldMiner = _dronMessage != null && _dronMessage.HasReward();
 			_dronBage.gameObject.SetActive(isGoldMiner);

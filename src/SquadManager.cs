@@ -177,7 +177,7 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
         return _squadAPI.AcceptInvite(squadId, MatchMakingController.GetPlayerLevel(), handler, onJoinFailed);
     }
 
-    public Holder Invite(string playerID, Relation relation, Action onSuccess, ErrorCallback onInviteFailed)
+    public Holder Invite(string playerID, Relation relation, Action onSuccess, ErrorCallback onInviteFailed = null)
     {
         if (onSuccess == null)
         {
@@ -194,7 +194,7 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
         return _squadAPI.RejectInvite(squadID, onSuccess, onCancelInviteFailed, reason);
     }
 
-    public Holder Leave(Action onSuccess, Action onFail)
+    public Holder Leave(Action onSuccess = null, Action onFail = null)
     {
         var properties = new ExitGames.Client.Photon.Hashtable();
 

@@ -7,7 +7,7 @@ namespace Game.Offers.UI
         /// <summary>
         /// Returns null and destroys the instance when the prefab lacks a component of type V.
         /// </summary>
-        public static V CreateView<V>(UnityEngine.Object original, Transform mountingPoint) where V : class
+        public static V CreateView<V>(UnityEngine.Object original, Transform mountingPoint = null) where V : class
         {
             var result = default(V);
 
