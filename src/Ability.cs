@@ -33,6 +33,8 @@ public class Ability : Game.Actor.BehaviourActorComponent, IAbility
 
     protected AbilityView _abilityView;
 
+    protected AbilityView abilityView { get { return _abilityView; } set { _abilityView = value; } }
+
     public event WillStartAbilityDelegate WillStartAbilityEvent;
 
     private GameObject _uiGameObject;
@@ -80,7 +82,7 @@ public class Ability : Game.Actor.BehaviourActorComponent, IAbility
 
         if (statefullControl != null)
         {
-            statefullControl.state = value ? UIControlState.Normal : UIControlState.Disable;
+            statefullControl.state = value ? UIControlState.Enabled : UIControlState.Disabled;
         }
     }
 

@@ -69,7 +69,7 @@ public class BotSpawnerWhenDestroyed : MonoBehaviour
 		activeActor.root.rotation = transform.rotation;
 		
 // BotSpawnerWhenDestroyed :: назначаем каждому боту уникальный viewID
-		var network = Game.Common.Iface.FindIface<IActorNetwork>(_bot) as IActorNetwork;
+		var network = Game.Common.Iface.FindIface<Game.ActorNetwork.IActorNetwork>(_bot) as Game.ActorNetwork.IActorNetwork;
 		if (network != null)
 		{
 			var pView = network.photonView;

@@ -108,8 +108,8 @@ public class WeaponLookPad : TouchPad, IWeaponControl, IDraggable, IMailSubscrib
             // screens.
             _koeffForRotation = defaultDPIforRotation / Screen.dpi;
 
-            if (LOD.CommonQuality.originalWidth != 0 && LOD.CommonQuality.currentScreenWidth != 0)
-                _koeffForRotation *= (float)LOD.CommonQuality.originalWidth / LOD.CommonQuality.currentScreenWidth;
+            if (CommonQuality.originalWidth != 0 && CommonQuality.currentScreenWidth != 0)
+                _koeffForRotation *= (float)CommonQuality.originalWidth / CommonQuality.currentScreenWidth;
         }
 
         // Touch dragging rotates the camera only on devices without a keyboard; keyboard devices
@@ -185,7 +185,7 @@ public class WeaponLookPad : TouchPad, IWeaponControl, IDraggable, IMailSubscrib
     {
         if (playerActor != null)
         {
-            _playerAimingBehaviour = Iface.FindIface<IAimingController>(playerActor);
+            _playerAimingBehaviour = Game.Common.Iface.FindIface<IAimingController>(playerActor);
             // Assumes every player actor has an aiming controller.
             _playerAimingBehaviour.isAiming = true;
 

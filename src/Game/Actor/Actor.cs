@@ -9,7 +9,7 @@ namespace Game.Actor
     /// Actor.AddComponent; Start runs OnActorStart and then OnActorActivate on each of them,
     /// destruction of the actor's damage controller deactivates them, and OnDestroy ends them.
     /// </summary>
-    public class Actor : MonoBehaviour, IActor
+    public class Actor : MonoBehaviour, IActor, Game.Common.IEntity
     {
         private IDamageController _lifeDamageController;
 

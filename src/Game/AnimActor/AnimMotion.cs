@@ -362,8 +362,8 @@ namespace Game.AnimActor
 				return;
 			}
 
-			_forward = realActor.root.localRotation.RotateForwardXZ();
-			_localMoveDirection = (_moveDirection * _targetSpeedFactor).InverseRotate(_forward);
+			_forward = Game.Utils.Math.RotateForwardXZ(realActor.root.localRotation);
+			_localMoveDirection = Game.Utils.Math.InverseRotate(_moveDirection * _targetSpeedFactor, _forward);
 
 			// Exponential smoothing factor. At 3 damping and 60 fps it is about 0.05 per frame. A
 			// factor of 1 or more snaps straight to the target.

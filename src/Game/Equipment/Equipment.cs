@@ -74,7 +74,7 @@ namespace Game.Equipment
                 }
                 else
                 {
-                    return Localization.Localization.GetText(_equipmentName, false);
+                    return Game.Localization.Localization.GetText(_equipmentName, false);
                 }
             }
         }

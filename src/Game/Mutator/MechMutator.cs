@@ -37,7 +37,7 @@ namespace Game.Mutator {
                 if (mech != null) {
                     MutatorsController mutatorsController = Iface.FindIfaceInChildren<MutatorsController>(mech.gameObject);
                     if (mutatorsController != null) {
-                        if (mech.Equals(mutatorsController.actor) && mutatorsController.actor.actorState != ActorState.Dead) {
+                        if (mech.Equals(mutatorsController.actor) && mutatorsController.actor.actorState != ActorState.Destructed) {
                             InjectController(mutatorsController);
                             InitializeMutators();
                         }

@@ -78,7 +78,7 @@ namespace Game.ParticleEffects
                 return;
             }
             
-            Transform cameraTransform = Camera.main.transform;
+            Transform cameraTransform = UnityEngine.Camera.main.transform;
 
             for (int i = 0; i < _gameObjects.Length; ++i)
             {

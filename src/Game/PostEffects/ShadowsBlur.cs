@@ -39,7 +39,7 @@ namespace Game.PostEffects
 
 		public	void	MailReceived(ShadowsParamsUpdated mail)
 		{
-			if (mail.param == ShadowsParamsUpdated.Params.WorldCamera && mail.cam != null)
+			if (mail.param == ShadowsParamsUpdated.ParamUpdated.CameraUpdated && mail.cam != null)
 				SetWorldCamera(mail.cam);
 		}
 

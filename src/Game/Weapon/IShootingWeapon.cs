@@ -23,7 +23,7 @@ namespace Game.Weapon
         event Action<bool, IShootingWeapon> LockShootingEvent;
 
         int ServerShotTime();
-        int scheduledShotCount { get; }
+        int scheduledShotCount { get; set; }
         void SetScheduledShotCount(int value, int serverTime);
         void UpdateShotTime(int serverTime);
         event Action<int, bool, IShootingWeapon> ShootingStateChangedEvent;

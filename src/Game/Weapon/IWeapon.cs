@@ -1,5 +1,6 @@
 using System;
 using Game.Actor;
+using UnityEngine;
 
 namespace Game.Weapon
 {
@@ -14,5 +15,7 @@ namespace Game.Weapon
         float Damage { get; }
 
         float HealLimitFactor { get; }
+
+        LayerMask DamageLayerMask { get; }
     }
 }

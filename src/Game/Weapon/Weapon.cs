@@ -105,7 +105,7 @@ public class Weapon : BehaviourActorComponent, IWeapon
         // float.MinValue makes the first hit always pass the skip-time check in
         // PrepareForHitEffect.
         _lastHitEffectTime  = float.MinValue;
-        _stats              = Common.FindIface<IActorStats>(actor);
+        _stats              = Common.Iface.FindIface<IActorStats>(actor);
         // The prefab array is released once the caches exist; hasHitEffects relies only on
         // _hitEffectsCache from here on.
         _hitEffects         = null;
@@ -162,7 +162,7 @@ public class Weapon : BehaviourActorComponent, IWeapon
 
     protected virtual IHitable ProcessHit(Collider hitCollider, Vector3 point, Vector3 normal)
     {
-        var hitable     = Common.FindIface<IHitable>(hitCollider.gameObject);
+        var hitable     = Common.Iface.FindIface<IHitable>(hitCollider.gameObject);
 
         ProcessHit(hitable, point, normal);
 

@@ -37,7 +37,7 @@ public class WeaponBurstController : MonoBehaviour
 
     void Start()
     {
-        _weapon       = Common.FindIface<IShootingWeapon>(gameObject);
+        _weapon       = Common.Iface.FindIface<IShootingWeapon>(gameObject);
 
         _weapon.ActorChangedEvent              += OnWeaponActorChanged;
 
@@ -99,7 +99,7 @@ public class WeaponBurstController : MonoBehaviour
 
         if (newActor != null)
         {
-            _actorNetwork       = Common.FindIface<IActorNetwork>(newActor);
+            _actorNetwork       = Common.Iface.FindIface<IActorNetwork>(newActor);
 
             if (_actorNetwork != null)
             {
@@ -132,7 +132,7 @@ public class WeaponBurstController : MonoBehaviour
 
     private void OnNetRoleChanged(NetRole newRole, NetRole oldRole, IActorNetwork actorNetwork)
     {
-        if (ActorNetwork.ActorNetwork.IsLocalControlledNetRole(newRole) || newRole == NetRole.Authority)
+        if (ActorNetwork.ActorNetwork.IsLocalControlledNetRole(newRole) || newRole == NetRole.LocalControlledOnline)
         {
             ActivateBurstMode();
         }

@@ -8,7 +8,7 @@ namespace BattleMechs.Client.Game
 	public class PlayerGameInfo
 	{
 		[ProtoMember(1)]
-		public List<PresetMech> MechsPresets { get; set; }
+		public List<Preset> MechsPresets { get; set; }
 		[ProtoMember(2)]
 		public ResurrectionConfig ResurrectionConfig { get; set; }
 		[ProtoMember(3)]

@@ -2,6 +2,6 @@ namespace BattleMechs.Client.Message
 {
     public class BotGameDamageModifiers
     {
-        public Collection<float> rangeModifiers;
+        public Collection<BotGameDamageRangeModifier> rangeModifiers;
     }
 }

@@ -98,7 +98,7 @@ public class KOHBotMatch : BotTeamMatch, IKOHMatch, ICaptureZonesDependent
         // finishes pass their own reason to kohGame.
         if (finishState == MatchState.Victory || finishState == MatchState.Defeat || finishState == MatchState.Draw)
         {
-            if (kohGame.finishReason == KOHGame.FinishReason.NotFinished)
+            if (kohGame.finishReason == KOHGame.FinishReason.None)
             kohGame.finishReason = KOHGame.FinishReason.Kills;
         }	
         base.MatchFinished(finishState);

@@ -23,7 +23,7 @@ namespace Game.Weapon.Shocktrain
             for (int i = 0; i < networkTrace.Length; i += 2)
             {
                 var sender = Game.ActorNetwork.ActorNetwork.Find(networkTrace[i]);
-                var ownerActor = sender as BaseCombatActor;
+                var ownerActor = sender as Game.ActorTools.BaseCombatActor;
                 if (ownerActor == null)
                     continue;
 

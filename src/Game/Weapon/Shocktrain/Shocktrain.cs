@@ -90,7 +90,7 @@ namespace Game.Weapon.Shocktrain
         private NetRole _netRole;
         private NetRole NetRole
         {
-            get { return _netRole == NetRole.Undefined ? _netRole = ActorNetwork.SafeGetNetRole() : _netRole; }
+            get { return _netRole == NetRole.Uninitialized ? _netRole = ActorNetwork.SafeGetNetRole() : _netRole; }
         }
 
         private int _sheduledCount;

@@ -23,14 +23,14 @@ namespace Game.Weapon.Shocktrain
             _eventsController = actor.gameObject.FindIface<IActorEventsController>();
             if (_eventsController != null)
             {
-                _eventsController.AddEvent(_weaponNetworkIndex, ApplyTrace, null);
+                _eventsController.AddEvent(_weaponNetworkIndex, ApplyTrace, null, false);
             }
         }
 
         public void Release()
         {
             if (_eventsController as MonoBehaviour != null)
-                _eventsController.RemoveEvent(_weaponNetworkIndex, ApplyTrace, null);
+                _eventsController.RemoveEvent(_weaponNetworkIndex, ApplyTrace, null, null);
             
             _traces.Clear();
         }

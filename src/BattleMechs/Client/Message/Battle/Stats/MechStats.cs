@@ -11,8 +11,11 @@ namespace BattleMechs.Client.Message.Battle.Stats
         public float HpMech;
         [ProtoMember(3)]
         public float HpShields;
-        [ProtoMember(4)]
-        public MechStats NotModified;
+        /// <summary>
+        /// The stats of a mech nothing modifies: every factor is 1.
+        /// </summary>
+        public static readonly MechStats NotModified = new MechStats { AbilityCooldown = 1f, HpMech = 1f, HpShields = 1f, Speed = 1f };
+
         [ProtoMember(5)]
         public float Speed;
     }
