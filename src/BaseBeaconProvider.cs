@@ -44,7 +44,7 @@ public class BaseBeaconProvider : MonoBehaviour, IMailSubscriber<ZoneStateChange
         }
         
         // Only these three states are remembered, so any other state never updates the last one.
-        if (zoneState == ZoneState.Empty 
+        if (zoneState == ZoneState.Stolen 
         || zoneState == ZoneState.Captured 
         || zoneState == ZoneState.Neutral)
             _oldOwnStatus = zoneState;

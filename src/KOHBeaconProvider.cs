@@ -41,7 +41,7 @@ public class KOHBeaconProvider : BaseBeaconProvider
         {
             // The team index of the match is taken as the local team, and every owner id is
             // compared against it.
-            _friendlyTeamId = _kohInstance.team.index;
+            _friendlyTeamId = ((Game.Match.ITeamMatch)_kohInstance).team.index;
             ForceUpdate();
         }
         

@@ -26,7 +26,7 @@ public class KOHTeamScoreHUD : MonoBehaviour
             SubscribeToEvents();
             // The bar is set up before the local team id is read. The id stays 0 until then.
             SetProgressBarMax();
-            _friendlyTeamId = _kohInstance.team.index;
+            _friendlyTeamId = ((Game.Match.ITeamMatch)_kohInstance).team.index;
         }
     }
 

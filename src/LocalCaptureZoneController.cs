@@ -82,7 +82,7 @@ public class LocalCaptureZoneController : ICaptureZoneController
 			{
 				// Captured by the local player's team shows as Captured, by the other team as
 				// Stolen.
-				this._captureZone.state = ((this.GetTeamOwnerId() != this._owner.team.index) ? CaptureZone.State.Stolen : CaptureZone.State.Captured);
+				this._captureZone.state = ((this.GetTeamOwnerId() != this._owner.team.index) ? CaptureZone.State.CapturedByEnemies : CaptureZone.State.CapturedByFriends);
 			}
 			else if (state == ZoneState.Neutral)
 			{

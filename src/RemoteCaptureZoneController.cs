@@ -102,7 +102,7 @@ public class RemoteCaptureZoneController : ICaptureZoneController
 					{
 						int ownerId = this.GetTeamOwnerId();
 						this.SetState(ZoneState.Captured, ownerId);
-						this._captureZone.state = ((ownerId != this._ownerTeamIndex) ? CaptureZone.State.Stolen : CaptureZone.State.Captured);
+						this._captureZone.state = ((ownerId != this._ownerTeamIndex) ? CaptureZone.State.CapturedByEnemies : CaptureZone.State.CapturedByFriends);
 					}
 					else if (Mathf.Abs(val) < 1f)
 					{

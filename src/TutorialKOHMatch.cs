@@ -254,7 +254,7 @@ public class TutorialKOHMatch : SingleplayerMatch, ICaptureZonesDependent
 		private void OnZoneCaptured()
 		{
 			this._isCaptured = true;
-			this._captureZone.state = ((this.GetTeamOwnerId() != this._owner.team.index) ? CaptureZone.State.Stolen : CaptureZone.State.Captured);
+			this._captureZone.state = ((this.GetTeamOwnerId() != this._owner.team.index) ? CaptureZone.State.CapturedByEnemies : CaptureZone.State.CapturedByFriends);
 			if (this._owner.onZoneCaptured != null)
 			{
 				this._owner.onZoneCaptured(this);

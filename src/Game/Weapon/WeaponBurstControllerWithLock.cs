@@ -46,7 +46,7 @@ public class WeaponBurstControllerWithLock : WeaponBurstController
     {
         var owner   = _weapon.actor;
 
-        _targetLocking  = Common.FindIface<ITargetLocking>(owner);
+        _targetLocking  = Common.Iface.FindIface<ITargetLocking>(owner);
         if (_targetLocking != null)
         {
             _targetLocking.RequireTargetLocking();
