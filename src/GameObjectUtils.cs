@@ -2,7 +2,7 @@ using System.Linq;
 using Game.Core;
 
 public static class GameObjectUtils {
-    public static void DestroyAllChilds(UnityEngine.Transform transform) {
+    public static void DestroyAllChilds(this UnityEngine.Transform transform) {
         // Copies the children first so destroying them does not alter the collection being
         // enumerated.
         var childs = transform.Cast<UnityEngine.Transform>().ToList();

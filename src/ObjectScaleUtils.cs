@@ -6,7 +6,7 @@ public static class ObjectScaleUtils
     /// Combines the bounds of enabled mesh and skinned mesh renderers; with none, the result is a
     /// zero-size box at the origin.
     /// </summary>
-    public static Bounds GetBounds(Transform objTransform)
+    public static Bounds GetBounds(this Transform objTransform)
     {
         Renderer[] objectRenderers = objTransform.GetComponentsInChildren<Renderer>();
         Bounds bounds = new Bounds();

@@ -50,5 +50,7 @@ public enum UISounds
 	RewardGacha,
 	StartSpinGacha,
 	TickSpinGacha,
+	INT_GACHA_REWARD_SELDOM,
+	INT_GACHA_REWARD_NORMAL,
 
 }

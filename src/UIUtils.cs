@@ -503,7 +503,7 @@ public static class UIUtils
         return string.Format(iconPath, division.League.ToLower(), division.Number);
     }
 
-    public static string ToPriceViewString(Price price, string invalidVal = "")
+    public static string ToPriceViewString(this Price price, string invalidVal = "")
     {
         if (!price.IsValid)
             return invalidVal;

@@ -93,8 +93,8 @@ namespace GameUI {
         /// when something changed and both fields are valid.
         /// </summary>
         private void ToggleButton() {
-            if (_clanAbbrField.State == ValidatedInputField.ValidationState.InProgress
-                || _clanNameField.State == ValidatedInputField.ValidationState.InProgress) {
+            if (_clanAbbrField.State == ClanPropsFieldState.Validation
+                || _clanNameField.State == ClanPropsFieldState.Validation) {
                 _okButton.ShowLoading();
             }
             else {

@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using WWR.UI.Components;
 using Extensions = Scripts.Utils.Extensions;
+using Core = Game.Core;
 
 namespace GameUI {
     /// <summary>

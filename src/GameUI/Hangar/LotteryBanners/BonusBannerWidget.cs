@@ -1,6 +1,7 @@
 using BattleMechs.Client.Message;
 using Solvovel.App.Components.Links;
 using Solvovel.App.Components;
+using Solvovel.App.Components.Links.Common;
 using UnityEngine.UI;
 using Game.Localization;
 

@@ -4,6 +4,7 @@ using BattleMechs.Client.Message.Gacha.Reward;
 using Game;
 using Game.Localization;
 using Game.Shards;
+using Core = Game.Core;
 using UnityEngine;
 using UnityEngine.UI;
 
