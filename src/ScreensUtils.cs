@@ -2,7 +2,7 @@ using GameUI;
 
 public static class ScreensUtils
 {
-    public static bool IsGarageRelativeScreen(ScreensManager.Screens? screen)
+    public static bool IsGarageRelativeScreen(this ScreensManager.Screens? screen)
     {
         if (screen == null) 
             return false;

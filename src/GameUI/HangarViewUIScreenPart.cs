@@ -388,7 +388,7 @@ namespace GameUI
 				Show(ScreensManager.Screens.QuestsScreen);
 			}
 			else
-				ErrorPopup.Create(Localization.GetText(QuestsOnMaintenance, false), null);
+				ErrorPopup.Create(Localization.GetText(QuestsOnMaintenance, false), onOk: null);
 		}
 
 		public void OnPromoClick()

@@ -35,7 +35,7 @@ namespace GameUI
         
         private void LoadGachaContainersErrorHandler()
         {
-            ErrorPopup.Create(Localization.GetText("Loading error"), null);
+            ErrorPopup.Create(Localization.GetText("Loading error"), onOk: null);
             MenuContext.CoreGameUI.UIRoot.ScreensManager.ShowPrevScreen(true);
         }
         

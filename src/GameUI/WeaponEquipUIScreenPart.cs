@@ -635,7 +635,7 @@ namespace GameUI
 			{
 				_alreadySelectedItem = selectedItem;
 				equipmentInfoPanel.Clear();
-				if (selectedItem.displayType == DisplayType.Weapon)
+				if (selectedItem.displayType == EquipmentFullInfo.EquipmentDisplayType.CommonWeapon)
 				{
 					AddEquipmentInfo("UI/Icons/Params/ch_Damage", UIUtils.GetStringForBigValues(selectedItem.GetMaxDamage(), UIUtils.RoundRule.Ceiling));
 					AddEquipmentInfo("UI/Icons/Params/ch_Recharge", UIUtils.GetStringForBigValues(selectedItem.GetReloadTime(), UIUtils.RoundRule.Ceiling));
