@@ -11,6 +11,7 @@ using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using Game;
 using Game.Shards;
+using Core = Game.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using WWR.UI.Components;

@@ -5,7 +5,7 @@ public static class SpriteUtils
 {
 	public static void SetSprite(string key, GameObject icon)
 	{
-		key.Change(icon);
+		ChangeIconById.Change(key, icon);
 	}
 
 	/// <summary>
@@ -13,6 +13,6 @@ public static class SpriteUtils
 	/// </summary>
 	public static void SetCurrencySprite(Price.CurrencyType type, GameObject icon)
 	{
-		(type.IsShard() ? "shards" : type.ToString()).Change(icon);
+		ChangeIconById.Change(type.IsShard() ? "shards" : type.ToString(), icon);
 	}
 }

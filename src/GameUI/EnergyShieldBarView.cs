@@ -1,6 +1,8 @@
 using BoolViewDelegates = GameUI.Tools.BoolViewDelegates;
 using DelayedViewDelegates = GameUI.Tools.DelayedViewDelegates;
 using ValueViewDelegates = GameUI.Tools.ValueViewDelegates;
+using GameUI.Tools.BoolViewDelegates;
+using GameUI.Tools.ValueViewDelegates;
 
 namespace GameUI
 {

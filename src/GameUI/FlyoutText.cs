@@ -108,7 +108,7 @@ namespace GameUI
 				flyText.GetComponent<RectTransform>().localPosition = offsetVector;
 		}
 		
-		public void Fade(RectTransform rect, float fadeSpeed, float maxScale, float minScale, int index, string what, float percNext, System.Action<int> doneFading, System.Action percAction)
+		public void Fade(RectTransform rect, float fadeSpeed, float maxScale, float minScale, int index, string what, float percNext, System.Action<int> doneFading, System.Action percAction = null)
 		{
 			if(what == "rect")
 			{

@@ -267,7 +267,7 @@ namespace GameUI
                 }, sourceForAnalytics);
         }
 
-        public void OnAddSimple(ResearchInfo research, int position, int softPrice, int hardPrice, int researchPoints)
+        public void OnAddSimple(ResearchInfo research, int position, int softPrice, int hardPrice = 0, int researchPoints = 0)
         {
             // The server request is only sent after the wallet purchase succeeds; the conversion
             // reason is logged with the purchase.

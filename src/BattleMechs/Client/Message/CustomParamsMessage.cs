@@ -58,7 +58,7 @@ namespace BattleMechs.Client.Message
         public int maxQuestAdditionalCount;
         public int minNameLength;
         public ModesMessage modes;
-        public Collection<long> nDayWinSoft;
+        public Collection<int> nDayWinSoft;
         public int newsFromLevel;
         public LevelRangeMessage noRobotsViewModePrompt;
         public bool notShowLabButton;

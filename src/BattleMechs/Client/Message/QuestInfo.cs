@@ -13,6 +13,7 @@ namespace BattleMechs.Client.Message
         public Collection<TutorialHighlights> highlights;
         public string id;
         public Collection<string> labels;
+        public string link;
         public byte modificationMillis;
         public string name;
         public string nameKey;

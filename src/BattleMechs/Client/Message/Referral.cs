@@ -6,9 +6,9 @@ namespace BattleMechs.Client.Message
     public class Referral
     {
         [ProtoMember(1)]
-        public bool Influence;
+        public int Influence;
         [ProtoMember(2)]
-        public ClanProfileWrapper Invitee;
+        public BattleMechs.Client.Api.V1.Players.Player Invitee;
         [ProtoMember(3)]
         public double RegisterTime;
         [ProtoMember(4)]

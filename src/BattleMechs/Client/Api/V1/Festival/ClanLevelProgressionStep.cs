@@ -6,8 +6,8 @@ namespace BattleMechs.Client.Api.V1.Festival
 	public class ClanLevelProgressionStep
 	{
 		[ProtoMember(1)]
-		public long Exp { get; set; }
+		public int Exp { get; set; }
 		[ProtoMember(2)]
-		public long Capacity { get; set; }
+		public int Capacity { get; set; }
 	}
 }
