@@ -155,7 +155,7 @@ namespace GameUI
         // Delegates
         public void OnChangeTeamLeaderClick()
         {
-            DuelChangeTeamLeaderPopup.Create(onError: TryToHandleError);
+            DuelChangeTeamLeaderPopup.Create(false, null, TryToHandleError);
         }
 
         // API

@@ -14,10 +14,10 @@ namespace BattleMechs.Client.Api.V1.Leagues
 		[ProtoMember(4)]
 		public long ScoresEnd { get; set; }
 		[ProtoMember(5)]
-		public long? RewardHard { get; set; }
+		public int? RewardHard { get; set; }
 		[ProtoMember(6)]
-		public long? RewardSoft { get; set; }
+		public int? RewardSoft { get; set; }
 		[ProtoMember(7)]
-		public long? RewardWp { get; set; }
+		public int? RewardWp { get; set; }
 	}
 }

@@ -6,11 +6,11 @@ namespace BattleMechs.Client.Api.V1.Leagues
 	public class SeasonRewardTransaction
 	{
 		[ProtoMember(1)]
-		public long? RewardHard { get; set; }
+		public int RewardHard { get; set; }
 		[ProtoMember(2)]
-		public long? RewardSoft { get; set; }
+		public int RewardSoft { get; set; }
 		[ProtoMember(3)]
-		public long? RewardWp { get; set; }
+		public int RewardWp { get; set; }
 		[ProtoMember(4)]
 		public string Payload { get; set; }
 		[ProtoMember(5)]
