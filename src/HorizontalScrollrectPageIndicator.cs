@@ -14,7 +14,7 @@ public class HorizontalScrollrectPageIndicator : HorizontalScrollrectPageWidget
     {
         get
         {
-            return BmgAccessor.GetComponent<Toggle>("#pin");
+            return _.GetComponent<Toggle>("#pin");
         }
     }
 

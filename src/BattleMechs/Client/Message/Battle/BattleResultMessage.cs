@@ -7,7 +7,7 @@ namespace BattleMechs.Client.Message.Battle
     {
         public BattleChestStatusMessage BattleChestStatusMessage;
         public LeagueResultMessage League;
-        public long[] TeamScores;
+        public int[] TeamScores;
         public Reward availablePremium;
         public bool complete;
         public int ownScores;
