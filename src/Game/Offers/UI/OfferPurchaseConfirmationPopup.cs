@@ -2,6 +2,7 @@ using System;
 using GameUI;
 using UnityEngine;
 using UnityEngine.UI;
+using GameUI;
 
 namespace Game.Offers.UI
 {
