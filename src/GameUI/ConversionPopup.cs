@@ -15,7 +15,7 @@ namespace GameUI
 		/// <summary>
 		/// The showButton argument is passed straight into HideButton.
 		/// </summary>
-		public static ConversionPopup Create(long SCAmount, System.Action ok, System.Action nok, bool showButton)
+		public static ConversionPopup Create(long SCAmount, System.Action ok, System.Action nok, bool showButton = true)
 		{
 			var parameters = new UniversalPopupParameters
 			{
