@@ -47,7 +47,7 @@ namespace GameUI
             else
             {
 #if DEBUG
-                Logger.Log("PROMO ERROR: Promo product is null!");
+                UnityEngine.Debug.Log("PROMO ERROR: Promo product is null!");
 #endif
             }
             
