@@ -203,24 +203,6 @@ public class Price
     /// </summary>
     public bool IsValid { get { return Money.Count > 0; } }
 
-    /// <summary>
-    /// The hard currency amount; setting it sets the entry, as Set does.
-    /// </summary>
-    public long Hard
-    {
-        get { return Get(CurrencyType.HARD); }
-        set { Set(CurrencyType.HARD, value); }
-    }
-
-    /// <summary>
-    /// The soft currency amount; setting it sets the entry, as Set does.
-    /// </summary>
-    public long Soft
-    {
-        get { return Get(CurrencyType.SOFT); }
-        set { Set(CurrencyType.SOFT, value); }
-    }
-
     public bool Has(CurrencyType type)
     {
         // A missing currency reads as zero, so it reports false.
