@@ -285,7 +285,7 @@ public class EquipmentAdapter
 
 	public void LoadEquipment(Action onSuccess, Action<PlayerRequestFailInfo> onFail)
 	{
-		EquipmentResource.GetAll((Collection<Equipment> eq) =>
+		RestApiClient.EquipmentResource.GetAll((Collection<Equipment> eq) =>
 			{
 				// The same list instance is given to the player data, so later local equip changes
 				// show up in both.
@@ -340,7 +340,7 @@ public class EquipmentAdapter
 
 	private void EquipItem(string mechId, string equipmentId, int slot, Action onSuccess, ErrorCallback onFail)
 	{
-		EquipmentResource.Equip(equipmentId, mechId, slot,
+		RestApiClient.EquipmentResource.Equip(equipmentId, mechId, slot,
 		                        () =>
 		                        {
 			                        // Local state changes only after the server accepts, so a
@@ -359,11 +359,11 @@ public class EquipmentAdapter
 	{
 		// Two steps: Add returns only the new item's id, so a Get fetches the full record before
 		// it is cached and mounted.
-		_addReqHolder = EquipmentResource.Add(itemClassId, mechId, serverSlotNumber, source,
+		_addReqHolder = RestApiClient.EquipmentResource.Add(itemClassId, mechId, serverSlotNumber, source,
 		                                      (string eqId) =>
 		                                      {
 			                                      _addReqHolder.SafeRelease();
-			                                      _getReqHolder = EquipmentResource.Get(eqId, (Equipment newE) =>
+			                                      _getReqHolder = RestApiClient.EquipmentResource.Get(eqId, (Equipment newE) =>
 				                                      {
 																							_getReqHolder = null;
 					                                      // Added to the cache before UpdateEquippedItem so
@@ -397,7 +397,7 @@ public class EquipmentAdapter
 	/// </summary>
 	public void UpdateItemInfo(string equipmentId, Action<EquipmentFullInfo> onSuccess, ErrorCallback onFail = null)
 	{
-		EquipmentResource.Get(equipmentId, (Equipment updated) =>
+		RestApiClient.EquipmentResource.Get(equipmentId, (Equipment updated) =>
 			{
 				int index = _serverEquipment.FindIndex(e => e.id == updated.id);
 				if (index >= 0)
@@ -417,7 +417,7 @@ public class EquipmentAdapter
 		EquipmentFullInfo eq = GetEquipmentInSlot(mechId, slot);
 		if (eq != null)
 		{
-			EquipmentResource.UnEquip(eq.Id, () =>
+			RestApiClient.EquipmentResource.UnEquip(eq.Id, () =>
 				{
 					UpdateEquippedItem(mechId, slot, null);
 					onSuccess.SafeInvoke();

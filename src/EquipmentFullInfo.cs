@@ -413,7 +413,7 @@ public class EquipmentFullInfo : AbstractFullInfo, IUpgradableItem, ISellableIte
             return;
         }
         
-        EquipmentResource.Sell(_serverEquipmentInfo.id, onSuccess, onFail);
+        RestApiClient.EquipmentResource.Sell(_serverEquipmentInfo.id, onSuccess, onFail);
     }
 
 

@@ -619,7 +619,7 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 		}
 		else
 		{
-			MechResource.Sell(_serverMechInfo.id, onSuccess, onFail);
+			RestApiClient.MechResource.Sell(_serverMechInfo.id, onSuccess, onFail);
 		}
 	}
 

@@ -31,5 +31,6 @@ public enum PlayerRequestFailReason
 	AccountSuspended,
 	InvalidBuild,
 	OldOSVersion,
-	EulaNotAccepted
+	EulaNotAccepted,
+	Revoked
 }

@@ -176,6 +176,14 @@ public class Price
     {
         Money = new Dictionary<CurrencyType, long>();
     }
+    /// <summary>
+    /// A price in soft currency alone.
+    /// </summary>
+    public Price(long sc)
+        : this((int)sc, 0)
+    {
+    }
+
     public Price(FullTypeMessage fullTypeMessage)
         : this(fullTypeMessage.softPrice, fullTypeMessage.hardPrice, fullTypeMessage.rpPrice, fullTypeMessage.influencePrice, ConvertServerFestivalMoney(fullTypeMessage.fmPrice), ConvertServerShards(fullTypeMessage.shardPrice))
     {
