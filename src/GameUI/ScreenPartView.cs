@@ -51,6 +51,35 @@ namespace GameUI
 
       #endregion
 
+      #region Links
+
+      /// <summary>
+      /// The key of the view's own object among its links.
+      /// </summary>
+      protected static string RootKey { get { return LinkNode.RootKey; } }
+
+      protected GameObject GetGameObject(string reference)
+      {
+         return _.GetGameObject(reference);
+      }
+
+      protected T GetComponent<T>(string reference) where T : Component
+      {
+         return _.GetComponent<T>(reference);
+      }
+
+      protected T RequireComponent<T>(string reference) where T : Component
+      {
+         return _.RequireComponent<T>(reference);
+      }
+
+      protected T RequireLinks<T>(string reference) where T : LinkNode, new()
+      {
+         return _.RequireLinks<T>(reference);
+      }
+
+      #endregion
+
       #region Privates
 
       protected virtual void OnRegister()
