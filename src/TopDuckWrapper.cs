@@ -185,7 +185,7 @@ public class Price
     /// Only positive amounts get an entry, so a zero or negative price in one currency leaves no
     /// key. Festival money and shards are merged in afterwards.
     /// </summary>
-    public Price(int sc, int hc, int wp, int influence = 0, Dictionary<CurrencyType, long> fm = null, Dictionary<Price.CurrencyType, long> shards = null)
+    public Price(int sc, int hc, int wp = 0, int influence = 0, Dictionary<CurrencyType, long> fm = null, Dictionary<Price.CurrencyType, long> shards = null)
     {
         Money = new Dictionary<CurrencyType, long>();
 
@@ -239,6 +239,31 @@ public class Price
     public void Set(CurrencyType type, long value)
     {
         Money[type] = value;
+    }
+
+    /// <summary>
+    /// The hard-currency amount, as the server's prices name it; like the constructor, only a
+    /// positive amount keeps an entry.
+    /// </summary>
+    public long Hard
+    {
+        get { return Get(CurrencyType.HARD); }
+        set { SetPositive(CurrencyType.HARD, value); }
+    }
+
+    /// <summary>The soft-currency amount, as the server's prices name it.</summary>
+    public long Soft
+    {
+        get { return Get(CurrencyType.SOFT); }
+        set { SetPositive(CurrencyType.SOFT, value); }
+    }
+
+    private void SetPositive(CurrencyType type, long value)
+    {
+        if (value > 0)
+            Money[type] = value;
+        else
+            Money.Remove(type);
     }
 
     public static CurrencyType CurrencyTypeByString(string typeId)
