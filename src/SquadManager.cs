@@ -212,7 +212,7 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
 
             // Reconnect happens on success and on failure, so the player always leaves the squad's
             // locked server.
-            ApplicationContext.HangarClient.ReconnectToCurrent(forceMasterInvitationLogic: true);
+            ApplicationContext.HangarClient.ReconnectToCurrent(null, null, true);
         };
         
         Action leaveSquadFail = () =>
@@ -222,7 +222,7 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
                 onFail();
             }
 
-            ApplicationContext.HangarClient.ReconnectToCurrent(forceMasterInvitationLogic: true);
+            ApplicationContext.HangarClient.ReconnectToCurrent(null, null, true);
         };
 
         // The leave call is made before Squad is set to null, because it runs on the current
@@ -238,7 +238,7 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
     {
         if (!HasActiveSquad)
         {
-            ApplicationContext.HangarClient.ReconnectToCurrent(forceMasterInvitationLogic: true);
+            ApplicationContext.HangarClient.ReconnectToCurrent(null, null, true);
             return null;
         }
         
