@@ -203,12 +203,12 @@ public class FacebookService : Service
 	private void CheckLinking(bool additional = false)
 	{
 		// The holder is overwritten on every check; only the latest request is released in End.
-		_friendsHolder = RestApiClient.FriendResource.Find(fbId: new List<Identity>(){FacebookIdentity},
-			success: f =>
+		_friendsHolder = RestApiClient.FriendResource.Find(identities: new List<Identity>(){FacebookIdentity},
+			onOk: f =>
 		{
 			CheckLinkingResult(f, additional);
 		},
-			error: null);
+			onError: null);
 	}
 
 	public void AdditionalCheckLinking()
@@ -331,11 +331,11 @@ public class FacebookService : Service
 	public Holder LogoutFacebook(Action onSuccess, Action onFail = null, bool showAlarmDialogue = false)
 	{
 		RestApiClient.IdentityResource.Remove(identity: FacebookIdentity,
-			success: () =>
+			onOk: () =>
 			{
 				StartLogout(onSuccess, showAlarmDialogue);
 			},
-			error: (status, code, message) =>
+			onError: (status, code, message) =>
 			{
 				// PlayerNotFound still logs out locally, since the server has nothing left to
 				// unlink.
@@ -545,18 +545,18 @@ public class FacebookService : Service
 			}
 		}
 
-		_sendSubscribtionHolder = RestApiClient.IdentityResource.Subscribe(targetPage: WarRobotFbPageId,
+		_sendSubscribtionHolder = RestApiClient.IdentityResource.Subscribe(pageId: WarRobotFbPageId,
 			identityType: IdentityType,
 			time: createdTime,
-			success: () =>
+			onOk: () =>
 			{
 				Holder.SafeRelease(ref _sendSubscribtionHolder);
 			},
-			error: (status, code, message) =>
+			onError: (status, code, message) =>
 			{
 				Holder.SafeRelease(ref _sendSubscribtionHolder);
 			},
-			isLiked: string.IsNullOrEmpty(createdTime));
+			disabled: string.IsNullOrEmpty(createdTime));
 	}
 
 	public void LinkFacebookToProfile(Action onSuccess, Action onFailed)
@@ -653,13 +653,13 @@ public class FacebookService : Service
 		// connection error popup offers a reload.
 		Player.LoginById(conflictedPlayerId,
 			gcId,
-			success: () =>
+			onSuccess: () =>
 		{
 			Player.isPlayerCreatedOnThisDevice = false;
 			MenuContext.PushService.Register(false);
 			Player.Reload();
 		},
-			failed: failedReason =>
+			onFail: failedReason =>
 		{
 			var reason = failedReason.reason;
 			MenuContext.CoreGameUI.HideLoadingSplash();

@@ -270,7 +270,7 @@ public class FacebookViralService : Service, IMailSubscriber<FacebookPermissions
 		return holder;
 	}
 
-	public Holder RequestFbInfoById(string id, Action<FacebookUserInfo> onSuccess, Action onFail)
+	public Holder RequestFbInfoById(string id, Action<FacebookUserInfo> onSuccess, Action onFail = null)
 	{
 		var holder = new SimpleHolder();
 
