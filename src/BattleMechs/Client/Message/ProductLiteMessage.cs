@@ -4,7 +4,7 @@ namespace BattleMechs.Client.Message
     {
         public int amount;
         public bool disabledByServer;
-        public string price;
+        public double price;
         public string productType;
         public string sku;
     }
