@@ -237,7 +237,7 @@ public class EquipmentAdapter
 	}
 
 	public List<EquipmentFullInfo> GetFreeEquipment(string mechId, int slotIndex, int allowedFlags,
-	                                                bool addItemFromSlot, bool ignoreShopItems)
+	                                                bool addItemFromSlot = true, bool ignoreShopItems = false)
 	{
 		List<EquipmentFullInfo> equipment = new List<EquipmentFullInfo>();
 		EquipmentFullInfo slotEquipmentInfo = null;
@@ -389,6 +389,27 @@ public class EquipmentAdapter
 		                                      	_addReqHolder.SafeRelease();
 		                                      	onFail.SafeInvoke(RestClientUtils.GetFailInfo(errCode, rerr, emsg));
 		                                      });
+	}
+
+	/// <summary>
+	/// Refreshes one owned item from the server: the cached record is replaced (or added) and the
+	/// caller gets the item's new full info.
+	/// </summary>
+	public void UpdateItemInfo(string equipmentId, Action<EquipmentFullInfo> onSuccess, ErrorCallback onFail = null)
+	{
+		EquipmentResource.Get(equipmentId, (Equipment updated) =>
+			{
+				int index = _serverEquipment.FindIndex(e => e.id == updated.id);
+				if (index >= 0)
+					_serverEquipment[index] = updated;
+				else
+					_serverEquipment.Add(updated);
+				onSuccess.SafeInvoke(GetEquipmentFullInfo(updated));
+			},
+			(int errCode, ResponseError rerr, ErrorMessage emsg) =>
+			{
+				onFail.SafeInvoke(errCode, rerr, emsg);
+			});
 	}
 
 	public void UnequipItem(string mechId, int slot, Action onSuccess, Action<PlayerRequestFailInfo> onFail)

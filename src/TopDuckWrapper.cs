@@ -185,7 +185,7 @@ public class Price
     /// Only positive amounts get an entry, so a zero or negative price in one currency leaves no
     /// key. Festival money and shards are merged in afterwards.
     /// </summary>
-    public Price(int sc, int hc, int wp, int influence = 0, Dictionary<CurrencyType, long> fm = null, Dictionary<Price.CurrencyType, long> shards = null)
+    public Price(int sc, int hc, int wp = 0, int influence = 0, Dictionary<CurrencyType, long> fm = null, Dictionary<Price.CurrencyType, long> shards = null)
     {
         Money = new Dictionary<CurrencyType, long>();
 

@@ -13,6 +13,7 @@ using Game.Utils;
 using GameUI;
 using Tasks;
 using UnityEngine;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace Game.Core
 {
@@ -56,6 +57,14 @@ namespace Game.Core
 		[Inject] public static CacheOnDiskService CacheOnDiskService;
 		[Inject] public static RuntimeStorageService RuntimeStorageService;
 		[Inject] public static RenderImageCacheService RenderImageCacheService;
+
+		/// <summary>
+		/// True in a development build: extra diagnostics are logged.
+		/// </summary>
+		public static bool IsDeveloperMode
+		{
+			get { return Debug.isDebugBuild; }
+		}
 
 		public ApplicationContext()
 		{
