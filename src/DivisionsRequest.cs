@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using BattleMechs.Client.Api.V1.Leagues;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Requests;
 

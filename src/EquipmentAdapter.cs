@@ -6,6 +6,7 @@ using Game.Core;
 using Scripts.Utils;
 using System.Linq;
 
+using static BattleMechs.Client.RestApiClient;
 /// <summary>
 /// Client-side cache of the player's owned equipment, kept in step with the server: lists, equips,
 /// unequips and buys items, and updates the local list only after the server confirms.

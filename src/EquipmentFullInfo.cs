@@ -8,6 +8,7 @@ using BattleMechs.Client;
 using System;
 using Game.Core;
 using Scripts.Utils;
+using static BattleMechs.Client.RestApiClient;
 using Game.Resource;
 using Game.Common;
 using Game.Damage;

@@ -8,6 +8,7 @@ using Scripts.Utils;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Api;
+using static BattleMechs.Client.RestApiClient;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Players;
 

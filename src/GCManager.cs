@@ -8,6 +8,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Message;
 using GameUI;
+using static BattleMechs.Client.RestApiClient;
 
 public class GCManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.Mail.PlayerGarageMessageUpdated>, Game.Mail.IMailSubscriber<Game.Mail.InternalMailMessage>, Game.Mail.IMailSubscriber<ScreenChangedMessage>
 {

@@ -2,6 +2,7 @@ using System;
 
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
+using static BattleMechs.Client.RestApiClient;
 
 using Game.Core;
 using Game.Mail;

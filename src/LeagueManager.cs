@@ -5,6 +5,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Leagues;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Battle;
+using static BattleMechs.Client.RestApiClient;
 using Scripts.Utils;
 using Game.Core;
 using Game.Mail;

@@ -6,6 +6,7 @@ using System.Linq;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
+using static BattleMechs.Client.RestApiClient;
 
 using Game.Core;
 using Game.Resource;

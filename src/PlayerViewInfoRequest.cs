@@ -2,6 +2,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using Game.Core;
 using Game.Requests;
+using static BattleMechs.Client.RestApiClient;
 
 public class PlayerViewInfoRequest : Game.Requests.Request<PlayerViewMessage, PlayerViewInfoRequest>
 {
@@ -19,7 +20,7 @@ public class PlayerViewInfoRequest : Game.Requests.Request<PlayerViewMessage, Pl
 
     protected override Holder DoRequest(System.Action<PlayerViewMessage> onSuccess, ErrorCallback onFailure)
     {
-        return PlayerResource.PlayerViewInfo(_profileID, onSuccess, onFailure);
+        return RestApiClient.PlayerResource.PlayerViewInfo(_profileID, onSuccess, onFailure);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using BattleMechs.Client.Api.V1.Leagues;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Requests;
 

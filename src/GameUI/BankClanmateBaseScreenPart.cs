@@ -1,3 +1,4 @@
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Mail;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using System.Collections;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using UnityEngine;
 using UnityEngine.UI;

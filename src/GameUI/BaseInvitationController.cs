@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;
@@ -110,7 +111,7 @@ namespace GameUI
                     _onFinish(((T) _invitation));
                     return null;
                 }
-                return FriendResource.GetFriendsInfo(new List<string>() {_invitation.InviteeId}, OnSuccess, OnError);
+                return RestApiClient.FriendResource.GetFriendsInfo(new List<string>() {_invitation.InviteeId}, OnSuccess, OnError);
             }
 
             private void OnSuccess(GetPlayersResponse responce)

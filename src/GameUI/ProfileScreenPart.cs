@@ -5,6 +5,7 @@ using Game.Snapshot;
 using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Message;
+using static BattleMechs.Client.RestApiClient;
 using UnityEngine;
 using UnityEngine.UI;
 using Scripts.Utils;
@@ -144,7 +145,7 @@ namespace GameUI
 			}
 			else
 			{
-				_multistoreProfileLoadRequest = PlayerResource.GetPlayerInfoMutiStore(_playerId, _playerStore, LoadProfileSuccess, (status, code, message) => { LoadProfileFail(); });
+				_multistoreProfileLoadRequest = RestApiClient.PlayerResource.GetPlayerInfoMutiStore(_playerId, _playerStore, LoadProfileSuccess, (status, code, message) => { LoadProfileFail(); });
 			}
 			_clanLoadRequest = MenuContext.ProfileService.LoadClanAndLeagueData(_playerId, LoadClanSuccess, LoadClanFail);
             _btnShare.gameObject.SetActive(Player.ShareIsEnabled);

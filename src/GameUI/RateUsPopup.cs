@@ -1,5 +1,6 @@
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
+using static BattleMechs.Client.RestApiClient;
 using Game.Mail;
 using UnityEngine;
 
@@ -96,7 +97,7 @@ namespace GameUI
 			AnalyticsUtils.TrackRateUsChoice(choice, _reason);
 
 			// Success and failure callbacks do nothing; the result does not change the popup.
-			CommonResource.RateApp(choice, null, null, RateAppSuccess, RateAppFail);
+			RestApiClient.CommonResource.RateApp(choice, null, null, RateAppSuccess, RateAppFail);
 		}
 
 		private void RateAppSuccess()

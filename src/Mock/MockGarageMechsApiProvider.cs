@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Solvovel.App.Utils.Extensions;
 using Scripts.Utils;

@@ -8,6 +8,7 @@ using Game.Core;
 using Newtonsoft.Json.Utilities;
 using Solvovel.App.Utils.Extensions;
 using UnityEngine;
+using static BattleMechs.Client.RestApiClient;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;

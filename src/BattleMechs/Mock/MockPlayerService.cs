@@ -2,6 +2,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Chest;
 using BattleMechs.Client.Message.Gacha;
+using static BattleMechs.Client.RestApiClient;
 using BattleMechs.Mock;
 
 using Game.Core;

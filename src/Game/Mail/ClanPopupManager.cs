@@ -5,6 +5,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Notifications;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Localization;
 using Game.Mail;

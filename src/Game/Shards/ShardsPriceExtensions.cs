@@ -1,6 +1,7 @@
 using System.Linq;
 using BattleMechs.Client.Api.Info;
 using BattleMechs.Client.Message;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 
 namespace Game.Shards

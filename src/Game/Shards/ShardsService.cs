@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BattleMechs.Client.Api.Info.Entities;
 using BattleMechs.Client.Message;
+using static BattleMechs.Client.RestApiClient;
 using Game.Core;
 using Game.Localization;
 using Solvovel.App.Utils.Extensions;
