@@ -194,13 +194,47 @@ namespace Host
 			Component init = Add(resources, "ResourcesInit");
 			Set(init, "_networkManager", network);
 
-			GameObject uiRoot = Inactive("UIRoot");
-			Add(uiRoot, "CoreGameUIRoot");
+			GameObject uiRoot = BuildUIRoot();
 
 			contextObject.SetActive(true);
 			resources.SetActive(true);
 			uiRoot.SetActive(true);
 			garage.SetActive(true);
+		}
+
+		// The "UIRoot": a canvas with CoreGameUIRoot, which finds its managers among its children.
+		private static GameObject BuildUIRoot()
+		{
+			GameObject uiRoot = Inactive("UIRoot");
+			uiRoot.AddComponent<Canvas>();
+			uiRoot.AddComponent<UnityEngine.UI.CanvasScaler>();
+			Add(uiRoot, "GameUI.CoreGameUIRoot");
+
+			GameObject screens = Child(uiRoot, "ScreensManager");
+			Set(Add(screens, "GameUI.ScreensManager"), "_rectTransform", screens.GetComponent<RectTransform>() ?? screens.AddComponent<RectTransform>());
+
+			Add(Child(uiRoot, "ScreenPartsContainer"), "GameUI.ScreenPartsContainer");
+
+			GameObject dialogs = Child(uiRoot, "DialogManager");
+			Component dialogManager = Add(dialogs, "GameUI.DialogManager");
+			Set(dialogManager, "_dialogsRoot", Child(dialogs, "Dialogs").transform);
+			Set(dialogManager, "_popupsRoot", Child(dialogs, "Popups").transform);
+			Set(dialogManager, "_background", Child(dialogs, "Background").AddComponent<UnityEngine.UI.RawImage>());
+			Set(dialogManager, "_rectTransform", dialogs.GetComponent<RectTransform>() ?? dialogs.AddComponent<RectTransform>());
+
+			GameObject fade = Child(uiRoot, "FadeInOutController");
+			fade.AddComponent<UnityEngine.UI.RawImage>();
+			Add(fade, "GameUI.FadeInOutController");
+
+			Add(Child(uiRoot, "UpgradeNotificationController"), "UpgradeNotificationController");
+			return uiRoot;
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		private static GameObject Inactive(string name)

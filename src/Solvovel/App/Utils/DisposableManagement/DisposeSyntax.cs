@@ -54,6 +54,17 @@ namespace Solvovel.App.Utils.DisposableManagement
         }
 
         /// <summary>
+        /// The owner-first form: ties the disposable to the game object's life, as the
+        /// disposable-first form does.
+        /// </summary>
+        /// <param name="master">Игровой объект, чьи ресурсы освобождает исполнитель.</param>
+        /// <param name="disposable">Исполнитель освобождения ресурса.</param>
+        public static void DisposeWith(this MonoBehaviour master, IDisposable disposable)
+        {
+            disposable.DisposeWith(master);
+        }
+
+        /// <summary>
         /// Привязка исполнителя освобождения ресурса к модели игрового объекта.
         /// Каскадный вызов.
         /// </summary>
