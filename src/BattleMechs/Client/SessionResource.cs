@@ -82,7 +82,7 @@ namespace BattleMechs.Client
 		        try
 		        {
 		            localizationManifestContent =
-		                LanguageProvider.LocalizationManifest.GetLocalizationManifestContent(localizationUrl);
+		                ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.LocalizationManifest.GetLocalizationManifestContent(localizationUrl);
 		        }
 		        catch (Exception)
 		        {

@@ -99,8 +99,9 @@ namespace Game.Localization
         /// Language priority: the config's forceLanguage, then the saved PlayerPrefs value, then
         /// ForceLanguage, then the device language. After a successful run, later calls only invoke
         /// the callback, unless forceReinitialize is set.
+        /// A failure is written to the log unless silent.
         /// </summary>
-        public static void Initialize(CustomLoadableContent externalLocalizationsManifestContent, LoadMode externalLocalizationsLoadMode, Action<SimpleResponse> response, string localizationConfigPath = DefaultLocalizationConfigPath, bool forceReinitialize = false)
+        public static void Initialize(CustomLoadableContent externalLocalizationsManifestContent, LoadMode externalLocalizationsLoadMode, Action<SimpleResponse> response, string localizationConfigPath = DefaultLocalizationConfigPath, bool forceReinitialize = false, bool silent = false)
         {
             if (IsInitialized && !forceReinitialize)
             {
@@ -145,6 +146,10 @@ namespace Game.Localization
                 {
                     if (localizationsProviderInitializeResponse.HasErrors)
                     {
+                        if (!silent)
+                        {
+                            Debug.LogError(string.Format("Localization is not initialized: {0}", localizationsProviderInitializeResponse.Error.Message));
+                        }
                         response.Call(localizationsProviderInitializeResponse.Error);
                         return;
                     }
