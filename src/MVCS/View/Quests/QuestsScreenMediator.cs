@@ -41,16 +41,16 @@ namespace MVCS.View.Quests
 
         public void OnRegister()
         {
-            _view.DisposeWith(MailMessenger.SubscribeAsDisposable<QuestChangedLightMailMessage>(this)); 
-            _view.DisposeWith(MailMessenger.SubscribeAsDisposable<QuestFinishedMailMessage>(this));
-            _view.DisposeWith(MailMessenger.SubscribeAsDisposable<QuestErrorReceivedMailMessage>(this));
+            MailMessenger.SubscribeAsDisposable<QuestChangedLightMailMessage>(this).DisposeWith(_view);
+            MailMessenger.SubscribeAsDisposable<QuestFinishedMailMessage>(this).DisposeWith(_view);
+            MailMessenger.SubscribeAsDisposable<QuestErrorReceivedMailMessage>(this).DisposeWith(_view);
 
             _view.OnShown.AddListener(ScreenShownHandler);
-            _view.DisposeWith(_view.OnBack.MapListener(() => UIScreen.Show(ScreensManager.Screens.Garage)));
-            _view.DisposeWith(_view.OnSkipInfo.MapListener(SkipInfoHandler));
-            _view.DisposeWith(_view.OnTabChanged.MapListener(TabChangedHandler));
-            _view.DisposeWith(_view.OnClanDetails.MapListener(ShowClanQuestsDetailsHandler));
-            _view.DisposeWith(_view.OnFindClan.MapListener(() => UIScreen.Show(ScreensManager.Screens.Clan)));
+            _view.OnBack.MapListener(() => UIScreen.Show(ScreensManager.Screens.Garage)).DisposeWith(_view);
+            _view.OnSkipInfo.MapListener(SkipInfoHandler).DisposeWith(_view);
+            _view.OnTabChanged.MapListener(TabChangedHandler).DisposeWith(_view);
+            _view.OnClanDetails.MapListener(ShowClanQuestsDetailsHandler).DisposeWith(_view);
+            _view.OnFindClan.MapListener(() => UIScreen.Show(ScreensManager.Screens.Clan)).DisposeWith(_view);
         }
 
         private void TabChangedHandler(string tabId)
