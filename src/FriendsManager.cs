@@ -8,6 +8,7 @@ using Scripts.Utils;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Api;
+using static BattleMechs.Client.RestApiClient;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Players;
 
@@ -238,7 +239,7 @@ public class FriendsManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.
     {
         if(_friendsIdentities.Count > 0)
         {
-            FriendResource.Find(_friendsIdentities, ResolveSocialIdentifiersSuccess, ResolveSocialIdentifiersFailure);
+            RestApiClient.FriendResource.Find(_friendsIdentities, ResolveSocialIdentifiersSuccess, ResolveSocialIdentifiersFailure);
         }
         else
         {

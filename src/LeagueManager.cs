@@ -5,6 +5,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Leagues;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Battle;
+using static BattleMechs.Client.RestApiClient;
 using Scripts.Utils;
 using Game.Core;
 using Game.Mail;
@@ -267,7 +268,7 @@ public class LeagueManager : Service
     /// </summary>
     public Holder RegisterSeasonReward()
     {
-        Holder returnData = TransactionResource.Register(null, EndSeasonTransaction.Transaction.Payload, 
+        Holder returnData = RestApiClient.TransactionResource.Register(null, EndSeasonTransaction.Transaction.Payload, 
             EndSeasonTransaction.Transaction.Signature,
             (vpr) =>
             {
@@ -314,7 +315,7 @@ public class LeagueManager : Service
     public Holder GetScoreboardForPlayers(List<string> playerIds, Action<DivisionScoreboard> onSuccess,
         ErrorCallback onFail)
     {
-        return LeagueResource.GetPlayersScoreboard(playerIds, onSuccess, onFail);
+        return RestApiClient.LeagueResource.GetPlayersScoreboard(playerIds, onSuccess, onFail);
     }
 
     public PlayerSeasonState GetSeasonState(ScoreboardEntry scoreboardEntry)

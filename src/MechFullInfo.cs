@@ -6,6 +6,7 @@ using System.Linq;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.balance;
+using static BattleMechs.Client.RestApiClient;
 
 using Game.Core;
 using Game.Resource;
@@ -619,7 +620,7 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 		}
 		else
 		{
-			MechResource.Sell(_serverMechInfo.id, onSuccess, onFail);
+			RestApiClient.MechResource.Sell(_serverMechInfo.id, onSuccess, onFail);
 		}
 	}
 
