@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Battle
+{
+    public class ShadowMathTests
+    {
+        [Fact]
+        public void CascadesAreSpreadOverFramesLongestWaitingFirst()
+        {
+            var cascades = new List<CascadeSettings>
+            {
+                new CascadeSettings(0, -1),
+                new CascadeSettings(1, 2),
+                new CascadeSettings(2, 2)
+            };
+            var selector = new CascadeSelector(2, cascades);
+            var chosen = new List<CascadeSettings>();
+
+            Assert.Equal(2, selector.GetCascades(1, chosen));
+            Assert.Equal(new[] { 0, 1 }, chosen.ConvertAll(c => c.Number));
+
+            // Cascade 2 has waited longest; cascade 0 is due every frame; 1 is not due yet.
+            Assert.Equal(2, selector.GetCascades(2, chosen));
+            Assert.Equal(new[] { 2, 0 }, chosen.ConvertAll(c => c.Number));
+
+            Assert.Equal(2, selector.GetCascades(3, chosen));
+            Assert.Equal(new[] { 1, 0 }, chosen.ConvertAll(c => c.Number));
+
+            selector.Reset();
+            var all = new CascadeSelector(-1, cascades);
+            Assert.Equal(3, all.GetCascades(4, chosen));
+        }
+
+        [Fact]
+        public void TheHullAreaIgnoresInnerPointsAndLinesCrossWhereTheyMeet()
+        {
+            var points = new List<Vector2>
+            {
+                new Vector2(0f, 0f), new Vector2(2f, 0f), new Vector2(2f, 2f), new Vector2(0f, 2f), new Vector2(1f, 1f)
+            };
+            Assert.Equal(4f, Convexhull2D.area(points), 3);
+            Assert.Equal(0f, Convexhull2D.area(new List<Vector2> { Vector2.zero, Vector2.one }));
+            Assert.True(Convexhull2D.ccw(Vector2.zero, Vector2.right, Vector2.up) > 0f);
+
+            var diagonal = new Line2D(Vector2.zero, new Vector2(1f, 1f));
+            var across = diagonal.ortho().parallel(new Vector2(2f, 0f));
+            var crossing = Vector2.zero;
+            Assert.True(Line2D.intersect(ref crossing, diagonal, across));
+            Assert.Equal(1f, crossing.x, 3);
+            Assert.Equal(1f, crossing.y, 3);
+            Assert.False(Line2D.intersect(ref crossing, diagonal, diagonal.parallel(Vector2.right)));
+
+            var candidates = new List<Vector2> { new Vector2(1f, 1f), new Vector2(5f, -5f), new Vector2(0f, 2f) };
+            Assert.Equal(new Vector2(5f, -5f), diagonal.maxPointToLine(candidates));
+        }
+    }
+}
