@@ -8,6 +8,7 @@ using BattleMechs.Client;
 using System;
 using Game.Core;
 using Scripts.Utils;
+using static BattleMechs.Client.RestApiClient;
 using Game.Resource;
 using Game.Common;
 using Game.Damage;
@@ -413,7 +414,7 @@ public class EquipmentFullInfo : AbstractFullInfo, IUpgradableItem, ISellableIte
             return;
         }
         
-        EquipmentResource.Sell(_serverEquipmentInfo.id, onSuccess, onFail);
+        RestApiClient.EquipmentResource.Sell(_serverEquipmentInfo.id, onSuccess, onFail);
     }
 
 

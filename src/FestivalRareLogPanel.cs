@@ -11,6 +11,7 @@ using Solvovel.App.Utils.DisposableManagement;
 using Solvovel.App.Utils.Extensions;
 using Game;
 using Game.Shards;
+using Core = Game.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using WWR.UI.Components;
@@ -144,7 +145,7 @@ public class FestivalRareLogPanel : MonoBehaviour {
             case "SHARD":
                 // Shards get the icon of what they build, either a robot or equipment, rather than
                 // a generic shard icon.
-                iconId = Core.PlayerContext.ShardsService.IsMechShard(item.ContentItemInfo.Id) ? "MECH" : "EQUIP";
+                iconId = Game.Core.PlayerContext.ShardsService.IsMechShard(item.ContentItemInfo.Id) ? "MECH" : "EQUIP";
                 break;
         }
         ChangeIconById.Change(iconId, Icon.gameObject);

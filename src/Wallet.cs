@@ -8,6 +8,7 @@ using Game.Mail;
 using BattleMechs.Client.Message.Player;
 using BattleMechs.Client.Message.Chest;
 using Game.Shards;
+using GameUI;
 
 public class Wallet : Service
 {
@@ -365,6 +366,15 @@ public class Wallet : Service
         AnalyticsUtils.TrackScEvent("conversion", vpr.deltaSoft);
         AnalyticsUtils.TrackHcEvent("conversion", vpr.deltaHard);
         if (UISoundsController.instance != null) UISoundsController.instance.PlaySound(UISounds.BuyResearchGold);
+    }
+
+    /// <summary>
+    /// Asks the server what converting the soft amount costs in hard currency.
+    /// </summary>
+    public Holder GetSoftConversionCost(long scAmount, Action<int> onSuccess, Action<PlayerRequestFailInfo> onFail)
+    {
+        return RestApiClient.PlayerResource.Price(scAmount, cost => onSuccess.SafeInvoke(cost),
+            (errCode, rerr, emsg) => onFail.SafeInvoke(RestClientUtils.GetFailInfo(errCode, rerr, emsg)));
     }
 
     /// <summary>
