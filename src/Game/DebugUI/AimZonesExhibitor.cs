@@ -34,7 +34,7 @@ namespace Game.DebugUI
 			// Copies the material so that setting properties does not change the shared asset.
 			this._material = new Material(this._image.material);
 			this._image.material = this._material;
-			this._camera = Camera.main;
+			this._camera = UnityEngine.Camera.main;
 			PlayerActor.InstanceChangedEvent += new Action<Game.Actor.IActor>(this.OnPlayerChange);
 			this.OnPlayerChange(PlayerActor.instance);
 			UnityEngine.SceneManagement.SceneManager.activeSceneChanged += new UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.Scene>(OnSceneChanged);
@@ -44,7 +44,7 @@ namespace Game.DebugUI
 		{
 			if (this._camera == null)
 			{
-				this._camera = Camera.main;
+				this._camera = UnityEngine.Camera.main;
 				if (this._camera == null)
 				{
 					return;
@@ -76,7 +76,7 @@ namespace Game.DebugUI
 
 		private void OnSceneChanged(UnityEngine.SceneManagement.Scene prevScene, UnityEngine.SceneManagement.Scene activeScene)
 		{
-			this._camera = Camera.main;
+			this._camera = UnityEngine.Camera.main;
 			this.CheckForEnabled();
 		}
 

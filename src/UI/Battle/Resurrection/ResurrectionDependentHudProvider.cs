@@ -1,5 +1,6 @@
 using Game.Core;
 using Solvovel.App.Utils.DisposableManagement;
+using Solvovel.App.Utils.Extensions;
 using UnityEngine;
 
 namespace UI.Battle.Resurrection
