@@ -146,7 +146,7 @@ public class UpgradeController : PausableController
 				Player.equipment.UpdateItemInfo(id, OnFetchEquipmentSuccess);
 				break;
 			case UpgradeType.mech:
-				Player.garage.UpdateMechInfo(id, OnFetchMechSuccess);
+				Player.garage.UpdateMechInfo(id, OnFetchMechSuccess, null);
 				break;
 		}
 	}
@@ -203,7 +203,7 @@ public class UpgradeController : PausableController
 						Player.equipment.UpdateItemInfo(doneUpgrade.itemId, OnFetchEquipmentSuccess);
 						break;
 					case UpgradeType.mech:
-						Player.garage.UpdateMechInfo(doneUpgrade.itemId, OnFetchMechSuccess);
+						Player.garage.UpdateMechInfo(doneUpgrade.itemId, OnFetchMechSuccess, null);
 						break;
 				}
 			}

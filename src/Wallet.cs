@@ -8,6 +8,7 @@ using Game.Mail;
 using BattleMechs.Client.Message.Player;
 using BattleMechs.Client.Message.Chest;
 using Game.Shards;
+using GameUI;
 
 public class Wallet : Service
 {

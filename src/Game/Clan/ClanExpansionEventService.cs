@@ -1,4 +1,5 @@
 using Game.Core;
+using Game.Mail;
 using Solvovel.App.Utils.Extensions;
 using Scripts.Utils;
 using System;

@@ -42,7 +42,7 @@ namespace Game.Inbox
         /// A retry count of -1 and null timeouts are passed straight to Request, which decides what
         /// they mean.
         /// </summary>
-        public MarkMessagesAsRead(List<string> ids, Request<MarkMessagesAsRead>.OnSuccess onSuccess, Request<MarkMessagesAsRead>.OnFailure onFailure, int retryCount = -1, float[] timeouts = null) : 
+        public MarkMessagesAsRead(List<string> ids, Request<MarkMessagesAsRead>.OnSuccess onSuccess, Request<MarkMessagesAsRead>.OnFailure onFailure = null, int retryCount = -1, float[] timeouts = null) : 
             base(onSuccess, onFailure, retryCount, timeouts)
         {
             // The caller's list is kept as is, not copied, so changing it before the request runs

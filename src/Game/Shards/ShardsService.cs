@@ -169,7 +169,7 @@ namespace Game.Shards
 				value = count
 			};
 
-			return ShardsResource.SellShards(request,
+			return RestApiClient.ShardsResource.SellShards(request,
 				response =>
 				{
 					MenuContext.Wallet.Apply(response);

@@ -8,7 +8,7 @@ namespace BattleMechs.Client.Api.V1.Festival
 		[ProtoMember(1)]
 		public string Currency { get; set; }
 		[ProtoMember(2)]
-		public long Price { get; set; }
+		public int Price { get; set; }
 		[ProtoMember(3)]
 		public long Experience { get; set; }
 	}
