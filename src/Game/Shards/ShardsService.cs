@@ -170,7 +170,7 @@ namespace Game.Shards
 				value = count
 			};
 
-			return RestApiClient.ShardsResource.SellShards(request,
+			return ShardsResource.SellShards(request,
 				response =>
 				{
 					MenuContext.Wallet.Apply(response);
