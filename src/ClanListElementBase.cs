@@ -72,7 +72,7 @@ public class ClanListElementBase : BaseListElement
         private set { ClanElementData.Title = value; }
     }
 
-    public void Set(ClanProfileWrapper clanData, ClanListElementType type , Action<ClanListElementBase> onRowClick)
+    public void Set(ClanProfileWrapper clanData, ClanListElementType type , Action<ClanListElementBase> onRowClick = null)
     {
         ClanData = clanData;
         ElementType = type;
@@ -80,7 +80,7 @@ public class ClanListElementBase : BaseListElement
         RefreshField();
     }
 
-    public void Set(ClanPlayerProfileWrapper clanPlayerProfileWrapperData, ClanListElementType type, Action<ClanListElementBase> onRowClick)
+    public void Set(ClanPlayerProfileWrapper clanPlayerProfileWrapperData, ClanListElementType type, Action<ClanListElementBase> onRowClick = null)
     {
         ClanPlayerProfileWrapperData = clanPlayerProfileWrapperData;
         ElementType = type;
@@ -91,7 +91,7 @@ public class ClanListElementBase : BaseListElement
     /// <summary>
     /// Also copies the invite's clan into ClanData, which is null for player-side entries.
     /// </summary>
-    public void Set(ClanInviteRequestUnified inviteRequest, ClanListElementType type, Action<ClanListElementBase> onRowClick)
+    public void Set(ClanInviteRequestUnified inviteRequest, ClanListElementType type, Action<ClanListElementBase> onRowClick = null)
     {
         InviteRequest = inviteRequest;
         ClanData = inviteRequest.ClanTarget;
@@ -100,7 +100,7 @@ public class ClanListElementBase : BaseListElement
         RefreshField();
     }
 
-    public void Set(string title, ClanListElementType type, Action<ClanListElementBase> onRowClick)
+    public void Set(string title, ClanListElementType type, Action<ClanListElementBase> onRowClick = null)
     {
         Title = title;
         ElementType = type;

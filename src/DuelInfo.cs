@@ -19,7 +19,9 @@ public class DuelInfo
         Member,                     //рядовой участник
         None,                       //не в дуэли
         Master = DuelMaster,
-        Leader = DuelMaster
+        Leader = DuelMaster,
+        Queue = DuelMaster,
+        NotParticipant = None
     }
 
     public string Id { get; private set; }

@@ -23,6 +23,7 @@ public class LeagueManager : Service
     public enum PlayerSeasonState
     {
         Qualification,
+        NotQualified = Qualification,
         Normal,
         ChallengeDecrease,
         ChallengeIncrease,

@@ -230,7 +230,7 @@ public class MyClan : ClanWithParticipants
         return softHolder;
     }
 
-    public Holder ChangeClanProperties(ChangeClanPropertiesCommand properties, Action onSuccess, ErrorCallback onError, bool showError = true)
+    public Holder ChangeClanProperties(ChangeClanPropertiesCommand properties, Action onSuccess = null, ErrorCallback onError = null, bool showError = true)
     {
         // The price is checked only when the name or the abbreviation changes. Motto, flag and
         // other changes go to the server with no currency check.
@@ -302,7 +302,7 @@ public class MyClan : ClanWithParticipants
                         else
                             error = properties.NewSlogan.IsSpecified
                                 ? ClanErrorPopup.ClansErrors.error_cant_change_motto
-                                : ClanErrorPopup.ClansErrors.error_cant_change_name;
+                                : ClanErrorPopup.ClansErrors.error_cant_change_name_tag;
                         break;
                 }
                 ClanErrorPopup.Create(error, code.ToString());

@@ -32,5 +32,7 @@ public enum PlayerRequestFailReason
 	InvalidBuild,
 	OldOSVersion,
 	EulaNotAccepted,
-	Revoked
+	Revoked,
+	NoConnection,
+	ServerError
 }
