@@ -1,3 +1,4 @@
+using Scripts.Utils;
 public class RejoinService : Game.Core.Service
 {
     /// <summary>

@@ -260,8 +260,7 @@ namespace BattleMechs.Client
 		{
 			var command = new GetPlayerSupportInfoCommand();
 
-			// Sent over the alternative route instead of the default one.
-			return ApplicationContext.HangarClient.Request("v1/support/info", command, onSuccess, onError, useAlternativeRoute: true);
+			return ApplicationContext.HangarClient.Request("v1/support/info", command, onSuccess, onError);
 		}
 
 		public Holder GetPlayerInfoMutiStore(string id, string store, Action<PlayerViewMessage> onComplete, ErrorCallback onFail)

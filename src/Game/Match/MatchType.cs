@@ -9,6 +9,7 @@ namespace Game.Match
 	[Flags]
 	public enum MatchType
 	{
+		Unknown = 0,
 		Single = 1,
 		DM = 2,
 		TDM = 4,
