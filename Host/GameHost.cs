@@ -21,6 +21,7 @@ namespace Host
 		public const string MenuScene = "Menu";
 
 		private static Assembly _game;
+		private static GameObject _prefabs;
 
 		private readonly List<string> _log = new List<string>();
 		private readonly object _logLock = new object();
@@ -81,6 +82,7 @@ namespace Host
 		public void Boot()
 		{
 			EngineLoop.RunRuntimeInitializeMethods(Game);
+			RegisterAssets();
 			RegisterScenes();
 			SceneManager.LoadScene(FirstScene);
 		}
@@ -161,6 +163,30 @@ namespace Host
 
 		// --- scenes ---
 
+		// The assets the boot loads from Resources, as the build packs them. There are no prefab
+		// assets here: a prefab is an object kept across scenes under an inactive holder, so it
+		// never wakes itself, and Instantiate copies it out as an active object.
+		private static void RegisterAssets()
+		{
+			_prefabs = new GameObject("Prefabs");
+			_prefabs.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
+			Prefab("Core/CoroutineApiProvider", "Game.Core.CoroutineApiProvider");
+			Prefab("Core/ShadowsController", "ShadowsRenderer");
+			// The loading background shown while the menu loads: a picture, nothing more.
+			Prefab("UI/gamebg");
+		}
+
+		private static GameObject Prefab(string path, params string[] components)
+		{
+			var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+			go.transform.SetParent(_prefabs.transform, false);
+			foreach (string component in components)
+				Add(go, component);
+			Resources.Register(path, go);
+			return go;
+		}
+
 		private static void RegisterScenes()
 		{
 			SceneManager.RegisterBuilder(FirstScene, BuildFirstScene);
@@ -196,8 +222,10 @@ namespace Host
 
 			GameObject uiRoot = BuildUIRoot();
 
-			contextObject.SetActive(true);
+			// The network manager wakes first: the menu context's services send requests as they
+			// begin, and every request carries the game version it holds.
 			resources.SetActive(true);
+			contextObject.SetActive(true);
 			uiRoot.SetActive(true);
 			garage.SetActive(true);
 		}
@@ -208,6 +236,17 @@ namespace Host
 			GameObject uiRoot = Inactive("UIRoot");
 			uiRoot.AddComponent<Canvas>();
 			uiRoot.AddComponent<UnityEngine.UI.CanvasScaler>();
+			// CoreGameUIRoot requires the scaler by height; one step, scale 1 from any height.
+			Component byHeight = Add(uiRoot, "ChangeScaleFactorByHeight");
+			if (byHeight != null)
+			{
+				Type step = byHeight.GetType().GetNestedType("HeightToScale");
+				Array steps = Array.CreateInstance(step, 1);
+				object one = Activator.CreateInstance(step);
+				step.GetField("scaleFactor").SetValue(one, 1f);
+				steps.SetValue(one, 0);
+				Set(byHeight, "scaleFactors", steps);
+			}
 			Add(uiRoot, "GameUI.CoreGameUIRoot");
 
 			GameObject screens = Child(uiRoot, "ScreensManager");

@@ -42,6 +42,9 @@ namespace Host
 					Console.WriteLine("Host: the player did not load");
 				Console.WriteLine("Host: stopped after frame " + Time.frameCount + (EngineLoop.HasQuit ? " (the app quit)" : ""));
 			}
+			// The game's worker threads (file cache, requests) are not background threads; the
+			// run ends here, as the app's process would.
+			Environment.Exit(0);
 			return 0;
 		}
 	}
