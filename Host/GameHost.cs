@@ -175,6 +175,10 @@ namespace Host
 			Prefab("Core/ShadowsController", "ShadowsRenderer");
 			// The loading background shown while the menu loads: a picture, nothing more.
 			Prefab("UI/gamebg");
+			// The loading splash the garage loader shows while the profile loads.
+			GameObject loading = Prefab("UI/Popups/LoadingPopup");
+			GameObject image = Child(loading, "LoadingImage");
+			Set(Add(loading, "GameUI.LoadingPopup"), "_loadingImage", image);
 		}
 
 		private static GameObject Prefab(string path, params string[] components)
