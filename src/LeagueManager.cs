@@ -5,6 +5,7 @@ using BattleMechs.Client;
 using BattleMechs.Client.Api.V1.Leagues;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Battle;
+using static BattleMechs.Client.RestApiClient;
 using Scripts.Utils;
 using Game.Core;
 using Game.Mail;
@@ -22,6 +23,7 @@ public class LeagueManager : Service
     public enum PlayerSeasonState
     {
         Qualification,
+        NotQualified = Qualification,
         Normal,
         ChallengeDecrease,
         ChallengeIncrease,
