@@ -71,7 +71,7 @@ public class GarageMechsService
     /// Refreshes one mech from the server, broadcasts the update, then syncs ability item levels
     /// before calling back.
     /// </summary>
-    public void UpdateMechInfo(string mechId, Action<MechFullInfo> onSuccess, ErrorCallback onFail = null)
+    public void UpdateMechInfo(string mechId, Action<MechFullInfo> onSuccess = null, ErrorCallback onFail = null)
     {
         _mechsApiProvider.UpdateMechInfo(
             mechId,
