@@ -6,7 +6,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -24,6 +26,7 @@ namespace Host
 		private static GameObject _prefabs;
 
 		private readonly List<string> _log = new List<string>();
+		private readonly Stopwatch _clock = new Stopwatch();
 		private readonly object _logLock = new object();
 
 		/// <summary>The stand-in server the client talks to.</summary>
@@ -85,12 +88,32 @@ namespace Host
 			RegisterAssets();
 			RegisterScenes();
 			SceneManager.LoadScene(FirstScene);
+			_clock.Restart();
+		}
+
+		/// <summary>
+		/// Runs one frame, as the engine does: a frame's game time does not run ahead of the real
+		/// time, so replies from the server (and other real-time work) come within the frames they
+		/// would come in on a device.
+		/// </summary>
+		public void Step()
+		{
+			EngineLoop.Step();
+			double ahead = Time.time - _clock.Elapsed.TotalSeconds;
+			if (ahead > 0)
+				Thread.Sleep(TimeSpan.FromSeconds(ahead));
 		}
 
 		/// <summary>Runs frames until the condition holds (true) or maxFrames have run (false).</summary>
 		public bool RunUntil(Func<bool> condition, int maxFrames)
 		{
-			return EngineLoop.RunUntil(() => condition() || EngineLoop.HasQuit, maxFrames) && !EngineLoop.HasQuit || condition();
+			for (int frame = 0; frame < maxFrames && !EngineLoop.HasQuit; frame++)
+			{
+				if (condition())
+					return true;
+				Step();
+			}
+			return condition();
 		}
 
 		/// <summary>Runs frames until the player's profile has loaded (true) or maxFrames have run.</summary>
@@ -292,7 +315,7 @@ namespace Host
 			Type type = Game.GetType(typeName, false);
 			if (type == null)
 			{
-				Debug.LogError("Host: the game has no " + typeName + " (not built yet)");
+				UnityEngine.Debug.LogError("Host: the game has no " + typeName + " (not built yet)");
 				return null;
 			}
 			return go.AddComponent(type);

@@ -31,7 +31,7 @@ namespace Host
 				bool reported = false;
 				for (int frame = 0; frame < frames && !EngineLoop.HasQuit; frame++)
 				{
-					EngineLoop.Step();
+					host.Step();
 					if (!reported && host.PlayerLoaded)
 					{
 						reported = true;
