@@ -7,7 +7,7 @@ namespace Game.Mail
 	/// </summary>
 	public class BaloonTooltipMalMessage : MailMessage
 	{
-        public BaloonTooltipMalMessage(string key, float idleDuration, bool showImage, Action onClick = null)
+        public BaloonTooltipMalMessage(string key, float idleDuration, bool showImage = false, Action onClick = null)
 		{
 			// The key is stored as given; the constructor does no lookup or check.
 			LocalizationKey = key;
