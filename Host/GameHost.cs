@@ -6,7 +6,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,8 +23,10 @@ namespace Host
 		public const string MenuScene = "Menu";
 
 		private static Assembly _game;
+		private static GameObject _prefabs;
 
 		private readonly List<string> _log = new List<string>();
+		private readonly Stopwatch _clock = new Stopwatch();
 		private readonly object _logLock = new object();
 
 		/// <summary>The stand-in server the client talks to.</summary>
@@ -81,14 +85,35 @@ namespace Host
 		public void Boot()
 		{
 			EngineLoop.RunRuntimeInitializeMethods(Game);
+			RegisterAssets();
 			RegisterScenes();
 			SceneManager.LoadScene(FirstScene);
+			_clock.Restart();
+		}
+
+		/// <summary>
+		/// Runs one frame, as the engine does: a frame's game time does not run ahead of the real
+		/// time, so replies from the server (and other real-time work) come within the frames they
+		/// would come in on a device.
+		/// </summary>
+		public void Step()
+		{
+			EngineLoop.Step();
+			double ahead = Time.time - _clock.Elapsed.TotalSeconds;
+			if (ahead > 0)
+				Thread.Sleep(TimeSpan.FromSeconds(ahead));
 		}
 
 		/// <summary>Runs frames until the condition holds (true) or maxFrames have run (false).</summary>
 		public bool RunUntil(Func<bool> condition, int maxFrames)
 		{
-			return EngineLoop.RunUntil(() => condition() || EngineLoop.HasQuit, maxFrames) && !EngineLoop.HasQuit || condition();
+			for (int frame = 0; frame < maxFrames && !EngineLoop.HasQuit; frame++)
+			{
+				if (condition())
+					return true;
+				Step();
+			}
+			return condition();
 		}
 
 		/// <summary>Runs frames until the player's profile has loaded (true) or maxFrames have run.</summary>
@@ -161,6 +186,34 @@ namespace Host
 
 		// --- scenes ---
 
+		// The assets the boot loads from Resources, as the build packs them. There are no prefab
+		// assets here: a prefab is an object kept across scenes under an inactive holder, so it
+		// never wakes itself, and Instantiate copies it out as an active object.
+		private static void RegisterAssets()
+		{
+			_prefabs = new GameObject("Prefabs");
+			_prefabs.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
+			Prefab("Core/CoroutineApiProvider", "Game.Core.CoroutineApiProvider");
+			Prefab("Core/ShadowsController", "ShadowsRenderer");
+			// The loading background shown while the menu loads: a picture, nothing more.
+			Prefab("UI/gamebg");
+			// The loading splash the garage loader shows while the profile loads.
+			GameObject loading = Prefab("UI/Popups/LoadingPopup");
+			GameObject image = Child(loading, "LoadingImage");
+			Set(Add(loading, "GameUI.LoadingPopup"), "_loadingImage", image);
+		}
+
+		private static GameObject Prefab(string path, params string[] components)
+		{
+			var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+			go.transform.SetParent(_prefabs.transform, false);
+			foreach (string component in components)
+				Add(go, component);
+			Resources.Register(path, go);
+			return go;
+		}
+
 		private static void RegisterScenes()
 		{
 			SceneManager.RegisterBuilder(FirstScene, BuildFirstScene);
@@ -196,8 +249,10 @@ namespace Host
 
 			GameObject uiRoot = BuildUIRoot();
 
-			contextObject.SetActive(true);
+			// The network manager wakes first: the menu context's services send requests as they
+			// begin, and every request carries the game version it holds.
 			resources.SetActive(true);
+			contextObject.SetActive(true);
 			uiRoot.SetActive(true);
 			garage.SetActive(true);
 		}
@@ -208,6 +263,17 @@ namespace Host
 			GameObject uiRoot = Inactive("UIRoot");
 			uiRoot.AddComponent<Canvas>();
 			uiRoot.AddComponent<UnityEngine.UI.CanvasScaler>();
+			// CoreGameUIRoot requires the scaler by height; one step, scale 1 from any height.
+			Component byHeight = Add(uiRoot, "ChangeScaleFactorByHeight");
+			if (byHeight != null)
+			{
+				Type step = byHeight.GetType().GetNestedType("HeightToScale");
+				Array steps = Array.CreateInstance(step, 1);
+				object one = Activator.CreateInstance(step);
+				step.GetField("scaleFactor").SetValue(one, 1f);
+				steps.SetValue(one, 0);
+				Set(byHeight, "scaleFactors", steps);
+			}
 			Add(uiRoot, "GameUI.CoreGameUIRoot");
 
 			GameObject screens = Child(uiRoot, "ScreensManager");
@@ -249,7 +315,7 @@ namespace Host
 			Type type = Game.GetType(typeName, false);
 			if (type == null)
 			{
-				Debug.LogError("Host: the game has no " + typeName + " (not built yet)");
+				UnityEngine.Debug.LogError("Host: the game has no " + typeName + " (not built yet)");
 				return null;
 			}
 			return go.AddComponent(type);
