@@ -27,7 +27,7 @@ namespace BattleMechs.Client.Api.V1.Clans
 		[ProtoMember(10)]
 		public ActivityScores ActivityScores { get; set; }
 		[ProtoMember(11)]
-		public long CandidateMinimalRating { get; set; }
+		public int CandidateMinimalRating { get; set; }
 		[ProtoMember(12)]
 		public string CountryFlag { get; set; }
 	}

@@ -26,7 +26,7 @@ namespace BattleMechs.Client.Api.V1.Clans
 		[ProtoMember(9)]
 		public ActivityScores ActivityScores { get; set; }
 		[ProtoMember(10)]
-		public long CandidateMinimalRating { get; set; }
+		public int CandidateMinimalRating { get; set; }
 		[ProtoMember(11)]
 		public string CountryFlag { get; set; }
 		[ProtoMember(12)]
