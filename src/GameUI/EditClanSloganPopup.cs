@@ -127,7 +127,7 @@ namespace GameUI
             if (newSlogan.Trim().Length == 0) newSlogan = string.Empty;
 
             // Only roles above Member send the change; for others the popup just closes.
-            if (MenuContext.ClanController.MyClanInstance.MyRole > UserRole.Member)
+            if (MenuContext.ClanController.MyClanInstance.MyRole > ClanRole.Member)
             {
                 _clanProperties.NewSlogan = (StringProperty)newSlogan;
     
