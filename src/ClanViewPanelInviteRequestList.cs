@@ -157,7 +157,7 @@ public class ClanViewPanelInviteRequestList : ClanViewPanelElementListBase, IDat
         // indices 0–2 for invites and 3–4 for requests.
         if (AllInvites.Count > 0)
         {
-            AddRowToList(_invitesTag.ToText(), currentAmount);
+            AddRowToList(_invitesTag.Localize(), currentAmount);
             for (int i = 0; i < AllInvites.Count; i++)
             {
                 AddRowToList(AllInvites[i], ++currentAmount);
@@ -166,7 +166,7 @@ public class ClanViewPanelInviteRequestList : ClanViewPanelElementListBase, IDat
         }
         if (AllRequests.Count > 0)
         {
-            AddRowToList(_requestsTag.ToText(), currentAmount);
+            AddRowToList(_requestsTag.Localize(), currentAmount);
             for (int i = 0; i < AllRequests.Count; i++)
             {
                 AddRowToList(AllRequests[i], ++currentAmount);

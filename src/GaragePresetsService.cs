@@ -20,7 +20,7 @@ public class GaragePresetsService : PresetsServiceBase
     /// <summary>
     /// Same result as GetPresetMechsFullInfos.
     /// </summary>
-    public List<MechFullInfo> GetPresetMechs(bool includeEmptySlots)
+    public List<MechFullInfo> GetPresetMechs(bool includeEmptySlots = false)
     {
         return Player.garage.GetMechs(includeEmptySlots, ActivePreset);
     }

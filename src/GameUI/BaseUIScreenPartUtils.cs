@@ -21,7 +21,7 @@ namespace GameUI
                 {
                     MenuContext.CoreGameUI.HideLoadingSplash();
                     // When the level before the result has no next rank, the earlier level is
-                    // upgraded with finalLevelUpgrade set.
+                    // upgraded with startWithAnimation set.
                     var itemToUpgrade = item.ClonePrevLevel();
                     if (itemToUpgrade.NextUpgradeRank)
                     {
@@ -29,7 +29,7 @@ namespace GameUI
                     }
                     else
                     {
-                        MenuContext.UpgradeController.Upgrade(itemToUpgrade, "Hangar/quick_panel", finalLevelUpgrade: true);
+                        MenuContext.UpgradeController.Upgrade(itemToUpgrade, "Hangar/quick_panel", startWithAnimation: true);
                     }
                 }, (status, code, message) =>
                 {

@@ -1,5 +1,5 @@
-// Stand-in for Zenject's helper library ModestTree (namespace ModestTree): the string Join
-// extension this code calls.
+// Stand-in for Zenject's helper library ModestTree (namespace ModestTree): the string Join and
+// ForEach extensions this code calls.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -10,6 +10,14 @@ namespace ModestTree
 		public static string Join(this IEnumerable<string> values, string separator)
 		{
 			return string.Join(separator, values.ToArray());
+		}
+
+		public static void ForEach<T>(this IEnumerable<T> values, System.Action<T> action)
+		{
+			foreach (var value in values)
+			{
+				action(value);
+			}
 		}
 	}
 }

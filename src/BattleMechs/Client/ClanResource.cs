@@ -172,6 +172,16 @@ namespace BattleMechs.Client
             return ApplicationContext.HangarClient.Request("v1/clan/requests", req, onSuccess, onError);
         }
 
+        public Holder GetClanInvitesOfMembership(int start, int end, Action<GetClanInvitesOfMembershipResponse> onSuccess, ErrorCallback onError)
+        {
+            var req = new GetClanInvitesOfMembershipQuery
+            {
+                Window = new Window(start, end),
+            };
+
+            return ApplicationContext.HangarClient.Request("v1/clan/invites", req, onSuccess, onError);
+        }
+
         public Holder ResolveJoinToClanRequest(bool accepted, string requesterId, string source, Action onSuccess, ErrorCallback onError)
         {
             var request = new ResolveJoinToClanRequestCommand

@@ -223,6 +223,18 @@ namespace BattleMechs.Client
 				onError);
 		}
 
+		public Holder GetRequestsToClan(int start, int end, Action<GetPlayerRequestsToClanResponse> onSuccess,
+			ErrorCallback onError)
+		{
+			var requestsToClan = new GetPlayerRequestsToClanQuery
+			{
+				Window = new Client.Api.Window(start, end)
+			};
+
+			return ApplicationContext.HangarClient.Request("v1/player/requests", requestsToClan, onSuccess,
+				onError);
+		}
+
 		public Holder AcceptInviteToClan(long clanId, string source,
 			Action<AcceptInviteToClanResponse> onSuccess, ErrorCallback onError)
 		{
