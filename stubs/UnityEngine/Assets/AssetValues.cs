@@ -1,20 +1,25 @@
 // Stand-in for the Unity engine (UnityEngine): TextAsset, BoneWeight and CombineInstance, plain holders
-// of their values.
+// of their values. A TextAsset holds text or, as a .bytes asset does, raw bytes.
 using System.Text;
 
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        readonly string _text;
+        readonly byte[] _bytes;
 
         public TextAsset(string text)
         {
-            _text = text ?? "";
+            _bytes = Encoding.UTF8.GetBytes(text ?? "");
         }
 
-        public string text { get { return _text; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(_text); } }
+        public TextAsset(byte[] bytes)
+        {
+            _bytes = bytes ?? new byte[0];
+        }
+
+        public string text { get { return Encoding.UTF8.GetString(_bytes); } }
+        public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
     }
 
     public struct BoneWeight
