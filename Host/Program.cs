@@ -11,6 +11,8 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			int frames = DefaultFrames;
+			string replies = null;
+			string data = null;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--frames" && i + 1 < args.Length && int.TryParse(args[i + 1], out frames) && frames >= 0)
@@ -18,11 +20,19 @@ namespace Host
 					i++;
 					continue;
 				}
-				Console.Error.WriteLine("usage: Host [--frames N]");
+				if ((args[i] == "--replies" || args[i] == "--data") && i + 1 < args.Length)
+				{
+					if (args[i] == "--replies")
+						replies = args[++i];
+					else
+						data = args[++i];
+					continue;
+				}
+				Console.Error.WriteLine("usage: Host [--frames N] [--replies FOLDER] [--data FOLDER]");
 				return 2;
 			}
 
-			using (GameHost host = GameHost.Create())
+			using (GameHost host = GameHost.Create(replies, data))
 			{
 				Console.WriteLine("Host: persistent data in " + host.DataPath);
 				Console.WriteLine("Host: stand-in server at " + host.Server.ApiUrl);
