@@ -1,24 +1,111 @@
+using System;
+using System.Collections.Generic;
+using Game.Core;
+using Game.Mail;
 using Host;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests.Start
 {
-	/// <summary>The app started from its first scene, as the program runs it, to the loaded player.</summary>
-	[Collection("Engine")]
-	public class StartTests
+	/// <summary>The app booted once, as the program runs it, to the loaded player.</summary>
+	public sealed class BootedApp : IDisposable
 	{
+		public readonly GameHost Host;
+
+		public BootedApp()
+		{
+			EngineLoop.Reset();
+			Host = GameHost.BootToLoadedPlayer();
+		}
+
+		public void Dispose()
+		{
+			Host.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// The app started from its first scene to the loaded player, and the jobs of the running app
+	/// (one app a process: the app starts once, so these run on the one booted app).
+	/// </summary>
+	[Collection("Engine")]
+	public class StartTests : IClassFixture<BootedApp>
+	{
+		private readonly GameHost _host;
+
+		public StartTests(BootedApp app)
+		{
+			_host = app.Host;
+		}
+
 		[Fact]
 		public void StartsToTheLoadedPlayerFromTheServersReply()
 		{
-			EngineLoop.Reset();
-			using (GameHost host = GameHost.BootToLoadedPlayer())
+			Assert.True(_host.PlayerLoaded);
+			Assert.Equal("standin-player-1", _host.PlayerId);
+			Assert.Equal("Pilot", _host.PlayerName);
+			Assert.Equal(GameHost.MenuScene, SceneManager.GetActiveScene().name);
+		}
+
+		private sealed class Subscriber : IMailSubscriber<LockBackButtonMessage>
+		{
+			public readonly List<LockBackButtonMessage> Received = new List<LockBackButtonMessage>();
+			public bool Throws;
+
+			public void MailReceived(LockBackButtonMessage message)
 			{
-				Assert.True(host.PlayerLoaded);
-				Assert.Equal("standin-player-1", host.PlayerId);
-				Assert.Equal("Pilot", host.PlayerName);
-				Assert.Equal(GameHost.MenuScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+				Received.Add(message);
+				if (Throws)
+					throw new InvalidOperationException("subscriber fails");
 			}
+		}
+
+		[Fact]
+		public void TheMailMessengerDeliversToEverySubscriberEvenPastOneThatFails()
+		{
+			var failing = new Subscriber { Throws = true };
+			var other = new Subscriber();
+			var gone = new Subscriber();
+			MailMessenger.Subscribe(failing);
+			MailMessenger.Subscribe(other);
+			MailMessenger.Subscribe(gone);
+			MailMessenger.Unsubscribe(gone);
+			try
+			{
+				var message = new LockBackButtonMessage(false);
+				MailMessenger.AddMessageToInbox(message);
+
+				Assert.Same(message, Assert.Single(failing.Received));
+				Assert.Same(message, Assert.Single(other.Received));
+				Assert.Empty(gone.Received);
+			}
+			finally
+			{
+				MailMessenger.Unsubscribe(failing);
+				MailMessenger.Unsubscribe(other);
+			}
+		}
+
+		[Fact]
+		public void ASceneSwitchGoesThroughBlank()
+		{
+			var loaded = new List<string>();
+			UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => loaded.Add(scene.name);
+			SceneManager.sceneLoaded += onLoaded;
+			bool done = false;
+			try
+			{
+				ApplicationContext.LevelController.LoadScene(GameHost.MenuScene, -1, () => done = true, "test");
+				Assert.True(_host.RunUntil(() => done, 300));
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= onLoaded;
+			}
+			Assert.Equal(new[] { GameHost.BlankScene, GameHost.MenuScene }, loaded);
+			Assert.Equal(GameHost.MenuScene, SceneManager.GetActiveScene().name);
 		}
 	}
 }
