@@ -1,6 +1,6 @@
 namespace Game.Team
 {
-	public interface ISquadMember
+	public partial interface ISquadMember
 	{
 		string SquadId { get; set; }
 		bool IsInMySquad { get; set; }
