@@ -174,33 +174,6 @@ namespace Game.ActorTools
         [HideInInspector] public bool IsInMySquad { get; set; }       
         [HideInInspector] public string SquadId { get; set; }
 
-        private ISquad _squad;
-
-        /// <summary>
-        /// Marks the actor as a mate of the player's active squad.
-        /// </summary>
-        public void ActiveFriendsListAdd(ISquad squad)
-        {
-            IsInMySquad = squad != null;
-            SquadId = squad != null ? squad.SquadID : null;
-        }
-
-        public void ActiveFriendsListRemove()
-        {
-            IsInMySquad = false;
-            SquadId = null;
-        }
-
-        public void OnSquadEventsSubscribe(ISquad squad)
-        {
-            _squad = squad;
-        }
-
-        public void OnSquadEventsUnsubscribe()
-        {
-            _squad = null;
-        }
-
         #endregion
     }
 }

@@ -1,6 +1,6 @@
 namespace Game.Team
 {
-	public partial interface ISquadMember
+	public interface ISquadMember
 	{
 		string SquadId { get; set; }
 		bool IsInMySquad { get; set; }

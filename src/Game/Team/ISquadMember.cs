@@ -3,7 +3,7 @@ namespace Game.Team
 	/// <summary>
 	/// Add and subscribe take the squad; their counterparts take nothing.
 	/// </summary>
-	public partial interface ISquadMember
+	public interface ISquadMember
 	{
 		void ActiveFriendsListAdd(ISquad squad);
 		void ActiveFriendsListRemove();
