@@ -107,5 +107,27 @@ namespace Tests.Start
 			Assert.Equal(new[] { GameHost.BlankScene, GameHost.MenuScene }, loaded);
 			Assert.Equal(GameHost.MenuScene, SceneManager.GetActiveScene().name);
 		}
+
+		[Fact]
+		public void SettingsAreSavedAndReadBackAndTheQualityPresetApplies()
+		{
+			GameSettingsManager manager = ApplicationContext.GameSettingsManager;
+			float before = manager.DisplaySensitivitySettings.Value;
+			manager.DisplaySensitivitySettings.Value = 1.5f;
+			// Out of range: dropped, the value kept.
+			manager.DisplaySensitivitySettings.Value = 5f;
+
+			manager.End();
+			manager.Begin();
+			try
+			{
+				Assert.Equal(1.5f, manager.DisplaySensitivitySettings.Value);
+			}
+			finally
+			{
+				manager.DisplaySensitivitySettings.Value = before;
+			}
+			Assert.Equal("Default", ApplicationContext.QualityService.GetQM().CurrentMasterQuality.Name);
+		}
 	}
 }
