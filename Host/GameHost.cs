@@ -205,6 +205,8 @@ namespace Host
 			GameObject loading = Prefab("UI/Popups/LoadingPopup");
 			GameObject image = Child(loading, "LoadingImage");
 			Set(Add(loading, "GameUI.LoadingPopup"), "_loadingImage", image);
+			// The popup asking to accept the licence agreement when the server requires it.
+			Prefab("UI/Popups/Eula/EulaNotificationPopup", "View.Eula.EulaNotificationPopup");
 		}
 
 		// The quality presets as the build packs them, two .bytes assets: "Quality/qm_types", the

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using BattleMechs.Client;
+using BattleMechs.Client.Message;
 using Game.Core;
 using Game.Mail;
 using Host;
@@ -14,15 +17,20 @@ namespace Tests.Start
 	{
 		public readonly GameHost Host;
 
+		/// <summary>Replies the server gives before the shipped ones (the server reads them per request).</summary>
+		public readonly string Replies = Path.Combine(Path.GetTempPath(), "start-replies-" + Guid.NewGuid().ToString("N"));
+
 		public BootedApp()
 		{
 			EngineLoop.Reset();
-			Host = GameHost.BootToLoadedPlayer();
+			Directory.CreateDirectory(Replies);
+			Host = GameHost.BootToLoadedPlayer(Replies);
 		}
 
 		public void Dispose()
 		{
 			Host.Dispose();
+			Directory.Delete(Replies, true);
 		}
 	}
 
@@ -34,10 +42,20 @@ namespace Tests.Start
 	public class StartTests : IClassFixture<BootedApp>
 	{
 		private readonly GameHost _host;
+		private readonly string _replies;
 
 		public StartTests(BootedApp app)
 		{
 			_host = app.Host;
+			_replies = app.Replies;
+		}
+
+		private string Reply(string route, string body)
+		{
+			string file = Path.Combine(_replies, route);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllText(file, body);
+			return file;
 		}
 
 		[Fact]
@@ -128,6 +146,44 @@ namespace Tests.Start
 				manager.DisplaySensitivitySettings.Value = before;
 			}
 			Assert.Equal("Default", ApplicationContext.QualityService.GetQM().CurrentMasterQuality.Name);
+		}
+
+		[Fact]
+		public void ALoginRefusedForTheLicenceAgreementShowsTheEulaPopup()
+		{
+			string file = Reply("login/byidentity.xml",
+				"<LoginErrorMessage><code>EULA_ACCEPT_REQUIRED</code><EulaUrl>http://127.0.0.1/eula</EulaUrl></LoginErrorMessage>");
+			PlayerRequestFailInfo failed = null;
+			try
+			{
+				global::Player.LoginById(_host.PlayerId, null, () => { }, info => failed = info);
+				Assert.True(_host.RunUntil(() => failed != null, 300));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<View.Eula.EulaNotificationPopup>());
+		}
+
+		[Fact]
+		public void AReplyWithAWrongSignatureIsAnIncorrectDictionary()
+		{
+			var config = BuildSettings.BuildInfo.CurrentConfig;
+			string key = config.ProfileA;
+			ResponseError? code = null;
+			// The client checks with another key than the server signs with.
+			config.ProfileA = key + "x";
+			try
+			{
+				RestApiClient.SessionResource.Login(true, (id, session) => code = ResponseError.DEFAULT, (status, error, message) => code = error);
+				Assert.True(_host.RunUntil(() => code != null, 300));
+			}
+			finally
+			{
+				config.ProfileA = key;
+			}
+			Assert.Equal(ResponseError.INCORRECT_DICTIONARY, code);
 		}
 	}
 }
