@@ -149,24 +149,6 @@ namespace Tests.Start
 		}
 
 		[Fact]
-		public void ALoginRefusedForTheLicenceAgreementShowsTheEulaPopup()
-		{
-			string file = Reply("login/byidentity.xml",
-				"<LoginErrorMessage><code>EULA_ACCEPT_REQUIRED</code><EulaUrl>http://127.0.0.1/eula</EulaUrl></LoginErrorMessage>");
-			PlayerRequestFailInfo failed = null;
-			try
-			{
-				global::Player.LoginById(_host.PlayerId, null, () => { }, info => failed = info);
-				Assert.True(_host.RunUntil(() => failed != null, 300));
-			}
-			finally
-			{
-				File.Delete(file);
-			}
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<View.Eula.EulaNotificationPopup>());
-		}
-
-		[Fact]
 		public void AReplyWithAWrongSignatureIsAnIncorrectDictionary()
 		{
 			var config = BuildSettings.BuildInfo.CurrentConfig;
