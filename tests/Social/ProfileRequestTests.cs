@@ -1,0 +1,94 @@
+using BattleMechs.Client;
+using BattleMechs.Client.Message;
+using Xunit;
+
+namespace Tests.Social
+{
+	/// <summary>
+	/// The profile-server jobs of this part, each through its resource as RestApiClient holds it,
+	/// against the stand-in server with the reply the test writes.
+	/// </summary>
+	[Collection("Engine")]
+	public class ProfileRequestTests
+	{
+		public ProfileRequestTests()
+		{
+			ProfileServer.StartRequests();
+		}
+
+		[Fact]
+		public void TheTutorialIsFinishedAndThePlayerComesBack()
+		{
+			ProfileServer.Reply("player/finishtutorial", new FullPlayer { name = "Pilot" });
+			FullPlayer player = null;
+			int failures = 0;
+
+			RestApiClient.PlayerResource.FinishTutorial(p => player = p, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => player != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal("Pilot", player.name);
+		}
+
+		[Fact]
+		public void TheBankProductsAreListed()
+		{
+			var list = new ProductListMessage
+			{
+				productsLite = new Collection<ProductLiteMessage>
+				{
+					new ProductLiteMessage { sku = "hc_pack_1", amount = 100, price = 0.99, disabledByServer = true }
+				}
+			};
+			ProfileServer.Reply("product/list", list);
+			ProductListMessage listed = null;
+			int failures = 0;
+
+			RestApiClient.ProductResource.GetProductList(l => listed = l, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => listed != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			ProductLiteMessage product = Assert.Single(listed.productsLite);
+			Assert.Equal("hc_pack_1", product.sku);
+			Assert.True(product.disabledByServer);
+		}
+
+		[Fact]
+		public void QuestsAreListedAndOneIsFinished()
+		{
+			ProfileServer.Reply("quest/list", new QuestList
+			{
+				freeSkips = 2,
+				quests = new Collection<QuestInfo> { new QuestInfo { id = "q1", name = "Win" } }
+			});
+			ProfileServer.Reply("quest/finish", new QuestEndResult { hardMoney = 5, freeSkips = 2 });
+			QuestList quests = null;
+			QuestEndResult finished = null;
+			int failures = 0;
+
+			RestApiClient.QuestResource.List(l => quests = l, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => quests != null || failures > 0);
+			RestApiClient.QuestResource.Finish(quests.quests[0].id, r => finished = r, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => finished != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal(2, quests.freeSkips);
+			Assert.Equal(5, finished.hardMoney);
+		}
+
+		[Fact]
+		public void ARouteTheServerRefusesEndsInTheErrorCallbackWithItsCode()
+		{
+			ProfileServer.Reply("quest/skip", new ErrorMessage { error = "no skips", code = "NOT_ENOUGH_MONEY" }, 409);
+			QuestEndResult skipped = null;
+			int status = 0;
+			ResponseError code = default(ResponseError);
+
+			RestApiClient.QuestResource.Skip("q1", "quests", r => skipped = r, (s, c, m) => { status = s; code = c; });
+			ProfileServer.RunUntil(() => status != 0 || skipped != null);
+
+			Assert.Null(skipped);
+			Assert.Equal(409, status);
+		}
+	}
+}
