@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using BattleMechs.Client;
 using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Offer;
 using Xunit;
 
 namespace Tests.Social
@@ -89,6 +91,42 @@ namespace Tests.Social
 
 			Assert.Null(skipped);
 			Assert.Equal(409, status);
+		}
+
+		[Fact]
+		public void OffersAreListed()
+		{
+			ProfileServer.Reply("offer/list", new OfferListMessage
+			{
+				offers = new Collection<OfferMessage> { new OfferMessage { id = "offer-1" } }
+			});
+			OfferListMessage listed = null;
+			int failures = 0;
+
+			RestApiClient.OfferResource.GetOfferList(l => listed = l, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => listed != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal("offer-1", Assert.Single(listed.offers).id);
+		}
+
+		[Fact]
+		public void FriendsAreFoundByTheirIdentities()
+		{
+			ProfileServer.Reply("friend/find", new FriendList
+			{
+				friends = new Collection<Friend> { new Friend { playerId = "p2", name = "Wingman", level = 7 } }
+			});
+			Collection<Friend> friends = null;
+			int failures = 0;
+
+			RestApiClient.FriendResource.Find(new List<Identity> { new Identity("FB", "fb-2") }, f => friends = f, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => friends != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Friend friend = Assert.Single(friends);
+			Assert.Equal("Wingman", friend.name);
+			Assert.Equal(7, friend.level);
 		}
 	}
 }
