@@ -54,9 +54,36 @@ namespace Tests.Social
 				new XmlSerializer(message.GetType()).Serialize(writer, message, ns);
 		}
 
+		/// <summary>Writes a hangar reply: the message as protobuf bytes, under route.bin.</summary>
+		public static void HangarReply(string route, object message)
+		{
+			string file = Path.Combine(Replies, route + ".bin");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (var stream = File.Create(file))
+				ProtoBuf.Serializer.NonGeneric.Serialize(stream, message);
+		}
+
+		/// <summary>Writes a hangar reply that carries no data.</summary>
+		public static void EmptyHangarReply(string route)
+		{
+			string file = Path.Combine(Replies, route + ".bin");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllBytes(file, new byte[0]);
+		}
+
+		/// <summary>The stand-in server's port (the hangar address the client is sent to).</summary>
+		public static int Port
+		{
+			get
+			{
+				Start();
+				return _server.Port;
+			}
+		}
+
 		/// <summary>
-		/// Starts, after an engine reset, the services a request runs on (the update queue, the task
-		/// manager and the network manager, as the app holds them) and returns once the server is up.
+		/// Starts, after an engine reset, the services a request runs on (the update queue, the
+		/// coroutine runner, the task manager and the network manager, as the app holds them) and returns once the server is up.
 		/// </summary>
 		public static void StartRequests()
 		{
@@ -64,6 +91,15 @@ namespace Tests.Social
 			EngineLoop.Reset();
 			ApplicationContext.UpdateQueue = new UpdateQueue();
 			ApplicationContext.UpdateQueue.Begin();
+			// The coroutine runner's prefab, as the host registers it: kept under an inactive holder.
+			var prefabs = new GameObject("Prefabs");
+			prefabs.SetActive(false);
+			var provider = new GameObject("CoroutineApiProvider");
+			provider.transform.SetParent(prefabs.transform, false);
+			provider.AddComponent<CoroutineApiProvider>();
+			Resources.Register("Core/CoroutineApiProvider", provider);
+			ApplicationContext.CoroutineRunner = new GameUI.CoroutineRunner();
+			ApplicationContext.CoroutineRunner.Begin();
 			ApplicationContext.TasksManager = new TasksManager();
 			ApplicationContext.TasksManager.Begin();
 			new GameObject("Network").AddComponent<Game.Network.NetworkManager>().Init();
