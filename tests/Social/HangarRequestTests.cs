@@ -4,6 +4,7 @@ using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Communication;
 using BattleMechs.Client.Api.V1.Duels;
 using BattleMechs.Client.Api.V1.Leagues;
+using BattleMechs.Client.Api.V1.Squads2;
 using BattleMechs.Client.Api.V1.Support;
 using BattleMechs.Client.Message;
 using Game.Core;
@@ -153,6 +154,25 @@ namespace Tests.Social
 
 			Assert.False(left);
 			Assert.Equal(404, status);
+		}
+
+		[Fact]
+		public void ASquadIsCreatedAndLeft()
+		{
+			ProfileServer.HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1" });
+			ProfileServer.EmptyHangarReply("squads-v2/leave");
+			var squads = new SquadResources();
+			CreateSquadResponse created = null;
+			bool left = false, failed = false;
+
+			squads.Create(3, c => created = c, (s, c, m) => failed = true);
+			ProfileServer.RunUntil(() => created != null || failed);
+			new LeaveSquadTask(created.SquadId, squads, () => left = true, () => failed = true).Execute();
+			ProfileServer.RunUntil(() => left || failed);
+
+			Assert.False(failed);
+			Assert.Equal("squad-1", created.SquadId);
+			Assert.True(left);
 		}
 	}
 }

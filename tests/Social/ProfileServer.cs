@@ -63,6 +63,16 @@ namespace Tests.Social
 				ProtoBuf.Serializer.NonGeneric.Serialize(stream, message);
 		}
 
+		/// <summary>A message as protobuf bytes.</summary>
+		public static byte[] Proto(object message)
+		{
+			using (var stream = new MemoryStream())
+			{
+				ProtoBuf.Serializer.NonGeneric.Serialize(stream, message);
+				return stream.ToArray();
+			}
+		}
+
 		/// <summary>Writes a hangar reply that carries no data.</summary>
 		public static void EmptyHangarReply(string route)
 		{
@@ -89,6 +99,8 @@ namespace Tests.Social
 		{
 			Start();
 			EngineLoop.Reset();
+			Application.persistentDataPath = Path.Combine(_replies, "data-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Application.persistentDataPath);
 			ApplicationContext.UpdateQueue = new UpdateQueue();
 			ApplicationContext.UpdateQueue.Begin();
 			// The coroutine runner's prefab, as the host registers it: kept under an inactive holder.
