@@ -128,5 +128,53 @@ namespace Tests.Social
 			Assert.Equal("Wingman", friend.name);
 			Assert.Equal(7, friend.level);
 		}
+
+		[Fact]
+		public void AProfileIsViewedAndARenameIsRefusedWithItsReason()
+		{
+			ProfileServer.Reply("player/viewinfo/p2", new PlayerViewMessage { name = "Wingman" });
+			ProfileServer.Reply("player/renameuniq", new RenameResponse { errors = new Collection<RenameError> { RenameError.Notunique } });
+			PlayerViewMessage viewed = null;
+			RenameResponse renamed = null;
+			int failures = 0;
+
+			RestApiClient.PlayerResource.PlayerViewInfo("p2", v => viewed = v, (s, c, m) => failures++);
+			RestApiClient.PlayerResource.Rename("Wingman", r => renamed = r, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => (viewed != null && renamed != null) || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal("Wingman", viewed.name);
+			Assert.Equal(RenameError.Notunique, Assert.Single(renamed.errors));
+		}
+
+		[Fact]
+		public void TheLaboratoryIsFetched()
+		{
+			ProfileServer.Reply("lab/get", new LaboratoryMessage { badge = 2, critMultiplier = 1.5 });
+			LaboratoryMessage lab = null;
+			int failures = 0;
+
+			RestApiClient.LabResource.GetLab(l => lab = l, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => lab != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal(2, lab.badge);
+			Assert.Equal(1.5, lab.critMultiplier);
+		}
+
+		[Fact]
+		public void ARouteWithNoReplyEndsAsPageNotFound()
+		{
+			int status = 0;
+			ResponseError code = default(ResponseError);
+			bool answered = false;
+
+			RestApiClient.PlayerResource.PlayerViewInfo("nobody-" + System.Guid.NewGuid().ToString("N"), v => answered = true, (s, c, m) => { status = s; code = c; });
+			ProfileServer.RunUntil(() => status != 0 || answered);
+
+			Assert.False(answered);
+			Assert.Equal(404, status);
+			Assert.Equal(ResponseError.PAGE_NOT_FOUND, code);
+		}
 	}
 }
