@@ -174,5 +174,84 @@ namespace Tests.Social
 			Assert.Equal("squad-1", created.SquadId);
 			Assert.True(left);
 		}
+
+		[Fact]
+		public void ClanPropertiesAreValidatedAndATakenNameIsReported()
+		{
+			ProfileServer.HangarReply("v1/clan/validate_properties", new ValidateClanPropertiesResponse
+			{
+				NameValidationResult = ClanValidationResult.NonUnique,
+				AbbreviationValidationResult = ClanValidationResult.Valid,
+				SloganValidationResult = ClanValidationResult.Valid
+			});
+			ValidateClanPropertiesResponse validated = null;
+			int failures = 0;
+
+			RestApiClient.ClanResource.ValidateClanProperties("IW", "Iron Wolves", "Together", v => validated = v, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => validated != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal(ClanValidationResult.NonUnique, validated.NameValidationResult);
+			Assert.Equal(ClanValidationResult.Valid, validated.AbbreviationValidationResult);
+		}
+
+		[Fact]
+		public void ADuelOpponentIsInvitedTheInviteAcceptedAndTheTeamSetReady()
+		{
+			ProfileServer.EmptyHangarReply("v1/duels/invite-opponent");
+			ProfileServer.HangarReply("v1/duels/accept-opponent-invite", new JoinDuelResponse());
+			ProfileServer.EmptyHangarReply("v1/duels/ready");
+			bool invited = false, ready = false;
+			JoinDuelResponse joined = null;
+			int failures = 0;
+
+			RestApiClient.DuelsResource.CreateOpponentInvite("duel-1", "p2", BattleMechs.Client.Api.V1.Duels.Relation.Friend, () => invited = true, (s, c, m) => failures++);
+			RestApiClient.DuelsResource.AcceptOpponentInvite("duel-1", j => joined = j, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => (invited && joined != null) || failures > 0);
+			RestApiClient.DuelsResource.SetTeamReadyFlag("duel-1", () => ready = true, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => ready || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.True(invited);
+			Assert.NotNull(joined);
+			Assert.True(ready);
+		}
+
+		[Fact]
+		public void ASquadMateIsInvitedMadeLeaderAndKicked()
+		{
+			ProfileServer.EmptyHangarReply("squads-v2/invite");
+			ProfileServer.EmptyHangarReply("squads-v2/change-leader");
+			ProfileServer.EmptyHangarReply("squads-v2/kick");
+			var squads = new SquadResources();
+			bool invited = false, led = false, kicked = false;
+			int failures = 0;
+
+			squads.Invite("p2", "squad-1", BattleMechs.Client.Api.V1.Squads2.Relation.ClanMember, () => invited = true, (s, c, m) => failures++);
+			squads.ChangeLeader("squad-1", "p2", () => led = true, (s, c, m) => failures++);
+			squads.Kick("squad-1", "p3", () => kicked = true, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => (invited && led && kicked) || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.True(invited && led && kicked);
+		}
+
+		[Fact]
+		public void TheEndOfSeasonRewardIsFetched()
+		{
+			ProfileServer.HangarReply("leagues/GetEndSeasonTransaction", new EndSeasonTransaction
+			{
+				PreviousSeasonDivision = new DivisionInfo { League = "silver", Number = 2, RewardHard = 20 }
+			});
+			EndSeasonTransaction reward = null;
+			int failures = 0;
+
+			RestApiClient.LeagueResource.GetEndSeasonTransaction(r => reward = r, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => reward != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal("silver", reward.PreviousSeasonDivision.League);
+			Assert.Equal(20, reward.PreviousSeasonDivision.RewardHard);
+		}
 	}
 }
