@@ -81,16 +81,17 @@ namespace Tests.Social
 		[Fact]
 		public void ARouteTheServerRefusesEndsInTheErrorCallbackWithItsCode()
 		{
-			ProfileServer.Reply("quest/skip", new ErrorMessage { error = "no skips", code = "NOT_ENOUGH_MONEY" }, 409);
-			QuestEndResult skipped = null;
+			ProfileServer.Reply("quest/clicklink", new ErrorMessage { error = "no such link", code = "NOT_ENOUGH" }, 409);
+			BeanWithId clicked = null;
 			int status = 0;
 			ResponseError code = default(ResponseError);
 
-			RestApiClient.QuestResource.Skip("q1", "quests", r => skipped = r, (s, c, m) => { status = s; code = c; });
-			ProfileServer.RunUntil(() => status != 0 || skipped != null);
+			RestApiClient.QuestResource.ClickLink("q1", "link", r => clicked = r, (s, c, m) => { status = s; code = c; });
+			ProfileServer.RunUntil(() => status != 0 || clicked != null);
 
-			Assert.Null(skipped);
+			Assert.Null(clicked);
 			Assert.Equal(409, status);
+			Assert.Equal(ResponseError.MESSAGE_CONTAINS_ERROR, code);
 		}
 
 		[Fact]
@@ -175,6 +176,24 @@ namespace Tests.Social
 			Assert.False(answered);
 			Assert.Equal(404, status);
 			Assert.Equal(ResponseError.PAGE_NOT_FOUND, code);
+		}
+
+		[Fact]
+		public void AQuestIsMarkedReadAndAnotherSkipped()
+		{
+			ProfileServer.Reply("quest/mark-as-read", new QuestInfo { id = "q2", firstReadTime = 1000 });
+			ProfileServer.Reply("quest/skip", new QuestEndResult { freeSkips = 1 });
+			QuestInfo read = null;
+			QuestEndResult skipped = null;
+			int failures = 0;
+
+			RestApiClient.QuestResource.MarkAsRead("q2", q => read = q, (s, c, m) => failures++);
+			RestApiClient.QuestResource.Skip("q3", "quests", r => skipped = r, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => (read != null && skipped != null) || failures > 0);
+
+			Assert.Equal(0, failures);
+			Assert.Equal(1000, read.firstReadTime);
+			Assert.Equal(1, skipped.freeSkips);
 		}
 	}
 }
