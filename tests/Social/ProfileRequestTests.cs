@@ -195,5 +195,24 @@ namespace Tests.Social
 			Assert.Equal(1000, read.firstReadTime);
 			Assert.Equal(1, skipped.freeSkips);
 		}
+
+		[Fact]
+		public void TheActiveDronesAreListed()
+		{
+			ProfileServer.Reply("dron/active", new AllDronsInfoMessage
+			{
+				drons = new Collection<DronInfoMessage> { new DronInfoMessage { id = "d1", dronType = "miner", hardPerPeriod = 3 } }
+			});
+			AllDronsInfoMessage drones = null;
+			int failures = 0;
+
+			RestApiClient.DronResource.Active(d => drones = d, (s, c, m) => failures++);
+			ProfileServer.RunUntil(() => drones != null || failures > 0);
+
+			Assert.Equal(0, failures);
+			DronInfoMessage drone = Assert.Single(drones.drons);
+			Assert.Equal("miner", drone.dronType);
+			Assert.Equal(3, drone.hardPerPeriod);
+		}
 	}
 }
