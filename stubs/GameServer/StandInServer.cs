@@ -16,7 +16,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// Reply files, by route (the URL path under the API URL, e.g. "login/byidentity"):
-	///   route.xml          REST reply, sent as it is (an empty file answers X-DATA: NO);
+	///   route.xml          REST reply, sent as it is (an empty file answers X-DATA: NO, with a one-line body);
 	///   route.zipped.xml   REST reply, sent gzipped with X-ZIPPED: YES;
 	///   route.NNN.xml      REST reply sent with HTTP status NNN (e.g. 409 with an error message);
 	///   route.bin          hangar reply (protobuf bytes) with return code 0;
@@ -165,7 +165,11 @@ namespace GameServer
 				zipped = file.EndsWith(".zipped.xml", StringComparison.Ordinal);
 				body = Encoding.UTF8.GetBytes(Fill(File.ReadAllText(file, Encoding.UTF8)));
 				if (body.Length == 0)
+				{
+					// A reply with no data still carries a body: the client refuses an empty one.
 					response.AddHeader("X-DATA", "NO");
+					body = Encoding.UTF8.GetBytes("\n");
+				}
 				else if (zipped)
 					body = GZip(body);
 			}
