@@ -45,13 +45,56 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
+        // The project's tags (the engine's built-in ones plus those the host registered), or null
+        // while the host has registered none: then every tag is taken as defined.
+        private static volatile HashSet<string> projectTags;
+
+        private static readonly string[] BuiltInTags = { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController" };
+
+        /// <summary>
+        /// Stand-in only: sets the project's own tags as the project's Tags &amp; Layers settings would
+        /// (the built-in tags are always defined); null takes every tag as defined again.
+        /// </summary>
+        public static void SetProjectTags(IEnumerable<string> tags)
+        {
+            if (tags == null) { projectTags = null; return; }
+            HashSet<string> set = new HashSet<string>(BuiltInTags, StringComparer.Ordinal);
+            foreach (string t in tags)
+            {
+                if (string.IsNullOrEmpty(t)) throw new ArgumentException("A tag has no name.", "tags");
+                set.Add(t);
+            }
+            projectTags = set;
+        }
+
+        private static bool IsTagDefined(string tag)
+        {
+            HashSet<string> set = projectTags;
+            return set == null || (tag != null && set.Contains(tag));
+        }
+
+        private static void RequireTag(string tag)
+        {
+            if (!IsTagDefined(tag)) throw new UnityException("Tag: " + tag + " is not defined.");
+        }
+
         public string tag
         {
             get { return tagValue; }
-            set { tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+            set
+            {
+                string t = string.IsNullOrEmpty(value) ? "Untagged" : value;
+                RequireTag(t);
+                tagValue = t;
+            }
         }
 
-        public bool CompareTag(string tag) { return tagValue == tag; }
+        public bool CompareTag(string tag)
+        {
+            if (IsTagDefined(tag)) return tagValue == tag;
+            Debug.LogError("Tag: " + tag + " is not defined.");
+            return false;
+        }
 
         public bool activeSelf { get { return activeSelfFlag; } }
 
@@ -370,6 +413,7 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag)
         {
+            RequireTag(tag);
             foreach (GameObject go in EngineLoop.LiveGameObjects())
                 if (go.tagValue == tag && go.activeInHierarchy) return go;
             return null;
@@ -377,6 +421,7 @@ namespace UnityEngine
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
+            RequireTag(tag);
             List<GameObject> list = new List<GameObject>();
             foreach (GameObject go in EngineLoop.LiveGameObjects())
                 if (go.tagValue == tag && go.activeInHierarchy) list.Add(go);

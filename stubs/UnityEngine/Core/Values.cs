@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Color, Color32, Rect, Bounds, Ray, Plane, LayerMask and small enums.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -329,9 +330,11 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
-        private static readonly string[] names = CreateNames();
+        // The layer table: the engine's built-in layers, plus the project's user layers once the
+        // host has registered them (the engine reads them from the project's Tags & Layers settings).
+        private static volatile string[] names = CreateNames(null);
 
-        private static string[] CreateNames()
+        private static string[] CreateNames(IDictionary<int, string> projectLayers)
         {
             string[] n = new string[32];
             n[0] = "Default";
@@ -339,14 +342,30 @@ namespace UnityEngine
             n[2] = "Ignore Raycast";
             n[4] = "Water";
             n[5] = "UI";
+            if (projectLayers == null) return n;
+            foreach (KeyValuePair<int, string> layer in projectLayers)
+            {
+                if (layer.Key < 0 || layer.Key > 31 || n[layer.Key] != null)
+                    throw new ArgumentException("Layer " + layer.Key + " is not a user layer.", "projectLayers");
+                if (string.IsNullOrEmpty(layer.Value))
+                    throw new ArgumentException("Layer " + layer.Key + " has no name.", "projectLayers");
+                n[layer.Key] = layer.Value;
+            }
             return n;
         }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? (names[layer] ?? "") : ""; }
+        /// <summary>
+        /// Stand-in only: sets the project's user layers (index to name) as the project's Tags &amp; Layers
+        /// settings would; replaces the earlier table, null leaves only the built-in layers.
+        /// </summary>
+        public static void SetProjectLayers(IDictionary<int, string> projectLayers) { names = CreateNames(projectLayers); }
+
+        public static string LayerToName(int layer) { string[] n = names; return layer >= 0 && layer < 32 ? (n[layer] ?? "") : ""; }
 
         public static int NameToLayer(string layerName)
         {
-            for (int i = 0; i < 32; i++) if (names[i] == layerName) return i;
+            string[] n = names;
+            for (int i = 0; i < 32; i++) if (n[i] != null && n[i] == layerName) return i;
             return -1;
         }
 

@@ -1,0 +1,35 @@
+// The project's Tags & Layers settings, which the engine reads before any script runs: the user
+// layers and tags the code names (LayerMask.NameToLayer/GetMask, FindGameObject(s)WithTag). The
+// layer numbers are this build's choice (user layers from 8, in the order the code names them).
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+	public static class ProjectSettings
+	{
+		public static readonly IDictionary<int, string> Layers = new Dictionary<int, string>
+		{
+			{ 8, "Team0" },
+			{ 9, "Team1" },
+			{ 10, "EnergyShieldTeam0" },
+			{ 11, "EnergyShieldTeam1" },
+			{ 12, "PhysicalShieldTeam0" },
+			{ 13, "PhysicalShieldTeam1" },
+			{ 14, "NoShadow" },
+			{ 15, "NearShadows" },
+			{ 16, "MiddleShadows" },
+			{ 17, "FarShadows" },
+			{ 18, "Offscreen" },
+		};
+
+		public static readonly string[] Tags = { "LockableButton", "SnapshotAgent" };
+
+		/// <summary>Hands the settings to the engine stand-in.</summary>
+		public static void Apply()
+		{
+			LayerMask.SetProjectLayers(Layers);
+			GameObject.SetProjectTags(Tags);
+		}
+	}
+}
