@@ -20,8 +20,8 @@ namespace GameUI
                 MenuContext.UpgradeController.SkipUpgrade(MenuContext.UpgradeController.CurrentUpgrade, "Hangar/quick_panel", item =>
                 {
                     MenuContext.CoreGameUI.HideLoadingSplash();
-                    // When the level before the result has no next rank, the earlier level is
-                    // upgraded with finalLevelUpgrade set.
+                    // When the level before the result has no next rank, the earlier level's
+                    // upgrade popup opens with its upgrade animation.
                     var itemToUpgrade = item.ClonePrevLevel();
                     if (itemToUpgrade.NextUpgradeRank)
                     {
@@ -29,7 +29,7 @@ namespace GameUI
                     }
                     else
                     {
-                        MenuContext.UpgradeController.Upgrade(itemToUpgrade, "Hangar/quick_panel", finalLevelUpgrade: true);
+                        MenuContext.UpgradeController.Upgrade(itemToUpgrade, "Hangar/quick_panel", true);
                     }
                 }, (status, code, message) =>
                 {

@@ -303,7 +303,7 @@ namespace GameUI
 		{
 			if ((bool)_mechsList3D)
 			{
-				_mechsList3D.mechs = MenuContext.GaragePresetsService.GetPresetMechs();
+				_mechsList3D.mechs = MenuContext.GaragePresetsService.GetPresetMechs(false);
 				_mechsList3D.SelectMechAndSnap(MenuContext.CoreGameUI.GarageSelectedMech.Id);
 			}
 		}
