@@ -20,13 +20,8 @@ namespace GameUI
                 MenuContext.UpgradeController.SkipUpgrade(MenuContext.UpgradeController.CurrentUpgrade, "Hangar/quick_panel", item =>
                 {
                     MenuContext.CoreGameUI.HideLoadingSplash();
-<<<<<<< HEAD
-                    // When the level before the result has no next rank, the earlier level's
-                    // upgrade popup opens with its upgrade animation.
-=======
                     // When the level before the result has no next rank, the earlier level is
                     // upgraded with startWithAnimation set.
->>>>>>> main
                     var itemToUpgrade = item.ClonePrevLevel();
                     if (itemToUpgrade.NextUpgradeRank)
                     {
@@ -34,11 +29,7 @@ namespace GameUI
                     }
                     else
                     {
-<<<<<<< HEAD
-                        MenuContext.UpgradeController.Upgrade(itemToUpgrade, "Hangar/quick_panel", true);
-=======
                         MenuContext.UpgradeController.Upgrade(itemToUpgrade, "Hangar/quick_panel", startWithAnimation: true);
->>>>>>> main
                     }
                 }, (status, code, message) =>
                 {
