@@ -169,5 +169,97 @@ namespace Tests.Screens
 			Assert.Same(_screens.transform, current.transform.parent);
 			Assert.Null(_screens.GetPrevScreen());
 		}
+			[Fact]
+		public void BackReturnsToThePreviousScreenWithoutGrowingTheHistory()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+
+			Show(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Bank);
+			Assert.Equal("Garage", _screens.GetPrevScreenName());
+
+			Back();
+
+			Assert.Equal(ScreensManager.Screens.Garage, _screens.GetCurrentScreenType());
+			Assert.Null(_screens.GetPrevScreen());
+			Assert.False(_screens.ShowPrevScreen());
+		}
+
+		[Fact]
+		public void AScreenKeptOutOfHistoryIsSkippedByBack()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Matchmaking, savedInHistory: false);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+
+			Show(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Matchmaking);
+			Show(ScreensManager.Screens.Bank);
+
+			Back();
+
+			Assert.Equal(ScreensManager.Screens.Garage, _screens.GetCurrentScreenType());
+		}
+
+		[Fact]
+		public void ASwitchAskedDuringATransitionIsDropped()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+
+			_screens.ShowScreen(ScreensManager.Screens.Garage);
+			_screens.ShowScreen(ScreensManager.Screens.Bank);
+			Assert.True(EngineLoop.RunUntil(() => !_screens.InTransition && _screens.currentScreen != null, MaxFrames));
+			EngineLoop.RunFrames(20);
+
+			Assert.Equal(ScreensManager.Screens.Garage, _screens.GetCurrentScreenType());
+		}
+
+		[Fact]
+		public void AnAbsentScreenPrefabLeavesNoScreenUntilTheNextSwitch()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+			Show(ScreensManager.Screens.Garage);
+
+			// No "UI/Screens/Inbox" is packed: Resources.Load gives null and instantiating it
+			// fails inside the transition. The screen left was closed and none is shown; the
+			// manager stays marked in transition.
+			_screens.ShowScreen(ScreensManager.Screens.Inbox);
+			EngineLoop.RunFrames(30);
+			Assert.True(_screens.InTransition);
+			Assert.True(_screens.currentScreen == null);
+			Assert.Null(_screens.GetCurrentScreenType());
+
+			// The next switch shows its screen, and the screen left before the failure is still
+			// the one to go back to.
+			Show(ScreensManager.Screens.Bank);
+			Assert.Equal("Garage", _screens.GetPrevScreenName());
+		}
+
+		[Fact]
+		public void AScreenWithPanelSettingsGetsItsResourcePanelUntilTheNextScreen()
+		{
+			GameObject panelPrefab = Prefab("UI/ResourcePanel");
+			panelPrefab.AddComponent<RectTransform>();
+			panelPrefab.AddComponent<ResourcePanel>();
+			UIScreen bank = ScreenPrefab(ScreensManager.Screens.Bank);
+			var settings = bank.gameObject.AddComponent<ResourcePanelSettings>();
+			settings.PanelPrefab = panelPrefab;
+			settings.SubPanels = new SubPanelSettings[] { null };
+			Set(bank, "_resourcePanelSettings", settings);
+			ScreenPrefab(ScreensManager.Screens.Garage);
+
+			Show(ScreensManager.Screens.Bank);
+			ResourcePanel panel = _panelRoot.GetComponentInChildren<ResourcePanel>();
+			Assert.NotNull(panel);
+			Assert.Same(_panelRoot, panel.transform.parent);
+
+			Show(ScreensManager.Screens.Garage);
+			EngineLoop.Step();
+			Assert.True(panel == null);
+			Assert.Null(_panelRoot.GetComponentInChildren<ResourcePanel>());
+		}
 	}
 }
