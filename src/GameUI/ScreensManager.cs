@@ -332,11 +332,11 @@ namespace GameUI
         private void ScreenShown(UIScreen newScreen)
         {
             MailMessenger.AddMessageToInbox(new Game.Mail.ScreenChangedMessage(newScreen));
+            InTransition = false;
             if (OnScreenShown != null)
             {
                 OnScreenShown(newScreen);
             }
-            InTransition = false;
         }
 
         private IEnumerator LoadUIScreenCoroutine(string targetScreenName, bool saveInHistory, Dictionary<string, string> payload = null)
