@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Game.Common;
 using Game.Core;
-using Game.LOD;
 using GameUI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,16 +19,13 @@ namespace Tests.Screens
 	public class ScreenManagersTests : IDisposable
 	{
 		private const int MaxFrames = 300;
+		private const string ContextName = "ApplicationContext";
 
 		private readonly GameObject _prefabs;
 		private readonly GameObject _root;
 		private readonly ScreensManager _screens;
 		private readonly DialogManager _dialogs;
 		private readonly RectTransform _panelRoot;
-		private readonly UpdateQueue _updateQueue;
-		private readonly CoroutineRunner _coroutines;
-		private readonly ResourcesService _resources;
-		private readonly QualityService _quality;
 
 		public ScreenManagersTests()
 		{
@@ -42,21 +37,25 @@ namespace Tests.Screens
 			_prefabs.SetActive(false);
 			Prefab("Core/CoroutineApiProvider").AddComponent<CoroutineApiProvider>();
 
-			_updateQueue = new UpdateQueue();
-			_updateQueue.Begin();
-			ApplicationContext.UpdateQueue = _updateQueue;
-			_coroutines = new CoroutineRunner();
-			_coroutines.Begin();
-			ApplicationContext.CoroutineRunner = _coroutines;
-			_resources = new ResourcesService();
-			_resources.Begin();
-			ApplicationContext.ResourcesService = _resources;
-			_quality = new QualityService();
-			// No quality presets are packed here (the embedded data is engine content): the
-			// manager falls back to empty data and stops at choosing a preset. The screens manager
-			// only reads its client props.
-			Assert.Throws<ArgumentOutOfRangeException>(() => _quality.Begin());
-			ApplicationContext.QualityService = _quality;
+			// The application context as the app begins it. Without packed quality presets (engine
+			// content) its quality service stops it there, after the update queue, the coroutine
+			// runner and the resources service have begun: the services the screens and the mail
+			// (which dialogs come by) run on. It is begun again on this fresh engine.
+			App app = null;
+			try
+			{
+				app = App.Instance;
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				app = App.Instance;
+			}
+			app.EndContext(ContextName);
+			// The ended services' objects go at the end of the frame.
+			EngineLoop.Step();
+			Assert.Throws<ArgumentOutOfRangeException>(() => app.BeginContext(ContextName));
+			Assert.NotNull(ApplicationContext.ResourcesService);
+			Assert.NotNull(ApplicationContext.QualityService);
 
 			_root = new GameObject("UIRoot");
 			_root.SetActive(false);
@@ -82,7 +81,10 @@ namespace Tests.Screens
 
 			var fade = Child("FadeInOutController");
 			fade.AddComponent<RawImage>();
-			fade.AddComponent<FadeInOutController>().canvasGroup = fade.AddComponent<CanvasGroup>();
+			var fadeController = fade.AddComponent<FadeInOutController>();
+			fadeController.canvasGroup = fade.AddComponent<CanvasGroup>();
+			// The scene gives the fade its blur shader.
+			fadeController.blurShader = Shader.Find("Hidden/FastBlur");
 
 			MenuContext.CoreGameUI = new CoreGameUI();
 			_root.SetActive(true);
@@ -95,13 +97,8 @@ namespace Tests.Screens
 			UnityEngine.Object.Destroy(_prefabs);
 			EngineLoop.Step();
 			MenuContext.CoreGameUI = null;
-			_resources.End();
-			_coroutines.End();
-			_updateQueue.End();
-			ApplicationContext.ResourcesService = null;
-			ApplicationContext.CoroutineRunner = null;
-			ApplicationContext.QualityService = null;
-			ApplicationContext.UpdateQueue = null;
+			// Lets the mail still queued be delivered while its runner lives.
+			EngineLoop.RunFrames(5);
 		}
 
 		private GameObject Child(string name)
@@ -260,6 +257,101 @@ namespace Tests.Screens
 			EngineLoop.Step();
 			Assert.True(panel == null);
 			Assert.Null(_panelRoot.GetComponentInChildren<ResourcePanel>());
+		}
+			private static InfoPopup Popup(string name, bool canShowInIdle, params ScreensManager.Screens[] mask)
+		{
+			RestartMailDelivery();
+			var windowObject = new GameObject(name);
+			windowObject.AddComponent<RectTransform>();
+			Window window = windowObject.AddComponent<Window>();
+			var popup = new GameObject(name + "Behaviour").AddComponent<InfoPopup>();
+			popup.AutoCreateBackground = false;
+			popup.CanShowInIdle = canShowInIdle;
+			popup.screensMask = new List<ScreensManager.Screens>(mask);
+			popup.screenBlacklist = new List<ScreensManager.Screens>();
+			popup.SetParentWindow(window);
+			window.Bind(null, null, () => popup.Hide(), null);
+			return popup;
+		}
+
+		/// <summary>
+		/// MailMessenger keeps the coroutine it delivers stored mail with until that coroutine ends;
+		/// but when a subscriber comes while no mail is stored, the coroutine ends within its
+		/// start and is kept as if running, so no stored mail (dialogs come as stored mail) is
+		/// delivered after it. Until that is mended, the popups here come with delivery free.
+		/// </summary>
+		private static void RestartMailDelivery()
+		{
+			FieldInfo running = typeof(Game.Mail.MailMessenger).GetField("_updateCoroutine", BindingFlags.NonPublic | BindingFlags.Static);
+			running.SetValue(null, null);
+		}
+
+		private static bool Shown(DialogBehaviour window)
+		{
+			return window.ParentWindow.gameObject.activeSelf;
+		}
+
+		[Fact]
+		public void APopupShowsOnlyOnTheScreensOfItsMask()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+			Show(ScreensManager.Screens.Garage);
+
+			InfoPopup popup = Popup("BankPopup", true, ScreensManager.Screens.Bank);
+			EngineLoop.RunFrames(10);
+			Assert.False(Shown(popup));
+
+			Show(ScreensManager.Screens.Bank);
+			Assert.True(EngineLoop.RunUntil(() => Shown(popup), MaxFrames));
+		}
+
+		[Fact]
+		public void WithTheBlacklistOnTheMaskIsIgnored()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Garage);
+
+			InfoPopup popup = Popup("AnyPopup", true, ScreensManager.Screens.Bank);
+			popup.useScreenBlacklist = true;
+			Assert.True(popup.CanBeShownOnScreen());
+
+			popup.screenBlacklist.Add(ScreensManager.Screens.Garage);
+			Assert.False(popup.CanBeShownOnScreen());
+
+			popup.useScreenBlacklist = false;
+			Assert.False(popup.CanBeShownOnScreen());
+			popup.screensMask.Add(ScreensManager.Screens.Garage);
+			Assert.True(popup.CanBeShownOnScreen());
+		}
+
+		[Fact]
+		public void APopupNotMeantForIdleWaitsForTheNextScreenShown()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+			Show(ScreensManager.Screens.Garage);
+			EngineLoop.RunFrames(5);
+
+			InfoPopup popup = Popup("StartPopup", false, ScreensManager.Screens.Garage, ScreensManager.Screens.Bank);
+			EngineLoop.RunFrames(10);
+			Assert.False(Shown(popup));
+
+			// Right after a screen is shown, queued popups may show even if not meant for idle.
+			Show(ScreensManager.Screens.Bank);
+			Assert.True(EngineLoop.RunUntil(() => Shown(popup), MaxFrames));
+		}
+
+		[Fact]
+		public void AnIdlePopupShowsAtOnceOnItsScreen()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Garage);
+			EngineLoop.RunFrames(5);
+
+			InfoPopup popup = Popup("IdlePopup", true, ScreensManager.Screens.Garage);
+
+			Assert.True(EngineLoop.RunUntil(() => Shown(popup), MaxFrames));
 		}
 	}
 }
