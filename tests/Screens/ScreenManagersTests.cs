@@ -260,18 +260,32 @@ namespace Tests.Screens
 		}
 			private static InfoPopup Popup(string name, bool canShowInIdle, params ScreensManager.Screens[] mask)
 		{
+			return Window<InfoPopup>(name, popup =>
+			{
+				popup.CanShowInIdle = canShowInIdle;
+				popup.screensMask = new List<ScreensManager.Screens>(mask);
+				popup.screenBlacklist = new List<ScreensManager.Screens>();
+			});
+		}
+
+		/// <summary>A window with its behaviour, as a dialog prefab holds them; its hide button closes it.</summary>
+		private static T Window<T>(string name, Action<T> setup = null) where T : DialogBehaviour
+		{
 			RestartMailDelivery();
 			var windowObject = new GameObject(name);
 			windowObject.AddComponent<RectTransform>();
 			Window window = windowObject.AddComponent<Window>();
-			var popup = new GameObject(name + "Behaviour").AddComponent<InfoPopup>();
-			popup.AutoCreateBackground = false;
-			popup.CanShowInIdle = canShowInIdle;
-			popup.screensMask = new List<ScreensManager.Screens>(mask);
-			popup.screenBlacklist = new List<ScreensManager.Screens>();
-			popup.SetParentWindow(window);
-			window.Bind(null, null, () => popup.Hide(), null);
-			return popup;
+			var behaviour = new GameObject(name + "Behaviour").AddComponent<T>();
+			behaviour.AutoCreateBackground = false;
+			if (setup != null)
+				setup(behaviour);
+			behaviour.SetParentWindow(window);
+			window.Bind(null, null, () =>
+			{
+				RestartMailDelivery();
+				window.Close();
+			}, null);
+			return behaviour;
 		}
 
 		/// <summary>
@@ -282,6 +296,8 @@ namespace Tests.Screens
 		/// </summary>
 		private static void RestartMailDelivery()
 		{
+			if (ApplicationContext.CoroutineRunner.coroutines.Count > 0)
+				return;
 			FieldInfo running = typeof(Game.Mail.MailMessenger).GetField("_updateCoroutine", BindingFlags.NonPublic | BindingFlags.Static);
 			running.SetValue(null, null);
 		}
@@ -352,6 +368,61 @@ namespace Tests.Screens
 			InfoPopup popup = Popup("IdlePopup", true, ScreensManager.Screens.Garage);
 
 			Assert.True(EngineLoop.RunUntil(() => Shown(popup), MaxFrames));
+		}
+			[Fact]
+		public void ADialogStaysWithItsScreenAndComesBackWithIt()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+			Show(ScreensManager.Screens.Garage);
+
+			DialogBehaviour dialog = Window<DialogBehaviour>("GarageDialog");
+			Assert.True(EngineLoop.RunUntil(() => Shown(dialog), MaxFrames));
+
+			Show(ScreensManager.Screens.Bank);
+			Assert.False(Shown(dialog));
+
+			Back();
+			Assert.True(EngineLoop.RunUntil(() => Shown(dialog), MaxFrames));
+		}
+
+		[Fact]
+		public void APopupWaitsWhileADialogIsOpenUnlessItMayInterruptDialogs()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Garage);
+			DialogBehaviour dialog = Window<DialogBehaviour>("GarageDialog");
+			Assert.True(EngineLoop.RunUntil(() => Shown(dialog), MaxFrames));
+
+			InfoPopup waiting = Popup("WaitingPopup", true, ScreensManager.Screens.Garage);
+			InfoPopup interrupting = Popup("TooltipPopup", true, ScreensManager.Screens.Garage);
+			interrupting.CanInterruptDialogs = true;
+
+			Assert.True(EngineLoop.RunUntil(() => Shown(interrupting), MaxFrames));
+			Assert.False(Shown(waiting));
+		}
+
+		[Fact]
+		public void ClosingTheActiveWindowClosesThePopupBeforeTheDialog()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Garage);
+			DialogBehaviour dialog = Window<DialogBehaviour>("GarageDialog");
+			InfoPopup popup = Popup("TooltipPopup", true, ScreensManager.Screens.Garage);
+			popup.CanInterruptDialogs = true;
+			Assert.True(EngineLoop.RunUntil(() => Shown(dialog) && Shown(popup), MaxFrames));
+			Window dialogWindow = dialog.ParentWindow;
+			Window popupWindow = popup.ParentWindow;
+
+			Assert.True(_dialogs.CloseActiveWindow());
+			EngineLoop.RunFrames(3);
+			Assert.True(popupWindow == null);
+			Assert.True(dialogWindow != null);
+
+			Assert.True(_dialogs.CloseActiveWindow());
+			EngineLoop.RunFrames(3);
+			Assert.True(dialogWindow == null);
+			Assert.False(_dialogs.CloseActiveWindow());
 		}
 	}
 }
