@@ -424,5 +424,41 @@ namespace Tests.Screens
 			Assert.True(dialogWindow == null);
 			Assert.False(_dialogs.CloseActiveWindow());
 		}
+			[Fact]
+		public void ShowingTheCurrentScreenAgainDoesNothingAndAPayloadReachesTheScreen()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			ScreenPrefab(ScreensManager.Screens.Bank);
+			Show(ScreensManager.Screens.Garage);
+			UIScreen garage = _screens.currentScreen;
+
+			_screens.ShowScreen(ScreensManager.Screens.Garage);
+			Assert.False(_screens.InTransition);
+			EngineLoop.RunFrames(10);
+			Assert.Same(garage, _screens.currentScreen);
+			Assert.Null(_screens.GetPrevScreen());
+
+			var payload = new Dictionary<string, string> { { "tab", "offers" } };
+			UIScreen.Show(ScreensManager.Screens.Bank, payload);
+			Assert.True(EngineLoop.RunUntil(() => !_screens.InTransition && _screens.GetCurrentScreenType() == ScreensManager.Screens.Bank, MaxFrames));
+			Assert.Same(payload, _screens.currentScreen.Payload);
+		}
+
+		[Fact]
+		public void APopupPrefabIsMadeUnderTheHiddenCanvasAndAnAbsentOneGivesNothing()
+		{
+			GameObject prefab = Prefab("UI/Popups/TestPopup");
+			prefab.AddComponent<RectTransform>();
+			prefab.AddComponent<Window>();
+
+			Window made = UIUtils.InstantinateElement<Window>("UI/Popups/TestPopup");
+
+			Assert.NotNull(made);
+			Assert.NotSame(prefab, made.gameObject);
+			Canvas canvas = made.transform.parent.GetComponent<Canvas>();
+			Assert.False(canvas.enabled);
+			Assert.Null(UIUtils.InstantinateElement("UI/Popups/NoSuchPopup"));
+			Assert.Null(UIUtils.InstantinateElement<Window>("UI/Popups/NoSuchPopup"));
+		}
 	}
 }
