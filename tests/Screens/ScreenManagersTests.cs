@@ -460,5 +460,48 @@ namespace Tests.Screens
 			Assert.Null(UIUtils.InstantinateElement("UI/Popups/NoSuchPopup"));
 			Assert.Null(UIUtils.InstantinateElement<Window>("UI/Popups/NoSuchPopup"));
 		}
+			[Fact]
+		public void AnOpenDialogSuspendsTheScreenBehindItsSnapshotUntilItCloses()
+		{
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Garage);
+			UIScreen garage = _screens.currentScreen;
+			GameObject background = _root.transform.Find("Background").gameObject;
+
+			DialogBehaviour dialog = Window<DialogBehaviour>("GarageDialog");
+			Assert.True(EngineLoop.RunUntil(() => Shown(dialog), MaxFrames));
+			Assert.True(background.activeSelf);
+			Assert.False(garage.gameObject.activeSelf);
+
+			Assert.True(_dialogs.CloseActiveWindow());
+			Assert.True(EngineLoop.RunUntil(() => garage.gameObject.activeSelf, MaxFrames));
+			Assert.False(background.activeSelf);
+		}
+
+		[Fact]
+		public void ADialogWithPanelSettingsHasItsResourcePanelWhileOpen()
+		{
+			GameObject panelPrefab = Prefab("UI/ResourcePanel");
+			panelPrefab.AddComponent<RectTransform>();
+			panelPrefab.AddComponent<ResourcePanel>();
+			ScreenPrefab(ScreensManager.Screens.Garage);
+			Show(ScreensManager.Screens.Garage);
+			Transform dialogsRect = _root.transform.Find("DialogManager");
+
+			DialogBehaviour dialog = Window<DialogBehaviour>("BuyDialog", d =>
+			{
+				var settings = d.gameObject.AddComponent<ResourcePanelSettings>();
+				settings.PanelPrefab = panelPrefab;
+				settings.SubPanels = new SubPanelSettings[0];
+				d.ResourceSettings = settings;
+			});
+			Assert.True(EngineLoop.RunUntil(() => Shown(dialog), MaxFrames));
+			ResourcePanel panel = dialogsRect.GetComponentInChildren<ResourcePanel>();
+			Assert.NotNull(panel);
+			Assert.Same(dialogsRect, panel.transform.parent);
+
+			Assert.True(_dialogs.CloseActiveWindow());
+			Assert.True(EngineLoop.RunUntil(() => panel == null, MaxFrames));
+		}
 	}
 }
