@@ -271,7 +271,6 @@ namespace Tests.Screens
 		/// <summary>A window with its behaviour, as a dialog prefab holds them; its hide button closes it.</summary>
 		private static T Window<T>(string name, Action<T> setup = null) where T : DialogBehaviour
 		{
-			RestartMailDelivery();
 			var windowObject = new GameObject(name);
 			windowObject.AddComponent<RectTransform>();
 			Window window = windowObject.AddComponent<Window>();
@@ -282,24 +281,9 @@ namespace Tests.Screens
 			behaviour.SetParentWindow(window);
 			window.Bind(null, null, () =>
 			{
-				RestartMailDelivery();
 				window.Close();
 			}, null);
 			return behaviour;
-		}
-
-		/// <summary>
-		/// MailMessenger keeps the coroutine it delivers stored mail with until that coroutine ends;
-		/// but when a subscriber comes while no mail is stored, the coroutine ends within its
-		/// start and is kept as if running, so no stored mail (dialogs come as stored mail) is
-		/// delivered after it. Until that is mended, the popups here come with delivery free.
-		/// </summary>
-		private static void RestartMailDelivery()
-		{
-			if (ApplicationContext.CoroutineRunner.coroutines.Count > 0)
-				return;
-			FieldInfo running = typeof(Game.Mail.MailMessenger).GetField("_updateCoroutine", BindingFlags.NonPublic | BindingFlags.Static);
-			running.SetValue(null, null);
 		}
 
 		private static bool Shown(DialogBehaviour window)

@@ -248,7 +248,9 @@ namespace Game.Mail
 
         static void StartCallbacksCoroutine()
         {
-            if (_updateCoroutine == null)
+            // With nothing to deliver the routine would end inside Start, after which the finished
+            // routine would be kept as running and no later mail delivered.
+            if (_updateCoroutine == null && (_storedMessages.Count > 0 || _messageDeliveringQueue.Count > 0))
             {
                 _updateCoroutine = App.Instance.FindController<GameUI.CoroutineRunner>().Start(ReceiveCoroutine());
             }
