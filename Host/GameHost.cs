@@ -71,12 +71,12 @@ namespace Host
 			Application.logMessageReceivedThreaded += host.OnLog;
 
 			string shipped = StandInServer.ShippedReplies;
-			object config = Game.GetType("BuildSettings.BuildInfo", true).GetProperty("CurrentConfig").GetValue(null);
-			string key = ConfigValue(config, "ProfileA") + ConfigValue(config, "ProfileB") + ConfigValue(config, "ProfileC") + ConfigValue(config, "ProfileD");
+			var config = BuildSettings.BuildInfo.CurrentConfig;
+			string key = config.ProfileA + config.ProfileB + config.ProfileC + config.ProfileD;
 			host.Server = repliesFolder == null
 				? StandInServer.Start(shipped, key)
 				: StandInServer.Start(repliesFolder, key, shipped);
-			config.GetType().GetField("ProfileApiUrl").SetValue(config, host.Server.ApiUrl);
+			config.ProfileApiUrl = host.Server.ApiUrl;
 			return host;
 		}
 
@@ -136,19 +136,19 @@ namespace Host
 		/// <summary>Player.isLoaded.</summary>
 		public bool PlayerLoaded
 		{
-			get { return Game.GetType("Player", false) != null && (bool)PlayerProperty("isLoaded"); }
+			get { return global::Player.isLoaded; }
 		}
 
 		/// <summary>Player.id (from the server's reply).</summary>
 		public string PlayerId
 		{
-			get { return (string)PlayerProperty("id"); }
+			get { return global::Player.id; }
 		}
 
 		/// <summary>Player.name (from the server's reply).</summary>
 		public string PlayerName
 		{
-			get { return (string)PlayerProperty("name"); }
+			get { return global::Player.name; }
 		}
 
 		/// <summary>True when a line of the game's log so far holds the text.</summary>
@@ -173,17 +173,6 @@ namespace Host
 				line += Environment.NewLine + stackTrace;
 			lock (_logLock)
 				_log.Add(line);
-		}
-
-		private static string ConfigValue(object config, string field)
-		{
-			return (string)config.GetType().GetField(field).GetValue(config);
-		}
-
-		private static object PlayerProperty(string name)
-		{
-			Type player = Game.GetType("Player", true);
-			return player.GetProperty(name, BindingFlags.Public | BindingFlags.Static).GetValue(null);
 		}
 
 		// --- scenes ---
