@@ -17,25 +17,18 @@ namespace Tests.Menu
 	// The menu jobs, run as the program joins them: the host boots the app to the Menu scene
 	// (its SceneContext with MenuInstaller, "MenuContext"), the job's signal, command or service
 	// comes from that container, and the stand-in server answers with the replies the test keeps.
+	//
+	// The app is made once a process (Game.Core.App stays for the process, as on a device), so
+	// the jobs share one start, in a process of their own (MenuJobProcessTests runs them): its
+	// replies folder holds every job's replies, written before it.
 	[Collection("Engine")]
-	public class MenuJobTests : IDisposable
+	public class MenuJobTests
 	{
-		private readonly string _replies = Path.Combine(Path.GetTempPath(), "menu-job-replies", Guid.NewGuid().ToString("N"));
-		private GameHost _host;
+		private static readonly string _replies = Path.Combine(Path.GetTempPath(), "menu-job-replies", Guid.NewGuid().ToString("N"));
+		private static GameHost _host;
+		private static DiContainer _menu;
 
-		public MenuJobTests()
-		{
-			EngineLoop.Reset();
-			Directory.CreateDirectory(_replies);
-		}
-
-		public void Dispose()
-		{
-			if (_host != null)
-				_host.Dispose();
-		}
-
-		private void Reply<T>(string route, T message)
+		private static void Reply<T>(string route, T message)
 		{
 			string file = Path.Combine(_replies, route.Replace('/', Path.DirectorySeparatorChar) + ".xml");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -45,8 +38,12 @@ namespace Tests.Menu
 
 		// Boots the app as the host does, to the Menu scene (its SceneContext runs MenuInstaller,
 		// "MenuContext") and a loaded player, on the stand-in server with this test's replies.
-		private DiContainer BootMenu()
+		private static DiContainer BootMenu()
 		{
+			if (_menu != null)
+				return _menu;
+			Directory.CreateDirectory(_replies);
+			LotteryReplies();
 			_host = GameHost.BootToLoadedPlayer(_replies);
 			Assert.True(_host.PlayerLoaded, Log);
 			// Back to the menu, as after a battle: the network manager kept from the first load
@@ -57,11 +54,12 @@ namespace Tests.Menu
 			UnityEngine.SceneManagement.SceneManager.LoadScene(GameHost.MenuScene);
 			_host.Step();
 			_host.Step();
-			return UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
+			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
+			return _menu;
 		}
 
 		// Runs frames (the server answers in real time) until the condition holds.
-		private bool RunUntil(Func<bool> condition)
+		private static bool RunUntil(Func<bool> condition)
 		{
 			for (int frame = 0; frame < 400; frame++)
 			{
@@ -73,12 +71,12 @@ namespace Tests.Menu
 			return condition();
 		}
 
-		private string Log
+		private static string Log
 		{
 			get { return string.Join("\n", _host.Log); }
 		}
 
-		private void LotteryHappening()
+		private static void LotteryReplies()
 		{
 			Reply("happening/list1", new GarageBadgesSettings
 			{
@@ -92,9 +90,13 @@ namespace Tests.Menu
 					},
 				},
 			});
+			Reply("gacha/container/list/LOTTERY", new GachaClientSettings
+			{
+				Gachas = new Collection<GachaContainerSettings> { new GachaContainerSettings { Id = "wheel" } },
+			});
 		}
 
-		private LuckyHappening RefreshedLottery(DiContainer container)
+		private static LuckyHappening RefreshedLottery(DiContainer container)
 		{
 			var happenings = container.Resolve<IHappeningService>();
 			container.Resolve<RequireFetchHappenings>().Dispatch();
@@ -102,14 +104,9 @@ namespace Tests.Menu
 			return happenings.GetActiveHappeningByPreset<LuckyHappening>(HappeningPreset.Type.Lottery);
 		}
 
-		[Fact]
+		[MenuJob]
 		public void ShowingTheLotteryListLoadsTheLotteryContainers()
 		{
-			LotteryHappening();
-			Reply("gacha/container/list/LOTTERY", new GachaClientSettings
-			{
-				Gachas = new Collection<GachaContainerSettings> { new GachaContainerSettings { Id = "wheel" } },
-			});
 			DiContainer container = BootMenu();
 			LuckyHappening lottery = RefreshedLottery(container);
 
@@ -117,6 +114,68 @@ namespace Tests.Menu
 
 			Assert.True(RunUntil(() => lottery.GachaContainers.Count == 1), Log);
 			Assert.Equal("wheel", lottery.GachaContainers[0].Id);
+		}
+
+		[MenuJob]
+		public void OpeningWithoutEnoughMoneyAsksTheBankInsteadOfOpening()
+		{
+			DiContainer container = BootMenu();
+			var wallet = container.Resolve<MVCS.Services.Player.IWalletService>();
+			Price.CurrencyType? asked = null;
+			container.Resolve<BuyCurrencySignal>().AddListener((currency, key) => asked = currency);
+			bool went = false, failed = false;
+
+			wallet.CheckEnoughMoney(new CurrencyCount(Price.CurrencyType.HARD, long.MaxValue))
+				.Then(() => went = true)
+				.Catch(e => failed = true);
+			_host.Step();
+
+			Assert.False(went);
+			Assert.False(failed);
+			Assert.Equal(Price.CurrencyType.HARD, asked);
+			bool free = false;
+			wallet.CheckEnoughMoney(new CurrencyCount(Price.CurrencyType.HARD, 0)).Then(() => free = true);
+			Assert.True(free);
+		}
+	}
+
+	/// <summary>A menu job test: it runs in the menu jobs' own process, and is skipped elsewhere.</summary>
+	public sealed class MenuJobAttribute : FactAttribute
+	{
+		public const string ProcessVariable = "MENU_JOBS_PROCESS";
+
+		public MenuJobAttribute()
+		{
+			if (Environment.GetEnvironmentVariable(ProcessVariable) != "1")
+				Skip = "runs in the menu jobs' own process (MenuJobProcessTests)";
+		}
+	}
+
+	[Collection("Engine")]
+	public class MenuJobProcessTests
+	{
+		[Fact]
+		public void TheMenuJobsPassInAStartOfTheirOwn()
+		{
+			var start = new System.Diagnostics.ProcessStartInfo("dotnet")
+			{
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			foreach (string arg in new[] { "test", Path.Combine(AppContext.BaseDirectory, "Tests.dll"), "--filter", "FullyQualifiedName~Tests.Menu.MenuJobTests" })
+				start.ArgumentList.Add(arg);
+			start.Environment[MenuJobAttribute.ProcessVariable] = "1";
+			using (var process = System.Diagnostics.Process.Start(start))
+			{
+				process.ErrorDataReceived += (s, e) => { };
+				process.BeginErrorReadLine();
+				string output = process.StandardOutput.ReadToEnd();
+				Assert.True(process.WaitForExit(300000));
+				Assert.True(process.ExitCode == 0, output);
+				Assert.Contains("Failed:     0", output);
+				Assert.Contains("Skipped:     0", output);
+			}
 		}
 	}
 }
