@@ -44,6 +44,7 @@ namespace Tests.Menu
 				return _menu;
 			Directory.CreateDirectory(_replies);
 			LotteryReplies();
+			ResetReplies();
 			_host = GameHost.BootToLoadedPlayer(_replies);
 			Assert.True(_host.PlayerLoaded, Log);
 			// Back to the menu, as after a battle: the network manager kept from the first load
@@ -96,6 +97,14 @@ namespace Tests.Menu
 			});
 		}
 
+		private static void ResetReplies()
+		{
+			Reply("gacha/container/reset", new PlayerRewardMessage
+			{
+				OverrideContainer = new GachaContainerSettings { Id = "wheel", LotteryStyleId = "reset" },
+			});
+		}
+
 		private static LuckyHappening RefreshedLottery(DiContainer container)
 		{
 			var happenings = container.Resolve<IHappeningService>();
@@ -136,6 +145,24 @@ namespace Tests.Menu
 			bool free = false;
 			wallet.CheckEnoughMoney(new CurrencyCount(Price.CurrencyType.HARD, 0)).Then(() => free = true);
 			Assert.True(free);
+		}
+
+		[MenuJob]
+		public void ResettingALotteryReplacesItsContainerAndTellsTheViews()
+		{
+			DiContainer container = BootMenu();
+			LuckyHappening lottery = RefreshedLottery(container);
+			bool loaded = false;
+			lottery.LoadGachaContainers().Then(() => loaded = true);
+			Assert.True(RunUntil(() => loaded), Log);
+			GachaContainerSettings told = null;
+			container.Resolve<GachaResetSignal>().AddListener(reset => told = reset);
+
+			lottery.ResetContainer("wheel");
+
+			Assert.True(RunUntil(() => told != null), Log);
+			Assert.Equal("reset", told.LotteryStyleId);
+			Assert.Same(told, lottery.GachaContainers.Find(x => x.Id == "wheel"));
 		}
 	}
 
