@@ -45,6 +45,7 @@ namespace Tests.Menu
 			Directory.CreateDirectory(_replies);
 			LotteryReplies();
 			ResetReplies();
+			ChestReplies();
 			_host = GameHost.BootToLoadedPlayer(_replies);
 			Assert.True(_host.PlayerLoaded, Log);
 			// Back to the menu, as after a battle: the network manager kept from the first load
@@ -105,6 +106,19 @@ namespace Tests.Menu
 			});
 		}
 
+		// The player's garage as shipped, with the regular chests switched on.
+		private static void ChestReplies()
+		{
+			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+			File.WriteAllText(Path.Combine(_replies, "garagewithtypes2.xml"), garage.Replace("<RegularChestsEnabled>false<", "<RegularChestsEnabled>true<"));
+			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage
+			{
+				ChestRewardMessages = new Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
+				RegularChestInfoLite = new BattleMechs.Client.Message.Chest.RegularChestInfoLite { CurrentCount = 3, Capacity = 3, ServerDeltaTime = -1 },
+			});
+			Reply("chest/regular/open", new ErrorMessage { code = "CHESTS_DISABLED" });
+		}
+
 		private static LuckyHappening RefreshedLottery(DiContainer container)
 		{
 			var happenings = container.Resolve<IHappeningService>();
@@ -163,6 +177,29 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => told != null), Log);
 			Assert.Equal("reset", told.LotteryStyleId);
 			Assert.Same(told, lottery.GachaContainers.Find(x => x.Id == "wheel"));
+		}
+
+		[MenuJob]
+		public void RegularChestStatusComesFromTheServerUntilItSaysChestsAreDisabled()
+		{
+			DiContainer container = BootMenu();
+			var chests = container.Resolve<MVCS.Services.Chests.IChestService>();
+			int changed = 0;
+			container.Resolve<MVCS.Controller.ChestStatusChanged>().AddListener(() => changed++);
+			Assert.True(chests.RegularChestsEnabled);
+			BattleMechs.Client.Message.Chest.RegularChestStatusMessage status = null;
+
+			chests.CachedStatus().Then(x => status = x);
+			Assert.True(RunUntil(() => status != null), Log);
+			Assert.Equal(3, status.RegularChestInfoLite.CurrentCount);
+			Assert.Equal(1, changed);
+
+			chests.OpenAll();
+			Assert.True(RunUntil(() => changed == 2), Log);
+			Assert.False(chests.RegularChestsEnabled);
+			Exception refused = null;
+			chests.CachedStatus().Catch(e => refused = e);
+			Assert.NotNull(refused);
 		}
 	}
 
