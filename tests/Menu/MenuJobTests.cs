@@ -116,6 +116,15 @@ namespace Tests.Menu
 				ChestRewardMessages = new Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
 				RegularChestInfoLite = new BattleMechs.Client.Message.Chest.RegularChestInfoLite { CurrentCount = 3, Capacity = 3, ServerDeltaTime = -1 },
 			});
+			Reply("chest/battle/status", new BattleMechs.Client.Message.Chest.BattleChestStatusMessage
+			{
+				CurrentHonor = 30,
+				BattleChestInfoMessages = new Collection<BattleMechs.Client.Message.Chest.BattleChestInfoMessage>
+				{
+					new BattleMechs.Client.Message.Chest.BattleChestInfoMessage { LeagueType = "BRONZE", RequiredHonor = 50, Status = "OPEN" },
+					new BattleMechs.Client.Message.Chest.BattleChestInfoMessage { LeagueType = "GOLD", RequiredHonor = 100, Status = "OPEN" },
+				},
+			});
 			Reply("chest/regular/open", new ErrorMessage { code = "CHESTS_DISABLED" });
 		}
 
@@ -200,6 +209,20 @@ namespace Tests.Menu
 			Exception refused = null;
 			chests.CachedStatus().Catch(e => refused = e);
 			Assert.NotNull(refused);
+		}
+
+		[MenuJob]
+		public void ABattleChestRewardComesFromTheServersBattleChestStatus()
+		{
+			DiContainer container = BootMenu();
+			var battleChests = container.Resolve<MVCS.Services.Chests.IBattleChestService>();
+			BattleMechs.Client.Message.Chest.BattleChestInfoMessage gold = null;
+
+			battleChests.GetRewardForChestType("GOLD").Then(x => gold = x);
+
+			Assert.True(RunUntil(() => gold != null), Log);
+			Assert.Equal(100, gold.RequiredHonor);
+			Assert.NotNull(battleChests.Honor);
 		}
 	}
 
