@@ -46,6 +46,7 @@ namespace Tests.Menu
 			LotteryReplies();
 			ResetReplies();
 			ChestReplies();
+			BuffReplies();
 			_host = GameHost.BootToLoadedPlayer(_replies);
 			Assert.True(_host.PlayerLoaded, Log);
 			// Back to the menu, as after a battle: the network manager kept from the first load
@@ -126,6 +127,21 @@ namespace Tests.Menu
 				},
 			});
 			Reply("chest/regular/open", new ErrorMessage { code = "CHESTS_DISABLED" });
+		}
+
+		private static void BuffReplies()
+		{
+			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage
+			{
+				BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo> { new BattleMechs.Client.Message.Buff.BuffInfo { Id = "armor" }, new BattleMechs.Client.Message.Buff.BuffInfo { Id = "speed" } },
+				PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage(),
+			});
+			Reply("buff/activate", new BattleMechs.Client.Message.Buff.BuffActivateConflictMessage
+			{
+				code = "BUFF_ACTIVATE_CONFLICT",
+				CurrentBuffId = new IdWithString { id = "speed" },
+				NewBuffId = new IdWithString { id = "armor" },
+			});
 		}
 
 		private static LuckyHappening RefreshedLottery(DiContainer container)
@@ -223,6 +239,30 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => gold != null), Log);
 			Assert.Equal(100, gold.RequiredHonor);
 			Assert.NotNull(battleChests.Honor);
+		}
+
+		public class ConflictReader
+		{
+			[Inject(Id = "ConflictedBuffIds", Optional = true)]
+			public BattleMechs.Client.Message.Buff.BuffActivateConflictMessage Conflict;
+		}
+
+		[MenuJob]
+		public void TheBuffShopListsItsBuffsAndHoldsTheConflictOfAnActivation()
+		{
+			DiContainer container = BootMenu();
+			var shop = container.Resolve<Game.Core.IBuffShopService>();
+			int updated = 0;
+			shop.OnStatusUpdated += () => updated++;
+			Assert.True(RunUntil(() => updated == 1), Log);
+			Assert.NotNull(shop.Find(x => x.Id == "speed"));
+
+			shop.Activate("armor");
+
+			var reader = new ConflictReader();
+			Assert.True(RunUntil(() => { container.Inject(reader); return reader.Conflict != null; }), Log);
+			Assert.Equal("speed", reader.Conflict.CurrentBuffId.id);
+			Assert.Equal("armor", reader.Conflict.NewBuffId.id);
 		}
 	}
 
