@@ -63,6 +63,7 @@ namespace Host
 		{
 			var host = new GameHost();
 			EngineLoop.Reset();
+			ProjectSettings.Apply();
 			host.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "mech-client-host", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(host.DataPath);
 			Application.persistentDataPath = host.DataPath;
