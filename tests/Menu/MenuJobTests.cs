@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using System.Xml.Serialization;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;
-using Host;
 using MVCS.Controller;
 using MVCS.Model;
 using MVCS.Services;
@@ -11,6 +9,7 @@ using MVCS.Services.Happenings;
 using UnityEngine;
 using Xunit;
 using Zenject;
+using static Tests.AppJobs;
 
 namespace Tests.Menu
 {
@@ -24,59 +23,15 @@ namespace Tests.Menu
 	[Collection("Engine")]
 	public class MenuJobTests
 	{
-		private static readonly string _replies = Path.Combine(Path.GetTempPath(), "menu-job-replies", Guid.NewGuid().ToString("N"));
-		private static GameHost _host;
-		private static DiContainer _menu;
-
-		private static void Reply<T>(string route, T message)
-		{
-			string file = Path.Combine(_replies, route.Replace('/', Path.DirectorySeparatorChar) + ".xml");
-			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			using (var stream = File.Create(file))
-				new XmlSerializer(typeof(T)).Serialize(stream, message);
-		}
-
-		// Boots the app as the host does, to the Menu scene (its SceneContext runs MenuInstaller,
-		// "MenuContext") and a loaded player, on the stand-in server with this test's replies.
 		private static DiContainer BootMenu()
 		{
-			if (_menu != null)
-				return _menu;
-			Directory.CreateDirectory(_replies);
-			LotteryReplies();
-			ResetReplies();
-			ChestReplies();
-			BuffReplies();
-			_host = GameHost.BootToLoadedPlayer(_replies);
-			Assert.True(_host.PlayerLoaded, Log);
-			// Back to the menu, as after a battle: the network manager kept from the first load
-			// is up before the scene context starts the menu context. (On the host's first load
-			// the scene context wakes before ResourcesInit.Start inits the network manager, so
-			// that menu context stops half begun: it is ended first.)
-			Game.Core.App.Instance.EndContext("MenuContext");
-			UnityEngine.SceneManagement.SceneManager.LoadScene(GameHost.MenuScene);
-			_host.Step();
-			_host.Step();
-			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
-			return _menu;
-		}
-
-		// Runs frames (the server answers in real time) until the condition holds.
-		private static bool RunUntil(Func<bool> condition)
-		{
-			for (int frame = 0; frame < 400; frame++)
+			return AppJobs.BootMenu(() =>
 			{
-				if (condition())
-					return true;
-				EngineLoop.Step();
-				System.Threading.Thread.Sleep(5);
-			}
-			return condition();
-		}
-
-		private static string Log
-		{
-			get { return string.Join("\n", _host.Log); }
+				LotteryReplies();
+				ResetReplies();
+				ChestReplies();
+				BuffReplies();
+			});
 		}
 
 		private static void LotteryReplies()
@@ -111,7 +66,7 @@ namespace Tests.Menu
 		private static void ChestReplies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
-			File.WriteAllText(Path.Combine(_replies, "garagewithtypes2.xml"), garage.Replace("<RegularChestsEnabled>false<", "<RegularChestsEnabled>true<"));
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<RegularChestsEnabled>false<", "<RegularChestsEnabled>true<"));
 			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage
 			{
 				ChestRewardMessages = new Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
@@ -152,7 +107,7 @@ namespace Tests.Menu
 			return happenings.GetActiveHappeningByPreset<LuckyHappening>(HappeningPreset.Type.Lottery);
 		}
 
-		[MenuJob]
+		[AppJob]
 		public void ShowingTheLotteryListLoadsTheLotteryContainers()
 		{
 			DiContainer container = BootMenu();
@@ -164,7 +119,7 @@ namespace Tests.Menu
 			Assert.Equal("wheel", lottery.GachaContainers[0].Id);
 		}
 
-		[MenuJob]
+		[AppJob]
 		public void OpeningWithoutEnoughMoneyAsksTheBankInsteadOfOpening()
 		{
 			DiContainer container = BootMenu();
@@ -176,7 +131,7 @@ namespace Tests.Menu
 			wallet.CheckEnoughMoney(new CurrencyCount(Price.CurrencyType.HARD, long.MaxValue))
 				.Then(() => went = true)
 				.Catch(e => failed = true);
-			_host.Step();
+			AppJobs.Host.Step();
 
 			Assert.False(went);
 			Assert.False(failed);
@@ -186,7 +141,7 @@ namespace Tests.Menu
 			Assert.True(free);
 		}
 
-		[MenuJob]
+		[AppJob]
 		public void ResettingALotteryReplacesItsContainerAndTellsTheViews()
 		{
 			DiContainer container = BootMenu();
@@ -204,7 +159,7 @@ namespace Tests.Menu
 			Assert.Same(told, lottery.GachaContainers.Find(x => x.Id == "wheel"));
 		}
 
-		[MenuJob]
+		[AppJob]
 		public void RegularChestStatusComesFromTheServerUntilItSaysChestsAreDisabled()
 		{
 			DiContainer container = BootMenu();
@@ -227,7 +182,7 @@ namespace Tests.Menu
 			Assert.NotNull(refused);
 		}
 
-		[MenuJob]
+		[AppJob]
 		public void ABattleChestRewardComesFromTheServersBattleChestStatus()
 		{
 			DiContainer container = BootMenu();
@@ -247,7 +202,7 @@ namespace Tests.Menu
 			public BattleMechs.Client.Message.Buff.BuffActivateConflictMessage Conflict;
 		}
 
-		[MenuJob]
+		[AppJob]
 		public void TheBuffShopListsItsBuffsAndHoldsTheConflictOfAnActivation()
 		{
 			DiContainer container = BootMenu();
@@ -266,43 +221,13 @@ namespace Tests.Menu
 		}
 	}
 
-	/// <summary>A menu job test: it runs in the menu jobs' own process, and is skipped elsewhere.</summary>
-	public sealed class MenuJobAttribute : FactAttribute
-	{
-		public const string ProcessVariable = "MENU_JOBS_PROCESS";
-
-		public MenuJobAttribute()
-		{
-			if (Environment.GetEnvironmentVariable(ProcessVariable) != "1")
-				Skip = "runs in the menu jobs' own process (MenuJobProcessTests)";
-		}
-	}
-
 	[Collection("Engine")]
 	public class MenuJobProcessTests
 	{
 		[Fact]
 		public void TheMenuJobsPassInAStartOfTheirOwn()
 		{
-			var start = new System.Diagnostics.ProcessStartInfo("dotnet")
-			{
-				RedirectStandardOutput = true,
-				RedirectStandardError = true,
-				UseShellExecute = false,
-			};
-			foreach (string arg in new[] { "test", Path.Combine(AppContext.BaseDirectory, "Tests.dll"), "--filter", "FullyQualifiedName~Tests.Menu.MenuJobTests" })
-				start.ArgumentList.Add(arg);
-			start.Environment[MenuJobAttribute.ProcessVariable] = "1";
-			using (var process = System.Diagnostics.Process.Start(start))
-			{
-				process.ErrorDataReceived += (s, e) => { };
-				process.BeginErrorReadLine();
-				string output = process.StandardOutput.ReadToEnd();
-				Assert.True(process.WaitForExit(300000));
-				Assert.True(process.ExitCode == 0, output);
-				Assert.Contains("Failed:     0", output);
-				Assert.Contains("Skipped:     0", output);
-			}
+			AppJobs.RunInOwnProcess(typeof(MenuJobTests));
 		}
 	}
 }

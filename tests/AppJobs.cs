@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using Host;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Tests
+{
+	/// <summary>
+	/// A job run through the booted app: it runs in its class's own process (the app is made once a
+	/// process, as on a device; AppJobs.RunInOwnProcess starts it), and is skipped elsewhere.
+	/// </summary>
+	public sealed class AppJobAttribute : FactAttribute
+	{
+		public const string ProcessVariable = "APP_JOBS_PROCESS";
+
+		public AppJobAttribute()
+		{
+			if (Environment.GetEnvironmentVariable(ProcessVariable) != "1")
+				Skip = "runs in its class's own process (AppJobs.RunInOwnProcess)";
+		}
+	}
+
+	/// <summary>
+	/// What the app-booted job tests share: the replies the stand-in server gives, the boot to the
+	/// Menu scene's container, frames run until a condition holds, and the process of their own.
+	/// </summary>
+	public static class AppJobs
+	{
+		/// <summary>The replies folder of this process's start; its jobs write their replies before it.</summary>
+		public static readonly string Replies = Path.Combine(Path.GetTempPath(), "app-job-replies", Guid.NewGuid().ToString("N"));
+
+		public static GameHost Host { get; private set; }
+
+		private static DiContainer _menu;
+
+		/// <summary>Writes the stand-in server's reply to a route, as the XML the client reads.</summary>
+		public static void Reply<T>(string route, T message)
+		{
+			string file = Path.Combine(Replies, route.Replace('/', Path.DirectorySeparatorChar) + ".xml");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (var stream = File.Create(file))
+				new XmlSerializer(typeof(T)).Serialize(stream, message);
+		}
+
+		/// <summary>
+		/// Boots the app as the host does, to the Menu scene (its SceneContext runs MenuInstaller,
+		/// "MenuContext") and a loaded player, once a process; writeReplies runs before the first boot.
+		/// </summary>
+		public static DiContainer BootMenu(Action writeReplies)
+		{
+			if (_menu != null)
+				return _menu;
+			Directory.CreateDirectory(Replies);
+			writeReplies();
+			Host = GameHost.BootToLoadedPlayer(Replies);
+			Assert.True(Host.PlayerLoaded, Log);
+			// Back to the menu, as after a battle: the network manager kept from the first load
+			// is up before the scene context starts the menu context. (On the host's first load
+			// the scene context wakes before ResourcesInit.Start inits the network manager, so
+			// that menu context stops half begun: it is ended first.)
+			Game.Core.App.Instance.EndContext("MenuContext");
+			UnityEngine.SceneManagement.SceneManager.LoadScene(GameHost.MenuScene);
+			Host.Step();
+			Host.Step();
+			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
+			return _menu;
+		}
+
+		/// <summary>Runs frames (the server answers in real time) until the condition holds.</summary>
+		public static bool RunUntil(Func<bool> condition)
+		{
+			for (int frame = 0; frame < 400; frame++)
+			{
+				if (condition())
+					return true;
+				EngineLoop.Step();
+				System.Threading.Thread.Sleep(5);
+			}
+			return condition();
+		}
+
+		public static string Log
+		{
+			get { return Host == null ? "" : string.Join("\n", Host.Log); }
+		}
+
+		/// <summary>Runs the [AppJob] tests of one class in a test process of their own, and asserts they all pass.</summary>
+		public static void RunInOwnProcess(Type jobs)
+		{
+			var start = new System.Diagnostics.ProcessStartInfo("dotnet")
+			{
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			foreach (string arg in new[] { "test", Path.Combine(AppContext.BaseDirectory, "Tests.dll"), "--filter", "FullyQualifiedName~" + jobs.FullName })
+				start.ArgumentList.Add(arg);
+			start.Environment[AppJobAttribute.ProcessVariable] = "1";
+			using (var process = System.Diagnostics.Process.Start(start))
+			{
+				process.ErrorDataReceived += (s, e) => { };
+				process.BeginErrorReadLine();
+				string output = process.StandardOutput.ReadToEnd();
+				Assert.True(process.WaitForExit(300000));
+				Assert.True(process.ExitCode == 0, output);
+				Assert.Contains("Failed:     0", output);
+				Assert.Contains("Skipped:     0", output);
+			}
+		}
+	}
+}
