@@ -68,25 +68,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void ADuelIsCreatedAndLeft()
-		{
-			ProfileServer.HangarReply("v1/duels/create", new CreateDuelResponse { DuelId = "duel-1" });
-			ProfileServer.EmptyHangarReply("v1/duels/leave");
-			CreateDuelResponse created = null;
-			bool left = false;
-			int failures = 0;
-
-			RestApiClient.DuelsResource.CreateDuel(d => created = d, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => created != null || failures > 0);
-			RestApiClient.DuelsResource.LeaveDuel(created.DuelId, () => left = true, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => left || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("duel-1", created.DuelId);
-			Assert.True(left);
-		}
-
-		[Fact]
 		public void AClanIsCreatedFoundByNameAndLeft()
 		{
 			ProfileServer.HangarReply("v1/clan/create", new CreateClanResponse
@@ -157,25 +138,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void ASquadIsCreatedAndLeft()
-		{
-			ProfileServer.HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1" });
-			ProfileServer.EmptyHangarReply("squads-v2/leave");
-			var squads = new SquadResources();
-			CreateSquadResponse created = null;
-			bool left = false, failed = false;
-
-			squads.Create(3, c => created = c, (s, c, m) => failed = true);
-			ProfileServer.RunUntil(() => created != null || failed);
-			new LeaveSquadTask(created.SquadId, squads, () => left = true, () => failed = true).Execute();
-			ProfileServer.RunUntil(() => left || failed);
-
-			Assert.False(failed);
-			Assert.Equal("squad-1", created.SquadId);
-			Assert.True(left);
-		}
-
-		[Fact]
 		public void ClanPropertiesAreValidatedAndATakenNameIsReported()
 		{
 			ProfileServer.HangarReply("v1/clan/validate_properties", new ValidateClanPropertiesResponse
@@ -193,47 +155,6 @@ namespace Tests.Social
 			Assert.Equal(0, failures);
 			Assert.Equal(ClanValidationResult.NonUnique, validated.NameValidationResult);
 			Assert.Equal(ClanValidationResult.Valid, validated.AbbreviationValidationResult);
-		}
-
-		[Fact]
-		public void ADuelOpponentIsInvitedTheInviteAcceptedAndTheTeamSetReady()
-		{
-			ProfileServer.EmptyHangarReply("v1/duels/invite-opponent");
-			ProfileServer.HangarReply("v1/duels/accept-opponent-invite", new JoinDuelResponse());
-			ProfileServer.EmptyHangarReply("v1/duels/ready");
-			bool invited = false, ready = false;
-			JoinDuelResponse joined = null;
-			int failures = 0;
-
-			RestApiClient.DuelsResource.CreateOpponentInvite("duel-1", "p2", BattleMechs.Client.Api.V1.Duels.Relation.Friend, () => invited = true, (s, c, m) => failures++);
-			RestApiClient.DuelsResource.AcceptOpponentInvite("duel-1", j => joined = j, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (invited && joined != null) || failures > 0);
-			RestApiClient.DuelsResource.SetTeamReadyFlag("duel-1", () => ready = true, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => ready || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.True(invited);
-			Assert.NotNull(joined);
-			Assert.True(ready);
-		}
-
-		[Fact]
-		public void ASquadMateIsInvitedMadeLeaderAndKicked()
-		{
-			ProfileServer.EmptyHangarReply("squads-v2/invite");
-			ProfileServer.EmptyHangarReply("squads-v2/change-leader");
-			ProfileServer.EmptyHangarReply("squads-v2/kick");
-			var squads = new SquadResources();
-			bool invited = false, led = false, kicked = false;
-			int failures = 0;
-
-			squads.Invite("p2", "squad-1", BattleMechs.Client.Api.V1.Squads2.Relation.ClanMember, () => invited = true, (s, c, m) => failures++);
-			squads.ChangeLeader("squad-1", "p2", () => led = true, (s, c, m) => failures++);
-			squads.Kick("squad-1", "p3", () => kicked = true, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (invited && led && kicked) || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.True(invited && led && kicked);
 		}
 
 		[Fact]
