@@ -49,25 +49,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheLeagueDivisionsAreListed()
-		{
-			ProfileServer.HangarReply("leagues/GetDivisions", new List<DivisionInfo>
-			{
-				new DivisionInfo { League = "bronze", Number = 1, ScoresStart = 0, ScoresEnd = 100, RewardSoft = 50 }
-			});
-			List<DivisionInfo> divisions = null;
-			int failures = 0;
-
-			RestApiClient.LeagueResource.GetDivisions(d => divisions = d, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => divisions != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			DivisionInfo division = Assert.Single(divisions);
-			Assert.Equal("bronze", division.League);
-			Assert.Equal(50, division.RewardSoft);
-		}
-
-		[Fact]
 		public void AClanIsCreatedFoundByNameAndLeft()
 		{
 			ProfileServer.HangarReply("v1/clan/create", new CreateClanResponse
@@ -157,22 +138,5 @@ namespace Tests.Social
 			Assert.Equal(ClanValidationResult.Valid, validated.AbbreviationValidationResult);
 		}
 
-		[Fact]
-		public void TheEndOfSeasonRewardIsFetched()
-		{
-			ProfileServer.HangarReply("leagues/GetEndSeasonTransaction", new EndSeasonTransaction
-			{
-				PreviousSeasonDivision = new DivisionInfo { League = "silver", Number = 2, RewardHard = 20 }
-			});
-			EndSeasonTransaction reward = null;
-			int failures = 0;
-
-			RestApiClient.LeagueResource.GetEndSeasonTransaction(r => reward = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => reward != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("silver", reward.PreviousSeasonDivision.League);
-			Assert.Equal(20, reward.PreviousSeasonDivision.RewardHard);
-		}
 	}
 }

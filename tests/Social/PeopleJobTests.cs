@@ -24,6 +24,9 @@ namespace Tests.Social
 			{
 				SquadReplies();
 				DuelReplies();
+				FriendReplies();
+				ProfileReplies();
+				LeagueReplies();
 			});
 		}
 
@@ -130,6 +133,118 @@ namespace Tests.Social
 			// Once the server lets the player go, the hangar client goes back to choose its server.
 			Assert.True(RunUntil(() => ApplicationContext.HangarClient.State != HangarClientState.READY), Log);
 			Assert.Equal(0, failures);
+		}
+
+		private static void FriendReplies()
+		{
+			HangarReply("v1/player/players-from-last-games", new BattleMechs.Client.Api.V1.Clans.GetPlayersFromLastGamesResponse
+			{
+				Players = new List<BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle>
+				{
+					new BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle { Player = Profile("p4").Player, Teammate = true },
+				},
+			});
+		}
+
+		[AppJob]
+		public void NoFriendsAreListedWithoutASignInAndTheLastGamesPlayersAre()
+		{
+			BootMenu();
+			JoinHangar();
+			Dictionary<string, SocialFriendInfo> friends = null;
+
+			MenuContext.FriendsManager.ForceGetFriends(f => friends = f);
+			Assert.True(RunUntil(() => friends != null), Log);
+			Assert.Empty(friends);
+			Assert.Equal(0, MenuContext.FriendsManager.GetActiveProvidersCount());
+			Assert.False(MenuContext.FriendsManager.HasFriends());
+
+			BattleMechs.Client.Api.V1.Clans.GetPlayersFromLastGamesResponse last = null;
+			BattleMechs.Client.RestApiClient.ClanResource.GetPlayersFromLastGames(r => last = r, null);
+			Assert.True(RunUntil(() => last != null), Log);
+			Assert.Equal("p4", Assert.Single(last.Players).Player.Id);
+		}
+
+		private static void ProfileReplies()
+		{
+			Reply("player/viewinfo/p2", new BattleMechs.Client.Message.PlayerViewMessage { name = "Wingman", level = 7, CountryFlag = "DE" });
+			Reply("player/renameuniq", new BattleMechs.Client.Message.RenameResponse());
+			File.WriteAllText(Path.Combine(Replies, "player", "country-flag.xml"), "");
+		}
+
+		[AppJob]
+		public void AProfileIsViewedThePlayerRenamedAndACountrySet()
+		{
+			BootMenu();
+			BattleMechs.Client.Message.PlayerViewMessage viewed = null;
+
+			MenuContext.ProfileService.LoadProfileData("p2", v => viewed = v, null);
+			Assert.True(RunUntil(() => viewed != null), Log);
+			Assert.Equal("Wingman", viewed.name);
+			Assert.Equal(7, viewed.level);
+
+			bool renamed = false, countrySet = false;
+			Player.SetName("Ace", () => renamed = true, null);
+			Assert.True(RunUntil(() => renamed), Log);
+			Assert.Equal("Ace", Player.name);
+
+			BattleMechs.Client.RestApiClient.PlayerResource.SetCountry("FR", () => countrySet = true, null);
+			Assert.True(RunUntil(() => countrySet), Log);
+		}
+
+		private static void LeagueReplies()
+		{
+			var bronze = new BattleMechs.Client.Api.V1.Leagues.DivisionInfo { League = "BRONZE", Number = 1, ScoresStart = 0, ScoresEnd = 100 };
+			HangarReply("leagues/GetDivisions", new List<BattleMechs.Client.Api.V1.Leagues.DivisionInfo> { bronze });
+			HangarReply("leagues/GetCurrentDivisionScoreboard", new BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard
+			{
+				Scoreboard = new List<BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry>
+				{
+					new BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry { Player = Profile(Me).Player, Scores = 10, Division = bronze },
+					new BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry { Player = Profile("p2").Player, Scores = 40, Division = bronze },
+				},
+			});
+			HangarReply("leagues/GetTopPlayersScoreboard", new BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard
+			{
+				Scoreboard = new List<BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry>
+				{
+					new BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry { Player = Profile("champion").Player, Scores = 9000 },
+				},
+			});
+			HangarReply("leagues/GetEndSeasonTransaction", new BattleMechs.Client.Api.V1.Leagues.EndSeasonTransaction
+			{
+				PreviousSeasonDivision = new BattleMechs.Client.Api.V1.Leagues.DivisionInfo { League = "SILVER", Number = 2, RewardHard = 20 },
+				Transaction = new BattleMechs.Client.Api.V1.Leagues.SeasonRewardTransaction { RewardHard = 20, Payload = "season", Signature = "signed" },
+				CurrentSeasonEndAt = System.DateTime.UtcNow.AddDays(3),
+			});
+			Reply("transaction/register", new BattleMechs.Client.Message.VerifyPurchaseResponse { hardCount = 520 });
+		}
+
+		[AppJob]
+		public void LeagueDivisionsAndScoreboardsAreShownAndTheEndOfSeasonRewardTaken()
+		{
+			BootMenu();
+			JoinHangar();
+			LeagueManager leagues = MenuContext.LeagueManager;
+			Assert.True(leagues.IsLeagueAvailable());
+			// The season's end was asked for when the player loaded; it carries last season's reward.
+			Assert.True(RunUntil(() => leagues.HasSeasonReward()), Log);
+			Assert.Equal("SILVER", leagues.EndSeasonTransaction.PreviousSeasonDivision.League);
+
+			List<BattleMechs.Client.Api.V1.Leagues.DivisionInfo> divisions = null;
+			BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard current = null, top = null;
+			leagues.GetDivisions(d => divisions = d, null);
+			leagues.GetCurrentDivisionScoreboard(b => current = b, null);
+			leagues.GetTopDivisionScoreboard(b => top = b, null);
+			Assert.True(RunUntil(() => divisions != null && current != null && top != null), Log);
+			Assert.Equal("BRONZE", Assert.Single(leagues.Divisions).League);
+			Assert.Equal("p2", current.Scoreboard[0].Player.Id);
+			Assert.Equal(10, leagues.FindPlayerInScoreboard(Me, current).Scores);
+			Assert.Equal("champion", Assert.Single(top.Scoreboard).Player.Id);
+
+			leagues.RegisterSeasonReward();
+			Assert.True(RunUntil(() => !leagues.HasSeasonReward()), Log);
+			Assert.Equal(520, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
 		}
 
 		[AppJob]

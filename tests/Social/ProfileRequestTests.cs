@@ -131,24 +131,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void AProfileIsViewedAndARenameIsRefusedWithItsReason()
-		{
-			ProfileServer.Reply("player/viewinfo/p2", new PlayerViewMessage { name = "Wingman" });
-			ProfileServer.Reply("player/renameuniq", new RenameResponse { errors = new Collection<RenameError> { RenameError.Notunique } });
-			PlayerViewMessage viewed = null;
-			RenameResponse renamed = null;
-			int failures = 0;
-
-			RestApiClient.PlayerResource.PlayerViewInfo("p2", v => viewed = v, (s, c, m) => failures++);
-			RestApiClient.PlayerResource.Rename("Wingman", r => renamed = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (viewed != null && renamed != null) || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("Wingman", viewed.name);
-			Assert.Equal(RenameError.Notunique, Assert.Single(renamed.errors));
-		}
-
-		[Fact]
 		public void TheLaboratoryIsFetched()
 		{
 			ProfileServer.Reply("lab/get", new LaboratoryMessage { badge = 2, critMultiplier = 1.5 });
