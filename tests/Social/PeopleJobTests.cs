@@ -27,6 +27,10 @@ namespace Tests.Social
 				FriendReplies();
 				ProfileReplies();
 				LeagueReplies();
+				QuestReplies();
+				Reply("player/finishtutorial", new BattleMechs.Client.Message.FullPlayer { name = "Pilot", level = 2 });
+				LabReplies();
+				DroneAndPromoReplies();
 			});
 		}
 
@@ -245,6 +249,180 @@ namespace Tests.Social
 			leagues.RegisterSeasonReward();
 			Assert.True(RunUntil(() => !leagues.HasSeasonReward()), Log);
 			Assert.Equal(520, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
+		}
+
+		private static BattleMechs.Client.Message.QuestInfo Quest(string id, long current)
+		{
+			return new BattleMechs.Client.Message.QuestInfo
+			{
+				id = id,
+				name = id,
+				description = "Win " + id,
+				current = current,
+				target = 3,
+				labels = new BattleMechs.Client.Message.Collection<string>(),
+				reward = new BattleMechs.Client.Message.QuestRewardMessage
+				{
+					Rewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo>
+					{
+						new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "HARD", Value = 5 },
+					},
+				},
+			};
+		}
+
+		private static void QuestReplies()
+		{
+			Reply("quest/list", new BattleMechs.Client.Message.QuestList
+			{
+				freeSkips = 2,
+				quests = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.QuestInfo> { Quest("won", 3), Quest("unread", 0), Quest("hard", 0) },
+			});
+			var read = Quest("unread", 0);
+			read.firstReadTime = 1000;
+			Reply("quest/mark-as-read", read);
+			Reply("quest/skip", new BattleMechs.Client.Message.QuestEndResult
+			{
+				freeSkips = 1,
+				hardMoney = 100,
+				quests = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.QuestInfo> { Quest("easy", 0) },
+			});
+			Reply("quest/finish", new BattleMechs.Client.Message.QuestEndResult
+			{
+				freeSkips = 1,
+				quests = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.QuestInfo>(),
+				WalletUpdateMessage = new BattleMechs.Client.Message.VerifyPurchaseResponse { hardCount = 105 },
+			});
+		}
+
+		[AppJob]
+		public void QuestsAreListedOneMarkedReadOneSkippedAndOneFinished()
+		{
+			BootMenu();
+			QuestsManager quests = MenuContext.QuestsManager;
+			List<BattleMechs.Client.Message.QuestInfo> listed = null;
+			// A list asked for while another is on its way is answered by that one.
+			quests.OnListUpdated += l => listed = listed ?? l;
+			quests.List(true);
+			Assert.True(RunUntil(() => listed != null), Log);
+			Assert.Equal(3, listed.Count);
+			Assert.Equal(2, quests.FreeSkips);
+			Assert.True(quests.isCompleted("won"));
+
+			BattleMechs.Client.Message.QuestInfo read = null;
+			List<BattleMechs.Client.Message.QuestInfo> replacing = null;
+			quests.MarkAsRead("unread", q => read = q, null);
+			quests.skip("hard", l => replacing = l, null);
+			Assert.True(RunUntil(() => read != null && replacing != null), Log);
+			Assert.Equal(1000, read.firstReadTime);
+			Assert.Equal("easy", Assert.Single(replacing).id);
+			Assert.Equal(100, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
+
+			// The finish's wallet update is applied; its reward popup then needs a shown screen,
+			// which the host's menu does not hold, so the job ends there.
+			quests.finish("won", null, null);
+			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD) == 105), Log);
+		}
+
+		[AppJob]
+		public void TheTutorialIsFinishedAndThePlayerComesBackFromTheServer()
+		{
+			BootMenu();
+			bool finished = false;
+
+			Player.FinishTutorial(() => finished = true, null);
+
+			Assert.True(RunUntil(() => finished), Log);
+			Assert.Equal(2, Player.level);
+		}
+
+		private static BattleMechs.Client.Message.ResearchInfo Research(long id, float remaining)
+		{
+			return new BattleMechs.Client.Message.ResearchInfo { id = id, remainingTime = remaining, rpReward = 50 };
+		}
+
+		private static BattleMechs.Client.Message.LaboratoryMessage Lab(long soft, long rp, params BattleMechs.Client.Message.ResearchInfo[] researches)
+		{
+			return new BattleMechs.Client.Message.LaboratoryMessage
+			{
+				soft = soft,
+				rp = rp,
+				slotsCount = 2,
+				researches = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.ResearchInfo>(researches),
+			};
+		}
+
+		private static void LabReplies()
+		{
+			Reply("lab/get", Lab(1000, 0, Research(7, 60000)));
+			Reply("lab/addsimple", Lab(900, 0, Research(7, 60000), Research(8, 90000)));
+			Reply("lab/boost", Lab(800, 0, Research(7, 0), Research(8, 90000)));
+			Reply("lab/absorb", Lab(800, 50, Research(8, 90000)));
+		}
+
+		[AppJob]
+		public void TheLaboratoryIsFetchedAResearchAddedBoostedAndAbsorbed()
+		{
+			BootMenu();
+			LaboratoryService lab = MenuContext.LaboratoryService;
+			BattleMechs.Client.Message.LaboratoryMessage state = null;
+
+			lab.List(l => state = l, null);
+			Assert.True(RunUntil(() => state != null), Log);
+			Assert.Equal(7, Assert.Single(lab.laboratoryState.researches).id);
+
+			state = null;
+			lab.AddSimple(100, l => state = l, null, "laboratory");
+			Assert.True(RunUntil(() => state != null), Log);
+			Assert.Equal(2, lab.laboratoryState.researches.Count);
+			Assert.Equal(900, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.SOFT));
+
+			state = null;
+			lab.AddBoost(7, l => state = l, null, "laboratory");
+			Assert.True(RunUntil(() => state != null), Log);
+			Assert.Equal(0, lab.laboratoryState.researches[0].remainingTime);
+			Assert.Equal(800, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.SOFT));
+
+			state = null;
+			lab.AbsorbResearch(7, l => state = l, null);
+			Assert.True(RunUntil(() => state != null), Log);
+			Assert.Equal(8, Assert.Single(lab.laboratoryState.researches).id);
+			Assert.Equal(50, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.WP));
+			Assert.Equal(2, lab.prevLaboratoryState.researches.Count);
+		}
+
+		private static void DroneAndPromoReplies()
+		{
+			Reply("dron/active", new BattleMechs.Client.Message.AllDronsInfoMessage
+			{
+				drons = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.DronInfoMessage>
+				{
+					new BattleMechs.Client.Message.DronInfoMessage { id = "d1", dronType = DronController.DRON_GOLDMINER_ID, hardPerPeriod = 3, endTime = long.MaxValue / 4, nextRewardTime = long.MaxValue / 4, rewardsLeft = 5 },
+				},
+			});
+			Reply("proposal/active", new BattleMechs.Client.Message.AllProposalsMessage
+			{
+				proposals = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.ProposalMessage>
+				{
+					new BattleMechs.Client.Message.ProposalMessage { id = "promo-1", ppId = "pp-1", type = PromoController.SP_DRON_TYPE, isPromo = true, playerStartShow = 1, sku = "dron_pack" },
+				},
+			});
+		}
+
+		[AppJob]
+		public void TheActiveDroneAndPromoComeFromTheServer()
+		{
+			BootMenu();
+			bool promosSynced = false;
+
+			MenuContext.DronController.Sync();
+			MenuContext.PromoController.Sync(() => promosSynced = true, null);
+
+			Assert.True(RunUntil(() => promosSynced && MenuContext.DronController.CurrentDron != null), Log);
+			Assert.Equal("d1", MenuContext.DronController.CurrentDron.Info.id);
+			Assert.Equal(DronController.DronState.IN_FIND, MenuContext.DronController.CurrentDron.State);
+			Assert.Equal("promo-1", MenuContext.PromoController.CurrentPromo.Info.id);
+			Assert.Equal(PromoController.PromoState.ACTIVE, MenuContext.PromoController.CurrentPromo.State);
 		}
 
 		[AppJob]

@@ -19,20 +19,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheTutorialIsFinishedAndThePlayerComesBack()
-		{
-			ProfileServer.Reply("player/finishtutorial", new FullPlayer { name = "Pilot" });
-			FullPlayer player = null;
-			int failures = 0;
-
-			RestApiClient.PlayerResource.FinishTutorial(p => player = p, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => player != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("Pilot", player.name);
-		}
-
-		[Fact]
 		public void TheBankProductsAreListed()
 		{
 			var list = new ProductListMessage
@@ -53,29 +39,6 @@ namespace Tests.Social
 			ProductLiteMessage product = Assert.Single(listed.productsLite);
 			Assert.Equal("hc_pack_1", product.sku);
 			Assert.True(product.disabledByServer);
-		}
-
-		[Fact]
-		public void QuestsAreListedAndOneIsFinished()
-		{
-			ProfileServer.Reply("quest/list", new QuestList
-			{
-				freeSkips = 2,
-				quests = new Collection<QuestInfo> { new QuestInfo { id = "q1", name = "Win" } }
-			});
-			ProfileServer.Reply("quest/finish", new QuestEndResult { hardMoney = 5, freeSkips = 2 });
-			QuestList quests = null;
-			QuestEndResult finished = null;
-			int failures = 0;
-
-			RestApiClient.QuestResource.List(l => quests = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => quests != null || failures > 0);
-			RestApiClient.QuestResource.Finish(quests.quests[0].id, r => finished = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => finished != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(2, quests.freeSkips);
-			Assert.Equal(5, finished.hardMoney);
 		}
 
 		[Fact]
@@ -131,21 +94,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheLaboratoryIsFetched()
-		{
-			ProfileServer.Reply("lab/get", new LaboratoryMessage { badge = 2, critMultiplier = 1.5 });
-			LaboratoryMessage lab = null;
-			int failures = 0;
-
-			RestApiClient.LabResource.GetLab(l => lab = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => lab != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(2, lab.badge);
-			Assert.Equal(1.5, lab.critMultiplier);
-		}
-
-		[Fact]
 		public void ARouteWithNoReplyEndsAsPageNotFound()
 		{
 			int status = 0;
@@ -160,41 +108,5 @@ namespace Tests.Social
 			Assert.Equal(ResponseError.PAGE_NOT_FOUND, code);
 		}
 
-		[Fact]
-		public void AQuestIsMarkedReadAndAnotherSkipped()
-		{
-			ProfileServer.Reply("quest/mark-as-read", new QuestInfo { id = "q2", firstReadTime = 1000 });
-			ProfileServer.Reply("quest/skip", new QuestEndResult { freeSkips = 1 });
-			QuestInfo read = null;
-			QuestEndResult skipped = null;
-			int failures = 0;
-
-			RestApiClient.QuestResource.MarkAsRead("q2", q => read = q, (s, c, m) => failures++);
-			RestApiClient.QuestResource.Skip("q3", "quests", r => skipped = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (read != null && skipped != null) || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(1000, read.firstReadTime);
-			Assert.Equal(1, skipped.freeSkips);
-		}
-
-		[Fact]
-		public void TheActiveDronesAreListed()
-		{
-			ProfileServer.Reply("dron/active", new AllDronsInfoMessage
-			{
-				drons = new Collection<DronInfoMessage> { new DronInfoMessage { id = "d1", dronType = "miner", hardPerPeriod = 3 } }
-			});
-			AllDronsInfoMessage drones = null;
-			int failures = 0;
-
-			RestApiClient.DronResource.Active(d => drones = d, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => drones != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			DronInfoMessage drone = Assert.Single(drones.drons);
-			Assert.Equal("miner", drone.dronType);
-			Assert.Equal(3, drone.hardPerPeriod);
-		}
 	}
 }
