@@ -39,7 +39,7 @@ namespace Tests.Social
 		/// load begins before the network manager is up, so its master-server search stops half
 		/// begun and the client would wait on it for good.)
 		/// </summary>
-		private static void JoinHangar()
+		internal static void JoinHangar()
 		{
 			bool joined = false;
 			ApplicationContext.HangarClient.ReconnectTo(GameServer.StandInServer.Host, AppJobs.Host.Server.Port, () => joined = true, null);
@@ -188,6 +188,7 @@ namespace Tests.Social
 			Assert.Equal(7, viewed.level);
 
 			bool renamed = false, countrySet = false;
+			Assert.True(RunUntil(() => !Player.waitResponse), Log);
 			Player.SetName("Ace", () => renamed = true, null);
 			Assert.True(RunUntil(() => renamed), Log);
 			Assert.Equal("Ace", Player.name);
