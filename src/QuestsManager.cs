@@ -29,6 +29,8 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
     private Holder _clickHolder;
 
     private Holder _questListHolder;
+    private Action<List<QuestInfo>> _onListFetched;
+    private ErrorCallback _onListFailed;
     private readonly List<QuestInfo> _cachedQuests = new List<QuestInfo>();
     private long _cachedLastQuestModificationTime = -1;
     private int _cachedFreeSkips = -1;
@@ -583,9 +585,10 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
     private Holder fetch(Action<List<QuestInfo>> onSuccess, ErrorCallback onError)
     {
         // Only one list request is in flight at a time. A second fetch while one is pending gets
-        // the same holder, and its callbacks are dropped. This is why immediatelyFetch can be
-        // called freely, but a caller passing callbacks during a pending request is never
-        // answered.
+        // the same holder, and its callbacks are answered by that request. This is why
+        // immediatelyFetch can be called freely.
+        _onListFetched += onSuccess;
+        _onListFailed += onError;
         if (!_questListHolder.SafeCheck())
         {
             _questListHolder = RestApiClient.QuestResource.List(list =>
@@ -593,12 +596,16 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
                 // The holder is released before apply, so handlers of OnListUpdated can start a
                 // new fetch.
                 Holder.SafeRelease(ref _questListHolder);
+                var fetched = _onListFetched;
+                _onListFetched = null; _onListFailed = null;
                 apply(list, true);
-                onSuccess.SafeInvoke(_cachedQuests);
+                fetched.SafeInvoke(_cachedQuests);
             }, (status, code, message) =>
             {
                 Holder.SafeRelease(ref _questListHolder);
-                onError.SafeInvoke(status, code, message);
+                var failed = _onListFailed;
+                _onListFetched = null; _onListFailed = null;
+                failed.SafeInvoke(status, code, message);
             });
         }
 
@@ -681,6 +688,7 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
         Holder.SafeRelease(ref _skipHolder);
         Holder.SafeRelease(ref _finishHolder);
         Holder.SafeRelease(ref _questListHolder);
+        _onListFetched = null; _onListFailed = null;
         Holder.SafeRelease(ref _clickHolder);
     }
 }

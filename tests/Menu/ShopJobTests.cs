@@ -26,11 +26,14 @@ namespace Tests.Menu
 			{
 				GarageReply();
 				QuestReplies();
+				UpgradeReplies();
 			});
 			// The boot starts the engine afresh, so the assets come after it.
 			if (_prefabs == null)
 			{
 				ScratchCardsAssets();
+				// The mech configurators the Menu scene's ResourcesInit holds (none of this mech's type).
+				ScriptableObject.CreateInstance<MechConfigProviderAsset>();
 			}
 			return container;
 		}
@@ -48,7 +51,22 @@ namespace Tests.Menu
 				ScratchCardsLink = "https://cards.example/stores",
 				ScratchCardsLinkDescription = "https://cards.example/about",
 			};
+			garage.fullPlayer.softMoney = 5000;
+			garage.fullPlayer.hardMoney = 300;
+			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 1), Mech("m2", 1) };
 			Reply("garagewithtypes2", garage);
+		}
+
+		private static MechMessage Mech(string id, int level)
+		{
+			return new MechMessage { id = id, itemId = "walker", level = level, rank = 1, softUpgradeCost = 400, hardFastUpgradeCost = 20, slots = new Collection<SlotsKeyValuePair>() };
+		}
+
+		private static void UpgradeReplies()
+		{
+			Reply("mech/upgrade2", new UpgradeResponse { itemId = "m1", type = UpgradeType.mech, startTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), upgradeTime = 3600, skipHardCost = 30 });
+			Reply("mech/info/m1", Mech("m1", 1));
+			Reply("mech/skipupgrade2", new UpgradeEndResponse { id = "m1" });
 		}
 
 		private static void QuestReplies()
@@ -111,10 +129,32 @@ namespace Tests.Menu
 			BootMenu();
 			List<QuestInfo> quests = null;
 
+			// A refetch is already on its way (as after an item update): the list still comes to the caller.
+			MenuContext.QuestsManager.immediatelyFetch();
 			MenuContext.QuestsManager.List().Then(x => quests = x);
 
 			Assert.True(RunUntil(() => quests != null), Log);
 			Assert.Equal("win3", Assert.Single(quests).id);
+		}
+
+		[AppJob]
+		public void AMechIsUpgradedThenItsUpgradeSkipped()
+		{
+			DiContainer container = BootMenu();
+			var upgrades = container.Resolve<MVCS.Services.Player.IUpgradeService>();
+			IUpgradableItem mech = Player.garage.GetMechInfoById("m1");
+			IUpgradableItem started = null, skipped = null;
+
+			upgrades.StartUpgrade(mech, "garage", x => started = x);
+			Assert.True(RunUntil(() => started != null), Log);
+			Assert.True(upgrades.IsUpgrading(started));
+			Assert.False(upgrades.TryToUpgradeFast(started));
+
+			Reply("mech/info/m1", Mech("m1", 2));
+			upgrades.SkipUpgrade(started, "garage", x => skipped = x);
+			Assert.True(RunUntil(() => skipped != null), Log);
+			Assert.Equal(2, skipped.Level);
+			Assert.False(upgrades.IsUpgrading(skipped));
 		}
 
 		[AppJob]
