@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using BattleMechs.Client.Message;
@@ -27,6 +28,8 @@ namespace Tests.Menu
 				GarageReply();
 				QuestReplies();
 				UpgradeReplies();
+				// The menu installer loads the bank definition as it installs.
+				BankDefinitionAsset();
 			});
 			// The boot starts the engine afresh, so the assets come after it.
 			if (_prefabs == null)
@@ -34,6 +37,8 @@ namespace Tests.Menu
 				ScratchCardsAssets();
 				// The mech configurators the Menu scene's ResourcesInit holds (none of this mech's type).
 				ScriptableObject.CreateInstance<MechConfigProviderAsset>();
+				PremiumAssets();
+				GenericCurrencyPopupAsset();
 			}
 			return container;
 		}
@@ -54,6 +59,12 @@ namespace Tests.Menu
 			garage.fullPlayer.softMoney = 5000;
 			garage.fullPlayer.hardMoney = 300;
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 1), Mech("m2", 1) };
+			garage.products.productsLite = new Collection<ProductLiteMessage>
+			{
+				new ProductLiteMessage { sku = "tokens_100", productType = "LUCKY_TOKEN", amount = 100, price = 0.99 },
+				new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 },
+				new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 },
+			};
 			Reply("garagewithtypes2", garage);
 		}
 
@@ -91,6 +102,70 @@ namespace Tests.Menu
 			pairs.SetValue(pair, 0);
 			Set(selector, "_storePopupPathPairs", pairs);
 			Resources.Register("UI/Popups/ScratchCards/ScratchCardsPathSelector", selector);
+		}
+
+		private static void BankDefinitionAsset()
+		{
+			var icons = ScriptableObject.CreateInstance<GameUI.ResourceSpriteCollection>();
+			Set(icons, "_resourceFolder", "UI/Bank/");
+			Set(icons, "_icons", new[] { new GameUI.ResourceSpriteCollection.IconInfo { Id = "tokens", ViewId = "tokens" } });
+			Resources.Register("UI/Bank/tokens", Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
+			var iap = new Definitions.IapBankDefinition();
+			Set(iap, "_sku", "tokens_100");
+			Set(iap, "_viewId", "tokens");
+			var tokens = new Definitions.BankCurrencyDefinition();
+			Set(tokens, "_currencyId", "LUCKY_TOKEN");
+			Set(tokens, "_iaps", new List<Definitions.IapBankDefinition> { iap });
+			var bank = ScriptableObject.CreateInstance<Definitions.BankDefinition>();
+			Set(bank, "_resourceSpriteCollection", icons);
+			Set(bank, "_bankDefs", new List<Definitions.BankCurrencyDefinition> { tokens });
+			Resources.Register("Definitions/BankDefinition", bank);
+		}
+
+		// The generic currency popup: a list of product tiles, each with its icon, reward and buy button.
+		private static void GenericCurrencyPopupAsset()
+		{
+			GameObject popup = Prefab("UI/Popups/GenericCurrencyBuyPopup");
+			popup.AddComponent<UI_2._0.Popups.BuyGenericCurrencyPopup>();
+			Child(popup, "#title").AddComponent<UnityEngine.UI.Text>();
+			Child(popup, "#closeButton").AddComponent<UnityEngine.UI.Button>();
+			GameObject item = Child(Child(popup, "#itemsDataGroup"), "#item");
+			Child(item, "#icon").AddComponent<UnityEngine.UI.RawImage>();
+			Child(item, "#buy-back").AddComponent<UnityEngine.UI.Button>();
+			GameObject reward = Child(item, "#reward");
+			GameObject icon = Child(reward, "#icon");
+			icon.AddComponent<UnityEngine.UI.Image>();
+			icon.AddComponent<ChangeIconById>().iconById = new ChangeIconById.IconById[0];
+			Child(reward, "#value").AddComponent<UnityEngine.UI.Text>();
+			GameObject buy = Child(item, "#buy-button");
+			buy.AddComponent<UnityEngine.UI.Button>();
+			Child(buy, "#value").AddComponent<UnityEngine.UI.Text>();
+		}
+
+		// The premium offer: two product buttons and its bonus texts.
+		private static void PremiumAssets()
+		{
+			GameObject button = Prefab("UI/Popups/ButtonForPopupGreen");
+			var forPopup = button.AddComponent<GameUI.ButtonForPopup>();
+			GameObject text = Child(button, "Text");
+			text.AddComponent<UnityEngine.UI.Text>();
+			Set(forPopup, "_text", text.AddComponent<GameUI.TimerUpgrade>());
+			button.AddComponent<UnityEngine.UI.Button>();
+
+			GameObject premium = Prefab("UI/Popups/PremiumPopup");
+			var popup = premium.AddComponent<GameUI.PremiumPopup>();
+			popup.buttons = Child(premium, "Buttons").AddComponent<GameUI.BaseButtonsForPopup>();
+			Set(popup, "_premiumProductsSku", new List<string> { "premium_week", "premium_month" });
+			Set(popup, "_bonusSCText", Child(premium, "BonusSC").AddComponent<UnityEngine.UI.Text>());
+			Set(popup, "_bonusXPText", Child(premium, "BonusXP").AddComponent<UnityEngine.UI.Text>());
+			Set(popup, "_battleBonusPanel", Child(premium, "BattleBonus"));
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
 		}
 
 		// A prefab: an object kept under an inactive holder (it never wakes), copied out by Instantiate.
@@ -158,6 +233,45 @@ namespace Tests.Menu
 		}
 
 		[AppJob]
+		public void BuyingTokensOpensTheirPopupAndTheUnpaidPurchaseCreditsNothing()
+		{
+			DiContainer container = BootMenu();
+			var tokens = Price.CurrencyType.Generic("LUCKY_TOKEN");
+			long before = MenuContext.Wallet.GetCurrencyCount(tokens);
+			var ends = new PurchaseEnds();
+
+			container.Resolve<MVCS.Controller.BuyCurrencySignal>().Dispatch(tokens, "chest/buy-button");
+
+			var popup = UnityEngine.Object.FindObjectOfType<UI_2._0.Popups.BuyGenericCurrencyPopup>();
+			Assert.NotNull(popup);
+			Assert.Equal("0.00 USD", popup.transform.Find("#itemsDataGroup/item-0/#buy-button/#value").GetComponent<UnityEngine.UI.Text>().text);
+			popup.transform.Find("#itemsDataGroup/item-0/#buy-button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
+			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
+			Assert.Equal(before, MenuContext.Wallet.GetCurrencyCount(tokens));
+		}
+
+		[AppJob]
+		public void ThePremiumOfferIsAnsweredUnpaidAndGrantsNoPremium()
+		{
+			DiContainer container = BootMenu();
+			var ends = new PurchaseEnds();
+
+			container.Resolve<MVCS.Services.Premium.IPlayerPremiumService>().StartPurchase("garage", string.Empty);
+			GameUI.PremiumPopup popup = null;
+			// The popup hides itself as it starts, with its two product buttons made.
+			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectsOfType<GameUI.PremiumPopup>(true)
+				.FirstOrDefault(x => x.buttons.ButtonList != null)) != null), Log);
+			Assert.Equal(2, popup.buttons.ButtonList.Count);
+			popup.buttons.ButtonList[1].OnClickButton();
+
+			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
+			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
+			Assert.False(container.Resolve<MVCS.Services.Premium.IPlayerPremiumService>().IsPremium);
+		}
+
+		[AppJob]
 		public void TheScratchCardsPopupOpensTheStoresLink()
 		{
 			DiContainer container = BootMenu();
@@ -169,6 +283,22 @@ namespace Tests.Menu
 			Assert.NotNull(popup);
 			popup.ShowStores();
 			Assert.Contains("https://cards.example/stores", Application.OpenedUrls);
+		}
+	}
+
+	// Hears how the store's purchases end.
+	public class PurchaseEnds : Game.Mail.IMailSubscriber<Game.Mail.InAppPurchaseFinished>
+	{
+		public readonly List<MoneyController.PurchaseResult> Results = new List<MoneyController.PurchaseResult>();
+
+		public PurchaseEnds()
+		{
+			Game.Mail.MailMessenger.Subscribe<Game.Mail.InAppPurchaseFinished>(this);
+		}
+
+		public void MailReceived(Game.Mail.InAppPurchaseFinished message)
+		{
+			Results.Add(message.Result);
 		}
 	}
 
