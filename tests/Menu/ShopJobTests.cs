@@ -38,6 +38,7 @@ namespace Tests.Menu
 				// The mech configurators the Menu scene's ResourcesInit holds (none of this mech's type).
 				ScriptableObject.CreateInstance<MechConfigProviderAsset>();
 				PremiumAssets();
+				FastSkipUpgradeAsset();
 				GenericCurrencyPopupAsset();
 			}
 			return container;
@@ -142,6 +143,28 @@ namespace Tests.Menu
 			Child(buy, "#value").AddComponent<UnityEngine.UI.Text>();
 		}
 
+		// The popup offering to skip the running upgrade: a caption, a text and a row of buttons.
+		private static void FastSkipUpgradeAsset()
+		{
+			GameObject button = Prefab("UI/Popups/ButtonForPopup");
+			var forPopup = button.AddComponent<GameUI.ButtonForPopup>();
+			button.AddComponent<UnityEngine.UI.LayoutElement>();
+			GameObject text = Child(button, "Text");
+			text.AddComponent<UnityEngine.UI.Text>();
+			Set(forPopup, "_text", text.AddComponent<GameUI.TimerUpgrade>());
+
+			GameObject popup = Prefab("UI/Popups/FastSkipUpgradePopup");
+			var fast = popup.AddComponent<GameUI.FastSkipUpgradePopup>();
+			Set(fast, "_captionText", Child(popup, "Caption").AddComponent<UnityEngine.UI.Text>());
+			Set(fast, "_infoText", Child(popup, "Info").AddComponent<UnityEngine.UI.Text>());
+			GameObject content = Child(popup, "Content");
+			content.AddComponent<RectTransform>();
+			content.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
+			GameObject buttons = Child(content, "Buttons");
+			buttons.AddComponent<RectTransform>();
+			fast.ButtonsContainer = buttons.AddComponent<GameUI.HorizontalButtonsForPopup>();
+		}
+
 		// The premium offer: two product buttons and its bonus texts.
 		private static void PremiumAssets()
 		{
@@ -224,6 +247,10 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => started != null), Log);
 			Assert.True(upgrades.IsUpgrading(started));
 			Assert.False(upgrades.TryToUpgradeFast(started));
+			// Another mech while this one upgrades: the popup offering to skip this upgrade first.
+			Assert.True(upgrades.TryToUpgradeFast(Player.garage.GetMechInfoById("m2")));
+			var fast = UnityEngine.Object.FindObjectsOfType<GameUI.FastSkipUpgradePopup>(true).First(x => x.ButtonsContainer.ButtonList != null);
+			Assert.Equal(2, fast.ButtonsContainer.ButtonList.Count);
 
 			Reply("mech/info/m1", Mech("m1", 2));
 			upgrades.SkipUpgrade(started, "garage", x => skipped = x);
