@@ -236,6 +236,27 @@ namespace Tests.Menu
 		}
 
 		[AppJob]
+		public void EveryCallerWaitingOnOneQuestListRequestHearsItsRefusal()
+		{
+			BootMenu();
+			string reply = Path.Combine(AppJobs.Replies, "quest", "list.xml");
+			File.Move(reply, reply + ".kept");
+			try
+			{
+				int refused = 0;
+
+				MenuContext.QuestsManager.List(true).Catch(e => refused++);
+				MenuContext.QuestsManager.List(true).Catch(e => refused++);
+
+				Assert.True(RunUntil(() => refused == 2), Log);
+			}
+			finally
+			{
+				File.Move(reply + ".kept", reply);
+			}
+		}
+
+		[AppJob]
 		public void AMechIsUpgradedThenItsUpgradeSkipped()
 		{
 			DiContainer container = BootMenu();
