@@ -255,11 +255,21 @@ namespace Host
 			SceneManager.RegisterBuilder(MenuScene, BuildMenuScene);
 		}
 
+		// The first scene (build index 0, where a match goes back to) also sets up the network
+		// manager, once a run (ResourcesInit.Start; NetworkManager.Init keeps it over loads), so
+		// it is up before the Menu scene's context begins the menu services and their requests.
 		private static void BuildFirstScene()
 		{
 			GameObject go = Inactive("ObbCheckAndDownload");
 			Component obb = Add(go, "ObbCheckAndDownload");
 			Set(obb, "nextScene", MenuScene);
+
+			GameObject resources = Inactive("ResourcesInit");
+			Component network = Add(resources, "Game.Network.NetworkManager");
+			Component init = Add(resources, "ResourcesInit");
+			Set(init, "_networkManager", network);
+
+			resources.SetActive(true);
 			go.SetActive(true);
 		}
 
@@ -276,16 +286,8 @@ namespace Host
 			GameObject garage = Inactive("GarageLoader");
 			Add(garage, "GameUI.GarageLoader");
 
-			GameObject resources = Inactive("ResourcesInit");
-			Component network = Add(resources, "Game.Network.NetworkManager");
-			Component init = Add(resources, "ResourcesInit");
-			Set(init, "_networkManager", network);
-
 			GameObject uiRoot = BuildUIRoot();
 
-			// The network manager wakes first: the menu context's services send requests as they
-			// begin, and every request carries the game version it holds.
-			resources.SetActive(true);
 			contextObject.SetActive(true);
 			uiRoot.SetActive(true);
 			garage.SetActive(true);

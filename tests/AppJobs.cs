@@ -57,14 +57,6 @@ namespace Tests
 			writeReplies();
 			Host = GameHost.BootToLoadedPlayer(Replies);
 			Assert.True(Host.PlayerLoaded, Log);
-			// Back to the menu, as after a battle: the network manager kept from the first load
-			// is up before the scene context starts the menu context. (On the host's first load
-			// the scene context wakes before ResourcesInit.Start inits the network manager, so
-			// that menu context stops half begun: it is ended first.)
-			Game.Core.App.Instance.EndContext("MenuContext");
-			UnityEngine.SceneManagement.SceneManager.LoadScene(GameHost.MenuScene);
-			Host.Step();
-			Host.Step();
 			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
 			return _menu;
 		}

@@ -26,5 +26,15 @@ namespace Tests.Start
 			int loaded = output.IndexOf("Host: player loaded: id standin-player-1, name Pilot", StringComparison.Ordinal);
 			Assert.True(start >= 0 && start < blank && blank < menu && menu < loaded, output);
 		}
+
+		// The network manager is set up in the first scene, so the Menu scene's context begins the
+		// menu services (their requests carry its game version) on the scene's first load.
+		[Fact]
+		public void TheFirstLoadOfTheMenuBeginsTheMenuContextWhole()
+		{
+			string output = LoginTests.RunHost(_data, null);
+			Assert.Contains("Loading scene Menu", output);
+			Assert.DoesNotContain("Game.Core.MenuContext.Begin()", output);
+		}
 	}
 }
