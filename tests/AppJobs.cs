@@ -53,12 +53,20 @@ namespace Tests
 		{
 			if (_menu != null)
 				return _menu;
-			Directory.CreateDirectory(Replies);
-			writeReplies();
-			Host = GameHost.BootToLoadedPlayer(Replies);
-			Assert.True(Host.PlayerLoaded, Log);
+			Boot(writeReplies);
+			Assert.True(Host.RunUntilPlayerLoaded(600), Log);
 			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
 			return _menu;
+		}
+
+		/// <summary>Boots the app as the host does (writeReplies runs first) and loads its first scene; nothing runs yet.</summary>
+		public static GameHost Boot(Action writeReplies)
+		{
+			Directory.CreateDirectory(Replies);
+			writeReplies();
+			Host = GameHost.Create(Replies);
+			Host.Boot();
+			return Host;
 		}
 
 		/// <summary>Runs frames (the server answers in real time) until the condition holds.</summary>

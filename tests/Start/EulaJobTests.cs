@@ -1,0 +1,52 @@
+using System.IO;
+using System.Linq;
+using BattleMechs.Client.Message;
+using Host;
+using View.Eula;
+using Xunit;
+using static Tests.AppJobs;
+
+namespace Tests.Start
+{
+	// The licence job, as the app joins it: the server refuses the login until the licence is
+	// accepted; the EULA service shows its popup, and accepting it retries the login.
+	[Collection("Engine")]
+	public class EulaJobTests
+	{
+		private const string LoginRoute = "login/byidentity";
+
+		// The popups made from the prefab (the prefab itself is kept under the host's "Prefabs").
+		private static EulaNotificationPopup[] Popups()
+		{
+			return UnityEngine.Object.FindObjectsOfType<EulaNotificationPopup>(true)
+				.Where(p => p.transform.root.name != "Prefabs").ToArray();
+		}
+
+		[AppJob]
+		public void ALoginRefusedForTheLicenceShowsItsPopupAndLoadsThePlayerOnlyOnceAccepted()
+		{
+			GameHost host = Boot(() => Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = "http://127.0.0.1/eula" }));
+
+			Assert.True(host.RunUntil(() => Popups().Length == 1, 600), Log);
+			host.RunUntil(() => false, 30);
+			Assert.False(host.PlayerLoaded);
+			Assert.False(Game.Core.ApplicationContext.EulaService.EulaChecked);
+
+			// The server lets the player in once the licence is accepted (its shipped login reply).
+			File.Delete(Path.Combine(Replies, LoginRoute + ".xml"));
+			Popups()[0].AcceptEula();
+
+			Assert.True(host.RunUntilPlayerLoaded(600), Log);
+			Assert.Empty(Popups());
+		}
+	}
+
+	public class EulaJobProcessTests
+	{
+		[Fact]
+		public void TheLicenceJobPassesInAStartOfItsOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(EulaJobTests));
+		}
+	}
+}
