@@ -25,6 +25,7 @@ namespace Tests.Menu
 				GarageReplies();
 				CollectReplies();
 				UpdateEquipmentReplies();
+				SquadAndDuelReplies();
 			});
 			// The prefab lists of mechs and equipment, as the build preloads them (none listed here).
 			if (Game.Resource.ResourceProvider<Game.MechConfigurator>.instance == null)
@@ -60,6 +61,81 @@ namespace Tests.Menu
 		{
 			Reply("mech/all", new MechMessageList { mechs = new Collection<MechMessage> { new MechMessage { id = "walker-1", itemId = "walker", level = 1, rank = 1 } } });
 			Reply("equipment/all", new Collection<Equipment> { new Equipment { id = "gun-1", itemId = "gun", level = 1, rank = 1, mechId = "walker-1" } });
+		}
+
+		// Over the hangar server: a squad and a duel, each still in the game that just ended; the
+		// squad's rejoin and leave go through, the duel's rejoin is refused.
+		private static void SquadAndDuelReplies()
+		{
+			var inGame = new BattleMechs.Client.Api.V1.Matchmaking2.GameRoomInfo { GameId = "game-1" };
+			ReplyHangar("squads-v2/create", new BattleMechs.Client.Api.V1.Squads2.CreateSquadResponse
+			{
+				SquadId = "squad-1",
+				State = new BattleMechs.Client.Api.V1.Squads2.Squad
+				{
+					Slots = new System.Collections.Generic.List<BattleMechs.Client.Api.V1.Squads2.Squad.Slot> { new BattleMechs.Client.Api.V1.Squads2.Squad.OnlineMember { PlayerId = "leader" } },
+					InGame = inGame,
+				},
+			});
+			ReplyHangar("squads-v2/rejoin-after-battle", "");
+			ReplyHangar("squads-v2/leave", "");
+			ReplyHangar("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse
+			{
+				DuelId = "duel-1",
+				State = new BattleMechs.Client.Api.V1.Duels.Duel
+				{
+					Team1 = new BattleMechs.Client.Api.V1.Duels.DuelTeam(),
+					Team2 = new BattleMechs.Client.Api.V1.Duels.DuelTeam(),
+					InGame = inGame,
+				},
+			});
+			ReplyHangar("v1/duels/rejoin-after-battle", "", 409);
+		}
+
+		// A hangar reply: the message as protobuf bytes ("" for none), with its return code.
+		private static void ReplyHangar<T>(string route, T message, int code = 0)
+		{
+			string file = Path.Combine(AppJobs.Replies, route.Replace('/', Path.DirectorySeparatorChar)) + (code == 0 ? ".bin" : "." + code + ".bin");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (var stream = File.Create(file))
+				if (!(message is string))
+					ProtoBuf.Serializer.Serialize(stream, message);
+		}
+
+		[AppJob]
+		public void ASquadRejoinsAfterItsBattleAndLeaves()
+		{
+			DiContainer container = BootMenu();
+			var squads = container.Resolve<MVCS.Services.Player.ISquadService>();
+			bool created = false, rejoined = false;
+			PlayerContext.SquadManager.Create(() => created = true, null);
+			Assert.True(RunUntil(() => created), Log);
+			Assert.True(squads.HasActive);
+
+			squads.Rejoin(() => rejoined = true, (status, error, message) => Assert.Fail("rejoin refused: " + status));
+			Assert.True(RunUntil(() => rejoined), Log);
+
+			squads.Leave();
+			Assert.False(squads.HasActive);
+		}
+
+		[AppJob]
+		public void ADuelRejoinTheServerRefusesReportsItsCode()
+		{
+			DiContainer container = BootMenu();
+			var duels = container.Resolve<MVCS.Services.Duel.IDuelService>();
+			bool created = false, rejoined = false;
+			int refused = 0;
+			PlayerContext.DuelManager.CreateDuel(() => created = true, null);
+			Assert.True(RunUntil(() => created), Log);
+			Assert.True(duels.HasActive);
+
+			duels.Rejoin(() => rejoined = true, (status, error, message) => refused = status);
+
+			Assert.True(RunUntil(() => refused != 0), Log);
+			Assert.Equal(409, refused);
+			Assert.False(rejoined);
+			Assert.True(duels.HasActive);
 		}
 
 		[AppJob]
