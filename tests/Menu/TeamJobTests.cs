@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Gacha;
 using Game.Core;
 using MVCS.Controller;
 using Xunit;
@@ -26,6 +27,7 @@ namespace Tests.Menu
 				CollectReplies();
 				UpdateEquipmentReplies();
 				SquadAndDuelReplies();
+				HappeningReplies();
 			});
 			// The prefab lists of mechs and equipment, as the build preloads them (none listed here).
 			if (Game.Resource.ResourceProvider<Game.MechConfigurator>.instance == null)
@@ -36,12 +38,14 @@ namespace Tests.Menu
 			return container;
 		}
 
-		// The player's garage as shipped, with a mech type bought with 50 shards, and 50 of them held.
+		// The player's garage as shipped, at the server's time now, with a mech type bought with 50
+		// shards (50 of them held) and a lottery running.
 		private static void GarageReplies()
 		{
 			GarageMessage garage;
 			using (var stream = File.OpenRead(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml")))
 				garage = (GarageMessage)new XmlSerializer(typeof(GarageMessage)).Deserialize(stream);
+			garage.timeMessage.millis = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			garage.customParamsMessage.ShardsFeatureEnabled = true;
 			garage.types.mechTypes.Add(new MechFullTypeMessage
 			{
@@ -49,6 +53,12 @@ namespace Tests.Menu
 				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = MechShard, value = 50 } },
 			});
 			garage.fullPlayer.Shards.Add(new IdWithLong { id = MechShard, value = 50 });
+			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
+			{
+				Id = "lucky",
+				GachaPresetType = "LOTTERY",
+				DateRangeWithId = new DateRangeWithId { id = "lucky", fromTime = 0, toTime = long.MaxValue / 2 },
+			});
 			Reply("garagewithtypes2", garage);
 		}
 
@@ -90,6 +100,27 @@ namespace Tests.Menu
 				},
 			});
 			ReplyHangar("v1/duels/rejoin-after-battle", "", 409);
+		}
+
+		// The festivals, the rare drops of the running lottery, and one festival's reward history.
+		private static void HappeningReplies()
+		{
+			Reply("happening/festivals-info", new System.Collections.Generic.List<BattleMechs.Client.Message.Festival.FestivalInfoMessage>
+			{
+				new BattleMechs.Client.Message.Festival.FestivalInfoMessage { Id = new DateRangeWithId { id = "fest-1", fromTime = 0, toTime = long.MaxValue / 2 } },
+			});
+			Reply("gacha/raredrop/list", new BattleMechs.Client.Message.Gacha.AllRareDropMessage
+			{
+				List = new Collection<BattleMechs.Client.Message.Gacha.RareItemsDropMessage>
+				{
+					new BattleMechs.Client.Message.Gacha.RareItemsDropMessage { Id = "LOTTERY", list = new Collection<DropItem> { new DropItem { nickname = "Ace" } } },
+					new BattleMechs.Client.Message.Gacha.RareItemsDropMessage { Id = "PERMANENT_GACHA", list = new Collection<DropItem> { new DropItem { nickname = "Gone" } } },
+				},
+			});
+			Reply("gacha/history/hist-7", new AllRewardMessage
+			{
+				items = new Collection<RewardItemMessage> { new RewardItemMessage { deltaHard = 40 }, new RewardItemMessage { deltaSoft = 2500 } },
+			});
 		}
 
 		// A hangar reply: the message as protobuf bytes ("" for none), with its return code.
@@ -136,6 +167,44 @@ namespace Tests.Menu
 			Assert.Equal(409, refused);
 			Assert.False(rejoined);
 			Assert.True(duels.HasActive);
+		}
+
+		[AppJob]
+		public void TheFestivalsComeFromTheServerWhenTheMenuAsks()
+		{
+			DiContainer container = BootMenu();
+			var happenings = container.Resolve<MVCS.Services.Happenings.IHappeningService>();
+
+			container.Resolve<MVCS.Services.Happenings.RequireFetchFestivalInfos>().Dispatch();
+
+			Assert.True(RunUntil(() => happenings.GetFestivalInfoById("fest-1") != null), Log);
+		}
+
+		[AppJob]
+		public void TheWinnersLogShowsTheRareDropsOfRunningHappeningsOnly()
+		{
+			DiContainer container = BootMenu();
+			var winners = container.Resolve<MVCS.Services.Happenings.IWinnersLogSerivce>();
+
+			Assert.True(RunUntil(() => winners.HasNext(MVCS.Services.Happenings.HappeningPreset.Type.Lottery)), Log);
+			Assert.Equal("Ace", winners.GetNext(MVCS.Services.Happenings.HappeningPreset.Type.Lottery).Drop.nickname);
+			Assert.False(winners.HasNext(MVCS.Services.Happenings.HappeningPreset.Type.Permanent));
+		}
+
+		[AppJob]
+		public void AFestivalCompensationIsTheRewardsOfItsHistoryEntry()
+		{
+			DiContainer container = BootMenu();
+			var compensation = container.Resolve<MVCS.Services.Happenings.ICompensationService>();
+			AllRewardMessage rewards = null;
+			Exception missing = null;
+
+			compensation.FetchFestivalCompensation("fest-1", "hist-7").Then(x => rewards = x);
+			compensation.FetchFestivalCompensation("fest-1", "hist-missing").Then(x => Assert.Fail("no history")).Catch(e => missing = e);
+
+			Assert.True(RunUntil(() => rewards != null && missing != null), Log);
+			Assert.Equal(2540, rewards.items[0].deltaHard + rewards.items[1].deltaSoft);
+			Assert.Equal(ResponseError.PAGE_NOT_FOUND, Assert.IsType<RestClient.ResourceException>(missing).Code);
 		}
 
 		[AppJob]
