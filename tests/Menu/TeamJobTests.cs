@@ -5,9 +5,13 @@ using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;
 using Game.Core;
 using MVCS.Controller;
+using MVCS.Services.Happenings;
+using MVCS.View.PostCombat;
 using Xunit;
 using Zenject;
 using static Tests.AppJobs;
+using Duels = BattleMechs.Client.Api.V1.Duels;
+using Squads = BattleMechs.Client.Api.V1.Squads2;
 
 namespace Tests.Menu
 {
@@ -78,24 +82,24 @@ namespace Tests.Menu
 		private static void SquadAndDuelReplies()
 		{
 			var inGame = new BattleMechs.Client.Api.V1.Matchmaking2.GameRoomInfo { GameId = "game-1" };
-			ReplyHangar("squads-v2/create", new BattleMechs.Client.Api.V1.Squads2.CreateSquadResponse
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse
 			{
 				SquadId = "squad-1",
-				State = new BattleMechs.Client.Api.V1.Squads2.Squad
+				State = new Squads.Squad
 				{
-					Slots = new System.Collections.Generic.List<BattleMechs.Client.Api.V1.Squads2.Squad.Slot> { new BattleMechs.Client.Api.V1.Squads2.Squad.OnlineMember { PlayerId = "leader" } },
+					Slots = new System.Collections.Generic.List<Squads.Squad.Slot> { new Squads.Squad.OnlineMember { PlayerId = "leader" } },
 					InGame = inGame,
 				},
 			});
 			ReplyHangar("squads-v2/rejoin-after-battle", "");
 			ReplyHangar("squads-v2/leave", "");
-			ReplyHangar("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse
+			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse
 			{
 				DuelId = "duel-1",
-				State = new BattleMechs.Client.Api.V1.Duels.Duel
+				State = new Duels.Duel
 				{
-					Team1 = new BattleMechs.Client.Api.V1.Duels.DuelTeam(),
-					Team2 = new BattleMechs.Client.Api.V1.Duels.DuelTeam(),
+					Team1 = new Duels.DuelTeam(),
+					Team2 = new Duels.DuelTeam(),
 					InGame = inGame,
 				},
 			});
@@ -109,12 +113,12 @@ namespace Tests.Menu
 			{
 				new BattleMechs.Client.Message.Festival.FestivalInfoMessage { Id = new DateRangeWithId { id = "fest-1", fromTime = 0, toTime = long.MaxValue / 2 } },
 			});
-			Reply("gacha/raredrop/list", new BattleMechs.Client.Message.Gacha.AllRareDropMessage
+			Reply("gacha/raredrop/list", new AllRareDropMessage
 			{
-				List = new Collection<BattleMechs.Client.Message.Gacha.RareItemsDropMessage>
+				List = new Collection<RareItemsDropMessage>
 				{
-					new BattleMechs.Client.Message.Gacha.RareItemsDropMessage { Id = "LOTTERY", list = new Collection<DropItem> { new DropItem { nickname = "Ace" } } },
-					new BattleMechs.Client.Message.Gacha.RareItemsDropMessage { Id = "PERMANENT_GACHA", list = new Collection<DropItem> { new DropItem { nickname = "Gone" } } },
+					new RareItemsDropMessage { Id = "LOTTERY", list = new Collection<DropItem> { new DropItem { nickname = "Ace" } } },
+					new RareItemsDropMessage { Id = "PERMANENT_GACHA", list = new Collection<DropItem> { new DropItem { nickname = "Gone" } } },
 				},
 			});
 			Reply("gacha/history/hist-7", new AllRewardMessage
@@ -173,9 +177,9 @@ namespace Tests.Menu
 		public void TheFestivalsComeFromTheServerWhenTheMenuAsks()
 		{
 			DiContainer container = BootMenu();
-			var happenings = container.Resolve<MVCS.Services.Happenings.IHappeningService>();
+			var happenings = container.Resolve<IHappeningService>();
 
-			container.Resolve<MVCS.Services.Happenings.RequireFetchFestivalInfos>().Dispatch();
+			container.Resolve<RequireFetchFestivalInfos>().Dispatch();
 
 			Assert.True(RunUntil(() => happenings.GetFestivalInfoById("fest-1") != null), Log);
 		}
@@ -184,18 +188,18 @@ namespace Tests.Menu
 		public void TheWinnersLogShowsTheRareDropsOfRunningHappeningsOnly()
 		{
 			DiContainer container = BootMenu();
-			var winners = container.Resolve<MVCS.Services.Happenings.IWinnersLogSerivce>();
+			var winners = container.Resolve<IWinnersLogSerivce>();
 
-			Assert.True(RunUntil(() => winners.HasNext(MVCS.Services.Happenings.HappeningPreset.Type.Lottery)), Log);
-			Assert.Equal("Ace", winners.GetNext(MVCS.Services.Happenings.HappeningPreset.Type.Lottery).Drop.nickname);
-			Assert.False(winners.HasNext(MVCS.Services.Happenings.HappeningPreset.Type.Permanent));
+			Assert.True(RunUntil(() => winners.HasNext(HappeningPreset.Type.Lottery)), Log);
+			Assert.Equal("Ace", winners.GetNext(HappeningPreset.Type.Lottery).Drop.nickname);
+			Assert.False(winners.HasNext(HappeningPreset.Type.Permanent));
 		}
 
 		[AppJob]
 		public void AFestivalCompensationIsTheRewardsOfItsHistoryEntry()
 		{
 			DiContainer container = BootMenu();
-			var compensation = container.Resolve<MVCS.Services.Happenings.ICompensationService>();
+			var compensation = container.Resolve<ICompensationService>();
 			AllRewardMessage rewards = null;
 			Exception missing = null;
 
@@ -207,15 +211,101 @@ namespace Tests.Menu
 			Assert.Equal(ResponseError.PAGE_NOT_FOUND, Assert.IsType<RestClient.ResourceException>(missing).Code);
 		}
 
+		// The post-combat screen as its prefab holds it: the view, with an object (and the widget's
+		// component) for each of its widgets.
+		private static PostCombatView PostCombatScreen()
+		{
+			var screen = new UnityEngine.GameObject("PostCombat");
+			screen.SetActive(false);
+			var view = screen.AddComponent<PostCombatView>();
+			Fill(view, 2);
+			foreach (var linked in new[] { typeof(MVCS.View.Chest.Widgets.BattleResultBackgroundWidget), typeof(PostCombatBattleChestsTabWidget) })
+			{
+				var widget = new UnityEngine.GameObject(linked == typeof(PostCombatBattleChestsTabWidget) ? "#battleChestsTab" : "#battleResultBackgroundWidget");
+				widget.transform.SetParent(screen.transform, false);
+				Fill(widget.AddComponent(linked), 1);
+			}
+			for (int i = 0; i < view.ModeTabController.tabButtons.Length; i++)
+			{
+				var tab = view.ModeTabController.tabButtons[i];
+				tab.index = i;
+				(tab.GetComponent<UnityEngine.UI.Button>() ?? tab.gameObject.AddComponent<UnityEngine.UI.Button>()).image = tab.gameObject.AddComponent<UnityEngine.UI.Image>();
+			}
+			view.LoadingSymbolObject.SetActive(false);
+			screen.SetActive(true);
+			return view;
+		}
+
+		private static void Fill(UnityEngine.Component owner, int depth)
+		{
+			const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			for (Type type = owner.GetType(); type != typeof(UnityEngine.MonoBehaviour) && type != null; type = type.BaseType)
+				foreach (var field in type.GetFields(Fields))
+				{
+					bool serialized = field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), false);
+					if (!serialized || field.GetValue(owner) != null && !(field.GetValue(owner) is UnityEngine.Object o && o == null))
+						continue;
+					var child = new UnityEngine.GameObject(field.Name);
+					child.transform.SetParent(owner.transform, false);
+					if (field.FieldType == typeof(UnityEngine.GameObject))
+						field.SetValue(owner, child);
+					else if (typeof(UnityEngine.Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+					{
+						var component = child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType);
+						field.SetValue(owner, component);
+						if (depth > 0)
+							Fill(component, depth - 1);
+					}
+					else if (field.FieldType.IsArray && typeof(UnityEngine.Component).IsAssignableFrom(field.FieldType.GetElementType()))
+					{
+						// One element a post-combat tab.
+						var items = Array.CreateInstance(field.FieldType.GetElementType(), 4);
+						for (int i = 0; i < items.Length; i++)
+						{
+							var item = new UnityEngine.GameObject(field.Name + i).AddComponent(field.FieldType.GetElementType());
+							item.transform.SetParent(child.transform, false);
+							items.SetValue(item, i);
+							if (depth > 0)
+								Fill(item, depth - 1);
+						}
+						field.SetValue(owner, items);
+					}
+					else
+						UnityEngine.Object.Destroy(child);
+				}
+		}
+
+		// The match just left is the last match info as its logger keeps it (the logger of a bot match
+		// whose result the server has not given yet); the screen waits for it, and leaving the
+		// screen forgets the match.
+		[AppJob]
+		public void ThePostCombatScreenWaitsForTheResultOfTheMatchJustLeft()
+		{
+			BootMenu();
+			var logger = new UnityEngine.GameObject("Logger").AddComponent<Game.Logger.BotKOHLogger>();
+			AppJobs.Host.Step();
+			Assert.Same(logger, ApplicationContext.MatchStorage.LastMatchInfo);
+
+			var view = PostCombatScreen();
+			view.Show();
+
+			Assert.True(view.LoadingSymbolObject.activeSelf, Log);
+			Assert.IsType<PostCombatTeamTabWidget>(view.TeamTabWidget);
+
+			view.OnBackButtonClicked();
+
+			Assert.Null(ApplicationContext.MatchStorage.LastMatchInfo);
+		}
+
 		[AppJob]
 		public void CollectingAMechShardBuysTheMechAndWithdrawsItsShards()
 		{
 			DiContainer container = BootMenu();
 			var shard = PlayerContext.ShardsService.GetShardInfo(MechShard);
-			bool completed = false;
 			Assert.Equal(50, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(MechShard)));
 
-			container.Resolve<CollectShardedEntitySignal>().Dispatch(shard, "test", () => completed = true);
+			// (The command's completion runs when the purchased-mech popup closes.)
+			container.Resolve<CollectShardedEntitySignal>().Dispatch(shard, "test", () => { });
 
 			Assert.True(RunUntil(() => Player.ServerPlayerData.mechs.Exists(x => x.id == "scout-1")), Log);
 			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(MechShard)) == 0), Log);
