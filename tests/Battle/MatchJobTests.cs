@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Game.Core;
 using Game.Match;
+using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -29,18 +30,30 @@ namespace Tests.Battle
 		}
 
 		public const string MechType = "walker";
+		public const float MatchSeconds = 4;
 
-		// The player's garage as shipped, with bot matches after a short wait and one mech in
-		// the first hangar slot.
+		// The player's garage as shipped, with bot matches after a short wait that start half a
+		// second after they load, where an empty team loses after a minute, and one mech in the
+		// first hangar slot.
 		private static void GarageReplies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			garage = garage
-				.Replace("<botWaitTimings />", "<botWaitTimings><float>0.1</float></botWaitTimings>")
-				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>1<")
+				.Replace("<botWaitTimings />", "<botWaitTimings><float>0.1</float><float>0.1</float><float>0.1</float></botWaitTimings>")
+				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>3<")
+				.Replace("<BotTeamDestructionTimeout>0<", "<BotTeamDestructionTimeout>60<")
+				.Replace("<botStartDelay>0<", "<botStartDelay>0.5<")
 				.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + MechType
 					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
+			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
+			{
+				complete = true,
+				rewards = new System.Collections.Generic.List<BattleMechs.Client.Message.Battle.Reward>
+				{
+					new BattleMechs.Client.Message.Battle.Reward { rewardType = "TOTAL", softAmount = 120 },
+				},
+			});
 		}
 
 		// The location scene and the prefabs the battle loads, as the build packs them: a prefab
@@ -53,7 +66,23 @@ namespace Tests.Battle
 			_prefabs.SetActive(false);
 			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
 			SceneManager.RegisterBuilder(Location, () => new GameObject("Level"));
-			Prefab("Matches/KOHBotMatch").AddComponent<KOHBotMatch>();
+			// The bot match lasts a few seconds, logs itself and shows its finish message.
+			var match = Prefab("Matches/KOHBotMatch").AddComponent<KOHBotMatch>();
+			Set(match, "_maxMatchDuration", MatchSeconds);
+			Set(match, "_matchLoggerPrefab", Prefab("Matches/BotKOHLogger").AddComponent<Game.Logger.BotKOHLogger>());
+			Set(match, "_matchAdditiveScene", new[] { "UI/Battle/MatchFinishMessage" });
+			GameObject finish = Prefab("UI/Battle/MatchFinishMessage");
+			var message = finish.AddComponent<MatchFinishMessage>();
+			foreach (string block in new[] { "_teamBlock", "_win", "_lose", "_draw" })
+			{
+				var child = new GameObject(block);
+				child.transform.SetParent(finish.transform, false);
+				Set(message, block, child);
+			}
+			Set(message, "_winDesc", finish.AddComponent<UnityEngine.UI.Text>());
+			Set(message, "_loseDesc", finish.GetComponent<UnityEngine.UI.Text>());
+			Set(message, "_showMessageTimeout", 0.2f);
+			Set(message, "_leaveTimeout", 0.2f);
 			RegisterMech();
 			// The multi-kill banner the match context puts up.
 			Prefab("UI/InfoElements/MultiKill").AddComponent<GameUI.MultiKillView>();
@@ -143,6 +172,25 @@ namespace Tests.Battle
 			return (KOHBotMatch)Match.instance;
 		}
 
+		// The player's mech of this match (the one of a match left before is destroyed).
+		private static Mech PlayerMech
+		{
+			get
+			{
+				var mech = Game.Actor.PlayerActor.instance as Mech;
+				return mech == null ? null : mech;
+			}
+		}
+
+		private static Mech SpawnedPlayer()
+		{
+			// As the spawn panel's presenter does once the match has the garage.
+			if (PlayerMech == null)
+				MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
+			Assert.True(RunUntil(() => PlayerMech != null), Log);
+			return PlayerMech;
+		}
+
 		[AppJob]
 		public void MatchmakingStartsABotMatchInItsLocationWithAMatchContext()
 		{
@@ -158,14 +206,31 @@ namespace Tests.Battle
 		{
 			KOHBotMatch match = StartedBotMatch();
 
-			// As the spawn panel's presenter does once the match has the garage.
-			MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
+			Mech mech = SpawnedPlayer();
 
-			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance != null), Log);
-			var mech = (Mech)Game.Actor.PlayerActor.instance;
 			Assert.Equal("mech-1", mech.inventoryId);
 			Assert.Equal(Player.name, mech.name);
 			Assert.Contains(mech, match.team.Members);
+		}
+
+		[AppJob]
+		public void AtTheEndOfItsTimeTheMatchLogsItsResultAndGoesBackToTheMenu()
+		{
+			KOHBotMatch match = StartedBotMatch();
+			SpawnedPlayer();
+			MatchState finished = MatchState.NotStarted;
+			match.MatchFinishedEvent += (state, previous) => finished = state;
+
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+
+			Assert.Equal(MatchState.Draw, finished);
+			Assert.Equal(KOHGame.FinishReason.Timeout, match.kohGame.finishReason);
+			Assert.Null(App.Instance.FindContext("MatchContext"));
+			var info = ApplicationContext.MatchStorage.LastMatchInfo;
+			Assert.IsType<Game.Logger.BotKOHLogger>(info);
+			Assert.True(RunUntil(() => info.battleResult != null && info.battleResult.rewards.Count == 1), Log);
+			Assert.Equal(120, info.matchResult.rewards[0].softAmount);
+			Assert.True(info.battleCompleted);
 		}
 	}
 
