@@ -31,6 +31,7 @@ namespace Tests.Battle
 
 		public const string MechType = "walker";
 		public const float MatchSeconds = 4;
+		public const float BaseDistance = 30;
 
 		// The player's garage as shipped, with bot matches after a short wait that start half a
 		// second after they load, where an empty team loses after a minute, and one mech in the
@@ -65,9 +66,12 @@ namespace Tests.Battle
 			_prefabs = new GameObject("BattlePrefabs");
 			_prefabs.SetActive(false);
 			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
-			SceneManager.RegisterBuilder(Location, () => new GameObject("Level"));
-			// The bot match lasts a few seconds, logs itself and shows its finish message.
-			var match = Prefab("Matches/KOHBotMatch").AddComponent<KOHBotMatch>();
+			SceneManager.RegisterBuilder(Location, BuildLocation);
+			// The bot match lasts a few seconds, fills the enemy team with bots, logs itself and
+			// shows its finish message.
+			GameObject matchPrefab = Prefab("Matches/KOHBotMatch");
+			var match = matchPrefab.AddComponent<KOHBotMatch>();
+			Deserialized(matchPrefab.AddComponent<BotMasterController>());
 			Set(match, "_maxMatchDuration", MatchSeconds);
 			Set(match, "_matchLoggerPrefab", Prefab("Matches/BotKOHLogger").AddComponent<Game.Logger.BotKOHLogger>());
 			Set(match, "_matchAdditiveScene", new[] { "UI/Battle/MatchFinishMessage" });
@@ -84,6 +88,7 @@ namespace Tests.Battle
 			Set(message, "_showMessageTimeout", 0.2f);
 			Set(message, "_leaveTimeout", 0.2f);
 			RegisterMech();
+			RegisterBot();
 			// The multi-kill banner the match context puts up.
 			Prefab("UI/InfoElements/MultiKill").AddComponent<GameUI.MultiKillView>();
 			// The menu's picture shown while the battle loads.
@@ -94,17 +99,44 @@ namespace Tests.Battle
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
 		}
 
-		// The mech of the player's garage: its prefab (a body the engine moves, the mech, and its
-		// turret aiming) and the providers that find it by type, level and rank.
+		// The mech of the player's garage: its prefab and the providers that find it by type,
+		// level and rank.
 		private static void RegisterMech()
 		{
-			GameObject mech = Prefab("Mechs/" + MechType);
+			MechPrefab("Mechs/" + MechType);
+			Provider<MechConfigProviderAsset>();
+			Provider<MechProviderAsset>(MechType + "#1#1", "Mechs/" + MechType);
+		}
+
+		// A mech prefab: a body the engine moves and animates, the mech, its turret aiming and
+		// its damage.
+		private static GameObject MechPrefab(string path)
+		{
+			GameObject mech = Prefab(path);
 			mech.AddComponent<Rigidbody>();
+			mech.AddComponent<Animator>();
 			var turret = new GameObject("Turret");
 			turret.transform.SetParent(mech.transform, false);
 			Set(Deserialized(mech.AddComponent<Mech>()), "_aimingControllerComponent", Deserialized(turret.AddComponent<Game.Weapon.Turret>()));
-			Provider<MechConfigProviderAsset>();
-			Provider<MechProviderAsset>(MechType + "#1#1", "Mechs/" + MechType);
+			Deserialized(mech.AddComponent<Game.Damage.DamageController>()).maxHP = 100;
+			return mech;
+		}
+
+		// The bots the match's bot master puts in the enemy team: a mech driven by its bot
+		// controller, whose behaviour at the match start is to aim at the nearest enemy.
+		private static void RegisterBot()
+		{
+			GameObject bot = MechPrefab("Bots/Gunner");
+			var controller = Deserialized(bot.AddComponent<BotMechController>());
+			controller.nickName = "Gunner";
+			controller.debugServerProperties.playerId = "bot-1";
+			controller.debugServerProperties.mechId = "bot-mech-1";
+			var behaviours = Deserialized(bot.AddComponent<BotBehavioursController>());
+			foreach (var f in typeof(BotBehavioursController).GetFields())
+				if (f.FieldType == typeof(BotBehavioursController.BotBehaviours))
+					f.SetValue(behaviours, BotBehavioursController.BotBehaviours.IgnoreThisEvent);
+			behaviours.onMatchStartedBehaviour = BotBehavioursController.BotBehaviours.ShootNearestEnemy;
+			Provider<BotProviderAsset>("Gunner", "Bots/Gunner");
 		}
 
 		// A resource provider asset as the build holds it: enabled with its entries.
@@ -117,7 +149,7 @@ namespace Tests.Battle
 			typeof(T).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(asset, null);
 		}
 
-		// A component as the engine deserializes it: no serialized string or field of a
+		// A component as the engine deserializes it: no serialized string, array or field of a
 		// serializable class is null.
 		private static T Deserialized<T>(T component) where T : Component
 		{
@@ -128,6 +160,8 @@ namespace Tests.Battle
 						continue;
 					if (f.FieldType == typeof(string))
 						f.SetValue(component, "");
+					else if (f.FieldType.IsArray)
+						f.SetValue(component, Array.CreateInstance(f.FieldType.GetElementType(), 0));
 					else if (f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute), false)
 						&& !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
 						f.SetValue(component, Activator.CreateInstance(f.FieldType));
@@ -148,6 +182,25 @@ namespace Tests.Battle
 				}
 			}
 			throw new MissingFieldException(component.GetType().FullName, field);
+		}
+
+		// The location: a base for each team, the second one to the east of the first.
+		private static void BuildLocation()
+		{
+			var level = new GameObject("Level");
+			level.SetActive(false);
+			var bases = new Transform[2];
+			for (int i = 0; i < bases.Length; i++)
+			{
+				bases[i] = new GameObject("Base" + i).transform;
+				bases[i].SetParent(level.transform, false);
+				bases[i].position = new Vector3(BaseDistance * i, 0, 0);
+				bases[i].gameObject.layer = LayerMask.NameToLayer("Team" + i);
+			}
+			var points = level.AddComponent<SpawnPoints>();
+			Set(points, "_matchTypeMask", Game.Match.MatchType.BotKOH);
+			Set(points, "_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = bases } });
+			level.SetActive(true);
 		}
 
 		private static GameObject Prefab(string path)
@@ -231,6 +284,24 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => info.battleResult != null && info.battleResult.rewards.Count == 1), Log);
 			Assert.Equal(120, info.matchResult.rewards[0].softAmount);
 			Assert.True(info.battleCompleted);
+		}
+
+		[AppJob]
+		public void ABotJoinsTheEnemyTeamAndAimsAtThePlayerOnceTheMatchStarts()
+		{
+			KOHBotMatch match = StartedBotMatch();
+			Mech player = SpawnedPlayer();
+			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
+			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
+			var bot = ((Mech)enemies.Members[0]).GetComponent<BotMechController>();
+			Assert.Equal("Gunner", bot.mech.name);
+			Assert.Equal("bot-mech-1", bot.mech.inventoryId);
+			Assert.Equal(BaseDistance, Vector3.Distance(bot.transform.position, player.transform.position), 3);
+
+			var aim = Game.Common.Iface.FindIface<Game.Weapon.IAimingController>(bot.mech);
+			Vector3 toPlayer = (player.transform.position - bot.transform.position).normalized;
+			Assert.True(RunUntil(() => Vector3.Dot(aim.direction, toPlayer) > 0.99f), Log);
+			Assert.True(bot.isBotActive);
 		}
 	}
 
