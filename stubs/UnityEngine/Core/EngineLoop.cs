@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    // Owns the frame: advances Time, runs scene loads, Start, FixedUpdate, Update, Invoke timers,
+    // Owns the frame: advances Time, runs scene loads, Start, FixedUpdate, trigger messages, Update, Invoke timers,
     // coroutines, LateUpdate, end-of-frame coroutines and the end-of-frame destroys.
     public static class EngineLoop
     {
@@ -134,6 +134,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && mb.isActiveAndEnabled) MessageCache.Call(mb, "FixedUpdate");
             RunCoroutines(Phase.FixedUpdate);
+            RunSafe(Physics.SendTriggerMessages);
 
             RunStarts();
             foreach (MonoBehaviour mb in behaviours.ToArray())
@@ -364,6 +365,7 @@ namespace UnityEngine
             delayedDestroys.Clear();
             frameStartActions.Clear();
             afterSceneLoadMethods.Clear();
+            Physics.ClearTriggerPairs();
             QuitRequested = false;
             HasQuit = false;
             Time.ResetClock();
