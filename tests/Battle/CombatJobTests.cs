@@ -1,5 +1,12 @@
+using System.Reflection;
+using Game.Actor;
 using Game.ActorTools;
+using Game.AnimActor;
+using Game.Common;
+using Game.Core;
+using Game.Damage;
 using Game.Team;
+using Game.Weapon;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +16,54 @@ namespace Tests.Battle
     [Collection("Engine")]
     public class CombatJobTests
     {
+        // A prefab's serialized value.
+        private static void Serialized(object target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        // The frame loop of the actor parts, as the app context begins it.
+        private static void BeginUpdateQueue()
+        {
+            ApplicationContext.UpdateQueue = new UpdateQueue();
+            ApplicationContext.UpdateQueue.Begin();
+        }
+
+        // A mech as its prefab holds it: body, animator, turret, damage, and the part configs.
+        private static Mech MakeFullMech(string name, Vector3 position, float maxHp = 1000f)
+        {
+            var body = new GameObject(name);
+            body.SetActive(false);
+            body.transform.position = position;
+            body.AddComponent<Rigidbody>();
+            body.AddComponent<CapsuleCollider>().height = 4f;
+            body.AddComponent<Animator>();
+            body.AddComponent<DamageController>().maxHP = maxHp;
+            var turret = body.AddComponent<Turret>();
+            Serialized(turret, "_maxTargetDistance", 100f);
+            Serialized(turret, "_horizRotationSpeed", 10f);
+            Serialized(turret, "_vertRotationSpeed", 10f);
+            var mech = body.AddComponent<Mech>();
+            Serialized(mech, "_aimPointHeight", 2f);
+            Serialized(mech, "_aimingControllerComponent", turret);
+            Serialized(mech, "animControllerConfig", new AnimationController.Config { velocityDamping = 5f });
+            Serialized(mech, "animMotionConfig", new AnimMotion.Config());
+            Serialized(mech, "animJumpingConfig", new AnimJumping.Config { jumpVertImpulse = 12f, jumpHorizImpulse = 4f });
+            Serialized(mech, "mechDynamicsConfig", new MechDynamics.Config { sqVertVelocityTreshold = 0.01f, groundTestDistance = 50f, maxDistanceToGround = 0.5f, minLandingVertVelocity = -1f, minLandingDistance = 1f });
+            Serialized(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
+            body.SetActive(true);
+            return mech;
+        }
+
         private static BaseCombatActor MakeMech(string name, Vector3 position)
         {
             var body = new GameObject(name);
@@ -115,6 +170,50 @@ namespace Tests.Battle
 
             Assert.Equal(0.1f, open.controller.CaptureValue, 3);
             Assert.Equal(ZoneState.DuringCapture, open.controller.State);
+        }
+
+        [Fact]
+        public void AMechMovesTurnsAndJumpsOffTheGround()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var ground = new GameObject("ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(100f, 1f, 100f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var motion = Iface.FindIface<IMotion>(mech);
+            var jumping = Iface.FindIface<IJumping>(mech);
+            var dynamics = Iface.FindIface<MechDynamics>(mech);
+            var animator = mech.GetComponent<Animator>();
+            animator.Play("motion");
+            EngineLoop.RunFrames(2);
+            Assert.True(dynamics.isGrounded);
+
+            // The stick pushes right at full speed: the mech starts moving, its speed rises and it turns right.
+            motion.Move(Vector3.right, 1f);
+            EngineLoop.RunFrames(30);
+
+            Assert.True(motion.isMoving);
+            Assert.True(((AnimMotion)motion).currentSpeedFactor > 0.9f);
+            Assert.Equal(1f, Vector3.Dot(mech.transform.forward, Vector3.right), 2);
+
+            // The jump waits for the animator's jump state, then pushes up and along the move.
+            jumping.Jump();
+            Assert.True(animator.GetBool("jump"));
+            animator.Play("jump");
+            EngineLoop.RunFrames(1);
+
+            Assert.False(animator.GetBool("jump"));
+            Assert.Equal(new Vector3(4f, 12f, 0f), mech.rigidbody.velocity);
+
+            // Rising fast with the ground out of reach below, the mech is in the air.
+            mech.transform.position = new Vector3(0f, 5f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.False(dynamics.isGrounded);
+
+            motion.Move(Vector3.right, 0f);
+            EngineLoop.RunFrames(30);
+            Assert.False(motion.isMoving);
         }
     }
 }

@@ -62,10 +62,11 @@ namespace UnityEngine
         public void Play(int stateNameHash) { Play(stateNameHash, -1); }
         public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer); }
 
-        // Layer -1 means the first layer that has the state; with no controller that is layer 0.
+        // Layer -1 means the first layer that has the state; with no controller that is layer 0. With no
+        // controller to tag states, a played state is tagged with its own name.
         public void Play(int stateNameHash, int layer)
         {
-            var info = new AnimatorStateInfo { shortNameHash = stateNameHash, fullPathHash = stateNameHash };
+            var info = new AnimatorStateInfo { shortNameHash = stateNameHash, fullPathHash = stateNameHash, tagHash = stateNameHash };
             _states[layer < 0 ? 0 : layer] = info;
         }
 

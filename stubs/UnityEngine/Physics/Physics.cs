@@ -172,8 +172,9 @@ namespace UnityEngine
             hitInfo = new RaycastHit();
             Bounds box = bounds;
             box.Expand(radius * 2f);
+            // As in the engine, a ray that starts inside a collider does not hit it.
             float distance;
-            if (!box.IntersectRay(ray, out distance) || distance > maxDistance)
+            if (box.Contains(ray.origin) || !box.IntersectRay(ray, out distance) || distance > maxDistance)
                 return false;
             Vector3 point = ray.GetPoint(distance);
             Vector3 fromCenter = point - box.center;
@@ -248,7 +249,9 @@ namespace UnityEngine
             float sqrMiss = toCenter.sqrMagnitude - along * along;
             if (sqrMiss > reach * reach)
                 return false;
-            float distance = toCenter.sqrMagnitude <= reach * reach ? 0f : along - Mathf.Sqrt(reach * reach - sqrMiss);
+            if (toCenter.sqrMagnitude <= reach * reach)
+                return false;
+            float distance = along - Mathf.Sqrt(reach * reach - sqrMiss);
             if (distance < 0f || distance > maxDistance)
                 return false;
             Vector3 point = ray.GetPoint(distance);
