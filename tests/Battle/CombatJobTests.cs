@@ -48,10 +48,13 @@ namespace Tests.Battle
             body.AddComponent<CapsuleCollider>().height = 4f;
             body.AddComponent<Animator>();
             body.AddComponent<DamageController>().maxHP = maxHp;
-            var turret = body.AddComponent<Turret>();
+            var torso = new GameObject("torso");
+            torso.transform.SetParent(body.transform, false);
+            torso.transform.localPosition = new Vector3(0f, 2f, 0f);
+            var turret = torso.AddComponent<Turret>();
             Serialized(turret, "_maxTargetDistance", 100f);
-            Serialized(turret, "_horizRotationSpeed", 10f);
-            Serialized(turret, "_vertRotationSpeed", 10f);
+            Serialized(turret, "_horizRotationSpeed", 180f);
+            Serialized(turret, "_vertRotationSpeed", 180f);
             var mech = body.AddComponent<Mech>();
             Serialized(mech, "_aimPointHeight", 2f);
             Serialized(mech, "_aimingControllerComponent", turret);
@@ -214,6 +217,50 @@ namespace Tests.Battle
             motion.Move(Vector3.right, 0f);
             EngineLoop.RunFrames(30);
             Assert.False(motion.isMoving);
+        }
+
+        [Fact]
+        public void AnAimingMechFindsTheFoeAheadAndLocksItWhileInLockRange()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 30f));
+            var behind = MakeFullMech("behind", new Vector3(0f, 0f, -10f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
+            TeamManager.GetTeamWithIndex(1).Add(behind);
+            var targets = Iface.FindIface<ITargetController>(mech);
+            var locking = Iface.FindIface<ITargetLocking>(mech);
+            var states = new System.Collections.Generic.List<TargetLockState>();
+            locking.TargetLockStateChangedEvent += (state, previous, source) => states.Add(state);
+            Iface.FindIface<IAimingController>(mech).isAiming = true;
+            Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
+
+            locking.RequireTargetLocking();
+            EngineLoop.RunFrames(3);
+
+            // The nearest foe in the aim cone is the target, not the nearer one behind.
+            Assert.Same(foe, targets.target);
+            Assert.Equal(TargetLockState.Locking, locking.targetLockState);
+
+            // Lock time is one second; a full detection runs every third quarter second.
+            EngineLoop.RunFrames(60);
+            Assert.Equal(TargetLockState.Locked, locking.targetLockState);
+
+            // Out of lock range the lock is lost but the target is kept.
+            foe.transform.position = new Vector3(0f, 0f, 70f);
+            EngineLoop.RunFrames(30);
+            Assert.Same(foe, targets.target);
+            Assert.Equal(TargetLockState.Unlocked, locking.targetLockState);
+
+            // A destroyed target is dropped at once.
+            foe.GetComponent<DamageController>().AffectHp(new DamageInfo(5000f, null, 0f));
+            Assert.Null(targets.target);
+            Assert.Equal(new[] { TargetLockState.Unlocked, TargetLockState.Locking, TargetLockState.Locked, TargetLockState.Unlocked }, states);
+
+            locking.UnrequireTargetLocking();
+            Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
         }
     }
 }
