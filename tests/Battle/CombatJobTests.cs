@@ -47,7 +47,9 @@ namespace Tests.Battle
             body.AddComponent<Rigidbody>();
             body.AddComponent<CapsuleCollider>().height = 4f;
             body.AddComponent<Animator>();
-            body.AddComponent<DamageController>().maxHP = maxHp;
+            var damage = body.AddComponent<DamageController>();
+            damage.maxHP = maxHp;
+            Serialized(body.AddComponent<Hitable>(), "_damageController", damage);
             var torso = new GameObject("torso");
             torso.transform.SetParent(body.transform, false);
             torso.transform.localPosition = new Vector3(0f, 2f, 0f);
@@ -65,6 +67,21 @@ namespace Tests.Battle
             Serialized(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
             body.SetActive(true);
             return mech;
+        }
+
+        // A weapon mounted on a mech that has joined its team, as its equipment slot mounts it.
+        private static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
+        {
+            var mount = new GameObject(typeof(T).Name);
+            mount.SetActive(false);
+            mount.transform.SetParent(mech.transform, false);
+            mount.transform.localPosition = localPosition;
+            var weapon = mount.AddComponent<T>();
+            foreach (var (field, value) in serialized)
+                Serialized(weapon, field, value);
+            mount.SetActive(true);
+            weapon.actor = mech;
+            return weapon;
         }
 
         private static BaseCombatActor MakeMech(string name, Vector3 position)
@@ -261,6 +278,53 @@ namespace Tests.Battle
 
             locking.UnrequireTargetLocking();
             Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
+        }
+
+        private static (string, object)[] Gun(float ammo, float damage)
+        {
+            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
+            return new (string, object)[]
+            {
+                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
+                ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
+                ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
+                ("_primaryProjectileParticleEmitter", emitter),
+            };
+        }
+
+        [Fact]
+        public void AParticleGunSpendsAmmoPerShotHitsTheFoeAndReloadsWhenEmpty()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
+            EngineLoop.RunFrames(1);
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(3f, 10f));
+            var reloads = new System.Collections.Generic.List<bool>();
+            gun.ReloadingEvent += (reloading, wasReloading, byAmmo, weapon) => reloads.Add(reloading);
+            EngineLoop.RunFrames(1);
+
+            gun.scheduledShotCount = 5;
+            EngineLoop.RunFrames(12);
+
+            // Three shots empty the gun; the reload locks shooting until the ammo is back.
+            Assert.Equal(0f, gun.ammo);
+            Assert.True(gun.isReloading);
+            Assert.True(gun.isShootingLockedByReload);
+            Assert.Equal(2, gun.scheduledShotCount);
+            Assert.Equal(970f, foe.GetComponent<DamageController>().hp, 3);
+
+            EngineLoop.RunFrames(30);
+
+            Assert.False(gun.isReloading);
+            Assert.Equal(0, gun.scheduledShotCount);
+            Assert.Equal(1f, gun.ammo);
+            Assert.Equal(950f, foe.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(5, gun.shotCounter);
         }
     }
 }
