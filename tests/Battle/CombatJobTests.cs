@@ -326,5 +326,71 @@ namespace Tests.Battle
             Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
             Assert.Equal(5, gun.shotCounter);
         }
+
+        // Two mechs facing each other across 20 m, each in its team, started.
+        private static (Mech mech, Mech foe) FaceOff()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
+            EngineLoop.RunFrames(1);
+            return (mech, foe);
+        }
+
+        [Fact]
+        public void ATapOfABurstGunFiresTheWholeBurstAndTheNextWaitsTheBurstInterval()
+        {
+            var (mech, foe) = FaceOff();
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(30f, 10f));
+            var burst = gun.gameObject.AddComponent<WeaponBurstController>();
+            Serialized(burst, "_burstLength", 3);
+            Serialized(burst, "_burstInterval", 1f);
+            EngineLoop.RunFrames(1);
+
+            gun.scheduledShotCount = 1;
+            EngineLoop.RunFrames(15);
+            Assert.Equal(3, gun.shotCounter);
+            Assert.Equal(970f, foe.GetComponent<DamageController>().hp, 3);
+
+            // Held down: the next burst starts a burst interval after the last one began its wait.
+            gun.scheduledShotCount = int.MaxValue;
+            EngineLoop.RunFrames(15);
+            Assert.Equal(3, gun.shotCounter);
+            EngineLoop.RunFrames(20);
+            Assert.Equal(6, gun.shotCounter);
+        }
+
+        [Fact]
+        public void AChargeGunChargesWhileReleasedAndFiresItsChargeOnPress()
+        {
+            var (mech, foe) = FaceOff();
+            var gun = Mount<ChargeParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            Serialized(gun, "_maxCharge", 5);
+            Serialized(gun, "_chargeRate", 2f);
+            var charging = new System.Collections.Generic.List<bool>();
+            gun.ChargeStateChangedEvent += (isCharging, weapon) => charging.Add(isCharging);
+            Assert.True(gun.isCharging);
+
+            // Two charges a second, from the activation on.
+            EngineLoop.RunFrames(61);
+            Assert.InRange(gun.chargeValue, 4f, 4.1f);
+
+            // Press: the charge leaves as one shot of four projectiles.
+            gun.scheduledShotCount = int.MaxValue;
+            EngineLoop.RunFrames(5);
+            Assert.False(gun.isCharging);
+            Assert.Equal(6f, gun.ammo);
+            Assert.Equal(4, gun.shotCounter);
+            Assert.Equal(960f, foe.GetComponent<DamageController>().hp, 3);
+
+            // Release: charging starts again from the minimum.
+            gun.scheduledShotCount = 0;
+            Assert.True(gun.isCharging);
+            Assert.Equal(1f, gun.chargeValue);
+            Assert.Equal(new[] { false, true }, charging);
+        }
     }
 }
