@@ -392,5 +392,46 @@ namespace Tests.Battle
             Assert.Equal(1f, gun.chargeValue);
             Assert.Equal(new[] { false, true }, charging);
         }
+
+        // A rocket launcher whose rocket has come down at a point (rockets fly as particles, which
+        // the engine stand-in does not move): the blast is the launcher's own.
+        private class Launcher : RocketLauncher
+        {
+            public void Detonate(Vector3 point)
+            {
+                var hit = new RaycastHit { point = point, normal = Vector3.up };
+                ProcessHit(ref hit);
+            }
+        }
+
+        [Fact]
+        public void ARocketBlastDamagesEachFoeInItsRadiusOnce()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var near = MakeFullMech("near", new Vector3(0f, 0f, 20f));
+            var arm = new GameObject("arm");
+            arm.transform.SetParent(near.transform, false);
+            arm.transform.localPosition = new Vector3(1f, 1f, 0f);
+            arm.AddComponent<SphereCollider>();
+            Serialized(arm.AddComponent<Hitable>(), "_damageController", near.GetComponent<DamageController>());
+            var edge = MakeFullMech("edge", new Vector3(4f, 0f, 20f));
+            var far = MakeFullMech("far", new Vector3(10f, 0f, 20f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            foreach (var foe in new[] { near, edge, far })
+                TeamManager.GetTeamWithIndex(1).Add(foe);
+            EngineLoop.RunFrames(1);
+            var launcher = Mount<Launcher>(mech, new Vector3(0f, 1f, 0f), ("_damage", 100f), ("_damageRadius", 4f),
+                ("_rocketEmitter", new GameObject("rockets").AddComponent<ParticleSystem>()));
+
+            Assert.Equal(4f, ((ISplashWeapon)launcher).damageRadius);
+            launcher.Detonate(new Vector3(0.5f, 0f, 20f));
+
+            Assert.Equal(900f, near.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(900f, edge.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(1000f, far.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
+        }
     }
 }
