@@ -1,5 +1,6 @@
 using System.Reflection;
 using Game.Actor;
+using Game.Abilities;
 using Game.ActorTools;
 using Game.AnimActor;
 using Game.Common;
@@ -432,6 +433,56 @@ namespace Tests.Battle
             Assert.Equal(900f, edge.GetComponent<DamageController>().hp, 3);
             Assert.Equal(1000f, far.GetComponent<DamageController>().hp, 3);
             Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
+        }
+
+        [Fact]
+        public void AnAbilityWithChargesRunsForItsDurationAndWaitsForACharge()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var boost = new GameObject("boost");
+            boost.transform.SetParent(mech.transform, false);
+            var mutator = boost.AddComponent<Game.Mutator.MechMutator>();
+            mutator.enabled = false;
+            boost.SetActive(false);
+            var ability = boost.AddComponent<NetworkAbilityWithCharges>();
+            Serialized(ability, "_duration", 2f);
+            Serialized(ability, "_activateCooldown", 3f);
+            Serialized(ability, "_maxChargesCount", 2);
+            Serialized(ability, "_chargeRegenerationTime", 5f);
+            Serialized(ability, "_equipmentSlotIndex", new int[0]);
+            Serialized(ability, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[] { mutator });
+            boost.SetActive(true);
+            var changes = new System.Collections.Generic.List<bool>();
+            ability.ActiveStateChanged += changes.Add;
+            EngineLoop.RunFrames(1);
+
+            // Pressed: active for two seconds with its mutators on; a press meanwhile does nothing.
+            ability.OnAction();
+            Assert.True(mutator.enabled);
+            EngineLoop.RunFrames(30);
+            ability.OnAction();
+            EngineLoop.RunFrames(35);
+            Assert.False(mutator.enabled);
+            Assert.Equal(new[] { true, false }, changes);
+
+            // The cooldown (three seconds from the start) is over: the second charge runs.
+            EngineLoop.RunFrames(30);
+            ability.OnAction();
+            EngineLoop.RunFrames(70);
+            Assert.Equal(new[] { true, false, true, false }, changes);
+
+            // No charge left until one comes back: five seconds after the first use, plus the two
+            // seconds each use was active.
+            ability.OnAction();
+            Assert.Equal(4, changes.Count);
+            EngineLoop.RunFrames(60);
+            ability.OnAction();
+            Assert.Equal(4, changes.Count);
+            EngineLoop.RunFrames(50);
+            ability.OnAction();
+            Assert.Equal(new[] { true, false, true, false, true }, changes);
         }
     }
 }
