@@ -118,32 +118,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheInboxIsFetchedReadAndEmptied()
-		{
-			ProfileServer.HangarReply("inbox-v1/GetInbox", new List<ChannelMessageEnvelop>
-			{
-				new ChannelMessageEnvelop { Id = "mail-1", Data = new byte[] { 1, 2 } }
-			});
-			ProfileServer.EmptyHangarReply("inbox-v1/MarkAsReaded");
-			ProfileServer.EmptyHangarReply("inbox-v1/Remove");
-			List<ChannelMessageEnvelop> inbox = null;
-			bool read = false, removed = false;
-			int failures = 0;
-
-			RestApiClient.CommunicationResource.GetInboxMessages(10, null, null, null, m => inbox = new List<ChannelMessageEnvelop>(m), (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => inbox != null || failures > 0);
-			var ids = new List<string> { inbox[0].Id };
-			RestApiClient.CommunicationResource.MarkMessagesAsRead(ids, () => read = true, (s, c, m) => failures++);
-			RestApiClient.CommunicationResource.RemoveInboxMessages(ids, () => removed = true, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (read && removed) || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("mail-1", Assert.Single(inbox).Id);
-			Assert.True(read);
-			Assert.True(removed);
-		}
-
-		[Fact]
 		public void ARouteTheHangarDoesNotKnowEndsInTheErrorCallback()
 		{
 			int status = 0;

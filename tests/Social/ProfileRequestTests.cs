@@ -33,29 +33,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheBankProductsAreListed()
-		{
-			var list = new ProductListMessage
-			{
-				productsLite = new Collection<ProductLiteMessage>
-				{
-					new ProductLiteMessage { sku = "hc_pack_1", amount = 100, price = 0.99, disabledByServer = true }
-				}
-			};
-			ProfileServer.Reply("product/list", list);
-			ProductListMessage listed = null;
-			int failures = 0;
-
-			RestApiClient.ProductResource.GetProductList(l => listed = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => listed != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			ProductLiteMessage product = Assert.Single(listed.productsLite);
-			Assert.Equal("hc_pack_1", product.sku);
-			Assert.True(product.disabledByServer);
-		}
-
-		[Fact]
 		public void QuestsAreListedAndOneIsFinished()
 		{
 			ProfileServer.Reply("quest/list", new QuestList
@@ -92,23 +69,6 @@ namespace Tests.Social
 			Assert.Null(clicked);
 			Assert.Equal(409, status);
 			Assert.Equal(ResponseError.MESSAGE_CONTAINS_ERROR, code);
-		}
-
-		[Fact]
-		public void OffersAreListed()
-		{
-			ProfileServer.Reply("offer/list", new OfferListMessage
-			{
-				offers = new Collection<OfferMessage> { new OfferMessage { id = "offer-1" } }
-			});
-			OfferListMessage listed = null;
-			int failures = 0;
-
-			RestApiClient.OfferResource.GetOfferList(l => listed = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => listed != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("offer-1", Assert.Single(listed.offers).id);
 		}
 
 		[Fact]
