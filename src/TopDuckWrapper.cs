@@ -151,6 +151,7 @@ public class PlayerRequestFailInfo
     }
 }
 
+[ProtoBuf.ProtoContract]
 public class Price
 {
     /// <summary>
@@ -253,6 +254,7 @@ public class Price
     /// The hard-currency amount, as the server's prices name it; like the constructor, only a
     /// positive amount keeps an entry.
     /// </summary>
+    [ProtoBuf.ProtoMember(1)]
     public long Hard
     {
         get { return Get(CurrencyType.HARD); }
@@ -260,6 +262,7 @@ public class Price
     }
 
     /// <summary>The soft-currency amount, as the server's prices name it.</summary>
+    [ProtoBuf.ProtoMember(2)]
     public long Soft
     {
         get { return Get(CurrencyType.SOFT); }

@@ -87,37 +87,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void AClanIsCreatedFoundByNameAndLeft()
-		{
-			ProfileServer.HangarReply("v1/clan/create", new CreateClanResponse
-			{
-				Clan = new ClanWithParticipants { Id = 7, Name = "Iron Wolves", Abbreviation = "IW" }
-			});
-			ProfileServer.HangarReply("v1/clan/lookup", new GetClansByNameResponse
-			{
-				Clans = new Collection<Clan> { new Clan { Id = 7, Name = "Iron Wolves", ParticipantsCount = 1 } }
-			});
-			ProfileServer.EmptyHangarReply("v1/clan/leave");
-			CreateClanResponse created = null;
-			GetClansByNameResponse found = null;
-			bool left = false;
-			int failures = 0;
-
-			var command = new CreateClanCommand { ClanName = "Iron Wolves", ClanAbbreviation = "IW", ClanSlogan = "Together" };
-			RestApiClient.ClanResource.CreateClan(command, c => created = c, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => created != null || failures > 0);
-			RestApiClient.ClanResource.FindByName(0, 10, "Iron", null, f => found = f, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => found != null || failures > 0);
-			RestApiClient.ClanResource.LeaveClan(() => left = true, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => left || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(7, created.Clan.Id);
-			Assert.Equal("Iron Wolves", Assert.Single(found.Clans).Name);
-			Assert.True(left);
-		}
-
-		[Fact]
 		public void ARouteTheHangarDoesNotKnowEndsInTheErrorCallback()
 		{
 			int status = 0;

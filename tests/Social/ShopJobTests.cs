@@ -76,7 +76,7 @@ namespace Tests.Social
 		}
 
 		/// <summary>Writes the hangar server's reply to a route, as the protobuf bytes the client reads.</summary>
-		private static void HangarReply<T>(string route, T message)
+		internal static void HangarReply<T>(string route, T message)
 		{
 			string file = Path.Combine(AppJobs.Replies, route.Replace('/', Path.DirectorySeparatorChar) + ".bin");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));

@@ -7,16 +7,16 @@ namespace BattleMechs.Client.Api.V1.Clans
 	public class ChangeClanPropertiesCommand
 	{
 		[ProtoMember(1)]
-		public StringProperty NewName { get; set; }
+		public StringProperty NewName { get; set; } = new StringProperty();
 		[ProtoMember(2)]
-		public StringProperty NewAbbreviation { get; set; }
+		public StringProperty NewAbbreviation { get; set; } = new StringProperty();
 		[ProtoMember(3)]
-		public StringProperty NewSlogan { get; set; }
+		public StringProperty NewSlogan { get; set; } = new StringProperty();
 		[ProtoMember(4)]
-		public IntProperty NewCandidateMinimalRating { get; set; }
+		public IntProperty NewCandidateMinimalRating { get; set; } = new IntProperty();
 		[ProtoMember(5)]
-		public StringProperty CountryFlag { get; set; }
+		public StringProperty CountryFlag { get; set; } = new StringProperty();
 		[ProtoMember(6)]
-		public BoolProperty HideAtRecommendedClans { get; set; }
+		public BoolProperty HideAtRecommendedClans { get; set; } = new BoolProperty();
 	}
 }

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BattleMechs.Client.Api.V1.Clans;
+using BattleMechs.Client.Api.V1.Festival;
+using BattleMechs.Client.Message;
+using Game.Clan;
+using Game.Core;
+using MVCS.Services.Player;
+using Xunit;
+using Zenject;
+using static Tests.AppJobs;
+using static Tests.Social.ShopJobTests;
+using ApiPlayer = BattleMechs.Client.Api.V1.Players.Player;
+using ApiClan = BattleMechs.Client.Api.V1.Clans.Clan;
+
+namespace Tests.Social
+{
+	// The clan jobs, as the booted menu joins them: the clan controller (behind the menu
+	// container's ClanService) loads the clan settings and the player's clan when the player has
+	// loaded, and each step goes to the stand-in hangar server, answered with the replies written
+	// here. A step that changes the player's clan rewrites the clan details the server gives.
+	[Collection("Engine")]
+	public class ClanJobTests
+	{
+		private static DiContainer BootMenu()
+		{
+			return AppJobs.BootMenu(() =>
+			{
+				// The player's garage as shipped, with the server's clock at now (the expansion event runs now).
+				string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+				File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<millis>0</millis>", "<millis>" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "</millis>"));
+				HangarReply("v1/clan/settings", new GetClanSettingsResponse
+				{
+					ChangeNamePrice = new Price { Hard = 500 },
+					CreateClanPrice = new Price { Hard = 0 },
+					Validation = new ClanValidationSettings { Abbreviation = new ClanPropertyValidationSettings(), Name = new ClanPropertyValidationSettings(), Slogan = new ClanPropertyValidationSettings() },
+					ExpansionSettings = new ClanExpansionSettings { AvailableFrom = DateTime.UtcNow.AddDays(-10), AvailableTo = DateTime.UtcNow.AddDays(10) },
+				});
+				NoClan();
+			});
+		}
+
+		private static void NoClan()
+		{
+			HangarReply("v1/clan/details", new GetClanDetailsResponse());
+		}
+
+		private static ClanWithParticipants Clan(long id, string slogan, string myRole, params string[] others)
+		{
+			var participants = new List<ClanParticipant> { new ClanParticipant { Player = new ApiPlayer { Id = global::Player.id }, RoleId = myRole } };
+			foreach (string other in others)
+				participants.Add(new ClanParticipant { Player = new ApiPlayer { Id = other }, RoleId = "clan.participant" });
+			return new ClanWithParticipants { Id = id, Name = "Clan " + id, Abbreviation = "C" + id, Slogan = slogan, Participants = participants };
+		}
+
+		/// <summary>Brings the controller to the clan the server now gives (none, or the one written).</summary>
+		private static ClanController Refreshed()
+		{
+			ClanController clans = MenuContext.ClanController;
+			Assert.True(RunUntil(() => ClanController.SettingsLoaded && clans.IsInited), Log);
+			bool updated = false;
+			clans.UpdateMyClanDetails(() => updated = true, null);
+			Assert.True(RunUntil(() => updated), Log);
+			return clans;
+		}
+
+		[AppJob]
+		public void APlayerWithoutAClanFindsClansAsksToJoinOneAndJoinsTheOneThatInvitedThem()
+		{
+			var service = BootMenu().Resolve<ClanService>();
+			NoClan();
+			ClanController clans = Refreshed();
+			Assert.False(service.IsClanMember);
+			HangarReply("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { new ApiClan { Id = 7, Name = "Iron Wolves" } } });
+			HangarReply("clan/recommended-clans", new GetRecommendedClansResponse { Clans = new Collection<ApiClan> { new ApiClan { Id = 8, Name = "Steel Bears" } } });
+			HangarReply("v1/clan/create-join-to-clan-request", new GetClanDetailsResponse());
+			HangarReply("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan> { new PlayerRequestToClan { Clan = new ApiClan { Id = 7 }, Status = ClanMembershipStatus.Pending } } });
+			HangarReply("v1/player/invites", new GetPlayerInvitesToClanResponse { Invites = new List<PlayerInviteToClan> { new PlayerInviteToClan { Clan = new ApiClan { Id = 8 }, Status = ClanMembershipStatus.Pending } } });
+			HangarReply("v1/player/accept-invite", new AcceptInviteToClanResponse());
+			List<ApiClan> found = null, recommended = null;
+			bool asked = false, joined = false;
+			var updates = new List<bool>();
+			service.OnClanUpdated.AddListener(updates.Add);
+
+			clans.GetClanList(0, 10, "Iron", null, x => found = x, null);
+			clans.GetRecommendedClans(null, x => recommended = x, null);
+			Assert.True(RunUntil(() => found != null && recommended != null), Log);
+			clans.SendJoinRequest(found[0].Id, "search", () => asked = true);
+			Assert.True(RunUntil(() => asked && clans.RequestsAndInvites.list.Count == 2), Log);
+			Assert.Equal(1, clans.GetActiveRequestsCount());
+
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(recommended[0].Id, "Together", "clan.participant") });
+			clans.AcceptInviteToClan(recommended[0].Id, "invite", () => joined = true);
+
+			Assert.True(RunUntil(() => joined && service.IsClanMember), Log);
+			Assert.Equal(8, service.GetClanInfo.Id);
+			Assert.Equal(ClanRole.Member, service.GetClanInfo.MyRole);
+			Assert.Contains(true, updates);
+		}
+
+		[AppJob]
+		public void AnOwnerCreatesAClanChangesItsSloganButNotItsNameWithoutMoneyActsOnMembersAndLeaves()
+		{
+			var service = BootMenu().Resolve<ClanService>();
+			NoClan();
+			Refreshed();
+			HangarReply("v1/clan/create", new CreateClanResponse { Clan = Clan(9, "", "clan.owner", "p2", "p3") });
+			HangarReply("v1/clan/change_properties", new ChangeClanPropertiesResponse { Clan = Clan(9, "Forward", "clan.owner", "p2", "p3") });
+			HangarReply("v1/clan/assign_role", new AssignRoleToClanParticipantResponse());
+			HangarReply("v1/clan/remove-participant-from-clan", new GetClanDetailsResponse());
+			HangarReply("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
+			HangarReply("v1/clan/requests", new GetClanRequestsOfMembershipResponse { Requests = new List<ClanRequestsOfMembership>() });
+			HangarReply("v1/clan/invites", new GetClanInvitesOfMembershipResponse { Invites = new List<InviteToClan> { new InviteToClan { InvitedPlayer = new ApiPlayer { Id = "p4" }, Status = ClanMembershipStatus.Pending } } });
+			HangarReply("v1/clan/leave", new GetClanDetailsResponse());
+			bool created = false, changed = false, promoted = false, kicked = false, invited = false;
+			ResponseError? refused = null;
+
+			service.CreateClan(new CreateClanCommand { ClanName = "Clan 9", ClanAbbreviation = "C9", ClanSlogan = "" }, () => created = true, null);
+			Assert.True(RunUntil(() => created), Log);
+			MyClan clan = service.GetClanInfo;
+			Assert.Equal(ClanRole.Owner, clan.MyRole);
+
+			Assert.Null(clan.ChangeClanProperties(new ChangeClanPropertiesCommand { NewName = "Clan Nine" }, null, (s, code, m) => refused = code, false));
+			Assert.Equal(ResponseError.Currency_Not_Enough, refused);
+			clan.ChangeClanProperties(new ChangeClanPropertiesCommand { NewSlogan = "Forward" }, () => changed = true);
+			Assert.True(RunUntil(() => changed), Log);
+			clan = service.GetClanInfo;
+			Assert.Equal("Forward", clan.Slogan);
+
+			clan.UpdateClanMemberRole("p2", ClanRole.Officer, () => promoted = true, null);
+			clan.KickFromClan("p3", () => kicked = true);
+			clan.SendInviteToPlayer("p4", "search", () => invited = true);
+			Assert.True(RunUntil(() => promoted && kicked && invited && clan.RequestsAndInvites.list.Count == 1), Log);
+
+			MenuContext.ClanController.LeaveClan(null);
+			Assert.True(RunUntil(() => !service.IsClanMember), Log);
+		}
+
+		[AppJob]
+		public void AMemberDonatesToTheClanExpansionWhileTheEventRuns()
+		{
+			BootMenu();
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant") });
+			Refreshed();
+			var pack = new ClanExpansionPrice { Currency = "HARD", Price = 100, Experience = 10 };
+			HangarReply("v1/clan/festival/get_info", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 0, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
+			HangarReply("v1/clan/festival/donate_funds", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 10, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
+			ClanExpansionEventService expansion = MenuContext.ClanExpansionEventService;
+			bool? active = null;
+			ClanExpansionEventCompositeInfo before = null, after = null;
+
+			expansion.IsEventActive(new SimpleHolder(), x => active = x);
+			expansion.GetEventInfo(new SimpleHolder(), x => before = x);
+			Assert.True(RunUntil(() => active.HasValue && before != null), Log);
+			Assert.True(active);
+			Assert.Equal(0, before.Info.CurrentState.Exp);
+
+			expansion.Donate(before.FirstPack, (x, error) => after = x);
+
+			Assert.True(RunUntil(() => after != null), Log);
+			Assert.Equal(10, after.Info.CurrentState.Exp);
+		}
+	}
+
+	[Collection("Engine")]
+	public class ClanJobProcessTests
+	{
+		[Fact]
+		public void TheClanJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(ClanJobTests));
+		}
+	}
+}
