@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using BattleMechs.Client.Api.V1.Clans;
+using BattleMechs.Client.Api.V1.Communication;
 using BattleMechs.Client.Api.V1.Festival;
 using BattleMechs.Client.Message;
 using Game.Clan;
@@ -48,9 +49,9 @@ namespace Tests.Social
 
 		private static ClanWithParticipants Clan(long id, string slogan, string myRole, params string[] others)
 		{
-			var participants = new List<ClanParticipant> { new ClanParticipant { Player = new ApiPlayer { Id = global::Player.id }, RoleId = myRole } };
+			var participants = new List<ClanParticipant> { new ClanParticipant { Player = new ApiPlayer { Id = global::Player.id }, RoleId = myRole, ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() } };
 			foreach (string other in others)
-				participants.Add(new ClanParticipant { Player = new ApiPlayer { Id = other }, RoleId = "clan.participant" });
+				participants.Add(new ClanParticipant { Player = new ApiPlayer { Id = other }, RoleId = myRole == "clan.owner" ? "clan.participant" : "clan.owner", ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() });
 			return new ClanWithParticipants { Id = id, Name = "Clan " + id, Abbreviation = "C" + id, Slogan = slogan, Participants = participants };
 		}
 
@@ -90,7 +91,7 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => asked && clans.RequestsAndInvites.list.Count == 2), Log);
 			Assert.Equal(1, clans.GetActiveRequestsCount());
 
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(recommended[0].Id, "Together", "clan.participant") });
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(recommended[0].Id, "Together", "clan.participant", "p1") });
 			clans.AcceptInviteToClan(recommended[0].Id, "invite", () => joined = true);
 
 			Assert.True(RunUntil(() => joined && service.IsClanMember), Log);
@@ -141,7 +142,7 @@ namespace Tests.Social
 		public void AMemberDonatesToTheClanExpansionWhileTheEventRuns()
 		{
 			BootMenu();
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant") });
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant", "p1") });
 			Refreshed();
 			var pack = new ClanExpansionPrice { Currency = "HARD", Price = 100, Experience = 10 };
 			HangarReply("v1/clan/festival/get_info", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 0, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
@@ -160,6 +161,43 @@ namespace Tests.Social
 
 			Assert.True(RunUntil(() => after != null), Log);
 			Assert.Equal(10, after.Info.CurrentState.Exp);
+		}
+
+		private static ChannelMessageEnvelop ClanMessage(long clan, string sender, string text, int minutes)
+		{
+			var stream = new MemoryStream();
+			ProtoBuf.Serializer.Serialize(stream, new TextMessage { Channel = new ClanChannel(clan), SenderId = sender, Text = text });
+			return new ChannelMessageEnvelop { Id = Guid.NewGuid().ToString(), CreatedAt = new DateTime(2026, 1, 2, 0, minutes, 0, DateTimeKind.Utc), Data = stream.ToArray() };
+		}
+
+		[AppJob]
+		public void AClanChatLoadsItsHistoryPublishesAMessageAndReceivesItOnTheChannel()
+		{
+			BootMenu();
+			HangarReply("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { ClanMessage(11, "p2", "Hi all", 1) });
+			HangarReply("v1/publish_chat_message", new TextMessage { Channel = new ClanChannel(11), SenderId = global::Player.id, Text = "Hello" });
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(11, "", "clan.participant", "p2") });
+			Refreshed();
+			ChatManager chats = MenuContext.ChatManager;
+			Assert.True(RunUntil(() => chats.ClanChat != null && chats.ClanChat.Messages.Count == 1), Log);
+			IChat chat = chats.ClanChat;
+			Assert.Equal("Hi all", chat.Messages[0].Text);
+			Assert.Equal(1, chat.UnreadMessageCount);
+			bool sent = false;
+			Holder holder = null;
+
+			Assert.True(chat.SendMessage("Hello", c => sent = true, null, ref holder));
+			Assert.True(RunUntil(() => sent), Log);
+			// The server hands the published message to the channel's members as a hangar event.
+			var stream = new MemoryStream();
+			ProtoBuf.Serializer.Serialize(stream, ClanMessage(11, global::Player.id, "Hello", 2));
+			ApplicationContext.HangarClient.OnEvent(new ExitGames.Client.Photon.EventData { Code = 198, Parameters = { { 255, stream.ToArray() } } });
+
+			Assert.True(RunUntil(() => chat.Messages.Count == 2), Log);
+			Assert.Equal("Hello", chat.Messages[0].Text);
+			Assert.Equal(1, chat.UnreadMessageCount);
+			chat.MarkAllAsRead();
+			Assert.Equal(0, chat.UnreadMessageCount);
 		}
 	}
 
