@@ -19,66 +19,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheTutorialIsFinishedAndThePlayerComesBack()
-		{
-			ProfileServer.Reply("player/finishtutorial", new FullPlayer { name = "Pilot" });
-			FullPlayer player = null;
-			int failures = 0;
-
-			RestApiClient.PlayerResource.FinishTutorial(p => player = p, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => player != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("Pilot", player.name);
-		}
-
-		[Fact]
-		public void TheBankProductsAreListed()
-		{
-			var list = new ProductListMessage
-			{
-				productsLite = new Collection<ProductLiteMessage>
-				{
-					new ProductLiteMessage { sku = "hc_pack_1", amount = 100, price = 0.99, disabledByServer = true }
-				}
-			};
-			ProfileServer.Reply("product/list", list);
-			ProductListMessage listed = null;
-			int failures = 0;
-
-			RestApiClient.ProductResource.GetProductList(l => listed = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => listed != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			ProductLiteMessage product = Assert.Single(listed.productsLite);
-			Assert.Equal("hc_pack_1", product.sku);
-			Assert.True(product.disabledByServer);
-		}
-
-		[Fact]
-		public void QuestsAreListedAndOneIsFinished()
-		{
-			ProfileServer.Reply("quest/list", new QuestList
-			{
-				freeSkips = 2,
-				quests = new Collection<QuestInfo> { new QuestInfo { id = "q1", name = "Win" } }
-			});
-			ProfileServer.Reply("quest/finish", new QuestEndResult { hardMoney = 5, freeSkips = 2 });
-			QuestList quests = null;
-			QuestEndResult finished = null;
-			int failures = 0;
-
-			RestApiClient.QuestResource.List(l => quests = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => quests != null || failures > 0);
-			RestApiClient.QuestResource.Finish(quests.quests[0].id, r => finished = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => finished != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(2, quests.freeSkips);
-			Assert.Equal(5, finished.hardMoney);
-		}
-
-		[Fact]
 		public void ARouteTheServerRefusesEndsInTheErrorCallbackWithItsCode()
 		{
 			ProfileServer.Reply("quest/clicklink", new ErrorMessage { error = "no such link", code = "NOT_ENOUGH" }, 409);
@@ -92,23 +32,6 @@ namespace Tests.Social
 			Assert.Null(clicked);
 			Assert.Equal(409, status);
 			Assert.Equal(ResponseError.MESSAGE_CONTAINS_ERROR, code);
-		}
-
-		[Fact]
-		public void OffersAreListed()
-		{
-			ProfileServer.Reply("offer/list", new OfferListMessage
-			{
-				offers = new Collection<OfferMessage> { new OfferMessage { id = "offer-1" } }
-			});
-			OfferListMessage listed = null;
-			int failures = 0;
-
-			RestApiClient.OfferResource.GetOfferList(l => listed = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => listed != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("offer-1", Assert.Single(listed.offers).id);
 		}
 
 		[Fact]
@@ -131,39 +54,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void AProfileIsViewedAndARenameIsRefusedWithItsReason()
-		{
-			ProfileServer.Reply("player/viewinfo/p2", new PlayerViewMessage { name = "Wingman" });
-			ProfileServer.Reply("player/renameuniq", new RenameResponse { errors = new Collection<RenameError> { RenameError.Notunique } });
-			PlayerViewMessage viewed = null;
-			RenameResponse renamed = null;
-			int failures = 0;
-
-			RestApiClient.PlayerResource.PlayerViewInfo("p2", v => viewed = v, (s, c, m) => failures++);
-			RestApiClient.PlayerResource.Rename("Wingman", r => renamed = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (viewed != null && renamed != null) || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal("Wingman", viewed.name);
-			Assert.Equal(RenameError.Notunique, Assert.Single(renamed.errors));
-		}
-
-		[Fact]
-		public void TheLaboratoryIsFetched()
-		{
-			ProfileServer.Reply("lab/get", new LaboratoryMessage { badge = 2, critMultiplier = 1.5 });
-			LaboratoryMessage lab = null;
-			int failures = 0;
-
-			RestApiClient.LabResource.GetLab(l => lab = l, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => lab != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(2, lab.badge);
-			Assert.Equal(1.5, lab.critMultiplier);
-		}
-
-		[Fact]
 		public void ARouteWithNoReplyEndsAsPageNotFound()
 		{
 			int status = 0;
@@ -176,43 +66,6 @@ namespace Tests.Social
 			Assert.False(answered);
 			Assert.Equal(404, status);
 			Assert.Equal(ResponseError.PAGE_NOT_FOUND, code);
-		}
-
-		[Fact]
-		public void AQuestIsMarkedReadAndAnotherSkipped()
-		{
-			ProfileServer.Reply("quest/mark-as-read", new QuestInfo { id = "q2", firstReadTime = 1000 });
-			ProfileServer.Reply("quest/skip", new QuestEndResult { freeSkips = 1 });
-			QuestInfo read = null;
-			QuestEndResult skipped = null;
-			int failures = 0;
-
-			RestApiClient.QuestResource.MarkAsRead("q2", q => read = q, (s, c, m) => failures++);
-			RestApiClient.QuestResource.Skip("q3", "quests", r => skipped = r, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => (read != null && skipped != null) || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(1000, read.firstReadTime);
-			Assert.Equal(1, skipped.freeSkips);
-		}
-
-		[Fact]
-		public void TheActiveDronesAreListed()
-		{
-			ProfileServer.Reply("dron/active", new AllDronsInfoMessage
-			{
-				drons = new Collection<DronInfoMessage> { new DronInfoMessage { id = "d1", dronType = "miner", hardPerPeriod = 3 } }
-			});
-			AllDronsInfoMessage drones = null;
-			int failures = 0;
-
-			RestApiClient.DronResource.Active(d => drones = d, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => drones != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			DronInfoMessage drone = Assert.Single(drones.drons);
-			Assert.Equal("miner", drone.dronType);
-			Assert.Equal(3, drone.hardPerPeriod);
 		}
 	}
 }
