@@ -35,15 +35,17 @@ namespace Tests.Social
 		}
 
 		/// <summary>
-		/// Joins the hangar client to the stand-in server. (The menu context of the host's first
-		/// load begins before the network manager is up, so its master-server search stops half
-		/// begun and the client would wait on it for good.)
+		/// Once the server lets the player out of a squad or duel, the hangar client leaves its
+		/// server and joins the current one again: true when it has done so.
 		/// </summary>
-		internal static void JoinHangar()
+		private static System.Func<bool> HangarRejoinedAfterALeave()
 		{
-			bool joined = false;
-			ApplicationContext.HangarClient.ReconnectTo(GameServer.StandInServer.Host, AppJobs.Host.Server.Port, () => joined = true, null);
-			Assert.True(RunUntil(() => joined), Log);
+			bool left = false;
+			return () =>
+			{
+				left |= ApplicationContext.HangarClient.State != HangarClientState.READY;
+				return left && ApplicationContext.HangarClient.State == HangarClientState.READY;
+			};
 		}
 
 		/// <summary>Writes the stand-in server's hangar reply to a route, as protobuf bytes.</summary>
@@ -111,7 +113,6 @@ namespace Tests.Social
 		public void ADuelIsCreatedAnOpponentInvitedAnInviteAcceptedTheTeamSetReadyAndLeft()
 		{
 			BootMenu();
-			JoinHangar();
 			DuelManager duels = PlayerContext.DuelManager;
 			bool created = false, invited = false, joined = false, ready = false;
 			int failures = 0;
@@ -134,8 +135,7 @@ namespace Tests.Social
 
 			duels.LeaveDuel();
 			Assert.False(DuelManager.HasValidDuel);
-			// Once the server lets the player go, the hangar client goes back to choose its server.
-			Assert.True(RunUntil(() => ApplicationContext.HangarClient.State != HangarClientState.READY), Log);
+			Assert.True(RunUntil(HangarRejoinedAfterALeave()), Log);
 			Assert.Equal(0, failures);
 		}
 
@@ -154,7 +154,6 @@ namespace Tests.Social
 		public void NoFriendsAreListedWithoutASignInAndTheLastGamesPlayersAre()
 		{
 			BootMenu();
-			JoinHangar();
 			Dictionary<string, SocialFriendInfo> friends = null;
 
 			MenuContext.FriendsManager.ForceGetFriends(f => friends = f);
@@ -229,7 +228,6 @@ namespace Tests.Social
 		public void LeagueDivisionsAndScoreboardsAreShownAndTheEndOfSeasonRewardTaken()
 		{
 			BootMenu();
-			JoinHangar();
 			LeagueManager leagues = MenuContext.LeagueManager;
 			Assert.True(leagues.IsLeagueAvailable());
 			// The season's end was asked for when the player loaded; it carries last season's reward.
@@ -430,7 +428,6 @@ namespace Tests.Social
 		public void ASquadIsCreatedJoinedLedKickedAndLeft()
 		{
 			BootMenu();
-			JoinHangar();
 			ISquadManager squads = PlayerContext.SquadManager;
 			int changed = 0, failures = 0;
 			squads.OnSquadUpdated += () => changed++;
@@ -459,7 +456,7 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => left || failures > 0), Log);
 			Assert.Equal(0, failures);
 			Assert.False(SquadManager.HasActiveSquad);
-			Assert.NotEqual(HangarClientState.READY, ApplicationContext.HangarClient.State);
+			Assert.True(RunUntil(HangarRejoinedAfterALeave()), Log);
 		}
 	}
 

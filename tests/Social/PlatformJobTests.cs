@@ -108,7 +108,6 @@ namespace Tests.Social
 		public void SupportIsOffUnlessTheServerNamesItsHelpdeskSoNoSupportInfoIsAskedFor()
 		{
 			BootMenu();
-			PeopleJobTests.JoinHangar();
 			bool opened = false;
 
 			Assert.False(Game.Core.HelpshiftService.IsAvailable());
