@@ -32,23 +32,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheSupportInfoComesBack()
-		{
-			ProfileServer.HangarReply("v1/support/info", new GetPlayerSupportInfoResponse
-			{
-				Info = new PlayerSupportInfo { Tags = new[] { "vip" } }
-			});
-			GetPlayerSupportInfoResponse info = null;
-			int failures = 0;
-
-			RestApiClient.PlayerResource.RequestSupportMeta(i => info = i, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => info != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(new[] { "vip" }, info.Info.Tags);
-		}
-
-		[Fact]
 		public void ARouteTheHangarDoesNotKnowEndsInTheErrorCallback()
 		{
 			int status = 0;

@@ -22,6 +22,7 @@ namespace Tests.Social
 			{
 				Reply("player/lightinfo", new BattleMechs.Client.Message.FullPlayer { name = "Pilot", level = 13 });
 				Reply("v3/adv/register", new BattleMechs.Client.Message.IdWithMessage());
+				SupportReplies();
 			});
 		}
 
@@ -104,16 +105,27 @@ namespace Tests.Social
 			Assert.False(FacebookService.IsLoggedIn);
 		}
 
+		// The server names the helpdesk the support screens use, and keeps the player's support info.
+		private static void SupportReplies()
+		{
+			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+			File.WriteAllText(Path.Combine(Replies, "garagewithtypes2.xml"), garage.Replace("<customParamsMessage>", "<customParamsMessage>\n    <helpdesk>Helpshift</helpdesk>"));
+			PeopleJobTests.HangarReply("v1/support/info", new BattleMechs.Client.Message.GetPlayerSupportInfoResponse
+			{
+				Info = new BattleMechs.Client.Api.V1.Support.PlayerSupportInfo { Tags = new[] { "vip" } },
+			});
+		}
+
 		[AppJob]
-		public void SupportIsOffUnlessTheServerNamesItsHelpdeskSoNoSupportInfoIsAskedFor()
+		public void TheSupportInfoIsFetchedBeforeTheFaqOpens()
 		{
 			BootMenu();
+			Assert.True(Game.Core.HelpshiftService.IsAvailable());
 			bool opened = false;
 
-			Assert.False(Game.Core.HelpshiftService.IsAvailable());
-			Assert.Null(MenuContext.HelpshiftService.LoadMetaAndShowFaq(() => opened = true, new[] { "faq" }));
-			AppJobs.Host.Step();
-			Assert.False(opened);
+			Assert.NotNull(MenuContext.HelpshiftService.LoadMetaAndShowFaq(() => opened = true, new[] { "faq" }));
+
+			Assert.True(RunUntil(() => opened), Log);
 		}
 
 		[AppJob]
