@@ -32,19 +32,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void ARouteTheHangarDoesNotKnowEndsInTheErrorCallback()
-		{
-			int status = 0;
-			bool left = false;
-
-			RestApiClient.DuelsResource.SetTeamReadyFlag("no-such-duel", () => left = true, (s, c, m) => status = s);
-			ProfileServer.RunUntil(() => status != 0 || left);
-
-			Assert.False(left);
-			Assert.Equal(404, status);
-		}
-
-		[Fact]
 		public void ClanPropertiesAreValidatedAndATakenNameIsReported()
 		{
 			ProfileServer.HangarReply("v1/clan/validate_properties", new ValidateClanPropertiesResponse

@@ -425,6 +425,21 @@ namespace Tests.Social
 		}
 
 		[AppJob]
+		public void AnInviteTheServerRefusesLeavesThePlayerOutOfTheDuel()
+		{
+			BootMenu();
+			DuelManager duels = PlayerContext.DuelManager;
+			int status = 0;
+			bool joined = false;
+
+			duels.AcceptMateInvite("duel-gone", 1, () => joined = true, (s, c, m) => status = s);
+
+			Assert.True(RunUntil(() => status != 0 || joined), Log);
+			Assert.Equal(404, status);
+			Assert.False(DuelManager.HasValidDuel);
+		}
+
+		[AppJob]
 		public void ASquadIsCreatedJoinedLedKickedAndLeft()
 		{
 			BootMenu();
