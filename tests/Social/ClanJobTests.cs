@@ -28,9 +28,11 @@ namespace Tests.Social
 		{
 			return AppJobs.BootMenu(() =>
 			{
-				// The player's garage as shipped, with the server's clock at now (the expansion event runs now).
+				// The player's garage as shipped, with the server's clock at now (the expansion event runs
+				// now) and gifts to clanmates open an hour after joining.
 				string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
-				File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<millis>0</millis>", "<millis>" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "</millis>"));
+				File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<millis>0</millis>", "<millis>" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "</millis>")
+					.Replace("<ClanGiftUiAvailableAfterMinutes>0<", "<ClanGiftUiAvailableAfterMinutes>60<"));
 				HangarReply("v1/clan/settings", new GetClanSettingsResponse
 				{
 					ChangeNamePrice = new Price { Hard = 500 },
@@ -161,6 +163,20 @@ namespace Tests.Social
 
 			Assert.True(RunUntil(() => after != null), Log);
 			Assert.Equal(10, after.Info.CurrentState.Exp);
+		}
+
+		[AppJob]
+		public void GiftsToClanmatesOpenOnlyAnHourAfterJoining()
+		{
+			BootMenu();
+			ClanWithParticipants clan = Clan(12, "", "clan.participant", "p1");
+			clan.Participants[0].CreatedAt = DateTime.UtcNow.AddMinutes(-30);
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
+			Assert.False(Refreshed().GiftsAvailable);
+
+			clan.Participants[0].CreatedAt = DateTime.UtcNow.AddMinutes(-61);
+			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
+			Assert.True(Refreshed().GiftsAvailable);
 		}
 
 		private static ChannelMessageEnvelop ClanMessage(long clan, string sender, string text, int minutes)
