@@ -1,0 +1,488 @@
+using System.Reflection;
+using Game.Actor;
+using Game.Abilities;
+using Game.ActorTools;
+using Game.AnimActor;
+using Game.Common;
+using Game.Core;
+using Game.Damage;
+using Game.Team;
+using Game.Weapon;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Battle
+{
+    // The combat jobs of a battle, each through the real classes on the engine stand-in.
+    [Collection("Engine")]
+    public class CombatJobTests
+    {
+        // A prefab's serialized value.
+        private static void Serialized(object target, string field, object value)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        // The frame loop of the actor parts, as the app context begins it.
+        private static void BeginUpdateQueue()
+        {
+            ApplicationContext.UpdateQueue = new UpdateQueue();
+            ApplicationContext.UpdateQueue.Begin();
+        }
+
+        // A mech as its prefab holds it: body, animator, turret, damage, and the part configs.
+        private static Mech MakeFullMech(string name, Vector3 position, float maxHp = 1000f)
+        {
+            var body = new GameObject(name);
+            body.SetActive(false);
+            body.transform.position = position;
+            body.AddComponent<Rigidbody>();
+            body.AddComponent<CapsuleCollider>().height = 4f;
+            body.AddComponent<Animator>();
+            var damage = body.AddComponent<DamageController>();
+            damage.maxHP = maxHp;
+            Serialized(body.AddComponent<Hitable>(), "_damageController", damage);
+            var torso = new GameObject("torso");
+            torso.transform.SetParent(body.transform, false);
+            torso.transform.localPosition = new Vector3(0f, 2f, 0f);
+            var turret = torso.AddComponent<Turret>();
+            Serialized(turret, "_maxTargetDistance", 100f);
+            Serialized(turret, "_horizRotationSpeed", 180f);
+            Serialized(turret, "_vertRotationSpeed", 180f);
+            var mech = body.AddComponent<Mech>();
+            Serialized(mech, "_aimPointHeight", 2f);
+            Serialized(mech, "_aimingControllerComponent", turret);
+            Serialized(mech, "animControllerConfig", new AnimationController.Config { velocityDamping = 5f });
+            Serialized(mech, "animMotionConfig", new AnimMotion.Config());
+            Serialized(mech, "animJumpingConfig", new AnimJumping.Config { jumpVertImpulse = 12f, jumpHorizImpulse = 4f });
+            Serialized(mech, "mechDynamicsConfig", new MechDynamics.Config { sqVertVelocityTreshold = 0.01f, groundTestDistance = 50f, maxDistanceToGround = 0.5f, minLandingVertVelocity = -1f, minLandingDistance = 1f });
+            Serialized(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
+            body.SetActive(true);
+            return mech;
+        }
+
+        // A weapon mounted on a mech that has joined its team, as its equipment slot mounts it.
+        private static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
+        {
+            var mount = new GameObject(typeof(T).Name);
+            mount.SetActive(false);
+            mount.transform.SetParent(mech.transform, false);
+            mount.transform.localPosition = localPosition;
+            var weapon = mount.AddComponent<T>();
+            foreach (var (field, value) in serialized)
+                Serialized(weapon, field, value);
+            mount.SetActive(true);
+            weapon.actor = mech;
+            return weapon;
+        }
+
+        private static BaseCombatActor MakeMech(string name, Vector3 position)
+        {
+            var body = new GameObject(name);
+            body.SetActive(false);
+            body.transform.position = position;
+            body.AddComponent<CapsuleCollider>();
+            var mech = body.AddComponent<BaseCombatActor>();
+            body.SetActive(true);
+            return mech;
+        }
+
+        // A capture zone as a location holds it: a trigger sphere, its ray and its projected area.
+        private static CaptureZone MakeZone(Vector3 position, float radius)
+        {
+            var body = new GameObject("zone");
+            body.SetActive(false);
+            body.transform.position = position;
+            var trigger = body.AddComponent<SphereCollider>();
+            trigger.isTrigger = true;
+            trigger.radius = radius;
+            var zone = body.AddComponent<CaptureZone>();
+            zone.neutralRay = new GameObject("ray");
+            zone.neutralRay.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+            zone.neutralZone = new GameObject("area");
+            zone.neutralZone.AddComponent<Projector>().material = new Material((Shader)null);
+            body.SetActive(true);
+            return zone;
+        }
+
+        private static KOHGame StartKoh(Team playerTeam, params CaptureZone[] zones)
+        {
+            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var game = new KOHGame { Strategy = KOHGame.WorkStrategy.ClientControlsZones, team = playerTeam };
+            game.captureZones = zones;
+            return game;
+        }
+
+        private static void BeginBattle()
+        {
+            EngineLoop.Reset();
+            Host.ProjectSettings.Apply();
+            TeamManager.ClearTeams();
+        }
+
+        [Fact]
+        public void AMechWalkingIntoTheZoneTriggerCapturesItAndItsTeamScores()
+        {
+            BeginBattle();
+            Team friends = TeamManager.GetTeamWithIndex(1);
+            var zone = MakeZone(Vector3.zero, 5f);
+            var game = StartKoh(friends, zone);
+            var mech = MakeMech("mech", new Vector3(30f, 0f, 0f));
+            friends.Add(mech);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(ZoneState.Neutral, zone.controller.State);
+
+            mech.transform.position = new Vector3(4f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(ZoneState.DuringCapture, zone.controller.State);
+            Assert.True(zone.controller.IsActorInZone(mech));
+
+            // One member takes 5 s at 0.2 a second; the match ticks every half second.
+            for (int tick = 0; tick < 10; tick++)
+                game.Update(0.5f);
+
+            Assert.Equal(ZoneState.Captured, zone.controller.State);
+            Assert.Equal(CaptureZone.State.CapturedByFriends, zone.state);
+            Assert.Equal(10, game.friendsScore);
+            Assert.Equal(0, game.foesScore);
+
+            mech.transform.position = new Vector3(30f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.False(zone.controller.IsActorInZone(mech));
+            Assert.Equal(ZoneState.Captured, zone.controller.State);
+        }
+
+        [Fact]
+        public void AFoeInTheZoneBlocksTheCaptureAndAClosedZoneTakesNobody()
+        {
+            BeginBattle();
+            Team friends = TeamManager.GetTeamWithIndex(1);
+            var open = MakeZone(Vector3.zero, 5f);
+            var closed = MakeZone(new Vector3(50f, 0f, 0f), 5f);
+            closed.state = CaptureZone.State.Next;
+            var game = StartKoh(friends, open, closed);
+            var mech = MakeMech("mech", Vector3.zero);
+            var foe = MakeMech("foe", new Vector3(1f, 0f, 0f));
+            var late = MakeMech("late", new Vector3(50f, 0f, 0f));
+            friends.Add(mech);
+            friends.Add(late);
+            TeamManager.GetTeamWithIndex(0).Add(foe);
+            EngineLoop.RunFrames(1);
+
+            for (int tick = 0; tick < 4; tick++)
+                game.Update(0.5f);
+
+            Assert.Equal(0f, open.controller.CaptureValue);
+            Assert.False(closed.controller.IsActorInZone(late));
+
+            Object.Destroy(foe.gameObject);
+            EngineLoop.RunFrames(1);
+            game.RemoveActor(foe, TeamManager.GetTeamWithIndex(0));
+            game.Update(0.5f);
+
+            Assert.Equal(0.1f, open.controller.CaptureValue, 3);
+            Assert.Equal(ZoneState.DuringCapture, open.controller.State);
+        }
+
+        [Fact]
+        public void AMechMovesTurnsAndJumpsOffTheGround()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var ground = new GameObject("ground").AddComponent<BoxCollider>();
+            ground.size = new Vector3(100f, 1f, 100f);
+            ground.transform.position = new Vector3(0f, -0.5f, 0f);
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var motion = Iface.FindIface<IMotion>(mech);
+            var jumping = Iface.FindIface<IJumping>(mech);
+            var dynamics = Iface.FindIface<MechDynamics>(mech);
+            var animator = mech.GetComponent<Animator>();
+            animator.Play("motion");
+            EngineLoop.RunFrames(2);
+            Assert.True(dynamics.isGrounded);
+
+            // The stick pushes right at full speed: the mech starts moving, its speed rises and it turns right.
+            motion.Move(Vector3.right, 1f);
+            EngineLoop.RunFrames(30);
+
+            Assert.True(motion.isMoving);
+            Assert.True(((AnimMotion)motion).currentSpeedFactor > 0.9f);
+            Assert.Equal(1f, Vector3.Dot(mech.transform.forward, Vector3.right), 2);
+
+            // The jump waits for the animator's jump state, then pushes up and along the move.
+            jumping.Jump();
+            Assert.True(animator.GetBool("jump"));
+            animator.Play("jump");
+            EngineLoop.RunFrames(1);
+
+            Assert.False(animator.GetBool("jump"));
+            Assert.Equal(new Vector3(4f, 12f, 0f), mech.rigidbody.velocity);
+
+            // Rising fast with the ground out of reach below, the mech is in the air.
+            mech.transform.position = new Vector3(0f, 5f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.False(dynamics.isGrounded);
+
+            motion.Move(Vector3.right, 0f);
+            EngineLoop.RunFrames(30);
+            Assert.False(motion.isMoving);
+        }
+
+        [Fact]
+        public void AnAimingMechFindsTheFoeAheadAndLocksItWhileInLockRange()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 30f));
+            var behind = MakeFullMech("behind", new Vector3(0f, 0f, -10f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
+            TeamManager.GetTeamWithIndex(1).Add(behind);
+            var targets = Iface.FindIface<ITargetController>(mech);
+            var locking = Iface.FindIface<ITargetLocking>(mech);
+            var states = new System.Collections.Generic.List<TargetLockState>();
+            locking.TargetLockStateChangedEvent += (state, previous, source) => states.Add(state);
+            Iface.FindIface<IAimingController>(mech).isAiming = true;
+            Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
+
+            locking.RequireTargetLocking();
+            EngineLoop.RunFrames(3);
+
+            // The nearest foe in the aim cone is the target, not the nearer one behind.
+            Assert.Same(foe, targets.target);
+            Assert.Equal(TargetLockState.Locking, locking.targetLockState);
+
+            // Lock time is one second; a full detection runs every third quarter second.
+            EngineLoop.RunFrames(60);
+            Assert.Equal(TargetLockState.Locked, locking.targetLockState);
+
+            // Out of lock range the lock is lost but the target is kept.
+            foe.transform.position = new Vector3(0f, 0f, 70f);
+            EngineLoop.RunFrames(30);
+            Assert.Same(foe, targets.target);
+            Assert.Equal(TargetLockState.Unlocked, locking.targetLockState);
+
+            // A destroyed target is dropped at once.
+            foe.GetComponent<DamageController>().AffectHp(new DamageInfo(5000f, null, 0f));
+            Assert.Null(targets.target);
+            Assert.Equal(new[] { TargetLockState.Unlocked, TargetLockState.Locking, TargetLockState.Locked, TargetLockState.Unlocked }, states);
+
+            locking.UnrequireTargetLocking();
+            Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
+        }
+
+        private static (string, object)[] Gun(float ammo, float damage)
+        {
+            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
+            return new (string, object)[]
+            {
+                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
+                ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
+                ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
+                ("_primaryProjectileParticleEmitter", emitter),
+            };
+        }
+
+        [Fact]
+        public void AParticleGunSpendsAmmoPerShotHitsTheFoeAndReloadsWhenEmpty()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
+            EngineLoop.RunFrames(1);
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(3f, 10f));
+            var reloads = new System.Collections.Generic.List<bool>();
+            gun.ReloadingEvent += (reloading, wasReloading, byAmmo, weapon) => reloads.Add(reloading);
+            EngineLoop.RunFrames(1);
+
+            gun.scheduledShotCount = 5;
+            EngineLoop.RunFrames(12);
+
+            // Three shots empty the gun; the reload locks shooting until the ammo is back.
+            Assert.Equal(0f, gun.ammo);
+            Assert.True(gun.isReloading);
+            Assert.True(gun.isShootingLockedByReload);
+            Assert.Equal(2, gun.scheduledShotCount);
+            Assert.Equal(970f, foe.GetComponent<DamageController>().hp, 3);
+
+            EngineLoop.RunFrames(30);
+
+            Assert.False(gun.isReloading);
+            Assert.Equal(0, gun.scheduledShotCount);
+            Assert.Equal(1f, gun.ammo);
+            Assert.Equal(950f, foe.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(5, gun.shotCounter);
+        }
+
+        // Two mechs facing each other across 20 m, each in its team, started.
+        private static (Mech mech, Mech foe) FaceOff()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
+            EngineLoop.RunFrames(1);
+            return (mech, foe);
+        }
+
+        [Fact]
+        public void ATapOfABurstGunFiresTheWholeBurstAndTheNextWaitsTheBurstInterval()
+        {
+            var (mech, foe) = FaceOff();
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(30f, 10f));
+            var burst = gun.gameObject.AddComponent<WeaponBurstController>();
+            Serialized(burst, "_burstLength", 3);
+            Serialized(burst, "_burstInterval", 1f);
+            EngineLoop.RunFrames(1);
+
+            gun.scheduledShotCount = 1;
+            EngineLoop.RunFrames(15);
+            Assert.Equal(3, gun.shotCounter);
+            Assert.Equal(970f, foe.GetComponent<DamageController>().hp, 3);
+
+            // Held down: the next burst starts a burst interval after the last one began its wait.
+            gun.scheduledShotCount = int.MaxValue;
+            EngineLoop.RunFrames(15);
+            Assert.Equal(3, gun.shotCounter);
+            EngineLoop.RunFrames(20);
+            Assert.Equal(6, gun.shotCounter);
+        }
+
+        [Fact]
+        public void AChargeGunChargesWhileReleasedAndFiresItsChargeOnPress()
+        {
+            var (mech, foe) = FaceOff();
+            var gun = Mount<ChargeParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            Serialized(gun, "_maxCharge", 5);
+            Serialized(gun, "_chargeRate", 2f);
+            var charging = new System.Collections.Generic.List<bool>();
+            gun.ChargeStateChangedEvent += (isCharging, weapon) => charging.Add(isCharging);
+            Assert.True(gun.isCharging);
+
+            // Two charges a second, from the activation on.
+            EngineLoop.RunFrames(61);
+            Assert.InRange(gun.chargeValue, 4f, 4.1f);
+
+            // Press: the charge leaves as one shot of four projectiles.
+            gun.scheduledShotCount = int.MaxValue;
+            EngineLoop.RunFrames(5);
+            Assert.False(gun.isCharging);
+            Assert.Equal(6f, gun.ammo);
+            Assert.Equal(4, gun.shotCounter);
+            Assert.Equal(960f, foe.GetComponent<DamageController>().hp, 3);
+
+            // Release: charging starts again from the minimum.
+            gun.scheduledShotCount = 0;
+            Assert.True(gun.isCharging);
+            Assert.Equal(1f, gun.chargeValue);
+            Assert.Equal(new[] { false, true }, charging);
+        }
+
+        // A rocket launcher whose rocket has come down at a point (rockets fly as particles, which
+        // the engine stand-in does not move): the blast is the launcher's own.
+        private class Launcher : RocketLauncher
+        {
+            public void Detonate(Vector3 point)
+            {
+                var hit = new RaycastHit { point = point, normal = Vector3.up };
+                ProcessHit(ref hit);
+            }
+        }
+
+        [Fact]
+        public void ARocketBlastDamagesEachFoeInItsRadiusOnce()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var near = MakeFullMech("near", new Vector3(0f, 0f, 20f));
+            var arm = new GameObject("arm");
+            arm.transform.SetParent(near.transform, false);
+            arm.transform.localPosition = new Vector3(1f, 1f, 0f);
+            arm.AddComponent<SphereCollider>();
+            Serialized(arm.AddComponent<Hitable>(), "_damageController", near.GetComponent<DamageController>());
+            var edge = MakeFullMech("edge", new Vector3(4f, 0f, 20f));
+            var far = MakeFullMech("far", new Vector3(10f, 0f, 20f));
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            foreach (var foe in new[] { near, edge, far })
+                TeamManager.GetTeamWithIndex(1).Add(foe);
+            EngineLoop.RunFrames(1);
+            var launcher = Mount<Launcher>(mech, new Vector3(0f, 1f, 0f), ("_damage", 100f), ("_damageRadius", 4f),
+                ("_rocketEmitter", new GameObject("rockets").AddComponent<ParticleSystem>()));
+
+            Assert.Equal(4f, ((ISplashWeapon)launcher).damageRadius);
+            launcher.Detonate(new Vector3(0.5f, 0f, 20f));
+
+            Assert.Equal(900f, near.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(900f, edge.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(1000f, far.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
+        }
+
+        [Fact]
+        public void AnAbilityWithChargesRunsForItsDurationAndWaitsForACharge()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var boost = new GameObject("boost");
+            boost.transform.SetParent(mech.transform, false);
+            var mutator = boost.AddComponent<Game.Mutator.MechMutator>();
+            mutator.enabled = false;
+            boost.SetActive(false);
+            var ability = boost.AddComponent<NetworkAbilityWithCharges>();
+            Serialized(ability, "_duration", 2f);
+            Serialized(ability, "_activateCooldown", 3f);
+            Serialized(ability, "_maxChargesCount", 2);
+            Serialized(ability, "_chargeRegenerationTime", 5f);
+            Serialized(ability, "_equipmentSlotIndex", new int[0]);
+            Serialized(ability, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[] { mutator });
+            boost.SetActive(true);
+            var changes = new System.Collections.Generic.List<bool>();
+            ability.ActiveStateChanged += changes.Add;
+            EngineLoop.RunFrames(1);
+
+            // Pressed: active for two seconds with its mutators on; a press meanwhile does nothing.
+            ability.OnAction();
+            Assert.True(mutator.enabled);
+            EngineLoop.RunFrames(30);
+            ability.OnAction();
+            EngineLoop.RunFrames(35);
+            Assert.False(mutator.enabled);
+            Assert.Equal(new[] { true, false }, changes);
+
+            // The cooldown (three seconds from the start) is over: the second charge runs.
+            EngineLoop.RunFrames(30);
+            ability.OnAction();
+            EngineLoop.RunFrames(70);
+            Assert.Equal(new[] { true, false, true, false }, changes);
+
+            // No charge left until one comes back: five seconds after the first use, plus the two
+            // seconds each use was active.
+            ability.OnAction();
+            Assert.Equal(4, changes.Count);
+            EngineLoop.RunFrames(60);
+            ability.OnAction();
+            Assert.Equal(4, changes.Count);
+            EngineLoop.RunFrames(50);
+            ability.OnAction();
+            Assert.Equal(new[] { true, false, true, false, true }, changes);
+        }
+    }
+}
