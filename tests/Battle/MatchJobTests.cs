@@ -67,11 +67,14 @@ namespace Tests.Battle
 			_prefabs.SetActive(false);
 			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
 			SceneManager.RegisterBuilder(Location, BuildLocation);
-			// The bot match lasts a few seconds, fills the enemy team with bots, logs itself and
-			// shows its finish message.
+			// The bot match lasts a few seconds, puts a bot in each team, logs itself and shows
+			// its finish message.
 			GameObject matchPrefab = Prefab("Matches/KOHBotMatch");
 			var match = matchPrefab.AddComponent<KOHBotMatch>();
-			Deserialized(matchPrefab.AddComponent<BotMasterController>());
+			Deserialized(matchPrefab.AddComponent<BotMasterController>()).friendsPresets = new[]
+			{
+				new BotMasterController.BotsPreset { botIds = new[] { "Wingman" } },
+			};
 			Set(match, "_maxMatchDuration", MatchSeconds);
 			Set(match, "_matchLoggerPrefab", Prefab("Matches/BotKOHLogger").AddComponent<Game.Logger.BotKOHLogger>());
 			Set(match, "_matchAdditiveScene", new[] { "UI/Battle/MatchFinishMessage" });
@@ -88,7 +91,7 @@ namespace Tests.Battle
 			Set(message, "_showMessageTimeout", 0.2f);
 			Set(message, "_leaveTimeout", 0.2f);
 			RegisterMech();
-			RegisterBot();
+			RegisterBots();
 			// The multi-kill banner the match context puts up.
 			Prefab("UI/InfoElements/MultiKill").AddComponent<GameUI.MultiKillView>();
 			// The menu's picture shown while the battle loads.
@@ -105,7 +108,7 @@ namespace Tests.Battle
 		{
 			MechPrefab("Mechs/" + MechType);
 			Provider<MechConfigProviderAsset>();
-			Provider<MechProviderAsset>(MechType + "#1#1", "Mechs/" + MechType);
+			Provider<MechProviderAsset>(MechType + "#1#1");
 		}
 
 		// A mech prefab: a body the engine moves and animates, the mech, its turret aiming and
@@ -122,30 +125,40 @@ namespace Tests.Battle
 			return mech;
 		}
 
-		// The bots the match's bot master puts in the enemy team: a mech driven by its bot
-		// controller, whose behaviour at the match start is to aim at the nearest enemy.
-		private static void RegisterBot()
+		// The bots the match's bot master hands out, the wingman to the player's team and the
+		// gunner to the enemy: a mech driven by its bot controller, whose behaviour at the match
+		// start is to aim at the nearest enemy.
+		private static void RegisterBots()
 		{
-			GameObject bot = MechPrefab("Bots/Gunner");
-			var controller = Deserialized(bot.AddComponent<BotMechController>());
-			controller.nickName = "Gunner";
-			controller.debugServerProperties.playerId = "bot-1";
-			controller.debugServerProperties.mechId = "bot-mech-1";
-			var behaviours = Deserialized(bot.AddComponent<BotBehavioursController>());
-			foreach (var f in typeof(BotBehavioursController).GetFields())
-				if (f.FieldType == typeof(BotBehavioursController.BotBehaviours))
-					f.SetValue(behaviours, BotBehavioursController.BotBehaviours.IgnoreThisEvent);
-			behaviours.onMatchStartedBehaviour = BotBehavioursController.BotBehaviours.ShootNearestEnemy;
-			Provider<BotProviderAsset>("Gunner", "Bots/Gunner");
+			var entries = new[] { "Wingman", "Gunner" };
+			foreach (string name in entries)
+			{
+				GameObject bot = MechPrefab("Bots/" + name);
+				var controller = Deserialized(bot.AddComponent<BotMechController>());
+				controller.nickName = name;
+				controller.debugServerProperties.playerId = "bot-" + name;
+				controller.debugServerProperties.mechId = "bot-mech-" + name;
+				var behaviours = Deserialized(bot.AddComponent<BotBehavioursController>());
+				foreach (var f in typeof(BotBehavioursController).GetFields())
+					if (f.FieldType == typeof(BotBehavioursController.BotBehaviours))
+						f.SetValue(behaviours, BotBehavioursController.BotBehaviours.IgnoreThisEvent);
+				behaviours.onMatchStartedBehaviour = BotBehavioursController.BotBehaviours.ShootNearestEnemy;
+			}
+			Provider<BotProviderAsset>(entries);
 		}
 
-		// A resource provider asset as the build holds it: enabled with its entries.
-		private static void Provider<T>(string id = null, string path = null) where T : ScriptableObject
+		// A resource provider asset as the build holds it: enabled with its entries (each id's
+		// prefab under Mechs/ or Bots/).
+		private static void Provider<T>(params string[] ids) where T : ScriptableObject
 		{
 			T asset = ScriptableObject.CreateInstance<T>();
-			if (id == null)
+			if (ids.Length == 0)
 				return;
-			Set(asset, "_resources", new[] { new Game.Resource.ResourceEntry { id = id, path = path } });
+			Set(asset, "_resources", Array.ConvertAll(ids, id => new Game.Resource.ResourceEntry
+			{
+				id = id,
+				path = (typeof(T) == typeof(BotProviderAsset) ? "Bots/" : "Mechs/") + id.Split('#')[0],
+			}));
 			typeof(T).GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(asset, null);
 		}
 
@@ -184,7 +197,8 @@ namespace Tests.Battle
 			throw new MissingFieldException(component.GetType().FullName, field);
 		}
 
-		// The location: a base for each team, the second one to the east of the first.
+		// The location: its battle camera, and a base for each team, the second one to the east
+		// of the first.
 		private static void BuildLocation()
 		{
 			var level = new GameObject("Level");
@@ -197,6 +211,12 @@ namespace Tests.Battle
 				bases[i].position = new Vector3(BaseDistance * i, 0, 0);
 				bases[i].gameObject.layer = LayerMask.NameToLayer("Team" + i);
 			}
+			// The battle camera and what it spectates.
+			var camera = new GameObject("BattleCamera");
+			camera.transform.SetParent(level.transform, false);
+			camera.AddComponent<Camera>();
+			Deserialized(camera.AddComponent<Game.Camera.ThirdPersonCameraController>());
+			camera.AddComponent<SpectatorController>();
 			var points = level.AddComponent<SpawnPoints>();
 			Set(points, "_matchTypeMask", Game.Match.MatchType.BotKOH);
 			Set(points, "_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = bases } });
@@ -295,13 +315,34 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
 			var bot = ((Mech)enemies.Members[0]).GetComponent<BotMechController>();
 			Assert.Equal("Gunner", bot.mech.name);
-			Assert.Equal("bot-mech-1", bot.mech.inventoryId);
+			Assert.Equal("bot-mech-Gunner", bot.mech.inventoryId);
 			Assert.Equal(BaseDistance, Vector3.Distance(bot.transform.position, player.transform.position), 3);
 
 			var aim = Game.Common.Iface.FindIface<Game.Weapon.IAimingController>(bot.mech);
 			Vector3 toPlayer = (player.transform.position - bot.transform.position).normalized;
 			Assert.True(RunUntil(() => Vector3.Dot(aim.direction, toPlayer) > 0.99f), Log);
 			Assert.True(bot.isBotActive);
+		}
+
+		[AppJob]
+		public void AfterThePlayersMechIsDestroyedTheCameraSpectatesALivingTeammateUntilThePlayerLeaves()
+		{
+			KOHBotMatch match = StartedBotMatch();
+			Mech player = SpawnedPlayer();
+			var camera = (Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance;
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress && match.team.Members.Count == 2), Log);
+			Assert.Same(player.root, camera.bindTransform);
+			var wingman = (Mech)match.team.Members[match.team.Members[0] == (Game.Team.ITeamMember)player ? 1 : 0];
+
+			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(player).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
+			Assert.Null(Game.Actor.PlayerActor.instance);
+			SpectatorController.instance.NextSpectator();
+
+			Assert.Same(wingman.root, camera.bindTransform);
+
+			// The spectator leaves, as its view's leave button does.
+			match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
 		}
 	}
 
