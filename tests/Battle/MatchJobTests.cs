@@ -267,7 +267,7 @@ namespace Tests.Battle
 		[AppJob]
 		public void MatchmakingStartsABotMatchInItsLocationWithAMatchContext()
 		{
-			KOHBotMatch match = StartedBotMatch();
+			StartedBotMatch();
 
 			Assert.Equal(Location, SceneManager.GetActiveScene().name);
 			Assert.NotNull(App.Instance.FindContext("MatchContext"));
