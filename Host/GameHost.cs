@@ -67,7 +67,9 @@ namespace Host
 			host.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "mech-client-host", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(host.DataPath);
 			Application.persistentDataPath = host.DataPath;
-			Application.dataPath = Path.Combine(host.DataPath, "data");
+			// On Android the data path is the APK, and the streaming assets a jar URL into it.
+			Application.dataPath = PackApk(host.DataPath);
+			Application.streamingAssetsPath = "jar:file://" + Application.dataPath + "!/assets";
 
 			Application.logMessageReceivedThreaded += host.OnLog;
 
@@ -79,6 +81,24 @@ namespace Host
 				: StandInServer.Start(repliesFolder, key, shipped);
 			config.ProfileApiUrl = host.Server.ApiUrl;
 			return host;
+		}
+
+		// The build's streaming assets, shipped next to the host.
+		private static string ShippedStreamingAssets
+		{
+			get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
+		}
+
+		// Packs the shipped streaming assets into an APK in the folder, under "assets/", as the
+		// build does.
+		private static string PackApk(string folder)
+		{
+			string apk = Path.Combine(folder, "base.apk");
+			File.Delete(apk);
+			using (var zip = System.IO.Compression.ZipFile.Open(apk, System.IO.Compression.ZipArchiveMode.Create))
+				foreach (string file in Directory.GetFiles(ShippedStreamingAssets, "*", SearchOption.AllDirectories))
+					System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zip, file, "assets/" + Path.GetRelativePath(ShippedStreamingAssets, file).Replace('\\', '/'));
+			return apk;
 		}
 
 		/// <summary>
@@ -324,9 +344,14 @@ namespace Host
 			Set(dialogManager, "_background", Child(dialogs, "Background").AddComponent<UnityEngine.UI.RawImage>());
 			Set(dialogManager, "_rectTransform", dialogs.GetComponent<RectTransform>() ?? dialogs.AddComponent<RectTransform>());
 
+			// The fade overlay: a picture faded through the canvas group it requires, blurred by
+			// the standard assets' fast blur shader (a downsample pass, then the blur pass pairs).
 			GameObject fade = Child(uiRoot, "FadeInOutController");
 			fade.AddComponent<UnityEngine.UI.RawImage>();
-			Add(fade, "GameUI.FadeInOutController");
+			CanvasGroup fadeGroup = fade.AddComponent<CanvasGroup>();
+			Component fadeController = Add(fade, "GameUI.FadeInOutController");
+			Set(fadeController, "canvasGroup", fadeGroup);
+			Set(fadeController, "blurShader", Shader.Find("Hidden/FastBlur"));
 
 			Add(Child(uiRoot, "UpgradeNotificationController"), "UpgradeNotificationController");
 			return uiRoot;

@@ -1,7 +1,9 @@
+using System.Collections;
 using System.Collections.Generic;
 using BattleMechs.Client.Api.V1;
 using Game.Core;
 using Game.Mail;
+using GameUI;
 using UnityEngine;
 using Xunit;
 using static Tests.AppJobs;
@@ -9,7 +11,8 @@ using static Tests.AppJobs;
 namespace Tests.Start
 {
 	// The app core's jobs in the booted app (its own process; MenuJobTests shows the pattern):
-	// settings kept over a start, and mail handed to its subscribers.
+	// settings kept over a start, mail handed to its subscribers, the shipped localization and the
+	// UI root's fade.
 	[Collection("Engine")]
 	public class AppCoreJobTests
 	{
@@ -68,6 +71,45 @@ namespace Tests.Start
 
 			MailMessenger.Unsubscribe(inbox);
 			MailMessenger.Unsubscribe(later);
+		}
+
+		// The first scene reads the localization shipped in the streaming assets, which on Android
+		// sit inside the APK.
+		[AppJob]
+		public void TheShippedLocalizationIsReadFromTheStreamingAssets()
+		{
+			BootMenu(() => { });
+
+			Assert.True(Game.Localization.Localization.IsInitialized, Log);
+			Assert.Equal("en", Game.Localization.Localization.Language);
+			Assert.Equal("A new version of the game is out. Please update to keep playing.", Game.Localization.Localization.GetText("Force update", false));
+			Assert.DoesNotContain("streaming assets folder failed", Log);
+		}
+
+		// As a screen part swaps the mech under it: the screen is frozen under the fade (captured and
+		// blurred), then revealed.
+		[AppJob]
+		public void TheUIRootsFadeFreezesTheScreenThenRevealsIt()
+		{
+			BootMenu(() => { });
+			FadeInOutController fade = MenuContext.CoreGameUI.UIRoot.FadeInOutController;
+			float frozenAlpha = -1;
+			bool revealed = false;
+
+			ApplicationContext.CoroutineRunner.Start(FreezeThenReveal(fade, alpha => frozenAlpha = alpha, () => revealed = true));
+
+			Assert.True(RunUntil(() => revealed), Log);
+			Assert.Equal(1f, frozenAlpha);
+			Assert.Equal(0f, fade.canvasGroup.alpha);
+			Assert.False(fade.gameObject.activeSelf);
+			Assert.DoesNotContain("FadeInOutController", Log);
+		}
+
+		private static IEnumerator FreezeThenReveal(FadeInOutController fade, System.Action<float> frozen, System.Action revealed)
+		{
+			yield return fade.StartCoroutine(fade.FreezeScreen());
+			frozen(fade.canvasGroup.alpha);
+			fade.StartFadeIn(revealed);
 		}
 	}
 

@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine (UnityEngine): WWW (with ThreadPriority, and AssetBundle and
 // AssetBundleRequest, which find nothing), doing real HTTP through System.Net.Http (and
-// reading file:// URLs from disk). The request starts when the object is made; isDone turns true
-// when the reply has come; text, bytes, error and responseHeaders then hold the reply, as the
+// reading file:// URLs from disk, jar:file:// URLs from the APK's zip). The request starts when
+// the object is made; isDone turns true when the reply has come; text, bytes, error and responseHeaders then hold the reply, as the
 // engine gives them (header names in upper case, HTTP failures as "404 Not Found").
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -16,6 +17,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         internal const string CannotConnect = "Cannot connect to destination host";
+        const string JarFile = "jar:file://";
 
         static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -101,6 +103,26 @@ namespace UnityEngine
         {
             try
             {
+                // A file inside the APK (Android's streaming assets): jar:file://<apk>!/<entry>.
+                int inApk = url.IndexOf("!/", StringComparison.Ordinal);
+                if (url.StartsWith(JarFile, StringComparison.Ordinal) && inApk > 0)
+                {
+                    using (var apk = ZipFile.OpenRead(url.Substring(JarFile.Length, inApk - JarFile.Length)))
+                    {
+                        ZipArchiveEntry entry = apk.GetEntry(url.Substring(inApk + 2));
+                        if (entry == null)
+                            _error = "Couldn't open file " + url;
+                        else
+                            using (var read = entry.Open())
+                            using (var copy = new MemoryStream())
+                            {
+                                await read.CopyToAsync(copy, _cancel.Token).ConfigureAwait(false);
+                                _bytes = copy.ToArray();
+                            }
+                    }
+                    return;
+                }
+
                 Uri uri;
                 if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.IsFile)
                 {
