@@ -41,6 +41,20 @@ namespace Tests.Start
 		}
 	}
 
+	// The EULA service takes over only the two licence codes, and only with the agreement's URL:
+	// other refusals stay with the caller (no popup).
+	public class EulaRuleTests
+	{
+		[Theory]
+		[InlineData("EULA_ACCEPT_NEEDS_UPDATE", null)]
+		[InlineData("BAD_REQUEST", "http://127.0.0.1/eula")]
+		public void ARefusalWithoutTheLicenceCodeAndUrlIsLeftToTheCaller(string code, string url)
+		{
+			var error = (ResponseError)System.Enum.Parse(typeof(ResponseError), code);
+			Assert.False(new EulaService().ResolveMessage(error, new LoginErrorMessage { code = code, EulaUrl = url }, null));
+		}
+	}
+
 	public class EulaJobProcessTests
 	{
 		[Fact]
