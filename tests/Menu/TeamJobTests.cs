@@ -22,6 +22,8 @@ namespace Tests.Menu
 	public class TeamJobTests
 	{
 		private const string MechShard = "shard_mech";
+		private const string TankShard = "shard_tank";
+		private const string CannonShard = "shard_cannon";
 
 		private static DiContainer BootMenu()
 		{
@@ -33,17 +35,24 @@ namespace Tests.Menu
 				SquadAndDuelReplies();
 				HappeningReplies();
 			});
-			// The prefab lists of mechs and equipment, as the build preloads them (none listed here).
+			// What the Menu scene holds beyond the host's start: the prefab lists of mechs and
+			// equipment (ResourcesInit's provider assets; none listed here) and the UI sounds.
 			if (Game.Resource.ResourceProvider<Game.MechConfigurator>.instance == null)
 			{
 				UnityEngine.ScriptableObject.CreateInstance<MechConfigProviderAsset>();
 				UnityEngine.ScriptableObject.CreateInstance<Game.Equipment.EquipmentConfigProviderAsset>();
+				var sounds = new UnityEngine.GameObject("UISounds");
+				sounds.SetActive(false);
+				sounds.AddComponent<UnityEngine.AudioSource>();
+				sounds.AddComponent<UISoundsController>();
+				sounds.SetActive(true);
 			}
 			return container;
 		}
 
 		// The player's garage as shipped, at the server's time now, with a mech type bought with 50
-		// shards (50 of them held) and a lottery running.
+		// shards (50 of them held), one bought with 80 (30 held), a cannon bought with 20 (20 held)
+		// and a lottery running.
 		private static void GarageReplies()
 		{
 			GarageMessage garage;
@@ -56,7 +65,19 @@ namespace Tests.Menu
 				id = "scout", level = 1, rank = 1, inShop = true,
 				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = MechShard, value = 50 } },
 			});
+			garage.types.mechTypes.Add(new MechFullTypeMessage
+			{
+				id = "tank", level = 1, rank = 1, inShop = true,
+				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = TankShard, value = 80 } },
+			});
+			garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage
+			{
+				id = "cannon", level = 1, rank = 1, inShop = true,
+				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = CannonShard, value = 20 } },
+			});
 			garage.fullPlayer.Shards.Add(new IdWithLong { id = MechShard, value = 50 });
+			garage.fullPlayer.Shards.Add(new IdWithLong { id = CannonShard, value = 20 });
+			garage.fullPlayer.Shards.Add(new IdWithLong { id = TankShard, value = 30 });
 			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
 			{
 				Id = "lucky",
@@ -69,6 +90,8 @@ namespace Tests.Menu
 		private static void CollectReplies()
 		{
 			Reply("mech/buy", new MechBuyMessage { mechMessage = new MechMessage { id = "scout-1", itemId = "scout", level = 1, rank = 1 } });
+			Reply("equipment/add", new BeanWithId { id = "cannon-1" });
+			Reply("equipment/get/cannon-1", new Equipment { id = "cannon-1", itemId = "cannon", level = 1, rank = 1 });
 		}
 
 		private static void UpdateEquipmentReplies()
@@ -309,6 +332,30 @@ namespace Tests.Menu
 
 			Assert.True(RunUntil(() => Player.ServerPlayerData.mechs.Exists(x => x.id == "scout-1")), Log);
 			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(MechShard)) == 0), Log);
+		}
+
+		[AppJob]
+		public void CollectingAnEquipmentShardAddsTheItemAndWithdrawsItsShards()
+		{
+			DiContainer container = BootMenu();
+
+			container.Resolve<CollectShardedEntitySignal>().Dispatch(PlayerContext.ShardsService.GetShardInfo(CannonShard), "test", () => { });
+
+			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(CannonShard)) == 0), Log);
+			Assert.Contains(Player.ServerPlayerData.equipment, x => x.id == "cannon-1");
+		}
+
+		[AppJob]
+		public void CollectingWithTooFewShardsEndsAtOnceAndKeepsThem()
+		{
+			DiContainer container = BootMenu();
+			bool completed = false;
+
+			container.Resolve<CollectShardedEntitySignal>().Dispatch(PlayerContext.ShardsService.GetShardInfo(TankShard), "test", () => completed = true);
+
+			Assert.True(completed);
+			Assert.Equal(30, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(TankShard)));
+			Assert.DoesNotContain(Player.ServerPlayerData.mechs, x => x.itemId == "tank");
 		}
 
 		[AppJob]
