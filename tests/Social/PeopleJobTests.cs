@@ -57,6 +57,13 @@ namespace Tests.Social
 				ProtoBuf.Serializer.Serialize(stream, message);
 		}
 
+		/// <summary>Writes hangar replies that carry no data (an empty message).</summary>
+		private static void NoDataHangarReplies(params string[] routes)
+		{
+			foreach (string route in routes)
+				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
+		}
+
 		private static Squad SquadOf(params string[] players)
 		{
 			var squad = new Squad { Slots = new List<Squad.Slot>() };
@@ -72,18 +79,15 @@ namespace Tests.Social
 
 		private static void SquadReplies()
 		{
-			string me = Me;
-			HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1", State = SquadOf(me) });
-			HangarReply("squads-v2/accept-invite", new JoinSquadResponse { State = SquadOf("p2", me) });
-			HangarReply("squads-v2/get", new GetSquadResponse { State = SquadOf(me, "p2") });
+			HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me) });
+			HangarReply("squads-v2/accept-invite", new JoinSquadResponse { State = SquadOf("p2", Me) });
+			HangarReply("squads-v2/get", new GetSquadResponse { State = SquadOf(Me, "p2") });
 			HangarReply("v1/player/get-player-info", new BattleMechs.Client.Api.V1.Clans.GetPlayersResponse
 			{
-				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { Profile(me), Profile("p2") },
+				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { Profile(Me), Profile("p2") },
 			});
-			foreach (string route in new[] { "squads-v2/invite", "squads-v2/kick", "squads-v2/change-leader", "squads-v2/leave" })
-				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
+			NoDataHangarReplies("squads-v2/invite", "squads-v2/kick", "squads-v2/change-leader", "squads-v2/leave");
 		}
-
 
 		private static BattleMechs.Client.Api.V1.Duels.Duel DuelOf(string master, string opponent)
 		{
@@ -105,8 +109,7 @@ namespace Tests.Social
 		{
 			HangarReply("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse { DuelId = "duel-1", State = DuelOf(Me, null) });
 			HangarReply("v1/duels/accept-opponent-invite", new BattleMechs.Client.Api.V1.Duels.JoinDuelResponse { State = DuelOf("p2", Me) });
-			foreach (string route in new[] { "v1/duels/invite-opponent", "v1/duels/ready", "v1/duels/leave" })
-				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
+			NoDataHangarReplies("v1/duels/invite-opponent", "v1/duels/ready", "v1/duels/leave");
 		}
 
 		[AppJob]
@@ -162,6 +165,7 @@ namespace Tests.Social
 			Assert.Equal(0, MenuContext.FriendsManager.GetActiveProvidersCount());
 			Assert.False(MenuContext.FriendsManager.HasFriends());
 
+			// The squad and duel screens' history list asks for the last games' players so.
 			BattleMechs.Client.Api.V1.Clans.GetPlayersFromLastGamesResponse last = null;
 			BattleMechs.Client.RestApiClient.ClanResource.GetPlayersFromLastGames(r => last = r, null);
 			Assert.True(RunUntil(() => last != null), Log);
@@ -192,6 +196,7 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => renamed), Log);
 			Assert.Equal("Ace", Player.name);
 
+			// The menu screen's country widget sets the country so.
 			BattleMechs.Client.RestApiClient.PlayerResource.SetCountry("FR", () => countrySet = true, null);
 			Assert.True(RunUntil(() => countrySet), Log);
 		}
