@@ -18,7 +18,7 @@ namespace Tests.Battle
     public class CombatJobTests
     {
         // A prefab's serialized value.
-        private static void Serialized(object target, string field, object value)
+        internal static void Serialized(object target, string field, object value)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
@@ -33,14 +33,15 @@ namespace Tests.Battle
         }
 
         // The frame loop of the actor parts, as the app context begins it.
-        private static void BeginUpdateQueue()
+        internal static void BeginUpdateQueue()
         {
             ApplicationContext.UpdateQueue = new UpdateQueue();
             ApplicationContext.UpdateQueue.Begin();
         }
 
-        // A mech as its prefab holds it: body, animator, turret, damage, and the part configs.
-        private static Mech MakeFullMech(string name, Vector3 position, float maxHp = 1000f)
+        // A mech prefab: body, animator, turret, damage, and the part configs; parts adds more
+        // before it is used. The prefab itself stays inactive.
+        internal static Mech MechPrefab(string name, Vector3 position, float maxHp = 1000f, System.Action<GameObject> parts = null)
         {
             var body = new GameObject(name);
             body.SetActive(false);
@@ -66,12 +67,20 @@ namespace Tests.Battle
             Serialized(mech, "animJumpingConfig", new AnimJumping.Config { jumpVertImpulse = 12f, jumpHorizImpulse = 4f });
             Serialized(mech, "mechDynamicsConfig", new MechDynamics.Config { sqVertVelocityTreshold = 0.01f, groundTestDistance = 50f, maxDistanceToGround = 0.5f, minLandingVertVelocity = -1f, minLandingDistance = 1f });
             Serialized(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
-            body.SetActive(true);
+            if (parts != null)
+                parts(body);
+            return mech;
+        }
+
+        internal static Mech MakeFullMech(string name, Vector3 position, float maxHp = 1000f, System.Action<GameObject> parts = null)
+        {
+            var mech = MechPrefab(name, position, maxHp, parts);
+            mech.gameObject.SetActive(true);
             return mech;
         }
 
         // A weapon mounted on a mech that has joined its team, as its equipment slot mounts it.
-        private static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
+        internal static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
         {
             var mount = new GameObject(typeof(T).Name);
             mount.SetActive(false);
@@ -122,7 +131,7 @@ namespace Tests.Battle
             return game;
         }
 
-        private static void BeginBattle()
+        internal static void BeginBattle()
         {
             EngineLoop.Reset();
             Host.ProjectSettings.Apply();
@@ -281,7 +290,7 @@ namespace Tests.Battle
             Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
         }
 
-        private static (string, object)[] Gun(float ammo, float damage)
+        internal static (string, object)[] Gun(float ammo, float damage)
         {
             var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
             return new (string, object)[]
@@ -328,13 +337,18 @@ namespace Tests.Battle
             Assert.Equal(5, gun.shotCounter);
         }
 
-        // Two mechs facing each other across 20 m, each in its team, started.
-        private static (Mech mech, Mech foe) FaceOff()
+        // Two mechs facing each other across 20 m, each in its team, started; foeParts adds to the foe.
+        internal static (Mech mech, Mech foe) FaceOff()
+        {
+            return FaceOffWith(null);
+        }
+
+        internal static (Mech mech, Mech foe) FaceOffWith(System.Action<GameObject> foeParts)
         {
             BeginBattle();
             BeginUpdateQueue();
             var mech = MakeFullMech("mech", Vector3.zero);
-            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f), 1000f, foeParts);
             TeamManager.GetTeamWithIndex(0).Add(mech);
             TeamManager.GetTeamWithIndex(1).Add(foe);
             EngineLoop.RunFrames(1);

@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+using Game.Actor;
 using Game.Damage;
+using Game.Team;
+using Game.Weapon;
 using UnityEngine;
 using Xunit;
+using static Tests.Battle.CombatJobTests;
 
 namespace Tests.Battle
 {
@@ -69,6 +74,154 @@ namespace Tests.Battle
 
             Assert.Equal(100f, body.hp, 3);
             Assert.Equal(0.5f, body.health, 3);
+        }
+
+        [Fact]
+        public void AMechShotDownStopsLeavesItsTeamAndARespawnFromItsPrefabStartsWhole()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var prefab = MechPrefab("foe", new Vector3(0f, 0f, 20f), 25f);
+            var foe = Object.Instantiate(prefab);
+            foe.gameObject.SetActive(true);
+            Team foes = TeamManager.GetTeamWithIndex(1);
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            foes.Add(foe);
+            var removed = new List<DamageInfo>();
+            foes.memberRemovedEvent += (member, index, team, info) => removed.Add(info);
+            EngineLoop.RunFrames(1);
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            EngineLoop.RunFrames(1);
+
+            gun.scheduledShotCount = 5;
+            EngineLoop.RunFrames(20);
+
+            // The third hit kills; the shots after it fly on through the wreck's place.
+            var body = foe.GetComponent<DamageController>();
+            Assert.True(body.isDestructed);
+            Assert.Equal(ActorState.Destructed, foe.actorState);
+            Assert.Empty(foes.Members);
+            Assert.Same(gun, Assert.Single(removed).causer);
+
+            var respawn = Object.Instantiate(prefab);
+            respawn.gameObject.SetActive(true);
+            foes.Add(respawn);
+            EngineLoop.RunFrames(1);
+
+            Assert.Equal(25f, respawn.GetComponent<DamageController>().hp, 3);
+            Assert.Equal(ActorState.Active, respawn.actorState);
+            Assert.Single(foes.Members);
+        }
+
+        [Fact]
+        public void AnEnergyShieldTakesTheHitsUntilItBreaksThenTheMechDoes()
+        {
+            var holder = new GameObject("prefabs");
+            holder.SetActive(false);
+            var (mech, foe) = FaceOffWith(body =>
+            {
+                var shield = new GameObject("shield");
+                shield.transform.SetParent(holder.transform, false);
+                var sphere = shield.AddComponent<SphereCollider>();
+                sphere.radius = 3f;
+                var wall = shield.AddComponent<EnergyShieldCollider>();
+                Serialized(wall, "_collider", sphere);
+                var pool = shield.AddComponent<DamageController>();
+                pool.maxHP = 1f;
+                Serialized(pool, "_isShield", true);
+                Serialized(shield.AddComponent<Hitable>(), "_damageController", pool);
+                var system = shield.AddComponent<EnergyShieldSystem>();
+                Serialized(system, "_colliders", new[] { wall });
+                Serialized(system, "_updateInterval", 0.5f);
+                var generator = new GameObject("generator");
+                generator.transform.SetParent(body.transform, false);
+                var source = generator.AddComponent<EnergyShieldSource>();
+                Serialized(source, "_maxHP", 25f);
+                Serialized(source, "_shieldSystemPrefab", shield);
+                source.actor = body.GetComponent<Mech>();
+            });
+            var shieldSystem = Game.Common.Iface.FindIface<IEnergyShieldOwner>(foe).GetShieldSystem("EnergyShield");
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            EngineLoop.RunFrames(1);
+            Assert.True(shieldSystem.IsShieldActive);
+
+            gun.scheduledShotCount = 2;
+            EngineLoop.RunFrames(10);
+            Assert.Equal(5f, shieldSystem.Hp, 3);
+            Assert.Equal(1000f, foe.GetComponent<DamageController>().hp, 3);
+
+            // The third hit breaks it: its collider goes, and the next shots reach the mech.
+            gun.scheduledShotCount = 3;
+            EngineLoop.RunFrames(15);
+            Assert.False(shieldSystem.IsShieldActive);
+            Assert.Equal(0f, shieldSystem.Hp);
+            Assert.Equal(980f, foe.GetComponent<DamageController>().hp, 3);
+        }
+
+        [Fact]
+        public void PassingACritStageRollsACritThatLamesTheMech()
+        {
+            var crits = new List<int>();
+            var (mech, foe) = FaceOffWith(body =>
+            {
+                var crit = body.AddComponent<MechCritDamageController>();
+                crit.critEventsConfig = new[]
+                {
+                    new CritEventsConfig { health = 0.985f, probability = 1f, types = (int)CritType.MOTION },
+                    new CritEventsConfig { health = 0.5f, probability = 1f, types = (int)CritType.MOTION },
+                };
+                crit.weaponSlotCritEvents = new WeaponSlotCritEvent[0];
+                crit.motionCritEvent = new MechMotionCritEvent();
+                crit.CritEventExecutedEvent += (controller, index, attacker) => crits.Add(index);
+            });
+            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            var motionCrit = foe.GetComponent<MechCritDamageController>().motionCritEvent;
+            EngineLoop.RunFrames(1);
+
+            gun.scheduledShotCount = 1;
+            EngineLoop.RunFrames(8);
+            Assert.Empty(crits);
+
+            gun.scheduledShotCount = 1;
+            EngineLoop.RunFrames(8);
+            Assert.Equal(new[] { 0 }, crits);
+            Assert.Equal(1, motionCrit.currentStage);
+
+            // The next stage waits for half health.
+            gun.scheduledShotCount = 3;
+            EngineLoop.RunFrames(15);
+            Assert.Single(crits);
+        }
+
+        [Fact]
+        public void ALaserHeatsItsTargetSoEachHitBurnsMoreAndTheHeatFadesAfter()
+        {
+            DOTController heat = null;
+            var (mech, foe) = FaceOffWith(body =>
+            {
+                heat = body.AddComponent<DOTController>();
+                Serialized(heat, "_maxAccumulatedValue", 0.3f);
+                Serialized(heat, "_decreaseRate", 0.1f);
+                Serialized(body.GetComponent<Hitable>(), "_dotController", heat);
+            });
+            var laser = Mount<Laser>(mech, new Vector3(0f, 1f, 0f),
+                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 100f), ("_maxRange", 50f),
+                ("_energyMaxRange", 50f), ("_accumulationRate", 1f), ("_damage", 100f));
+            var hits = new List<float>();
+            foe.GetComponent<DamageController>().Damaged += (controller, info) => hits.Add(info.damage);
+            EngineLoop.RunFrames(1);
+
+            laser.scheduledShotCount = 4;
+            EngineLoop.RunFrames(12);
+
+            Assert.Equal(4, hits.Count);
+            for (int i = 1; i < hits.Count; i++)
+                Assert.True(hits[i] > hits[i - 1]);
+            Assert.True(heat.accumulatedValue > 0f);
+
+            EngineLoop.RunFrames(90);
+            Assert.Equal(0f, heat.accumulatedValue);
         }
     }
 }
