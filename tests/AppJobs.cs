@@ -53,20 +53,20 @@ namespace Tests
 		{
 			if (_menu != null)
 				return _menu;
-			Directory.CreateDirectory(Replies);
-			writeReplies();
-			Host = GameHost.BootToLoadedPlayer(Replies);
-			Assert.True(Host.PlayerLoaded, Log);
-			// Back to the menu, as after a battle: the network manager kept from the first load
-			// is up before the scene context starts the menu context. (On the host's first load
-			// the scene context wakes before ResourcesInit.Start inits the network manager, so
-			// that menu context stops half begun: it is ended first.)
-			Game.Core.App.Instance.EndContext("MenuContext");
-			UnityEngine.SceneManagement.SceneManager.LoadScene(GameHost.MenuScene);
-			Host.Step();
-			Host.Step();
+			Boot(writeReplies);
+			Assert.True(Host.RunUntilPlayerLoaded(600), Log);
 			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
 			return _menu;
+		}
+
+		/// <summary>Boots the app as the host does (writeReplies runs first) and loads its first scene; nothing runs yet.</summary>
+		public static GameHost Boot(Action writeReplies)
+		{
+			Directory.CreateDirectory(Replies);
+			writeReplies();
+			Host = GameHost.Create(Replies);
+			Host.Boot();
+			return Host;
 		}
 
 		/// <summary>Runs frames (the server answers in real time) until the condition holds.</summary>

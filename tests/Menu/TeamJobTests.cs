@@ -1,0 +1,336 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Gacha;
+using Game.Core;
+using MVCS.Controller;
+using MVCS.Services.Happenings;
+using MVCS.View.PostCombat;
+using Xunit;
+using Zenject;
+using static Tests.AppJobs;
+using Duels = BattleMechs.Client.Api.V1.Duels;
+using Squads = BattleMechs.Client.Api.V1.Squads2;
+
+namespace Tests.Menu
+{
+	// The team and progress jobs of the menu, run as the program joins them (see MenuJobTests):
+	// the host boots the app to the Menu scene, the job comes from its container, and the stand-in
+	// server answers with the replies written here before the one start of this process.
+	[Collection("Engine")]
+	public class TeamJobTests
+	{
+		private const string MechShard = "shard_mech";
+
+		private static DiContainer BootMenu()
+		{
+			DiContainer container = AppJobs.BootMenu(() =>
+			{
+				GarageReplies();
+				CollectReplies();
+				UpdateEquipmentReplies();
+				SquadAndDuelReplies();
+				HappeningReplies();
+			});
+			// The prefab lists of mechs and equipment, as the build preloads them (none listed here).
+			if (Game.Resource.ResourceProvider<Game.MechConfigurator>.instance == null)
+			{
+				UnityEngine.ScriptableObject.CreateInstance<MechConfigProviderAsset>();
+				UnityEngine.ScriptableObject.CreateInstance<Game.Equipment.EquipmentConfigProviderAsset>();
+			}
+			return container;
+		}
+
+		// The player's garage as shipped, at the server's time now, with a mech type bought with 50
+		// shards (50 of them held) and a lottery running.
+		private static void GarageReplies()
+		{
+			GarageMessage garage;
+			using (var stream = File.OpenRead(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml")))
+				garage = (GarageMessage)new XmlSerializer(typeof(GarageMessage)).Deserialize(stream);
+			garage.timeMessage.millis = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			garage.customParamsMessage.ShardsFeatureEnabled = true;
+			garage.types.mechTypes.Add(new MechFullTypeMessage
+			{
+				id = "scout", level = 1, rank = 1, inShop = true,
+				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = MechShard, value = 50 } },
+			});
+			garage.fullPlayer.Shards.Add(new IdWithLong { id = MechShard, value = 50 });
+			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
+			{
+				Id = "lucky",
+				GachaPresetType = "LOTTERY",
+				DateRangeWithId = new DateRangeWithId { id = "lucky", fromTime = 0, toTime = long.MaxValue / 2 },
+			});
+			Reply("garagewithtypes2", garage);
+		}
+
+		private static void CollectReplies()
+		{
+			Reply("mech/buy", new MechBuyMessage { mechMessage = new MechMessage { id = "scout-1", itemId = "scout", level = 1, rank = 1 } });
+		}
+
+		private static void UpdateEquipmentReplies()
+		{
+			Reply("mech/all", new MechMessageList { mechs = new Collection<MechMessage> { new MechMessage { id = "walker-1", itemId = "walker", level = 1, rank = 1 } } });
+			Reply("equipment/all", new Collection<Equipment> { new Equipment { id = "gun-1", itemId = "gun", level = 1, rank = 1, mechId = "walker-1" } });
+		}
+
+		// Over the hangar server: a squad and a duel, each still in the game that just ended; the
+		// squad's rejoin and leave go through, the duel's rejoin is refused.
+		private static void SquadAndDuelReplies()
+		{
+			var inGame = new BattleMechs.Client.Api.V1.Matchmaking2.GameRoomInfo { GameId = "game-1" };
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse
+			{
+				SquadId = "squad-1",
+				State = new Squads.Squad
+				{
+					Slots = new System.Collections.Generic.List<Squads.Squad.Slot> { new Squads.Squad.OnlineMember { PlayerId = "leader" } },
+					InGame = inGame,
+				},
+			});
+			ReplyHangar("squads-v2/rejoin-after-battle", "");
+			ReplyHangar("squads-v2/leave", "");
+			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse
+			{
+				DuelId = "duel-1",
+				State = new Duels.Duel
+				{
+					Team1 = new Duels.DuelTeam(),
+					Team2 = new Duels.DuelTeam(),
+					InGame = inGame,
+				},
+			});
+			ReplyHangar("v1/duels/rejoin-after-battle", "", 409);
+		}
+
+		// The festivals, the rare drops of the running lottery, and one festival's reward history.
+		private static void HappeningReplies()
+		{
+			Reply("happening/festivals-info", new System.Collections.Generic.List<BattleMechs.Client.Message.Festival.FestivalInfoMessage>
+			{
+				new BattleMechs.Client.Message.Festival.FestivalInfoMessage { Id = new DateRangeWithId { id = "fest-1", fromTime = 0, toTime = long.MaxValue / 2 } },
+			});
+			Reply("gacha/raredrop/list", new AllRareDropMessage
+			{
+				List = new Collection<RareItemsDropMessage>
+				{
+					new RareItemsDropMessage { Id = "LOTTERY", list = new Collection<DropItem> { new DropItem { nickname = "Ace" } } },
+					new RareItemsDropMessage { Id = "PERMANENT_GACHA", list = new Collection<DropItem> { new DropItem { nickname = "Gone" } } },
+				},
+			});
+			Reply("gacha/history/hist-7", new AllRewardMessage
+			{
+				items = new Collection<RewardItemMessage> { new RewardItemMessage { deltaHard = 40 }, new RewardItemMessage { deltaSoft = 2500 } },
+			});
+		}
+
+		// A hangar reply: the message as protobuf bytes ("" for none), with its return code.
+		private static void ReplyHangar<T>(string route, T message, int code = 0)
+		{
+			string file = Path.Combine(AppJobs.Replies, route.Replace('/', Path.DirectorySeparatorChar)) + (code == 0 ? ".bin" : "." + code + ".bin");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (var stream = File.Create(file))
+				if (!(message is string))
+					ProtoBuf.Serializer.Serialize(stream, message);
+		}
+
+		[AppJob]
+		public void ASquadRejoinsAfterItsBattleAndLeaves()
+		{
+			DiContainer container = BootMenu();
+			var squads = container.Resolve<MVCS.Services.Player.ISquadService>();
+			bool created = false, rejoined = false;
+			PlayerContext.SquadManager.Create(() => created = true, null);
+			Assert.True(RunUntil(() => created), Log);
+			Assert.True(squads.HasActive);
+
+			squads.Rejoin(() => rejoined = true, (status, error, message) => Assert.Fail("rejoin refused: " + status));
+			Assert.True(RunUntil(() => rejoined), Log);
+
+			squads.Leave();
+			Assert.False(squads.HasActive);
+		}
+
+		[AppJob]
+		public void ADuelRejoinTheServerRefusesReportsItsCode()
+		{
+			DiContainer container = BootMenu();
+			var duels = container.Resolve<MVCS.Services.Duel.IDuelService>();
+			bool created = false, rejoined = false;
+			int refused = 0;
+			PlayerContext.DuelManager.CreateDuel(() => created = true, null);
+			Assert.True(RunUntil(() => created), Log);
+			Assert.True(duels.HasActive);
+
+			duels.Rejoin(() => rejoined = true, (status, error, message) => refused = status);
+
+			Assert.True(RunUntil(() => refused != 0), Log);
+			Assert.Equal(409, refused);
+			Assert.False(rejoined);
+			Assert.True(duels.HasActive);
+		}
+
+		[AppJob]
+		public void TheFestivalsComeFromTheServerWhenTheMenuAsks()
+		{
+			DiContainer container = BootMenu();
+			var happenings = container.Resolve<IHappeningService>();
+
+			container.Resolve<RequireFetchFestivalInfos>().Dispatch();
+
+			Assert.True(RunUntil(() => happenings.GetFestivalInfoById("fest-1") != null), Log);
+		}
+
+		[AppJob]
+		public void TheWinnersLogShowsTheRareDropsOfRunningHappeningsOnly()
+		{
+			DiContainer container = BootMenu();
+			var winners = container.Resolve<IWinnersLogSerivce>();
+
+			Assert.True(RunUntil(() => winners.HasNext(HappeningPreset.Type.Lottery)), Log);
+			Assert.Equal("Ace", winners.GetNext(HappeningPreset.Type.Lottery).Drop.nickname);
+			Assert.False(winners.HasNext(HappeningPreset.Type.Permanent));
+		}
+
+		[AppJob]
+		public void AFestivalCompensationIsTheRewardsOfItsHistoryEntry()
+		{
+			DiContainer container = BootMenu();
+			var compensation = container.Resolve<ICompensationService>();
+			AllRewardMessage rewards = null;
+			Exception missing = null;
+
+			compensation.FetchFestivalCompensation("fest-1", "hist-7").Then(x => rewards = x);
+			compensation.FetchFestivalCompensation("fest-1", "hist-missing").Then(x => Assert.Fail("no history")).Catch(e => missing = e);
+
+			Assert.True(RunUntil(() => rewards != null && missing != null), Log);
+			Assert.Equal(2540, rewards.items[0].deltaHard + rewards.items[1].deltaSoft);
+			Assert.Equal(ResponseError.PAGE_NOT_FOUND, Assert.IsType<RestClient.ResourceException>(missing).Code);
+		}
+
+		// The post-combat screen as its prefab holds it: the view, with an object (and the widget's
+		// component) for each of its widgets.
+		private static PostCombatView PostCombatScreen()
+		{
+			var screen = new UnityEngine.GameObject("PostCombat");
+			screen.SetActive(false);
+			var view = screen.AddComponent<PostCombatView>();
+			Fill(view, 2);
+			foreach (var linked in new[] { typeof(MVCS.View.Chest.Widgets.BattleResultBackgroundWidget), typeof(PostCombatBattleChestsTabWidget) })
+			{
+				var widget = new UnityEngine.GameObject(linked == typeof(PostCombatBattleChestsTabWidget) ? "#battleChestsTab" : "#battleResultBackgroundWidget");
+				widget.transform.SetParent(screen.transform, false);
+				Fill(widget.AddComponent(linked), 1);
+			}
+			for (int i = 0; i < view.ModeTabController.tabButtons.Length; i++)
+			{
+				var tab = view.ModeTabController.tabButtons[i];
+				tab.index = i;
+				(tab.GetComponent<UnityEngine.UI.Button>() ?? tab.gameObject.AddComponent<UnityEngine.UI.Button>()).image = tab.gameObject.AddComponent<UnityEngine.UI.Image>();
+			}
+			view.LoadingSymbolObject.SetActive(false);
+			screen.SetActive(true);
+			return view;
+		}
+
+		private static void Fill(UnityEngine.Component owner, int depth)
+		{
+			const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+			for (Type type = owner.GetType(); type != typeof(UnityEngine.MonoBehaviour) && type != null; type = type.BaseType)
+				foreach (var field in type.GetFields(Fields))
+				{
+					bool serialized = field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), false);
+					if (!serialized || field.GetValue(owner) != null && !(field.GetValue(owner) is UnityEngine.Object o && o == null))
+						continue;
+					var child = new UnityEngine.GameObject(field.Name);
+					child.transform.SetParent(owner.transform, false);
+					if (field.FieldType == typeof(UnityEngine.GameObject))
+						field.SetValue(owner, child);
+					else if (typeof(UnityEngine.Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+					{
+						var component = child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType);
+						field.SetValue(owner, component);
+						if (depth > 0)
+							Fill(component, depth - 1);
+					}
+					else if (field.FieldType.IsArray && typeof(UnityEngine.Component).IsAssignableFrom(field.FieldType.GetElementType()))
+					{
+						// One element a post-combat tab.
+						var items = Array.CreateInstance(field.FieldType.GetElementType(), 4);
+						for (int i = 0; i < items.Length; i++)
+						{
+							var item = new UnityEngine.GameObject(field.Name + i).AddComponent(field.FieldType.GetElementType());
+							item.transform.SetParent(child.transform, false);
+							items.SetValue(item, i);
+							if (depth > 0)
+								Fill(item, depth - 1);
+						}
+						field.SetValue(owner, items);
+					}
+					else
+						UnityEngine.Object.Destroy(child);
+				}
+		}
+
+		// The match just left is the last match info as its logger keeps it (the logger of a bot match
+		// whose result the server has not given yet); the screen waits for it, and leaving the
+		// screen forgets the match.
+		[AppJob]
+		public void ThePostCombatScreenWaitsForTheResultOfTheMatchJustLeft()
+		{
+			BootMenu();
+			var logger = new UnityEngine.GameObject("Logger").AddComponent<Game.Logger.BotKOHLogger>();
+			AppJobs.Host.Step();
+			Assert.Same(logger, ApplicationContext.MatchStorage.LastMatchInfo);
+
+			var view = PostCombatScreen();
+			view.Show();
+
+			Assert.True(view.LoadingSymbolObject.activeSelf, Log);
+			Assert.IsType<PostCombatTeamTabWidget>(view.TeamTabWidget);
+
+			view.OnBackButtonClicked();
+
+			Assert.Null(ApplicationContext.MatchStorage.LastMatchInfo);
+		}
+
+		[AppJob]
+		public void CollectingAMechShardBuysTheMechAndWithdrawsItsShards()
+		{
+			DiContainer container = BootMenu();
+			var shard = PlayerContext.ShardsService.GetShardInfo(MechShard);
+			Assert.Equal(50, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(MechShard)));
+
+			// (The command's completion runs when the purchased-mech popup closes.)
+			container.Resolve<CollectShardedEntitySignal>().Dispatch(shard, "test", () => { });
+
+			Assert.True(RunUntil(() => Player.ServerPlayerData.mechs.Exists(x => x.id == "scout-1")), Log);
+			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(MechShard)) == 0), Log);
+		}
+
+		[AppJob]
+		public void UpdatingTheEquipmentLoadsTheGarageThenTheEquipment()
+		{
+			DiContainer container = BootMenu();
+
+			container.Resolve<UpdateEquipmentSignal>().Dispatch();
+
+			Assert.True(RunUntil(() => Player.ServerPlayerData.equipment != null && Player.ServerPlayerData.equipment.Count == 1), Log);
+			Assert.Equal("gun-1", Player.ServerPlayerData.equipment[0].id);
+			Assert.Contains(Player.ServerPlayerData.mechs, x => x.id == "walker-1");
+		}
+	}
+
+	[Collection("Engine")]
+	public class TeamJobProcessTests
+	{
+		[Fact]
+		public void TheTeamJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(TeamJobTests));
+		}
+	}
+}
