@@ -498,5 +498,48 @@ namespace Tests.Battle
             ability.OnAction();
             Assert.Equal(new[] { true, false, true, false, true }, changes);
         }
+
+        [Fact]
+        public void AJammerAbilityMarksItsMechForItsDurationAndAKillStreakIsAnnouncedOnce()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var jammer = new GameObject("jammer");
+            jammer.SetActive(false);
+            jammer.transform.SetParent(mech.transform, false);
+            var mark = jammer.AddComponent<Game.Abilities.Components.StatusEffectComponent>();
+            Serialized(mark, "_statusEffectType", Game.StatusEffects.StatusEffectsEnum.Jammer);
+            var ready = jammer.AddComponent<Game.Abilities.States.AbilityStateWaitForClick>();
+            Serialized(ready, "_components", new Game.Abilities.Components.AbilityComponent[0]);
+            var working = jammer.AddComponent<Game.Abilities.States.AbilityStateWithDuration>();
+            Serialized(working, "_components", new Game.Abilities.Components.AbilityComponent[] { mark });
+            Serialized(working, "_duration", 2f);
+            var ability = jammer.AddComponent<NetworkAbilityCustomizable>();
+            Serialized(ability, "_states", new Game.Abilities.States.AbilityState[] { ready, working });
+            jammer.SetActive(true);
+            EngineLoop.RunFrames(1);
+            var effects = Iface.FindIface<Game.StatusEffects.IStatusEffectManager>(mech);
+            Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+
+            ability.OnAction();
+            Assert.True(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+            EngineLoop.RunFrames(65);
+            Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+            Assert.Same(ready, ability.CurrentState);
+
+            // A kill streak from the server is announced once with its size; outside a
+            // free-for-all match it puts no mark on the killer.
+            var streaks = new MultiKillService();
+            var announced = new System.Collections.Generic.List<short>();
+            streaks.OnMultiKillHappened += (killer, streak, tokens) => announced.Add(streak);
+            streaks.HandleKill(mech, 2, 1000, 5000, 1);
+            streaks.HandleKill(mech, 2, 1000, 5000, 1);
+            streaks.HandleKill(mech, 3, 2000, 5000, 1);
+
+            Assert.Equal(new short[] { 2, 3 }, announced);
+            Assert.Equal("combat/multikill/kill_5", streaks.GetLocKeyForStreak(9));
+            Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.MultiKill));
+        }
     }
 }
