@@ -133,8 +133,8 @@ namespace UnityEngine
 
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && mb.isActiveAndEnabled) MessageCache.Call(mb, "FixedUpdate");
-            RunCoroutines(Phase.FixedUpdate);
             RunSafe(Physics.SendTriggerMessages);
+            RunCoroutines(Phase.FixedUpdate);
 
             RunStarts();
             foreach (MonoBehaviour mb in behaviours.ToArray())
