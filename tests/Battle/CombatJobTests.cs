@@ -210,9 +210,14 @@ namespace Tests.Battle
             var ground = new GameObject("ground").AddComponent<BoxCollider>();
             ground.size = new Vector3(100f, 1f, 100f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
-            var mech = MakeFullMech("mech", Vector3.zero);
+            var mech = MakeFullMech("mech", Vector3.zero, 1000f, body =>
+            {
+                var jump = body.AddComponent<JumpAbility>();
+                Serialized(jump, "_duration", 1f);
+                Serialized(jump, "_equipmentSlotIndex", new int[0]);
+                Serialized(jump, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[0]);
+            });
             var motion = Iface.FindIface<IMotion>(mech);
-            var jumping = Iface.FindIface<IJumping>(mech);
             var dynamics = Iface.FindIface<MechDynamics>(mech);
             var animator = mech.GetComponent<Animator>();
             animator.Play("motion");
@@ -227,8 +232,9 @@ namespace Tests.Battle
             Assert.True(((AnimMotion)motion).currentSpeedFactor > 0.9f);
             Assert.Equal(1f, Vector3.Dot(mech.transform.forward, Vector3.right), 2);
 
-            // The jump waits for the animator's jump state, then pushes up and along the move.
-            jumping.Jump();
+            // The jump button: the jump waits for the animator's jump state, then pushes up and
+            // along the move.
+            mech.GetComponent<JumpAbility>().OnAction();
             Assert.True(animator.GetBool("jump"));
             animator.Play("jump");
             EngineLoop.RunFrames(1);
