@@ -94,43 +94,6 @@ namespace Tests.Battle
             return weapon;
         }
 
-        private static BaseCombatActor MakeMech(string name, Vector3 position)
-        {
-            var body = new GameObject(name);
-            body.SetActive(false);
-            body.transform.position = position;
-            body.AddComponent<CapsuleCollider>();
-            var mech = body.AddComponent<BaseCombatActor>();
-            body.SetActive(true);
-            return mech;
-        }
-
-        // A capture zone as a location holds it: a trigger sphere, its ray and its projected area.
-        private static CaptureZone MakeZone(Vector3 position, float radius)
-        {
-            var body = new GameObject("zone");
-            body.SetActive(false);
-            body.transform.position = position;
-            var trigger = body.AddComponent<SphereCollider>();
-            trigger.isTrigger = true;
-            trigger.radius = radius;
-            var zone = body.AddComponent<CaptureZone>();
-            zone.neutralRay = new GameObject("ray");
-            zone.neutralRay.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-            zone.neutralZone = new GameObject("area");
-            zone.neutralZone.AddComponent<Projector>().material = new Material((Shader)null);
-            body.SetActive(true);
-            return zone;
-        }
-
-        private static KOHGame StartKoh(Team playerTeam, params CaptureZone[] zones)
-        {
-            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            var game = new KOHGame { Strategy = KOHGame.WorkStrategy.ClientControlsZones, team = playerTeam };
-            game.captureZones = zones;
-            return game;
-        }
-
         internal static void BeginBattle()
         {
             EngineLoop.Reset();
@@ -138,68 +101,36 @@ namespace Tests.Battle
             TeamManager.ClearTeams();
         }
 
-        [Fact]
-        public void AMechWalkingIntoTheZoneTriggerCapturesItAndItsTeamScores()
+        // A particle gun's serialized values: ten shots a second, one ammo a shot, reloading the
+        // whole store in half a second while shooting waits, projectiles at 200 m/s.
+        internal static (string, object)[] Gun(float ammo, float damage)
         {
-            BeginBattle();
-            Team friends = TeamManager.GetTeamWithIndex(1);
-            var zone = MakeZone(Vector3.zero, 5f);
-            var game = StartKoh(friends, zone);
-            var mech = MakeMech("mech", new Vector3(30f, 0f, 0f));
-            friends.Add(mech);
-            EngineLoop.RunFrames(1);
-            Assert.Equal(ZoneState.Neutral, zone.controller.State);
-
-            mech.transform.position = new Vector3(4f, 0f, 0f);
-            EngineLoop.RunFrames(1);
-            Assert.Equal(ZoneState.DuringCapture, zone.controller.State);
-            Assert.True(zone.controller.IsActorInZone(mech));
-
-            // One member takes 5 s at 0.2 a second; the match ticks every half second.
-            for (int tick = 0; tick < 10; tick++)
-                game.Update(0.5f);
-
-            Assert.Equal(ZoneState.Captured, zone.controller.State);
-            Assert.Equal(CaptureZone.State.CapturedByFriends, zone.state);
-            Assert.Equal(10, game.friendsScore);
-            Assert.Equal(0, game.foesScore);
-
-            mech.transform.position = new Vector3(30f, 0f, 0f);
-            EngineLoop.RunFrames(1);
-            Assert.False(zone.controller.IsActorInZone(mech));
-            Assert.Equal(ZoneState.Captured, zone.controller.State);
+            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
+            return new (string, object)[]
+            {
+                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
+                ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
+                ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
+                ("_primaryProjectileParticleEmitter", emitter),
+            };
         }
 
-        [Fact]
-        public void AFoeInTheZoneBlocksTheCaptureAndAClosedZoneTakesNobody()
+        // Two mechs facing each other across 20 m, each in its team, started; foeParts adds to the foe.
+        internal static (Mech mech, Mech foe) FaceOff()
+        {
+            return FaceOffWith(null);
+        }
+
+        internal static (Mech mech, Mech foe) FaceOffWith(System.Action<GameObject> foeParts)
         {
             BeginBattle();
-            Team friends = TeamManager.GetTeamWithIndex(1);
-            var open = MakeZone(Vector3.zero, 5f);
-            var closed = MakeZone(new Vector3(50f, 0f, 0f), 5f);
-            closed.state = CaptureZone.State.Next;
-            var game = StartKoh(friends, open, closed);
-            var mech = MakeMech("mech", Vector3.zero);
-            var foe = MakeMech("foe", new Vector3(1f, 0f, 0f));
-            var late = MakeMech("late", new Vector3(50f, 0f, 0f));
-            friends.Add(mech);
-            friends.Add(late);
-            TeamManager.GetTeamWithIndex(0).Add(foe);
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f), 1000f, foeParts);
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
             EngineLoop.RunFrames(1);
-
-            for (int tick = 0; tick < 4; tick++)
-                game.Update(0.5f);
-
-            Assert.Equal(0f, open.controller.CaptureValue);
-            Assert.False(closed.controller.IsActorInZone(late));
-
-            Object.Destroy(foe.gameObject);
-            EngineLoop.RunFrames(1);
-            game.RemoveActor(foe, TeamManager.GetTeamWithIndex(0));
-            game.Update(0.5f);
-
-            Assert.Equal(0.1f, open.controller.CaptureValue, 3);
-            Assert.Equal(ZoneState.DuringCapture, open.controller.State);
+            return (mech, foe);
         }
 
         [Fact]
@@ -296,28 +227,10 @@ namespace Tests.Battle
             Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
         }
 
-        internal static (string, object)[] Gun(float ammo, float damage)
-        {
-            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
-            return new (string, object)[]
-            {
-                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
-                ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
-                ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
-                ("_primaryProjectileParticleEmitter", emitter),
-            };
-        }
-
         [Fact]
         public void AParticleGunSpendsAmmoPerShotHitsTheFoeAndReloadsWhenEmpty()
         {
-            BeginBattle();
-            BeginUpdateQueue();
-            var mech = MakeFullMech("mech", Vector3.zero);
-            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
-            TeamManager.GetTeamWithIndex(0).Add(mech);
-            TeamManager.GetTeamWithIndex(1).Add(foe);
-            EngineLoop.RunFrames(1);
+            var (mech, foe) = FaceOff();
             var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(3f, 10f));
             var reloads = new System.Collections.Generic.List<bool>();
             gun.ReloadingEvent += (reloading, wasReloading, byAmmo, weapon) => reloads.Add(reloading);
@@ -341,24 +254,6 @@ namespace Tests.Battle
             Assert.Equal(950f, foe.GetComponent<DamageController>().hp, 3);
             Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
             Assert.Equal(5, gun.shotCounter);
-        }
-
-        // Two mechs facing each other across 20 m, each in its team, started; foeParts adds to the foe.
-        internal static (Mech mech, Mech foe) FaceOff()
-        {
-            return FaceOffWith(null);
-        }
-
-        internal static (Mech mech, Mech foe) FaceOffWith(System.Action<GameObject> foeParts)
-        {
-            BeginBattle();
-            BeginUpdateQueue();
-            var mech = MakeFullMech("mech", Vector3.zero);
-            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f), 1000f, foeParts);
-            TeamManager.GetTeamWithIndex(0).Add(mech);
-            TeamManager.GetTeamWithIndex(1).Add(foe);
-            EngineLoop.RunFrames(1);
-            return (mech, foe);
         }
 
         [Fact]
@@ -547,5 +442,107 @@ namespace Tests.Battle
             Assert.Equal("combat/multikill/kill_5", streaks.GetLocKeyForStreak(9));
             Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.MultiKill));
         }
+        // A combat actor with a body collider, as the zone tests need no more of a mech.
+        private static BaseCombatActor MakeMech(string name, Vector3 position)
+        {
+            var body = new GameObject(name);
+            body.SetActive(false);
+            body.transform.position = position;
+            body.AddComponent<CapsuleCollider>();
+            var mech = body.AddComponent<BaseCombatActor>();
+            body.SetActive(true);
+            return mech;
+        }
+
+        // A capture zone as a location holds it: a trigger sphere, its ray and its projected area.
+        private static CaptureZone MakeZone(Vector3 position, float radius)
+        {
+            var body = new GameObject("zone");
+            body.SetActive(false);
+            body.transform.position = position;
+            var trigger = body.AddComponent<SphereCollider>();
+            trigger.isTrigger = true;
+            trigger.radius = radius;
+            var zone = body.AddComponent<CaptureZone>();
+            zone.neutralRay = new GameObject("ray");
+            zone.neutralRay.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+            zone.neutralZone = new GameObject("area");
+            zone.neutralZone.AddComponent<Projector>().material = new Material((Shader)null);
+            body.SetActive(true);
+            return zone;
+        }
+
+        private static KOHGame StartKoh(Team playerTeam, params CaptureZone[] zones)
+        {
+            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var game = new KOHGame { Strategy = KOHGame.WorkStrategy.ClientControlsZones, team = playerTeam };
+            game.captureZones = zones;
+            return game;
+        }
+
+        [Fact]
+        public void AMechWalkingIntoTheZoneTriggerCapturesItAndItsTeamScores()
+        {
+            BeginBattle();
+            Team friends = TeamManager.GetTeamWithIndex(1);
+            var zone = MakeZone(Vector3.zero, 5f);
+            var game = StartKoh(friends, zone);
+            var mech = MakeMech("mech", new Vector3(30f, 0f, 0f));
+            friends.Add(mech);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(ZoneState.Neutral, zone.controller.State);
+
+            mech.transform.position = new Vector3(4f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(ZoneState.DuringCapture, zone.controller.State);
+            Assert.True(zone.controller.IsActorInZone(mech));
+
+            // One member takes 5 s at 0.2 a second; the match ticks every half second.
+            for (int tick = 0; tick < 10; tick++)
+                game.Update(0.5f);
+
+            Assert.Equal(ZoneState.Captured, zone.controller.State);
+            Assert.Equal(CaptureZone.State.CapturedByFriends, zone.state);
+            Assert.Equal(10, game.friendsScore);
+            Assert.Equal(0, game.foesScore);
+
+            mech.transform.position = new Vector3(30f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.False(zone.controller.IsActorInZone(mech));
+            Assert.Equal(ZoneState.Captured, zone.controller.State);
+        }
+
+        [Fact]
+        public void AFoeInTheZoneBlocksTheCaptureAndAClosedZoneTakesNobody()
+        {
+            BeginBattle();
+            Team friends = TeamManager.GetTeamWithIndex(1);
+            var open = MakeZone(Vector3.zero, 5f);
+            var closed = MakeZone(new Vector3(50f, 0f, 0f), 5f);
+            closed.state = CaptureZone.State.Next;
+            var game = StartKoh(friends, open, closed);
+            var mech = MakeMech("mech", Vector3.zero);
+            var foe = MakeMech("foe", new Vector3(1f, 0f, 0f));
+            var late = MakeMech("late", new Vector3(50f, 0f, 0f));
+            friends.Add(mech);
+            friends.Add(late);
+            TeamManager.GetTeamWithIndex(0).Add(foe);
+            EngineLoop.RunFrames(1);
+
+            for (int tick = 0; tick < 4; tick++)
+                game.Update(0.5f);
+
+            Assert.Equal(0f, open.controller.CaptureValue);
+            Assert.False(closed.controller.IsActorInZone(late));
+
+            Object.Destroy(foe.gameObject);
+            EngineLoop.RunFrames(1);
+            game.RemoveActor(foe, TeamManager.GetTeamWithIndex(0));
+            game.Update(0.5f);
+
+            Assert.Equal(0.1f, open.controller.CaptureValue, 3);
+            Assert.Equal(ZoneState.DuringCapture, open.controller.State);
+        }
+
     }
 }
