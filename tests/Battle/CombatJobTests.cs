@@ -18,7 +18,7 @@ namespace Tests.Battle
     public class CombatJobTests
     {
         // A prefab's serialized value.
-        private static void Serialized(object target, string field, object value)
+        internal static void Serialized(object target, string field, object value)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)
             {
@@ -33,14 +33,15 @@ namespace Tests.Battle
         }
 
         // The frame loop of the actor parts, as the app context begins it.
-        private static void BeginUpdateQueue()
+        internal static void BeginUpdateQueue()
         {
             ApplicationContext.UpdateQueue = new UpdateQueue();
             ApplicationContext.UpdateQueue.Begin();
         }
 
-        // A mech as its prefab holds it: body, animator, turret, damage, and the part configs.
-        private static Mech MakeFullMech(string name, Vector3 position, float maxHp = 1000f)
+        // A mech prefab: body, animator, turret, damage, and the part configs; parts adds more
+        // before it is used. The prefab itself stays inactive.
+        internal static Mech MechPrefab(string name, Vector3 position, float maxHp = 1000f, System.Action<GameObject> parts = null)
         {
             var body = new GameObject(name);
             body.SetActive(false);
@@ -66,12 +67,20 @@ namespace Tests.Battle
             Serialized(mech, "animJumpingConfig", new AnimJumping.Config { jumpVertImpulse = 12f, jumpHorizImpulse = 4f });
             Serialized(mech, "mechDynamicsConfig", new MechDynamics.Config { sqVertVelocityTreshold = 0.01f, groundTestDistance = 50f, maxDistanceToGround = 0.5f, minLandingVertVelocity = -1f, minLandingDistance = 1f });
             Serialized(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
-            body.SetActive(true);
+            if (parts != null)
+                parts(body);
+            return mech;
+        }
+
+        internal static Mech MakeFullMech(string name, Vector3 position, float maxHp = 1000f, System.Action<GameObject> parts = null)
+        {
+            var mech = MechPrefab(name, position, maxHp, parts);
+            mech.gameObject.SetActive(true);
             return mech;
         }
 
         // A weapon mounted on a mech that has joined its team, as its equipment slot mounts it.
-        private static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
+        internal static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
         {
             var mount = new GameObject(typeof(T).Name);
             mount.SetActive(false);
@@ -85,112 +94,43 @@ namespace Tests.Battle
             return weapon;
         }
 
-        private static BaseCombatActor MakeMech(string name, Vector3 position)
-        {
-            var body = new GameObject(name);
-            body.SetActive(false);
-            body.transform.position = position;
-            body.AddComponent<CapsuleCollider>();
-            var mech = body.AddComponent<BaseCombatActor>();
-            body.SetActive(true);
-            return mech;
-        }
-
-        // A capture zone as a location holds it: a trigger sphere, its ray and its projected area.
-        private static CaptureZone MakeZone(Vector3 position, float radius)
-        {
-            var body = new GameObject("zone");
-            body.SetActive(false);
-            body.transform.position = position;
-            var trigger = body.AddComponent<SphereCollider>();
-            trigger.isTrigger = true;
-            trigger.radius = radius;
-            var zone = body.AddComponent<CaptureZone>();
-            zone.neutralRay = new GameObject("ray");
-            zone.neutralRay.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-            zone.neutralZone = new GameObject("area");
-            zone.neutralZone.AddComponent<Projector>().material = new Material((Shader)null);
-            body.SetActive(true);
-            return zone;
-        }
-
-        private static KOHGame StartKoh(Team playerTeam, params CaptureZone[] zones)
-        {
-            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            var game = new KOHGame { Strategy = KOHGame.WorkStrategy.ClientControlsZones, team = playerTeam };
-            game.captureZones = zones;
-            return game;
-        }
-
-        private static void BeginBattle()
+        internal static void BeginBattle()
         {
             EngineLoop.Reset();
             Host.ProjectSettings.Apply();
             TeamManager.ClearTeams();
         }
 
-        [Fact]
-        public void AMechWalkingIntoTheZoneTriggerCapturesItAndItsTeamScores()
+        // A particle gun's serialized values: ten shots a second, one ammo a shot, reloading the
+        // whole store in half a second while shooting waits, projectiles at 200 m/s.
+        internal static (string, object)[] Gun(float ammo, float damage)
         {
-            BeginBattle();
-            Team friends = TeamManager.GetTeamWithIndex(1);
-            var zone = MakeZone(Vector3.zero, 5f);
-            var game = StartKoh(friends, zone);
-            var mech = MakeMech("mech", new Vector3(30f, 0f, 0f));
-            friends.Add(mech);
-            EngineLoop.RunFrames(1);
-            Assert.Equal(ZoneState.Neutral, zone.controller.State);
-
-            mech.transform.position = new Vector3(4f, 0f, 0f);
-            EngineLoop.RunFrames(1);
-            Assert.Equal(ZoneState.DuringCapture, zone.controller.State);
-            Assert.True(zone.controller.IsActorInZone(mech));
-
-            // One member takes 5 s at 0.2 a second; the match ticks every half second.
-            for (int tick = 0; tick < 10; tick++)
-                game.Update(0.5f);
-
-            Assert.Equal(ZoneState.Captured, zone.controller.State);
-            Assert.Equal(CaptureZone.State.CapturedByFriends, zone.state);
-            Assert.Equal(10, game.friendsScore);
-            Assert.Equal(0, game.foesScore);
-
-            mech.transform.position = new Vector3(30f, 0f, 0f);
-            EngineLoop.RunFrames(1);
-            Assert.False(zone.controller.IsActorInZone(mech));
-            Assert.Equal(ZoneState.Captured, zone.controller.State);
+            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
+            return new (string, object)[]
+            {
+                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
+                ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
+                ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
+                ("_primaryProjectileParticleEmitter", emitter),
+            };
         }
 
-        [Fact]
-        public void AFoeInTheZoneBlocksTheCaptureAndAClosedZoneTakesNobody()
+        // Two mechs facing each other across 20 m, each in its team, started; foeParts adds to the foe.
+        internal static (Mech mech, Mech foe) FaceOff()
+        {
+            return FaceOffWith(null);
+        }
+
+        internal static (Mech mech, Mech foe) FaceOffWith(System.Action<GameObject> foeParts)
         {
             BeginBattle();
-            Team friends = TeamManager.GetTeamWithIndex(1);
-            var open = MakeZone(Vector3.zero, 5f);
-            var closed = MakeZone(new Vector3(50f, 0f, 0f), 5f);
-            closed.state = CaptureZone.State.Next;
-            var game = StartKoh(friends, open, closed);
-            var mech = MakeMech("mech", Vector3.zero);
-            var foe = MakeMech("foe", new Vector3(1f, 0f, 0f));
-            var late = MakeMech("late", new Vector3(50f, 0f, 0f));
-            friends.Add(mech);
-            friends.Add(late);
-            TeamManager.GetTeamWithIndex(0).Add(foe);
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f), 1000f, foeParts);
+            TeamManager.GetTeamWithIndex(0).Add(mech);
+            TeamManager.GetTeamWithIndex(1).Add(foe);
             EngineLoop.RunFrames(1);
-
-            for (int tick = 0; tick < 4; tick++)
-                game.Update(0.5f);
-
-            Assert.Equal(0f, open.controller.CaptureValue);
-            Assert.False(closed.controller.IsActorInZone(late));
-
-            Object.Destroy(foe.gameObject);
-            EngineLoop.RunFrames(1);
-            game.RemoveActor(foe, TeamManager.GetTeamWithIndex(0));
-            game.Update(0.5f);
-
-            Assert.Equal(0.1f, open.controller.CaptureValue, 3);
-            Assert.Equal(ZoneState.DuringCapture, open.controller.State);
+            return (mech, foe);
         }
 
         [Fact]
@@ -201,9 +141,14 @@ namespace Tests.Battle
             var ground = new GameObject("ground").AddComponent<BoxCollider>();
             ground.size = new Vector3(100f, 1f, 100f);
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
-            var mech = MakeFullMech("mech", Vector3.zero);
+            var mech = MakeFullMech("mech", Vector3.zero, 1000f, body =>
+            {
+                var jump = body.AddComponent<JumpAbility>();
+                Serialized(jump, "_duration", 1f);
+                Serialized(jump, "_equipmentSlotIndex", new int[0]);
+                Serialized(jump, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[0]);
+            });
             var motion = Iface.FindIface<IMotion>(mech);
-            var jumping = Iface.FindIface<IJumping>(mech);
             var dynamics = Iface.FindIface<MechDynamics>(mech);
             var animator = mech.GetComponent<Animator>();
             animator.Play("motion");
@@ -218,8 +163,9 @@ namespace Tests.Battle
             Assert.True(((AnimMotion)motion).currentSpeedFactor > 0.9f);
             Assert.Equal(1f, Vector3.Dot(mech.transform.forward, Vector3.right), 2);
 
-            // The jump waits for the animator's jump state, then pushes up and along the move.
-            jumping.Jump();
+            // The jump button: the jump waits for the animator's jump state, then pushes up and
+            // along the move.
+            mech.GetComponent<JumpAbility>().OnAction();
             Assert.True(animator.GetBool("jump"));
             animator.Play("jump");
             EngineLoop.RunFrames(1);
@@ -281,28 +227,10 @@ namespace Tests.Battle
             Assert.Equal(TargetLockState.Disabled, locking.targetLockState);
         }
 
-        private static (string, object)[] Gun(float ammo, float damage)
-        {
-            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
-            return new (string, object)[]
-            {
-                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
-                ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
-                ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
-                ("_primaryProjectileParticleEmitter", emitter),
-            };
-        }
-
         [Fact]
         public void AParticleGunSpendsAmmoPerShotHitsTheFoeAndReloadsWhenEmpty()
         {
-            BeginBattle();
-            BeginUpdateQueue();
-            var mech = MakeFullMech("mech", Vector3.zero);
-            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
-            TeamManager.GetTeamWithIndex(0).Add(mech);
-            TeamManager.GetTeamWithIndex(1).Add(foe);
-            EngineLoop.RunFrames(1);
+            var (mech, foe) = FaceOff();
             var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(3f, 10f));
             var reloads = new System.Collections.Generic.List<bool>();
             gun.ReloadingEvent += (reloading, wasReloading, byAmmo, weapon) => reloads.Add(reloading);
@@ -326,19 +254,6 @@ namespace Tests.Battle
             Assert.Equal(950f, foe.GetComponent<DamageController>().hp, 3);
             Assert.Equal(1000f, mech.GetComponent<DamageController>().hp, 3);
             Assert.Equal(5, gun.shotCounter);
-        }
-
-        // Two mechs facing each other across 20 m, each in its team, started.
-        private static (Mech mech, Mech foe) FaceOff()
-        {
-            BeginBattle();
-            BeginUpdateQueue();
-            var mech = MakeFullMech("mech", Vector3.zero);
-            var foe = MakeFullMech("foe", new Vector3(0f, 0f, 20f));
-            TeamManager.GetTeamWithIndex(0).Add(mech);
-            TeamManager.GetTeamWithIndex(1).Add(foe);
-            EngineLoop.RunFrames(1);
-            return (mech, foe);
         }
 
         [Fact]
@@ -484,5 +399,150 @@ namespace Tests.Battle
             ability.OnAction();
             Assert.Equal(new[] { true, false, true, false, true }, changes);
         }
+
+        [Fact]
+        public void AJammerAbilityMarksItsMechForItsDurationAndAKillStreakIsAnnouncedOnce()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var jammer = new GameObject("jammer");
+            jammer.SetActive(false);
+            jammer.transform.SetParent(mech.transform, false);
+            var mark = jammer.AddComponent<Game.Abilities.Components.StatusEffectComponent>();
+            Serialized(mark, "_statusEffectType", Game.StatusEffects.StatusEffectsEnum.Jammer);
+            var ready = jammer.AddComponent<Game.Abilities.States.AbilityStateWaitForClick>();
+            Serialized(ready, "_components", new Game.Abilities.Components.AbilityComponent[0]);
+            var working = jammer.AddComponent<Game.Abilities.States.AbilityStateWithDuration>();
+            Serialized(working, "_components", new Game.Abilities.Components.AbilityComponent[] { mark });
+            Serialized(working, "_duration", 2f);
+            var ability = jammer.AddComponent<NetworkAbilityCustomizable>();
+            Serialized(ability, "_states", new Game.Abilities.States.AbilityState[] { ready, working });
+            jammer.SetActive(true);
+            EngineLoop.RunFrames(1);
+            var effects = Iface.FindIface<Game.StatusEffects.IStatusEffectManager>(mech);
+            Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+
+            ability.OnAction();
+            Assert.True(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+            EngineLoop.RunFrames(65);
+            Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+            Assert.Same(ready, ability.CurrentState);
+
+            // A kill streak from the server is announced once with its size; outside a
+            // free-for-all match it puts no mark on the killer.
+            var streaks = new MultiKillService();
+            var announced = new System.Collections.Generic.List<short>();
+            streaks.OnMultiKillHappened += (killer, streak, tokens) => announced.Add(streak);
+            streaks.HandleKill(mech, 2, 1000, 5000, 1);
+            streaks.HandleKill(mech, 2, 1000, 5000, 1);
+            streaks.HandleKill(mech, 3, 2000, 5000, 1);
+
+            Assert.Equal(new short[] { 2, 3 }, announced);
+            Assert.Equal("combat/multikill/kill_5", streaks.GetLocKeyForStreak(9));
+            Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.MultiKill));
+        }
+        // A combat actor with a body collider, as the zone tests need no more of a mech.
+        private static BaseCombatActor MakeMech(string name, Vector3 position)
+        {
+            var body = new GameObject(name);
+            body.SetActive(false);
+            body.transform.position = position;
+            body.AddComponent<CapsuleCollider>();
+            var mech = body.AddComponent<BaseCombatActor>();
+            body.SetActive(true);
+            return mech;
+        }
+
+        // A capture zone as a location holds it: a trigger sphere, its ray and its projected area.
+        private static CaptureZone MakeZone(Vector3 position, float radius)
+        {
+            var body = new GameObject("zone");
+            body.SetActive(false);
+            body.transform.position = position;
+            var trigger = body.AddComponent<SphereCollider>();
+            trigger.isTrigger = true;
+            trigger.radius = radius;
+            var zone = body.AddComponent<CaptureZone>();
+            zone.neutralRay = new GameObject("ray");
+            zone.neutralRay.AddComponent<MeshRenderer>().material = new Material((Shader)null);
+            zone.neutralZone = new GameObject("area");
+            zone.neutralZone.AddComponent<Projector>().material = new Material((Shader)null);
+            body.SetActive(true);
+            return zone;
+        }
+
+        private static KOHGame StartKoh(Team playerTeam, params CaptureZone[] zones)
+        {
+            new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            var game = new KOHGame { Strategy = KOHGame.WorkStrategy.ClientControlsZones, team = playerTeam };
+            game.captureZones = zones;
+            return game;
+        }
+
+        [Fact]
+        public void AMechWalkingIntoTheZoneTriggerCapturesItAndItsTeamScores()
+        {
+            BeginBattle();
+            Team friends = TeamManager.GetTeamWithIndex(1);
+            var zone = MakeZone(Vector3.zero, 5f);
+            var game = StartKoh(friends, zone);
+            var mech = MakeMech("mech", new Vector3(30f, 0f, 0f));
+            friends.Add(mech);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(ZoneState.Neutral, zone.controller.State);
+
+            mech.transform.position = new Vector3(4f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.Equal(ZoneState.DuringCapture, zone.controller.State);
+            Assert.True(zone.controller.IsActorInZone(mech));
+
+            // One member takes 5 s at 0.2 a second; the match ticks every half second.
+            for (int tick = 0; tick < 10; tick++)
+                game.Update(0.5f);
+
+            Assert.Equal(ZoneState.Captured, zone.controller.State);
+            Assert.Equal(CaptureZone.State.CapturedByFriends, zone.state);
+            Assert.Equal(10, game.friendsScore);
+            Assert.Equal(0, game.foesScore);
+
+            mech.transform.position = new Vector3(30f, 0f, 0f);
+            EngineLoop.RunFrames(1);
+            Assert.False(zone.controller.IsActorInZone(mech));
+            Assert.Equal(ZoneState.Captured, zone.controller.State);
+        }
+
+        [Fact]
+        public void AFoeInTheZoneBlocksTheCaptureAndAClosedZoneTakesNobody()
+        {
+            BeginBattle();
+            Team friends = TeamManager.GetTeamWithIndex(1);
+            var open = MakeZone(Vector3.zero, 5f);
+            var closed = MakeZone(new Vector3(50f, 0f, 0f), 5f);
+            closed.state = CaptureZone.State.Next;
+            var game = StartKoh(friends, open, closed);
+            var mech = MakeMech("mech", Vector3.zero);
+            var foe = MakeMech("foe", new Vector3(1f, 0f, 0f));
+            var late = MakeMech("late", new Vector3(50f, 0f, 0f));
+            friends.Add(mech);
+            friends.Add(late);
+            TeamManager.GetTeamWithIndex(0).Add(foe);
+            EngineLoop.RunFrames(1);
+
+            for (int tick = 0; tick < 4; tick++)
+                game.Update(0.5f);
+
+            Assert.Equal(0f, open.controller.CaptureValue);
+            Assert.False(closed.controller.IsActorInZone(late));
+
+            Object.Destroy(foe.gameObject);
+            EngineLoop.RunFrames(1);
+            game.RemoveActor(foe, TeamManager.GetTeamWithIndex(0));
+            game.Update(0.5f);
+
+            Assert.Equal(0.1f, open.controller.CaptureValue, 3);
+            Assert.Equal(ZoneState.DuringCapture, open.controller.State);
+        }
+
     }
 }
