@@ -17,7 +17,7 @@ using UnityEngine.SceneManagement;
 
 namespace Host
 {
-	public sealed class GameHost : IDisposable
+	public sealed partial class GameHost : IDisposable
 	{
 		/// <summary>The first scene of the build (build index 0): the expansion-file check.</summary>
 		public const string FirstScene = "Start";
@@ -217,6 +217,8 @@ namespace Host
 			Set(Add(loading, "GameUI.LoadingPopup"), "_loadingImage", image);
 			// The popup asking to accept the licence agreement when the server requires it.
 			Prefab("UI/Popups/Eula/EulaNotificationPopup", "View.Eula.EulaNotificationPopup");
+			RegisterProviders();
+			RegisterBattleAssets();
 		}
 
 		// The quality presets as the build packs them, two .bytes assets: "Quality/qm_types", the
@@ -273,6 +275,7 @@ namespace Host
 			SceneManager.RegisterBuilder(FirstScene, BuildFirstScene);
 			SceneManager.RegisterBuilder(BlankScene, () => { });
 			SceneManager.RegisterBuilder(MenuScene, BuildMenuScene);
+			SceneManager.RegisterBuilder(BattleLocation, BuildBattleLocation);
 		}
 
 		// The first scene (build index 0, where a match goes back to) also sets up the network
@@ -288,6 +291,7 @@ namespace Host
 			Component network = Add(resources, "Game.Network.NetworkManager");
 			Component init = Add(resources, "ResourcesInit");
 			Set(init, "_networkManager", network);
+			SetProviders(init);
 
 			resources.SetActive(true);
 			go.SetActive(true);
@@ -308,9 +312,15 @@ namespace Host
 
 			GameObject uiRoot = BuildUIRoot();
 
+			// The menu's UI sounds, played through their audio source.
+			GameObject sounds = Inactive("UISounds");
+			sounds.AddComponent<AudioSource>();
+			Add(sounds, "UISoundsController");
+
 			contextObject.SetActive(true);
 			uiRoot.SetActive(true);
 			garage.SetActive(true);
+			sounds.SetActive(true);
 		}
 
 		// The "UIRoot": a canvas with CoreGameUIRoot, which finds its managers among its children.
@@ -383,7 +393,7 @@ namespace Host
 		}
 
 		// Sets a serialized field, as the scene file would.
-		private static void Set(Component component, string field, object value)
+		private static void Set(object component, string field, object value)
 		{
 			if (component == null)
 				return;

@@ -46,6 +46,19 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Writes the stand-in server's hangar reply to a route: the message as the protobuf bytes the
+		/// client reads ("" for none), with its return code (0: done).
+		/// </summary>
+		public static void ReplyHangar<T>(string route, T message, int code = 0)
+		{
+			string file = Path.Combine(Replies, route.Replace('/', Path.DirectorySeparatorChar)) + (code == 0 ? ".bin" : "." + code + ".bin");
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			using (var stream = File.Create(file))
+				if (!(message is string))
+					ProtoBuf.Serializer.Serialize(stream, message);
+		}
+
+		/// <summary>
 		/// Boots the app as the host does, to the Menu scene (its SceneContext runs MenuInstaller,
 		/// "MenuContext") and a loaded player, once a process; writeReplies runs before the first boot.
 		/// </summary>

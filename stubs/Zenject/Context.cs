@@ -93,7 +93,11 @@ namespace Zenject
 			_disposables = new List<IDisposable>();
 			for (var i = disposables.Count - 1; i >= 0; i--)
 			{
-				disposables[i].Dispose();
+				// A binding to a null instance (an asset the build lacks) has nothing to dispose.
+				if (disposables[i] != null)
+				{
+					disposables[i].Dispose();
+				}
 			}
 		}
 	}

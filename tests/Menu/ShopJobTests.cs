@@ -35,8 +35,6 @@ namespace Tests.Menu
 			if (_prefabs == null)
 			{
 				ScratchCardsAssets();
-				// The mech configurators the Menu scene's ResourcesInit holds (none of this mech's type).
-				ScriptableObject.CreateInstance<MechConfigProviderAsset>();
 				PremiumAssets();
 				FastSkipUpgradeAsset();
 				GenericCurrencyPopupAsset();

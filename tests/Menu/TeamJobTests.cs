@@ -27,7 +27,7 @@ namespace Tests.Menu
 
 		private static DiContainer BootMenu()
 		{
-			DiContainer container = AppJobs.BootMenu(() =>
+			return AppJobs.BootMenu(() =>
 			{
 				GarageReplies();
 				CollectReplies();
@@ -35,19 +35,6 @@ namespace Tests.Menu
 				SquadAndDuelReplies();
 				HappeningReplies();
 			});
-			// What the Menu scene holds beyond the host's start: the prefab lists of mechs and
-			// equipment (ResourcesInit's provider assets; none listed here) and the UI sounds.
-			if (Game.Resource.ResourceProvider<Game.MechConfigurator>.instance == null)
-			{
-				UnityEngine.ScriptableObject.CreateInstance<MechConfigProviderAsset>();
-				UnityEngine.ScriptableObject.CreateInstance<Game.Equipment.EquipmentConfigProviderAsset>();
-				var sounds = new UnityEngine.GameObject("UISounds");
-				sounds.SetActive(false);
-				sounds.AddComponent<UnityEngine.AudioSource>();
-				sounds.AddComponent<UISoundsController>();
-				sounds.SetActive(true);
-			}
-			return container;
 		}
 
 		// The player's garage as shipped, at the server's time now, with a mech type bought with 50
@@ -148,16 +135,6 @@ namespace Tests.Menu
 			{
 				items = new Collection<RewardItemMessage> { new RewardItemMessage { deltaHard = 40 }, new RewardItemMessage { deltaSoft = 2500 } },
 			});
-		}
-
-		// A hangar reply: the message as protobuf bytes ("" for none), with its return code.
-		private static void ReplyHangar<T>(string route, T message, int code = 0)
-		{
-			string file = Path.Combine(AppJobs.Replies, route.Replace('/', Path.DirectorySeparatorChar)) + (code == 0 ? ".bin" : "." + code + ".bin");
-			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			using (var stream = File.Create(file))
-				if (!(message is string))
-					ProtoBuf.Serializer.Serialize(stream, message);
 		}
 
 		[AppJob]

@@ -1,12 +1,20 @@
 // Stand-in for the Unity engine (UnityEngine): the Android Java bridge (AndroidJavaObject,
 // AndroidJavaClass, AndroidJavaProxy, AndroidJNI). There is no Java side here: every call is
-// accepted and answers the default of its return type (null, 0 or false), and no proxy is called back.
+// accepted and answers the default of its return type (null, 0 or false), and no proxy is called
+// back; only the Java part of the project's native services plugin answers as the build ships it
+// (its version in the session info, and a handle to the class asked for by name).
 using System;
 
 namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
+        // The native services plugin's Java class, and the plugin version the build ships.
+        private const string NativeServicesUtils = "com.solvovel.nativeservices.Utils";
+        private const string NativeServicesVersion = "2.4.3";
+
+        internal string ClassName;
+
         public T Call<T>(string methodName, params object[] args)
         {
             return default(T);
@@ -28,6 +36,13 @@ namespace UnityEngine
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
+            if (ClassName == NativeServicesUtils)
+            {
+                if (methodName == "getSessionInfo" && typeof(T) == typeof(string))
+                    return (T)(object)("{\"libVersion\":\"" + NativeServicesVersion + "\"}");
+                if (methodName == "getJavaClass" && typeof(T) == typeof(AndroidJavaClass))
+                    return (T)(object)new AndroidJavaClass((string)args[0]);
+            }
             return default(T);
         }
 
@@ -40,6 +55,7 @@ namespace UnityEngine
     {
         public AndroidJavaClass(string className)
         {
+            ClassName = className;
         }
     }
 
