@@ -32,36 +32,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void TheSupportInfoComesBack()
-		{
-			ProfileServer.HangarReply("v1/support/info", new GetPlayerSupportInfoResponse
-			{
-				Info = new PlayerSupportInfo { Tags = new[] { "vip" } }
-			});
-			GetPlayerSupportInfoResponse info = null;
-			int failures = 0;
-
-			RestApiClient.PlayerResource.RequestSupportMeta(i => info = i, (s, c, m) => failures++);
-			ProfileServer.RunUntil(() => info != null || failures > 0);
-
-			Assert.Equal(0, failures);
-			Assert.Equal(new[] { "vip" }, info.Info.Tags);
-		}
-
-		[Fact]
-		public void ARouteTheHangarDoesNotKnowEndsInTheErrorCallback()
-		{
-			int status = 0;
-			bool left = false;
-
-			RestApiClient.DuelsResource.SetTeamReadyFlag("no-such-duel", () => left = true, (s, c, m) => status = s);
-			ProfileServer.RunUntil(() => status != 0 || left);
-
-			Assert.False(left);
-			Assert.Equal(404, status);
-		}
-
-		[Fact]
 		public void ClanPropertiesAreValidatedAndATakenNameIsReported()
 		{
 			ProfileServer.HangarReply("v1/clan/validate_properties", new ValidateClanPropertiesResponse

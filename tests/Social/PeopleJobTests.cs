@@ -35,15 +35,17 @@ namespace Tests.Social
 		}
 
 		/// <summary>
-		/// Joins the hangar client to the stand-in server. (The menu context of the host's first
-		/// load begins before the network manager is up, so its master-server search stops half
-		/// begun and the client would wait on it for good.)
+		/// Once the server lets the player out of a squad or duel, the hangar client leaves its
+		/// server and joins the current one again: true when it has done so.
 		/// </summary>
-		private static void JoinHangar()
+		private static System.Func<bool> HangarRejoinedAfterALeave()
 		{
-			bool joined = false;
-			ApplicationContext.HangarClient.ReconnectTo(GameServer.StandInServer.Host, AppJobs.Host.Server.Port, () => joined = true, null);
-			Assert.True(RunUntil(() => joined), Log);
+			bool left = false;
+			return () =>
+			{
+				left |= ApplicationContext.HangarClient.State != HangarClientState.READY;
+				return left && ApplicationContext.HangarClient.State == HangarClientState.READY;
+			};
 		}
 
 		/// <summary>Writes the stand-in server's hangar reply to a route, as protobuf bytes.</summary>
@@ -53,6 +55,13 @@ namespace Tests.Social
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			using (var stream = File.Create(file))
 				ProtoBuf.Serializer.Serialize(stream, message);
+		}
+
+		/// <summary>Writes hangar replies that carry no data (an empty message).</summary>
+		private static void NoDataHangarReplies(params string[] routes)
+		{
+			foreach (string route in routes)
+				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
 		}
 
 		private static Squad SquadOf(params string[] players)
@@ -70,18 +79,15 @@ namespace Tests.Social
 
 		private static void SquadReplies()
 		{
-			string me = Me;
-			HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1", State = SquadOf(me) });
-			HangarReply("squads-v2/accept-invite", new JoinSquadResponse { State = SquadOf("p2", me) });
-			HangarReply("squads-v2/get", new GetSquadResponse { State = SquadOf(me, "p2") });
+			HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me) });
+			HangarReply("squads-v2/accept-invite", new JoinSquadResponse { State = SquadOf("p2", Me) });
+			HangarReply("squads-v2/get", new GetSquadResponse { State = SquadOf(Me, "p2") });
 			HangarReply("v1/player/get-player-info", new BattleMechs.Client.Api.V1.Clans.GetPlayersResponse
 			{
-				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { Profile(me), Profile("p2") },
+				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { Profile(Me), Profile("p2") },
 			});
-			foreach (string route in new[] { "squads-v2/invite", "squads-v2/kick", "squads-v2/change-leader", "squads-v2/leave" })
-				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
+			NoDataHangarReplies("squads-v2/invite", "squads-v2/kick", "squads-v2/change-leader", "squads-v2/leave");
 		}
-
 
 		private static BattleMechs.Client.Api.V1.Duels.Duel DuelOf(string master, string opponent)
 		{
@@ -103,15 +109,13 @@ namespace Tests.Social
 		{
 			HangarReply("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse { DuelId = "duel-1", State = DuelOf(Me, null) });
 			HangarReply("v1/duels/accept-opponent-invite", new BattleMechs.Client.Api.V1.Duels.JoinDuelResponse { State = DuelOf("p2", Me) });
-			foreach (string route in new[] { "v1/duels/invite-opponent", "v1/duels/ready", "v1/duels/leave" })
-				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
+			NoDataHangarReplies("v1/duels/invite-opponent", "v1/duels/ready", "v1/duels/leave");
 		}
 
 		[AppJob]
 		public void ADuelIsCreatedAnOpponentInvitedAnInviteAcceptedTheTeamSetReadyAndLeft()
 		{
 			BootMenu();
-			JoinHangar();
 			DuelManager duels = PlayerContext.DuelManager;
 			bool created = false, invited = false, joined = false, ready = false;
 			int failures = 0;
@@ -134,8 +138,7 @@ namespace Tests.Social
 
 			duels.LeaveDuel();
 			Assert.False(DuelManager.HasValidDuel);
-			// Once the server lets the player go, the hangar client goes back to choose its server.
-			Assert.True(RunUntil(() => ApplicationContext.HangarClient.State != HangarClientState.READY), Log);
+			Assert.True(RunUntil(HangarRejoinedAfterALeave()), Log);
 			Assert.Equal(0, failures);
 		}
 
@@ -154,7 +157,6 @@ namespace Tests.Social
 		public void NoFriendsAreListedWithoutASignInAndTheLastGamesPlayersAre()
 		{
 			BootMenu();
-			JoinHangar();
 			Dictionary<string, SocialFriendInfo> friends = null;
 
 			MenuContext.FriendsManager.ForceGetFriends(f => friends = f);
@@ -163,6 +165,7 @@ namespace Tests.Social
 			Assert.Equal(0, MenuContext.FriendsManager.GetActiveProvidersCount());
 			Assert.False(MenuContext.FriendsManager.HasFriends());
 
+			// The squad and duel screens' history list asks for the last games' players so.
 			BattleMechs.Client.Api.V1.Clans.GetPlayersFromLastGamesResponse last = null;
 			BattleMechs.Client.RestApiClient.ClanResource.GetPlayersFromLastGames(r => last = r, null);
 			Assert.True(RunUntil(() => last != null), Log);
@@ -188,10 +191,12 @@ namespace Tests.Social
 			Assert.Equal(7, viewed.level);
 
 			bool renamed = false, countrySet = false;
+			Assert.True(RunUntil(() => !Player.waitResponse), Log);
 			Player.SetName("Ace", () => renamed = true, null);
 			Assert.True(RunUntil(() => renamed), Log);
 			Assert.Equal("Ace", Player.name);
 
+			// The menu screen's country widget sets the country so.
 			BattleMechs.Client.RestApiClient.PlayerResource.SetCountry("FR", () => countrySet = true, null);
 			Assert.True(RunUntil(() => countrySet), Log);
 		}
@@ -228,7 +233,6 @@ namespace Tests.Social
 		public void LeagueDivisionsAndScoreboardsAreShownAndTheEndOfSeasonRewardTaken()
 		{
 			BootMenu();
-			JoinHangar();
 			LeagueManager leagues = MenuContext.LeagueManager;
 			Assert.True(leagues.IsLeagueAvailable());
 			// The season's end was asked for when the player loaded; it carries last season's reward.
@@ -426,10 +430,24 @@ namespace Tests.Social
 		}
 
 		[AppJob]
+		public void AnInviteTheServerRefusesLeavesThePlayerOutOfTheDuel()
+		{
+			BootMenu();
+			DuelManager duels = PlayerContext.DuelManager;
+			int status = 0;
+			bool joined = false;
+
+			duels.AcceptMateInvite("duel-gone", 1, () => joined = true, (s, c, m) => status = s);
+
+			Assert.True(RunUntil(() => status != 0 || joined), Log);
+			Assert.Equal(404, status);
+			Assert.False(DuelManager.HasValidDuel);
+		}
+
+		[AppJob]
 		public void ASquadIsCreatedJoinedLedKickedAndLeft()
 		{
 			BootMenu();
-			JoinHangar();
 			ISquadManager squads = PlayerContext.SquadManager;
 			int changed = 0, failures = 0;
 			squads.OnSquadUpdated += () => changed++;
@@ -458,7 +476,7 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => left || failures > 0), Log);
 			Assert.Equal(0, failures);
 			Assert.False(SquadManager.HasActiveSquad);
-			Assert.NotEqual(HangarClientState.READY, ApplicationContext.HangarClient.State);
+			Assert.True(RunUntil(HangarRejoinedAfterALeave()), Log);
 		}
 	}
 
