@@ -1,5 +1,5 @@
 // Stand-in for Photon PUN's peers: LoadbalancingPeer (connect, authenticate, join a room),
-// NetworkingPeer (PUN's battle connection, which stays offline here) and SimplePeer (the
+// NetworkingPeer (PUN's battle connection, whose room is made in this process) and SimplePeer (the
 // game's hangar peer, which reaches the game server stand-in on a loopback address).
 using System;
 using System.Collections.Generic;
@@ -97,11 +97,23 @@ public class SimplePeer : LoadbalancingPeer
 }
 
 /// <summary>
-/// PUN's battle connection. Battles with other players are not played here: it never connects,
-/// so PhotonNetwork stays offline and bot matches run without it.
+/// PUN's battle connection. Battles with other players are not played here: the peer reaches the
+/// game server stand-in (a loopback address; any other is unreachable), and the room it joins is
+/// made in this process, as PUN's offline mode does: the local player is its only actor and its
+/// master client, and RPCs run on the local views. The game server's answer to the join (the
+/// player's game info, under parameter 1) is its reply to the route "room/join". Answers reach the
+/// battle's connection (the listener the app sets) from Service, which PhotonHandler calls every
+/// frame while the message queue runs.
 /// </summary>
 public class NetworkingPeer : LoadbalancingPeer
 {
+	/// <summary>The local player's actor number in a room made here.</summary>
+	public const int LocalActorNr = 1;
+
+	private const string JoinRoute = "room/join";
+
+	private Room _joining;
+
 	public string mGameserver;
 	public Room mRoomToGetInto;
 	public Dictionary<int, PhotonPlayer> mActors = new Dictionary<int, PhotonPlayer>();
@@ -113,6 +125,13 @@ public class NetworkingPeer : LoadbalancingPeer
 		mLocalActor = new PhotonPlayer(true, -1, playername);
 	}
 
+	/// <summary>The battle connection that hears the answers of this peer's operations.</summary>
+	public IPhotonPeerListener OperationListener
+	{
+		get { return Listener; }
+		set { Listener = value; }
+	}
+
 	public Room mCurrentGame
 	{
 		get { return CurrentRoom; }
@@ -120,15 +139,62 @@ public class NetworkingPeer : LoadbalancingPeer
 
 	public override bool Connect(string serverAddress, Enum type)
 	{
-		return false;
+		if (!base.Connect(serverAddress, type))
+			return false;
+		mGameserver = serverAddress;
+		PhotonHandler.Run();
+		return true;
 	}
 
 	public override bool OpJoinRoom(string roomName, RoomOptions roomOptions, object lobby, bool createIfNotExists, Dictionary<byte, object> playerProperties)
 	{
-		return false;
+		if (PeerState != PeerStateValue.Connected)
+			return false;
+		_joining = new Room(roomName, roomOptions);
+		State = global::PeerState.Joining;
+		return OpCustom(createIfNotExists ? OperationCode.CreateGame : OperationCode.JoinGame,
+			new Dictionary<byte, object> { { RouteKey, JoinRoute } }, true);
 	}
 
-	/// <summary>Removes the network-instantiated objects; offline there are none.</summary>
+	protected override void Respond(OperationResponse response)
+	{
+		if (_joining != null && (response.OperationCode == OperationCode.JoinGame || response.OperationCode == OperationCode.CreateGame))
+		{
+			var room = _joining;
+			_joining = null;
+			object info;
+			response.Parameters.Remove(RouteKey);
+			if (response.Parameters.TryGetValue(DataKey, out info))
+			{
+				response.Parameters.Remove(DataKey);
+				response.Parameters[1] = info;
+			}
+			if (response.ReturnCode == ErrorCode.Ok)
+			{
+				room.playerCount = 1;
+				CurrentRoom = room;
+				mLocalActor.ID = LocalActorNr;
+				mActors.Clear();
+				mActors[LocalActorNr] = mLocalActor;
+				State = global::PeerState.Joined;
+			}
+			else
+			{
+				State = global::PeerState.ConnectedToMaster;
+			}
+		}
+		base.Respond(response);
+	}
+
+	protected override void OnDisconnected()
+	{
+		base.OnDisconnected();
+		_joining = null;
+		mActors.Clear();
+		mLocalActor.ID = -1;
+	}
+
+	/// <summary>Removes the network-instantiated objects; the views here are the app's own.</summary>
 	public void DestroyAll(bool localOnly)
 	{
 	}

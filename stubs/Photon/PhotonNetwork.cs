@@ -1,6 +1,7 @@
-// Stand-in for Photon PUN's PhotonNetwork. Battles with other players are not played here:
-// PhotonNetwork never connects (bot matches run without it); it keeps the local player, its
-// properties and the view ids, and tells the code it is not connected.
+// Stand-in for Photon PUN's PhotonNetwork. Battles with other players are not played here: the
+// battle peer's room is made in this process, as PUN's offline mode does (the local player is
+// the only actor and the master client); outside it PhotonNetwork tells the code it is not
+// connected. It keeps the local player, its properties and the view ids.
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 
@@ -85,7 +86,7 @@ public static class PhotonNetwork
 
 	public static bool isMasterClient
 	{
-		get { return offlineMode; }
+		get { return offlineMode || (room != null && player.ID == NetworkingPeer.LocalActorNr); }
 	}
 
 	/// <summary>Server time in seconds; the stand-in's server clock runs from the start of the run.</summary>

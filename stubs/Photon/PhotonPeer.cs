@@ -18,9 +18,9 @@ namespace ExitGames.Client.Photon
 	public class PhotonPeer
 	{
 		/// <summary>Parameter that names the hangar route of an operation.</summary>
-		private const byte RouteKey = 1;
+		protected const byte RouteKey = 1;
 		/// <summary>Parameter that carries an operation's payload and its reply's payload.</summary>
-		private const byte DataKey = 3;
+		protected const byte DataKey = 3;
 		/// <summary>Bytes counted for the acknowledgements of one service call on a live connection.</summary>
 		private const int AckBytes = 12;
 
@@ -241,12 +241,18 @@ namespace ExitGames.Client.Photon
 			if (data != null && data.Length > 0)
 				parameters[DataKey] = data;
 			CountIn(data == null ? 0 : data.Length, true);
-			Listener.OnOperationResponse(new OperationResponse
+			Respond(new OperationResponse
 			{
 				OperationCode = operationCode,
 				ReturnCode = returnCode,
 				Parameters = parameters
 			});
+		}
+
+		/// <summary>Hands an operation's answer to the listener.</summary>
+		protected virtual void Respond(OperationResponse response)
+		{
+			Listener.OnOperationResponse(response);
 		}
 
 		private void Dropped()

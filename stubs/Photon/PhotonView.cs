@@ -2,6 +2,7 @@
 // PhotonView) and PhotonView (a networked object's id and owner). PhotonNetwork is offline here,
 // so an RPC is not sent anywhere, as PUN does outside a room.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 namespace Photon
@@ -63,12 +64,58 @@ public class PhotonView : Photon.MonoBehaviour
 		return null;
 	}
 
-	/// <summary>Sends an RPC to a group (target is a PhotonTargets value); offline it goes nowhere.</summary>
+	/// <summary>Sends an RPC to a group (target is a PhotonTargets value: All, Others, MasterClient, then their variants).</summary>
 	public void RPC(string methodName, Enum target, params object[] parameters)
 	{
+		string group = target.ToString();
+		if (!group.StartsWith("Others", StringComparison.Ordinal))
+			RPC(methodName, group == "MasterClient" ? PhotonPlayer.Find(NetworkingPeer.LocalActorNr) : PhotonNetwork.player, parameters);
 	}
 
 	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
 	{
+		if (PhotonNetwork.room == null || targetPlayer != PhotonNetwork.player)
+			return;
+		ExecuteRpc(methodName, parameters ?? new object[0]);
+	}
+
+	/// <summary>
+	/// Calls the [RPC] method of that name on each behaviour of this view's object, as PUN does
+	/// on receiving it; a last PhotonMessageInfo parameter gets the sender.
+	/// </summary>
+	private void ExecuteRpc(string methodName, object[] parameters)
+	{
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (var behaviour in GetComponents<UnityEngine.MonoBehaviour>())
+		{
+			for (Type type = behaviour.GetType(); type != null && type != typeof(UnityEngine.MonoBehaviour); type = type.BaseType)
+			{
+				MethodInfo method = FindRpc(type, methodName, parameters.Length, flags | BindingFlags.DeclaredOnly);
+				if (method == null)
+					continue;
+				var args = parameters;
+				if (method.GetParameters().Length > parameters.Length)
+				{
+					args = new object[parameters.Length + 1];
+					parameters.CopyTo(args, 0);
+					args[parameters.Length] = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.networkingPeer.ServerTimeInMilliSeconds);
+				}
+				method.Invoke(behaviour, args);
+				break;
+			}
+		}
+	}
+
+	private static MethodInfo FindRpc(Type type, string methodName, int count, BindingFlags flags)
+	{
+		foreach (var method in type.GetMethods(flags))
+		{
+			if (method.Name != methodName || !method.IsDefined(typeof(RPC), true))
+				continue;
+			var declared = method.GetParameters();
+			if (declared.Length == count || (declared.Length == count + 1 && declared[count].ParameterType == typeof(PhotonMessageInfo)))
+				return method;
+		}
+		return null;
 	}
 }

@@ -998,7 +998,7 @@ namespace Game.Match
     public override bool IsMechUnused(int slotIndex)
     {
         if (_playerGameInfo == null)
-            return base.IsMechAvailableForSelection(slotIndex);
+            return base.IsMechUnused(slotIndex);
 
         PresetMech mech = hangarMechs.Find(x => x.SlotNumber == slotIndex);
         // Alive, unused mechs only; a slot with no mech counts as used.

@@ -9,7 +9,7 @@ namespace Game.Network
 	/// room on a game server through PUN's peer, one join at a time, and tells the caller how it
 	/// ended. Also the client's version and store as the servers see them.
 	/// </summary>
-	public class NetworkManager : MonoBehaviour
+	public class NetworkManager : MonoBehaviour, IPhotonPeerListener
 	{
 		public enum Result
 		{
@@ -31,6 +31,7 @@ namespace Game.Network
 
 		private PeerTask _operation;
 		private Action<Result, OperationResponse> _onFinished;
+		private OperationResponse _response;
 
 		public static NetworkManager instance { get; private set; }
 
@@ -51,6 +52,32 @@ namespace Game.Network
 				gameVersion = Application.version;
 			}
 			state = State.Default;
+			PhotonNetwork.networkingPeer.OperationListener = this;
+		}
+
+		// The peer's answers go to the join under way; its last answer is handed to the caller.
+		public void DebugReturn(DebugLevel level, string message)
+		{
+		}
+
+		public void OnOperationResponse(OperationResponse operationResponse)
+		{
+			if (_operation == null)
+				return;
+			_response = operationResponse;
+			_operation.OnOperationResponse(operationResponse);
+		}
+
+		public void OnStatusChanged(StatusCode statusCode)
+		{
+			if (_operation != null)
+				_operation.OnStatusChanged(statusCode);
+		}
+
+		public void OnEvent(EventData eventData)
+		{
+			if (_operation != null)
+				_operation.OnEvent(eventData);
 		}
 
 		/// <summary>Stops delivering battle messages while a match's scene loads.</summary>
@@ -111,6 +138,9 @@ namespace Game.Network
 			Cancel();
 			_onFinished = onFinished;
 			state = joinState;
+			// The join hears its answers through the message queue, which the match stopped while
+			// its scene loaded.
+			EnableMessageQueue();
 			PeerTask operation = null;
 			operation = new JoinRoomOnGameServerOperation(PhotonNetwork.networkingPeer, serverAddress, roomId, actorNr, clearCacheOnDisconnect,
 				delegate
@@ -158,10 +188,12 @@ namespace Game.Network
 		private void Finish(Result result)
 		{
 			var onFinished = _onFinished;
+			var response = _response;
 			_onFinished = null;
+			_response = null;
 			if (onFinished != null)
 			{
-				onFinished(result, null);
+				onFinished(result, response);
 			}
 		}
 

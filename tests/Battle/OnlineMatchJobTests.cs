@@ -1,0 +1,179 @@
+using System.IO;
+using BattleMechs.Client.Api.V1;
+using BattleMechs.Client.Api.V1.Matchmaking2;
+using ExitGames.Client.Photon;
+using Game.Core;
+using Game.Match;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Tests.AppJobs;
+
+namespace Tests.Battle
+{
+	// The online match jobs, run as the program joins them: the menu's matchmaking joins the
+	// hangar's queue (the stand-in server answers), the hangar server's room notice sends the
+	// player to the match's location, and the match joins its room, which the Photon stand-in makes
+	// in this process (the player is its master client). Where the game server would answer an
+	// RPC, the test sends the server's RPC to the match's view.
+	[Collection("Engine")]
+	public class OnlineMatchJobTests
+	{
+		public const string Location = "Hillside";
+		public const string RoomId = "room-1";
+
+		private static void Replies()
+		{
+			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+			garage = garage.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
+				+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
+			ReplyHangar("matchmaking/join", new JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
+			ReplyHangar("matchmaking/leave", "");
+			// The game server's answer to the room's join: the player's mechs in this match.
+			ReplyHangar("room/join", new BattleMechs.Client.Game.PlayerGameInfo
+			{
+				MechsPresets = new System.Collections.Generic.List<BattleMechs.Client.Message.Preset>
+				{
+					new BattleMechs.Client.Message.Preset
+					{
+						Mechs = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.PresetMech>
+						{
+							new BattleMechs.Client.Message.PresetMech { Id = "mech-1", ItemId = GameHost.MechType, Level = 1, Rank = 1, PresetIndex = 0, SlotNumber = 0, IsAlive = true },
+						},
+					},
+				},
+			});
+		}
+
+		// The online match's prefab and location, beside the host's battle content: the match
+		// starts half a second after the master client sets it up, lasts ten minutes, leaves an
+		// empty team's defeat to the server, logs itself and shows its finish message; a mech is a
+		// networked object (it has a PhotonView).
+		private static void RegisterOnlineContent()
+		{
+			if (Resources.Load<GameObject>("Matches/KOHMatch") != null)
+				return;
+			var holder = Resources.Load<GameObject>("Mechs/" + GameHost.MechType).transform.parent.gameObject;
+			var match = new GameObject("KOHMatch");
+			match.transform.SetParent(holder.transform, false);
+			var koh = match.AddComponent<KOHMatch>();
+			Set(koh, typeof(Match), "_matchStartTimeout", 0.5f);
+			Set(koh, typeof(Match), "_maxMatchDuration", 600f);
+			Set(koh, typeof(TeamMatch), "_teamDestructedTimeout", -1f);
+			Set(koh, typeof(Match), "_matchAdditiveScene", new[] { "UI/Battle/MatchFinishMessage" });
+			var logger = new GameObject("KOHLogger");
+			logger.transform.SetParent(holder.transform, false);
+			Set(koh, typeof(KOHMatch), "_matchLoggerPrefab", logger.AddComponent<Game.Logger.KOHLogger>());
+			Resources.Register("Matches/KOHMatch", match);
+			Resources.Load<GameObject>("Mechs/" + GameHost.MechType).AddComponent<PhotonView>();
+			SceneManager.RegisterBuilder(Location, () =>
+			{
+				var level = new GameObject("Level");
+				level.SetActive(false);
+				var bases = new Transform[2];
+				for (int i = 0; i < bases.Length; i++)
+				{
+					bases[i] = new GameObject("Base" + i).transform;
+					bases[i].SetParent(level.transform, false);
+					bases[i].position = new Vector3(GameHost.BaseDistance * i, 0, 0);
+				}
+				var points = level.AddComponent<SpawnPoints>();
+				Set(points, typeof(SpawnPoints), "_matchTypeMask", Game.Match.MatchType.KOH);
+				Set(points, typeof(SpawnPoints), "_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = bases } });
+				level.SetActive(true);
+			});
+		}
+
+		// Sets a serialized field, as the prefab would.
+		private static void Set(object component, System.Type declaring, string field, object value)
+		{
+			declaring.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
+		}
+
+		// As the hangar server pushes it: the room the matchmaker made, as a notification event.
+		private static void PushRoomCreated()
+		{
+			var notice = new BattleMechs.Client.Message.GameRoomCreated
+			{
+				GameRoom = new GameRoomInfo { GameId = RoomId, GameMode = GameMode.KOTH, GameType = GameType.Regular, Location = Location, TeamIndex = 0, UdpAddress = "127.0.0.1:" + AppJobs.Host.Server.Port },
+			};
+			var data = new MemoryStream();
+			ProtoBuf.Serializer.Serialize(data, notice);
+			var roomEvent = new EventData { Code = 198 };
+			roomEvent[254] = (int)NotificationType.GameRoomCreated;
+			roomEvent[245] = data.ToArray();
+			ApplicationContext.HangarClient.OnEvent(roomEvent);
+		}
+
+		private static KOHMatch ConnectedMatch()
+		{
+			AppJobs.BootMenu(Replies);
+			RegisterOnlineContent();
+			if (Match.instance == null)
+			{
+				MenuContext.MatchmakingController.GameType = GameType.Regular;
+				MenuContext.MatchmakingController.StartMatchmaking();
+				Assert.True(RunUntil(() => MenuContext.MatchmakingController.State == MatchmakerState.Joined), Log);
+				PushRoomCreated();
+			}
+			Assert.True(RunUntil(() => Match.instance is KOHMatch && ((KOHMatch)Match.instance).isConnected), Log);
+			return (KOHMatch)Match.instance;
+		}
+
+		// The match's own view, where the game server's RPCs arrive.
+		private static PhotonView MatchView
+		{
+			get { return PhotonView.Find(PhotonNetwork.MAX_VIEW_IDS - 1); }
+		}
+
+		[AppJob]
+		public void AnOnlineMatchJoinsItsRoomAndThePlayersMechIsInstantiatedOnTheNetwork()
+		{
+			KOHMatch match = ConnectedMatch();
+
+			Assert.Equal(Location, SceneManager.GetActiveScene().name);
+			Assert.Equal(RoomId, match.MatchId);
+			Assert.Equal(RoomId, PhotonNetwork.room.name);
+			Assert.True(PhotonNetwork.isMasterClient);
+
+			// The spawn panel's presenter spawns the only mech; the game server grants the first base.
+			MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
+			MatchView.RPC("SpawnPointResponseV2", PhotonTargets.All, "base", 0);
+			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
+
+			var mech = (Mech)Game.Actor.PlayerActor.instance;
+			var view = mech.GetComponent<PhotonView>();
+			Assert.Equal(PhotonNetwork.player, view.owner);
+			Assert.True(view.isMine);
+			Assert.Contains(mech, match.team.Members);
+		}
+
+		[AppJob]
+		public void TheServersFinishMessageEndsTheMatchWithItsResultAndGoesBackToTheMenu()
+		{
+			KOHMatch match = ConnectedMatch();
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
+
+			// The game server's finish: the player's team won on scores.
+			MatchView.RPC("BattleFinishedV2", PhotonTargets.All, (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
+
+			Assert.Equal(MatchState.Victory, match.matchState);
+			Assert.Equal(KOHGame.FinishReason.Scores, match.kohGame.finishReason);
+			Assert.IsType<Game.Logger.KOHLogger>(ApplicationContext.MatchStorage.LastMatchInfo);
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+			Assert.Null(PhotonNetwork.room);
+		}
+	}
+
+	[Collection("Engine")]
+	public class OnlineMatchJobProcessTests
+	{
+		[Fact]
+		public void TheOnlineMatchJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(OnlineMatchJobTests));
+		}
+	}
+}
