@@ -50,7 +50,7 @@ namespace Tests.Battle
 		// The online match's prefab and location, beside the host's battle content: the match
 		// starts half a second after the master client sets it up, lasts ten minutes, leaves an
 		// empty team's defeat to the server, logs itself and shows its finish message; a mech is a
-		// networked object (it has a PhotonView).
+		// networked object (its PhotonView and its network parts).
 		private static void RegisterOnlineContent()
 		{
 			if (Resources.Load<GameObject>("Matches/KOHMatch") != null)
@@ -67,7 +67,9 @@ namespace Tests.Battle
 			logger.transform.SetParent(holder.transform, false);
 			Set(koh, typeof(KOHMatch), "_matchLoggerPrefab", logger.AddComponent<Game.Logger.KOHLogger>());
 			Resources.Register("Matches/KOHMatch", match);
-			Resources.Load<GameObject>("Mechs/" + GameHost.MechType).AddComponent<PhotonView>();
+			GameObject mech = Resources.Load<GameObject>("Mechs/" + GameHost.MechType);
+			mech.AddComponent<PhotonView>();
+			mech.AddComponent<NetMech>();
 			SceneManager.RegisterBuilder(Location, () =>
 			{
 				var level = new GameObject("Level");
@@ -107,16 +109,25 @@ namespace Tests.Battle
 			ApplicationContext.HangarClient.OnEvent(roomEvent);
 		}
 
+		private static MatchMakingController _matchmaking;
+
 		private static KOHMatch ConnectedMatch()
 		{
 			AppJobs.BootMenu(Replies);
 			RegisterOnlineContent();
 			if (Match.instance == null)
 			{
+				// Back in the menu after a match, once its context has begun again.
+				Assert.True(RunUntil(() => MenuContext.MatchmakingController != _matchmaking), Log);
+				_matchmaking = MenuContext.MatchmakingController;
 				MenuContext.MatchmakingController.GameType = GameType.Regular;
 				MenuContext.MatchmakingController.StartMatchmaking();
-				Assert.True(RunUntil(() => MenuContext.MatchmakingController.State == MatchmakerState.Joined), Log);
-				PushRoomCreated();
+				// The hangar's room notice of a match before is still kept in the mailbox, and sends
+				// a new queue straight to that room.
+				MatchMakingController matchmaking = MenuContext.MatchmakingController;
+				Assert.True(RunUntil(() => matchmaking.State == MatchmakerState.Joined || matchmaking.State == MatchmakerState.GoingToMatch), Log);
+				if (matchmaking.State == MatchmakerState.Joined)
+					PushRoomCreated();
 			}
 			Assert.True(RunUntil(() => Match.instance is KOHMatch && ((KOHMatch)Match.instance).isConnected), Log);
 			return (KOHMatch)Match.instance;
@@ -126,6 +137,20 @@ namespace Tests.Battle
 		private static PhotonView MatchView
 		{
 			get { return PhotonView.Find(PhotonNetwork.MAX_VIEW_IDS - 1); }
+		}
+
+		// The player's mech in the started match: the spawn panel's presenter spawns the only mech,
+		// and the game server grants the first base.
+		private static Mech SpawnedPlayer()
+		{
+			ConnectedMatch();
+			if (!(Game.Actor.PlayerActor.instance is Mech))
+			{
+				MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
+				MatchView.RPC("SpawnPointResponseV2", PhotonTargets.All, "base", 0);
+			}
+			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
+			return (Mech)Game.Actor.PlayerActor.instance;
 		}
 
 		[AppJob]
@@ -138,16 +163,24 @@ namespace Tests.Battle
 			Assert.Equal(RoomId, PhotonNetwork.room.name);
 			Assert.True(PhotonNetwork.isMasterClient);
 
-			// The spawn panel's presenter spawns the only mech; the game server grants the first base.
-			MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
-			MatchView.RPC("SpawnPointResponseV2", PhotonTargets.All, "base", 0);
-			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
-
-			var mech = (Mech)Game.Actor.PlayerActor.instance;
+			Mech mech = SpawnedPlayer();
 			var view = mech.GetComponent<PhotonView>();
 			Assert.Equal(PhotonNetwork.player, view.owner);
 			Assert.True(view.isMine);
 			Assert.Contains(mech, match.team.Members);
+		}
+
+		[AppJob]
+		public void TheServersHpUpdateIsExecutedOnThePlayersMechView()
+		{
+			Mech mech = SpawnedPlayer();
+			var damage = Game.Common.Iface.FindIface<Game.Damage.IDamageController>(mech);
+			Assert.Equal(100, damage.hp);
+
+			// The game server's HP update after a hit, sent to the mech's view.
+			mech.GetComponent<PhotonView>().RPC("RemoteUpdateHpV2", PhotonTargets.All, 0, 60f, 100f, new int[0]);
+
+			Assert.Equal(60, damage.hp);
 		}
 
 		[AppJob]
