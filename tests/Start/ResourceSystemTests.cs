@@ -41,8 +41,12 @@ namespace Tests.Start
 
 		private class NoteCreator : IResourceCreator
 		{
+			/// <summary>Holds the making of a note until set, so a request stays active while others queue.</summary>
+			public readonly System.Threading.ManualResetEventSlim Gate = new System.Threading.ManualResetEventSlim(true);
+
 			public object Create(byte[] data)
 			{
+				Gate.Wait(5000);
 				return new Note { Text = Encoding.UTF8.GetString(data) };
 			}
 		}
@@ -100,10 +104,12 @@ namespace Tests.Start
 			var cache = new FileCache(_folder, UnityEngine.ThreadPriority.Normal, FileCache.FileCacheMode.ReadWrite);
 			cache.Initialize(false);
 			var provider = new ExternalResourceProvider(new RemoteFileLoader(), cache, new FileCacheFileInfoProvider());
-			provider.SetResourceCreator<Note>(new NoteCreator());
+			provider.SetResourceCreator<Note>(_creator);
 			resourceSystem.Bind(provider);
 			return provider;
 		}
+
+		private readonly NoteCreator _creator = new NoteCreator();
 
 		private CustomLoadableContent Put(ExternalResourceProvider provider, string key, string text)
 		{
@@ -134,12 +140,14 @@ namespace Tests.Start
 			var order = new List<string>();
 			foreach (var key in new[] { "first", "low", "high" })
 				Put(provider, key, key);
+			_creator.Gate.Reset();
 
 			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("first", string.Empty, "v1"), r => order.Add(r.Object.Text));
 			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("low", string.Empty, "v1"), r => order.Add(r.Object.Text), null, RequestPriority.Low);
 			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("high", string.Empty, "v1"), r => order.Add(r.Object.Text), null, RequestPriority.High);
 			Assert.Equal(1, resourceSystem.ActiveRequestsCount);
 			Assert.Equal(2, resourceSystem.WaitingRequestsCount);
+			_creator.Gate.Set();
 			RunUntil(() => order.Count == 3);
 
 			Assert.Equal(new[] { "first", "high", "low" }, order);
