@@ -62,6 +62,14 @@ namespace Host
 			return asset;
 		}
 
+		// The menu's screens, each loaded by ScreensManager from UI/Screens/ by its name: a blank
+		// screen, which registers itself with the screens manager as it wakes.
+		private static void RegisterScreens()
+		{
+			foreach (string screen in Enum.GetNames(typeof(GameUI.ScreensManager.Screens)))
+				Prefab("UI/Screens/" + screen, "GameUI.UIScreen");
+		}
+
 		// The prefabs a battle loads.
 		private static void RegisterBattleAssets()
 		{

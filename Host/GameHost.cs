@@ -218,6 +218,7 @@ namespace Host
 			// The popup asking to accept the licence agreement when the server requires it.
 			Prefab("UI/Popups/Eula/EulaNotificationPopup", "View.Eula.EulaNotificationPopup");
 			RegisterProviders();
+			RegisterScreens();
 			RegisterBattleAssets();
 		}
 

@@ -122,6 +122,8 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => info.battleResult != null && info.battleResult.rewards.Count == 1), Log);
 			Assert.Equal(120, info.matchResult.rewards[0].softAmount);
 			Assert.True(info.battleCompleted);
+			// The menu shows the match's results first.
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI.UIRoot.ScreensManager.GetCurrentScreenType() == GameUI.ScreensManager.Screens.PostCombat), Log);
 		}
 
 		[AppJob]

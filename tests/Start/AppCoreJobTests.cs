@@ -92,6 +92,8 @@ namespace Tests.Start
 		public void TheUIRootsFadeFreezesTheScreenThenRevealsIt()
 		{
 			BootMenu(() => { });
+			// Once the menu's first screen (the garage) has faded in, which leaves the fade inactive.
+			Assert.True(RunUntil(() => !MenuContext.CoreGameUI.UIRoot.ScreensManager.InTransition), Log);
 			FadeInOutController fade = MenuContext.CoreGameUI.UIRoot.FadeInOutController;
 			float frozenAlpha = -1;
 			bool revealed = false;
@@ -107,7 +109,8 @@ namespace Tests.Start
 
 		private static IEnumerator FreezeThenReveal(FadeInOutController fade, System.Action<float> frozen, System.Action revealed)
 		{
-			yield return fade.StartCoroutine(fade.FreezeScreen());
+			// Run by the screen part, as its own coroutine.
+			yield return fade.FreezeScreen();
 			frozen(fade.canvasGroup.alpha);
 			fade.StartFadeIn(revealed);
 		}
