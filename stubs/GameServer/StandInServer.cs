@@ -1,7 +1,8 @@
 // Stand-in for the game's servers: the profile REST API (XML over HTTP, answered with X-SIGNATURE,
 // X-ZIPPED and X-DATA headers) and the hangar server reached through Photon operations. A plain
 // loopback server on 127.0.0.1 that keeps no game rules: each route is answered with the reply
-// file kept for it in the replies folder the run gives (see README.md), or with an error reply.
+// file kept for it in the replies folder the run gives (see README.md), or with an error reply;
+// an event file kept beside a hangar route's reply is pushed to the peer after that route's answer.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,7 +21,11 @@ namespace GameServer
 	///   route.zipped.xml   REST reply, sent gzipped with X-ZIPPED: YES;
 	///   route.NNN.xml      REST reply sent with HTTP status NNN (e.g. 409 with an error message);
 	///   route.bin          hangar reply (protobuf bytes) with return code 0;
-	///   route.NNN.bin      hangar reply with return code NNN (the bytes hold the error message).
+	///   route.NNN.bin      hangar reply with return code NNN (the bytes hold the error message);
+	///   route.event.bin    hangar event pushed to the peer after the route is answered: the bytes
+	///                      of a chat channel message envelope (event 198, parameter 255);
+	///   route.event.NNN.bin  hangar notification of type NNN pushed after the route is answered
+	///                      (event 198, the type under parameter 254, the bytes under 245).
 	/// A route with no file gets 404 over REST and return code 404 with no data over Photon.
 	/// "${SERVER_HOST}" and "${SERVER_PORT}" in a text reply become this server's host and port.
 	/// </summary>
@@ -185,7 +190,8 @@ namespace GameServer
 
 		/// <summary>
 		/// A hangar operation: the reply carries its return code in the X-RETURN-CODE header and
-		/// the reply's bytes as its body.
+		/// the reply's bytes as its body; an event kept for the route rides along in X-EVENT
+		/// (base64 bytes) and, for a notification, X-EVENT-TYPE.
 		/// </summary>
 		private void AnswerHangar(string route, HttpListenerResponse response)
 		{
@@ -205,6 +211,13 @@ namespace GameServer
 			response.StatusCode = 200;
 			response.ContentType = "application/octet-stream";
 			response.AddHeader("X-RETURN-CODE", returnCode.ToString());
+			string eventFile = FindReply(route + ".event", ".bin", out int eventType);
+			if (eventFile != null)
+			{
+				response.AddHeader("X-EVENT", Convert.ToBase64String(File.ReadAllBytes(eventFile)));
+				if (!eventFile.EndsWith(".event.bin", StringComparison.Ordinal))
+					response.AddHeader("X-EVENT-TYPE", eventType.ToString());
+			}
 			response.ContentLength64 = body.Length;
 			response.OutputStream.Write(body, 0, body.Length);
 		}

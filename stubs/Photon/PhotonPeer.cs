@@ -1,8 +1,10 @@
 // Stand-in for the Photon client library's peer (ExitGames.Client.Photon.PhotonPeer). It speaks
 // only to the game server stand-in (stubs/GameServer) on a loopback address: an operation that
 // carries a route id (a string under parameter 1) is sent to that server and answered from its
-// reply files; other operations (pings) are acknowledged at once. Answers, status changes and
-// events reach the listener from Service(), on the caller's thread, as with the real peer.
+// reply files; other operations (pings) are acknowledged at once. An event the server pushes after
+// a route's answer (kept beside its reply) reaches the listener's OnEvent at the Service() call after
+// that answer. Answers, status changes and events reach the listener from Service(), on the
+// caller's thread, as with the real peer.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,6 +23,12 @@ namespace ExitGames.Client.Photon
 		protected const byte RouteKey = 1;
 		/// <summary>Parameter that carries an operation's payload and its reply's payload.</summary>
 		protected const byte DataKey = 3;
+		/// <summary>Code of the hangar server's pushed events.</summary>
+		private const byte EventCode = 198;
+		/// <summary>Event parameters: a notification's type and bytes, or a chat message envelope.</summary>
+		private const byte EventTypeKey = 254;
+		private const byte EventDataKey = 245;
+		private const byte EventEnvelopeKey = 255;
 		/// <summary>Bytes counted for the acknowledgements of one service call on a live connection.</summary>
 		private const int AckBytes = 12;
 
@@ -225,7 +233,13 @@ namespace ExitGames.Client.Photon
 						IEnumerable<string> codes;
 						if (reply.Headers.TryGetValues("X-RETURN-CODE", out codes))
 							short.TryParse(codes.First(), out returnCode);
-						Deliver(connection, () => Answer(customOpCode, returnCode, echoed, data));
+						var pushed = Pushed(reply);
+						Deliver(connection, () =>
+						{
+							Answer(customOpCode, returnCode, echoed, data);
+							if (pushed != null)
+								Deliver(connection, () => Push(pushed));
+						});
 					}
 				}
 				catch (Exception)
@@ -247,6 +261,31 @@ namespace ExitGames.Client.Photon
 				ReturnCode = returnCode,
 				Parameters = parameters
 			});
+		}
+
+		/// <summary>The event the server pushes after an answer (see StandInServer), or null.</summary>
+		private static EventData Pushed(HttpResponseMessage reply)
+		{
+			IEnumerable<string> values;
+			if (!reply.Headers.TryGetValues("X-EVENT", out values))
+				return null;
+			var pushed = new EventData { Code = EventCode };
+			var data = Convert.FromBase64String(values.First());
+			if (reply.Headers.TryGetValues("X-EVENT-TYPE", out values))
+			{
+				pushed[EventTypeKey] = int.Parse(values.First());
+				pushed[EventDataKey] = data;
+			}
+			else
+				pushed[EventEnvelopeKey] = data;
+			return pushed;
+		}
+
+		private void Push(EventData pushed)
+		{
+			var data = (byte[])(pushed[EventDataKey] ?? pushed[EventEnvelopeKey]);
+			CountIn(data.Length, true);
+			Listener.OnEvent(pushed);
 		}
 
 		/// <summary>Hands an operation's answer to the listener.</summary>

@@ -94,19 +94,15 @@ namespace Tests.Battle
 			declaring.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
 		}
 
-		// As the hangar server pushes it: the room the matchmaker made, as a notification event.
-		private static void PushRoomCreated()
+		// As the hangar server pushes it after the queue's join: the room the matchmaker made, as a
+		// notification event.
+		private static void RoomCreatedOnJoin()
 		{
 			var notice = new BattleMechs.Client.Message.GameRoomCreated
 			{
 				GameRoom = new GameRoomInfo { GameId = RoomId, GameMode = GameMode.KOTH, GameType = GameType.Regular, Location = Location, TeamIndex = 0, UdpAddress = "127.0.0.1:" + AppJobs.Host.Server.Port },
 			};
-			var data = new MemoryStream();
-			ProtoBuf.Serializer.Serialize(data, notice);
-			var roomEvent = new EventData { Code = 198 };
-			roomEvent[254] = (int)NotificationType.GameRoomCreated;
-			roomEvent[245] = data.ToArray();
-			ApplicationContext.HangarClient.OnEvent(roomEvent);
+			ReplyHangar("matchmaking/join.event." + (int)NotificationType.GameRoomCreated, notice);
 		}
 
 		private static MatchMakingController _matchmaking;
@@ -120,14 +116,13 @@ namespace Tests.Battle
 				// Back in the menu after a match, once its context has begun again.
 				Assert.True(RunUntil(() => MenuContext.MatchmakingController != _matchmaking), Log);
 				_matchmaking = MenuContext.MatchmakingController;
+				RoomCreatedOnJoin();
 				MenuContext.MatchmakingController.GameType = GameType.Regular;
 				MenuContext.MatchmakingController.StartMatchmaking();
 				// The hangar's room notice of a match before is still kept in the mailbox, and sends
 				// a new queue straight to that room.
 				MatchMakingController matchmaking = MenuContext.MatchmakingController;
 				Assert.True(RunUntil(() => matchmaking.State == MatchmakerState.Joined || matchmaking.State == MatchmakerState.GoingToMatch), Log);
-				if (matchmaking.State == MatchmakerState.Joined)
-					PushRoomCreated();
 			}
 			Assert.True(RunUntil(() => Match.instance is KOHMatch && ((KOHMatch)Match.instance).isConnected), Log);
 			return (KOHMatch)Match.instance;

@@ -192,6 +192,8 @@ namespace Tests.Social
 			BootMenu();
 			HangarReply("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { ClanMessage(11, "p2", "Hi all", 1) });
 			HangarReply("v1/publish_chat_message", new TextMessage { Channel = new ClanChannel(11), SenderId = global::Player.id, Text = "Hello" });
+			// The server hands the published message to the channel's members as a hangar event.
+			HangarReply("v1/publish_chat_message.event", ClanMessage(11, global::Player.id, "Hello", 2));
 			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(11, "", "clan.participant", "p2") });
 			Refreshed();
 			ChatManager chats = MenuContext.ChatManager;
@@ -204,10 +206,6 @@ namespace Tests.Social
 
 			Assert.True(chat.SendMessage("Hello", c => sent = true, null, ref holder));
 			Assert.True(RunUntil(() => sent), Log);
-			// The server hands the published message to the channel's members as a hangar event.
-			var stream = new MemoryStream();
-			ProtoBuf.Serializer.Serialize(stream, ClanMessage(11, global::Player.id, "Hello", 2));
-			ApplicationContext.HangarClient.OnEvent(new ExitGames.Client.Photon.EventData { Code = 198, Parameters = { { 255, stream.ToArray() } } });
 
 			Assert.True(RunUntil(() => chat.Messages.Count == 2), Log);
 			Assert.Equal("Hello", chat.Messages[0].Text);
