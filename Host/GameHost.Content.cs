@@ -70,6 +70,72 @@ namespace Host
 				Prefab("UI/Screens/" + screen, "GameUI.UIScreen");
 		}
 
+		// The universal popup (UniversalPopup.Create), and the popups built on it that have no
+		// parts of their own (the error and clan gift popups): a blank window with its close
+		// button, caption, text and row of buttons (in a column, which sizes the row), and the
+		// behaviour prefab of each kind of dialog; and the button the row loads for each of the
+		// popup's buttons.
+		private static void RegisterPopups()
+		{
+			var behaviours = new GameUI.DialogBehaviour[]
+			{
+				Behaviour<GameUI.DialogBehaviour>("DialogBehaviour", true),
+				Behaviour<GameUI.DialogBehaviour>("UnclickableBgBehaviour", false),
+				Behaviour<GameUI.SystemPopup>("SystemPopupBehaviour", false),
+				Behaviour<GameUI.InfoPopup>("InfoPopupBehaviour", true),
+			};
+			UniversalPopup<GameUI.UniversalPopup>("UI/Popups/UniversalPopup", behaviours);
+			UniversalPopup<GameUI.ErrorPopup>("UI/Popups/ErrorPopup", behaviours);
+			UniversalPopup<GameUI.ClanGiftPopup>("UI/Popups/ClanGiftPopup", behaviours);
+
+			GameObject button = Prefab(GameUI.ButtonForPopupParameters.DefaultPopupButtonPrefab);
+			button.AddComponent<RectTransform>();
+			button.AddComponent<UnityEngine.UI.LayoutElement>();
+			var forPopup = Deserialized(button.AddComponent<GameUI.ButtonForPopup>());
+			GameObject face = Child(button, "Button");
+			face.AddComponent<RectTransform>();
+			face.AddComponent<UnityEngine.UI.Button>().image = face.AddComponent<UnityEngine.UI.Image>();
+			Set(forPopup, "_button", Deserialized(face.AddComponent<ChangeIconById>()));
+			GameObject label = Child(face, "Text");
+			Set(Deserialized(label.AddComponent<GameUI.TimerUpgrade>()), "_label", label.AddComponent<UnityEngine.UI.Text>());
+			Set(forPopup, "_text", label.GetComponent<GameUI.TimerUpgrade>());
+			GameObject price = Child(face, "Price");
+			Set(forPopup, "_pricePanel", price);
+			Set(forPopup, "_priceImage", Deserialized(Child(price, "Icon").AddComponent<ChangeIconById>()));
+			Set(forPopup, "_priceText", Child(price, "Amount").AddComponent<UnityEngine.UI.Text>());
+		}
+
+		private static void UniversalPopup<T>(string path, GameUI.DialogBehaviour[] behaviours) where T : GameUI.UniversalPopup
+		{
+			GameObject popup = Prefab(path);
+			var universal = Deserialized(popup.AddComponent<T>());
+			Set(universal, "_hideButton", Child(popup, "HideButton"));
+			Set(universal, "_captionText", Child(popup, "Caption").AddComponent<UnityEngine.UI.Text>());
+			Set(universal, "_infoText", Child(popup, "Info").AddComponent<UnityEngine.UI.Text>());
+			GameObject column = Child(popup, "Content");
+			column.AddComponent<RectTransform>();
+			column.AddComponent<UnityEngine.UI.VerticalLayoutGroup>().padding = new RectOffset();
+			GameObject row = Child(column, "Buttons");
+			row.AddComponent<RectTransform>();
+			universal.ButtonsContainer = row.AddComponent<GameUI.HorizontalButtonsForPopup>();
+			universal.BaseBehaviourPrefab = behaviours[0];
+			universal._dialogPopupBehaviour = behaviours[0];
+			universal._dialogWithoutResourcesBehaviour = behaviours[0];
+			universal._dialogWithUnclickableBgPopupBehaviour = behaviours[1];
+			universal._interruptDialogsBehaviour = behaviours[1];
+			universal._systemPopupBehaviour = behaviours[2];
+			universal._infoPopupBehaviour = behaviours[3];
+		}
+
+		// A dialog's behaviour prefab, instantiated by the window it serves.
+		private static T Behaviour<T>(string name, bool hideOnBackgroundClick) where T : GameUI.DialogBehaviour
+		{
+			GameObject go = Child(_prefabs, name);
+			var behaviour = Deserialized(go.AddComponent<T>());
+			behaviour.HideOnBGClick = hideOnBackgroundClick;
+			return behaviour;
+		}
+
 		// The prefabs a battle loads.
 		private static void RegisterBattleAssets()
 		{

@@ -219,6 +219,7 @@ namespace Host
 			Prefab("UI/Popups/Eula/EulaNotificationPopup", "View.Eula.EulaNotificationPopup");
 			RegisterProviders();
 			RegisterScreens();
+			RegisterPopups();
 			RegisterBattleAssets();
 		}
 

@@ -11,8 +11,8 @@ using static Tests.AppJobs;
 namespace Tests.Start
 {
 	// The app core's jobs in the booted app (its own process; MenuJobTests shows the pattern):
-	// settings kept over a start, mail handed to its subscribers, the shipped localization and the
-	// UI root's fade.
+	// settings kept over a start, mail handed to its subscribers, the shipped localization, the
+	// UI root's fade and its error popup.
 	[Collection("Engine")]
 	public class AppCoreJobTests
 	{
@@ -105,6 +105,28 @@ namespace Tests.Start
 			Assert.Equal(0f, fade.canvasGroup.alpha);
 			Assert.False(fade.gameObject.activeSelf);
 			Assert.DoesNotContain("FadeInOutController", Log);
+		}
+
+		// As the garage loader tells of a failed load: the error popup shows its text with its one
+		// button, whose click runs the popup's action and closes it.
+		[AppJob]
+		public void AnErrorPopupShowsItsTextAndClosesWhenItsButtonIsClicked()
+		{
+			BootMenu(() => { });
+			bool ok = false;
+
+			UniversalPopup popup = ErrorPopup.Create("No connection", () => ok = true, "Retry");
+
+			Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy), Log);
+			Assert.Equal("No connection", popup.transform.Find("Info").GetComponent<UnityEngine.UI.Text>().text);
+			ButtonForPopup button = popup.ButtonsContainer.ButtonList[0];
+			Assert.Single(popup.ButtonsContainer.ButtonList);
+
+			// As its button's click does.
+			button.OnClickButton();
+
+			Assert.True(ok);
+			Assert.True(RunUntil(() => popup == null), Log);
 		}
 
 		private static IEnumerator FreezeThenReveal(FadeInOutController fade, System.Action<float> frozen, System.Action revealed)
