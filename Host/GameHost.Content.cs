@@ -71,10 +71,9 @@ namespace Host
 		}
 
 		// The universal popup (UniversalPopup.Create), and the popups built on it that have no
-		// parts of their own (the error and clan gift popups): a blank window with its close
-		// button, caption, text and row of buttons (in a column, which sizes the row), and the
-		// behaviour prefab of each kind of dialog; and the button the row loads for each of the
-		// popup's buttons.
+		// parts of their own (the error, clan gift and upgrade skip popups): a blank window with its
+		// close button, caption, text and row of buttons (in a column, which sizes the row), and the
+		// behaviour prefab of each kind of dialog; and the buttons a row loads for a popup's buttons.
 		private static void RegisterPopups()
 		{
 			var behaviours = new GameUI.DialogBehaviour[]
@@ -87,22 +86,10 @@ namespace Host
 			UniversalPopup<GameUI.UniversalPopup>("UI/Popups/UniversalPopup", behaviours);
 			UniversalPopup<GameUI.ErrorPopup>("UI/Popups/ErrorPopup", behaviours);
 			UniversalPopup<GameUI.ClanGiftPopup>("UI/Popups/ClanGiftPopup", behaviours);
+			UniversalPopup<GameUI.FastSkipUpgradePopup>("UI/Popups/FastSkipUpgradePopup", behaviours);
 
-			GameObject button = Prefab(GameUI.ButtonForPopupParameters.DefaultPopupButtonPrefab);
-			button.AddComponent<RectTransform>();
-			button.AddComponent<UnityEngine.UI.LayoutElement>();
-			var forPopup = Deserialized(button.AddComponent<GameUI.ButtonForPopup>());
-			GameObject face = Child(button, "Button");
-			face.AddComponent<RectTransform>();
-			face.AddComponent<UnityEngine.UI.Button>().image = face.AddComponent<UnityEngine.UI.Image>();
-			Set(forPopup, "_button", Deserialized(face.AddComponent<ChangeIconById>()));
-			GameObject label = Child(face, "Text");
-			Set(Deserialized(label.AddComponent<GameUI.TimerUpgrade>()), "_label", label.AddComponent<UnityEngine.UI.Text>());
-			Set(forPopup, "_text", label.GetComponent<GameUI.TimerUpgrade>());
-			GameObject price = Child(face, "Price");
-			Set(forPopup, "_pricePanel", price);
-			Set(forPopup, "_priceImage", Deserialized(Child(price, "Icon").AddComponent<ChangeIconById>()));
-			Set(forPopup, "_priceText", Child(price, "Amount").AddComponent<UnityEngine.UI.Text>());
+			PopupButton(GameUI.ButtonForPopupParameters.DefaultPopupButtonPrefab);
+			PopupButton("UI/Popups/ButtonForPopupGreen");
 		}
 
 		private static void UniversalPopup<T>(string path, GameUI.DialogBehaviour[] behaviours) where T : GameUI.UniversalPopup
@@ -125,6 +112,28 @@ namespace Host
 			universal._interruptDialogsBehaviour = behaviours[1];
 			universal._systemPopupBehaviour = behaviours[2];
 			universal._infoPopupBehaviour = behaviours[3];
+		}
+
+		// A popup's button: its face (a button coloured by its decision), its label and its price.
+		private static void PopupButton(string path)
+		{
+			GameObject button = Prefab(path);
+			button.AddComponent<RectTransform>();
+			button.AddComponent<UnityEngine.UI.LayoutElement>();
+			var forPopup = Deserialized(button.AddComponent<GameUI.ButtonForPopup>());
+			GameObject face = Child(button, "Button");
+			face.AddComponent<RectTransform>();
+			face.AddComponent<UnityEngine.UI.Button>().image = face.AddComponent<UnityEngine.UI.Image>();
+			Set(forPopup, "_button", Deserialized(face.AddComponent<ChangeIconById>()));
+			GameObject label = Child(face, "Text");
+			Set(Deserialized(label.AddComponent<GameUI.TimerUpgrade>()), "_label", label.AddComponent<UnityEngine.UI.Text>());
+			Set(forPopup, "_text", label.GetComponent<GameUI.TimerUpgrade>());
+			GameObject price = Child(face, "Price");
+			Set(forPopup, "_pricePanel", price);
+			GameObject icon = Child(price, "Icon");
+			icon.AddComponent<UnityEngine.UI.Image>();
+			Set(forPopup, "_priceImage", Deserialized(icon.AddComponent<ChangeIconById>()));
+			Set(forPopup, "_priceText", Child(price, "Amount").AddComponent<UnityEngine.UI.Text>());
 		}
 
 		// A dialog's behaviour prefab, instantiated by the window it serves.

@@ -36,7 +36,6 @@ namespace Tests.Menu
 			{
 				ScratchCardsAssets();
 				PremiumAssets();
-				FastSkipUpgradeAsset();
 				GenericCurrencyPopupAsset();
 			}
 			return container;
@@ -141,38 +140,9 @@ namespace Tests.Menu
 			Child(buy, "#value").AddComponent<UnityEngine.UI.Text>();
 		}
 
-		// The popup offering to skip the running upgrade: a caption, a text and a row of buttons.
-		private static void FastSkipUpgradeAsset()
-		{
-			GameObject button = Prefab("UI/Popups/ButtonForPopup");
-			var forPopup = button.AddComponent<GameUI.ButtonForPopup>();
-			button.AddComponent<UnityEngine.UI.LayoutElement>();
-			GameObject text = Child(button, "Text");
-			text.AddComponent<UnityEngine.UI.Text>();
-			Set(forPopup, "_text", text.AddComponent<GameUI.TimerUpgrade>());
-
-			GameObject popup = Prefab("UI/Popups/FastSkipUpgradePopup");
-			var fast = popup.AddComponent<GameUI.FastSkipUpgradePopup>();
-			Set(fast, "_captionText", Child(popup, "Caption").AddComponent<UnityEngine.UI.Text>());
-			Set(fast, "_infoText", Child(popup, "Info").AddComponent<UnityEngine.UI.Text>());
-			GameObject content = Child(popup, "Content");
-			content.AddComponent<RectTransform>();
-			content.AddComponent<UnityEngine.UI.VerticalLayoutGroup>();
-			GameObject buttons = Child(content, "Buttons");
-			buttons.AddComponent<RectTransform>();
-			fast.ButtonsContainer = buttons.AddComponent<GameUI.HorizontalButtonsForPopup>();
-		}
-
-		// The premium offer: two product buttons and its bonus texts.
+		// The premium offer: its product buttons' row and its bonus texts.
 		private static void PremiumAssets()
 		{
-			GameObject button = Prefab("UI/Popups/ButtonForPopupGreen");
-			var forPopup = button.AddComponent<GameUI.ButtonForPopup>();
-			GameObject text = Child(button, "Text");
-			text.AddComponent<UnityEngine.UI.Text>();
-			Set(forPopup, "_text", text.AddComponent<GameUI.TimerUpgrade>());
-			button.AddComponent<UnityEngine.UI.Button>();
-
 			GameObject premium = Prefab("UI/Popups/PremiumPopup");
 			var popup = premium.AddComponent<GameUI.PremiumPopup>();
 			popup.buttons = Child(premium, "Buttons").AddComponent<GameUI.BaseButtonsForPopup>();
