@@ -1,6 +1,6 @@
 // The engine content the code loads beyond the bootstrap objects: the resource provider assets of
-// ResourcesInit, the battle location scene, and the prefabs of the match, the mechs, the bots and
-// the battle's UI. There is no art: each is a blank placeholder holding the components the code
+// ResourcesInit, the menu's screens and universal popups, the battle location scene, and the
+// prefabs of the match, the mechs, the bots and the battle's UI. There is no art: each is a blank placeholder holding the components the code
 // fetches from it, with the serialized values the code implies (empty, never null, where the
 // engine deserializes a string, an array or a serializable class).
 using System;
@@ -50,11 +50,10 @@ namespace Host
 				Set(init, provider.Key, provider.Value);
 		}
 
+		// An asset with no folder lists no entries.
 		private static T Provider<T>(string folder, params string[] ids) where T : ScriptableObject
 		{
 			T asset = ScriptableObject.CreateInstance<T>();
-			if (folder == null)
-				return asset;
 			Set(asset, "_resources", Array.ConvertAll(ids, id => new Game.Resource.ResourceEntry { id = id, path = folder + id.Split('#')[0] }));
 			Set(asset, "_autoFillFromPath", "");
 			// Enabled again with its entries, as the deserialized asset is.
