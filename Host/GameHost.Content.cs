@@ -1,6 +1,6 @@
 // The engine content the code loads beyond the bootstrap objects: the resource provider assets of
-// ResourcesInit, the battle location scene, and the prefabs of the match, the mechs, the bots and
-// the battle's UI. There is no art: each is a blank placeholder holding the components the code
+// ResourcesInit, the menu's screens and universal popups, the battle location scene, and the
+// prefabs of the match, the mechs, the bots and the battle's UI. There is no art: each is a blank placeholder holding the components the code
 // fetches from it, with the serialized values the code implies (empty, never null, where the
 // engine deserializes a string, an array or a serializable class).
 using System;
@@ -50,11 +50,10 @@ namespace Host
 				Set(init, provider.Key, provider.Value);
 		}
 
+		// An asset with no folder lists no entries.
 		private static T Provider<T>(string folder, params string[] ids) where T : ScriptableObject
 		{
 			T asset = ScriptableObject.CreateInstance<T>();
-			if (folder == null)
-				return asset;
 			Set(asset, "_resources", Array.ConvertAll(ids, id => new Game.Resource.ResourceEntry { id = id, path = folder + id.Split('#')[0] }));
 			Set(asset, "_autoFillFromPath", "");
 			// Enabled again with its entries, as the deserialized asset is.
@@ -68,6 +67,81 @@ namespace Host
 		{
 			foreach (string screen in Enum.GetNames(typeof(GameUI.ScreensManager.Screens)))
 				Prefab("UI/Screens/" + screen, "GameUI.UIScreen");
+		}
+
+		// The universal popup (UniversalPopup.Create), and the popups built on it that have no
+		// parts of their own (the error, clan gift and upgrade skip popups): a blank window with its
+		// close button, caption, text and row of buttons (in a column, which sizes the row), and the
+		// behaviour prefab of each kind of dialog; and the buttons a row loads for a popup's buttons.
+		private static void RegisterPopups()
+		{
+			var behaviours = new GameUI.DialogBehaviour[]
+			{
+				Behaviour<GameUI.DialogBehaviour>("DialogBehaviour", true),
+				Behaviour<GameUI.DialogBehaviour>("UnclickableBgBehaviour", false),
+				Behaviour<GameUI.SystemPopup>("SystemPopupBehaviour", false),
+				Behaviour<GameUI.InfoPopup>("InfoPopupBehaviour", true),
+			};
+			UniversalPopup<GameUI.UniversalPopup>("UI/Popups/UniversalPopup", behaviours);
+			UniversalPopup<GameUI.ErrorPopup>("UI/Popups/ErrorPopup", behaviours);
+			UniversalPopup<GameUI.ClanGiftPopup>("UI/Popups/ClanGiftPopup", behaviours);
+			UniversalPopup<GameUI.FastSkipUpgradePopup>("UI/Popups/FastSkipUpgradePopup", behaviours);
+
+			PopupButton(GameUI.ButtonForPopupParameters.DefaultPopupButtonPrefab);
+			PopupButton("UI/Popups/ButtonForPopupGreen");
+		}
+
+		private static void UniversalPopup<T>(string path, GameUI.DialogBehaviour[] behaviours) where T : GameUI.UniversalPopup
+		{
+			GameObject popup = Prefab(path);
+			var universal = Deserialized(popup.AddComponent<T>());
+			Set(universal, "_hideButton", Child(popup, "HideButton"));
+			Set(universal, "_captionText", Child(popup, "Caption").AddComponent<UnityEngine.UI.Text>());
+			Set(universal, "_infoText", Child(popup, "Info").AddComponent<UnityEngine.UI.Text>());
+			GameObject column = Child(popup, "Content");
+			column.AddComponent<RectTransform>();
+			column.AddComponent<UnityEngine.UI.VerticalLayoutGroup>().padding = new RectOffset();
+			GameObject row = Child(column, "Buttons");
+			row.AddComponent<RectTransform>();
+			universal.ButtonsContainer = row.AddComponent<GameUI.HorizontalButtonsForPopup>();
+			universal.BaseBehaviourPrefab = behaviours[0];
+			universal._dialogPopupBehaviour = behaviours[0];
+			universal._dialogWithoutResourcesBehaviour = behaviours[0];
+			universal._dialogWithUnclickableBgPopupBehaviour = behaviours[1];
+			universal._interruptDialogsBehaviour = behaviours[1];
+			universal._systemPopupBehaviour = behaviours[2];
+			universal._infoPopupBehaviour = behaviours[3];
+		}
+
+		// A popup's button: its face (a button coloured by its decision), its label and its price.
+		private static void PopupButton(string path)
+		{
+			GameObject button = Prefab(path);
+			button.AddComponent<RectTransform>();
+			button.AddComponent<UnityEngine.UI.LayoutElement>();
+			var forPopup = Deserialized(button.AddComponent<GameUI.ButtonForPopup>());
+			GameObject face = Child(button, "Button");
+			face.AddComponent<RectTransform>();
+			face.AddComponent<UnityEngine.UI.Button>().image = face.AddComponent<UnityEngine.UI.Image>();
+			Set(forPopup, "_button", Deserialized(face.AddComponent<ChangeIconById>()));
+			GameObject label = Child(face, "Text");
+			Set(Deserialized(label.AddComponent<GameUI.TimerUpgrade>()), "_label", label.AddComponent<UnityEngine.UI.Text>());
+			Set(forPopup, "_text", label.GetComponent<GameUI.TimerUpgrade>());
+			GameObject price = Child(face, "Price");
+			Set(forPopup, "_pricePanel", price);
+			GameObject icon = Child(price, "Icon");
+			icon.AddComponent<UnityEngine.UI.Image>();
+			Set(forPopup, "_priceImage", Deserialized(icon.AddComponent<ChangeIconById>()));
+			Set(forPopup, "_priceText", Child(price, "Amount").AddComponent<UnityEngine.UI.Text>());
+		}
+
+		// A dialog's behaviour prefab, instantiated by the window it serves.
+		private static T Behaviour<T>(string name, bool hideOnBackgroundClick) where T : GameUI.DialogBehaviour
+		{
+			GameObject go = Child(_prefabs, name);
+			var behaviour = Deserialized(go.AddComponent<T>());
+			behaviour.HideOnBGClick = hideOnBackgroundClick;
+			return behaviour;
 		}
 
 		// The prefabs a battle loads.
