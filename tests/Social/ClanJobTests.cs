@@ -11,7 +11,6 @@ using MVCS.Services.Player;
 using Xunit;
 using Zenject;
 using static Tests.AppJobs;
-using static Tests.Social.ShopJobTests;
 using ApiPlayer = BattleMechs.Client.Api.V1.Players.Player;
 using ApiClan = BattleMechs.Client.Api.V1.Clans.Clan;
 
@@ -33,7 +32,7 @@ namespace Tests.Social
 				string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 				File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<millis>0</millis>", "<millis>" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "</millis>")
 					.Replace("<ClanGiftUiAvailableAfterMinutes>0<", "<ClanGiftUiAvailableAfterMinutes>60<"));
-				HangarReply("v1/clan/settings", new GetClanSettingsResponse
+				ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
 				{
 					ChangeNamePrice = new Price { Hard = 500 },
 					CreateClanPrice = new Price { Hard = 0 },
@@ -46,7 +45,7 @@ namespace Tests.Social
 
 		private static void NoClan()
 		{
-			HangarReply("v1/clan/details", new GetClanDetailsResponse());
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse());
 		}
 
 		private static ClanWithParticipants Clan(long id, string slogan, string myRole, params string[] others)
@@ -75,12 +74,12 @@ namespace Tests.Social
 			NoClan();
 			ClanController clans = Refreshed();
 			Assert.False(service.IsClanMember);
-			HangarReply("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { new ApiClan { Id = 7, Name = "Iron Wolves" } } });
-			HangarReply("clan/recommended-clans", new GetRecommendedClansResponse { Clans = new Collection<ApiClan> { new ApiClan { Id = 8, Name = "Steel Bears" } } });
-			HangarReply("v1/clan/create-join-to-clan-request", new GetClanDetailsResponse());
-			HangarReply("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan> { new PlayerRequestToClan { Clan = new ApiClan { Id = 7 }, Status = ClanMembershipStatus.Pending } } });
-			HangarReply("v1/player/invites", new GetPlayerInvitesToClanResponse { Invites = new List<PlayerInviteToClan> { new PlayerInviteToClan { Clan = new ApiClan { Id = 8 }, Status = ClanMembershipStatus.Pending } } });
-			HangarReply("v1/player/accept-invite", new AcceptInviteToClanResponse());
+			ReplyHangar("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { new ApiClan { Id = 7, Name = "Iron Wolves" } } });
+			ReplyHangar("clan/recommended-clans", new GetRecommendedClansResponse { Clans = new Collection<ApiClan> { new ApiClan { Id = 8, Name = "Steel Bears" } } });
+			ReplyHangar("v1/clan/create-join-to-clan-request", new GetClanDetailsResponse());
+			ReplyHangar("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan> { new PlayerRequestToClan { Clan = new ApiClan { Id = 7 }, Status = ClanMembershipStatus.Pending } } });
+			ReplyHangar("v1/player/invites", new GetPlayerInvitesToClanResponse { Invites = new List<PlayerInviteToClan> { new PlayerInviteToClan { Clan = new ApiClan { Id = 8 }, Status = ClanMembershipStatus.Pending } } });
+			ReplyHangar("v1/player/accept-invite", new AcceptInviteToClanResponse());
 			List<ApiClan> found = null, recommended = null;
 			bool asked = false, joined = false;
 			var updates = new List<bool>();
@@ -93,7 +92,7 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => asked && clans.RequestsAndInvites.list.Count == 2), Log);
 			Assert.Equal(1, clans.GetActiveRequestsCount());
 
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(recommended[0].Id, "Together", "clan.participant", "p1") });
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(recommended[0].Id, "Together", "clan.participant", "p1") });
 			clans.AcceptInviteToClan(recommended[0].Id, "invite", () => joined = true);
 
 			Assert.True(RunUntil(() => joined && service.IsClanMember), Log);
@@ -108,14 +107,14 @@ namespace Tests.Social
 			var service = BootMenu().Resolve<ClanService>();
 			NoClan();
 			Refreshed();
-			HangarReply("v1/clan/create", new CreateClanResponse { Clan = Clan(9, "", "clan.owner", "p2", "p3") });
-			HangarReply("v1/clan/change_properties", new ChangeClanPropertiesResponse { Clan = Clan(9, "Forward", "clan.owner", "p2", "p3") });
-			HangarReply("v1/clan/assign_role", new AssignRoleToClanParticipantResponse());
-			HangarReply("v1/clan/remove-participant-from-clan", new GetClanDetailsResponse());
-			HangarReply("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
-			HangarReply("v1/clan/requests", new GetClanRequestsOfMembershipResponse { Requests = new List<ClanRequestsOfMembership>() });
-			HangarReply("v1/clan/invites", new GetClanInvitesOfMembershipResponse { Invites = new List<InviteToClan> { new InviteToClan { InvitedPlayer = new ApiPlayer { Id = "p4" }, Status = ClanMembershipStatus.Pending } } });
-			HangarReply("v1/clan/leave", new GetClanDetailsResponse());
+			ReplyHangar("v1/clan/create", new CreateClanResponse { Clan = Clan(9, "", "clan.owner", "p2", "p3") });
+			ReplyHangar("v1/clan/change_properties", new ChangeClanPropertiesResponse { Clan = Clan(9, "Forward", "clan.owner", "p2", "p3") });
+			ReplyHangar("v1/clan/assign_role", new AssignRoleToClanParticipantResponse());
+			ReplyHangar("v1/clan/remove-participant-from-clan", new GetClanDetailsResponse());
+			ReplyHangar("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
+			ReplyHangar("v1/clan/requests", new GetClanRequestsOfMembershipResponse { Requests = new List<ClanRequestsOfMembership>() });
+			ReplyHangar("v1/clan/invites", new GetClanInvitesOfMembershipResponse { Invites = new List<InviteToClan> { new InviteToClan { InvitedPlayer = new ApiPlayer { Id = "p4" }, Status = ClanMembershipStatus.Pending } } });
+			ReplyHangar("v1/clan/leave", new GetClanDetailsResponse());
 			bool created = false, changed = false, promoted = false, kicked = false, invited = false;
 			ResponseError? refused = null;
 
@@ -144,11 +143,11 @@ namespace Tests.Social
 		public void AMemberDonatesToTheClanExpansionWhileTheEventRuns()
 		{
 			BootMenu();
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant", "p1") });
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant", "p1") });
 			Refreshed();
 			var pack = new ClanExpansionPrice { Currency = "HARD", Price = 100, Experience = 10 };
-			HangarReply("v1/clan/festival/get_info", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 0, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
-			HangarReply("v1/clan/festival/donate_funds", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 10, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
+			ReplyHangar("v1/clan/festival/get_info", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 0, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
+			ReplyHangar("v1/clan/festival/donate_funds", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 10, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
 			ClanExpansionEventService expansion = MenuContext.ClanExpansionEventService;
 			bool? active = null;
 			ClanExpansionEventCompositeInfo before = null, after = null;
@@ -171,11 +170,11 @@ namespace Tests.Social
 			BootMenu();
 			ClanWithParticipants clan = Clan(12, "", "clan.participant", "p1");
 			clan.Participants[0].CreatedAt = DateTime.UtcNow.AddMinutes(-30);
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
 			Assert.False(Refreshed().GiftsAvailable);
 
 			clan.Participants[0].CreatedAt = DateTime.UtcNow.AddMinutes(-61);
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
 			Assert.True(Refreshed().GiftsAvailable);
 		}
 
@@ -190,11 +189,11 @@ namespace Tests.Social
 		public void AClanChatLoadsItsHistoryPublishesAMessageAndReceivesItOnTheChannel()
 		{
 			BootMenu();
-			HangarReply("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { ClanMessage(11, "p2", "Hi all", 1) });
-			HangarReply("v1/publish_chat_message", new TextMessage { Channel = new ClanChannel(11), SenderId = global::Player.id, Text = "Hello" });
+			ReplyHangar("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { ClanMessage(11, "p2", "Hi all", 1) });
+			ReplyHangar("v1/publish_chat_message", new TextMessage { Channel = new ClanChannel(11), SenderId = global::Player.id, Text = "Hello" });
 			// The server hands the published message to the channel's members as a hangar event.
-			HangarReply("v1/publish_chat_message.event", ClanMessage(11, global::Player.id, "Hello", 2));
-			HangarReply("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(11, "", "clan.participant", "p2") });
+			ReplyHangar("v1/publish_chat_message.event", ClanMessage(11, global::Player.id, "Hello", 2));
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(11, "", "clan.participant", "p2") });
 			Refreshed();
 			ChatManager chats = MenuContext.ChatManager;
 			Assert.True(RunUntil(() => chats.ClanChat != null && chats.ClanChat.Messages.Count == 1), Log);

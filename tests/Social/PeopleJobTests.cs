@@ -48,20 +48,11 @@ namespace Tests.Social
 			};
 		}
 
-		/// <summary>Writes the stand-in server's hangar reply to a route, as protobuf bytes.</summary>
-		internal static void HangarReply<T>(string route, T message)
-		{
-			string file = Path.Combine(Replies, route.Replace('/', Path.DirectorySeparatorChar) + ".bin");
-			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			using (var stream = File.Create(file))
-				ProtoBuf.Serializer.Serialize(stream, message);
-		}
-
 		/// <summary>Writes hangar replies that carry no data (an empty message).</summary>
 		private static void NoDataHangarReplies(params string[] routes)
 		{
 			foreach (string route in routes)
-				HangarReply(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
+				ReplyHangar(route, new BattleMechs.Client.Api.V1.Inbox.GetInboxResponse());
 		}
 
 		private static Squad SquadOf(params string[] players)
@@ -79,10 +70,10 @@ namespace Tests.Social
 
 		private static void SquadReplies()
 		{
-			HangarReply("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me) });
-			HangarReply("squads-v2/accept-invite", new JoinSquadResponse { State = SquadOf("p2", Me) });
-			HangarReply("squads-v2/get", new GetSquadResponse { State = SquadOf(Me, "p2") });
-			HangarReply("v1/player/get-player-info", new BattleMechs.Client.Api.V1.Clans.GetPlayersResponse
+			ReplyHangar("squads-v2/create", new CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me) });
+			ReplyHangar("squads-v2/accept-invite", new JoinSquadResponse { State = SquadOf("p2", Me) });
+			ReplyHangar("squads-v2/get", new GetSquadResponse { State = SquadOf(Me, "p2") });
+			ReplyHangar("v1/player/get-player-info", new BattleMechs.Client.Api.V1.Clans.GetPlayersResponse
 			{
 				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { Profile(Me), Profile("p2") },
 			});
@@ -107,8 +98,8 @@ namespace Tests.Social
 
 		private static void DuelReplies()
 		{
-			HangarReply("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse { DuelId = "duel-1", State = DuelOf(Me, null) });
-			HangarReply("v1/duels/accept-opponent-invite", new BattleMechs.Client.Api.V1.Duels.JoinDuelResponse { State = DuelOf("p2", Me) });
+			ReplyHangar("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse { DuelId = "duel-1", State = DuelOf(Me, null) });
+			ReplyHangar("v1/duels/accept-opponent-invite", new BattleMechs.Client.Api.V1.Duels.JoinDuelResponse { State = DuelOf("p2", Me) });
 			NoDataHangarReplies("v1/duels/invite-opponent", "v1/duels/ready", "v1/duels/leave");
 		}
 
@@ -144,7 +135,7 @@ namespace Tests.Social
 
 		private static void FriendReplies()
 		{
-			HangarReply("v1/player/players-from-last-games", new BattleMechs.Client.Api.V1.Clans.GetPlayersFromLastGamesResponse
+			ReplyHangar("v1/player/players-from-last-games", new BattleMechs.Client.Api.V1.Clans.GetPlayersFromLastGamesResponse
 			{
 				Players = new List<BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle>
 				{
@@ -204,8 +195,8 @@ namespace Tests.Social
 		private static void LeagueReplies()
 		{
 			var bronze = new BattleMechs.Client.Api.V1.Leagues.DivisionInfo { League = "BRONZE", Number = 1, ScoresStart = 0, ScoresEnd = 100 };
-			HangarReply("leagues/GetDivisions", new List<BattleMechs.Client.Api.V1.Leagues.DivisionInfo> { bronze });
-			HangarReply("leagues/GetCurrentDivisionScoreboard", new BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard
+			ReplyHangar("leagues/GetDivisions", new List<BattleMechs.Client.Api.V1.Leagues.DivisionInfo> { bronze });
+			ReplyHangar("leagues/GetCurrentDivisionScoreboard", new BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard
 			{
 				Scoreboard = new List<BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry>
 				{
@@ -213,14 +204,14 @@ namespace Tests.Social
 					new BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry { Player = Profile("p2").Player, Scores = 40, Division = bronze },
 				},
 			});
-			HangarReply("leagues/GetTopPlayersScoreboard", new BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard
+			ReplyHangar("leagues/GetTopPlayersScoreboard", new BattleMechs.Client.Api.V1.Leagues.DivisionScoreboard
 			{
 				Scoreboard = new List<BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry>
 				{
 					new BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry { Player = Profile("champion").Player, Scores = 9000 },
 				},
 			});
-			HangarReply("leagues/GetEndSeasonTransaction", new BattleMechs.Client.Api.V1.Leagues.EndSeasonTransaction
+			ReplyHangar("leagues/GetEndSeasonTransaction", new BattleMechs.Client.Api.V1.Leagues.EndSeasonTransaction
 			{
 				PreviousSeasonDivision = new BattleMechs.Client.Api.V1.Leagues.DivisionInfo { League = "SILVER", Number = 2, RewardHard = 20 },
 				Transaction = new BattleMechs.Client.Api.V1.Leagues.SeasonRewardTransaction { RewardHard = 20, Payload = "season", Signature = "signed" },

@@ -110,7 +110,7 @@ namespace Tests.Social
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			File.WriteAllText(Path.Combine(Replies, "garagewithtypes2.xml"), garage.Replace("<customParamsMessage>", "<customParamsMessage>\n    <helpdesk>Helpshift</helpdesk>"));
-			PeopleJobTests.HangarReply("v1/support/info", new BattleMechs.Client.Message.GetPlayerSupportInfoResponse
+			ReplyHangar("v1/support/info", new BattleMechs.Client.Message.GetPlayerSupportInfoResponse
 			{
 				Info = new BattleMechs.Client.Api.V1.Support.PlayerSupportInfo { Tags = new[] { "vip" } },
 			});

@@ -75,26 +75,17 @@ namespace Tests.Social
 			return new ChannelMessageEnvelop { Id = id, Type = type, CreatedAt = Sent.AddMinutes(minutes), Data = Encoding.UTF8.GetBytes(json) };
 		}
 
-		/// <summary>Writes the hangar server's reply to a route, as the protobuf bytes the client reads.</summary>
-		internal static void HangarReply<T>(string route, T message)
-		{
-			string file = Path.Combine(AppJobs.Replies, route.Replace('/', Path.DirectorySeparatorChar) + ".bin");
-			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			using (var stream = File.Create(file))
-				ProtoBuf.Serializer.Serialize(stream, message);
-		}
-
 		// A news item, a festival's start to show now and a finished festival's popup.
 		private static void InboxReplies()
 		{
-			HangarReply("inbox-v1/GetInbox", new List<ChannelMessageEnvelop>
+			ReplyHangar("inbox-v1/GetInbox", new List<ChannelMessageEnvelop>
 			{
 				Envelop("news-1", NotificationType.NEWS, "{\"Title\":\"news/title\",\"Priority\":1,\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\"]}"),
 				Envelop("fest-start", NotificationType.Festival, "{\"PopupType\":\"StartEvent\",\"happeningId\":\"july4\",\"ShowAt\":\"0\",\"HideAt\":\"4102444800000\"}", 1),
 				Envelop("fest-old", NotificationType.Festival, "{\"PopupType\":\"FinishEvent\",\"happeningId\":\"spring\",\"ShowAt\":\"0\",\"HideAt\":\"1\"}", 2),
 			});
-			HangarReply("inbox-v1/MarkAsReaded", new GetInboxResponse());
-			HangarReply("inbox-v1/Remove", new GetInboxResponse());
+			ReplyHangar("inbox-v1/MarkAsReaded", new GetInboxResponse());
+			ReplyHangar("inbox-v1/Remove", new GetInboxResponse());
 		}
 
 		private sealed class Purchases : IMailSubscriber<InAppPurchaseFinished>, IMailSubscriber<OfferPurchaseFinished>
@@ -175,7 +166,7 @@ namespace Tests.Social
 			Assert.False(festivals.PopupNotifications.Find(f => f.Id == "fest-old").PopupIssued);
 
 			newsManager.MarkNewsAsRead(news);
-			HangarReply("inbox-v1/GetInbox", new List<ChannelMessageEnvelop>
+			ReplyHangar("inbox-v1/GetInbox", new List<ChannelMessageEnvelop>
 			{
 				Envelop("read-1", NotificationType.Readed, "{\"MessagesIds\":[\"news-1\"]}", 3),
 				Envelop("removed-1", NotificationType.Removed, "{\"MessagesIds\":[\"fest-old\"]}", 4),
