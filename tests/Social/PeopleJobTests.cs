@@ -313,8 +313,9 @@ namespace Tests.Social
 			Assert.Equal("easy", Assert.Single(replacing).id);
 			Assert.Equal(100, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
 
-			// The finish's wallet update is applied; its reward popup then needs a shown screen,
-			// which the host's menu does not hold, so the job ends there.
+			// The finish's wallet update is applied; its reward popup then needs the prefab
+			// "UI/ListElements/GenericRewardPopup", which the host does not hold, so the job ends
+			// there, before the quest is removed and the success callback runs.
 			quests.finish("won", null, null);
 			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD) == 105), Log);
 		}
