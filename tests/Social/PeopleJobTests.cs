@@ -332,6 +332,21 @@ namespace Tests.Social
 			Assert.Equal(2, Player.level);
 		}
 
+		[AppJob]
+		public void ThePlayerIsReloadedFromTheGarageWithoutItsTypes()
+		{
+			BootMenu();
+			// The player's requests go one at a time: the menu's own load finishes first.
+			Assert.True(RunUntil(() => !Player.waitResponse), Log);
+			bool loaded = false, failed = false;
+
+			Player.Load(() => loaded = true, f => failed = true);
+
+			Assert.True(RunUntil(() => loaded || failed), Log);
+			Assert.True(loaded);
+			Assert.Equal(1, Player.level);
+		}
+
 		private static BattleMechs.Client.Message.ResearchInfo Research(long id, float remaining)
 		{
 			return new BattleMechs.Client.Message.ResearchInfo { id = id, remainingTime = remaining, rpReward = 50 };
