@@ -1,6 +1,6 @@
 // The engine content the code loads beyond the bootstrap objects: the resource provider assets of
 // ResourcesInit, the menu's screens and universal popups, the battle location scene, and the
-// prefabs of the match, the mechs, the bots and the battle's UI. There is no art: each is a blank placeholder holding the components the code
+// prefabs of the bot and online matches, the mechs, the bots and the battle's UI. There is no art: each is a blank placeholder holding the components the code
 // fetches from it, with the serialized values the code implies (empty, never null, where the
 // engine deserializes a string, an array or a serializable class).
 using System;
@@ -15,6 +15,9 @@ namespace Host
 	{
 		/// <summary>The location scene of a bot match (BotMatchStarter's map).</summary>
 		public const string BattleLocation = "Springfield";
+
+		/// <summary>The location scene of an online match (the hangar server's room names it).</summary>
+		public const string OnlineLocation = "Hillside";
 
 		/// <summary>The mech type of the build's placeholder mech (level 1, rank 1).</summary>
 		public const string MechType = "walker";
@@ -165,7 +168,20 @@ namespace Host
 			Set(message, "_showMessageTimeout", 0.2f);
 			Set(message, "_leaveTimeout", 0.2f);
 
-			MechPrefab("Mechs/" + MechType);
+			// The online match starts half a second after the master client sets it up, lasts ten
+			// minutes, leaves an empty team's defeat to the server, logs itself and shows its finish
+			// message.
+			var online = Deserialized(Prefab("Matches/KOHMatch").AddComponent<KOHMatch>());
+			Set(online, "_matchStartTimeout", 0.5f);
+			Set(online, "_maxMatchDuration", 600f);
+			Set(online, "_teamDestructedTimeout", -1f);
+			Set(online, "_matchAdditiveScene", new[] { "UI/Battle/MatchFinishMessage" });
+			Set(online, "_matchLoggerPrefab", Prefab("Matches/KOHLogger").AddComponent<Game.Logger.KOHLogger>());
+
+			// The player's mech is a networked object: its view and its network parts.
+			GameObject mech = MechPrefab("Mechs/" + MechType);
+			mech.AddComponent<PhotonView>();
+			mech.AddComponent<NetMech>();
 			foreach (string name in Bots)
 				BotPrefab(name);
 
@@ -206,9 +222,9 @@ namespace Host
 			behaviours.onMatchStartedBehaviour = BotBehavioursController.BotBehaviours.ShootNearestEnemy;
 		}
 
-		// The location: its battle camera and what it spectates, and a base for each team, the
-		// second to the east of the first.
-		private static void BuildBattleLocation()
+		// A location: its battle camera and what it spectates, and a base for each team, the
+		// second to the east of the first, spawn points for the matches of the mask.
+		private static void BuildLocation(MatchType matchTypes)
 		{
 			GameObject level = Inactive("Level");
 			var bases = new Transform[2];
@@ -223,7 +239,7 @@ namespace Host
 			Deserialized(camera.AddComponent<Game.Camera.ThirdPersonCameraController>());
 			camera.AddComponent<SpectatorController>();
 			var points = level.AddComponent<SpawnPoints>();
-			Set(points, "_matchTypeMask", MatchType.BotKOH);
+			Set(points, "_matchTypeMask", matchTypes);
 			Set(points, "_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = bases } });
 			level.SetActive(true);
 		}

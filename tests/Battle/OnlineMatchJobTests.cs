@@ -5,7 +5,6 @@ using ExitGames.Client.Photon;
 using Game.Core;
 using Game.Match;
 using Host;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Tests.AppJobs;
@@ -20,7 +19,6 @@ namespace Tests.Battle
 	[Collection("Engine")]
 	public class OnlineMatchJobTests
 	{
-		public const string Location = "Hillside";
 		public const string RoomId = "room-1";
 
 		private static void Replies()
@@ -47,60 +45,13 @@ namespace Tests.Battle
 			});
 		}
 
-		// The online match's prefab and location, beside the host's battle content: the match
-		// starts half a second after the master client sets it up, lasts ten minutes, leaves an
-		// empty team's defeat to the server, logs itself and shows its finish message; a mech is a
-		// networked object (its PhotonView and its network parts).
-		private static void RegisterOnlineContent()
-		{
-			if (Resources.Load<GameObject>("Matches/KOHMatch") != null)
-				return;
-			var holder = Resources.Load<GameObject>("Mechs/" + GameHost.MechType).transform.parent.gameObject;
-			var match = new GameObject("KOHMatch");
-			match.transform.SetParent(holder.transform, false);
-			var koh = match.AddComponent<KOHMatch>();
-			Set(koh, typeof(Match), "_matchStartTimeout", 0.5f);
-			Set(koh, typeof(Match), "_maxMatchDuration", 600f);
-			Set(koh, typeof(TeamMatch), "_teamDestructedTimeout", -1f);
-			Set(koh, typeof(Match), "_matchAdditiveScene", new[] { "UI/Battle/MatchFinishMessage" });
-			var logger = new GameObject("KOHLogger");
-			logger.transform.SetParent(holder.transform, false);
-			Set(koh, typeof(KOHMatch), "_matchLoggerPrefab", logger.AddComponent<Game.Logger.KOHLogger>());
-			Resources.Register("Matches/KOHMatch", match);
-			GameObject mech = Resources.Load<GameObject>("Mechs/" + GameHost.MechType);
-			mech.AddComponent<PhotonView>();
-			mech.AddComponent<NetMech>();
-			SceneManager.RegisterBuilder(Location, () =>
-			{
-				var level = new GameObject("Level");
-				level.SetActive(false);
-				var bases = new Transform[2];
-				for (int i = 0; i < bases.Length; i++)
-				{
-					bases[i] = new GameObject("Base" + i).transform;
-					bases[i].SetParent(level.transform, false);
-					bases[i].position = new Vector3(GameHost.BaseDistance * i, 0, 0);
-				}
-				var points = level.AddComponent<SpawnPoints>();
-				Set(points, typeof(SpawnPoints), "_matchTypeMask", Game.Match.MatchType.KOH);
-				Set(points, typeof(SpawnPoints), "_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = bases } });
-				level.SetActive(true);
-			});
-		}
-
-		// Sets a serialized field, as the prefab would.
-		private static void Set(object component, System.Type declaring, string field, object value)
-		{
-			declaring.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(component, value);
-		}
-
 		// As the hangar server pushes it after the queue's join: the room the matchmaker made, as a
 		// notification event.
 		private static void RoomCreatedOnJoin()
 		{
 			var notice = new BattleMechs.Client.Message.GameRoomCreated
 			{
-				GameRoom = new GameRoomInfo { GameId = RoomId, GameMode = GameMode.KOTH, GameType = GameType.Regular, Location = Location, TeamIndex = 0, UdpAddress = "127.0.0.1:" + AppJobs.Host.Server.Port },
+				GameRoom = new GameRoomInfo { GameId = RoomId, GameMode = GameMode.KOTH, GameType = GameType.Regular, Location = GameHost.OnlineLocation, TeamIndex = 0, UdpAddress = "127.0.0.1:" + AppJobs.Host.Server.Port },
 			};
 			ReplyHangar("matchmaking/join.event." + (int)NotificationType.GameRoomCreated, notice);
 		}
@@ -110,7 +61,6 @@ namespace Tests.Battle
 		private static KOHMatch ConnectedMatch()
 		{
 			AppJobs.BootMenu(Replies);
-			RegisterOnlineContent();
 			if (Match.instance == null)
 			{
 				// Back in the menu after a match, once its context has begun again.
@@ -153,7 +103,7 @@ namespace Tests.Battle
 		{
 			KOHMatch match = ConnectedMatch();
 
-			Assert.Equal(Location, SceneManager.GetActiveScene().name);
+			Assert.Equal(GameHost.OnlineLocation, SceneManager.GetActiveScene().name);
 			Assert.Equal(RoomId, match.MatchId);
 			Assert.Equal(RoomId, PhotonNetwork.room.name);
 			Assert.True(PhotonNetwork.isMasterClient);
