@@ -397,7 +397,8 @@ namespace Host
 		}
 
 		// Sets a serialized field, as the scene file would.
-		private static void Set(object component, string field, object value)
+		/// <summary>Sets a serialized field of a component, as its asset holds it (null component: nothing).</summary>
+		public static void Set(object component, string field, object value)
 		{
 			if (component == null)
 				return;

@@ -17,21 +17,6 @@ namespace Tests.Battle
     [Collection("Engine")]
     public class CombatJobTests
     {
-        // A prefab's serialized value.
-        internal static void Serialized(object target, string field, object value)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new System.MissingFieldException(target.GetType().Name, field);
-        }
-
         // The frame loop of the actor parts, as the app context begins it.
         internal static void BeginUpdateQueue()
         {
@@ -51,22 +36,22 @@ namespace Tests.Battle
             body.AddComponent<Animator>();
             var damage = body.AddComponent<DamageController>();
             damage.maxHP = maxHp;
-            Serialized(body.AddComponent<Hitable>(), "_damageController", damage);
+            Host.GameHost.Set(body.AddComponent<Hitable>(), "_damageController", damage);
             var torso = new GameObject("torso");
             torso.transform.SetParent(body.transform, false);
             torso.transform.localPosition = new Vector3(0f, 2f, 0f);
             var turret = torso.AddComponent<Turret>();
-            Serialized(turret, "_maxTargetDistance", 100f);
-            Serialized(turret, "_horizRotationSpeed", 180f);
-            Serialized(turret, "_vertRotationSpeed", 180f);
+            Host.GameHost.Set(turret, "_maxTargetDistance", 100f);
+            Host.GameHost.Set(turret, "_horizRotationSpeed", 180f);
+            Host.GameHost.Set(turret, "_vertRotationSpeed", 180f);
             var mech = body.AddComponent<Mech>();
-            Serialized(mech, "_aimPointHeight", 2f);
-            Serialized(mech, "_aimingControllerComponent", turret);
-            Serialized(mech, "animControllerConfig", new AnimationController.Config { velocityDamping = 5f });
-            Serialized(mech, "animMotionConfig", new AnimMotion.Config());
-            Serialized(mech, "animJumpingConfig", new AnimJumping.Config { jumpVertImpulse = 12f, jumpHorizImpulse = 4f });
-            Serialized(mech, "mechDynamicsConfig", new MechDynamics.Config { sqVertVelocityTreshold = 0.01f, groundTestDistance = 50f, maxDistanceToGround = 0.5f, minLandingVertVelocity = -1f, minLandingDistance = 1f });
-            Serialized(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
+            Host.GameHost.Set(mech, "_aimPointHeight", 2f);
+            Host.GameHost.Set(mech, "_aimingControllerComponent", turret);
+            Host.GameHost.Set(mech, "animControllerConfig", new AnimationController.Config { velocityDamping = 5f });
+            Host.GameHost.Set(mech, "animMotionConfig", new AnimMotion.Config());
+            Host.GameHost.Set(mech, "animJumpingConfig", new AnimJumping.Config { jumpVertImpulse = 12f, jumpHorizImpulse = 4f });
+            Host.GameHost.Set(mech, "mechDynamicsConfig", new MechDynamics.Config { sqVertVelocityTreshold = 0.01f, groundTestDistance = 50f, maxDistanceToGround = 0.5f, minLandingVertVelocity = -1f, minLandingDistance = 1f });
+            Host.GameHost.Set(mech, "targetControllerConfig", new LockableTargetController.Config { targetDetectionHorizontalAngle = 30f, targetDetectionVerticalAngle = 30f, maxDetectDistance = 100f, targetLockTime = 1f, maxTargetLockDistance = 50f });
             if (parts != null)
                 parts(body);
             return mech;
@@ -88,7 +73,7 @@ namespace Tests.Battle
             mount.transform.localPosition = localPosition;
             var weapon = mount.AddComponent<T>();
             foreach (var (field, value) in serialized)
-                Serialized(weapon, field, value);
+                Host.GameHost.Set(weapon, field, value);
             mount.SetActive(true);
             weapon.actor = mech;
             return weapon;
@@ -144,9 +129,9 @@ namespace Tests.Battle
             var mech = MakeFullMech("mech", Vector3.zero, 1000f, body =>
             {
                 var jump = body.AddComponent<JumpAbility>();
-                Serialized(jump, "_duration", 1f);
-                Serialized(jump, "_equipmentSlotIndex", new int[0]);
-                Serialized(jump, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[0]);
+                Host.GameHost.Set(jump, "_duration", 1f);
+                Host.GameHost.Set(jump, "_equipmentSlotIndex", new int[0]);
+                Host.GameHost.Set(jump, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[0]);
             });
             var motion = Iface.FindIface<IMotion>(mech);
             var dynamics = Iface.FindIface<MechDynamics>(mech);
@@ -262,8 +247,8 @@ namespace Tests.Battle
             var (mech, foe) = FaceOff();
             var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(30f, 10f));
             var burst = gun.gameObject.AddComponent<WeaponBurstController>();
-            Serialized(burst, "_burstLength", 3);
-            Serialized(burst, "_burstInterval", 1f);
+            Host.GameHost.Set(burst, "_burstLength", 3);
+            Host.GameHost.Set(burst, "_burstInterval", 1f);
             EngineLoop.RunFrames(1);
 
             gun.scheduledShotCount = 1;
@@ -284,8 +269,8 @@ namespace Tests.Battle
         {
             var (mech, foe) = FaceOff();
             var gun = Mount<ChargeParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
-            Serialized(gun, "_maxCharge", 5);
-            Serialized(gun, "_chargeRate", 2f);
+            Host.GameHost.Set(gun, "_maxCharge", 5);
+            Host.GameHost.Set(gun, "_chargeRate", 2f);
             var charging = new System.Collections.Generic.List<bool>();
             gun.ChargeStateChangedEvent += (isCharging, weapon) => charging.Add(isCharging);
             Assert.True(gun.isCharging);
@@ -331,7 +316,7 @@ namespace Tests.Battle
             arm.transform.SetParent(near.transform, false);
             arm.transform.localPosition = new Vector3(1f, 1f, 0f);
             arm.AddComponent<SphereCollider>();
-            Serialized(arm.AddComponent<Hitable>(), "_damageController", near.GetComponent<DamageController>());
+            Host.GameHost.Set(arm.AddComponent<Hitable>(), "_damageController", near.GetComponent<DamageController>());
             var edge = MakeFullMech("edge", new Vector3(4f, 0f, 20f));
             var far = MakeFullMech("far", new Vector3(10f, 0f, 20f));
             TeamManager.GetTeamWithIndex(0).Add(mech);
@@ -362,12 +347,12 @@ namespace Tests.Battle
             mutator.enabled = false;
             boost.SetActive(false);
             var ability = boost.AddComponent<NetworkAbilityWithCharges>();
-            Serialized(ability, "_duration", 2f);
-            Serialized(ability, "_activateCooldown", 3f);
-            Serialized(ability, "_maxChargesCount", 2);
-            Serialized(ability, "_chargeRegenerationTime", 5f);
-            Serialized(ability, "_equipmentSlotIndex", new int[0]);
-            Serialized(ability, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[] { mutator });
+            Host.GameHost.Set(ability, "_duration", 2f);
+            Host.GameHost.Set(ability, "_activateCooldown", 3f);
+            Host.GameHost.Set(ability, "_maxChargesCount", 2);
+            Host.GameHost.Set(ability, "_chargeRegenerationTime", 5f);
+            Host.GameHost.Set(ability, "_equipmentSlotIndex", new int[0]);
+            Host.GameHost.Set(ability, "mutatorComponents", new Game.Mutator.BaseMutatorComponent[] { mutator });
             boost.SetActive(true);
             var changes = new System.Collections.Generic.List<bool>();
             ability.ActiveStateChanged += changes.Add;
@@ -410,14 +395,14 @@ namespace Tests.Battle
             jammer.SetActive(false);
             jammer.transform.SetParent(mech.transform, false);
             var mark = jammer.AddComponent<Game.Abilities.Components.StatusEffectComponent>();
-            Serialized(mark, "_statusEffectType", Game.StatusEffects.StatusEffectsEnum.Jammer);
+            Host.GameHost.Set(mark, "_statusEffectType", Game.StatusEffects.StatusEffectsEnum.Jammer);
             var ready = jammer.AddComponent<Game.Abilities.States.AbilityStateWaitForClick>();
-            Serialized(ready, "_components", new Game.Abilities.Components.AbilityComponent[0]);
+            Host.GameHost.Set(ready, "_components", new Game.Abilities.Components.AbilityComponent[0]);
             var working = jammer.AddComponent<Game.Abilities.States.AbilityStateWithDuration>();
-            Serialized(working, "_components", new Game.Abilities.Components.AbilityComponent[] { mark });
-            Serialized(working, "_duration", 2f);
+            Host.GameHost.Set(working, "_components", new Game.Abilities.Components.AbilityComponent[] { mark });
+            Host.GameHost.Set(working, "_duration", 2f);
             var ability = jammer.AddComponent<NetworkAbilityCustomizable>();
-            Serialized(ability, "_states", new Game.Abilities.States.AbilityState[] { ready, working });
+            Host.GameHost.Set(ability, "_states", new Game.Abilities.States.AbilityState[] { ready, working });
             jammer.SetActive(true);
             EngineLoop.RunFrames(1);
             var effects = Iface.FindIface<Game.StatusEffects.IStatusEffectManager>(mech);

@@ -126,19 +126,19 @@ namespace Tests.Battle
                 var sphere = shield.AddComponent<SphereCollider>();
                 sphere.radius = 3f;
                 var wall = shield.AddComponent<EnergyShieldCollider>();
-                Serialized(wall, "_collider", sphere);
+                Host.GameHost.Set(wall, "_collider", sphere);
                 var pool = shield.AddComponent<DamageController>();
                 pool.maxHP = 1f;
-                Serialized(pool, "_isShield", true);
-                Serialized(shield.AddComponent<Hitable>(), "_damageController", pool);
+                Host.GameHost.Set(pool, "_isShield", true);
+                Host.GameHost.Set(shield.AddComponent<Hitable>(), "_damageController", pool);
                 var system = shield.AddComponent<EnergyShieldSystem>();
-                Serialized(system, "_colliders", new[] { wall });
-                Serialized(system, "_updateInterval", 0.5f);
+                Host.GameHost.Set(system, "_colliders", new[] { wall });
+                Host.GameHost.Set(system, "_updateInterval", 0.5f);
                 var generator = new GameObject("generator");
                 generator.transform.SetParent(body.transform, false);
                 var source = generator.AddComponent<EnergyShieldSource>();
-                Serialized(source, "_maxHP", 25f);
-                Serialized(source, "_shieldSystemPrefab", shield);
+                Host.GameHost.Set(source, "_maxHP", 25f);
+                Host.GameHost.Set(source, "_shieldSystemPrefab", shield);
                 source.actor = body.GetComponent<Mech>();
             });
             var shieldSystem = Game.Common.Iface.FindIface<IEnergyShieldOwner>(foe).GetShieldSystem("EnergyShield");
@@ -201,9 +201,9 @@ namespace Tests.Battle
             var (mech, foe) = FaceOffWith(body =>
             {
                 heat = body.AddComponent<DOTController>();
-                Serialized(heat, "_maxAccumulatedValue", 0.3f);
-                Serialized(heat, "_decreaseRate", 0.1f);
-                Serialized(body.GetComponent<Hitable>(), "_dotController", heat);
+                Host.GameHost.Set(heat, "_maxAccumulatedValue", 0.3f);
+                Host.GameHost.Set(heat, "_decreaseRate", 0.1f);
+                Host.GameHost.Set(body.GetComponent<Hitable>(), "_dotController", heat);
             });
             var laser = Mount<Laser>(mech, new Vector3(0f, 1f, 0f),
                 ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 100f), ("_maxRange", 50f),

@@ -95,28 +95,28 @@ namespace Tests.Menu
 			Type pairType = selector.GetType().GetNestedType("StorePopupPathPair", BindingFlags.NonPublic);
 			Array pairs = Array.CreateInstance(pairType, 1);
 			object pair = Activator.CreateInstance(pairType);
-			Set(pair, "Store", BattleMechs.Client.AbstractResource.Store);
-			Set(pair, "PopupPath", "UI/Popups/ScratchCards/ScratchCardsPopup");
+			Host.GameHost.Set(pair, "Store", BattleMechs.Client.AbstractResource.Store);
+			Host.GameHost.Set(pair, "PopupPath", "UI/Popups/ScratchCards/ScratchCardsPopup");
 			pairs.SetValue(pair, 0);
-			Set(selector, "_storePopupPathPairs", pairs);
+			Host.GameHost.Set(selector, "_storePopupPathPairs", pairs);
 			Resources.Register("UI/Popups/ScratchCards/ScratchCardsPathSelector", selector);
 		}
 
 		private static void BankDefinitionAsset()
 		{
 			var icons = ScriptableObject.CreateInstance<GameUI.ResourceSpriteCollection>();
-			Set(icons, "_resourceFolder", "UI/Bank/");
-			Set(icons, "_icons", new[] { new GameUI.ResourceSpriteCollection.IconInfo { Id = "tokens", ViewId = "tokens" } });
+			Host.GameHost.Set(icons, "_resourceFolder", "UI/Bank/");
+			Host.GameHost.Set(icons, "_icons", new[] { new GameUI.ResourceSpriteCollection.IconInfo { Id = "tokens", ViewId = "tokens" } });
 			Resources.Register("UI/Bank/tokens", Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
 			var iap = new Definitions.IapBankDefinition();
-			Set(iap, "_sku", "tokens_100");
-			Set(iap, "_viewId", "tokens");
+			Host.GameHost.Set(iap, "_sku", "tokens_100");
+			Host.GameHost.Set(iap, "_viewId", "tokens");
 			var tokens = new Definitions.BankCurrencyDefinition();
-			Set(tokens, "_currencyId", "LUCKY_TOKEN");
-			Set(tokens, "_iaps", new List<Definitions.IapBankDefinition> { iap });
+			Host.GameHost.Set(tokens, "_currencyId", "LUCKY_TOKEN");
+			Host.GameHost.Set(tokens, "_iaps", new List<Definitions.IapBankDefinition> { iap });
 			var bank = ScriptableObject.CreateInstance<Definitions.BankDefinition>();
-			Set(bank, "_resourceSpriteCollection", icons);
-			Set(bank, "_bankDefs", new List<Definitions.BankCurrencyDefinition> { tokens });
+			Host.GameHost.Set(bank, "_resourceSpriteCollection", icons);
+			Host.GameHost.Set(bank, "_bankDefs", new List<Definitions.BankCurrencyDefinition> { tokens });
 			Resources.Register("Definitions/BankDefinition", bank);
 		}
 
@@ -146,10 +146,10 @@ namespace Tests.Menu
 			GameObject premium = Prefab("UI/Popups/PremiumPopup");
 			var popup = premium.AddComponent<GameUI.PremiumPopup>();
 			popup.buttons = Child(premium, "Buttons").AddComponent<GameUI.BaseButtonsForPopup>();
-			Set(popup, "_premiumProductsSku", new List<string> { "premium_week", "premium_month" });
-			Set(popup, "_bonusSCText", Child(premium, "BonusSC").AddComponent<UnityEngine.UI.Text>());
-			Set(popup, "_bonusXPText", Child(premium, "BonusXP").AddComponent<UnityEngine.UI.Text>());
-			Set(popup, "_battleBonusPanel", Child(premium, "BattleBonus"));
+			Host.GameHost.Set(popup, "_premiumProductsSku", new List<string> { "premium_week", "premium_month" });
+			Host.GameHost.Set(popup, "_bonusSCText", Child(premium, "BonusSC").AddComponent<UnityEngine.UI.Text>());
+			Host.GameHost.Set(popup, "_bonusXPText", Child(premium, "BonusXP").AddComponent<UnityEngine.UI.Text>());
+			Host.GameHost.Set(popup, "_battleBonusPanel", Child(premium, "BattleBonus"));
 		}
 
 		private static GameObject Child(GameObject parent, string name)
@@ -172,21 +172,6 @@ namespace Tests.Menu
 			go.transform.SetParent(_prefabs.transform, false);
 			Resources.Register(path, go);
 			return go;
-		}
-
-		// Sets a serialized field, as the asset holds it.
-		private static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().FullName, field);
 		}
 
 		[AppJob]

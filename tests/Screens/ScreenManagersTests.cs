@@ -68,16 +68,16 @@ namespace Tests.Screens
 
 			_screens = Child("ScreensManager").AddComponent<ScreensManager>();
 			_panelRoot = Child("ResourcePanel").GetComponent<RectTransform>();
-			Set(_screens, "_rectTransform", _panelRoot);
+			Host.GameHost.Set(_screens, "_rectTransform", _panelRoot);
 
 			var dialogsObject = Child("DialogManager");
 			_dialogs = dialogsObject.AddComponent<DialogManager>();
 			var background = Child("Background").AddComponent<RawImage>();
 			background.gameObject.SetActive(false);
-			Set(_dialogs, "_dialogsRoot", Child("Dialogs").transform);
-			Set(_dialogs, "_popupsRoot", Child("Popups").transform);
-			Set(_dialogs, "_background", background);
-			Set(_dialogs, "_rectTransform", dialogsObject.GetComponent<RectTransform>());
+			Host.GameHost.Set(_dialogs, "_dialogsRoot", Child("Dialogs").transform);
+			Host.GameHost.Set(_dialogs, "_popupsRoot", Child("Popups").transform);
+			Host.GameHost.Set(_dialogs, "_background", background);
+			Host.GameHost.Set(_dialogs, "_rectTransform", dialogsObject.GetComponent<RectTransform>());
 
 			var fade = Child("FadeInOutController");
 			fade.AddComponent<RawImage>();
@@ -117,27 +117,13 @@ namespace Tests.Screens
 			return go;
 		}
 
-		private static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().FullName, field);
-		}
-
 		/// <summary>A screen prefab as the build packs it: an object named as the screen, with its UIScreen.</summary>
 		private UIScreen ScreenPrefab(ScreensManager.Screens type, bool savedInHistory = true)
 		{
 			GameObject go = Prefab("UI/Screens/" + type);
 			go.AddComponent<RectTransform>();
 			var screen = go.AddComponent<UIScreen>();
-			Set(screen, "_isSavedInHistory", savedInHistory);
+			Host.GameHost.Set(screen, "_isSavedInHistory", savedInHistory);
 			return screen;
 		}
 
@@ -245,7 +231,7 @@ namespace Tests.Screens
 			var settings = bank.gameObject.AddComponent<ResourcePanelSettings>();
 			settings.PanelPrefab = panelPrefab;
 			settings.SubPanels = new SubPanelSettings[] { null };
-			Set(bank, "_resourcePanelSettings", settings);
+			Host.GameHost.Set(bank, "_resourcePanelSettings", settings);
 			ScreenPrefab(ScreensManager.Screens.Garage);
 
 			Show(ScreensManager.Screens.Bank);
