@@ -278,7 +278,8 @@ namespace Host
 			SceneManager.RegisterBuilder(FirstScene, BuildFirstScene);
 			SceneManager.RegisterBuilder(BlankScene, () => { });
 			SceneManager.RegisterBuilder(MenuScene, BuildMenuScene);
-			SceneManager.RegisterBuilder(BattleLocation, BuildBattleLocation);
+			SceneManager.RegisterBuilder(BattleLocation, () => BuildLocation(global::Game.Match.MatchType.BotKOH));
+			SceneManager.RegisterBuilder(OnlineLocation, () => BuildLocation(global::Game.Match.MatchType.KOH));
 		}
 
 		// The first scene (build index 0, where a match goes back to) also sets up the network
@@ -396,7 +397,8 @@ namespace Host
 		}
 
 		// Sets a serialized field, as the scene file would.
-		private static void Set(object component, string field, object value)
+		/// <summary>Sets a serialized field of a component, as its asset holds it (null component: nothing).</summary>
+		public static void Set(object component, string field, object value)
 		{
 			if (component == null)
 				return;
