@@ -44,6 +44,7 @@ namespace Tests.Battle
 				.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
 					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
 			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
 			{
 				complete = true,

@@ -27,6 +27,7 @@ namespace Tests.Battle
 			garage = garage.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
 				+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
 			ReplyHangar("matchmaking/join", new JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
 			ReplyHangar("matchmaking/leave", "");
 			// The game server's answer to the room's join: the player's mechs in this match.
