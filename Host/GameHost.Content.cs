@@ -92,6 +92,58 @@ namespace Host
 
 			PopupButton(GameUI.ButtonForPopupParameters.DefaultPopupButtonPrefab);
 			PopupButton("UI/Popups/ButtonForPopupGreen");
+			RewardPopup();
+		}
+
+		// The reward popup (GenericRewardPopup.Create): a blank window, its animator, rarity glow,
+		// blockers and particle root; its linked confirm and collect buttons, shard progress (with
+		// its info button) and reward view (icon, info button, shard icons and currency row); and a
+		// blank effect for each type of reward the reward view shows. The currency icon sizes it
+		// reads come from the currency ranges asset, which lists none.
+		private static void RewardPopup()
+		{
+			var ranges = ScriptableObject.CreateInstance<Definitions.CurrencyIconRangesDefinition>();
+			Set(ranges, "_currencies", new System.Collections.Generic.List<Definitions.CurrencyRangeDefinition>());
+			Resources.Register("Definitions/CurrencyIconRangesDefinition", ranges);
+
+			GameObject popup = Prefab(GameUI.GenericRewardPopup.GachaPrefabPath);
+			popup.AddComponent<RectTransform>();
+			var reward = Deserialized(popup.AddComponent<GameUI.GenericRewardPopup>());
+			Set(reward, "_anim", popup.AddComponent<Animator>());
+			GameObject glow = Child(popup, "Glow");
+			glow.AddComponent<UnityEngine.UI.Image>();
+			Set(reward, "_glowImage", Deserialized(glow.AddComponent<WWR.UI.Components.TintSwitcher>()));
+			Set(reward, "_backBlocker", Child(popup, "BackBlocker"));
+			Set(reward, "_renewGacha", Child(popup, "RenewGacha"));
+			Set(reward, "_particleRoot", Child(popup, "ParticleRoot").transform);
+
+			GameObject confirm = Child(popup, "#confirmButton");
+			confirm.AddComponent<UnityEngine.UI.Button>();
+			Child(confirm, "#label").AddComponent<UnityEngine.UI.Text>();
+			Child(popup, "#collectShardButton").AddComponent<UnityEngine.UI.Button>();
+			Child(Child(popup, "#shardsProgress"), "#helpButton").AddComponent<UnityEngine.UI.Button>();
+
+			GameObject view = Child(popup, "#reward");
+			Icon(Child(view, "#icon"));
+			Child(view, "#helpButton").AddComponent<UnityEngine.UI.Button>();
+			Child(view, "#shard-icon").AddComponent<UnityEngine.UI.Image>();
+			Child(view, "#shard-icon-mini");
+			GameObject currency = Child(view, "#currencyReward");
+			Icon(Child(currency, "#icon"));
+			Child(currency, "#value").AddComponent<UnityEngine.UI.Text>();
+
+			GameObject effect = Child(_prefabs, "RewardEffect");
+			var effects = new System.Collections.Generic.List<GameUI.GenericRewardPopup.EffectEntity>();
+			foreach (string type in new[] { "CURRENCY", "EQUIP", "MECH", "PREMIUM", "SHARD", "BUFF" })
+				effects.Add(new GameUI.GenericRewardPopup.EffectEntity { Id = type, Effect = effect });
+			Set(reward, "_effects", effects);
+		}
+
+		// An icon changed by id: its picture and its (empty) list of icons.
+		private static void Icon(GameObject icon)
+		{
+			icon.AddComponent<UnityEngine.UI.Image>();
+			Deserialized(icon.AddComponent<ChangeIconById>());
 		}
 
 		private static void UniversalPopup<T>(string path, GameUI.DialogBehaviour[] behaviours) where T : GameUI.UniversalPopup

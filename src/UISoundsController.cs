@@ -276,9 +276,11 @@ public class UISoundsController : MonoBehaviour
                 PlayClip(SimpleClick);
                 break;
             case UISounds.RewardCommon:
+            case UISounds.INT_GACHA_REWARD_NORMAL:
                 PlayClip(RewardCommon);
                 break;
             case UISounds.RewardRare:
+            case UISounds.INT_GACHA_REWARD_SELDOM:
                 PlayClip(RewardRare);
                 break;
             case UISounds.LevelUp:

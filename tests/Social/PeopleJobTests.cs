@@ -313,11 +313,17 @@ namespace Tests.Social
 			Assert.Equal("easy", Assert.Single(replacing).id);
 			Assert.Equal(100, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
 
-			// The finish's wallet update is applied; its reward popup then needs the prefab
-			// "UI/ListElements/GenericRewardPopup", which the host does not hold, so the job ends
-			// there, before the quest is removed and the success callback runs.
-			quests.finish("won", null, null);
-			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD) == 105), Log);
+			// The finish applies its wallet update, shows its reward popup over the menu's current
+			// screen and removes the quest before the success callback runs.
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen != null), Log);
+			BattleMechs.Client.Message.QuestInfo finished = null;
+			List<BattleMechs.Client.Message.QuestInfo> left = null;
+			quests.OnListUpdated += l => left = l;
+			quests.finish("won", q => finished = q, null);
+			Assert.True(RunUntil(() => finished != null), Log);
+			Assert.Equal("won", finished.id);
+			Assert.Equal(105, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
+			Assert.DoesNotContain(left, q => q.id == "won");
 		}
 
 		[AppJob]
