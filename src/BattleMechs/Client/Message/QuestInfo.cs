@@ -14,7 +14,7 @@ namespace BattleMechs.Client.Message
         public string id;
         public Collection<string> labels;
         public string link;
-        public byte modificationMillis;
+        public long modificationMillis;
         public string name;
         public string nameKey;
         public QuestRewardMessage reward;
