@@ -43,11 +43,15 @@ namespace Tests.Start
 		{
 			/// <summary>Holds the making of a note until set, so a request stays active while others queue.</summary>
 			public readonly System.Threading.ManualResetEventSlim Gate = new System.Threading.ManualResetEventSlim(true);
+			/// <summary>The notes in the order they were made, which is the order their requests ran.</summary>
+			public readonly System.Collections.Concurrent.ConcurrentQueue<string> Made = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
 			public object Create(byte[] data)
 			{
 				Gate.Wait(5000);
-				return new Note { Text = Encoding.UTF8.GetString(data) };
+				var note = new Note { Text = Encoding.UTF8.GetString(data) };
+				Made.Enqueue(note.Text);
+				return note;
 			}
 		}
 
@@ -150,7 +154,7 @@ namespace Tests.Start
 			_creator.Gate.Set();
 			RunUntil(() => order.Count == 3);
 
-			Assert.Equal(new[] { "first", "high", "low" }, order);
+			Assert.Equal(new[] { "first", "high", "low" }, _creator.Made);
 		}
 
 		[Fact]
