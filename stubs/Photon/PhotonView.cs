@@ -1,6 +1,7 @@
 // Stand-in for Photon PUN's behaviours: Photon.MonoBehaviour (a MonoBehaviour that finds its
-// PhotonView) and PhotonView (a networked object's id and owner). PhotonNetwork is offline here,
-// so an RPC is not sent anywhere, as PUN does outside a room.
+// PhotonView) and PhotonView (a networked object's id and owner). In the room the stand-in makes
+// in this process, an RPC to all, the master client or the local player runs on this view's
+// [RPC] methods; one to others reaches nobody, and outside a room nothing is sent.
 using System;
 using System.Reflection;
 using UnityEngine;
