@@ -28,6 +28,8 @@ namespace Game.Core
 		}
 
 		private readonly Channel _channel;
+		private readonly ChatType _type;
+		private readonly string _kind;
 		private readonly ProtoSerializer _serializer = new ProtoSerializer();
 		private List<ChatHistoryRecord> _records = new List<ChatHistoryRecord>();
 		private long _lastReadTime;
@@ -43,9 +45,14 @@ namespace Game.Core
 		public event Action<Chat, ChatHistoryRecord, int> OnMessageAdded;
 		public event Action<Chat, ChatHistoryRecord> OnMessageRemoved;
 
-		protected Chat(Channel channel)
+		/// <summary>
+		/// kind: the name the chat's history file takes (see DeleteHistory).
+		/// </summary>
+		protected Chat(Channel channel, ChatType type, string kind)
 		{
 			_channel = channel;
+			_type = type;
+			_kind = kind;
 		}
 
 		public Channel Channel
@@ -53,7 +60,10 @@ namespace Game.Core
 			get { return _channel; }
 		}
 
-		public abstract ChatType GetChatType { get; }
+		public ChatType GetChatType
+		{
+			get { return _type; }
+		}
 
 		public bool MessagesSending
 		{
@@ -212,14 +222,23 @@ namespace Game.Core
 			return true;
 		}
 
-		protected abstract string FileName { get; }
+		/// <summary>Removes the kept history of the chat of this kind on the channel with this id.</summary>
+		protected static void DeleteHistory(string kind, string id)
+		{
+			DeleteFile(HistoryFileName(kind, id));
+		}
 
-		protected static string HistoryFileName(string kind, string id)
+		private string FileName
+		{
+			get { return HistoryFileName(_kind, _channel.Id); }
+		}
+
+		private static string HistoryFileName(string kind, string id)
 		{
 			return Path.Combine(Application.persistentDataPath, "chat_" + kind + "_" + id + ".json");
 		}
 
-		protected static void DeleteFile(string fileName)
+		private static void DeleteFile(string fileName)
 		{
 			try
 			{
@@ -364,25 +383,17 @@ namespace Game.Core
 
 	public class ClanChat : Chat
 	{
+		private const string Kind = "clan";
+
 		private readonly long _entryTime;
 
 		/// <summary>
 		/// entryTime: when the player joined the clan (ms since 1970-01-01); older messages are not
 		/// shown.
 		/// </summary>
-		public ClanChat(ClanChannel channel, long entryTime) : base(channel)
+		public ClanChat(ClanChannel channel, long entryTime) : base(channel, ChatType.Clan, Kind)
 		{
 			_entryTime = entryTime;
-		}
-
-		public override ChatType GetChatType
-		{
-			get { return ChatType.Clan; }
-		}
-
-		protected override string FileName
-		{
-			get { return HistoryFileName("clan", Channel.Id); }
 		}
 
 		protected override bool Accepts(ChatHistoryRecord record)
@@ -393,51 +404,35 @@ namespace Game.Core
 		/// <summary>Removes the kept history of a clan's chat.</summary>
 		public static void Clean(long clanId)
 		{
-			DeleteFile(HistoryFileName("clan", clanId.ToString()));
+			DeleteHistory(Kind, clanId.ToString());
 		}
 	}
 
 	public class SquadChat : Chat
 	{
-		public SquadChat(SquadChannel channel) : base(channel)
-		{
-		}
+		private const string Kind = "squad";
 
-		public override ChatType GetChatType
+		public SquadChat(SquadChannel channel) : base(channel, ChatType.Squad, Kind)
 		{
-			get { return ChatType.Squad; }
-		}
-
-		protected override string FileName
-		{
-			get { return HistoryFileName("squad", Channel.Id); }
 		}
 
 		public static void Clean(string squadId)
 		{
-			DeleteFile(HistoryFileName("squad", squadId));
+			DeleteHistory(Kind, squadId);
 		}
 	}
 
 	public class DuelChat : Chat
 	{
-		public DuelChat(DuelChannel channel) : base(channel)
-		{
-		}
+		private const string Kind = "duel";
 
-		public override ChatType GetChatType
+		public DuelChat(DuelChannel channel) : base(channel, ChatType.Duel, Kind)
 		{
-			get { return ChatType.Duel; }
-		}
-
-		protected override string FileName
-		{
-			get { return HistoryFileName("duel", Channel.Id); }
 		}
 
 		public static void Clean(string duelId)
 		{
-			DeleteFile(HistoryFileName("duel", duelId));
+			DeleteHistory(Kind, duelId);
 		}
 	}
 }
