@@ -5,10 +5,8 @@ namespace Game.Offers
     /// <summary>
     /// Equipment item; its name, description and shown level come from the equipment's info.
     /// </summary>
-    public class EquipOfferItem : OfferItem<OfferItemEquipMessage>
+    public class EquipOfferItem : FullInfoOfferItem<OfferItemEquipMessage, EquipmentFullInfo>
     {
-        private EquipmentFullInfo _info;
-
         public string TypeId
         {
             get { return Data.typeId; }
@@ -19,39 +17,14 @@ namespace Game.Offers
             get { return Data.level; }
         }
 
-        public int Rank
-        {
-            get { return Data.rank; }
-        }
-
-        public string Name
-        {
-            get { return _info.Name; }
-        }
-
-        public string Description
-        {
-            get { return _info.Description; }
-        }
-
-        public int DisplayLevel
-        {
-            get { return _info.DisplayLevel; }
-        }
-
         public override OfferItemType ItemType
         {
             get { return OfferItemType.Equip; }
         }
 
-        protected override void AttachData()
+        protected override EquipmentFullInfo CreateInfo()
         {
-            _info = new EquipmentFullInfo(Data.typeId, Data.level, Data.rank);
-        }
-
-        protected override void DetachData()
-        {
-            _info = null;
+            return new EquipmentFullInfo(Data.typeId, Data.level, Data.rank);
         }
     }
 }

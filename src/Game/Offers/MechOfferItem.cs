@@ -7,9 +7,8 @@ namespace Game.Offers
     /// Mech item with the equipment it comes with, keyed by slot; its name, description and shown
     /// level come from the mech's info.
     /// </summary>
-    public class MechOfferItem : OfferItem<OfferItemMechMessage>
+    public class MechOfferItem : FullInfoOfferItem<OfferItemMechMessage, MechFullInfo>
     {
-        private MechFullInfo _info;
         private Dictionary<int, EquipOfferItem> _equips;
 
         public string TypeId
@@ -37,29 +36,19 @@ namespace Game.Offers
             get { return _equips; }
         }
 
-        public string Name
-        {
-            get { return _info.Name; }
-        }
-
-        public string Description
-        {
-            get { return _info.Description; }
-        }
-
-        public int DisplayLevel
-        {
-            get { return _info.DisplayLevel; }
-        }
-
         public override OfferItemType ItemType
         {
             get { return OfferItemType.Mech; }
         }
 
+        protected override MechFullInfo CreateInfo()
+        {
+            return new MechFullInfo(Data.typeId, Data.level, Data.rank, Data.skinId ?? string.Empty);
+        }
+
         protected override void AttachData()
         {
-            _info = new MechFullInfo(Data.typeId, Data.level, Data.rank, Data.skinId ?? string.Empty);
+            base.AttachData();
             _equips = new Dictionary<int, EquipOfferItem>();
             if (Data.equips != null)
             {
@@ -73,7 +62,7 @@ namespace Game.Offers
 
         protected override void DetachData()
         {
-            _info = null;
+            base.DetachData();
             _equips = null;
         }
     }
