@@ -26,7 +26,6 @@ namespace UnityEngine.Advertisements
 	{
 		public Action<ShowResult> resultCallback { get; set; }
 
-		public string gamerSid { get; set; }
 	}
 
 	public static class Advertisement

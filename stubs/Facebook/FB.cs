@@ -64,9 +64,6 @@ namespace Facebook.Unity
 		/// <summary>The token of the logged-in user; nobody logs in here, so it stays null.</summary>
 		public static AccessToken CurrentAccessToken { get; private set; }
 
-		public string TokenString { get; private set; }
-		public DateTime ExpirationTime { get; private set; }
-		public IEnumerable<string> Permissions { get; private set; }
 		public string UserId { get; private set; }
 	}
 

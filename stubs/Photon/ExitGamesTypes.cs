@@ -78,7 +78,6 @@ namespace ExitGames.Client.Photon
 	{
 		public byte OperationCode;
 		public short ReturnCode;
-		public string DebugMessage;
 		public Dictionary<byte, object> Parameters;
 
 		public object this[byte parameterCode]

@@ -6,7 +6,6 @@
 public class OperationCode
 {
 	public const byte Authenticate = 230;
-	public const byte JoinLobby = 229;
 	public const byte CreateGame = 227;
 	public const byte JoinGame = 226;
 	public const byte Leave = 254;
@@ -30,9 +29,6 @@ public enum ExitGamesParameterKeyCodes : byte
 public class ErrorCode
 {
 	public const int Ok = 0;
-	public const int OperationNotAllowedInCurrentState = -3;
-	public const int GameFull = 32765;
-	public const int GameClosed = 32764;
 	public const int GameDoesNotExist = 32758;
 }
 

@@ -29,11 +29,6 @@ namespace Zenject
 			Bind<DiContainer>().FromInstance(this);
 		}
 
-		public DiContainer ParentContainer
-		{
-			get { return _parent; }
-		}
-
 		#region binding
 
 		public ConcreteIdBinder Bind<TContract>()

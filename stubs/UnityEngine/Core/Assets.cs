@@ -48,12 +48,6 @@ namespace UnityEngine
         Tight = 1
     }
 
-    public enum SpritePackingMode
-    {
-        Tight = 0,
-        Rectangle = 1
-    }
-
     public class Texture : Object
     {
         private int widthValue;
@@ -63,11 +57,7 @@ namespace UnityEngine
         public virtual int height { get { return heightValue; } set { heightValue = value; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize { get { return new Vector2(width == 0 ? 0f : 1f / width, height == 0 ? 0f : 1f / height); } }
 
-        public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
     }
 
     public class Texture2D : Texture
@@ -90,10 +80,8 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; }
         public int mipmapCount { get; private set; }
-        public bool alphaIsTransparency { get; set; }
 
         public static Texture2D whiteTexture { get { return Filled(new Color32(255, 255, 255, 255)); } }
-        public static Texture2D blackTexture { get { return Filled(new Color32(0, 0, 0, 255)); } }
 
         private static Texture2D Filled(Color32 c)
         {
@@ -109,8 +97,6 @@ namespace UnityEngine
             y = Mathf.Clamp(y, 0, height - 1);
             return pixels[y * width + x];
         }
-
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
 
         public void SetPixel(int x, int y, Color color)
         {
@@ -144,17 +130,9 @@ namespace UnityEngine
                 for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
 
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i];
-        }
-
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public void Compress(bool highQuality) { }
 
         public bool Resize(int width, int height)
         {
@@ -183,15 +161,8 @@ namespace UnityEngine
             return true;
         }
 
-        public void LoadRawTextureData(byte[] data) { encoded = data == null ? null : (byte[])data.Clone(); }
-
-        public byte[] GetRawTextureData() { return encoded != null ? (byte[])encoded.Clone() : new byte[pixels.Length * 4]; }
-
         public byte[] EncodeToPNG() { return encoded != null ? (byte[])encoded.Clone() : new byte[0]; }
 
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
-
-        public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
     }
 
     public class RenderTexture : Texture
@@ -213,10 +184,6 @@ namespace UnityEngine
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
-        public bool isPowerOfTwo { get; set; }
-        public bool enableRandomWrite { get; set; }
 
         private bool created;
 
@@ -224,7 +191,6 @@ namespace UnityEngine
         public void Release() { created = false; }
         public bool IsCreated() { return created; }
         public void DiscardContents() { }
-        public void MarkRestoreExpected() { }
 
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
@@ -245,13 +211,11 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); } }
         public bool packed { get { return false; } }
-        public Texture2D associatedAlphaSplitTexture { get { return null; } }
         public Vector2[] uv { get { return new Vector2[0]; } }
         public Vector2[] vertices { get { return new Vector2[0]; } }
         public ushort[] triangles { get { return new ushort[0]; } }
@@ -283,7 +247,6 @@ namespace UnityEngine
         private Shader(string shaderName) { name = shaderName; }
 
         public bool isSupported { get { return true; } }
-        public int maximumLOD { get; set; } = -1;
         public static int globalMaximumLOD { get; set; } = -1;
         public int renderQueue { get { return 2000; } }
 
@@ -320,9 +283,6 @@ namespace UnityEngine
 
         public static void SetGlobalFloat(string name, float value) { globals[name] = value; }
         public static void SetGlobalFloat(int nameID, float value) { globals[IdToName(nameID)] = value; }
-        public static void SetGlobalInt(string name, int value) { globals[name] = (float)value; }
-        public static void SetGlobalColor(string name, Color value) { globals[name] = value; }
-        public static void SetGlobalColor(int nameID, Color value) { globals[IdToName(nameID)] = value; }
         public static void SetGlobalVector(string name, Vector4 value) { globals[name] = value; }
         public static void SetGlobalVector(int nameID, Vector4 value) { globals[IdToName(nameID)] = value; }
         public static void SetGlobalMatrix(string name, Matrix4x4 value) { globals[name] = value; }
@@ -330,16 +290,9 @@ namespace UnityEngine
         public static void SetGlobalTexture(string name, Texture value) { globals[name] = value; }
         public static void SetGlobalTexture(int nameID, Texture value) { globals[IdToName(nameID)] = value; }
 
-        public static float GetGlobalFloat(string name)
-        {
-            object v;
-            return globals.TryGetValue(name, out v) && v is float ? (float)v : 0f;
-        }
-
         public static void EnableKeyword(string keyword) { globals["keyword:" + keyword] = true; }
         public static void DisableKeyword(string keyword) { globals.Remove("keyword:" + keyword); }
         public static bool IsKeywordEnabled(string keyword) { return globals.ContainsKey("keyword:" + keyword); }
-        public static void WarmupAllShaders() { }
     }
 
     public class Material : Object
@@ -365,24 +318,8 @@ namespace UnityEngine
 
         public int renderQueue { get; set; } = 2000;
 
-        public int passCount { get { return 1; } }
-
-        public string[] shaderKeywords
-        {
-            get { return new List<string>(keywords).ToArray(); }
-            set
-            {
-                keywords.Clear();
-                if (value != null) foreach (string k in value) keywords.Add(k);
-            }
-        }
-
-        public bool enableInstancing { get; set; }
-
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 
         private T Get<T>(string key, T fallback)
         {
@@ -411,33 +348,18 @@ namespace UnityEngine
         public Vector4 GetVector(int nameID) { return GetVector(Shader.IdToName(nameID)); }
         public void SetMatrix(string name, Matrix4x4 value) { values[name] = value; }
         public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Shader.IdToName(nameID), value); }
-        public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
         public void SetTexture(string name, Texture value) { values[name] = value; }
         public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IdToName(nameID), value); }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
         public Texture GetTexture(int nameID) { return GetTexture(Shader.IdToName(nameID)); }
         public void SetTextureOffset(string name, Vector2 value) { values[name + "_ST.offset"] = value; }
         public void SetTextureOffset(int nameID, Vector2 value) { SetTextureOffset(Shader.IdToName(nameID), value); }
-        public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
         public void SetTextureScale(string name, Vector2 value) { values[name + "_ST.scale"] = value; }
         public void SetTextureScale(int nameID, Vector2 value) { SetTextureScale(Shader.IdToName(nameID), value); }
-        public Vector2 GetTextureScale(string name) { return Get(name + "_ST.scale", Vector2.one); }
-        public void SetFloatArray(string name, float[] values) { this.values[name] = values; }
-        public void SetVectorArray(string name, Vector4[] values) { this.values[name] = values; }
-        public void SetColorArray(string name, Color[] values) { this.values[name] = values; }
-        public void SetOverrideTag(string tag, string val) { values["tag:" + tag] = val; }
-        public string GetTag(string tag, bool searchFallbacks) { return Get<string>("tag:" + tag, ""); }
-        public string GetTag(string tag, bool searchFallbacks, string defaultValue) { return Get("tag:" + tag, defaultValue); }
-        public bool SetPass(int pass) { return true; }
 
         public void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            foreach (KeyValuePair<string, object> p in mat.values) values[p.Key] = p.Value;
-        }
 
         public void Lerp(Material start, Material end, float t)
         {
@@ -466,8 +388,6 @@ namespace UnityEngine
         public Vector4[] tangents { get { return Copy(tangentsValue); } set { tangentsValue = Copy(value); } }
         public Vector2[] uv { get { return Copy(uvValue); } set { uvValue = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(uv2Value); } set { uv2Value = Copy(value); } }
-        public Vector2[] uv3 { get { return Copy(uv3Value); } set { uv3Value = Copy(value); } }
-        public Vector2[] uv4 { get { return Copy(uv4Value); } set { uv4Value = Copy(value); } }
         public BoneWeight[] boneWeights { get { return Copy(boneWeightsValue); } set { boneWeightsValue = Copy(value); } }
         public Matrix4x4[] bindposes { get { return Copy(bindposesValue); } set { bindposesValue = Copy(value); } }
 
@@ -497,7 +417,6 @@ namespace UnityEngine
 
         public Bounds bounds { get; set; }
         public int vertexCount { get { return verticesValue.Length; } }
-        public bool isReadable { get { return true; } }
 
         public int subMeshCount
         {
@@ -524,17 +443,8 @@ namespace UnityEngine
             bindposesValue = new Matrix4x4[0];
         }
 
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(verticesValue); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void SetTangents(List<Vector4> inTangents) { tangents = inTangents.ToArray(); }
         public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
         public void SetColors(List<Color32> inColors) { colors32 = inColors.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            Vector2[] a = uvs.ToArray();
-            if (channel == 0) uv = a; else if (channel == 1) uv2 = a; else if (channel == 2) uv3 = a; else uv4 = a;
-        }
 
         private void CheckSubMesh(int submesh)
         {
@@ -545,8 +455,6 @@ namespace UnityEngine
         public void SetTriangles(int[] triangles, int submesh) { CheckSubMesh(submesh); subMeshes[submesh] = Copy(triangles); }
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
         public int[] GetTriangles(int submesh) { CheckSubMesh(submesh); return Copy(subMeshes[submesh]); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetTriangles(indices, submesh); }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 
         // Joins the instances' meshes into this one, moved by their matrices when asked; with
         // mergeSubMeshes all indices make one sub-mesh, else each instance gives a sub-mesh.
@@ -640,18 +548,8 @@ namespace UnityEngine
             normalsValue = n;
         }
 
-        public void RecalculateTangents() { }
         public void MarkDynamic() { }
         public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
     }
 
-    public enum MeshTopology
-    {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
-    }
 }

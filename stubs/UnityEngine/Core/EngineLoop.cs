@@ -250,18 +250,6 @@ namespace UnityEngine
 
         // --- application events ---
 
-        public static void SetPaused(bool paused)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.destroyed && mb.gameObjectRef != null && mb.gameObjectRef.activeInHierarchy) MessageCache.Call(mb, "OnApplicationPause", paused);
-        }
-
-        public static void SetFocus(bool focus)
-        {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.destroyed && mb.gameObjectRef != null && mb.gameObjectRef.activeInHierarchy) MessageCache.Call(mb, "OnApplicationFocus", focus);
-        }
-
         public static void Quit()
         {
             QuitRequested = true;

@@ -112,8 +112,6 @@ namespace UnityEngine
         [Obsolete("use activeSelf/activeInHierarchy")]
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 
-        public bool isStatic { get; set; }
-
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.SceneHandle); } }
 
         internal void MoveToScene(int handle)
@@ -409,8 +407,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             RequireTag(tag);
@@ -426,11 +422,6 @@ namespace UnityEngine
             foreach (GameObject go in EngineLoop.LiveGameObjects())
                 if (go.tagValue == tag && go.activeInHierarchy) list.Add(go);
             return list.ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
         }
 
         // --- destruction ---

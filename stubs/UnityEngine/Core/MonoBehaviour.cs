@@ -12,10 +12,6 @@ namespace UnityEngine
         internal bool startQueued;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; }
-
-        public bool runInEditMode { get; set; }
-
         public static void print(object message) { Debug.Log(message); }
 
         internal override void CallAwake()
@@ -124,12 +120,6 @@ namespace UnityEngine
         // --- invoke ---
 
         public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
-
-        public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
 
         public bool IsInvoking() { return EngineLoop.IsInvoking(this, null); }
 

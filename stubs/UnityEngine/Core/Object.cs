@@ -36,8 +36,6 @@ namespace UnityEngine
 
         public int GetInstanceID() { return instanceId; }
 
-        internal void AssignNewInstanceId() { instanceId = nextInstanceId++; }
-
         internal string RawName { get { return objectName; } set { objectName = value; } }
 
         public override int GetHashCode() { return instanceId; }

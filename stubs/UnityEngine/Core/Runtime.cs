@@ -17,21 +17,16 @@ namespace UnityEngine
         private static float fixedTimeValue;
 
         public static float time { get { return timeValue; } }
-        public static float unscaledTime { get { return unscaledTimeValue; } }
         public static float deltaTime { get { return deltaTimeValue; } }
         public static float unscaledDeltaTime { get { return unscaledDeltaTimeValue; } }
         public static float smoothDeltaTime { get { return smoothDelta; } }
         public static float realtimeSinceStartup { get { return unscaledTimeValue; } }
         public static float timeSinceLevelLoad { get { return timeValue - levelLoadTime; } }
         public static float fixedTime { get { return fixedTimeValue; } }
-        public static float fixedUnscaledTime { get { return unscaledTimeValue; } }
         public static int frameCount { get { return frames; } }
-        public static int renderedFrameCount { get { return frames; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int captureFramerate { get; set; }
-        public static bool inFixedTimeStep { get { return false; } }
 
         internal static void Advance(float dt)
         {
@@ -182,13 +177,11 @@ namespace UnityEngine
         public static void LogErrorFormat(Object context, string format, params object[] args) { unityLogger.LogFormat(LogType.Error, context, format, args); }
         public static void LogException(Exception exception) { unityLogger.LogException(exception, null); }
         public static void LogException(Exception exception, Object context) { unityLogger.LogException(exception, context); }
-        public static void LogAssertion(object message) { unityLogger.Log(LogType.Assert, message); }
 
         public static void Assert(bool condition) { if (!condition) unityLogger.Log(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) unityLogger.Log(LogType.Assert, message); }
         public static void Assert(bool condition, string message) { if (!condition) unityLogger.Log(LogType.Assert, message); }
         public static void Assert(bool condition, object message, Object context) { if (!condition) unityLogger.Log(LogType.Assert, message); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) unityLogger.LogFormat(LogType.Assert, null, format, args); }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -199,7 +192,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
         public static void Break() { }
-        public static void ClearDeveloperConsole() { }
     }
 
     public class UnityException : Exception
@@ -267,8 +259,6 @@ namespace UnityEngine
 
         public static event Func<bool> wantsToQuit;
 
-        public static event Action<bool> focusChanged;
-
         // The platform the build config names.
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
@@ -276,13 +266,7 @@ namespace UnityEngine
 
         public static bool isPlaying { get { return true; } }
 
-        public static bool isMobilePlatform { get { return true; } }
-
-        public static bool isConsolePlatform { get { return false; } }
-
         public static bool isFocused { get { return true; } }
-
-        public static bool runInBackground { get; set; }
 
         public static int targetFrameRate { get; set; } = -1;
 
@@ -290,20 +274,10 @@ namespace UnityEngine
 
         public static string productName { get; set; } = "Game";
 
-        public static string companyName { get; set; } = "Company";
-
         public static string identifier { get; set; } = "com.company.game";
 
         [Obsolete("bundleIdentifier is deprecated. Use identifier")]
         public static string bundleIdentifier { get { return identifier; } }
-
-        public static string unityVersion { get { return "2017.4.0f1"; } }
-
-        public static string cloudProjectId { get { return ""; } }
-
-        public static string installerName { get { return "com.android.vending"; } }
-
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
@@ -325,13 +299,9 @@ namespace UnityEngine
             }
         }
 
-        public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-
         public static string dataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-standin", "data");
 
         public static string streamingAssetsPath { get; set; } = "jar:file:///data/app/base.apk!/assets";
-
-        public static string absoluteURL { get { return ""; } }
 
         public static void Quit() { EngineLoop.RequestQuit(); }
 
@@ -346,26 +316,12 @@ namespace UnityEngine
             Debug.Log("Application.OpenURL " + url);
         }
 
-        public static StackTraceLogType GetStackTraceLogType(LogType logType) { return StackTraceLogType.ScriptOnly; }
-
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { }
 
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
             return false;
         }
-
-        [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
-
-        [Obsolete("Use SceneManager.LoadScene")]
-        public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
-
-        [Obsolete("Use SceneManager.GetActiveScene")]
-        public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
-
-        [Obsolete("Use SceneManager.GetActiveScene")]
-        public static int loadedLevel { get { return SceneManagement.SceneManager.GetActiveScene().buildIndex; } }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
@@ -397,11 +353,6 @@ namespace UnityEngine
             if (q != null) q();
         }
 
-        internal static void RaiseFocus(bool focus)
-        {
-            Action<bool> f = focusChanged;
-            if (f != null) f(focus);
-        }
     }
 
     public enum ScreenOrientation
@@ -413,14 +364,6 @@ namespace UnityEngine
         LandscapeRight = 4,
         AutoRotation = 5,
         Landscape = 3
-    }
-
-    public enum FullScreenMode
-    {
-        ExclusiveFullScreen = 0,
-        FullScreenWindow = 1,
-        MaximizedWindow = 2,
-        Windowed = 3
     }
 
     public sealed class SleepTimeout
@@ -438,13 +381,8 @@ namespace UnityEngine
         public static int height { get { return heightValue; } }
         public static float dpi { get; set; } = 320f;
         public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
         public static Rect safeArea { get { return new Rect(0f, 0f, widthValue, heightValue); } }
 
         public static Resolution currentResolution
@@ -464,55 +402,17 @@ namespace UnityEngine
         }
     }
 
-    public enum DeviceType
-    {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
-        Desktop = 3
-    }
-
-    public enum OperatingSystemFamily
-    {
-        Other = 0,
-        MacOSX = 1,
-        Windows = 2,
-        Linux = 3
-    }
-
     public static class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
 
         public static string deviceUniqueIdentifier { get; set; } = "0123456789abcdef0123456789abcdef";
         public static string deviceName { get { return "Android Device"; } }
         public static string deviceModel { get { return "Stand-in Phone"; } }
-        public static DeviceType deviceType { get { return DeviceType.Handheld; } }
         public static string operatingSystem { get { return "Android OS 8.0.0 / API-26"; } }
-        public static OperatingSystemFamily operatingSystemFamily { get { return OperatingSystemFamily.Other; } }
-        public static int systemMemorySize { get { return 4096; } }
-        public static int graphicsMemorySize { get { return 1024; } }
         public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
-        public static string graphicsDeviceVendor { get { return "Stand-in"; } }
-        public static int graphicsDeviceID { get { return 0; } }
-        public static int graphicsDeviceVendorID { get { return 0; } }
         public static string graphicsDeviceVersion { get { return "OpenGL ES 3.0"; } }
-        public static int graphicsShaderLevel { get { return 35; } }
-        public static bool graphicsMultiThreaded { get { return true; } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static int processorFrequency { get { return 2000; } }
-        public static string processorType { get { return "ARM64"; } }
-        public static int maxTextureSize { get { return 4096; } }
         public static Rendering.GraphicsDeviceType graphicsDeviceType { get { return Rendering.GraphicsDeviceType.OpenGLES3; } }
-        public static bool supportsShadows { get { return true; } }
         public static bool supportsImageEffects { get { return true; } }
-        public static bool supportsRenderTextures { get { return true; } }
-        public static bool supportsVibration { get { return true; } }
-        public static bool supportsAccelerometer { get { return true; } }
-        public static bool supportsGyroscope { get { return true; } }
-        public static bool supportsLocationService { get { return true; } }
-        public static int supportedRenderTargetCount { get { return 4; } }
-        public static float batteryLevel { get { return 1f; } }
 
         public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
 

@@ -168,7 +168,6 @@ namespace UnityEngine
             return op;
         }
 
-        public static T GetBuiltinResource<T>(string path) where T : Object { return null; }
     }
 
     public class ScriptableObject : Object

@@ -126,13 +126,6 @@ namespace UnityEngine
                 if (mb.awakened && !mb.destroyed) MessageCache.Call(mb, "OnTransformChildrenChanged");
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentRef)
-                if (t == (object)p) return true;
-            return false;
-        }
-
         public void DetachChildren()
         {
             foreach (Transform c in ChildrenSnapshot()) c.SetParent(null, true);
@@ -278,12 +271,6 @@ namespace UnityEngine
 
         public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 r = localRot * Vector3.Scale(localScl, p) + localPos;
@@ -363,13 +350,6 @@ namespace UnityEngine
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Transform target) { if (target != null) LookAt(target.position, Vector3.up); }
 
         public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
@@ -385,23 +365,12 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public enum Edge
-        {
-            Left = 0,
-            Right = 1,
-            Top = 2,
-            Bottom = 3
-        }
 
         public enum Axis
         {
             Horizontal = 0,
             Vertical = 1
         }
-
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
-
-        public static event ReapplyDrivenProperties reapplyDrivenProperties;
 
         private Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
         private Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
@@ -441,16 +410,6 @@ namespace UnityEngine
             {
                 anchoredPositionValue = value;
                 localPosition = new Vector3(value.x, value.y, localPosition.z);
-            }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { return new Vector3(anchoredPositionValue.x, anchoredPositionValue.y, localPosition.z); }
-            set
-            {
-                anchoredPositionValue = new Vector2(value.x, value.y);
-                localPosition = value;
             }
         }
 
@@ -517,23 +476,6 @@ namespace UnityEngine
             sd[i] = size - ParentSize()[i] * (anchorMax[i] - anchorMin[i]);
             sizeDelta = sd;
         }
-
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchorValue = end ? 1f : 0f;
-            Vector2 oldSize = rect.size;
-            anchorMinValue[axis] = anchorValue;
-            anchorMaxValue[axis] = anchorValue;
-            sizeDeltaValue[axis] = size;
-            SizeChanged(oldSize);
-            Vector2 ap = anchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - pivot[axis]) : inset + size * pivot[axis];
-            anchoredPosition = ap;
-        }
-
-        public void ForceUpdateRectTransforms() { }
 
         internal override void CopyExtraFrom(Transform other)
         {

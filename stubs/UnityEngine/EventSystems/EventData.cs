@@ -30,15 +30,6 @@ namespace UnityEngine.EventSystems
 			m_EventSystem = eventSystem;
 		}
 
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set
-			{
-				if (m_EventSystem != null)
-					m_EventSystem.SetSelectedGameObject(value, this);
-			}
-		}
 	}
 
 	public class AxisEventData : BaseEventData

@@ -26,9 +26,5 @@ namespace UnityEngine.EventSystems
 			return isActiveAndEnabled;
 		}
 
-		public bool IsDestroyed()
-		{
-			return this == null;
-		}
 	}
 }

@@ -42,11 +42,6 @@ namespace UnityEngine.Events
 			return _listeners.ToArray();
 		}
 
-		public int GetPersistentEventCount()
-		{
-			return 0;
-		}
-
 		public void RemoveAllListeners()
 		{
 			_listeners.Clear();

@@ -11,12 +11,6 @@ namespace UnityEngine.SceneManagement
         Additive = 1
     }
 
-    public enum UnloadSceneOptions
-    {
-        None = 0,
-        UnloadAllEmbeddedSceneObjects = 1
-    }
-
     public struct Scene : IEquatable<Scene>
     {
         private readonly int handleValue;
@@ -32,10 +26,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { SceneManager.SceneInfo i = SceneManager.Info(handleValue); return i == null ? -1 : i.BuildIndex; } }
 
         public bool isLoaded { get { SceneManager.SceneInfo i = SceneManager.Info(handleValue); return i != null && i.Loaded; } }
-
-        public bool isDirty { get { return false; } }
-
-        public int rootCount { get { return GetRootGameObjects().Length; } }
 
         public bool IsValid() { return SceneManager.Info(handleValue) != null; }
 
@@ -111,10 +101,6 @@ namespace UnityEngine.SceneManagement
 
         public static bool HasBuilder(string sceneName) { return sceneName != null && builders.ContainsKey(sceneName); }
 
-        public static int sceneCount { get { return loaded.Count; } }
-
-        public static int sceneCountInBuildSettings { get { return buildOrder.Count; } }
-
         public static Scene GetActiveScene() { return new Scene(active.Handle); }
 
         public static bool SetActiveScene(Scene scene)
@@ -128,8 +114,6 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        public static Scene GetSceneAt(int index) { return new Scene(loaded[index].Handle); }
-
         public static Scene GetSceneByName(string name)
         {
             foreach (SceneInfo i in loaded) if (string.Equals(i.Name, name, StringComparison.OrdinalIgnoreCase)) return new Scene(i.Handle);
@@ -140,19 +124,6 @@ namespace UnityEngine.SceneManagement
         {
             foreach (SceneInfo i in loaded) if (i.BuildIndex == buildIndex) return new Scene(i.Handle);
             return new Scene(0);
-        }
-
-        public static Scene CreateScene(string sceneName)
-        {
-            SceneInfo i = new SceneInfo { Handle = nextHandle++, Name = sceneName, BuildIndex = -1, Loaded = true };
-            loaded.Add(i);
-            return new Scene(i.Handle);
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go == null || go.transform.parent != null) return;
-            go.MoveToScene(scene.handle);
         }
 
         private static string NameOf(int buildIndex)
@@ -222,9 +193,6 @@ namespace UnityEngine.SceneManagement
             });
             return op;
         }
-
-        [Obsolete("Use SceneManager.UnloadSceneAsync.")]
-        public static bool UnloadScene(string sceneName) { return Unload(Info(GetSceneByName(sceneName).handle)); }
 
         private static bool Unload(SceneInfo info)
         {

@@ -12,19 +12,9 @@ namespace UnityEngine.UI
 			Filled
 		}
 
-		public enum FillMethod
-		{
-			Horizontal,
-			Vertical,
-			Radial90,
-			Radial180,
-			Radial360
-		}
-
 		[SerializeField] private Sprite m_Sprite;
 		[System.NonSerialized] private Sprite m_OverrideSprite;
 		[SerializeField] private Type m_Type = Type.Simple;
-		[SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
 		[Range(0, 1)] [SerializeField] private float m_FillAmount = 1f;
 
 		protected Image()
@@ -61,18 +51,6 @@ namespace UnityEngine.UI
 		{
 			get { return m_Type; }
 			set { if (m_Type != value) { m_Type = value; SetVerticesDirty(); } }
-		}
-
-		public FillMethod fillMethod
-		{
-			get { return m_FillMethod; }
-			set
-			{
-				if (m_FillMethod == value)
-					return;
-				m_FillMethod = value;
-				SetVerticesDirty();
-			}
 		}
 
 		/// <summary>

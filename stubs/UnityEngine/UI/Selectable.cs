@@ -130,12 +130,6 @@ namespace UnityEngine.UI
 			set { m_SpriteState = value; }
 		}
 
-		public Graphic targetGraphic
-		{
-			get { return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
-		}
-
 		/// <summary>
 		/// Turning it off while selected gives up the selection.
 		/// </summary>

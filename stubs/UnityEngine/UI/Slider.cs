@@ -32,7 +32,6 @@ namespace UnityEngine.UI
 		protected Slider()
 		{ }
 
-		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
 		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
 
 		public float minValue
@@ -164,7 +163,6 @@ namespace UnityEngine.UI
 		protected Scrollbar()
 		{ }
 
-		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
 		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
 
 		/// <summary>

@@ -59,22 +59,8 @@ namespace UnityEngine
 		public Vector3 normal;
 		public Vector4 tangent;
 		public Color32 color;
-		public Vector2 uv0;
-		public Vector2 uv1;
 		public Vector2 uv2;
-		public Vector2 uv3;
 
-		public static UIVertex simpleVert = new UIVertex
-		{
-			position = Vector3.zero,
-			normal = Vector3.back,
-			tangent = new Vector4(1f, 0f, 0f, -1f),
-			color = new Color32(255, 255, 255, 255),
-			uv0 = Vector2.zero,
-			uv1 = Vector2.zero,
-			uv2 = Vector2.zero,
-			uv3 = Vector2.zero
-		};
 	}
 
 	public struct TextGenerationSettings
@@ -95,7 +81,6 @@ namespace UnityEngine
 		public HorizontalWrapMode horizontalOverflow;
 		public Vector2 generationExtents;
 		public Vector2 pivot;
-		public bool generateOutOfBounds;
 	}
 
 	public sealed class TextGenerator

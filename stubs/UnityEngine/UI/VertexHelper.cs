@@ -20,11 +20,6 @@ namespace UnityEngine.UI
 			get { return m_Vertices.Count; }
 		}
 
-		public int currentIndexCount
-		{
-			get { return m_Indices.Count; }
-		}
-
 		public void Clear()
 		{
 			m_Vertices.Clear();
