@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent,
-// whose runtime listeners are really invoked. Inspector (persistent) listeners do not exist here.
+// whose listeners are really invoked: the persistent ones (an object and its method's name, as the
+// editor links them, kept and copied with the object) first, then the runtime ones.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -18,7 +20,40 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEventBase
 	{
+		[Serializable]
+		private sealed class PersistentCall
+		{
+			public Object target;
+			public string methodName;
+		}
+
 		private readonly List<Delegate> _listeners = new List<Delegate>();
+		private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+		/// <summary>The editor's link of the event to a method of an object, by the method's name.</summary>
+		public void AddPersistentListener(Object target, string methodName)
+		{
+			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+		}
+
+		// Calls each persistent listener's method, with the event's arguments where it takes them.
+		protected void InvokePersistent(params object[] args)
+		{
+			foreach (PersistentCall call in m_PersistentCalls.ToArray())
+			{
+				if (call.target == null)
+					continue;
+				foreach (MethodInfo m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					int count = m.GetParameters().Length;
+					if (m.Name == call.methodName && (count == 0 || count == args.Length))
+					{
+						m.Invoke(call.target, count == 0 ? null : args);
+						break;
+					}
+				}
+			}
+		}
 
 		protected void AddDelegate(Delegate listener)
 		{
@@ -56,6 +91,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent();
 			foreach (var d in GetDelegates())
 				((UnityAction)d)();
 		}
@@ -69,6 +105,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			InvokePersistent(arg0);
 			foreach (var d in GetDelegates())
 				((UnityAction<T0>)d)(arg0);
 		}
