@@ -65,7 +65,7 @@ namespace Host
 			var host = new GameHost();
 			EngineLoop.Reset();
 			ProjectSettings.Apply();
-			host.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "mech-client-host", Guid.NewGuid().ToString("N"));
+			host.DataPath = Path.GetFullPath(dataPath ?? Path.Combine(Path.GetTempPath(), "mech-client-host", Guid.NewGuid().ToString("N")));
 			Directory.CreateDirectory(host.DataPath);
 			Application.persistentDataPath = host.DataPath;
 			// On Android the data path is the APK, and the streaming assets a jar URL into it.
@@ -79,8 +79,11 @@ namespace Host
 			string key = config.ProfileA + config.ProfileB + config.ProfileC + config.ProfileD;
 			host.Server = repliesFolder == null
 				? StandInServer.Start(shipped, key)
-				: StandInServer.Start(repliesFolder, key, shipped);
+				: StandInServer.Start(Path.GetFullPath(repliesFolder), key, shipped);
 			config.ProfileApiUrl = host.Server.ApiUrl;
+			// The game runs with its data folder as the working directory: the file cache makes
+			// folders relative to it.
+			Directory.SetCurrentDirectory(host.DataPath);
 			return host;
 		}
 

@@ -51,6 +51,8 @@ namespace Host
 				if (!reported)
 					Console.WriteLine("Host: the player did not load");
 				Console.WriteLine("Host: stopped after frame " + Time.frameCount + (EngineLoop.HasQuit ? " (the app quit)" : ""));
+				// The run ends as the app does when it quits: its objects destroyed, its preferences saved.
+				EngineLoop.Quit();
 			}
 			// The game's worker threads (file cache, requests) are not background threads; the
 			// run ends here, as the app's process would.

@@ -64,5 +64,6 @@ public class MatchMakingEventsNotifier : IMatchMakingEventsNotifier, IMailSubscr
             default:
                 return;
         }
+        MailMessenger.MarkMessageAsRead(message);
     }
 }

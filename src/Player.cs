@@ -896,9 +896,10 @@ public static class Player
 				{
 					LoginById(playerId, associatedSocialId, onSuccess, onFail);
 				};
-				// Unlike LoginBySocial and CreateNew, the result of ResolveMessage is ignored, so
-				// onFail is reported even when a retry is scheduled.
-				eulaService.ResolveMessage(err, emsg, retryAttempt);
+				if (eulaService.ResolveMessage(err, emsg, retryAttempt))
+				{
+					return;
+				}
 				
 				var failInfo = RestClientUtils.GetFailInfo(errCode, err, emsg);
 				onFail.SafeInvoke(failInfo);

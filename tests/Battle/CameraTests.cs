@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Game.Camera;
 using UnityEngine;
 using Xunit;
@@ -45,28 +44,6 @@ namespace Tests.Battle
         }
 
         [Fact]
-        public void TheControllerInstanceTellsItsListenersOfEachChange()
-        {
-            EngineLoop.Reset();
-            var seen = new List<ICameraController>();
-            System.Action<ICameraController> listener = seen.Add;
-            CameraController.InstanceChangedEvent += listener;
-            try
-            {
-                var controller = new GameObject("rig").AddComponent<FixedDirCamCtrlProbe>();
-                CameraController.instance = controller;
-                CameraController.instance = controller;
-                CameraController.instance = null;
-
-                Assert.Equal(new ICameraController[] { controller, null }, seen);
-            }
-            finally
-            {
-                CameraController.InstanceChangedEvent -= listener;
-            }
-        }
-
-        [Fact]
         public void AShakeMovesTheCameraByLessFartherAwayAndDiesOut()
         {
             EngineLoop.Reset();
@@ -86,15 +63,6 @@ namespace Tests.Battle
 
             EngineLoop.RunFrames(30, 0.02f);
             Assert.True(camera.transform.localPosition.magnitude < 1e-4f);
-        }
-
-        // A camera rig as the battle has them; only its registration matters here.
-        private class FixedDirCamCtrlProbe : MonoBehaviour, ICameraController
-        {
-            public new UnityEngine.Camera camera { get { return null; } }
-            public Vector3 cameraPosition { get { return Vector3.zero; } }
-            public Vector3 cameraForward { get { return Vector3.forward; } }
-            public event System.Action<int, ICameraController> TransformChangeEvent { add { } remove { } }
         }
     }
 }

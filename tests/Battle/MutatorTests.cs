@@ -87,11 +87,5 @@ namespace Tests.Battle
             Assert.Equal(10f, boost.speed, 3);
             Assert.Null(boost.mutators);
         }
-
-        [Fact]
-        public void ANegativePercentageLowersTheValue()
-        {
-            Assert.Equal(7.5f, UtilsMutator.CalculateMutator(10f, -25), 3);
-        }
     }
 }

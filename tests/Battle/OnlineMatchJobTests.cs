@@ -70,8 +70,6 @@ namespace Tests.Battle
 				RoomCreatedOnJoin();
 				MenuContext.MatchmakingController.GameType = GameType.Regular;
 				MenuContext.MatchmakingController.StartMatchmaking();
-				// The hangar's room notice of a match before is still kept in the mailbox, and sends
-				// a new queue straight to that room.
 				MatchMakingController matchmaking = MenuContext.MatchmakingController;
 				Assert.True(RunUntil(() => matchmaking.State == MatchmakerState.Joined || matchmaking.State == MatchmakerState.GoingToMatch), Log);
 			}

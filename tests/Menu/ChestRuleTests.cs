@@ -48,11 +48,11 @@ namespace Tests.Menu
 		[Fact]
 		public void GarageHonorOverTheLastChestThatIsNotBlockedWrapsAround()
 		{
-			var scenario = new BattleChestGarageScenario();
+			BattleChestHonorWrapper wrapper = new BattleChestGarageScenario().ConvertChestHonorToAdditions(Status(130));
+			List<HonorAddition> steps = Steps(wrapper);
 
-			List<HonorAddition> steps = Steps(scenario.ConvertChestHonorToAdditions(Status(130)));
-
-			Assert.Equal(100, scenario.MaxHonor);
+			Assert.Equal(100, wrapper.MaxAvailableHonor);
+			Assert.Equal(30, wrapper.HonorDiff);
 			HonorAddition only = Assert.Single(steps);
 			Assert.Equal(30, only.FromHonor);
 			Assert.Equal(30, only.ToHonor);

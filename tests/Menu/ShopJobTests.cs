@@ -233,6 +233,22 @@ namespace Tests.Menu
 			Assert.False(upgrades.IsUpgrading(skipped));
 		}
 
+		// The code names a kind in several spellings (the mech's info says Mech, the sale knows
+		// ROBOT, the upgrades mech): each finds the garage's mech.
+		[AppJob]
+		public void AGarageMechIsFoundForSaleAndUpgradeUnderTheKindItsInfoNames()
+		{
+			BootMenu();
+			MechFullInfo mech = Player.garage.GetMechInfoById("m2");
+			ResponseError refused = ResponseError.NoErrors;
+
+			mech.Sell(x => { }, (status, code, message) => refused = code);
+
+			// Refused by the garage's rule (sales are off), not as a mech the player lacks.
+			Assert.Equal(ResponseError.BmBS_SellForbidden, refused);
+			Assert.Equal("m2", UpgradeController.FindUpgradable(mech.GetUpgradeType(), "m2").Id);
+		}
+
 		[AppJob]
 		public void BuyingTokensOpensTheirPopupAndTheUnpaidPurchaseCreditsNothing()
 		{

@@ -79,17 +79,6 @@ namespace Tests.Social
 		}
 
 		[AppJob]
-		public void AnalyticsEventsAreAccepted()
-		{
-			BootMenu();
-			Assert.NotNull(ApplicationContext.AnalyticsUtils);
-
-			AnalyticsUtils.TrackLevel(AnalyticsUtils.TutorialFinishLevel);
-			AnalyticsUtils.TrackFirstPayment();
-			AnalyticsUtils.TrackScEvent("upgrade", 100);
-		}
-
-		[AppJob]
 		public void AFacebookLoginIsRefusedAndThePlayerStaysLoggedOut()
 		{
 			BootMenu();

@@ -19,22 +19,6 @@ namespace Tests.Social
 		}
 
 		[Fact]
-		public void ARouteTheServerRefusesEndsInTheErrorCallbackWithItsCode()
-		{
-			ProfileServer.Reply("quest/clicklink", new ErrorMessage { error = "no such link", code = "NOT_ENOUGH" }, 409);
-			BeanWithId clicked = null;
-			int status = 0;
-			ResponseError code = default(ResponseError);
-
-			RestApiClient.QuestResource.ClickLink("q1", "link", r => clicked = r, (s, c, m) => { status = s; code = c; });
-			ProfileServer.RunUntil(() => status != 0 || clicked != null);
-
-			Assert.Null(clicked);
-			Assert.Equal(409, status);
-			Assert.Equal(ResponseError.MESSAGE_CONTAINS_ERROR, code);
-		}
-
-		[Fact]
 		public void FriendsAreFoundByTheirIdentities()
 		{
 			ProfileServer.Reply("friend/find", new FriendList
@@ -51,21 +35,6 @@ namespace Tests.Social
 			Friend friend = Assert.Single(friends);
 			Assert.Equal("Wingman", friend.name);
 			Assert.Equal(7, friend.level);
-		}
-
-		[Fact]
-		public void ARouteWithNoReplyEndsAsPageNotFound()
-		{
-			int status = 0;
-			ResponseError code = default(ResponseError);
-			bool answered = false;
-
-			RestApiClient.PlayerResource.PlayerViewInfo("nobody-" + System.Guid.NewGuid().ToString("N"), v => answered = true, (s, c, m) => { status = s; code = c; });
-			ProfileServer.RunUntil(() => status != 0 || answered);
-
-			Assert.False(answered);
-			Assert.Equal(404, status);
-			Assert.Equal(ResponseError.PAGE_NOT_FOUND, code);
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using BattleMechs.Client.Api.V1.Inbox;
 using Game.Core;
 using Tests.Messages;
 using UnityEngine;
@@ -19,24 +18,6 @@ namespace Tests.Social
 		public static void Reply<T>(string route, T message, int status = 200)
 		{
 			RestServer.Reply(route, message, status);
-		}
-
-		/// <summary>Writes a hangar reply: the message as protobuf bytes.</summary>
-		public static void HangarReply<T>(string route, T message)
-		{
-			RestServer.ReplyHangar(route, message);
-		}
-
-		/// <summary>Writes a hangar reply that carries no data.</summary>
-		public static void EmptyHangarReply(string route)
-		{
-			RestServer.ReplyHangar(route, new GetInboxResponse());
-		}
-
-		/// <summary>The stand-in server's port (the hangar address the client is sent to).</summary>
-		public static int Port
-		{
-			get { return RestServer.Port; }
 		}
 
 		/// <summary>

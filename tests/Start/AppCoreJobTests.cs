@@ -1,6 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using BattleMechs.Client.Api.V1;
+using BattleMechs.Client.Api.V1.Matchmaking2;
+using BattleMechs.Client.Message;
 using Game.Core;
 using Game.Mail;
 using GameUI;
@@ -11,12 +13,12 @@ using static Tests.AppJobs;
 namespace Tests.Start
 {
 	// The app core's jobs in the booted app (its own process; MenuJobTests shows the pattern):
-	// settings kept over a start, mail handed to its subscribers, the shipped localization, the
-	// UI root's fade and its error popup.
+	// mail handed to its subscribers, the shipped localization, the UI root's fade and its error
+	// popup (the quit, which ends the app, has a start of its own: AppQuitJobTests).
 	[Collection("Engine")]
 	public class AppCoreJobTests
 	{
-		private sealed class Inbox<T> : IMailSubscriber<T> where T : MailMessage
+		internal sealed class Inbox<T> : IMailSubscriber<T> where T : MailMessage
 		{
 			public readonly List<T> Received = new List<T>();
 
@@ -26,26 +28,20 @@ namespace Tests.Start
 			}
 		}
 
-		[AppJob]
-		public void ASettingChangedIsSavedAndReadBackByTheSettingsLoaderOfTheNextStart()
+		// A matchmaker that only notes the rooms it is sent to.
+		private sealed class Matchmaker : IServerMatchmaker
 		{
-			BootMenu(() => { });
-			GameSettingsManager manager = ApplicationContext.GameSettingsManager;
-			var updates = new Inbox<GameSettingUpdated<DisplaySensitivitySettings>>();
-			MailMessenger.Subscribe(updates);
+			public readonly List<string> Rooms = new List<string>();
 
-			// As the battle menu does when it closes; a value outside the borders is dropped.
-			manager.DisplaySensitivitySettings.Value = 1.5f;
-			manager.DisplaySensitivitySettings.Value = 5f;
-			Assert.Single(updates.Received);
-
-			// The app ends (its settings saved), and the next start reads the saved preferences afresh.
-			manager.End();
-			Application.persistentDataPath = AppJobs.Host.DataPath;
-			manager.Begin();
-
-			Assert.Equal(1.5f, manager.DisplaySensitivitySettings.Value);
-			MailMessenger.Unsubscribe(updates);
+			public event System.Action<MatchmakerState> MatchmakerStateChangedEvent { add { } remove { } }
+			public long? MillisTillEstimatedMatchingFinish { get { return null; } }
+			public MatchmakerState State { get { return MatchmakerState.Joined; } }
+			public void GoToMatch(GameRoomInfo roomInfo, string analyticsSource) { Rooms.Add(roomInfo.GameId); }
+			public void StopMatchmaking() { }
+			public void StartMatchmaking(List<GameMode> gameModes, GameType gameType, System.Action onFailed) { }
+			public void KickedFromMatchMaking() { }
+			public void Dispose() { }
+			public void HandleDisconnect() { }
 		}
 
 		// A server notification for the clan is long-term mail: delivered at the end of a frame
@@ -71,6 +67,27 @@ namespace Tests.Start
 
 			MailMessenger.Unsubscribe(inbox);
 			MailMessenger.Unsubscribe(later);
+		}
+
+		// A hangar's room notice is mail for the matchmaker listening: it goes to the room and
+		// reads the notice, so a later listening (the next matchmaking) is not sent there again.
+		[AppJob]
+		public void ARoomCreatedNoticeSendsTheListeningMatchmakerToItsRoomOnce()
+		{
+			BootMenu(() => { });
+			var matchmaker = new Matchmaker();
+			var notifier = new MatchMakingEventsNotifier();
+			notifier.StartListeningNotifications(matchmaker);
+
+			MenuContext.NotificationsDispatcher.Dispatch(NotificationType.GameRoomCreated,
+				new GameRoomCreated { GameRoom = new GameRoomInfo { GameId = "room-1" } });
+			Assert.True(RunUntil(() => matchmaker.Rooms.Count == 1), Log);
+			notifier.EndListeningNotification();
+
+			notifier.StartListeningNotifications(matchmaker);
+			RunUntil(() => matchmaker.Rooms.Count > 1);
+			Assert.Single(matchmaker.Rooms);
+			notifier.EndListeningNotification();
 		}
 
 		// The first scene reads the localization shipped in the streaming assets, which on Android
@@ -135,6 +152,48 @@ namespace Tests.Start
 			yield return fade.FreezeScreen();
 			frozen(fade.canvasGroup.alpha);
 			fade.StartFadeIn(revealed);
+		}
+	}
+
+	// The app's quit, in a start of its own (nothing runs after it): the engine destroys the
+	// objects (the app's context ends) and saves the preferences, so settings chosen before it are
+	// read by the settings loader of the next start.
+	[Collection("Engine")]
+	public class AppQuitJobTests
+	{
+		[AppJob]
+		public void ASettingChangedIsSavedAtQuitAndReadBackByTheSettingsLoaderOfTheNextStart()
+		{
+			BootMenu(() => { });
+			GameSettingsManager manager = ApplicationContext.GameSettingsManager;
+			var updates = new AppCoreJobTests.Inbox<GameSettingUpdated<DisplaySensitivitySettings>>();
+			MailMessenger.Subscribe(updates);
+
+			// As the battle menu does when it closes; a value outside the borders is dropped.
+			manager.DisplaySensitivitySettings.Value = 1.5f;
+			manager.DisplaySensitivitySettings.Value = 5f;
+			Assert.Single(updates.Received);
+			// As the settings menu stores it: into the preferences, not yet to disk.
+			manager.ActorMarkerHealthBarSettings.ShowSetting = ActorMarkerHealthBarSettings.ShowSettings.On;
+
+			Application.Quit();
+			AppJobs.Host.Step();
+			Assert.True(EngineLoop.HasQuit);
+			// The next start reads the saved preferences afresh.
+			Application.persistentDataPath = AppJobs.Host.DataPath;
+			manager.Begin();
+
+			Assert.Equal(1.5f, manager.DisplaySensitivitySettings.Value);
+			Assert.Equal(ActorMarkerHealthBarSettings.ShowSettings.On, manager.ActorMarkerHealthBarSettings.ShowSetting);
+		}
+	}
+
+	public class AppQuitJobProcessTests
+	{
+		[Fact]
+		public void TheAppQuitJobPassesInAStartOfItsOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(AppQuitJobTests));
 		}
 	}
 

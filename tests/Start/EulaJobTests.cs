@@ -15,29 +15,33 @@ namespace Tests.Start
 	{
 		private const string LoginRoute = "login/byidentity";
 
-		// The popups made from the prefab (the prefab itself is kept under the host's "Prefabs").
-		private static EulaNotificationPopup[] Popups()
+		// The popups made from a prefab (the prefab itself is kept under the host's "Prefabs").
+		private static T[] Popups<T>() where T : UnityEngine.Component
 		{
-			return UnityEngine.Object.FindObjectsOfType<EulaNotificationPopup>(true)
+			return UnityEngine.Object.FindObjectsOfType<T>(true)
 				.Where(p => p.transform.root.name != "Prefabs").ToArray();
 		}
 
 		[AppJob]
 		public void ALoginRefusedForTheLicenceShowsItsPopupAndLoadsThePlayerOnlyOnceAccepted()
 		{
-			GameHost host = Boot(() => Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = "http://127.0.0.1/eula" }));
+			GameHost host = Boot(() => { });
+			Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = host.Server.ApiUrl + "/eula" });
 
-			Assert.True(host.RunUntil(() => Popups().Length == 1, 600), Log);
-			host.RunUntil(() => false, 30);
+			Assert.True(host.RunUntil(() => Popups<EulaNotificationPopup>().Length == 1, 600), Log);
+			// Past the garage loader's wait after a failed login (5 s): the refusal the EULA
+			// service took is no failure, so no no-connection popup comes over it.
+			host.RunUntil(() => false, 180);
+			Assert.Empty(Popups<GameUI.ErrorPopup>());
 			Assert.False(host.PlayerLoaded);
 			Assert.False(Game.Core.ApplicationContext.EulaService.EulaChecked);
 
 			// The server lets the player in once the licence is accepted (its shipped login reply).
 			File.Delete(Path.Combine(Replies, LoginRoute + ".xml"));
-			Popups()[0].AcceptEula();
+			Popups<EulaNotificationPopup>()[0].AcceptEula();
 
 			Assert.True(host.RunUntilPlayerLoaded(600), Log);
-			Assert.Empty(Popups());
+			Assert.Empty(Popups<EulaNotificationPopup>());
 		}
 	}
 
@@ -47,7 +51,7 @@ namespace Tests.Start
 	{
 		[Theory]
 		[InlineData("EULA_ACCEPT_NEEDS_UPDATE", null)]
-		[InlineData("BAD_REQUEST", "http://127.0.0.1/eula")]
+		[InlineData("BAD_REQUEST", "https://eula.example/manifest")]
 		public void ARefusalWithoutTheLicenceCodeAndUrlIsLeftToTheCaller(string code, string url)
 		{
 			var error = (ResponseError)System.Enum.Parse(typeof(ResponseError), code);

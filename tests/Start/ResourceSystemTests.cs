@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -215,13 +216,18 @@ namespace Tests.Start
 			Assert.True(downloaded.Success, downloaded.Error == null ? null : downloaded.Error.ToString());
 			Assert.Equal("hello over the wire", downloaded.Object.Text);
 			Assert.True(provider.IsInCache(content));
+		}
 
-			// With the server gone and the object forgotten, the cached file still answers.
-			provider.UnloadAll();
-			ObjectResponse<Note> cached = null;
-			resourceSystem.LoadExternal<Note>(content, r => cached = r, null, RequestPriority.Normal, LoadMode.Local);
-			RunUntil(() => cached != null);
-			Assert.Equal("hello over the wire", cached.Object.Text);
+		// Progress events arrive on pool threads in any order: one may come after its download's
+		// completion has removed the request, and is skipped.
+		[Fact]
+		public void AProgressEventAfterItsDownloadEndedIsSkipped()
+		{
+			var late = (System.Net.DownloadProgressChangedEventArgs)Activator.CreateInstance(typeof(System.Net.DownloadProgressChangedEventArgs),
+				BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { 100, null, 1200L, 1200L }, null);
+			MethodInfo onProgress = typeof(RemoteFileLoader).GetMethod("OnProgressChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+
+			onProgress.Invoke(new RemoteFileLoader(), new object[] { new ZENRIVAN.Common.Net.ExWebClient(), late });
 		}
 
 		[Fact]

@@ -268,6 +268,11 @@ namespace UnityEngine
                 if (!mb.destroyed && mb.gameObjectRef != null && mb.gameObjectRef.activeInHierarchy) MessageCache.Call(mb, "OnApplicationQuit");
             Application.RaiseQuitting();
             HasQuit = true;
+            // As the engine ends: every object is destroyed (OnDisable, OnDestroy), the scenes' before
+            // those kept over loads, then the preferences are saved.
+            foreach (GameObject go in LiveGameObjects().OrderBy(g => g.SceneHandle == SceneManagement.SceneManager.DontDestroyOnLoadHandle))
+                if (go.transform.parent == null) RunSafe(() => Object.DestroyImmediate(go));
+            PlayerPrefs.Save();
         }
 
         // --- start-up ---

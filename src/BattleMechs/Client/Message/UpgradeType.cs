@@ -5,12 +5,13 @@ namespace BattleMechs.Client.Message
         EQUIPMENT,
         MECH,
         ITEM,
-        ROBOT,
         UPGRADE_TYPE_KEEPER,
-        Equipment,
-        Mech,
-        equipment,
-        mech,
+        // The other spellings the server and the code use for the same two kinds: equal values.
+        ROBOT = MECH,
+        Equipment = EQUIPMENT,
+        Mech = MECH,
+        equipment = EQUIPMENT,
+        mech = MECH,
         UPGRADE_TYPE_EQUIPMENT = EQUIPMENT,
     }
 }

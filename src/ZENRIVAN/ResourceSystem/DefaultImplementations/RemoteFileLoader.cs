@@ -130,7 +130,14 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
         private void OnProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             var webClient = (WebClient) sender;
-            var request = _activeRequests[webClient];
+            DownloadFileRequest request;
+            // Progress events arrive on pool threads in any order: one that comes after its
+            // download's completion finds no request, and is skipped.
+            lock (_lock)
+            {
+                if (!_activeRequests.TryGetValue(webClient, out request))
+                    return;
+            }
             // With 300 of 1200 bytes received this reports 0.25.
             request.Progress.Invoke(e.BytesReceived*1f/e.TotalBytesToReceive);
             request.BytesLeft = (e.TotalBytesToReceive - e.BytesReceived);

@@ -18,7 +18,7 @@ namespace MVCS.Services.Chests.BattleChestHelpers {
                 new HonorAddition(honor, honor, honor, null, null)
             };
 
-            return new BattleChestHonorWrapper(HonorAdditions, honor, MaxHonor);
+            return new BattleChestHonorWrapper(HonorAdditions, MaxHonor, honor);
         }
     }
 }

@@ -57,15 +57,6 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.ExternalResourceProvider
 			return Enqueue(new LoadExternalRequest<TResourceType>(this, content, onResponse, onProgress, priority, loadMode));
 		}
 
-		/// <summary>Forgets the objects made so far: later loads read their files again.</summary>
-		public void UnloadAll()
-		{
-			lock (_lock)
-			{
-				_loaded.Clear();
-			}
-		}
-
 		internal void Process<TResourceType>(LoadExternalRequest<TResourceType> request)
 		{
 			FileInfo fileInfo;
