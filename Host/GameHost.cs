@@ -210,6 +210,7 @@ namespace Host
 			Prefab("Core/CoroutineApiProvider", "Game.Core.CoroutineApiProvider");
 			Prefab("Core/ShadowsController", "ShadowsRenderer");
 			RegisterQualityAssets();
+			RegisterAdsPlacements();
 			// The loading background shown while the menu loads: a picture, nothing more.
 			Prefab("UI/gamebg");
 			// The loading splash the garage loader shows while the profile loads.
@@ -222,45 +223,6 @@ namespace Host
 			RegisterScreens();
 			RegisterPopups();
 			RegisterBattleAssets();
-		}
-
-		// The quality presets as the build packs them, two .bytes assets: "Quality/qm_types", the
-		// binary-formatted list of the setting types the presets use, and "Quality/qm", the presets
-		// as XML. Here one preset with no per-effect settings, so the list of types is empty.
-		private static void RegisterQualityAssets()
-		{
-			Resources.Register("Quality/qm_types", new TextAsset(EmptyTypeList()));
-			var presets = new QualitiesData();
-			presets.Qualities.Add(new MasterQuality());
-			Resources.Register("Quality/qm", new TextAsset(SerializationUtils<QualitiesData>.SerializeXml(presets, new Type[0])));
-		}
-
-		// An empty List<Type> in the binary format, written record by record: this runtime's
-		// formatter reads a type list but refuses to write one.
-		private static byte[] EmptyTypeList()
-		{
-			const string Mscorlib = ", mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089";
-			using (var stream = new MemoryStream())
-			using (var w = new BinaryWriter(stream))
-			{
-				// Header: root object 1, format 1.0.
-				w.Write((byte)0); w.Write(1); w.Write(-1); w.Write(1); w.Write(0);
-				// The list (object 1), a system class with its three members and their types.
-				w.Write((byte)4); w.Write(1);
-				w.Write("System.Collections.Generic.List`1[[System.Type" + Mscorlib + "]]");
-				w.Write(3); w.Write("_items"); w.Write("_size"); w.Write("_version");
-				w.Write((byte)3); w.Write((byte)0); w.Write((byte)0);
-				w.Write("System.Type[]"); w.Write((byte)8); w.Write((byte)8);
-				// _items: a reference to object 2; _size and _version: 0.
-				w.Write((byte)9); w.Write(2); w.Write(0); w.Write(0);
-				// Object 2: a one-dimensional System.Type array of length 0.
-				w.Write((byte)7); w.Write(2); w.Write((byte)0); w.Write(1); w.Write(0);
-				w.Write((byte)3); w.Write("System.Type");
-				// End.
-				w.Write((byte)11);
-				w.Flush();
-				return stream.ToArray();
-			}
 		}
 
 		private static GameObject Prefab(string path, params string[] components)

@@ -15,7 +15,7 @@ namespace Game
 			// OpenOrCreate does not truncate, so a shorter payload leaves old bytes at the end of
 			// an existing file.
 			FileStream fs = new FileStream(fileName, FileMode.OpenOrCreate);
-			BinaryFormatter formatter = new BinaryFormatter();
+			BinaryFormatter formatter = SerializedTypeRecord.NewFormatter();
 			formatter.Serialize(fs, toSerialize);
 			fs.Close();
 		}
@@ -23,7 +23,7 @@ namespace Game
 		public static T Deserialize(Stream input)
 		{
 			var res = default(T);
-			BinaryFormatter formatter = new BinaryFormatter();
+			BinaryFormatter formatter = SerializedTypeRecord.NewFormatter();
 			res = formatter.Deserialize(input) as T;
 			// The stream passed in is closed by this method.
 			input.Close();
@@ -37,7 +37,7 @@ namespace Game
 			if (File.Exists(fileName))
 			{
 				FileStream fs = File.OpenRead(fileName);
-				BinaryFormatter formatter = new BinaryFormatter();
+				BinaryFormatter formatter = SerializedTypeRecord.NewFormatter();
 				res = formatter.Deserialize(fs) as T;
 				fs.Close();
 			}

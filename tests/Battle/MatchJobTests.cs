@@ -165,6 +165,21 @@ namespace Tests.Battle
 			match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
 			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
 		}
+
+		[AppJob]
+		public void TheMatchsQualityChecksRunOnTheShippedPresetsPerEffectSettings()
+		{
+			StartedBotMatch();
+			Game.LOD.DynamicQualitySwitcher switcher = ApplicationContext.DynamicQualitySwitcher;
+
+			// Its first measurement comes half a second after its first check.
+			Assert.True(RunUntil(() => switcher.GetAverageFPS() > 0), Log);
+
+			Assert.DoesNotContain(AppJobs.Host.Log, line => line.Contains("DynamicQualitySwitcher"));
+			// The shipped preset sets each effect to its one level; the common one turns ads on.
+			Assert.Equal("Default", ApplicationContext.QualityService.GetSerializableQuality<Game.LOD.ShadersQuality>().GetCurrentSetting().Level);
+			Assert.True(ApplicationContext.QualityService.GetQualityProperties<Game.LOD.CommonQualityProperties>().AdsEnabled);
+		}
 	}
 
 	[Collection("Engine")]

@@ -1,6 +1,7 @@
 using System.IO;
 using Game.Core;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 using Zenject;
 using static Tests.AppJobs;
@@ -22,6 +23,8 @@ namespace Tests.Social
 			{
 				Reply("player/lightinfo", new BattleMechs.Client.Message.FullPlayer { name = "Pilot", level = 13 });
 				Reply("v3/adv/register", new BattleMechs.Client.Message.IdWithMessage());
+				GarageReplies();
+				ChestReplies();
 				SupportReplies();
 			});
 		}
@@ -47,22 +50,68 @@ namespace Tests.Social
 		}
 
 		[AppJob]
-		public void NoVideoAdIsShownForARewardWhileAdsAreOffEvenWhenOneIsFilled()
+		public void AVideoAdWatchedForARegularChestSkipsTheChestOnTheServer()
+		{
+			DiContainer container = BootMenu();
+			var chests = container.Resolve<MVCS.Services.Chests.IChestService>();
+			BattleMechs.Client.Message.Chest.RegularChestStatusMessage status = null;
+			chests.CachedStatus().Then(x => status = x);
+			Assert.True(RunUntil(() => status != null), Log);
+			var placement = VideoAdInGame.RegularChestSkip;
+			Advertisement.TestSetAdReady(placement.ToString(), ShowResult.Finished);
+			Assert.True(MenuContext.VideoAdStateService.IsVisible(placement));
+
+			// The player asks for the chest by a video ad on the regular chests screen.
+			RegularChestScreen().OnShowVideoAd.Dispatch(new MVCS.View.Chest.Widgets.ChestRewardMessageWrapper());
+
+			// The ad is watched to the end and the server's answer to the skip is the new chest state.
+			Assert.True(RunUntil(() => status.RegularChestInfoLite.CurrentCount == 3), Log);
+			Assert.Equal(7, MenuContext.VideoAdStateService.VideoAdSetting.BattlesLeft);
+		}
+
+		[AppJob]
+		public void WithNoVideoAdFilledTheRewardIsNotClaimedAndTheFailureIsReported()
 		{
 			BootMenu();
 			var placement = VideoAdInGame.UpgradePopupProgress;
-			Assert.False(PlayerContext.AdsService.IsReady(placement));
+			// The build's quality preset turns ads on, and the server's switch is on, but no ad is filled.
+			Assert.True(PlayerContext.AdsService.IsAdsEnables());
 			Assert.False(MenuContext.VideoAdStateService.IsVisible(placement));
 
-			UnityEngine.Advertisements.Advertisement.TestSetAdReady(null, UnityEngine.Advertisements.ShowResult.Finished);
-
-			// The build's quality settings keep ads off, so the service never started the ads SDK
-			// and knows no placement: the filled ad is not shown and no reward is claimed.
-			Assert.False(PlayerContext.AdsService.IsAdsEnables());
-			bool rewarded = false, failed = false;
-			Assert.Null(PlayerContext.AdsService.ShowAd(placement, () => rewarded = true, r => failed = true));
+			bool rewarded = false;
+			ShowResult? failed = null;
+			Assert.Null(PlayerContext.AdsService.ShowAd(placement, () => rewarded = true, r => failed = r));
 			Assert.False(rewarded);
-			Assert.False(failed);
+			Assert.Equal(ShowResult.Failed, failed);
+		}
+
+		// The regular chests screen as its prefab holds it: the view, with its linked back button,
+		// chest list (and its item), page arrows and league widget.
+		private static MVCS.View.Chest.RegularChestView RegularChestScreen()
+		{
+			var screen = new GameObject("RegularChestsScreen");
+			screen.SetActive(false);
+			var view = screen.AddComponent<MVCS.View.Chest.RegularChestView>();
+			Link(screen, "#backButton").AddComponent<UnityEngine.UI.Button>();
+			GameObject chests = Link(screen, "#chestDataGroup");
+			chests.AddComponent<WWR.UI.Components.DynamicScrollParams>();
+			Link(chests, "#item");
+			foreach (string arrow in new[] { "#leftArrow", "#rightArrow" })
+			{
+				GameObject switcher = Link(screen, arrow);
+				switcher.AddComponent<HorizontalScrollrectPageSwitcher>();
+				Link(switcher, "#image").AddComponent<UnityEngine.UI.Image>();
+			}
+			Link(screen, "#leagueWidget").AddComponent<MVCS.View.Chest.Widgets.LeagueDescriptionWidget>();
+			screen.SetActive(true);
+			return view;
+		}
+
+		private static GameObject Link(GameObject parent, string name)
+		{
+			var child = new GameObject(name);
+			child.transform.SetParent(parent.transform, false);
+			return child;
 		}
 
 		[AppJob]
@@ -105,11 +154,35 @@ namespace Tests.Social
 			Assert.False(FacebookService.IsLoggedIn);
 		}
 
-		// The server names the helpdesk the support screens use, and keeps the player's support info.
+		// The player's garage as shipped, naming the helpdesk the support screens use, with regular
+		// chests and video ads switched on.
+		private static void GarageReplies()
+		{
+			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"))
+				.Replace("<customParamsMessage>", "<customParamsMessage>\n    <helpdesk>Helpshift</helpdesk>")
+				.Replace("<RegularChestsEnabled>false<", "<RegularChestsEnabled>true<")
+				.Replace("<VideoAdEnabled>false<", "<VideoAdEnabled>true<");
+			File.WriteAllText(Path.Combine(Replies, "garagewithtypes2.xml"), garage);
+		}
+
+		// Two regular chests of three, and the third for a watched video ad.
+		private static void ChestReplies()
+		{
+			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage
+			{
+				ChestRewardMessages = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
+				RegularChestInfoLite = new BattleMechs.Client.Message.Chest.RegularChestInfoLite { CurrentCount = 2, Capacity = 3, ServerDeltaTime = 600000 },
+			});
+			Reply("chest/regular/video-ad/forward1", new BattleMechs.Client.Message.Chest.RegularChestInfoLite
+			{
+				CurrentCount = 3, Capacity = 3, ServerDeltaTime = -1,
+				VideoAdStateMessage = new BattleMechs.Client.Message.VideoAdStateMessage { BattlesLeft = 7 },
+			});
+		}
+
+		// The server keeps the player's support info.
 		private static void SupportReplies()
 		{
-			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
-			File.WriteAllText(Path.Combine(Replies, "garagewithtypes2.xml"), garage.Replace("<customParamsMessage>", "<customParamsMessage>\n    <helpdesk>Helpshift</helpdesk>"));
 			ReplyHangar("v1/support/info", new BattleMechs.Client.Message.GetPlayerSupportInfoResponse
 			{
 				Info = new BattleMechs.Client.Api.V1.Support.PlayerSupportInfo { Tags = new[] { "vip" } },
