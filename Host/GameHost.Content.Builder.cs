@@ -47,6 +47,15 @@ namespace Host
 			GameObject go = Prefab(path);
 			if (path.StartsWith("UI/", StringComparison.Ordinal))
 				go.AddComponent<RectTransform>();
+			return Part(go, className, values);
+		}
+
+		/// <summary>
+		/// Adds the class to an object of a prefab and fills it as Build does: a further class on a
+		/// prefab's root, or a part on a child that no field names (the code finds it by its class).
+		/// </summary>
+		private static Component Part(GameObject go, string className, params (string Field, object Value)[] values)
+		{
 			Component root = Add(go, className);
 			Fill(root, 0, new List<Type>());
 			foreach (var value in values)
@@ -65,10 +74,11 @@ namespace Host
 		}
 
 		// Fills the serialized fields of a component, an asset or a serializable class that are
-		// unset (the class's own initial values stay, as they do in a new prefab).
-		private static void Fill(object target, int depth, List<Type> outer)
+		// unset (the class's own initial values stay, as they do in a new prefab); a serializable
+		// class's blank children go on the object of the component holding it.
+		private static void Fill(object target, int depth, List<Type> outer, GameObject holder = null)
 		{
-			GameObject owner = target is Component ? ((Component)target).gameObject : _prefabs;
+			GameObject owner = target is Component ? ((Component)target).gameObject : holder ?? _prefabs;
 			outer.Add(target.GetType());
 			foreach (FieldInfo f in SerializedFields(target.GetType()))
 			{
@@ -119,7 +129,7 @@ namespace Host
 				if (!type.IsDefined(typeof(SerializableAttribute), false) || type.GetConstructor(Type.EmptyTypes) == null || outer.Contains(type) || depth > MaxDepth)
 					return null;
 				object plain = Activator.CreateInstance(type);
-				Fill(plain, depth, outer);
+				Fill(plain, depth, outer, owner);
 				return plain;
 			}
 			if (depth >= MaxDepth || outer.Contains(type))

@@ -278,8 +278,7 @@ namespace Host
 			SceneManager.RegisterBuilder(FirstScene, BuildFirstScene);
 			SceneManager.RegisterBuilder(BlankScene, () => { });
 			SceneManager.RegisterBuilder(MenuScene, BuildMenuScene);
-			SceneManager.RegisterBuilder(BattleLocation, () => BuildLocation(global::Game.Match.MatchType.BotKOH));
-			SceneManager.RegisterBuilder(OnlineLocation, () => BuildLocation(global::Game.Match.MatchType.KOH));
+			RegisterLocations();
 		}
 
 		// The first scene (build index 0, where a match goes back to) also sets up the network

@@ -83,9 +83,9 @@ namespace Tests
 		}
 
 		/// <summary>Runs frames (the server answers in real time) until the condition holds.</summary>
-		public static bool RunUntil(Func<bool> condition)
+		public static bool RunUntil(Func<bool> condition, int maxFrames = 400)
 		{
-			for (int frame = 0; frame < 400; frame++)
+			for (int frame = 0; frame < maxFrames; frame++)
 			{
 				if (condition())
 					return true;

@@ -100,10 +100,11 @@ public class SimplePeer : LoadbalancingPeer
 /// PUN's battle connection. Battles with other players are not played here: the peer reaches the
 /// game server stand-in (a loopback address; any other is unreachable), and the room it joins is
 /// made in this process, as PUN's offline mode does: the local player is its only actor and its
-/// master client, and RPCs run on the local views. The game server's answer to the join (the
-/// player's game info, under parameter 1) is its reply to the route "room/join". Answers reach the
-/// battle's connection (the listener the app sets) from Service, which PhotonHandler calls every
-/// frame while the message queue runs.
+/// master client, and RPCs run on the local views (the game server's answer to a ping, a pong,
+/// comes back at the next Service); a disconnect raises PUN's left-room and disconnect messages.
+/// The game server's answer to the join (the player's game info, under parameter 1) is its reply
+/// to the route "room/join". Answers reach the battle's connection (the listener the app sets)
+/// from Service, which PhotonHandler calls every frame while the message queue runs.
 /// </summary>
 public class NetworkingPeer : LoadbalancingPeer
 {
@@ -186,12 +187,41 @@ public class NetworkingPeer : LoadbalancingPeer
 		base.Respond(response);
 	}
 
+	/// <summary>
+	/// Once the connection has ended, PUN tells the app's behaviours: the room is left (when one
+	/// was joined), then the connection is gone.
+	/// </summary>
 	protected override void OnDisconnected()
 	{
+		bool inRoom = CurrentRoom != null;
 		base.OnDisconnected();
 		_joining = null;
 		mActors.Clear();
 		mLocalActor.ID = -1;
+		if (inRoom)
+			SendMonoMessage("OnLeftRoom");
+		SendMonoMessage("OnDisconnectedFromPhoton");
+	}
+
+	/// <summary>Calls the method of a PUN message on every behaviour of the active objects that has it.</summary>
+	private static void SendMonoMessage(string message)
+	{
+		foreach (var go in UnityEngine.Object.FindObjectsOfType<UnityEngine.GameObject>())
+			go.SendMessage(message, UnityEngine.SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>
+	/// What the game server sends back to an RPC of the room's views: it answers "Ping" with "Pong"
+	/// (the same request id) to the sender, which reaches the view at the next Service().
+	/// </summary>
+	internal void AnswerRpc(PhotonView view, string methodName, object[] parameters)
+	{
+		if (methodName == "Ping")
+			Deliver(() =>
+			{
+				if (view != null)
+					view.RPC("Pong", mLocalActor, parameters);
+			});
 	}
 
 	/// <summary>Removes the network-instantiated objects; the views here are the app's own.</summary>

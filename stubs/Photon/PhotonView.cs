@@ -1,7 +1,8 @@
 // Stand-in for Photon PUN's behaviours: Photon.MonoBehaviour (a MonoBehaviour that finds its
 // PhotonView) and PhotonView (a networked object's id and owner). In the room the stand-in makes
 // in this process, an RPC to all, the master client or the local player runs on this view's
-// [RPC] methods; one to others reaches nobody, and outside a room nothing is sent.
+// [RPC] methods; one to others reaches nobody, and outside a room nothing is sent. The game
+// server answers the room's "Ping" with "Pong" (NetworkingPeer.AnswerRpc).
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -78,6 +79,7 @@ public class PhotonView : Photon.MonoBehaviour
 		if (PhotonNetwork.room == null || targetPlayer != PhotonNetwork.player)
 			return;
 		ExecuteRpc(methodName, parameters ?? new object[0]);
+		PhotonNetwork.networkingPeer.AnswerRpc(this, methodName, parameters);
 	}
 
 	/// <summary>

@@ -64,18 +64,20 @@ namespace Tests.Battle
             return mech;
         }
 
-        // A weapon mounted on a mech that has joined its team, as its equipment slot mounts it.
-        internal static T Mount<T>(Mech mech, Vector3 localPosition, params (string field, object value)[] serialized) where T : Weapon
+        // The host's weapon of the equipment id (its prefab, as the equipment provider lists it)
+        // with the serialized values given, on a mech that has joined its team, as an equipment
+        // slot mounts it: on the mech, with the mech its actor.
+        internal static T Equip<T>(Mech mech, string id, params (string field, object value)[] serialized) where T : Weapon
         {
-            var mount = new GameObject(typeof(T).Name);
-            mount.SetActive(false);
-            mount.transform.SetParent(mech.transform, false);
-            mount.transform.localPosition = localPosition;
-            var weapon = mount.AddComponent<T>();
+            var holder = new GameObject("holder");
+            holder.SetActive(false);
+            var equipment = Object.Instantiate(Resources.Load<GameObject>("Equipment/" + id), holder.transform).GetComponent<Game.Equipment.Equipment>();
+            var weapon = equipment.GetComponent<T>();
             foreach (var (field, value) in serialized)
                 Host.GameHost.Set(weapon, field, value);
-            mount.SetActive(true);
-            weapon.actor = mech;
+            equipment.root.SetParent(mech.transform, false);
+            equipment.root.localPosition = new Vector3(0f, 1f, 0f);
+            equipment.SetSlot(mech, 0);
             return weapon;
         }
 
@@ -84,19 +86,18 @@ namespace Tests.Battle
             EngineLoop.Reset();
             Host.ProjectSettings.Apply();
             TeamManager.ClearTeams();
+            Host.GameHost.RegisterBattleContent();
         }
 
         // A particle gun's serialized values: ten shots a second, one ammo a shot, reloading the
         // whole store in half a second while shooting waits, projectiles at 200 m/s.
         internal static (string, object)[] Gun(float ammo, float damage)
         {
-            var emitter = new GameObject("projectiles").AddComponent<ParticleSystem>();
             return new (string, object)[]
             {
                 ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", ammo),
                 ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", ammo), ("_isReloadLockShooting", true),
                 ("_maxRange", 100f), ("_projectileSpeed", 200f), ("_numProjectilesPerShot", 1), ("_damage", damage),
-                ("_primaryProjectileParticleEmitter", emitter),
             };
         }
 
@@ -216,7 +217,7 @@ namespace Tests.Battle
         public void AParticleGunSpendsAmmoPerShotHitsTheFoeAndReloadsWhenEmpty()
         {
             var (mech, foe) = FaceOff();
-            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(3f, 10f));
+            var gun = Equip<ParticleGun>(mech, "gun", Gun(3f, 10f));
             var reloads = new System.Collections.Generic.List<bool>();
             gun.ReloadingEvent += (reloading, wasReloading, byAmmo, weapon) => reloads.Add(reloading);
             EngineLoop.RunFrames(1);
@@ -245,10 +246,8 @@ namespace Tests.Battle
         public void ATapOfABurstGunFiresTheWholeBurstAndTheNextWaitsTheBurstInterval()
         {
             var (mech, foe) = FaceOff();
-            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(30f, 10f));
-            var burst = gun.gameObject.AddComponent<WeaponBurstController>();
-            Host.GameHost.Set(burst, "_burstLength", 3);
-            Host.GameHost.Set(burst, "_burstInterval", 1f);
+            // Bursts of three a second apart.
+            var gun = Equip<ParticleGun>(mech, "burst", Gun(30f, 10f));
             EngineLoop.RunFrames(1);
 
             gun.scheduledShotCount = 1;
@@ -268,9 +267,8 @@ namespace Tests.Battle
         public void AChargeGunChargesWhileReleasedAndFiresItsChargeOnPress()
         {
             var (mech, foe) = FaceOff();
-            var gun = Mount<ChargeParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
-            Host.GameHost.Set(gun, "_maxCharge", 5);
-            Host.GameHost.Set(gun, "_chargeRate", 2f);
+            // Up to five charges, two a second.
+            var gun = Equip<ChargeParticleGun>(mech, "charge", Gun(10f, 10f));
             var charging = new System.Collections.Generic.List<bool>();
             gun.ChargeStateChangedEvent += (isCharging, weapon) => charging.Add(isCharging);
             Assert.True(gun.isCharging);
@@ -294,17 +292,6 @@ namespace Tests.Battle
             Assert.Equal(new[] { false, true }, charging);
         }
 
-        // A rocket launcher whose rocket has come down at a point (rockets fly as particles, which
-        // the engine stand-in does not move): the blast is the launcher's own.
-        private class Launcher : RocketLauncher
-        {
-            public void Detonate(Vector3 point)
-            {
-                var hit = new RaycastHit { point = point, normal = Vector3.up };
-                ProcessHit(ref hit);
-            }
-        }
-
         [Fact]
         public void ARocketBlastDamagesEachFoeInItsRadiusOnce()
         {
@@ -323,11 +310,14 @@ namespace Tests.Battle
             foreach (var foe in new[] { near, edge, far })
                 TeamManager.GetTeamWithIndex(1).Add(foe);
             EngineLoop.RunFrames(1);
-            var launcher = Mount<Launcher>(mech, new Vector3(0f, 1f, 0f), ("_damage", 100f), ("_damageRadius", 4f),
-                ("_rocketEmitter", new GameObject("rockets").AddComponent<ParticleSystem>()));
+            var launcher = Equip<RocketLauncher>(mech, "rocket", ("_damage", 100f));
 
+            // Its rocket comes down at a point (rockets fly as particles, which the engine stand-in
+            // does not move): the blast is the launcher's own, of a radius of 4 m.
             Assert.Equal(4f, ((ISplashWeapon)launcher).damageRadius);
-            launcher.Detonate(new Vector3(0.5f, 0f, 20f));
+            var hit = new RaycastHit { point = new Vector3(0.5f, 0f, 20f), normal = Vector3.up };
+            typeof(RocketLauncher).GetMethod("ProcessHit", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(RaycastHit).MakeByRefType() }, null)
+                .Invoke(launcher, new object[] { hit });
 
             Assert.Equal(900f, near.GetComponent<DamageController>().hp, 3);
             Assert.Equal(900f, edge.GetComponent<DamageController>().hp, 3);
@@ -439,22 +429,16 @@ namespace Tests.Battle
             return mech;
         }
 
-        // A capture zone as a location holds it: a trigger sphere, its ray and its projected area.
-        private static CaptureZone MakeZone(Vector3 position, float radius)
+        // A capture zone of the host's locations (a copy of the prefab their zones are copies of).
+        private static CaptureZone LocationZone()
         {
-            var body = new GameObject("zone");
-            body.SetActive(false);
-            body.transform.position = position;
-            var trigger = body.AddComponent<SphereCollider>();
-            trigger.isTrigger = true;
-            trigger.radius = radius;
-            var zone = body.AddComponent<CaptureZone>();
-            zone.neutralRay = new GameObject("ray");
-            zone.neutralRay.AddComponent<MeshRenderer>().material = new Material((Shader)null);
-            zone.neutralZone = new GameObject("area");
-            zone.neutralZone.AddComponent<Projector>().material = new Material((Shader)null);
-            body.SetActive(true);
-            return zone;
+            return Object.Instantiate(Resources.Load<GameObject>(Host.GameHost.CaptureZonePrefab)).GetComponent<CaptureZone>();
+        }
+
+        // A point at a distance east of the zone's centre.
+        private static Vector3 East(CaptureZone zone, float distance)
+        {
+            return zone.transform.position + new Vector3(distance, 0f, 0f);
         }
 
         private static KOHGame StartKoh(Team playerTeam, params CaptureZone[] zones)
@@ -470,14 +454,14 @@ namespace Tests.Battle
         {
             BeginBattle();
             Team friends = TeamManager.GetTeamWithIndex(1);
-            var zone = MakeZone(Vector3.zero, 5f);
+            var zone = LocationZone();
             var game = StartKoh(friends, zone);
-            var mech = MakeMech("mech", new Vector3(30f, 0f, 0f));
+            var mech = MakeMech("mech", East(zone, 30f));
             friends.Add(mech);
             EngineLoop.RunFrames(1);
             Assert.Equal(ZoneState.Neutral, zone.controller.State);
 
-            mech.transform.position = new Vector3(4f, 0f, 0f);
+            mech.transform.position = East(zone, Host.GameHost.ZoneRadius - 1f);
             EngineLoop.RunFrames(1);
             Assert.Equal(ZoneState.DuringCapture, zone.controller.State);
             Assert.True(zone.controller.IsActorInZone(mech));
@@ -491,7 +475,7 @@ namespace Tests.Battle
             Assert.Equal(10, game.friendsScore);
             Assert.Equal(0, game.foesScore);
 
-            mech.transform.position = new Vector3(30f, 0f, 0f);
+            mech.transform.position = East(zone, 30f);
             EngineLoop.RunFrames(1);
             Assert.False(zone.controller.IsActorInZone(mech));
             Assert.Equal(ZoneState.Captured, zone.controller.State);
@@ -502,13 +486,13 @@ namespace Tests.Battle
         {
             BeginBattle();
             Team friends = TeamManager.GetTeamWithIndex(1);
-            var open = MakeZone(Vector3.zero, 5f);
-            var closed = MakeZone(new Vector3(50f, 0f, 0f), 5f);
+            var open = LocationZone();
+            var closed = Object.Instantiate(open, East(open, 50f), Quaternion.identity);
             closed.state = CaptureZone.State.Next;
             var game = StartKoh(friends, open, closed);
-            var mech = MakeMech("mech", Vector3.zero);
-            var foe = MakeMech("foe", new Vector3(1f, 0f, 0f));
-            var late = MakeMech("late", new Vector3(50f, 0f, 0f));
+            var mech = MakeMech("mech", open.transform.position);
+            var foe = MakeMech("foe", East(open, 1f));
+            var late = MakeMech("late", East(open, 50f));
             friends.Add(mech);
             friends.Add(late);
             TeamManager.GetTeamWithIndex(0).Add(foe);

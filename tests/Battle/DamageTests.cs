@@ -91,7 +91,7 @@ namespace Tests.Battle
             var removed = new List<DamageInfo>();
             foes.memberRemovedEvent += (member, index, team, info) => removed.Add(info);
             EngineLoop.RunFrames(1);
-            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            var gun = Equip<ParticleGun>(mech, "gun", Gun(10f, 10f));
             EngineLoop.RunFrames(1);
 
             gun.scheduledShotCount = 5;
@@ -142,7 +142,7 @@ namespace Tests.Battle
                 source.actor = body.GetComponent<Mech>();
             });
             var shieldSystem = Game.Common.Iface.FindIface<IEnergyShieldOwner>(foe).GetShieldSystem("EnergyShield");
-            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            var gun = Equip<ParticleGun>(mech, "gun", Gun(10f, 10f));
             EngineLoop.RunFrames(1);
             Assert.True(shieldSystem.IsShieldActive);
 
@@ -175,7 +175,7 @@ namespace Tests.Battle
                 crit.motionCritEvent = new MechMotionCritEvent();
                 crit.CritEventExecutedEvent += (controller, index, attacker) => crits.Add(index);
             });
-            var gun = Mount<ParticleGun>(mech, new Vector3(0f, 1f, 0f), Gun(10f, 10f));
+            var gun = Equip<ParticleGun>(mech, "gun", Gun(10f, 10f));
             var motionCrit = foe.GetComponent<MechCritDamageController>().motionCritEvent;
             EngineLoop.RunFrames(1);
 
@@ -205,7 +205,7 @@ namespace Tests.Battle
                 Host.GameHost.Set(heat, "_decreaseRate", 0.1f);
                 Host.GameHost.Set(body.GetComponent<Hitable>(), "_dotController", heat);
             });
-            var laser = Mount<Laser>(mech, new Vector3(0f, 1f, 0f),
+            var laser = Equip<Laser>(mech, "laser",
                 ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 100f), ("_maxRange", 50f),
                 ("_energyMaxRange", 50f), ("_accumulationRate", 1f), ("_damage", 100f));
             var hits = new List<float>();

@@ -12,37 +12,28 @@ using static Tests.AppJobs;
 namespace Tests.Battle
 {
 	// The battle jobs, run as the program joins them: the host boots the app to the menu, the
-	// menu's matchmaking starts a bot match, the location scene and the match, mech and bot
-	// prefabs are the host's, and the stand-in server answers with the garage the test keeps.
+	// play button's matchmaking starts a bot match, the location scene with its zone, the battle
+	// UI and the match, mech, bot and weapon prefabs are the host's, and the stand-in server
+	// answers with the garage the test keeps.
 	[Collection("Engine")]
 	public class MatchJobTests
 	{
 		public const string Location = GameHost.BattleLocation;
 		public const float BaseDistance = GameHost.BaseDistance;
-		public const float MatchSeconds = 4;
-
-		// The host's bot match, made to last a few seconds.
-		private static DiContainer BootMenu()
-		{
-			DiContainer menu = AppJobs.BootMenu(GarageReplies);
-			var match = Resources.Load<GameObject>("Matches/KOHBotMatch").GetComponent<Match>();
-			typeof(Match).GetField("_maxMatchDuration", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(match, MatchSeconds);
-			return menu;
-		}
 
 		// The player's garage as shipped, with bot matches after a short wait that start half a
 		// second after they load, where an empty team loses after a minute, and one of the host's
-		// mechs in the first hangar slot.
+		// mechs in the first hangar slot, carrying two of the host's weapons.
 		private static void GarageReplies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			garage = garage
-				.Replace("<botWaitTimings />", "<botWaitTimings><float>0.1</float><float>0.1</float><float>0.1</float></botWaitTimings>")
-				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>3<")
+				.Replace("<botWaitTimings />", "<botWaitTimings>" + string.Concat(System.Linq.Enumerable.Repeat("<float>0.1</float>", 10)) + "</botWaitTimings>")
+				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>10<")
 				.Replace("<BotTeamDestructionTimeout>0<", "<BotTeamDestructionTimeout>60<")
 				.Replace("<botStartDelay>0<", "<botStartDelay>0.5<")
 				.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
-					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
+					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + Slot(0, "gun") + Slot(1, "burst") + "</slots></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
 			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
@@ -55,46 +46,60 @@ namespace Tests.Battle
 			});
 		}
 
-		private static KOHBotMatch StartedBotMatch()
+		// A weapon of the host's in a slot of the garage's mech.
+		public static string Slot(int slot, string weapon)
 		{
-			BootMenu();
+			return "<SlotsKeyValuePair><key>" + slot + "</key><value><id>" + weapon + "-1</id><typeId>" + weapon + "</typeId><level>1</level><rank>1</rank></value></SlotsKeyValuePair>";
+		}
+
+		// The running bot match with at least the seconds given still to run, or a new one that the
+		// play button starts (a running match with less time left is waited out first). The play
+		// button shows the matchmaking screen, whose view starts the matchmaking; with a blank
+		// screen the test starts it as the view does.
+		private static KOHBotMatch StartedBotMatch(float seconds = 0)
+		{
+			AppJobs.BootMenu(GarageReplies);
+			var running = Match.instance as Match;
+			if (running != null && (running.matchState > MatchState.InProgress
+				|| running.matchState == MatchState.InProgress && running.matchStartTime + running.maxMatchDuration - Time.realtimeSinceStartup < seconds))
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
 			if (Match.instance == null)
-				MenuContext.MatchmakingController.StartMatchmaking();
+			{
+				new GameObject("PlayButton").AddComponent<StartMatchmakingButton>().StartMatch();
+				EngineLoop.Step();
+				if (MenuContext.MatchmakingController.State == MatchmakerState.Idle)
+					MenuContext.MatchmakingController.StartMatchmaking();
+			}
 			Assert.True(RunUntil(() => Match.instance is KOHBotMatch), Log);
 			return (KOHBotMatch)Match.instance;
 		}
 
-		// The player's mech of this match (the one of a match left before is destroyed).
-		private static Mech PlayerMech
-		{
-			get
-			{
-				var mech = Game.Actor.PlayerActor.instance as Mech;
-				return mech == null ? null : mech;
-			}
-		}
-
+		// The player's mech of this match, which the spawn panel's presenter spawns once the match
+		// has the garage.
 		private static Mech SpawnedPlayer()
 		{
-			// As the spawn panel's presenter does once the match has the garage.
-			if (PlayerMech == null)
-				MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
-			Assert.True(RunUntil(() => PlayerMech != null), Log);
-			return PlayerMech;
+			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
+			return (Mech)Game.Actor.PlayerActor.instance;
+		}
+
+		private static Game.Damage.IDamageController Damage(Mech mech)
+		{
+			return Game.Common.Iface.FindIface<Game.Damage.IDamageController>(mech);
 		}
 
 		[AppJob]
-		public void MatchmakingStartsABotMatchInItsLocationWithAMatchContext()
+		public void ThePlayButtonStartsABotMatchInItsLocationWithAMatchContextAndAZone()
 		{
-			StartedBotMatch();
+			KOHBotMatch match = StartedBotMatch();
 
 			Assert.Equal(Location, SceneManager.GetActiveScene().name);
 			Assert.NotNull(App.Instance.FindContext("MatchContext"));
 			Assert.NotNull(MatchContext.SpawnService);
+			Assert.Single(match.captureZones);
 		}
 
 		[AppJob]
-		public void ThePlayersGarageMechSpawnsIntoThePlayersTeam()
+		public void ThePlayersGarageMechSpawnsIntoThePlayersTeamWithItsWeapons()
 		{
 			KOHBotMatch match = StartedBotMatch();
 
@@ -103,17 +108,61 @@ namespace Tests.Battle
 			Assert.Equal("mech-1", mech.inventoryId);
 			Assert.Equal(Player.name, mech.name);
 			Assert.Contains(mech, match.team.Members);
+			var slots = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech);
+			Assert.Equal("gun#1#1", slots[0].equipment.id);
+			Assert.Equal("burst#1#1", slots[1].equipment.id);
+			Assert.Same(mech, slots[1].equipment.actor);
 		}
 
 		[AppJob]
-		public void AtTheEndOfItsTimeTheMatchLogsItsResultAndGoesBackToTheMenu()
+		public void ThePlayerAimsAtTheEnemyBotAndItsGunDamagesIt()
 		{
-			KOHBotMatch match = StartedBotMatch();
+			KOHBotMatch match = StartedBotMatch(5);
+			Mech player = SpawnedPlayer();
+			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress && enemies.Members.Count == 1), Log);
+			var bot = (Mech)enemies.Members[0];
+			var gun = (Game.Weapon.ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+
+			float hits = 0;
+			Damage(bot).HPChangedEvent += (damage, info) => hits += info != null && info.causer == (object)gun ? 1 : 0;
+
+			// As the look pad and the fire button do.
+			var aim = Game.Common.Iface.FindIface<Game.Weapon.IAimingController>(player);
+			aim.isAiming = true;
+			aim.direction = (bot.transform.position - player.transform.position).normalized;
+			gun.scheduledShotCount = int.MaxValue;
+
+			Assert.True(RunUntil(() => hits > 0), Log);
+			var targets = Game.Common.Iface.FindIface<Game.Weapon.ITargetController>(player);
+			Assert.True(RunUntil(() => targets.target == (object)bot), Log);
+			gun.scheduledShotCount = 0;
+		}
+
+		[AppJob]
+		public void ThePlayersTeamCapturesTheZoneThePlayerStandsIn()
+		{
+			KOHBotMatch match = StartedBotMatch(7);
+			Mech player = SpawnedPlayer();
+			ICaptureZoneController zone = match.kohGame.captureZoneControllers[0];
+
+			player.transform.position = GameHost.ZonePosition;
+
+			Assert.True(RunUntil(() => zone.State == ZoneState.Captured), Log);
+			Assert.Equal(match.team.index, zone.GetTeamOwnerId());
+			Assert.Equal(CaptureZone.State.CapturedByFriends, zone.captureZone.state);
+		}
+
+		// A new match's whole course from the play button on: it ends at its duration, its result
+		// is submitted and the menu shows it.
+		private static void ANewMatchEndsAtItsTimeAndTheMenuShowsItsSubmittedResult()
+		{
+			KOHBotMatch match = StartedBotMatch(float.MaxValue);
 			SpawnedPlayer();
 			MatchState finished = MatchState.NotStarted;
 			match.MatchFinishedEvent += (state, previous) => finished = state;
 
-			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null, 600), Log);
 
 			Assert.Equal(MatchState.Draw, finished);
 			Assert.Equal(KOHGame.FinishReason.Timeout, match.kohGame.finishReason);
@@ -128,21 +177,44 @@ namespace Tests.Battle
 		}
 
 		[AppJob]
-		public void ABotJoinsTheEnemyTeamAndAimsAtThePlayerOnceTheMatchStarts()
+		public void AtTheEndOfItsTimeTheMatchSubmitsItsResultAndTheMenuShowsIt()
 		{
-			KOHBotMatch match = StartedBotMatch();
+			ANewMatchEndsAtItsTimeAndTheMenuShowsItsSubmittedResult();
+		}
+
+		[AppJob]
+		public void AMatchThatStartsAtOnceSubmitsItsResultToo()
+		{
+			AppJobs.BootMenu(GarageReplies);
+			// The shipped garage's start delay: the match starts as it loads, before its logger wakes.
+			Player.serverCustomParamsData.botStartDelay = 0;
+			try
+			{
+				ANewMatchEndsAtItsTimeAndTheMenuShowsItsSubmittedResult();
+			}
+			finally
+			{
+				Player.serverCustomParamsData.botStartDelay = 0.5f;
+			}
+		}
+
+		[AppJob]
+		public void ABotJoinsTheEnemyTeamAndFiresAtThePlayerOnceTheMatchStarts()
+		{
+			KOHBotMatch match = StartedBotMatch(5);
 			Mech player = SpawnedPlayer();
 			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
 			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
 			var bot = ((Mech)enemies.Members[0]).GetComponent<BotMechController>();
 			Assert.Equal("Gunner", bot.mech.name);
 			Assert.Equal("bot-mech-Gunner", bot.mech.inventoryId);
-			Assert.Equal(BaseDistance, Vector3.Distance(bot.transform.position, player.transform.position), 3);
+			Assert.Equal(BaseDistance - GameHost.FrontDistance, Vector3.Distance(bot.transform.position, player.transform.position), 3);
 
 			var aim = Game.Common.Iface.FindIface<Game.Weapon.IAimingController>(bot.mech);
 			Vector3 toPlayer = (player.transform.position - bot.transform.position).normalized;
 			Assert.True(RunUntil(() => Vector3.Dot(aim.direction, toPlayer) > 0.99f), Log);
 			Assert.True(bot.isBotActive);
+			Assert.True(RunUntil(() => Damage(player).hp < Damage(player).maxHP), Log);
 		}
 
 		[AppJob]
@@ -155,7 +227,7 @@ namespace Tests.Battle
 			Assert.Same(player.root, camera.bindTransform);
 			var wingman = (Mech)match.team.Members[match.team.Members[0] == (Game.Team.ITeamMember)player ? 1 : 0];
 
-			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(player).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
+			Damage(player).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
 			Assert.Null(Game.Actor.PlayerActor.instance);
 			SpectatorController.instance.NextSpectator();
 

@@ -130,19 +130,43 @@ namespace Tests.Battle
 		}
 
 		[AppJob]
-		public void TheServersFinishMessageEndsTheMatchWithItsResultAndGoesBackToTheMenu()
+		public void TheMatchOutlastsItsPingChecksAndTheServersFinishMessageEndsItWithItsResult()
 		{
 			KOHMatch match = ConnectedMatch();
 			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
+			Room room = PhotonNetwork.room;
 
-			// The game server's finish: the player's team won on scores.
-			MatchView.RPC("BattleFinishedV2", PhotonTargets.All, (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
+			// The game server answers each ping: past six checks (18 s) the match is still in its room.
+			float until = UnityEngine.Time.time + 35;
+			Assert.True(RunUntil(() => !match.isConnected || UnityEngine.Time.time > until, 1200), Log);
+			Assert.True(match.isConnected);
+			Assert.Same(room, PhotonNetwork.room);
 
-			Assert.Equal(MatchState.Victory, match.matchState);
+			// The game server's finish: the player's team lost on scores.
+			MatchView.RPC("BattleFinishedV2", PhotonTargets.All, (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Lose, 2);
+
+			Assert.Equal(MatchState.Defeat, match.matchState);
 			Assert.Equal(KOHGame.FinishReason.Scores, match.kohGame.finishReason);
 			Assert.IsType<Game.Logger.KOHLogger>(ApplicationContext.MatchStorage.LastMatchInfo);
 			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+			Assert.Equal(MatchState.Defeat, match.matchState);
 			Assert.Null(PhotonNetwork.room);
+		}
+
+		[AppJob]
+		public void WhenTheConnectionDropsTheMatchJoinsItsRoomAgain()
+		{
+			KOHMatch match = ConnectedMatch();
+			Room room = PhotonNetwork.room;
+
+			// As the connection check does after six missed pings.
+			PhotonNetwork.Disconnect();
+
+			Assert.True(RunUntil(() => !match.isConnected), Log);
+			Assert.True(RunUntil(() => match.isConnected), Log);
+			Assert.Equal(RoomId, PhotonNetwork.room.name);
+			Assert.NotSame(room, PhotonNetwork.room);
+			Assert.Same(match, Match.instance);
 		}
 	}
 

@@ -298,6 +298,8 @@ namespace Game.Logger
 
 			match.MatchStartedEvent += OnMatchStarted;
 			match.MatchFinishedEvent += OnMatchFinished;
+			if (match.matchState == Match.MatchState.InProgress)
+				OnMatchStarted();
 		}
 
 		private void UnsubscribeFromMatch()

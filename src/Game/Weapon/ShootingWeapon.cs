@@ -20,7 +20,7 @@ namespace Game.Weapon {
 	/// Fires scheduled shots no sooner than every shotInterval, spends ammo per shot, and reloads
 	/// over time in steps of reloadAmmoPerInterval every reloadInterval.
 	/// </summary>
-	public abstract class ShootingWeapon : Weapon, IShootingWeapon {
+	public abstract class ShootingWeapon : Weapon, IShootingWeapon, IEquipmentComponent {
 		/// <summary>
 		/// Thresholds are stored raised by this margin so float ammo that lands just above a
 		/// threshold still counts as reaching it.

@@ -1,0 +1,268 @@
+// The battle content (DESIGN.md "Engine content"): the provider assets of ResourcesInit with their
+// mechs, bots and weapons, the match prefabs with their loggers and finish message, the battle UI
+// and the location scenes, made by the one builder (GameHost.Content.Builder.cs). The tables here
+// hold only what the code cannot tell: the classes of a prefab beside the one its path names, the
+// values a battle needs (a match's duration, a mech's motion and target settings, a weapon's
+// shots), and the parts of a prefab that fields refer to (mount points, colliders).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Game.Match;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	public sealed partial class GameHost
+	{
+		/// <summary>The location scene of a bot match (BotMatchStarter's map).</summary>
+		public const string BattleLocation = "Springfield";
+
+		/// <summary>The location scene of an online match (the hangar server's room names it).</summary>
+		public const string OnlineLocation = "Hillside";
+
+		/// <summary>The mech type of the build's placeholder mech (level 1, rank 1).</summary>
+		public const string MechType = "walker";
+
+		/// <summary>The bots the bot master hands out: the first to the player's team, the second to the enemy.</summary>
+		public static readonly string[] Bots = { "Wingman", "Gunner" };
+
+		/// <summary>The equipment ids of the build's weapons, one of each kind the code has.</summary>
+		public static readonly string[] Weapons = { "gun", "burst", "charge", "rocket", "laser" };
+
+		/// <summary>How far apart the two teams' bases of the location are.</summary>
+		public const float BaseDistance = 30;
+
+		/// <summary>How far ahead of its base a team's second member spawns.</summary>
+		public const float FrontDistance = 5;
+
+		/// <summary>How long a bot match lasts (seconds).</summary>
+		public const float BotMatchSeconds = 15;
+
+		/// <summary>The capture zone of a location: halfway between the bases, to the north, and its radius.</summary>
+		public static readonly Vector3 ZonePosition = new Vector3(BaseDistance / 2, 0, 20);
+		public const float ZoneRadius = 5;
+
+		/// <summary>The prefab of a location's capture zone, which the locations hold copies of.</summary>
+		public const string CaptureZonePrefab = "Locations/CaptureZone";
+
+		/// <summary>
+		/// The battle content for a run of the engine without the app (as tests of fights run it,
+		/// after EngineLoop.Reset): the prefabs of the matches, mechs, bots and weapons with the
+		/// providers listing them, and the location scenes.
+		/// </summary>
+		public static void RegisterBattleContent()
+		{
+			_prefabs = new GameObject("Prefabs");
+			_prefabs.SetActive(false);
+			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
+			RegisterProviders();
+			RegisterBattleAssets();
+			RegisterLocations();
+		}
+
+		// The location scenes: a bot match's and an online match's.
+		private static void RegisterLocations()
+		{
+			SceneManager.RegisterBuilder(BattleLocation, () => BuildLocation(MatchType.BotKOH));
+			SceneManager.RegisterBuilder(OnlineLocation, () => BuildLocation(MatchType.KOH));
+		}
+
+		// The provider assets ResourcesInit holds (by its field), made once a run, each enabled
+		// with its entries (an id's prefab under Mechs/, Bots/ or Equipment/).
+		private static Dictionary<string, ScriptableObject> _providers;
+
+		private static void RegisterProviders()
+		{
+			_providers = new Dictionary<string, ScriptableObject>
+			{
+				{ "_actorProviderObject", Provider<MechProviderAsset>("Mechs/", MechType + "#1#1") },
+				{ "_actorConfigProviderObject", Provider<MechConfigProviderAsset>(null) },
+				{ "_hangarEquipProviderObject", Provider<Game.Equipment.HangarEquipmentProviderAsset>(null) },
+				{ "_hangarMechsProviderObject", Provider<HangarMechProviderAsset>(null) },
+				{ "_equipmentProviderObject", Provider<Game.Equipment.EquipmentProviderAsset>("Equipment/", Array.ConvertAll(Weapons, id => id + "#1#1")) },
+				{ "_equipmentConfigProviderObject", Provider<Game.Equipment.EquipmentConfigProviderAsset>("Equipment/Configs/", Weapons) },
+				{ "_botsProviderObject", Provider<BotProviderAsset>("Bots/", Bots) },
+				{ "_skinProviderObject", Provider<Game.Skin.SkinProviderAsset>(null) },
+			};
+		}
+
+		private static void SetProviders(Component init)
+		{
+			foreach (var provider in _providers)
+				Set(init, provider.Key, provider.Value);
+		}
+
+		// An asset with no folder lists no entries.
+		private static T Provider<T>(string folder, params string[] ids) where T : ScriptableObject
+		{
+			T asset = ScriptableObject.CreateInstance<T>();
+			Set(asset, "_resources", Array.ConvertAll(ids, id => new Game.Resource.ResourceEntry { id = id, path = folder + id.Split('#')[0] }));
+			Set(asset, "_autoFillFromPath", "");
+			// Enabled again with its entries, as the deserialized asset is.
+			typeof(T).GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(asset, null);
+			return asset;
+		}
+
+		// The prefabs a battle loads.
+		private static void RegisterBattleAssets()
+		{
+			Build("UI/Battle/MatchFinishMessage", "MatchFinishMessage", ("_showMessageTimeout", 0.2f), ("_leaveTimeout", 0.2f));
+			string[] additive = { "UI/Battle/MatchFinishMessage" };
+
+			// The bot match puts a bot in each team, lasts a short while, logs itself and shows its
+			// finish message.
+			GameObject botLogger = Build("Matches/BotKOHLogger", "Game.Logger.BotKOHLogger").gameObject;
+			Component botMatch = Build("Matches/KOHBotMatch", "KOHBotMatch",
+				("_maxMatchDuration", BotMatchSeconds), ("_matchLoggerPrefab", botLogger), ("_matchAdditiveScene", additive));
+			Part(botMatch.gameObject, "BotMasterController",
+				("friendsPresets", new[] { new BotMasterController.BotsPreset { botIds = new[] { Bots[0] } } }));
+
+			// The online match starts half a second after the master client sets it up, lasts ten
+			// minutes, leaves an empty team's defeat to the server, logs itself and shows its finish
+			// message.
+			GameObject logger = Build("Matches/KOHLogger", "Game.Logger.KOHLogger").gameObject;
+			Build("Matches/KOHMatch", "KOHMatch", ("_matchStartTimeout", 0.5f), ("_maxMatchDuration", 600f),
+				("_teamDestructedTimeout", -1f), ("_matchAdditiveScene", additive), ("_matchLoggerPrefab", logger));
+
+			// The player's mech is a networked object: its view and its network parts.
+			GameObject mech = MechPrefab("Mechs/" + MechType);
+			mech.AddComponent<PhotonView>();
+			Part(mech, "NetMech");
+			foreach (string name in Bots)
+				BotPrefab(name);
+
+			Weapon("gun", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f));
+			Part(Weapon("burst", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f)), "Game.Weapon.WeaponBurstController", ("_burstLength", 3), ("_burstInterval", 1f));
+			Weapon("charge", "Game.Weapon.ChargeParticleGun", ("_projectileSpeed", 200f), ("_maxCharge", 5), ("_chargeRate", 2f));
+			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damage", 10f), ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f));
+			Weapon("laser", "Game.Weapon.Laser");
+
+			// The battle UI the location's gameplay controller loads: the HUD and the spawn panel,
+			// whose presenter hands the match's garage on to the spawn service.
+			Component ui = Build("UI/GameplayUI", "GameplayUI");
+			Component spawnPanel = Part(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel");
+			// Its spawn point button, with the beacon it shows, is hidden but in the modes with a map.
+			var pointButton = (GameObject)ValueAt(spawnPanel, "_selectPointButton");
+			((Component)ValueAt(spawnPanel, "_pointKohBeaconProvider")).transform.SetParent(pointButton.transform, false);
+			pointButton.SetActive(false);
+
+			// A location's King of the Hill capture zone: its trigger, its ray and its projected area.
+			GameObject zone = Prefab(CaptureZonePrefab);
+			SphereCollider trigger = zone.AddComponent<SphereCollider>();
+			trigger.isTrigger = true;
+			trigger.radius = ZoneRadius;
+			GameObject ray = Child(zone, "Ray");
+			ray.AddComponent<MeshRenderer>().material = new Material("ZoneRay");
+			GameObject area = Child(zone, "Area");
+			area.AddComponent<Projector>().material = new Material("ZoneArea");
+			Part(zone, "CaptureZone", ("neutralRay", ray), ("neutralZone", area), ("zonesVisibleDistance", 100f), ("zoneToAlphaTime", 2f));
+
+			// The multi-kill banner the match context puts up.
+			Prefab("UI/InfoElements/MultiKill", "GameUI.MultiKillView");
+			// The picture shown while the battle loads.
+			GameObject battleBg = Prefab("UI/battlebg");
+			GameObject backImage = Child(battleBg, "BackImage");
+			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
+			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
+		}
+
+		// A mech: a body the engine moves, hits and animates, its damage, its turret (aiming at
+		// its target, with two weapon mount points) and the mech with its motion and target
+		// settings.
+		private static GameObject MechPrefab(string path)
+		{
+			GameObject mech = Prefab(path);
+			mech.AddComponent<Rigidbody>();
+			CapsuleCollider body = mech.AddComponent<CapsuleCollider>();
+			body.center = new Vector3(0, 2, 0);
+			body.height = 4;
+			body.radius = 1.5f;
+			mech.AddComponent<Animator>();
+			Part(mech, "Game.Damage.DamageController", ("_secureMaxHp", new Game.Secure.SecureFloat(100)));
+			Part(mech, "Game.Damage.Hitable", ("_damageController", mech));
+			GameObject torso = Child(mech, "Torso");
+			torso.transform.localPosition = new Vector3(0, 2, 0);
+			Component turret = Part(torso, "Game.Weapon.Turret", ("_maxTargetDistance", 100f), ("_horizRotationSpeed", 180f), ("_vertRotationSpeed", 180f));
+			Part(mech, "MechPorts", ("ports", new MechEquipmentSlotCollection.Config { slots = new[] { Mount(torso, -1), Mount(torso, 1) } }));
+			Part(mech, "Mech", ("_aimPointHeight", 2f), ("_aimingControllerComponent", turret),
+				("animControllerConfig.velocityDamping", 5f), ("animJumpingConfig.jumpVertImpulse", 12f), ("animJumpingConfig.jumpHorizImpulse", 4f),
+				("mechDynamicsConfig.sqVertVelocityTreshold", 0.01f), ("mechDynamicsConfig.groundTestDistance", 50f), ("mechDynamicsConfig.maxDistanceToGround", 0.5f),
+				("mechDynamicsConfig.minLandingVertVelocity", -1f), ("mechDynamicsConfig.minLandingDistance", 1f),
+				("targetControllerConfig.targetDetectionHorizontalAngle", 30f), ("targetControllerConfig.targetDetectionVerticalAngle", 30f),
+				("targetControllerConfig.maxDetectDistance", 100f), ("targetControllerConfig.targetLockTime", 1f), ("targetControllerConfig.maxTargetLockDistance", 50f),
+				("targetControllerConfig.originTransform", null));
+			return mech;
+		}
+
+		// A weapon mount point of a mech, on the given side of its torso.
+		private static MechEquipmentSlotCollection.Slot Mount(GameObject torso, int side)
+		{
+			GameObject point = Child(torso, side < 0 ? "MountLeft" : "MountRight");
+			point.transform.localPosition = new Vector3(side, 0, 0);
+			return new MechEquipmentSlotCollection.Slot { mountPoint = point.transform };
+		}
+
+		// A bot: a mech with two weapons, driven by its bot controller, whose behaviour at the match
+		// start is to aim and shoot at the nearest enemy and which ignores every other event.
+		private static void BotPrefab(string name)
+		{
+			GameObject bot = MechPrefab("Bots/" + name);
+			var weapons = new[] { new BotMechController.EquipmentCfg { equipmentId = "gun" }, new BotMechController.EquipmentCfg { equipmentId = "rocket" } };
+			Part(bot, "BotMechController", ("nickName", name), ("equipments", weapons),
+				("debugServerProperties.playerId", "bot-" + name), ("debugServerProperties.mechId", "bot-mech-" + name));
+			var behaviours = (BotBehavioursController)Part(bot, "BotBehavioursController");
+			foreach (var f in typeof(BotBehavioursController).GetFields())
+				if (f.FieldType == typeof(BotBehavioursController.BotBehaviours))
+					f.SetValue(behaviours, BotBehavioursController.BotBehaviours.IgnoreThisEvent);
+			behaviours.onMatchStartedBehaviour = BotBehavioursController.BotBehaviours.ShootNearestEnemy;
+		}
+
+		// A weapon of the equipment id: the equipment (its own root, the weapon its component), the
+		// weapon of the kind with four shots a second of one damage (a mech of 100 lasts 25 s under
+		// one) from a store of thirty that reloads in half a second, reaching 100 m, and its
+		// configurator naming it.
+		private static GameObject Weapon(string id, string kind, params (string Field, object Value)[] values)
+		{
+			GameObject go = Prefab("Equipment/" + id);
+			Component weapon = Part(go, kind, ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
+				("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_isReloadLockShooting", true), ("_maxRange", 100f), ("_damage", 1f));
+			foreach (var value in values)
+				SetPath(weapon, value.Field, value.Value);
+			Part(go, "Game.Equipment.Equipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
+			Build("Equipment/Configs/" + id, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + id), ("equipmentName", id));
+			return go;
+		}
+
+		// A location: its battle camera and what it spectates, its gameplay controller (which loads
+		// the battle UI), a base for each team, the second to the east of the first, each with a
+		// spawn point for a team's second member ahead of it, all facing the other team (spawn
+		// points for the matches of the mask), and a King of the Hill capture zone between the bases.
+		private static void BuildLocation(MatchType matchTypes)
+		{
+			GameObject level = Inactive("Level");
+			var points = new Transform[4];
+			for (int i = 0; i < points.Length; i++)
+			{
+				int team = i % 2;
+				points[i] = Child(level, (i < 2 ? "Base" : "Front") + team).transform;
+				points[i].position = new Vector3(BaseDistance * team + (i < 2 ? 0 : team == 0 ? FrontDistance : -FrontDistance), 0, 0);
+				points[i].rotation = Quaternion.Euler(0, team == 0 ? 90 : -90, 0);
+				points[i].gameObject.layer = LayerMask.NameToLayer("Team" + team);
+			}
+			GameObject camera = Child(level, "BattleCamera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			Part(camera, "Game.Camera.ThirdPersonCameraController");
+			camera.AddComponent<SpectatorController>();
+			Part(level, "Game.Core.GameplayController");
+			Part(level, "Game.Match.SpawnPoints", ("_matchTypeMask", matchTypes), ("_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = points } }));
+
+			var captureZone = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(CaptureZonePrefab), ZonePosition, Quaternion.identity, level.transform).GetComponent<CaptureZone>();
+			captureZone.gameObject.SetActive(false);
+			Part(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH),
+				("_captureZoneSets", new[] { new CaptureZones.CaptureZoneSet { captureZones = new[] { captureZone } } }));
+			level.SetActive(true);
+		}
+	}
+}
