@@ -54,8 +54,8 @@ namespace Tests.Battle
 
 		// The running bot match with at least the seconds given still to run, or a new one that the
 		// play button starts (a running match with less time left is waited out first). The play
-		// button shows the matchmaking screen, whose view starts the matchmaking; with a blank
-		// screen the test starts it as the view does.
+		// button shows the matchmaking screen, whose view starts the matchmaking; where the screen
+		// is a blank one (nothing leaves the menu), the test starts it as the view does.
 		private static KOHBotMatch StartedBotMatch(float seconds = 0)
 		{
 			AppJobs.BootMenu(GarageReplies);
@@ -66,8 +66,7 @@ namespace Tests.Battle
 			if (Match.instance == null)
 			{
 				new GameObject("PlayButton").AddComponent<StartMatchmakingButton>().StartMatch();
-				EngineLoop.Step();
-				if (MenuContext.MatchmakingController.State == MatchmakerState.Idle)
+				if (!RunUntil(() => SceneManager.GetActiveScene().name != GameHost.MenuScene, 60))
 					MenuContext.MatchmakingController.StartMatchmaking();
 			}
 			Assert.True(RunUntil(() => Match.instance is KOHBotMatch), Log);
