@@ -42,14 +42,11 @@ namespace Tests.Start
 
 		private class NoteCreator : IResourceCreator
 		{
-			/// <summary>Holds the making of a note until set, so a request stays active while others queue.</summary>
-			public readonly System.Threading.ManualResetEventSlim Gate = new System.Threading.ManualResetEventSlim(true);
 			/// <summary>The notes in the order they were made, which is the order their requests ran.</summary>
 			public readonly System.Collections.Concurrent.ConcurrentQueue<string> Made = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
 			public object Create(byte[] data)
 			{
-				Gate.Wait(5000);
 				var note = new Note { Text = Encoding.UTF8.GetString(data) };
 				Made.Enqueue(note.Text);
 				return note;
@@ -142,20 +139,22 @@ namespace Tests.Start
 		{
 			var resourceSystem = new RS(1);
 			var provider = NewProvider(resourceSystem);
-			var order = new List<string>();
-			foreach (var key in new[] { "first", "low", "high" })
+			foreach (var key in new[] { "low", "high" })
 				Put(provider, key, key);
-			_creator.Gate.Reset();
+			// The one slot is held by a download from a server that answers nothing until it stops.
+			var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			silent.Start();
+			string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/first";
 
-			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("first", string.Empty, "v1"), r => order.Add(r.Object.Text));
-			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("low", string.Empty, "v1"), r => order.Add(r.Object.Text), null, RequestPriority.Low);
-			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("high", string.Empty, "v1"), r => order.Add(r.Object.Text), null, RequestPriority.High);
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("first", url, "v1"), r => { });
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("low", string.Empty, "v1"), r => { }, null, RequestPriority.Low);
+			resourceSystem.LoadExternal<Note>(new CustomLoadableContent("high", string.Empty, "v1"), r => { }, null, RequestPriority.High);
 			Assert.Equal(1, resourceSystem.ActiveRequestsCount);
 			Assert.Equal(2, resourceSystem.WaitingRequestsCount);
-			_creator.Gate.Set();
-			RunUntil(() => order.Count == 3);
+			silent.Stop();
+			RunUntil(() => _creator.Made.Count == 2);
 
-			Assert.Equal(new[] { "first", "high", "low" }, _creator.Made);
+			Assert.Equal(new[] { "high", "low" }, _creator.Made);
 		}
 
 		[Fact]
