@@ -9,6 +9,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -37,6 +38,27 @@ namespace Host
 			}
 		}
 
+		/// <summary>A value of the tables: the object of the field or link it is given for starts inactive.</summary>
+		private static readonly object Hidden = new object();
+
+		/// <summary>
+		/// A value of the tables: a blank child holding the class (by its full name), filled as a
+		/// prefab's root is, then its own values set (field paths from it). Given for a component
+		/// field it is that field's child, for a list of components a child added to the list, for
+		/// a link path ("#name#name", as the code looks children up by name) that linked child.
+		/// </summary>
+		private sealed class Part
+		{
+			public readonly string ClassName;
+			public readonly (string Field, object Value)[] Values;
+
+			public Part(string className, params (string Field, object Value)[] values)
+			{
+				ClassName = className;
+				Values = values;
+			}
+		}
+
 		/// <summary>
 		/// Builds the prefab at path: a blank object holding the class (by its full name), its fields
 		/// filled from their types, then the values given (a field path, dotted through fields, and
@@ -47,8 +69,20 @@ namespace Host
 			GameObject go = Prefab(path);
 			if (path.StartsWith("UI/", StringComparison.Ordinal))
 				go.AddComponent<RectTransform>();
-			Component root = Add(go, className);
-			Fill(root, 0, new List<Type>());
+			return Built(go, className, values);
+		}
+
+		/// <summary>Adds the class to an object (a prefab's or a scene's), fills its fields from their types, then sets the values given.</summary>
+		private static Component Built(GameObject go, string className, params (string Field, object Value)[] values)
+		{
+			Type type = Game.GetType(className, false) ?? typeof(GameObject).Assembly.GetType(className, true);
+			if (!typeof(Component).IsAssignableFrom(type))
+			{
+				// A LinkNode class: its links on the object.
+				Linked(type, go, new List<Type>());
+				return null;
+			}
+			Component root = Held(go, type, 0, new List<Type>());
 			foreach (var value in values)
 				SetPath(root, value.Field, value.Value);
 			return root;
@@ -125,7 +159,7 @@ namespace Host
 			if (depth >= MaxDepth || outer.Contains(type))
 				return null;
 			if (type == typeof(GameObject))
-				return Child(owner, name);
+				return Pictured(BlankChild(owner, name), outer);
 			if (type == typeof(Transform) || type == typeof(RectTransform))
 				return BlankChild(owner, name).AddComponent(type);
 			type = Concrete(type);
@@ -143,10 +177,56 @@ namespace Host
 			}
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsGenericTypeDefinition)
 				return null;
-			Component component = BlankChild(owner, name).AddComponent(type);
-			if (component != null)
-				Fill(component, depth + 1, outer);
+			return Held(BlankChild(owner, name), type, depth + 1, outer);
+		}
+
+		// The component of the class on the object (added unless there), filled from its fields'
+		// types at the depth given, with the children it looks up by name.
+		private static Component Held(GameObject go, Type type, int depth, List<Type> outer)
+		{
+			Component component = go.GetComponent(type) ?? go.AddComponent(type);
+			if (component == null)
+				return null;
+			// A picture changes by id, as the game's pictures do (ChangeIconById with its Image).
+			Type byId = Game.GetType("ChangeIconById");
+			if (type == typeof(UnityEngine.UI.Image) || type == byId)
+			{
+				if (go.GetComponent(byId) == null)
+					go.AddComponent(byId);
+				if (go.GetComponent<UnityEngine.UI.Image>() == null)
+					go.AddComponent<UnityEngine.UI.Image>();
+			}
+			Reset(go);
+			// With the components the class requires, which the engine added with it.
+			foreach (Component held in go.GetComponents<Component>())
+				if (held.GetType().Assembly == Game)
+					Fill(held, depth, outer);
+			Linked(type, go, outer);
 			return component;
+		}
+
+		// A blank object named as an icon is a picture (the code changes it by id).
+		private static GameObject Pictured(GameObject go, List<Type> outer)
+		{
+			if (go.name.IndexOf("icon", StringComparison.OrdinalIgnoreCase) >= 0)
+				Held(go, typeof(UnityEngine.UI.Image), MaxDepth - 1, outer);
+			return go;
+		}
+
+		// What a working control of the engine's holds, as the editor makes it: a control its
+		// picture as its target graphic, a scroll view its content.
+		private static void Reset(GameObject go)
+		{
+			foreach (UnityEngine.UI.Selectable control in go.GetComponents<UnityEngine.UI.Selectable>())
+				if (control.image == null)
+					control.image = go.GetComponent<UnityEngine.UI.Image>() ?? go.AddComponent<UnityEngine.UI.Image>();
+			foreach (UnityEngine.UI.ScrollRect scroll in go.GetComponents<UnityEngine.UI.ScrollRect>())
+				if (scroll.content == null)
+				{
+					GameObject viewport = BlankChild(go, "Viewport");
+					scroll.viewport = viewport.GetComponent<RectTransform>() ?? viewport.AddComponent<RectTransform>();
+					scroll.content = BlankChild(viewport, "Content").GetComponent<RectTransform>();
+				}
 		}
 
 		// A blank child, a UI object under a UI object.
@@ -156,6 +236,170 @@ namespace Host
 			if (owner.transform is RectTransform)
 				child.AddComponent<RectTransform>();
 			return child;
+		}
+
+		// --- linked children ---
+
+		// A link the code looks up by name (LinkNode's "#name#name" keys, from the object the lookup
+		// starts at): the class it fetches there (a component, a LinkNode class whose own links start
+		// there, or none for the object alone).
+		private struct Link
+		{
+			public string Name;
+			public Type Class;
+		}
+
+		private static readonly Dictionary<Type, List<Link>> _links = new Dictionary<Type, List<Link>>();
+		private static readonly string[] LinkLookups = { "GetComponent", "RequireComponent", "GetGameObject", "RequireLinks" };
+
+		// Makes the children the class looks up by name under the object, as a prefab holds them:
+		// each a blank child named as the link, holding the component looked up there.
+		private static void Linked(Type type, GameObject go, List<Type> outer)
+		{
+			if (outer.Contains(type))
+				return;
+			outer.Add(type);
+			// A group of items (a LinkNode over LinkNode items, as DataGroup<TData, TItem>) holds
+			// its items' links at its template: the deepest object it looks up.
+			var links = new List<Link>(LinksOf(type));
+			Link template = links.Where(l => l.Class == null).OrderBy(l => l.Name.Count(c => c == '#')).LastOrDefault();
+			for (Type t = type.BaseType; t != null && template.Name != null; t = t.BaseType)
+				foreach (Type item in t.IsGenericType ? t.GetGenericArguments() : Type.EmptyTypes)
+					if (typeof(Solvovel.App.Components.Links.LinkNode).IsAssignableFrom(item) && !item.IsAbstract && item != type)
+						links.Add(new Link { Name = template.Name, Class = item });
+			foreach (Link link in links)
+			{
+				GameObject child = go;
+				foreach (string name in link.Name.Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					Transform found = child.transform.Find("#" + name);
+					child = found != null ? found.gameObject : BlankChild(child, "#" + name);
+				}
+				if (link.Class == null)
+				{
+					Pictured(child, outer);
+					continue;
+				}
+				if (typeof(Solvovel.App.Components.Links.LinkNode).IsAssignableFrom(link.Class))
+					Linked(link.Class, child, outer);
+				else if (!link.Class.IsInterface && Concrete(link.Class) != null && typeof(Component).IsAssignableFrom(link.Class) && child.GetComponent(link.Class) == null)
+					Held(child, Concrete(link.Class), MaxDepth - 1, outer);
+			}
+			outer.RemoveAt(outer.Count - 1);
+		}
+
+		// The links a class (with its game bases and the closures and iterators it declares) looks
+		// up, read from its code: a name ("#..." string, the root key or a static name list's
+		// first name) handed to one of the lookups.
+		private static List<Link> LinksOf(Type type)
+		{
+			List<Link> links;
+			if (_links.TryGetValue(type, out links))
+				return links;
+			links = _links[type] = new List<Link>();
+			var types = new List<Type>();
+			for (Type t = type; t != null && t.Assembly == Game; t = t.BaseType)
+				types.Add(t);
+			for (int i = 0; i < types.Count; i++)
+				types.AddRange(types[i].GetNestedTypes(BindingFlags.NonPublic | BindingFlags.Public).Where(n => n.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false)));
+			foreach (Type t in types)
+				foreach (MethodBase method in t.GetMethods(Declared | BindingFlags.Static).Cast<MethodBase>().Concat(t.GetConstructors(Declared | BindingFlags.Static)))
+					ReadLinks(method, links, !method.IsStatic && !t.IsNested);
+			return links;
+		}
+
+		private static Dictionary<short, System.Reflection.Emit.OpCode> _opCodes;
+
+		// Reads the links of a method's code; of the class's own code (self), also the components it
+		// fetches from its own object (this.GetComponent<T>(), this.gameObject.GetComponent<T>()),
+		// which its object holds, as links to the root.
+		private static void ReadLinks(MethodBase method, List<Link> links, bool self)
+		{
+			byte[] il = method.GetMethodBody() != null ? method.GetMethodBody().GetILAsByteArray() : null;
+			if (il == null)
+				return;
+			if (_opCodes == null)
+				_opCodes = typeof(System.Reflection.Emit.OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
+					.Select(f => (System.Reflection.Emit.OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
+			Type[] typeArgs = method.DeclaringType.IsGenericType ? method.DeclaringType.GetGenericArguments() : null;
+			Type[] methodArgs = method.IsGenericMethod ? method.GetGenericArguments() : null;
+			string name = null;
+			bool onSelf = false;
+			for (int at = 0; at < il.Length;)
+			{
+				short value = il[at] == 0xFE ? (short)(0xFE00 | il[at + 1]) : il[at];
+				System.Reflection.Emit.OpCode op = _opCodes[value];
+				at += op.Size;
+				int token = at + 4 <= il.Length ? BitConverter.ToInt32(il, at) : 0;
+				bool wasSelf = onSelf;
+				onSelf = self && op == System.Reflection.Emit.OpCodes.Ldarg_0;
+				try
+				{
+					if (op == System.Reflection.Emit.OpCodes.Ldstr)
+						name = name ?? LinkName(method.Module.ResolveString(token));
+					else if (op == System.Reflection.Emit.OpCodes.Ldsfld)
+					{
+						FieldInfo field = method.Module.ResolveField(token, typeArgs, methodArgs);
+						object held = field.IsInitOnly || field.IsLiteral || field.DeclaringType == typeof(string) ? field.GetValue(null) : null;
+						name = name ?? LinkName(held is string[] && ((string[])held).Length > 0 ? ((string[])held)[0] : held as string);
+					}
+					else if (op == System.Reflection.Emit.OpCodes.Call || op == System.Reflection.Emit.OpCodes.Callvirt || op == System.Reflection.Emit.OpCodes.Newobj)
+					{
+						MethodBase called = method.Module.ResolveMethod(token, typeArgs, methodArgs);
+						if (called.Name == "get_RootKey")
+						{
+							name = name ?? "";
+							continue;
+						}
+						ParameterInfo[] parameters = called.GetParameters();
+						if (wasSelf && called.Name == "get_gameObject")
+							onSelf = true;
+						else if (wasSelf && called.Name == "GetComponent" && called.IsGenericMethod && parameters.Length == 0)
+							links.Add(new Link { Name = "", Class = called.GetGenericArguments()[0] });
+						if (name != null && called.DeclaringType.Assembly == Game && Array.IndexOf(LinkLookups, called.Name) >= 0
+							&& parameters.Length == 1 && (parameters[0].ParameterType == typeof(string) || parameters[0].ParameterType == typeof(string[])))
+						{
+							Type held = called.IsGenericMethod ? called.GetGenericArguments()[0] : null;
+							if (held == null || !held.IsGenericParameter)
+								links.Add(new Link { Name = name, Class = held });
+						}
+						name = null;
+					}
+				}
+				catch (ArgumentException)
+				{
+					name = null;
+				}
+				at += Operand(op, il, at);
+			}
+		}
+
+		// A name the links are keyed by ("" the root), or null.
+		private static string LinkName(string text)
+		{
+			return text != null && (text.Length == 0 || text.StartsWith("#", StringComparison.Ordinal)) ? text : null;
+		}
+
+		private static int Operand(System.Reflection.Emit.OpCode op, byte[] il, int at)
+		{
+			switch (op.OperandType)
+			{
+				case System.Reflection.Emit.OperandType.InlineNone:
+					return 0;
+				case System.Reflection.Emit.OperandType.ShortInlineBrTarget:
+				case System.Reflection.Emit.OperandType.ShortInlineI:
+				case System.Reflection.Emit.OperandType.ShortInlineVar:
+					return 1;
+				case System.Reflection.Emit.OperandType.InlineVar:
+					return 2;
+				case System.Reflection.Emit.OperandType.InlineI8:
+				case System.Reflection.Emit.OperandType.InlineR:
+					return 8;
+				case System.Reflection.Emit.OperandType.InlineSwitch:
+					return 4 + 4 * BitConverter.ToInt32(il, at);
+				default:
+					return 4;
+			}
 		}
 
 		private static readonly Dictionary<Type, Type> _concrete = new Dictionary<Type, Type>();
@@ -187,38 +431,130 @@ namespace Host
 		// refers to); a Handler given for an event links it.
 		private static void SetPath(object root, string path, object value)
 		{
+			if (path.Length == 0)
+			{
+				// Another class on the root's own object.
+				Built(((Component)root).gameObject, ((Part)value).ClassName, ((Part)value).Values);
+				return;
+			}
+			int link = path.IndexOf('#');
+			if (link >= 0)
+			{
+				// A link: under the root, or under the object of the field path before it (the
+				// lookup looks through unnamed children), where a link made already moves to.
+				GameObject linked = ((Component)root).gameObject;
+				if (link > 0)
+				{
+					object under = ValueAt(root, path.Substring(0, link));
+					linked = under is Component ? ((Component)under).gameObject : (GameObject)under;
+				}
+				foreach (string name in path.Substring(link + 1).Split('#'))
+				{
+					Transform found = linked.transform.Find("#" + name) ?? (link > 0 ? ((Component)root).transform.Find("#" + name) : null);
+					if (found != null)
+						found.SetParent(linked.transform, false);
+					linked = found != null ? found.gameObject : BlankChild(linked, "#" + name);
+				}
+				if (value is Part)
+					Built(linked, ((Part)value).ClassName, ((Part)value).Values);
+				else if (value == Hidden)
+					linked.SetActive(false);
+				return;
+			}
 			object target = root;
 			string[] names = path.Split('.');
 			for (int i = 0; i < names.Length - 1; i++)
-				target = Field(target.GetType(), names[i]).GetValue(target);
-			FieldInfo field = Field(target.GetType(), names[names.Length - 1]);
+				target = MemberOf(target.GetType(), names[i]).GetValue(target);
+			Member member = MemberOf(target.GetType(), names[names.Length - 1]);
+			if (value == Hidden)
+			{
+				object hidden = member.GetValue(target);
+				(hidden is Component ? ((Component)hidden).gameObject : (GameObject)hidden).SetActive(false);
+				return;
+			}
 			var handler = value as Handler;
 			if (handler != null)
 			{
 				object listener = handler.Target == null ? root : ValueAt(root, handler.Target);
-				((UnityEngine.Events.UnityEventBase)field.GetValue(target)).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
+				((UnityEngine.Events.UnityEventBase)member.GetValue(target)).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
 				return;
 			}
-			if (value is GameObject && typeof(Component).IsAssignableFrom(field.FieldType))
-				value = ((GameObject)value).GetComponent(field.FieldType);
-			field.SetValue(target, value);
+			GameObject owner = ((Component)(target is Component ? target : root)).gameObject;
+			// The blank child made for the field goes when the table gives the field another value.
+			object made = member.Field != null && !member.Type.IsGenericType ? member.GetValue(target) : null;
+			GameObject madeObject = made is Component ? ((Component)made).gameObject : made as GameObject;
+			if (madeObject != null && madeObject.transform.parent == owner.transform && madeObject.name == names[names.Length - 1])
+				UnityEngine.Object.DestroyImmediate(madeObject);
+			if (value is Part)
+			{
+				var part = (Part)value;
+				value = Built(BlankChild(owner, names[names.Length - 1]), part.ClassName, part.Values);
+				if (!member.Type.IsInstanceOfType(value) && typeof(Component).IsAssignableFrom(member.Type))
+					value = ((Component)value).GetComponent(member.Type);
+				if (member.Type.IsGenericType)
+				{
+					((IList)member.GetValue(target)).Add(value);
+					return;
+				}
+			}
+			else if (value is Part[])
+			{
+				var parts = (Part[])value;
+				Array items = Array.CreateInstance(member.Type.GetElementType(), parts.Length);
+				for (int i = 0; i < parts.Length; i++)
+					items.SetValue(Built(BlankChild(owner, names[names.Length - 1] + i), parts[i].ClassName, parts[i].Values), i);
+				value = items;
+			}
+			if (value is GameObject && typeof(Component).IsAssignableFrom(member.Type))
+				value = ((GameObject)value).GetComponent(member.Type);
+			else if (value is Component && member.Type == typeof(GameObject))
+				value = ((Component)value).gameObject;
+			member.SetValue(target, value);
 		}
 
 		private static object ValueAt(object root, string path)
 		{
 			foreach (string name in path.Split('.'))
-				root = Field(root.GetType(), name).GetValue(root);
+				root = MemberOf(root.GetType(), name).GetValue(root);
 			return root;
 		}
 
-		private static FieldInfo Field(Type type, string name)
+		// A field of a path, or a property where the engine's class keeps its value behind one.
+		private sealed class Member
+		{
+			public FieldInfo Field;
+			public PropertyInfo Property;
+
+			public Type Type
+			{
+				get { return Field != null ? Field.FieldType : Property.PropertyType; }
+			}
+
+			public object GetValue(object target)
+			{
+				return Field != null ? Field.GetValue(target) : Property.GetValue(target);
+			}
+
+			public void SetValue(object target, object value)
+			{
+				if (Field != null)
+					Field.SetValue(target, value);
+				else
+					Property.SetValue(target, value);
+			}
+		}
+
+		private static Member MemberOf(Type type, string name)
 		{
 			for (Type t = type; t != null; t = t.BaseType)
 			{
 				FieldInfo f = t.GetField(name, Declared);
 				if (f != null)
-					return f;
+					return new Member { Field = f };
 			}
+			PropertyInfo p = type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+			if (p != null)
+				return new Member { Property = p };
 			throw new MissingFieldException(type.FullName, name);
 		}
 	}

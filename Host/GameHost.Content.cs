@@ -64,14 +64,6 @@ namespace Host
 			return asset;
 		}
 
-		// The menu's screens, each loaded by ScreensManager from UI/Screens/ by its name: a blank
-		// screen, which registers itself with the screens manager as it wakes.
-		private static void RegisterScreens()
-		{
-			foreach (string screen in Enum.GetNames(typeof(GameUI.ScreensManager.Screens)))
-				Prefab("UI/Screens/" + screen, "GameUI.UIScreen");
-		}
-
 		// The universal popup (UniversalPopup.Create), and the popups built on it that have no
 		// parts of their own (the error, clan gift and upgrade skip popups): a blank window with its
 		// close button, caption, text and row of buttons (in a column, which sizes the row), and the

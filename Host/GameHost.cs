@@ -316,21 +316,30 @@ namespace Host
 
 			GameObject uiRoot = BuildUIRoot();
 
-			// The menu's UI sounds, played through their audio source.
+			// The menu's UI sounds, played through their audio source; its music, kept over the
+			// menu's loads; the back button's (Escape's) navigation.
 			GameObject sounds = Inactive("UISounds");
 			sounds.AddComponent<AudioSource>();
 			Add(sounds, "UISoundsController");
+			GameObject music = Inactive("MusicController");
+			music.AddComponent<AudioSource>();
+			Built(music, "MusicController", ("scenesForThisMusic", new[] { MenuScene }));
+			GameObject navigation = Inactive("GarageNavigation");
+			Built(navigation, "GarageNavigation");
 
 			contextObject.SetActive(true);
 			uiRoot.SetActive(true);
 			garage.SetActive(true);
 			sounds.SetActive(true);
+			music.SetActive(true);
+			navigation.SetActive(true);
 		}
 
 		// The "UIRoot": a canvas with CoreGameUIRoot, which finds its managers among its children.
 		private static GameObject BuildUIRoot()
 		{
 			GameObject uiRoot = Inactive("UIRoot");
+			uiRoot.AddComponent<RectTransform>();
 			uiRoot.AddComponent<Canvas>();
 			uiRoot.AddComponent<UnityEngine.UI.CanvasScaler>();
 			// CoreGameUIRoot requires the scaler by height; one step, scale 1 from any height.
@@ -349,7 +358,11 @@ namespace Host
 			GameObject screens = Child(uiRoot, "ScreensManager");
 			Set(Add(screens, "GameUI.ScreensManager"), "_rectTransform", screens.GetComponent<RectTransform>() ?? screens.AddComponent<RectTransform>());
 
-			Add(Child(uiRoot, "ScreenPartsContainer"), "GameUI.ScreenPartsContainer");
+			// The parts the screens take from the container as they activate.
+			GameObject parts = Child(uiRoot, "ScreenPartsContainer");
+			foreach (string part in new[] { "GameUI.StartMatchScreenPart", "GameUI.RecommendationUIScreenPart", "ChatScreenPart" })
+				Built(BlankChild(parts, part), part);
+			Add(parts, "GameUI.ScreenPartsContainer");
 
 			GameObject dialogs = Child(uiRoot, "DialogManager");
 			Component dialogManager = Add(dialogs, "GameUI.DialogManager");

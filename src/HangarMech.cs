@@ -8,7 +8,7 @@ using GameUI;
 using UnityEngine;
 
 [AddComponentMenu("Game/Mech/HangarMech")]
-public class HangarMech : MonoBehaviour, IHas<IEquipmentSlotCollection>, ICapture3DView, IRenderable, ISkinnable, IHangarMech
+public class HangarMech : MonoBehaviour, IHas<IEquipmentSlotCollection>, ICapture3DView, IRenderable, ISkinnable, IHangarMech, IHasRoot, IHasGameobject
 {
 	public string id
 	{

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode, Cursor, CursorLockMode
-// and Resolution. There is no device here: no key, button, axis or touch is ever down.
+// and Resolution. There is no device here: no button, axis or touch is ever down, and a key only
+// when the host delivers its press (PressKey).
 namespace UnityEngine
 {
     public static class Input
@@ -18,8 +19,18 @@ namespace UnityEngine
             throw new System.ArgumentException("Index out of bounds.");
         }
 
+        static KeyCode _pressed;
+        static int _pressedFrame = -1;
+
+        /// <summary>The host's key press: the key goes down in the next frame.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            _pressed = key;
+            _pressedFrame = Time.frameCount + 1;
+        }
+
         public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return key == _pressed && Time.frameCount == _pressedFrame; }
         public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }

@@ -1,0 +1,282 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+using Screen = GameUI.ScreensManager.Screens;
+
+namespace Tests.Screens
+{
+	// The menu's screens, run as the program joins them: the host boots the app to the Menu scene,
+	// whose screens manager shows the garage; each screen loads from the host's content and runs
+	// its own class on the loaded player's data.
+	[Collection("Engine")]
+	public class ScreenJobTests
+	{
+		// Each screen the menu shows, with the class that runs it (its screen class, or the part,
+		// or the view MenuInstaller binds to a mediator, that shows it), how the menu shows it and
+		// the screen it is shown from. (Nothing shows ChangeEquipment or BestPilot, and DreamSquad
+		// only to a player signed in to Facebook, which the stand-in never is.)
+		private static readonly (Screen Screen, string Class, Action Show, Screen From)[] Shown =
+		{
+			(Screen.ChangeMech, "ChangeMechScreen", null, Screen.Garage),
+			(Screen.MechView, "MechViewScreen", null, Screen.Garage),
+			(Screen.QuestsScreen, "QuestsScreenView", null, Screen.Garage),
+			(Screen.MechEquip, "MechEquipScreen", null, Screen.Garage),
+			(Screen.Bank, "BankScreen", null, Screen.Garage),
+			(Screen.BankClanmate, "BankClanmateScreen", () => MoneyController.ShowBankClanmate("mate-1", "Mate", "battle-1"), Screen.Garage),
+			(Screen.Squad, "SquadScreen", () => MenuContext.DuelSquadUiService.SquadJoinOrCreate(null), Screen.Garage),
+			(Screen.MatchmakingSquad, "MatchmakingSquadUI", () => UIScreen.Show(Screen.MatchmakingSquad), Screen.Squad),
+			(Screen.Laboratory, "LaboratoryScreen", null, Screen.Garage),
+			(Screen.Clan, "ClanScreen", null, Screen.Garage),
+			(Screen.PostCombat, "PostCombatView", null, Screen.Garage),
+			(Screen.Matchmaking, "MatchmakingUI", null, Screen.Garage),
+			(Screen.Profile, "ProfileScreen", () => UIScreen.Show(Screen.Profile, new Dictionary<string, string> { { "player_id", Player.id } }), Screen.Garage),
+			(Screen.BankPromo, "BankPromoPart", null, Screen.Garage),
+			(Screen.PermanentGacha, "PermanentGachaScreen", null, Screen.Garage),
+			(Screen.BankFestival, "BankClanmateFestivalScreenPart", () => MoneyController.ShowBankClanmate("mate-1", "Mate", "battle-1", true), Screen.Garage),
+			(Screen.ClanExpansion, "ClanExpansionScreenPart", null, Screen.Garage),
+			(Screen.League, "LeagueScreen", null, Screen.Garage),
+			(Screen.Inbox, "InboxScreen", null, Screen.Garage),
+			(Screen.Menu, "MenuScreenPart", null, Screen.Garage),
+			(Screen.Referrals, "ReferralScreen", null, Screen.Garage),
+			(Screen.InfluenceShop, "InfluenceShopScreenPart", null, Screen.Garage),
+			(Screen.Offers, "OffersScreen", null, Screen.Garage),
+			(Screen.Duel, "DuelScreen", () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null), Screen.Garage),
+			(Screen.MatchmakingDuel, "MatchmakingDuelUI", () => UIScreen.Show(Screen.MatchmakingDuel), Screen.Duel),
+			(Screen.Inventory, "ShardsInventoryUIScreenPart", null, Screen.Garage),
+			(Screen.LotteryList, "LotteryListView", () => Menu.Resolve<MVCS.Controller.ShowLotteryListSignal>().Dispatch(), Screen.Garage),
+			(Screen.CardsLottery, "CardsLotteryView", () => ShowLottery("cards"), Screen.LotteryList),
+			(Screen.WheelOfFortuneLottery, "WheelOfFortuneLotteryView", () => ShowLottery("wheel"), Screen.LotteryList),
+			(Screen.MonopolyLottery, "MonopolyLotteryView", () => ShowLottery("monopoly"), Screen.LotteryList),
+			(Screen.RegularChestsScreen, "RegularChestView", null, Screen.Garage),
+			(Screen.BattleChestsScreen, "BattleChestView", null, Screen.Garage),
+			(Screen.BuffShop, "BuffShopView", null, Screen.Garage),
+		};
+
+		private static Zenject.DiContainer Menu;
+
+		private static void ShowLottery(string container)
+		{
+			Menu.Resolve<MVCS.Controller.ShowLotteryGachaSignal>().Dispatch(new MVCS.Controller.LotteryContainerQualifiedId("lucky", container));
+		}
+
+		private static ScreensManager Manager
+		{
+			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
+		}
+
+		private static bool Showing(Screen screen)
+		{
+			return !Manager.InTransition && Manager.GetCurrentScreenType() == screen;
+		}
+
+		// The views of the current screen that MenuInstaller binds but that have no mediator.
+		private static IEnumerable<Solvovel.App.MVCS.Mediation.IView> Unmediated()
+		{
+			var binder = Menu.Resolve<Solvovel.App.MVCS.Mediation.IMediationBinder>();
+			var mediators = (System.Collections.IDictionary)binder.GetType().GetField("_activeMeditors", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(binder);
+			return Manager.currentScreen.GetComponentsInChildren<Solvovel.App.MVCS.Mediation.IView>(true).Where(view => !mediators.Contains(view));
+		}
+
+		private static string Exceptions(int from)
+		{
+			return string.Join("\n", AppJobs.Host.Log.Skip(from).Where(l => l.StartsWith("Exception")));
+		}
+
+		// The player's garage as shipped, with a mech in the first hangar slot, a lottery and the
+		// permanent gacha running, and the chests on; the lottery's three kinds of containers and
+		// the permanent gacha's one; a squad and a duel the player creates and leaves.
+		private static void Replies()
+		{
+			var garage = ReadGarage();
+			garage.fullPlayer.mechs.Add(new BattleMechs.Client.Message.MechMessage { hangarSlot = 0, id = "mech-1", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 });
+			foreach (string preset in new[] { "LOTTERY", "PERMANENT_GACHA" })
+				garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new BattleMechs.Client.Message.Gacha.GarageBadgeMessage
+				{
+					Id = preset == "LOTTERY" ? "lucky" : "permanent",
+					GachaPresetType = preset,
+					DateRangeWithId = new BattleMechs.Client.Message.DateRangeWithId { id = preset, fromTime = 0, toTime = long.MaxValue / 2 },
+				});
+			garage.customParamsMessage.RegularChestsEnabled = true;
+			garage.customParamsMessage.BattleChestsEnabled = true;
+			Reply("garagewithtypes2", garage);
+			var price = new BattleMechs.Client.Message.IdWithLong { id = "token", value = 10 };
+			// Each container's rewards: soft currency, one lap of them on the monopoly board.
+			Func<BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage>> rewards = () => new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage>
+			{
+				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r1", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 100 } },
+				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r2", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 200 } },
+			};
+			Func<string, string, string, BattleMechs.Client.Message.Gacha.GachaContainerSettings> container = (id, view, chest) => new BattleMechs.Client.Message.Gacha.GachaContainerSettings
+			{
+				Id = id, GachaViewType = view, ChestType = chest, OpenPrice = price, Rewards = rewards(),
+				Monopoly = new BattleMechs.Client.Message.Gacha.MonopolyContainerSettings { CurrentPosition = 0, LapRewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage> { rewards()[0] } },
+			};
+			Reply("gacha/container/list/LOTTERY", new BattleMechs.Client.Message.Gacha.GachaClientSettings
+			{
+				Gachas = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings> { container("cards", "CARDS", null), container("wheel", "WHEEL_OF_FORTUNE", null), container("monopoly", "MONOPOLY", null) },
+			});
+			Reply("gacha/container/list/PERMANENT_GACHA", new BattleMechs.Client.Message.Gacha.GachaClientSettings
+			{
+				Gachas = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings> { container("bronze", null, "BRONZE"), container("silver", null, "SILVER"), container("golden", null, "GOLDEN") },
+				PermaGachaBonusSettings = new BattleMechs.Client.Message.Gacha.PermaGachaBonusSettings(),
+			});
+			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage
+			{
+				ChestRewardMessages = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
+				RegularChestInfoLite = new BattleMechs.Client.Message.Chest.RegularChestInfoLite { CurrentCount = 1, Capacity = 3, ServerDeltaTime = 600 },
+			});
+			Reply("chest/battle/status", new BattleMechs.Client.Message.Chest.BattleChestStatusMessage
+			{
+				CurrentHonor = 30,
+				BattleChestInfoMessages = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.BattleChestInfoMessage>
+				{
+					new BattleMechs.Client.Message.Chest.BattleChestInfoMessage { LeagueType = "BRONZE", RequiredHonor = 50, Status = "OPEN" },
+				},
+				ChestRewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.BattleChestRewardMessage>(),
+				HonorRewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.BattleHonorRewardInfo>(),
+			});
+			var squad = new BattleMechs.Client.Api.V1.Squads2.Squad
+			{
+				Slots = new List<BattleMechs.Client.Api.V1.Squads2.Squad.Slot> { new BattleMechs.Client.Api.V1.Squads2.Squad.OnlineMember { PlayerId = "standin-player-1" } },
+			};
+			ReplyHangar("squads-v2/create", new BattleMechs.Client.Api.V1.Squads2.CreateSquadResponse { SquadId = "squad-1", State = squad });
+			ReplyHangar("squads-v2/get", new BattleMechs.Client.Api.V1.Squads2.GetSquadResponse { State = squad });
+			ReplyHangar("squads-v2/leave", "");
+			ReplyHangar("squads-v2/leave-matchmaking", "");
+			ReplyHangar("v1/duels/create", new BattleMechs.Client.Api.V1.Duels.CreateDuelResponse
+			{
+				DuelId = "duel-1",
+				State = new BattleMechs.Client.Api.V1.Duels.Duel { Team1 = new BattleMechs.Client.Api.V1.Duels.DuelTeam(), Team2 = new BattleMechs.Client.Api.V1.Duels.DuelTeam(), DuelPreferences = new BattleMechs.Client.Api.V1.Duels.DuelPreferences() },
+			});
+			ReplyHangar("v1/duels/leave", "");
+			ReplyHangar("v1/duels/unready", "");
+		}
+
+		private static BattleMechs.Client.Message.GarageMessage ReadGarage()
+		{
+			using (var stream = System.IO.File.OpenRead(System.IO.Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml")))
+				return (BattleMechs.Client.Message.GarageMessage)new System.Xml.Serialization.XmlSerializer(typeof(BattleMechs.Client.Message.GarageMessage)).Deserialize(stream);
+		}
+
+		[AppJob]
+		public void EachScreenRunsItsOwnClassAndBackReturnsToTheScreenBefore()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Assert.IsType<GarageScreen>(Manager.currentScreen);
+			Assert.Empty(Unmediated());
+			Assert.Equal("", Exceptions(0));
+			var failed = new List<string>();
+			var open = new Stack<(Screen Screen, Screen Before)>();
+			for (int i = 0; i < Shown.Length; i++)
+			{
+				var shown = Shown[i];
+				int from = AppJobs.Host.Log.Count;
+				Screen before = open.Count > 0 ? open.Peek().Screen : Screen.Garage;
+				(shown.Show ?? (() => UIScreen.Show(shown.Screen)))();
+				if (!RunUntil(() => Showing(shown.Screen)))
+					failed.Add(shown.Screen + ": not shown");
+				else if (!Manager.currentScreen.GetComponentsInChildren<MonoBehaviour>(true).Any(c => c.GetType().Name == shown.Class))
+					failed.Add(shown.Screen + ": no " + shown.Class);
+				else
+					failed.AddRange(Unmediated().Select(view => shown.Screen + ": no mediator for " + view));
+				open.Push((shown.Screen, before));
+				// Back (Escape, as the back button does) from each screen the next is not shown from.
+				Screen next = i + 1 < Shown.Length ? Shown[i + 1].From : Screen.Garage;
+				while (open.Count > 0 && open.Peek().Screen != next)
+				{
+					var back = open.Pop();
+					Input.PressKey(KeyCode.Escape);
+					if (!RunUntil(() => Showing(back.Before)))
+						failed.Add(back.Screen + ": back did not return to " + back.Before);
+				}
+				if (Exceptions(from) != "")
+					failed.Add(shown.Screen + ": " + Exceptions(from));
+			}
+			Assert.True(failed.Count == 0, string.Join("\n", failed));
+		}
+
+		// The bank, as the gold row's plus opens it, shows its resource panel: a row for each of
+		// its currencies with the wallet's count.
+		[AppJob]
+		public void TheBankShowsItsResourcePanelWithTheWalletsCurrencies()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+
+			UIScreen.Show(Screen.Bank);
+
+			Assert.True(RunUntil(() => Showing(Screen.Bank)), Log);
+			var panel = Manager.GetComponentsInChildren<ResourcePanel>().Single();
+			var gold = panel.GetComponentInChildren<GoldSubPanel>();
+			Assert.Equal(UIUtils.GetStringForResourcePanel(MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD)), gold.GetComponentInChildren<UnityEngine.UI.Text>().text);
+			Assert.NotNull(panel.GetComponentInChildren<SilverSubPanel>());
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Assert.Empty(Manager.GetComponentsInChildren<ResourcePanel>().Where(x => x.GetComponentInChildren<SilverSubPanel>() == null));
+		}
+	}
+
+	// The settings of the menu's screen: its music toggle is saved, and the next start's music
+	// reads it (the menu scene is built again, its music controller new, as a new start builds it).
+	[Collection("Engine")]
+	public class MenuSettingsJobTests
+	{
+		[AppJob]
+		public void TheMusicToggleIsSavedAndReadByTheNextStart()
+		{
+			BootMenu(() => { });
+			var manager = MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			Assert.True(RunUntil(() => !manager.InTransition && manager.GetCurrentScreenType() == ScreensManager.Screens.Garage), Log);
+			UIScreen.Show(ScreensManager.Screens.Menu);
+			Assert.True(RunUntil(() => !manager.InTransition && manager.GetCurrentScreenType() == ScreensManager.Screens.Menu), Log);
+			Assert.True(MusicToggle().isOn);
+
+			MusicToggle().isOn = false;
+
+			Assert.False(MusicController.instance.isMusicEnabled);
+			Assert.Contains("MusicController", System.IO.File.ReadAllText(System.IO.Path.Combine(AppJobs.Host.DataPath, "playerprefs.json")));
+			UnityEngine.Object.Destroy(MusicController.instance.gameObject);
+			AppJobs.Host.Step();
+			UnityEngine.SceneManagement.SceneManager.LoadScene(global::Host.GameHost.MenuScene);
+			Assert.True(RunUntil(() => MusicController.instance != null && MenuContext.CoreGameUI != null && !MenuContext.CoreGameUI.UIRoot.ScreensManager.InTransition
+				&& MenuContext.CoreGameUI.UIRoot.ScreensManager.GetCurrentScreenType() == ScreensManager.Screens.Garage), Log);
+			Assert.False(MusicController.instance.isMusicEnabled);
+			manager = MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			UIScreen.Show(ScreensManager.Screens.Menu);
+			Assert.True(RunUntil(() => !manager.InTransition && manager.GetCurrentScreenType() == ScreensManager.Screens.Menu), Log);
+			Assert.False(MusicToggle().isOn);
+		}
+
+		private static UnityEngine.UI.Toggle MusicToggle()
+		{
+			var part = MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<MenuScreenPart>();
+			return (UnityEngine.UI.Toggle)typeof(MenuScreenPart).GetField("_musicToggle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(part);
+		}
+	}
+
+	[Collection("Engine")]
+	public class MenuSettingsJobProcessTests
+	{
+		[Fact]
+		public void TheMenuSettingsJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(MenuSettingsJobTests));
+		}
+	}
+
+	[Collection("Engine")]
+	public class ScreenJobProcessTests
+	{
+		[Fact]
+		public void TheScreenJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(ScreenJobTests));
+		}
+	}
+}
