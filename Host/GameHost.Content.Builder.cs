@@ -4,8 +4,11 @@
 // prefab holds it: a component is a blank child holding that component, filled the same way as deep
 // as MaxDepth; a GameObject or Transform a blank child; a string, array or list empty; a
 // serializable class new and filled; a ScriptableObject made and filled; a picture, material or
-// mesh a blank one. What the code cannot tell (a class the path does not name, a value a job needs,
-// a link the editor makes) is given by the tables in GameHost.Content.*.cs, as field values.
+// mesh a blank one. The object also holds what the class's code reads from it besides its fields:
+// the children it looks up by name (LinkNode's "#name" links), the components it fetches from its
+// own object or requires, and what a working control of the engine's holds; an object named as an
+// icon is a picture. What the code cannot tell (a class the path does not name, a value a job needs,
+// a part, a link the editor makes) is given by the tables in GameHost.Content.*.cs, as field values.
 using System;
 using System.Collections;
 using System.Collections.Generic;

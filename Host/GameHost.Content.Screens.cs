@@ -52,7 +52,10 @@ namespace Host
 				{ Screens.Squad, ("GameUI.SquadScreen", new[] { ChildPart("SquadUI") }) },
 				{ Screens.Laboratory, ("GameUI.LaboratoryScreen", new[] { ChildPart("GameUI.LaboratoryUIScreenPart"), resources }) },
 				{ Screens.Clan, ("GameUI.ClanScreen", new[] { ChildPart("ClanScreenPart") }) },
-				{ Screens.PostCombat, ("MVCS.View.PostCombat.PostCombatScreen", new[] { ChildPart("MVCS.View.PostCombat.PostCombatView", ("ModeTabController.tabButtons", Tabs(4)), ("RewardsInfoGroup", Hidden), ("RewardsInfoGroup#battleChestsTab", null)) }) },
+				{ Screens.PostCombat, ("MVCS.View.PostCombat.PostCombatScreen", new[] { ChildPart("MVCS.View.PostCombat.PostCombatView", ("ModeTabController.tabButtons", Tabs(4)), ("RewardsInfoGroup", Hidden), ("RewardsInfoGroup#battleChestsTab", null),
+					// The player's tab plays a clip of the kind of its player and result.
+					("PersonalStatsPanel", new Part("MVCS.View.PostCombat.PostCombatPlayerTabWidget", ("", new Part("UnityEngine.Animation", new[] { "Normal", "Premium", "LittlePremium" }
+						.SelectMany(kind => new[] { kind + "Win", kind + "Lose" }).Select(clip => ("clip", (object)new AnimationClip { name = clip, length = 1 })).ToArray()))))) }) },
 				{ Screens.Matchmaking, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingUI")) }) },
 				{ Screens.Profile, ("GameUI.ProfileScreen", new[] { ChildPart("GameUI.ProfileScreenPart") }) },
 				{ Screens.BankPromo, ("GameUI.BankScreen", new[] { ChildPart("GameUI.BankPromoPart"), resources }) },

@@ -1,5 +1,5 @@
 // The engine content the code loads beyond the bootstrap objects: the resource provider assets of
-// ResourcesInit, the menu's screens, universal popups and reward popup, the battle location scenes, and the
+// ResourcesInit, universal popups and reward popup, the battle location scenes, and the
 // prefabs of the bot and online matches, the mechs, the bots and the battle's UI. There is no art: each is a blank placeholder holding the components the code
 // fetches from it, with the serialized values the code implies (empty, never null, where the
 // engine deserializes a string, an array or a serializable class).

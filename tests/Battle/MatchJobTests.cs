@@ -31,26 +31,42 @@ namespace Tests.Battle
 		}
 
 		// The player's garage as shipped, with bot matches after a short wait that start half a
-		// second after they load, where an empty team loses after a minute, and one of the host's
-		// mechs in the first hangar slot.
+		// second after they load, where an empty team loses after a minute, the battle chests on,
+		// and one of the host's mechs in the first hangar slot.
 		private static void GarageReplies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			garage = garage
-				.Replace("<botWaitTimings />", "<botWaitTimings><float>0.1</float><float>0.1</float><float>0.1</float></botWaitTimings>")
-				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>3<")
+				.Replace("<botWaitTimings />", "<botWaitTimings>" + string.Concat(System.Linq.Enumerable.Repeat("<float>0.1</float>", 6)) + "</botWaitTimings>")
+				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>6<")
 				.Replace("<BotTeamDestructionTimeout>0<", "<BotTeamDestructionTimeout>60<")
 				.Replace("<botStartDelay>0<", "<botStartDelay>0.5<")
+				.Replace("<BattleChestsEnabled>false<", "<BattleChestsEnabled>true<")
 				.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
 					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
+			// The match's result: its reward and experience, and the battle chests' honor after it
+			// (the honor reward the match earned takes it from 20 to 45).
 			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
 			{
 				complete = true,
 				rewards = new System.Collections.Generic.List<BattleMechs.Client.Message.Battle.Reward>
 				{
-					new BattleMechs.Client.Message.Battle.Reward { rewardType = "TOTAL", softAmount = 120 },
+					new BattleMechs.Client.Message.Battle.Reward { rewardType = "TOTAL", softAmount = 120, expAmount = 30 },
+				},
+				BattleChestStatusMessage = new BattleMechs.Client.Message.Chest.BattleChestStatusMessage
+				{
+					CurrentHonor = 45,
+					BattleChestInfoMessages = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.BattleChestInfoMessage>
+					{
+						new BattleMechs.Client.Message.Chest.BattleChestInfoMessage { LeagueType = "BRONZE", RequiredHonor = 100, Status = "CLOSED" },
+					},
+					ChestRewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.BattleChestRewardMessage>(),
+					HonorRewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.BattleHonorRewardInfo>
+					{
+						new BattleMechs.Client.Message.Chest.BattleHonorRewardInfo { Honor = 25, Acquired = true, RewardType = "SOFT" },
+					},
 				},
 			});
 		}
@@ -125,6 +141,31 @@ namespace Tests.Battle
 			Assert.True(info.battleCompleted);
 			// The menu shows the match's results first.
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI.UIRoot.ScreensManager.GetCurrentScreenType() == GameUI.ScreensManager.Screens.PostCombat), Log);
+		}
+
+		// The match's result, as the post-combat screen shows it: its mediator runs the scenario of
+		// the match just left (a bot match), whose widgets show the reward, honor and experience.
+		[AppJob]
+		public void AfterABotMatchThePostCombatScreenShowsItsRewardHonorAndExperience()
+		{
+			StartedBotMatch();
+			SpawnedPlayer();
+			Func<GameUI.ScreensManager> screens = () => MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && MenuContext.CoreGameUI != null
+				&& !screens().InTransition && screens().GetCurrentScreenType() == GameUI.ScreensManager.Screens.PostCombat), Log);
+			var view = screens().currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>();
+			var info = ApplicationContext.MatchStorage.LastMatchInfo;
+			Assert.True(RunUntil(() => info.battleResult != null && !view.LoadingSymbolObject.activeSelf), Log);
+			AppJobs.Host.Step();
+
+			// The player skips the widgets' counting up, as the skip button does.
+			view.OnSkipAnimationButtonClicked();
+			AppJobs.Host.Step();
+
+			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
+			Assert.Equal("120", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text);
+			Assert.Equal("+25", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#honorVal").text);
+			Assert.Equal("+30", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text);
 		}
 
 		[AppJob]

@@ -172,10 +172,11 @@ namespace Tests.Menu
 			chests.CachedStatus().Then(x => status = x);
 			Assert.True(RunUntil(() => status != null), Log);
 			Assert.Equal(3, status.RegularChestInfoLite.CurrentCount);
-			Assert.Equal(1, changed);
+			// (The garage's chests panel may have asked for the status first.)
+			int announced = changed;
 
 			chests.OpenAll();
-			Assert.True(RunUntil(() => changed == 2), Log);
+			Assert.True(RunUntil(() => changed == announced + 1), Log);
 			Assert.False(chests.RegularChestsEnabled);
 			Exception refused = null;
 			chests.CachedStatus().Catch(e => refused = e);

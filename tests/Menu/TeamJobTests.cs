@@ -116,9 +116,11 @@ namespace Tests.Menu
 			ReplyHangar("v1/duels/rejoin-after-battle", "", 409);
 		}
 
-		// The festivals, the rare drops of the running lottery, and one festival's reward history.
+		// The festivals, the rare drops of the running lottery (whose containers the garage's banner
+		// loads), and one festival's reward history.
 		private static void HappeningReplies()
 		{
+			Reply("gacha/container/list/LOTTERY", new GachaClientSettings { Gachas = new Collection<GachaContainerSettings>() });
 			Reply("happening/festivals-info", new System.Collections.Generic.List<BattleMechs.Client.Message.Festival.FestivalInfoMessage>
 			{
 				new BattleMechs.Client.Message.Festival.FestivalInfoMessage { Id = new DateRangeWithId { id = "fest-1", fromTime = 0, toTime = long.MaxValue / 2 } },
@@ -211,70 +213,6 @@ namespace Tests.Menu
 			Assert.Equal(ResponseError.PAGE_NOT_FOUND, Assert.IsType<RestClient.ResourceException>(missing).Code);
 		}
 
-		// The post-combat screen as its prefab holds it: the view, with an object (and the widget's
-		// component) for each of its widgets.
-		private static PostCombatView PostCombatScreen()
-		{
-			var screen = new UnityEngine.GameObject("PostCombat");
-			screen.SetActive(false);
-			var view = screen.AddComponent<PostCombatView>();
-			Fill(view, 2);
-			foreach (var linked in new[] { typeof(MVCS.View.Chest.Widgets.BattleResultBackgroundWidget), typeof(PostCombatBattleChestsTabWidget) })
-			{
-				var widget = new UnityEngine.GameObject(linked == typeof(PostCombatBattleChestsTabWidget) ? "#battleChestsTab" : "#battleResultBackgroundWidget");
-				widget.transform.SetParent(screen.transform, false);
-				Fill(widget.AddComponent(linked), 1);
-			}
-			for (int i = 0; i < view.ModeTabController.tabButtons.Length; i++)
-			{
-				var tab = view.ModeTabController.tabButtons[i];
-				tab.index = i;
-				(tab.GetComponent<UnityEngine.UI.Button>() ?? tab.gameObject.AddComponent<UnityEngine.UI.Button>()).image = tab.gameObject.AddComponent<UnityEngine.UI.Image>();
-			}
-			view.LoadingSymbolObject.SetActive(false);
-			screen.SetActive(true);
-			return view;
-		}
-
-		private static void Fill(UnityEngine.Component owner, int depth)
-		{
-			const System.Reflection.BindingFlags Fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
-			for (Type type = owner.GetType(); type != typeof(UnityEngine.MonoBehaviour) && type != null; type = type.BaseType)
-				foreach (var field in type.GetFields(Fields))
-				{
-					bool serialized = field.IsPublic || field.IsDefined(typeof(UnityEngine.SerializeField), false);
-					if (!serialized || field.GetValue(owner) != null && !(field.GetValue(owner) is UnityEngine.Object o && o == null))
-						continue;
-					var child = new UnityEngine.GameObject(field.Name);
-					child.transform.SetParent(owner.transform, false);
-					if (field.FieldType == typeof(UnityEngine.GameObject))
-						field.SetValue(owner, child);
-					else if (typeof(UnityEngine.Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
-					{
-						var component = child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType);
-						field.SetValue(owner, component);
-						if (depth > 0)
-							Fill(component, depth - 1);
-					}
-					else if (field.FieldType.IsArray && typeof(UnityEngine.Component).IsAssignableFrom(field.FieldType.GetElementType()))
-					{
-						// One element a post-combat tab.
-						var items = Array.CreateInstance(field.FieldType.GetElementType(), 4);
-						for (int i = 0; i < items.Length; i++)
-						{
-							var item = new UnityEngine.GameObject(field.Name + i).AddComponent(field.FieldType.GetElementType());
-							item.transform.SetParent(child.transform, false);
-							items.SetValue(item, i);
-							if (depth > 0)
-								Fill(item, depth - 1);
-						}
-						field.SetValue(owner, items);
-					}
-					else
-						UnityEngine.Object.Destroy(child);
-				}
-		}
-
 		// The match just left is the last match info as its logger keeps it (the logger of a bot match
 		// whose result the server has not given yet); the screen waits for it, and leaving the
 		// screen forgets the match.
@@ -285,10 +223,12 @@ namespace Tests.Menu
 			var logger = new UnityEngine.GameObject("Logger").AddComponent<Game.Logger.BotKOHLogger>();
 			AppJobs.Host.Step();
 			Assert.Same(logger, ApplicationContext.MatchStorage.LastMatchInfo);
+			var screens = MenuContext.CoreGameUI.UIRoot.ScreensManager;
 
-			var view = PostCombatScreen();
-			view.Show();
+			GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.PostCombat);
 
+			Assert.True(RunUntil(() => !screens.InTransition && screens.GetCurrentScreenType() == GameUI.ScreensManager.Screens.PostCombat), Log);
+			var view = screens.currentScreen.GetComponentInChildren<PostCombatView>();
 			Assert.True(view.LoadingSymbolObject.activeSelf, Log);
 			Assert.IsType<PostCombatTeamTabWidget>(view.TeamTabWidget);
 
