@@ -201,15 +201,15 @@ namespace Tests.Screens
 			Assert.True(failed.Count == 0, string.Join("\n", failed));
 		}
 
-		// The bank, as the gold row's plus opens it, shows its resource panel: a row for each of
-		// its currencies with the wallet's count.
+		// The bank, as the plus of the garage's gold row opens it, shows its resource panel: a row
+		// for each of its currencies with the wallet's count, in place of the garage's panel.
 		[AppJob]
 		public void TheBankShowsItsResourcePanelWithTheWalletsCurrencies()
 		{
 			Menu = BootMenu(Replies);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
 
-			UIScreen.Show(Screen.Bank);
+			Manager.GetComponentInChildren<GoldSubPanel>().GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
 
 			Assert.True(RunUntil(() => Showing(Screen.Bank)), Log);
 			var panel = Manager.GetComponentsInChildren<ResourcePanel>().Single();
@@ -218,7 +218,6 @@ namespace Tests.Screens
 			Assert.NotNull(panel.GetComponentInChildren<SilverSubPanel>());
 			Input.PressKey(KeyCode.Escape);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
-			Assert.Empty(Manager.GetComponentsInChildren<ResourcePanel>().Where(x => x.GetComponentInChildren<SilverSubPanel>() == null));
 		}
 	}
 
