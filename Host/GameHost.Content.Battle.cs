@@ -69,7 +69,7 @@ namespace Host
 		}
 
 		// The provider assets ResourcesInit holds (by its field), made once a run, each enabled
-		// with its entries (an id's prefab under Mechs/, Bots/ or Equipment/).
+		// with its entries (an id's prefab under Mechs/, HangarMechs/, Bots/ or Equipment/).
 		private static Dictionary<string, ScriptableObject> _providers;
 
 		private static void RegisterProviders()
@@ -79,7 +79,7 @@ namespace Host
 				{ "_actorProviderObject", Provider<MechProviderAsset>("Mechs/", MechType + "#1#1") },
 				{ "_actorConfigProviderObject", Provider<MechConfigProviderAsset>(null) },
 				{ "_hangarEquipProviderObject", Provider<Game.Equipment.HangarEquipmentProviderAsset>(null) },
-				{ "_hangarMechsProviderObject", Provider<HangarMechProviderAsset>(null) },
+				{ "_hangarMechsProviderObject", Provider<HangarMechProviderAsset>("HangarMechs/", MechType) },
 				{ "_equipmentProviderObject", Provider<Game.Equipment.EquipmentProviderAsset>("Equipment/", Array.ConvertAll(Weapons, id => id + "#1#1")) },
 				{ "_equipmentConfigProviderObject", Provider<Game.Equipment.EquipmentConfigProviderAsset>("Equipment/Configs/", Weapons) },
 				{ "_botsProviderObject", Provider<BotProviderAsset>("Bots/", Bots) },
@@ -115,7 +115,7 @@ namespace Host
 			GameObject botLogger = Build("Matches/BotKOHLogger", "Game.Logger.BotKOHLogger").gameObject;
 			Component botMatch = Build("Matches/KOHBotMatch", "KOHBotMatch",
 				("_maxMatchDuration", BotMatchSeconds), ("_matchLoggerPrefab", botLogger), ("_matchAdditiveScene", additive));
-			Part(botMatch.gameObject, "BotMasterController",
+			Built(botMatch.gameObject, "BotMasterController",
 				("friendsPresets", new[] { new BotMasterController.BotsPreset { botIds = new[] { Bots[0] } } }));
 
 			// The online match starts half a second after the master client sets it up, lasts ten
@@ -128,12 +128,12 @@ namespace Host
 			// The player's mech is a networked object: its view and its network parts.
 			GameObject mech = MechPrefab("Mechs/" + MechType);
 			mech.AddComponent<PhotonView>();
-			Part(mech, "NetMech");
+			Built(mech, "NetMech");
 			foreach (string name in Bots)
 				BotPrefab(name);
 
 			Weapon("gun", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f));
-			Part(Weapon("burst", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f)), "Game.Weapon.WeaponBurstController", ("_burstLength", 3), ("_burstInterval", 1f));
+			Built(Weapon("burst", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f)), "Game.Weapon.WeaponBurstController", ("_burstLength", 3), ("_burstInterval", 1f));
 			Weapon("charge", "Game.Weapon.ChargeParticleGun", ("_projectileSpeed", 200f), ("_maxCharge", 5), ("_chargeRate", 2f));
 			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damage", 10f), ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f));
 			Weapon("laser", "Game.Weapon.Laser");
@@ -141,7 +141,7 @@ namespace Host
 			// The battle UI the location's gameplay controller loads: the HUD and the spawn panel,
 			// whose presenter hands the match's garage on to the spawn service.
 			Component ui = Build("UI/GameplayUI", "GameplayUI");
-			Component spawnPanel = Part(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel");
+			Component spawnPanel = Built(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel");
 			// Its spawn point button, with the beacon it shows, is hidden but in the modes with a map.
 			var pointButton = (GameObject)ValueAt(spawnPanel, "_selectPointButton");
 			((Component)ValueAt(spawnPanel, "_pointKohBeaconProvider")).transform.SetParent(pointButton.transform, false);
@@ -156,7 +156,7 @@ namespace Host
 			ray.AddComponent<MeshRenderer>().material = new Material("ZoneRay");
 			GameObject area = Child(zone, "Area");
 			area.AddComponent<Projector>().material = new Material("ZoneArea");
-			Part(zone, "CaptureZone", ("neutralRay", ray), ("neutralZone", area), ("zonesVisibleDistance", 100f), ("zoneToAlphaTime", 2f));
+			Built(zone, "CaptureZone", ("neutralRay", ray), ("neutralZone", area), ("zonesVisibleDistance", 100f), ("zoneToAlphaTime", 2f));
 
 			// The multi-kill banner the match context puts up.
 			Prefab("UI/InfoElements/MultiKill", "GameUI.MultiKillView");
@@ -179,13 +179,13 @@ namespace Host
 			body.height = 4;
 			body.radius = 1.5f;
 			mech.AddComponent<Animator>();
-			Part(mech, "Game.Damage.DamageController", ("_secureMaxHp", new Game.Secure.SecureFloat(100)));
-			Part(mech, "Game.Damage.Hitable", ("_damageController", mech));
+			Built(mech, "Game.Damage.DamageController", ("_secureMaxHp", new Game.Secure.SecureFloat(100)));
+			Built(mech, "Game.Damage.Hitable", ("_damageController", mech));
 			GameObject torso = Child(mech, "Torso");
 			torso.transform.localPosition = new Vector3(0, 2, 0);
-			Component turret = Part(torso, "Game.Weapon.Turret", ("_maxTargetDistance", 100f), ("_horizRotationSpeed", 180f), ("_vertRotationSpeed", 180f));
-			Part(mech, "MechPorts", ("ports", new MechEquipmentSlotCollection.Config { slots = new[] { Mount(torso, -1), Mount(torso, 1) } }));
-			Part(mech, "Mech", ("_aimPointHeight", 2f), ("_aimingControllerComponent", turret),
+			Component turret = Built(torso, "Game.Weapon.Turret", ("_maxTargetDistance", 100f), ("_horizRotationSpeed", 180f), ("_vertRotationSpeed", 180f));
+			Built(mech, "MechPorts", ("ports", new MechEquipmentSlotCollection.Config { slots = new[] { Mount(torso, -1), Mount(torso, 1) } }));
+			Built(mech, "Mech", ("_aimPointHeight", 2f), ("_aimingControllerComponent", turret),
 				("animControllerConfig.velocityDamping", 5f), ("animJumpingConfig.jumpVertImpulse", 12f), ("animJumpingConfig.jumpHorizImpulse", 4f),
 				("mechDynamicsConfig.sqVertVelocityTreshold", 0.01f), ("mechDynamicsConfig.groundTestDistance", 50f), ("mechDynamicsConfig.maxDistanceToGround", 0.5f),
 				("mechDynamicsConfig.minLandingVertVelocity", -1f), ("mechDynamicsConfig.minLandingDistance", 1f),
@@ -209,9 +209,9 @@ namespace Host
 		{
 			GameObject bot = MechPrefab("Bots/" + name);
 			var weapons = new[] { new BotMechController.EquipmentCfg { equipmentId = "gun" }, new BotMechController.EquipmentCfg { equipmentId = "rocket" } };
-			Part(bot, "BotMechController", ("nickName", name), ("equipments", weapons),
+			Built(bot, "BotMechController", ("nickName", name), ("equipments", weapons),
 				("debugServerProperties.playerId", "bot-" + name), ("debugServerProperties.mechId", "bot-mech-" + name));
-			var behaviours = (BotBehavioursController)Part(bot, "BotBehavioursController");
+			var behaviours = (BotBehavioursController)Built(bot, "BotBehavioursController");
 			foreach (var f in typeof(BotBehavioursController).GetFields())
 				if (f.FieldType == typeof(BotBehavioursController.BotBehaviours))
 					f.SetValue(behaviours, BotBehavioursController.BotBehaviours.IgnoreThisEvent);
@@ -225,11 +225,11 @@ namespace Host
 		private static GameObject Weapon(string id, string kind, params (string Field, object Value)[] values)
 		{
 			GameObject go = Prefab("Equipment/" + id);
-			Component weapon = Part(go, kind, ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
+			Component weapon = Built(go, kind, ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
 				("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_isReloadLockShooting", true), ("_maxRange", 100f), ("_damage", 1f));
 			foreach (var value in values)
 				SetPath(weapon, value.Field, value.Value);
-			Part(go, "Game.Equipment.Equipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
+			Built(go, "Game.Equipment.Equipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
 			Build("Equipment/Configs/" + id, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + id), ("equipmentName", id));
 			return go;
 		}
@@ -253,14 +253,14 @@ namespace Host
 			GameObject camera = Child(level, "BattleCamera");
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>();
-			Part(camera, "Game.Camera.ThirdPersonCameraController");
+			Built(camera, "Game.Camera.ThirdPersonCameraController");
 			camera.AddComponent<SpectatorController>();
-			Part(level, "Game.Core.GameplayController");
-			Part(level, "Game.Match.SpawnPoints", ("_matchTypeMask", matchTypes), ("_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = points } }));
+			Built(level, "Game.Core.GameplayController");
+			Built(level, "Game.Match.SpawnPoints", ("_matchTypeMask", matchTypes), ("_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = points } }));
 
 			var captureZone = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(CaptureZonePrefab), ZonePosition, Quaternion.identity, level.transform).GetComponent<CaptureZone>();
 			captureZone.gameObject.SetActive(false);
-			Part(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH),
+			Built(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH),
 				("_captureZoneSets", new[] { new CaptureZones.CaptureZoneSet { captureZones = new[] { captureZone } } }));
 			level.SetActive(true);
 		}

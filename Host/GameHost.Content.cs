@@ -1,5 +1,5 @@
-// The engine content the code loads beyond the bootstrap objects: the menu's screens, universal
-// popups and reward popup (the battle's: GameHost.Content.Battle.cs). There is no art: each is a blank placeholder holding the components the code
+// The engine content the code loads beyond the bootstrap objects: the universal popups and the
+// reward popup (the screens': GameHost.Content.Screens.cs; the battle's: GameHost.Content.Battle.cs). There is no art: each is a blank placeholder holding the components the code
 // fetches from it, with the serialized values the code implies (empty, never null, where the
 // engine deserializes a string, an array or a serializable class).
 using System;
@@ -11,14 +11,6 @@ namespace Host
 {
 	public sealed partial class GameHost
 	{
-		// The menu's screens, each loaded by ScreensManager from UI/Screens/ by its name: a blank
-		// screen, which registers itself with the screens manager as it wakes.
-		private static void RegisterScreens()
-		{
-			foreach (string screen in Enum.GetNames(typeof(GameUI.ScreensManager.Screens)))
-				Prefab("UI/Screens/" + screen, "GameUI.UIScreen");
-		}
-
 		// The universal popup (UniversalPopup.Create), and the popups built on it that have no
 		// parts of their own (the error, clan gift and upgrade skip popups): a blank window with its
 		// close button, caption, text and row of buttons (in a column, which sizes the row), and the
