@@ -433,9 +433,10 @@ namespace UnityEngine
             if (destroyed) return;
             destroying = true;
             if (activeInHierarchy) RunDeactivation();
-            foreach (Transform child in transformRef.ChildrenSnapshot()) child.gameObject.DestroyNow();
+            // The object's own components go first, while its children are still there, then the children.
             foreach (Component c in ComponentList.ToArray())
                 if (!(c is Transform)) c.DestroyNow();
+            foreach (Transform child in transformRef.ChildrenSnapshot()) child.gameObject.DestroyNow();
             Transform oldParent = transformRef.parent;
             transformRef.DetachFromParent();
             if (oldParent != null) oldParent.ChildrenChanged();
