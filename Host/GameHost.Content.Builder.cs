@@ -184,7 +184,8 @@ namespace Host
 
 		// Sets a field path of a built object: each name but the last leads through a field's value.
 		// A GameObject given for a component field is that object's component (a prefab the field
-		// refers to); a Handler given for an event links it.
+		// refers to), and the blank child made for the field goes; a Handler given for an event links
+		// it, and for a button (or a blank object, made a button) links its click.
 		private static void SetPath(object root, string path, object value)
 		{
 			object target = root;
@@ -192,16 +193,27 @@ namespace Host
 			for (int i = 0; i < names.Length - 1; i++)
 				target = Field(target.GetType(), names[i]).GetValue(target);
 			FieldInfo field = Field(target.GetType(), names[names.Length - 1]);
+			object old = field.GetValue(target);
 			var handler = value as Handler;
 			if (handler != null)
 			{
 				object listener = handler.Target == null ? root : ValueAt(root, handler.Target);
-				((UnityEngine.Events.UnityEventBase)field.GetValue(target)).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
+				// For a button (or a blank object, made a button): its click.
+				if (old is GameObject)
+					old = ((GameObject)old).AddComponent<UnityEngine.UI.Button>();
+				if (old is UnityEngine.UI.Button)
+					old = ((UnityEngine.UI.Button)old).onClick;
+				((UnityEngine.Events.UnityEventBase)old).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
 				return;
 			}
 			if (value is GameObject && typeof(Component).IsAssignableFrom(field.FieldType))
 				value = ((GameObject)value).GetComponent(field.FieldType);
 			field.SetValue(target, value);
+			// The blank child made for the field gives way to the value.
+			GameObject blank = old is Component ? ((Component)old).gameObject : old as GameObject;
+			GameObject given = value is Component ? ((Component)value).gameObject : value as GameObject;
+			if (blank != null && blank != given && blank.name == field.Name && blank.transform.parent != null)
+				UnityEngine.Object.DestroyImmediate(blank);
 		}
 
 		private static object ValueAt(object root, string path)

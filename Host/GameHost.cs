@@ -212,12 +212,6 @@ namespace Host
 			RegisterQualityAssets();
 			// The loading background shown while the menu loads: a picture, nothing more.
 			Prefab("UI/gamebg");
-			// The loading splash the garage loader shows while the profile loads.
-			GameObject loading = Prefab("UI/Popups/LoadingPopup");
-			GameObject image = Child(loading, "LoadingImage");
-			Set(Add(loading, "GameUI.LoadingPopup"), "_loadingImage", image);
-			// The popup asking to accept the licence agreement when the server requires it.
-			Prefab("UI/Popups/Eula/EulaNotificationPopup", "View.Eula.EulaNotificationPopup");
 			RegisterProviders();
 			RegisterScreens();
 			RegisterPopups();

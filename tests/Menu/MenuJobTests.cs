@@ -88,7 +88,7 @@ namespace Tests.Menu
 		{
 			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage
 			{
-				BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo> { new BattleMechs.Client.Message.Buff.BuffInfo { Id = "armor" }, new BattleMechs.Client.Message.Buff.BuffInfo { Id = "speed" } },
+				BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo> { Buff("armor"), Buff("speed") },
 				PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage(),
 			});
 			Reply("buff/activate", new BattleMechs.Client.Message.Buff.BuffActivateConflictMessage
@@ -97,6 +97,16 @@ namespace Tests.Menu
 				CurrentBuffId = new IdWithString { id = "speed" },
 				NewBuffId = new IdWithString { id = "armor" },
 			});
+			Reply("buff/replace", new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage
+			{
+				ActiveBuffs = new Collection<BattleMechs.Client.Message.Buff.ActiveBuff> { new BattleMechs.Client.Message.Buff.ActiveBuff { id = "armor", Classifier = "armor", ActiveTill = long.MaxValue / 2 } },
+				StoredBuffs = new Collection<BattleMechs.Client.Message.Buff.StoredBuff>(),
+			});
+		}
+
+		private static BattleMechs.Client.Message.Buff.BuffInfo Buff(string id)
+		{
+			return new BattleMechs.Client.Message.Buff.BuffInfo { Id = id, Classifier = id, Prices = new Collection<IdWithLong> { new IdWithLong { id = "HARD", value = 50 } } };
 		}
 
 		private static LuckyHappening RefreshedLottery(DiContainer container)
@@ -202,8 +212,9 @@ namespace Tests.Menu
 			public BattleMechs.Client.Message.Buff.BuffActivateConflictMessage Conflict;
 		}
 
+		// The conflict shows its popup, whose buy button replaces the active buff with the new one.
 		[AppJob]
-		public void TheBuffShopListsItsBuffsAndHoldsTheConflictOfAnActivation()
+		public void TheBuffShopListsItsBuffsAndAConflictingActivationReplacesTheActiveBuffFromItsPopup()
 		{
 			DiContainer container = BootMenu();
 			var shop = container.Resolve<Game.Core.IBuffShopService>();
@@ -218,6 +229,12 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => { container.Inject(reader); return reader.Conflict != null; }), Log);
 			Assert.Equal("speed", reader.Conflict.CurrentBuffId.id);
 			Assert.Equal("armor", reader.Conflict.NewBuffId.id);
+
+			MVCS.View.Buffs.BuffConflictPopupView popup = null;
+			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<MVCS.View.Buffs.BuffConflictPopupView>()) != null && popup.gameObject.activeInHierarchy), Log);
+			PopupJobTests.Click(popup, "_buyButton");
+			Assert.True(RunUntil(() => popup == null && shop.Active.Count == 1), Log);
+			Assert.Equal("armor", shop.Active[0].id);
 		}
 	}
 

@@ -15,39 +15,31 @@ namespace Tests.Menu
 {
 	// The shop-side menu jobs, run as the program joins them (see MenuJobTests): the booted app's
 	// Menu scene container, the stand-in server answering with the replies written here, and the
-	// popups the jobs open given to Resources as the build packs them.
+	// popups the jobs open from the host's content.
 	[Collection("Engine")]
 	public class ShopJobTests
 	{
-		private static GameObject _prefabs;
-
 		private static DiContainer BootMenu()
 		{
-			DiContainer container = AppJobs.BootMenu(() =>
+			return AppJobs.BootMenu(() =>
 			{
 				GarageReply();
 				QuestReplies();
 				UpgradeReplies();
-				// The menu installer loads the bank definition as it installs.
-				BankDefinitionAsset();
 			});
-			// The boot starts the engine afresh, so the assets come after it.
-			if (_prefabs == null)
-			{
-				ScratchCardsAssets();
-				PremiumAssets();
-				GenericCurrencyPopupAsset();
-			}
-			return container;
+		}
+
+		/// <summary>The player's garage as shipped.</summary>
+		public static GarageMessage ShippedGarage()
+		{
+			using (var stream = File.OpenRead(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml")))
+				return (GarageMessage)new XmlSerializer(typeof(GarageMessage)).Deserialize(stream);
 		}
 
 		// The player's garage as shipped, with what the shop jobs read.
 		private static void GarageReply()
 		{
-			var serializer = new XmlSerializer(typeof(GarageMessage));
-			GarageMessage garage;
-			using (var stream = File.OpenRead(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml")))
-				garage = (GarageMessage)serializer.Deserialize(stream);
+			GarageMessage garage = ShippedGarage();
 			garage.customParamsMessage.ScratchCardsConfigMessage = new ScratchCardsConfigMessage
 			{
 				ScratchCardsBannerEnabled = true,
@@ -56,7 +48,9 @@ namespace Tests.Menu
 			};
 			garage.fullPlayer.softMoney = 5000;
 			garage.fullPlayer.hardMoney = 300;
-			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 1), Mech("m2", 1) };
+			MechMessage dear = Mech("m3", 1);
+			dear.softUpgradeCost = 100000;
+			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 1), Mech("m2", 1), dear };
 			garage.products.productsLite = new Collection<ProductLiteMessage>
 			{
 				new ProductLiteMessage { sku = "tokens_100", productType = "LUCKY_TOKEN", amount = 100, price = 0.99 },
@@ -66,7 +60,7 @@ namespace Tests.Menu
 			Reply("garagewithtypes2", garage);
 		}
 
-		private static MechMessage Mech(string id, int level)
+		public static MechMessage Mech(string id, int level)
 		{
 			return new MechMessage { id = id, itemId = "walker", level = level, rank = 1, softUpgradeCost = 400, hardFastUpgradeCost = 20, slots = new Collection<SlotsKeyValuePair>() };
 		}
@@ -76,6 +70,8 @@ namespace Tests.Menu
 			Reply("mech/upgrade2", new UpgradeResponse { itemId = "m1", type = UpgradeType.mech, startTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), upgradeTime = 3600, skipHardCost = 30 });
 			Reply("mech/info/m1", Mech("m1", 1));
 			Reply("mech/skipupgrade2", new UpgradeEndResponse { id = "m1" });
+			// The hard price of the soft the player lacks for the dearer upgrade.
+			Reply("player/price/95000", new IntBean { value = 20 });
 		}
 
 		private static void QuestReplies()
@@ -85,93 +81,6 @@ namespace Tests.Menu
 				skipPrice = 7,
 				quests = new Collection<QuestInfo> { new QuestInfo { id = "win3", name = "Win three", description = "Win three battles" } },
 			});
-		}
-
-		private static void ScratchCardsAssets()
-		{
-			GameObject popup = Prefab("UI/Popups/ScratchCards/ScratchCardsPopup");
-			popup.AddComponent<MVCS.View.ScratchCards.ScratchCardsPopup.ScratchCardsPopup>();
-			var selector = ScriptableObject.CreateInstance<MVCS.View.ScratchCards.ScratchCardsPopup.ScratchCardsPathSelector>();
-			Type pairType = selector.GetType().GetNestedType("StorePopupPathPair", BindingFlags.NonPublic);
-			Array pairs = Array.CreateInstance(pairType, 1);
-			object pair = Activator.CreateInstance(pairType);
-			Host.GameHost.Set(pair, "Store", BattleMechs.Client.AbstractResource.Store);
-			Host.GameHost.Set(pair, "PopupPath", "UI/Popups/ScratchCards/ScratchCardsPopup");
-			pairs.SetValue(pair, 0);
-			Host.GameHost.Set(selector, "_storePopupPathPairs", pairs);
-			Resources.Register("UI/Popups/ScratchCards/ScratchCardsPathSelector", selector);
-		}
-
-		private static void BankDefinitionAsset()
-		{
-			var icons = ScriptableObject.CreateInstance<GameUI.ResourceSpriteCollection>();
-			Host.GameHost.Set(icons, "_resourceFolder", "UI/Bank/");
-			Host.GameHost.Set(icons, "_icons", new[] { new GameUI.ResourceSpriteCollection.IconInfo { Id = "tokens", ViewId = "tokens" } });
-			Resources.Register("UI/Bank/tokens", Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
-			var iap = new Definitions.IapBankDefinition();
-			Host.GameHost.Set(iap, "_sku", "tokens_100");
-			Host.GameHost.Set(iap, "_viewId", "tokens");
-			var tokens = new Definitions.BankCurrencyDefinition();
-			Host.GameHost.Set(tokens, "_currencyId", "LUCKY_TOKEN");
-			Host.GameHost.Set(tokens, "_iaps", new List<Definitions.IapBankDefinition> { iap });
-			var bank = ScriptableObject.CreateInstance<Definitions.BankDefinition>();
-			Host.GameHost.Set(bank, "_resourceSpriteCollection", icons);
-			Host.GameHost.Set(bank, "_bankDefs", new List<Definitions.BankCurrencyDefinition> { tokens });
-			Resources.Register("Definitions/BankDefinition", bank);
-		}
-
-		// The generic currency popup: a list of product tiles, each with its icon, reward and buy button.
-		private static void GenericCurrencyPopupAsset()
-		{
-			GameObject popup = Prefab("UI/Popups/GenericCurrencyBuyPopup");
-			popup.AddComponent<UI_2._0.Popups.BuyGenericCurrencyPopup>();
-			Child(popup, "#title").AddComponent<UnityEngine.UI.Text>();
-			Child(popup, "#closeButton").AddComponent<UnityEngine.UI.Button>();
-			GameObject item = Child(Child(popup, "#itemsDataGroup"), "#item");
-			Child(item, "#icon").AddComponent<UnityEngine.UI.RawImage>();
-			Child(item, "#buy-back").AddComponent<UnityEngine.UI.Button>();
-			GameObject reward = Child(item, "#reward");
-			GameObject icon = Child(reward, "#icon");
-			icon.AddComponent<UnityEngine.UI.Image>();
-			icon.AddComponent<ChangeIconById>().iconById = new ChangeIconById.IconById[0];
-			Child(reward, "#value").AddComponent<UnityEngine.UI.Text>();
-			GameObject buy = Child(item, "#buy-button");
-			buy.AddComponent<UnityEngine.UI.Button>();
-			Child(buy, "#value").AddComponent<UnityEngine.UI.Text>();
-		}
-
-		// The premium offer: its product buttons' row and its bonus texts.
-		private static void PremiumAssets()
-		{
-			GameObject premium = Prefab("UI/Popups/PremiumPopup");
-			var popup = premium.AddComponent<GameUI.PremiumPopup>();
-			popup.buttons = Child(premium, "Buttons").AddComponent<GameUI.BaseButtonsForPopup>();
-			Host.GameHost.Set(popup, "_premiumProductsSku", new List<string> { "premium_week", "premium_month" });
-			Host.GameHost.Set(popup, "_bonusSCText", Child(premium, "BonusSC").AddComponent<UnityEngine.UI.Text>());
-			Host.GameHost.Set(popup, "_bonusXPText", Child(premium, "BonusXP").AddComponent<UnityEngine.UI.Text>());
-			Host.GameHost.Set(popup, "_battleBonusPanel", Child(premium, "BattleBonus"));
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		// A prefab: an object kept under an inactive holder (it never wakes), copied out by Instantiate.
-		private static GameObject Prefab(string path)
-		{
-			if (_prefabs == null)
-			{
-				_prefabs = new GameObject("ShopPrefabs");
-				_prefabs.SetActive(false);
-				UnityEngine.Object.DontDestroyOnLoad(_prefabs);
-			}
-			var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-			go.transform.SetParent(_prefabs.transform, false);
-			Resources.Register(path, go);
-			return go;
 		}
 
 		[AppJob]
@@ -234,6 +143,25 @@ namespace Tests.Menu
 		}
 
 		[AppJob]
+		public void AnUpgradeWithoutEnoughSoftOffersItsConversionAtTheServersHardPriceAndCancelUpgradesNothing()
+		{
+			DiContainer container = BootMenu();
+			var upgrades = container.Resolve<MVCS.Services.Player.IUpgradeService>();
+			bool ended = false;
+			IUpgradableItem upgraded = null;
+
+			upgrades.StartUpgrade(Player.garage.GetMechInfoById("m3"), "garage", x => { ended = true; upgraded = x; });
+
+			GameUI.ConversionPopup popup = null;
+			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GameUI.ConversionPopup>()) != null && popup.ButtonsContainer.ButtonList[1].HasPrice), Log);
+			Assert.Contains("20", popup.ButtonsContainer.ButtonList[1].transform.Find("_priceText").GetComponent<UnityEngine.UI.Text>().text);
+			PopupJobTests.Click(popup.ButtonsContainer.ButtonList[0], "_button");
+			Assert.True(RunUntil(() => popup == null && ended), Log);
+			Assert.Null(upgraded);
+			Assert.False(upgrades.IsUpgrading(Player.garage.GetMechInfoById("m3")));
+		}
+
+		[AppJob]
 		public void BuyingTokensOpensTheirPopupAndTheUnpaidPurchaseCreditsNothing()
 		{
 			DiContainer container = BootMenu();
@@ -246,7 +174,7 @@ namespace Tests.Menu
 			var popup = UnityEngine.Object.FindObjectOfType<UI_2._0.Popups.BuyGenericCurrencyPopup>();
 			Assert.NotNull(popup);
 			Assert.Equal("0.00 USD", popup.transform.Find("#itemsDataGroup/item-0/#buy-button/#value").GetComponent<UnityEngine.UI.Text>().text);
-			popup.transform.Find("#itemsDataGroup/item-0/#buy-button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			PopupJobTests.Click(popup, "#itemsDataGroup/item-0/#buy-button");
 
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
@@ -259,13 +187,9 @@ namespace Tests.Menu
 			DiContainer container = BootMenu();
 			var ends = new PurchaseEnds();
 
-			container.Resolve<MVCS.Services.Premium.IPlayerPremiumService>().StartPurchase("garage", string.Empty);
-			GameUI.PremiumPopup popup = null;
-			// The popup hides itself as it starts, with its two product buttons made.
-			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectsOfType<GameUI.PremiumPopup>(true)
-				.FirstOrDefault(x => x.buttons.ButtonList != null)) != null), Log);
+			var popup = (GameUI.PremiumPopup)PopupJobTests.Opened("premium", () => { container.Resolve<MVCS.Services.Premium.IPlayerPremiumService>().StartPurchase("garage", string.Empty); return null; });
 			Assert.Equal(2, popup.buttons.ButtonList.Count);
-			popup.buttons.ButtonList[1].OnClickButton();
+			PopupJobTests.Click(popup.buttons.ButtonList[1], "_button");
 
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
@@ -273,7 +197,7 @@ namespace Tests.Menu
 		}
 
 		[AppJob]
-		public void TheScratchCardsPopupOpensTheStoresLink()
+		public void TheScratchCardsPopupOpensTheStoresAndTheAboutLinks()
 		{
 			DiContainer container = BootMenu();
 			Assert.True(container.Resolve<MVCS.Services.ScratchCards.IScratchCardsService>().ShowScratchCardsInfo);
@@ -282,8 +206,10 @@ namespace Tests.Menu
 
 			var popup = UnityEngine.Object.FindObjectOfType<MVCS.View.ScratchCards.ScratchCardsPopup.ScratchCardsPopup>();
 			Assert.NotNull(popup);
-			popup.ShowStores();
+			PopupJobTests.Click(popup, "ShowStores");
+			PopupJobTests.Click(popup, "ShowDetails");
 			Assert.Contains("https://cards.example/stores", Application.OpenedUrls);
+			Assert.Contains("https://cards.example/about", Application.OpenedUrls);
 		}
 	}
 

@@ -135,6 +135,19 @@ namespace Tests.Social
 			clan.SendInviteToPlayer("p4", "search", () => invited = true);
 			Assert.True(RunUntil(() => promoted && kicked && invited && clan.RequestsAndInvites.list.Count == 1), Log);
 
+			// The server refuses the next kick: the caller hears it, and the clan error popup tells why
+			// until its close button closes it.
+			string kick = Path.Combine(AppJobs.Replies, "v1", "clan", "remove-participant-from-clan");
+			File.Delete(kick + ".bin");
+			ReplyHangar("v1/clan/remove-participant-from-clan", "", 409);
+			bool kickRefused = false;
+			var error = (GameUI.ClanErrorPopup)Tests.Menu.PopupJobTests.Opened("clan error", () => clan.KickFromClan("p2", null, () => kickRefused = true));
+			Assert.True(kickRefused);
+			Assert.NotEmpty(error.transform.Find("_errorText").GetComponent<UnityEngine.UI.Text>().text);
+			Tests.Menu.PopupJobTests.Click(error, "OnHideButtonClick");
+			Assert.True(RunUntil(() => error == null), Log);
+			File.Delete(kick + ".409.bin");
+
 			MenuContext.ClanController.LeaveClan(null);
 			Assert.True(RunUntil(() => !service.IsClanMember), Log);
 		}

@@ -108,22 +108,22 @@ namespace Tests.Start
 		}
 
 		// As the garage loader tells of a failed load: the error popup shows its text with its one
-		// button, whose click runs the popup's action and closes it.
+		// button, whose click runs the popup's action and closes it; a newer error popup closes the
+		// one before it.
 		[AppJob]
-		public void AnErrorPopupShowsItsTextAndClosesWhenItsButtonIsClicked()
+		public void AnErrorPopupShowsItsTextAndClosesWhenItsButtonIsClickedOrANewerOneOpens()
 		{
 			BootMenu(() => { });
 			bool ok = false;
 
+			UniversalPopup earlier = ErrorPopup.Create("Try later");
 			UniversalPopup popup = ErrorPopup.Create("No connection", () => ok = true, "Retry");
 
-			Assert.True(RunUntil(() => popup.gameObject.activeInHierarchy), Log);
-			Assert.Equal("No connection", popup.transform.Find("Info").GetComponent<UnityEngine.UI.Text>().text);
-			ButtonForPopup button = popup.ButtonsContainer.ButtonList[0];
+			Assert.True(RunUntil(() => earlier == null && popup.gameObject.activeInHierarchy), Log);
+			Assert.Equal("No connection", popup.InfoText);
 			Assert.Single(popup.ButtonsContainer.ButtonList);
 
-			// As its button's click does.
-			button.OnClickButton();
+			Tests.Menu.PopupJobTests.Click(popup.ButtonsContainer.ButtonList[0], "_button");
 
 			Assert.True(ok);
 			Assert.True(RunUntil(() => popup == null), Log);

@@ -22,22 +22,41 @@ namespace Tests.Start
 				.Where(p => p.transform.root.name != "Prefabs").ToArray();
 		}
 
-		[AppJob]
-		public void ALoginRefusedForTheLicenceShowsItsPopupAndLoadsThePlayerOnlyOnceAccepted()
+		// The licence as the server keeps it: a manifest of documents by language, and the English one.
+		private static void LicenceReplies()
 		{
-			GameHost host = Boot(() => Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = "http://127.0.0.1/eula" }));
+			Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = "http://${SERVER_HOST}:${SERVER_PORT}/eula/manifest" });
+			File.WriteAllText(Path.Combine(Replies, "eula", "manifest.xml"), "{\"en\": {\"DownloadUrl\": \"eula/en\", \"HashCode\": \"1\"}}");
+			File.WriteAllText(Path.Combine(Replies, "eula", "en.xml"), "You agree to play fair.\nThe rest of the licence.");
+		}
+
+		[AppJob]
+		public void ALoginRefusedForTheLicenceShowsItsPopupWhichReadsItAndLoadsThePlayerOnlyOnceAccepted()
+		{
+			GameHost host = Boot(() =>
+			{
+				Directory.CreateDirectory(Path.Combine(Replies, "eula"));
+				LicenceReplies();
+			});
 
 			Assert.True(host.RunUntil(() => Popups().Length == 1, 600), Log);
 			host.RunUntil(() => false, 30);
 			Assert.False(host.PlayerLoaded);
 			Assert.False(Game.Core.ApplicationContext.EulaService.EulaChecked);
 
+			// Reading the licence shows its text in the contents popup.
+			Tests.Menu.PopupJobTests.Click(Popups()[0], "ReadEula");
+			EulaContentsPopup contents = null;
+			Assert.True(host.RunUntil(() => (contents = UnityEngine.Object.FindObjectOfType<EulaContentsPopup>()) != null
+				&& contents.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "You agree to play fair."), 600), Log);
+			Assert.Empty(Popups());
+
 			// The server lets the player in once the licence is accepted (its shipped login reply).
 			File.Delete(Path.Combine(Replies, LoginRoute + ".xml"));
-			Popups()[0].AcceptEula();
+			Tests.Menu.PopupJobTests.Click(contents, "AcceptEula");
 
 			Assert.True(host.RunUntilPlayerLoaded(600), Log);
-			Assert.Empty(Popups());
+			Assert.True(contents == null);
 		}
 	}
 

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Animator, AnimatorStateInfo, AnimatorTransitionInfo,
 // StateMachineBehaviour, AvatarTarget and MatchTargetWeightMask. The animator holds its parameters and
 // the state last played on each layer; there is no controller graph, so no state moves on by itself.
+// The one thing its clips do here is their animation events, as the content gives them: the message that
+// the animation a trigger starts ends with, sent to the animator's object at the start of the next frame.
 using System.Collections.Generic;
 using System.Text;
 
@@ -15,6 +17,8 @@ namespace UnityEngine
         readonly Dictionary<int, AnimatorStateInfo> _states = new Dictionary<int, AnimatorStateInfo>();
         readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
         float _speed = 1f;
+        // The content's animation events: a trigger's name and the message its animation ends with.
+        [SerializeField] Dictionary<string, string> m_EndMessages;
 
         public float speed { get { return _speed; } set { _speed = value; } }
         public bool applyRootMotion { get; set; }
@@ -36,7 +40,14 @@ namespace UnityEngine
             return (int)~crc;
         }
 
-        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(string name)
+        {
+            SetTrigger(StringToHash(name));
+            string message;
+            if (m_EndMessages != null && m_EndMessages.TryGetValue(name, out message))
+                EngineLoop.AtFrameStart(() => { if (this && gameObject.activeInHierarchy) SendMessage(message, SendMessageOptions.DontRequireReceiver); });
+        }
+
         public void SetTrigger(int id) { _triggers.Add(id); }
         public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
         public void ResetTrigger(int id) { _triggers.Remove(id); }

@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BattleMechs.Client.Message;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using Zenject;
+using static Tests.AppJobs;
+
+namespace Tests.Menu
+{
+	// The popups and windows as the booted menu opens them from the host's content: each opens, and
+	// its buttons, clicked as a player clicks them, run what they are linked to.
+	[Collection("Engine")]
+	public partial class PopupJobTests
+	{
+		private const string Shard = "walker_shard";
+
+		private static DiContainer BootMenu()
+		{
+			DiContainer container = AppJobs.BootMenu(() =>
+			{
+				// The player's garage as shipped, with a mech.
+				GarageMessage garage = ShopJobTests.ShippedGarage();
+				garage.fullPlayer.mechs = new Collection<MechMessage> { ShopJobTests.Mech("m1", 1) };
+				garage.fullPlayer.nextNDayBonusTime = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeMilliseconds();
+				// The walker is also made of 40 shards, of which the player holds 50.
+				garage.customParamsMessage.ShardsFeatureEnabled = true;
+				garage.customParamsMessage.ShardsInfoMessage.List = new Collection<ShardInfoMessage> { new ShardInfoMessage { Id = Shard, IconKey = Shard, LocaleKey = Shard, SellPriceSoft = 10, SkuList = new Collection<string>() } };
+				garage.types.mechTypes = new Collection<MechFullTypeMessage> { new MechFullTypeMessage { id = "walker", level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), shardPrice = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 40 } } } };
+				garage.fullPlayer.Shards = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 50 } };
+				garage.products.productsLite = new Collection<ProductLiteMessage>
+				{
+					new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 },
+					new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 },
+					new ProductLiteMessage { sku = "starter_pack", productType = "GOLD", amount = 2500, price = 1.99 },
+				};
+				Reply("garagewithtypes2", garage);
+			});
+			Assert.True(RunUntil(MenuShown), Log);
+			Game.Mail.MailMessenger.Subscribe(_shown);
+			return container;
+		}
+
+		/// <summary>Clicks the button of the object at the path under the root, as a pointer click does.</summary>
+		public static void Click(Component root, string path)
+		{
+			Transform at = root.transform.Find(path);
+			Assert.True(at != null, root.name + " has no " + path);
+			at.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+		}
+
+		// The menu shows its screen, over which dialogs show.
+		private static bool MenuShown()
+		{
+			return MenuContext.CoreGameUI != null && MenuContext.CoreGameUI.IsPresent && MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen != null
+				&& !MenuContext.CoreGameUI.UIRoot.ScreensManager.InTransition;
+		}
+
+		// Hears which windows their dialogs have shown.
+		private sealed class Shown : Game.Mail.IMailSubscriber<Game.Mail.DialogStateUpdatedMessage>
+		{
+			public readonly HashSet<Window> Windows = new HashSet<Window>();
+
+			public void MailReceived(Game.Mail.DialogStateUpdatedMessage message)
+			{
+				if (message.State == Game.Mail.DialogStateUpdatedMessage.DialogState.SHOWN)
+					Windows.Add(message.UpdatedDialog.ParentWindow);
+			}
+		}
+
+		private static readonly Shown _shown = new Shown();
+
+		// The window made last.
+		private static Window _made;
+
+		// The window the call opens (the one it returns, else the newest one made, also later), once its
+		// dialog shows it.
+		public static Window Opened(string name, Func<object> create)
+		{
+			// Over the menu's screen (a popup before may have reloaded the menu).
+			Assert.True(RunUntil(MenuShown), Log);
+			Game.Mail.MailMessenger.Subscribe(_shown);
+			var before = new HashSet<Window>(UnityEngine.Object.FindObjectsOfType<Window>(true));
+			Window window = _made = create() as Window;
+			Assert.True(RunUntil(() => (window = _made = window ?? UnityEngine.Object.FindObjectsOfType<Window>(true).LastOrDefault(w => !before.Contains(w) && w.transform.root.name != "Prefabs")) != null
+				&& _shown.Windows.Contains(window)), name + " did not open (or closed as it opened)\n" + Log);
+			return window;
+		}
+
+		private static InboxMessage Inbox(string type, params string[] parameters)
+		{
+			var message = new InboxMessage { id = "inbox-" + type, type = type, parameters = new Collection<StringToString>(), equipments = new Collection<IdWithType>(), mechs = new Collection<MechRewardMessage>() };
+			for (int i = 0; i < parameters.Length; i += 2)
+				message.parameters.Add(new StringToString { key = parameters[i], value = parameters[i + 1] });
+			return message;
+		}
+
+		// Every popup and window the code creates, by its Create call; but those that need the player's
+		// squad, duel or clan (without them they close at once, as they mean to), the Facebook friends
+		// list and gift (the Facebook stand-in is never signed in; the gift renders the friend's mech),
+		// the promotions, league details and upgrade (they read the server's balance and league data and
+		// render the mech from the hangar mech provider, which lists none), and the
+		// views whose data the code that opens them binds first (the buff, lottery and currency views;
+		// their jobs open them).
+		private static List<(string Name, Func<object> Create, bool OkCloses)> Popups()
+		{
+			var list = new List<(string Name, Func<object> Create, bool OkCloses)>();
+			void Add(string name, Func<object> create, bool okCloses = true) => list.Add((name, create, okCloses));
+			var promo = new PromoController.Promo(new ProposalMessage { id = "p1", ppId = "p1", type = PromoController.SP_MECH_TYPE, sku = "premium_week", reward = new ProposalRewardMessage() });
+			IUpgradableItem mech = Player.garage.GetMechInfoById(Player.Mechs[0].id);
+			Add("AboutPopup", () => AboutPopup.Create());
+			Add("AccountDetailsBuyPopup", () => { AccountDetailsBuyPopup.Create(null, null); return null; });
+			// The forced update's OK opens the store and keeps it open.
+			Add("AppStoreUpdatePopup", () => AppStoreUpdatePopup.Create(), false);
+			Add("ChangeNicknamePopup", () => ChangeNicknamePopup.Create(), false);
+			Add("ChooseGameModePopup", () => ChooseGameModePopup.Create((type, modes) => { }));
+			Add("ClanErrorPopup", () => ClanErrorPopup.Create("refused"));
+			Add("ClanExpansionInfoPopup", () => ClanExpansionInfoPopup.Create(new List<BattleMechs.Client.Api.V1.Festival.ClanLevelProgressionStep>(), 0, 30));
+			Add("ClanGiftPopup", () => ClanGiftPopup.Create("gift", null));
+			Add("ClanNotificationPopup", () => ClanNotificationPopup.Create(ClanNotificationPopup.ClanStateChangeEvents.ClanNameChanged));
+			Add("ConfirmationPopupWithPlayerInfo", () => ConfirmationPopupWithPlayerInfo.Create("text", "caption", new BattleMechs.Client.Api.V1.Clans.PlayerProfile { Player = new BattleMechs.Client.Api.V1.Players.Player { Id = "p2", Name = "Rival" } }, null, "", null, ""));
+			Add("ConversionPopup", () => ConversionPopup.Create(100, null, null));
+			Add("CreateClanPopup", () => CreateClanPopup.Create(), false);
+			Add("DuelErrorPopup", () => DuelErrorPopup.CreateCommon());
+			Add("DuelInviteByIdPopup", () => DuelInviteByIdPopup.Create(id => { }));
+			Add("ErrorPopup", () => ErrorPopup.Create("error"));
+			Add("FacebookConflictPopup", () => FacebookConflictPopup.Create(new Friend()));
+			Add("FacebookNeedToLoginPopup", () => FacebookNeedToLoginPopup.Create());
+			Add("FacebookPlatformPopup", () => FacebookPlatformPopup.Create());
+			Add("FastSkipUpgradePopup", () => FastSkipUpgradePopup.Create(mech, mech));
+			Add("FeedbackPopup", () => FeedbackPopup.Create(false, "menu"));
+			Add("FeedbackTestPopup", () => FeedbackTestPopup.Create("https://feedback.example"));
+			Add("FestivalCompensationPopup", () => FestivalCompensationPopup.Create(new Collection<RewardItemMessage>(), 0, "n1"));
+			Add("FestivalHistoryPopup", () => FestivalHistoryPopup.CreateHistory(new Collection<RewardItemMessage>()));
+			Add("FestivalOpenAllPopup", () => FestivalHistoryPopup.CreateOpenAll(new Collection<RewardItemMessage>(), null));
+			Add("FestivalSuperGamePopup", () => FestivalSuperGamePopup.Create());
+			Add("FinalBattleChestPopup", () => FinalBattleChestPopup.Create(new Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo>(), null));
+			Add("FreePremiumPopup", () => FreePremiumPopup.Create(3));
+			Add("GameCenterPopup", () => GameCenterPopup.Create(null, null, "player"));
+			Add("IAPPurchasedPopup", () => IAPPurchasedPopup.Create("bought"));
+			Add("LeagueListPopup", () => LeagueListPopup.Create(new List<BattleMechs.Client.Api.V1.Leagues.DivisionInfo>(), new BattleMechs.Client.Api.V1.Leagues.ScoreboardEntry()));
+			Add("LeagueRewardPopup", () => LeagueRewardPopup.Create(new BattleMechs.Client.Message.Battle.LeagueResultMessage { Transition = new BattleMechs.Client.Message.battle.League.TransitionMessage { From = new BattleMechs.Client.Message.battle.League.TransitionEntryMessage(), To = new BattleMechs.Client.Message.battle.League.TransitionEntryMessage() } }));
+			Add("MechStarterPopup", () => MechStarterPopup.Create(promo));
+			Add("MinRatingChangedPopup", () => { MinRatingChangedPopup.Create("100"); return null; });
+			Add("OpenSettingsPopup", () => OpenSettingsPopup.Create());
+			Add("PremiumPopup", () => PremiumPopup.Create("menu"), false);
+			Add("PresetsChoosePopup", () => PresetsChoosePopup.Create());
+			Add("PushConfirmationPopup", () => PushConfirmationPopup.Create(new Game.Mail.InternalMailMessage(Inbox("INTERNAL"))));
+			Add("QuestRewardPopup", () => QuestRewardPopup.Create(new QuestInfo { id = "q1", reward = new QuestRewardMessage { Rewards = new Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo>() } }));
+			Add("RateUsPopup", () => RateUsPopup.Create(false, "menu", new Game.Mail.RateAppMailMessage(Inbox("RATE_APP"))));
+			Add("ReferralBonusPopup", () => ReferralBonusPopup.Create(new List<Game.Mail.InviterRewardMailMessage>()));
+			Add("RetargetingBonusPopup", () => RetargetingBonusPopup.Create(new Game.Inbox.RetargetingBonusNotification()));
+			Add("ScreenPreferencesPopup", () => ScreenPreferencesPopup.Create());
+			Add("SelectModePopup", () => SelectModePopup.Create());
+			Add("ShardsInfoPopup", () => ShardsInfoPopup.Create());
+			Add("ShardsRobotPurchasedPopup", () => ShardsRobotPurchasedPopup.Create("walker"));
+			Add("SquadNotificationPopup", () => SquadNotificationPopup.Create(default(SquadNotificationPopup.SquadStateEvent)));
+			Add("SupportTopicSelectorPopup", () => SupportTopicSelectorPopup.Create(topic => { }));
+			Add("UniversalPopup", () => UniversalPopup.CreateSimple("text"));
+			Add("VideoBonusPopup", () => VideoBonusPopup.Create(10, 10, 10, ad => { }));
+			Add("WelcomeBonusCustom", () => WelcomeBonusCustom.Create(new Game.Mail.WelcomeBonusMailMessage(Inbox("WELCOME_BONUS"))));
+			Add("YouTubeWelcomeBonusPopup", () => YouTubeWelcomeBonusPopup.Create(new Game.Mail.WelcomeBonusMailMessage(Inbox("WELCOME_BONUS"))));
+			Add("WinBonusPopup", () => WinBonusPopup.Create(2));
+			Add("BuffShopDetailsPopupView", () => { MVCS.View.Buffs.BuffShopDetailsPopupView.Create(); return null; });
+			Add("ChestRewardDetailsPopup", () => MVCS.View.Chest.ChestRewardDetailsPopup.CreateChestDetails("REGULAR", 1, new Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo>()));
+			Add("ScratchCardsPopup", () => MVCS.View.ScratchCards.ScratchCardsPopup.ScratchCardsPopup.Create());
+			Add("SaleConfirmationPopup", () => SaleConfirmationPopup.Create(UpgradeType.mech, mech.Id));
+			Add("SalePopup", () => SalePopup.Create(UpgradeType.mech, mech.Id));
+			Add("SetMinRatingPopup", () => SetMinRatingPopup.Create(new BattleMechs.Client.Api.V1.Clans.ChangeClanPropertiesCommand(), 0));
+			Add("SelectCountryPopup", () => UI_2._0.Specials.Clan.SelectCountryPopup.Create());
+			Add("EulaContentsPopup", () => { View.Eula.EulaContentsPopup.Create("http://127.0.0.1/eula"); return null; });
+			Add("EulaNotificationPopup", () => { View.Eula.EulaNotificationPopup.Create(ResponseError.EULA_ACCEPT_REQUIRED); return null; });
+			Add("DronPopup", () => DronPopup.Create(new DronController.Dron(new DronInfoMessage())));
+			Add("DronSalePopup", () => DronSalePopup.Create(promo));
+			Add("DronStarterPopup", () => DronStarterPopup.Create(promo));
+			Add("OffersPopup", () => Game.Offers.UI.OffersPopup.Create(Game.Offers.UI.OffersPopupPresenter.NewOffersPopupPath, new Game.Offers.Popup(new BattleMechs.Client.Message.Popup.PopupMessage { id = "popup-1" }, new List<Game.Offers.IOffer>())));
+			Add("ClanBasePopup", () => ClanBasePopup.Create(new ClanProfileWrapper(new BattleMechs.Client.Api.V1.Clans.Clan { Id = 7, Name = "Iron Wolves", Owner = new BattleMechs.Client.Api.V1.Players.Player { Name = "Chief" }, ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() }), "search"));
+			Add("ClanPlayerBasePopup", () => ClanPlayerBasePopup.Create(new ClanPlayerProfileWrapper(new BattleMechs.Client.Api.V1.Players.Player { Id = "p2", ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() }), "search"));
+			Add("FestivalMoneyGiftPopup", () => FestivalMoneyGiftPopup.Create(new Game.Mail.ClanGiftMailMessage(Inbox("CLAN_GIFT")), null));
+			Add("FestivalStartPopup", () => FestivalPopupFactory.Create(new Game.Inbox.FestivalPopupStartNotification(FestivalPopupMode.Start)));
+			Add("GenericCurrencyPurchasedPopup", () => UI_2._0.Popups.GenericCurrencyPurchasedPopup.Create(MoneyController.ProductBySku("premium_week"), Price.CurrencyType.Generic("LUCKY_TOKEN")));
+			Add("ShardsBankPopup", () => ShardsBankPopup.Create(Shard));
+			Add("ShardsSellPopup", () => ShardsSellPopup.Create(Shard));
+			Add("ClanQuestsStatusPopup", () => { MVCS.View.Quests.Clan.ClanQuestsStatusPopup.Create(new MVCS.View.Quests.Clan.ClanQuestsStatusData { LeagueQuests = new List<MVCS.View.Quests.Clan.QuestLeagueData>() }); return null; });
+			Add("ChestRewardEffectPopup", () => { MVCS.View.Chest.ChestRewardEffectPopup.Show(new BattleMechs.Client.Message.Chest.BattleChestRewardMessage()); return null; });
+			// Last: closing it reloads the player.
+			Add("AccountSuspendedPopup", () => { AccountSuspendedPopup.Create(new PlayerRequestFailInfo(PlayerRequestFailReason.Unknown)); return null; }, false);
+			return list;
+		}
+
+		[AppJob]
+		public void EveryPopupOpensAndItsOkAndCloseButtonsRunTheirCallbacksAndCloseIt()
+		{
+			BootMenu();
+			var failed = new List<string>();
+			foreach (var popup in Popups())
+				foreach (string button in popup.OkCloses ? new[] { "OnOKButtonClick", "OnHideButtonClick" } : new[] { "OnHideButtonClick" })
+				{
+					int logged = AppJobs.Host.Log.Count;
+					try
+					{
+						Window window = Opened(popup.Name, popup.Create);
+						string ran = null;
+						window.Bind(() => ran = "OnOKButtonClick", null, () => ran = "OnHideButtonClick");
+						Click(window, button);
+						Assert.True(ran == button && RunUntil(() => window == null), popup.Name + ": " + button + " ran " + ran + ", closed " + (window == null));
+						string thrown = AppJobs.Host.Log.Skip(logged).FirstOrDefault(l => l.StartsWith("Exception"));
+						Assert.True(thrown == null, popup.Name + " threw " + thrown);
+					}
+					catch (Exception e)
+					{
+						// The next popup opens over the menu alone.
+						if (_made != null)
+							UnityEngine.Object.Destroy(_made.gameObject);
+						failed.Add(e.Message.Split('\n')[0]);
+					}
+				}
+			Assert.True(failed.Count == 0, string.Join("\n", failed) + "\n" + Log);
+		}
+	}
+
+	partial class PopupJobTests
+	{
+		// The server offers the starter pack (a mech content offer) as the promo controller syncs:
+		// its popup shows the offer's gold, premium days and product price.
+		[AppJob]
+		public void TheStarterPackOfferShowsItsPopupWithItsPromo()
+		{
+			BootMenu();
+			Reply("proposal/active", new AllProposalsMessage { proposals = new Collection<ProposalMessage>
+			{
+				new ProposalMessage { id = "starter", ppId = "starter", type = PromoController.SP_MECH_TYPE, sku = "starter_pack", reward = new ProposalRewardMessage { hard = 2500, premium = 7L * 24 * 60 * 60 * 1000 } },
+			} });
+
+			var popup = (MechStarterPopup)Opened("starter pack", () => { MenuContext.PromoController.Sync(); return null; });
+
+			Assert.Equal("7", Label(popup, "_premiumLabel"));
+			Assert.Equal(MoneyController.ProductBySku("starter_pack").LocalizedPrice, Label(popup, "_priceLabel"));
+			Assert.Contains("2", Label(popup, "_goldLabel"));
+			Click(popup, "OnHideButtonClick");
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		private static string Label(Component popup, string name)
+		{
+			return popup.transform.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+		}
+
+		private static GenericRewardPopup RewardPopup(string type, string id, Action closed)
+		{
+			GenericRewardPopup popup = GenericRewardPopup.Create(MenuContext.CoreGameUI.UIRoot.DialogManager.transform)
+				.Setup(new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = type, Id = id, Value = 100 }, closed);
+			popup.Show();
+			return popup;
+		}
+
+		// As a lottery hands out its prize: OK plays the hide animation, whose end closes the popup.
+		[AppJob]
+		public void TheRewardPopupClosesAfterItsOkAndRunsItsCloseAction()
+		{
+			BootMenu();
+			bool closed = false;
+			GenericRewardPopup popup = RewardPopup("CURRENCY", "SOFT", () => closed = true);
+
+			Click(popup, "#confirmButton");
+
+			Assert.True(popup != null && !closed);
+			Assert.True(RunUntil(() => popup == null && closed), Log);
+		}
+
+		// A shard reward the player holds enough of collects its mech: the server sells the mech, its
+		// popup shows, and closing it completes the collecting, which closes the reward popup.
+		[AppJob]
+		public void CollectingAShardedMechShowsItsPopupAndClosingItCompletesTheCollecting()
+		{
+			BootMenu();
+			Reply("mech/buy", new MechBuyMessage { mechMessage = ShopJobTests.Mech("m9", 1) });
+			Reply("equipment/all", new Collection<Equipment>());
+			bool closed = false;
+			GenericRewardPopup reward = RewardPopup("SHARD", Shard, () => closed = true);
+
+			Click(reward, "#collectShardButton");
+
+			ShardsRobotPurchasedPopup popup = null;
+			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<ShardsRobotPurchasedPopup>()) != null && _shown.Windows.Contains(popup)), Log);
+			Assert.NotNull(Player.garage.GetMechById("m9"));
+			Assert.False(closed);
+			Click(popup, "OnOKButtonClick");
+			Assert.True(RunUntil(() => popup == null && reward == null && closed), Log);
+		}
+	}
+
+	[Collection("Engine")]
+	public class PopupJobProcessTests
+	{
+		[Fact]
+		public void ThePopupJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(PopupJobTests));
+		}
+	}
+}
