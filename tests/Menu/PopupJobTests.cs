@@ -103,9 +103,9 @@ namespace Tests.Menu
 		// squad, duel or clan (without them they close at once, as they mean to), the Facebook friends
 		// list and gift (the Facebook stand-in is never signed in; the gift renders the friend's mech),
 		// the promotions, league details and upgrade (they read the server's balance and league data and
-		// render the mech from the hangar mech provider, which lists none), and the
-		// views whose data the code that opens them binds first (the buff, lottery and currency views;
-		// their jobs open them).
+		// render the mech from the hangar mech provider, which lists none), the level up (it shows the
+		// unlocks of a level up), the loading splash (no dialog), and the views whose data the code that
+		// opens them binds first (the buff, lottery and currency views; their jobs open them).
 		private static List<(string Name, Func<object> Create, bool OkCloses)> Popups()
 		{
 			var list = new List<(string Name, Func<object> Create, bool OkCloses)>();
@@ -114,7 +114,8 @@ namespace Tests.Menu
 			IUpgradableItem mech = Player.garage.GetMechInfoById(Player.Mechs[0].id);
 			Add("AboutPopup", () => AboutPopup.Create());
 			Add("AccountDetailsBuyPopup", () => { AccountDetailsBuyPopup.Create(null, null); return null; });
-			// The forced update's OK opens the store and keeps it open.
+			// Those whose OK does their own work instead of closing (the forced update's opens the store
+			// and keeps it open; the others rename, create a clan or buy) close by their close button.
 			Add("AppStoreUpdatePopup", () => AppStoreUpdatePopup.Create(), false);
 			Add("ChangeNicknamePopup", () => ChangeNicknamePopup.Create(), false);
 			Add("ChooseGameModePopup", () => ChooseGameModePopup.Create((type, modes) => { }));
@@ -172,7 +173,7 @@ namespace Tests.Menu
 			Add("SalePopup", () => SalePopup.Create(UpgradeType.mech, mech.Id));
 			Add("SetMinRatingPopup", () => SetMinRatingPopup.Create(new BattleMechs.Client.Api.V1.Clans.ChangeClanPropertiesCommand(), 0));
 			Add("SelectCountryPopup", () => UI_2._0.Specials.Clan.SelectCountryPopup.Create());
-			Add("EulaContentsPopup", () => { View.Eula.EulaContentsPopup.Create("http://127.0.0.1/eula"); return null; });
+			Add("EulaContentsPopup", () => { View.Eula.EulaContentsPopup.Create(AppJobs.Host.Server.ApiUrl + "/eula"); return null; });
 			Add("EulaNotificationPopup", () => { View.Eula.EulaNotificationPopup.Create(ResponseError.EULA_ACCEPT_REQUIRED); return null; });
 			Add("DronPopup", () => DronPopup.Create(new DronController.Dron(new DronInfoMessage())));
 			Add("DronSalePopup", () => DronSalePopup.Create(promo));
