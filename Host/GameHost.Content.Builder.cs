@@ -431,7 +431,8 @@ namespace Host
 
 		// Sets a field path of a built object: each name but the last leads through a field's value.
 		// A GameObject given for a component field is that object's component (a prefab the field
-		// refers to); a Handler given for an event links it.
+		// refers to), and the blank child made for the field goes; a Handler given for an event links
+		// it, and for a button (or a blank object, made a button) links its click.
 		private static void SetPath(object root, string path, object value)
 		{
 			if (path.Length == 0)
@@ -479,14 +480,22 @@ namespace Host
 			if (handler != null)
 			{
 				object listener = handler.Target == null ? root : ValueAt(root, handler.Target);
-				((UnityEngine.Events.UnityEventBase)member.GetValue(target)).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
+				object linked = member.GetValue(target);
+				// For a button (or a blank object, made a button): its click.
+				if (linked is GameObject)
+					linked = ((GameObject)linked).AddComponent<UnityEngine.UI.Button>();
+				if (linked is UnityEngine.UI.Button)
+					linked = ((UnityEngine.UI.Button)linked).onClick;
+				((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
 				return;
 			}
-			GameObject owner = ((Component)(target is Component ? target : root)).gameObject;
+			Component holder = (target as Component) ?? (root as Component);
+			GameObject owner = holder != null ? holder.gameObject : _prefabs;
 			// The blank child made for the field goes when the table gives the field another value.
 			object made = member.Field != null && !member.Type.IsGenericType ? member.GetValue(target) : null;
 			GameObject madeObject = made is Component ? ((Component)made).gameObject : made as GameObject;
-			if (madeObject != null && madeObject.transform.parent == owner.transform && madeObject.name == names[names.Length - 1])
+			if (madeObject != null && madeObject.transform.parent == owner.transform && madeObject.name == names[names.Length - 1]
+				&& madeObject != (value is Component ? ((Component)value).gameObject : value as GameObject))
 				UnityEngine.Object.DestroyImmediate(madeObject);
 			if (value is Part)
 			{

@@ -22,11 +22,22 @@ namespace Tests.Start
 				.Where(p => p.transform.root.name != "Prefabs").ToArray();
 		}
 
-		[AppJob]
-		public void ALoginRefusedForTheLicenceShowsItsPopupAndLoadsThePlayerOnlyOnceAccepted()
+		// The licence as the server keeps it: a manifest of documents by language, and the English one.
+		private static void LicenceReplies()
 		{
-			GameHost host = Boot(() => { });
-			Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = host.Server.ApiUrl + "/eula" });
+			Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = "http://${SERVER_HOST}:${SERVER_PORT}/eula/manifest" });
+			File.WriteAllText(Path.Combine(Replies, "eula", "manifest.xml"), "{\"en\": {\"DownloadUrl\": \"eula/en\", \"HashCode\": \"1\"}}");
+			File.WriteAllText(Path.Combine(Replies, "eula", "en.xml"), "You agree to play fair.\nThe rest of the licence.");
+		}
+
+		[AppJob]
+		public void ALoginRefusedForTheLicenceShowsItsPopupWhichReadsItAndLoadsThePlayerOnlyOnceAccepted()
+		{
+			GameHost host = Boot(() =>
+			{
+				Directory.CreateDirectory(Path.Combine(Replies, "eula"));
+				LicenceReplies();
+			});
 
 			Assert.True(host.RunUntil(() => Popups<EulaNotificationPopup>().Length == 1, 600), Log);
 			// Past the garage loader's wait after a failed login (5 s): the refusal the EULA
@@ -36,12 +47,19 @@ namespace Tests.Start
 			Assert.False(host.PlayerLoaded);
 			Assert.False(Game.Core.ApplicationContext.EulaService.EulaChecked);
 
+			// Reading the licence shows its text in the contents popup.
+			Tests.Menu.PopupJobTests.Click(Popups<EulaNotificationPopup>()[0], "ReadEula");
+			EulaContentsPopup contents = null;
+			Assert.True(host.RunUntil(() => (contents = UnityEngine.Object.FindObjectOfType<EulaContentsPopup>()) != null
+				&& contents.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "You agree to play fair."), 600), Log);
+			Assert.Empty(Popups<EulaNotificationPopup>());
+
 			// The server lets the player in once the licence is accepted (its shipped login reply).
 			File.Delete(Path.Combine(Replies, LoginRoute + ".xml"));
-			Popups<EulaNotificationPopup>()[0].AcceptEula();
+			Tests.Menu.PopupJobTests.Click(contents, "AcceptEula");
 
 			Assert.True(host.RunUntilPlayerLoaded(600), Log);
-			Assert.Empty(Popups<EulaNotificationPopup>());
+			Assert.True(contents == null);
 		}
 	}
 
