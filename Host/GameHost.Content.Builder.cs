@@ -26,8 +26,9 @@ namespace Host
 		private const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		/// <summary>
-		/// A value of the tables: links the UnityEvent of the field it is given for to a method of
-		/// the prefab's root (or of the component of the target field path), as the editor does.
+		/// A value of the tables: links the UnityEvent of the field it is given for (of a button, or of
+		/// another object or a link made a button: its click) to a method of the prefab's root (or of
+		/// the component of the target field path), as the editor does.
 		/// </summary>
 		private sealed class Handler
 		{
@@ -432,7 +433,7 @@ namespace Host
 		// Sets a field path of a built object: each name but the last leads through a field's value.
 		// A GameObject given for a component field is that object's component (a prefab the field
 		// refers to), and the blank child made for the field goes; a Handler given for an event links
-		// it, and for a button (or a blank object, made a button) links its click.
+		// it, and for a button (or another object or link, made a button) links its click.
 		private static void SetPath(object root, string path, object value)
 		{
 			if (path.Length == 0)
@@ -463,6 +464,8 @@ namespace Host
 					Built(linked, ((Part)value).ClassName, ((Part)value).Values);
 				else if (value == Hidden)
 					linked.SetActive(false);
+				else if (value is Handler)
+					Listen(root, linked, (Handler)value);
 				return;
 			}
 			object target = root;
@@ -476,17 +479,9 @@ namespace Host
 				(hidden is Component ? ((Component)hidden).gameObject : (GameObject)hidden).SetActive(false);
 				return;
 			}
-			var handler = value as Handler;
-			if (handler != null)
+			if (value is Handler)
 			{
-				object listener = handler.Target == null ? root : ValueAt(root, handler.Target);
-				object linked = member.GetValue(target);
-				// For a button (or a blank object, made a button): its click.
-				if (linked is GameObject)
-					linked = ((GameObject)linked).AddComponent<UnityEngine.UI.Button>();
-				if (linked is UnityEngine.UI.Button)
-					linked = ((UnityEngine.UI.Button)linked).onClick;
-				((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
+				Listen(root, member.GetValue(target), (Handler)value);
 				return;
 			}
 			Component holder = (target as Component) ?? (root as Component);
@@ -522,6 +517,19 @@ namespace Host
 			else if (value is Component && member.Type == typeof(GameObject))
 				value = ((Component)value).gameObject;
 			member.SetValue(target, value);
+		}
+
+		// Links the event to the handler's method; for a button (or another object, made a button): its click.
+		private static void Listen(object root, object linked, Handler handler)
+		{
+			object listener = handler.Target == null ? root : ValueAt(root, handler.Target);
+			if (linked is Component && !(linked is UnityEngine.UI.Button))
+				linked = ((Component)linked).gameObject;
+			if (linked is GameObject)
+				linked = ((GameObject)linked).GetComponent<UnityEngine.UI.Button>() ?? ((GameObject)linked).AddComponent<UnityEngine.UI.Button>();
+			if (linked is UnityEngine.UI.Button)
+				linked = ((UnityEngine.UI.Button)linked).onClick;
+			((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
 		}
 
 		private static object ValueAt(object root, string path)

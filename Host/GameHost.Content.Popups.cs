@@ -1,13 +1,14 @@
 // The popups and windows the code loads by path, the parts they load (their buttons, list elements and
 // view configs) and the definition assets, each made by the one builder (GameHost.Content.Builder.cs):
 // a blank object holding the class the code fetches from the path, its serialized fields filled from
-// their types. Every window also refers to the dialog behaviour prefab of its kind, and holds an OK and
-// a close button linked to its OnOKButtonClick and OnHideButtonClick, as the editor links them. The
-// table below gives only what the code cannot tell: a path whose class has another name, the editor's
-// links of buttons to handlers, the children a view finds by name ("#..."), an animation's event and
-// the values a job needs.
+// their types, with the children its views find by name. Every window also refers to the dialog
+// behaviour prefab of its kind, and holds an OK and a close button linked to its OnOKButtonClick and
+// OnHideButtonClick, as the editor links them. The table below gives only what the code cannot tell:
+// a path whose class has another name, the editor's links of buttons to handlers, an animation's
+// event and the values a job needs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -32,6 +33,7 @@ namespace Host
 			"UI/Popups/Shards/ShardsBankPopup", "UI/Popups/Shards/ShardsInfoPopup", "UI/Popups/Shards/ShardsPurchasedPopup",
 			"UI/Popups/Shards/ShardsSellPopup", "UI/Popups/Shards/ShardsRobotPurchasedPopup", "UI/Popups/SupportTopicSelectorPopup",
 			"UI/Popups/VideoBonusPopup", "UI/Popups/WelcomeBonusCustom", "UI/Popups/WinBonusPopup", "UI/Popups/YouTubeWelcomeBonusPopup", "UI/Offers/OfferPurchaseConfirmationPopup",
+			"UI/Popups/LeagueInfoPopup", "UI/ClanQuestsStatusPopup", "UI/Popups/GenericCurrencyPurchasedPopup", "UI/Popups/SelectCountryPopup",
 		};
 
 		// The universal popup and the popups built on it.
@@ -41,10 +43,10 @@ namespace Host
 			"UI/Popups/ClanNotificationPopup", "UI/Popups/ConfirmationPopupWithPlayerInfo", "UI/Popups/IAPPurchasedPopup", "UI/Popups/SquadNotificationPopup",
 		};
 
-		// The parts the popups load whose class the path's last name names.
+		// The parts the popups load whose class the path's last name names (the screens build the
+		// other list elements).
 		private static readonly string[] Parts =
 		{
-			"UI/ListElements/ClanListElementSingle", "UI/ListElements/ClanMemberListElementSingle", "UI/ListElements/FestivalHistoryElement",
 			"UI/ListElements/League/LeagueListElement", "UI/ListElements/LevelUp/CurrencyWelcomeBonusListElement", "UI/ListElements/LevelUp/EmptyLevelUpListElement",
 			"UI/ListElements/LevelUp/EquipmentLevelUpListElement", "UI/ListElements/LevelUp/FeatureLevelUpListElement", "UI/ListElements/LevelUp/MechLevelUpListElement",
 			"UI/ListElements/LevelUp/PremiumWelcomeBonusListElement",
@@ -57,15 +59,13 @@ namespace Host
 		{
 			_behaviours = new Dictionary<string, GameUI.DialogBehaviour>
 			{
-				{ "BaseBehaviourPrefab", Behaviour("GameUI.DialogBehaviour", true) },
-				{ "_dialogWithUnclickableBgPopupBehaviour", Behaviour("GameUI.DialogBehaviour", false) },
-				{ "_interruptDialogsBehaviour", Behaviour("GameUI.DialogBehaviour", false) },
-				{ "_systemPopupBehaviour", Behaviour("GameUI.SystemPopup", false) },
-				{ "_infoPopupBehaviour", Behaviour("GameUI.InfoPopup", true) },
+				{ "BaseBehaviourPrefab", Behaviour("GameUI.DialogBehaviour", ("HideOnBGClick", true)) },
+				{ "_dialogWithUnclickableBgPopupBehaviour", Behaviour("GameUI.DialogBehaviour") },
+				{ "_interruptDialogsBehaviour", Behaviour("GameUI.DialogBehaviour") },
+				{ "_systemPopupBehaviour", Behaviour("GameUI.SystemPopup") },
+				// An information popup may show on any screen, also while the player idles there.
+				{ "_infoPopupBehaviour", Behaviour("GameUI.InfoPopup", ("HideOnBGClick", true), ("CanShowInIdle", true), ("useScreenBlacklist", true)) },
 			};
-			// An information popup may show on any screen, also while the player idles there.
-			var info = (GameUI.InfoPopup)_behaviours["_infoPopupBehaviour"];
-			info.CanShowInIdle = info.useScreenBlacklist = true;
 			Prefab("UI/EmptyCanvas").AddComponent<Canvas>();
 			foreach (string path in Windows)
 				Popup(path, null);
@@ -76,8 +76,8 @@ namespace Host
 			Popup("UI/Popups/InfluenceRobotsPopup", "GameUI.UniversalPopup", ("_hideButton", new Handler("OnHideButtonClick")));
 			// The popup buttons; one shows its loading.
 			foreach (string path in new[] { "UI/Popups/ButtonForPopup", "UI/Popups/ButtonForPopupGreen", "UI/Popups/LockedButtonForPopup", "UI/Popups/LockedMinRatingButtonForPopup", "UI/Popups/MinRatingButtonForPopup" })
-				PopupButton(path, ("_loadingAnimationObject", null));
-			PopupButton("UI/Popups/LoadingButtonForPopup");
+				Build(path, "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")), ("_loadingAnimationObject", null));
+			Build("UI/Popups/LoadingButtonForPopup", "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")));
 
 			Popup("UI/Popups/BuffConflictPopup", "MVCS.View.Buffs.BuffConflictPopupView");
 			Popup("UI/Popups/BuffInfoPopup", "MVCS.View.Buffs.BuffInfoPopupView");
@@ -101,17 +101,10 @@ namespace Host
 			Popup("UI/Popups/PromotionsLevelList", "GameUI.PromotionStatsListPopup");
 			Popup("UI/Popups/SelectionModePopup", "GameUI.SelectModePopup");
 			Popup("UI/Popups/SpecialOfferPopup", "Game.Offers.UI.OffersPopup");
-			Links(Popup("UI/Popups/Upgrade/UpgradePopup", null), "#traitsList/#item", "_buyButton:Image");
-			Links(Popup("UI/Popups/LeagueInfoPopup", null), "#leagueWidget:LeagueDescriptionWidget", "#chestRewardContainer:LeagueInfoPopupChestWidget", "#chestAvailabilityText:Text",
-				"#title:Text", "#rewards/#rewardsHeader:Text", "#rewards/#rewardDataGroup/#item", "#chestRewardContainer/#regularChest/#chestDetails:Button",
-				"#chestRewardContainer/#battleChest/#chestDetails:Button");
-			Links(Popup("UI/ClanQuestsStatusPopup", null), "#num-quests/#value:Text", "#limit-quests/#value:Text", "#warning-icon", "#status-hint-text:Text",
-				"#hint-text:Text", "#closeButton:Button", "#leagues-data-group/#item");
-			Links(Popup("UI/Popups/GenericCurrencyPurchasedPopup", null), "#icon:Image", "#raw-icon:RawImage", "#reward/#icon:Image",
-				"#reward/#value:Text", "#ok-button:Button", "#close-button:Button");
+			// The upgrade popup changes its buy button's picture by id.
+			Popup("UI/Popups/Upgrade/UpgradePopup", null, ("_buyButton", new Part("GameUI.ShopActionButtonController", ("", new Part("UnityEngine.UI.Image")))));
 			// The loading splash is no dialog: the core UI shows and hides its picture.
 			Popup("UI/Popups/LoadingPopup", null, ("BaseBehaviourPrefab", null));
-			Popup("UI/Popups/Buffs/BuffsForBattleBlock", "MVCS.View.Buffs.BattleBuffsView");
 			Popup("UI/Popups/PCVersion/ScreenResolutionListElement", "ResolutionListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")));
 			Popup("UI/ListElements/ChestDropListElement", "GameUI.FestivalHistoryElement");
 			Popup("UI/Shards/ShardsShopElement", "GameUI.ShardsBankElement");
@@ -122,13 +115,8 @@ namespace Host
 				Popup("UI/Offers/" + config, "Game.Offers.UI.OfferItemCommonViewConfig");
 			foreach (string table in new[] { "OfferItemGroupViewOriginalLookUpTable", "OfferViewOriginalLookUpTable" })
 				Popup("UI/Offers/" + table, "Game.Offers.UI.ViewOriginalLookUpTable");
-			Links(Popup("UI/Popups/SelectCountryPopup", null), "#title:Text", "#description:Text", "#filter/#toggle:Toggle", "#dataGroup/#item", "#dataGroup/#lockedState");
-			Component chest = Popup("UI/Popups/FinalBattleChestPopup", null);
-			Animated(chest, "_anim", "Hide", "OnHided");
-			Links(chest, "#title:Text", "#rewardText:Text", "#chestRewardDataGroup/#item", "#confirmButton:Button", "#confirmButton/#label:Text");
-			Links(Popup("UI/Popups/GenericCurrencyBuyPopup", "UI_2._0.Popups.BuyGenericCurrencyPopup"), "#title:Text", "#closeButton:Button",
-				"#itemsDataGroup/#item/#icon:RawImage", "#itemsDataGroup/#item/#buy-back:Button", "#itemsDataGroup/#item/#reward/#icon:Image",
-				"#itemsDataGroup/#item/#reward/#value:Text", "#itemsDataGroup/#item/#buy-button:Button", "#itemsDataGroup/#item/#buy-button/#value:Text");
+			Animated(Popup("UI/Popups/FinalBattleChestPopup", null), "_anim", "Hide", "OnHided");
+			Popup("UI/Popups/GenericCurrencyBuyPopup", "UI_2._0.Popups.BuyGenericCurrencyPopup");
 			Clicks(Popup("UI/Popups/ScratchCards/ScratchCardsPopup", "MVCS.View.ScratchCards.ScratchCardsPopup.ScratchCardsPopup"), "ShowDetails", "ShowStores");
 			// The licence popups show before the menu does, as system popups.
 			Clicks(Popup("UI/Popups/Eula/EulaContentsPopup", null, ("BaseBehaviourPrefab", _behaviours["_systemPopupBehaviour"])), "AcceptEula", "Refresh");
@@ -159,37 +147,25 @@ namespace Host
 			Set(selector, "_storePopupPathPairs", pairs);
 		}
 
-		// The reward popup (GenericRewardPopup.Create): its hide animation ends by closing it, and its
-		// view finds its buttons, shard progress and reward parts by name; a blank effect for each type
-		// of reward.
+		// The reward popup (GenericRewardPopup.Create): its OK button plays its hide animation, which ends
+		// by closing it; a blank effect for each type of reward.
 		private static void RewardPopup()
 		{
 			GameObject effect = Child(_prefabs, "RewardEffect");
 			var effects = new List<GameUI.GenericRewardPopup.EffectEntity>();
 			foreach (string type in new[] { "CURRENCY", "EQUIP", "MECH", "PREMIUM", "SHARD", "BUFF" })
 				effects.Add(new GameUI.GenericRewardPopup.EffectEntity { Id = type, Effect = effect });
-			Component reward = Popup(GameUI.GenericRewardPopup.GachaPrefabPath, null, ("_effects", effects));
-			Animated(reward, "_anim", "Hide", "OnHided");
-			Links(reward, "#confirmButton:Button", "#confirmButton/#label:Text", "#collectShardButton:Button", "#collectShardButton/#label:Text", "#collectShardButton/#value:Text",
-				"#shardsProgress/#icon:Image", "#shardsProgress/#slider:Slider", "#shardsProgress/#value:Text", "#shardsProgress/#collected-tag", "#shardsProgress/#helpButton:Button",
-				"#reward/#icon:Image", "#reward/#helpButton:Button", "#reward/#shard-icon:Image", "#reward/#shard-icon-mini",
-				"#reward/#currencyReward/#icon:Image", "#reward/#currencyReward/#value:Text");
-			Click(reward, "#confirmButton", "OnOkButtonClick");
+			Animated(Popup(GameUI.GenericRewardPopup.GachaPrefabPath, null, ("_effects", effects), ("#confirmButton", new Handler("OnOkButtonClick"))), "_anim", "Hide", "OnHided");
 		}
 
 		/// <summary>
 		/// Builds the prefab at path holding the class (null: the one the path's last name names) with
-		/// the values given; its pictures and icons, scroll views and rows of buttons as the code uses
-		/// them; a window refers to its dialog behaviours and holds its OK and close buttons.
+		/// the values given, its rows of buttons in a column; a window refers to its dialog behaviours
+		/// and holds its OK and close buttons.
 		/// </summary>
 		private static Component Popup(string path, string className, params (string Field, object Value)[] values)
 		{
 			Component root = Build(path, className ?? ClassNamed(path.Substring(path.LastIndexOf('/') + 1)).FullName, values);
-			Icons(root);
-			// A scroll view holds its content.
-			foreach (UnityEngine.UI.ScrollRect scroll in root.GetComponentsInChildren<UnityEngine.UI.ScrollRect>(true))
-				if (scroll.content == null)
-					scroll.content = BlankChild(scroll.gameObject, "Content").GetComponent<RectTransform>();
 			// A row of popup buttons is in a column, which sizes the row.
 			foreach (GameUI.HorizontalButtonsForPopup row in root.GetComponentsInChildren<GameUI.HorizontalButtonsForPopup>(true))
 				if (row.transform.parent.GetComponent<UnityEngine.UI.VerticalLayoutGroup>() == null)
@@ -212,37 +188,8 @@ namespace Host
 		private static Component Clicks(Component root, params string[] methods)
 		{
 			foreach (string method in methods)
-				Click(root, method, method);
+				BlankChild(root.gameObject, method).AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(root, method);
 			return root;
-		}
-
-		// The button of the root's child (made if there is none) linked to the root's handler.
-		private static void Click(Component root, string child, string method)
-		{
-			GameObject go = (root.transform.Find(child) ?? BlankChild(root.gameObject, child).transform).gameObject;
-			(go.GetComponent<UnityEngine.UI.Button>() ?? go.AddComponent<UnityEngine.UI.Button>()).onClick.AddPersistentListener(root, method);
-		}
-
-		// The children a view finds by name: each a path of names, and the components it holds
-		// ("#a/#b:Button,Text"), engine or game classes, the game's filled from their fields.
-		private static void Links(Component root, params string[] children)
-		{
-			foreach (string child in children)
-			{
-				string[] parts = child.Split(':');
-				Transform at = root.transform;
-				foreach (string name in parts[0].Split('/'))
-					at = at.Find(name) ?? BlankChild(at.gameObject, name).transform;
-				if (parts.Length > 1)
-					foreach (string component in parts[1].Split(','))
-					{
-						Type type = typeof(UnityEngine.UI.Button).Assembly.GetType("UnityEngine.UI." + component) ?? ClassNamed(component);
-						Component made = at.gameObject.GetComponent(type) ?? at.gameObject.AddComponent(type);
-						if (type.Assembly == Game)
-							Fill(made, 1, new List<Type>());
-					}
-			}
-			Icons(root);
 		}
 
 		// The root's own animator for the field, whose trigger's animation ends with the message, as its clip's event.
@@ -253,35 +200,10 @@ namespace Host
 			SetPath(root, field, animator);
 		}
 
-		// A popup's button: its face (a button linked to the popup button's click) and its label's text,
-		// the rest filled from its fields; it sizes the row it is in.
-		private static void PopupButton(string path, params (string Field, object Value)[] values)
+		// A dialog's behaviour prefab (with no resource panel) with the values given, instantiated by the window it serves.
+		private static GameUI.DialogBehaviour Behaviour(string className, params (string Field, object Value)[] values)
 		{
-			Component button = Build(path, "GameUI.ButtonForPopup", values);
-			button.gameObject.AddComponent<UnityEngine.UI.LayoutElement>();
-			Links(button, "_text:Text");
-			((Component)ValueAt(button, "_button")).gameObject.AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(button, "OnClickButton");
-		}
-
-		// An icon changed by id shows through its picture, and a picture is changed by id.
-		private static void Icons(Component root)
-		{
-			foreach (ChangeIconById icon in root.GetComponentsInChildren<ChangeIconById>(true))
-				if (icon.GetComponent<UnityEngine.UI.Image>() == null)
-					icon.gameObject.AddComponent<UnityEngine.UI.Image>();
-			foreach (UnityEngine.UI.Image image in root.GetComponentsInChildren<UnityEngine.UI.Image>(true))
-				if (image.GetComponent<ChangeIconById>() == null)
-					Fill(image.gameObject.AddComponent<ChangeIconById>(), MaxDepth, new List<Type>());
-		}
-
-		// A dialog's behaviour prefab (with no resource panel), instantiated by the window it serves.
-		private static GameUI.DialogBehaviour Behaviour(string className, bool hideOnBackgroundClick)
-		{
-			var behaviour = (GameUI.DialogBehaviour)Add(Child(_prefabs, className), className);
-			Fill(behaviour, 0, new List<Type>());
-			SetPath(behaviour, "ResourceSettings", null);
-			behaviour.HideOnBGClick = hideOnBackgroundClick;
-			return behaviour;
+			return (GameUI.DialogBehaviour)Built(Child(_prefabs, className), className, values.Prepend(("ResourceSettings", (object)null)).ToArray());
 		}
 
 		// A serializable class with the values given.

@@ -211,7 +211,8 @@ namespace Host
 			_prefabs.SetActive(false);
 			UnityEngine.Object.DontDestroyOnLoad(_prefabs);
 			Prefab("Core/CoroutineApiProvider", "Game.Core.CoroutineApiProvider");
-			Prefab("Core/ShadowsController", "ShadowsRenderer");
+			// The shadows, with the blur of the screen's shadows that a capture pauses with them.
+			Built(Child(Prefab("Core/ShadowsController", "ShadowsRenderer"), "ShadowsBlur"), "Game.PostEffects.ShadowsBlur");
 			RegisterQualityAssets();
 			RegisterAdsPlacements();
 			// The loading background shown while the menu loads: a picture, nothing more.

@@ -220,8 +220,9 @@ namespace Tests.Menu
 			DiContainer container = BootMenu();
 			var shop = container.Resolve<Game.Core.IBuffShopService>();
 			int updated = 0;
+			// Told once the catalogue is in (also by a request the menu made before, in the same frame).
 			shop.OnStatusUpdated += () => updated++;
-			Assert.True(RunUntil(() => updated == 1), Log);
+			Assert.True(RunUntil(() => updated > 0), Log);
 			Assert.NotNull(shop.Find(x => x.Id == "speed"));
 
 			shop.Activate("armor");

@@ -23,6 +23,9 @@ namespace Tests.Menu
 		{
 			DiContainer container = AppJobs.BootMenu(() =>
 			{
+				// A small screen: a dialog over the menu takes a picture of the screen behind it,
+				// which the engine stand-in turns over row by row.
+				Screen.SetResolution(480, 270, true);
 				// The player's garage as shipped, with a mech.
 				GarageMessage garage = ShopJobTests.ShippedGarage();
 				garage.fullPlayer.mechs = new Collection<MechMessage> { ShopJobTests.Mech("m1", 1) };
@@ -102,10 +105,9 @@ namespace Tests.Menu
 		// Every popup and window the code creates, by its Create call; but those that need the player's
 		// squad, duel or clan (without them they close at once, as they mean to), the Facebook friends
 		// list and gift (the Facebook stand-in is never signed in; the gift renders the friend's mech),
-		// the promotions, league details and upgrade (they read the server's balance and league data and
-		// render the mech from the hangar mech provider, which lists none), the level up (it shows the
-		// unlocks of a level up), the loading splash (no dialog), and the views whose data the code that
-		// opens them binds first (the buff, lottery and currency views; their jobs open them).
+		// the promotions and league details (they read the server's balance and league data), the level
+		// up (it shows the unlocks of a level up), the loading splash (no dialog), and the views whose data
+		// the code that opens them binds first (the buff, lottery and currency views; their jobs open them).
 		private static List<(string Name, Func<object> Create, bool OkCloses)> Popups()
 		{
 			var list = new List<(string Name, Func<object> Create, bool OkCloses)>();
@@ -133,6 +135,7 @@ namespace Tests.Menu
 			Add("FacebookNeedToLoginPopup", () => FacebookNeedToLoginPopup.Create());
 			Add("FacebookPlatformPopup", () => FacebookPlatformPopup.Create());
 			Add("FastSkipUpgradePopup", () => FastSkipUpgradePopup.Create(mech, mech));
+			Add("UpgradePopup", () => { MVCS.View.Upgrade.UpgradePopup.Create(mech, "menu", false); return null; });
 			Add("FeedbackPopup", () => FeedbackPopup.Create(false, "menu"));
 			Add("FeedbackTestPopup", () => FeedbackTestPopup.Create("https://feedback.example"));
 			Add("FestivalCompensationPopup", () => FestivalCompensationPopup.Create(new Collection<RewardItemMessage>(), 0, "n1"));

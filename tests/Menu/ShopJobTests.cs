@@ -189,8 +189,8 @@ namespace Tests.Menu
 
 			var popup = UnityEngine.Object.FindObjectOfType<UI_2._0.Popups.BuyGenericCurrencyPopup>();
 			Assert.NotNull(popup);
-			Assert.Equal("0.00 USD", popup.transform.Find("#itemsDataGroup/item-0/#buy-button/#value").GetComponent<UnityEngine.UI.Text>().text);
-			PopupJobTests.Click(popup, "#itemsDataGroup/item-0/#buy-button");
+			Assert.Equal("0.00 USD", popup.transform.Find("#itemsDataGroup/#content/item-0/#buy-button/#value").GetComponent<UnityEngine.UI.Text>().text);
+			PopupJobTests.Click(popup, "#itemsDataGroup/#content/item-0/#buy-button");
 
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
