@@ -1,7 +1,7 @@
 // The start as a reusable piece: sets the data folders, starts the stand-in server and points the
 // build config at it (as settings: the production values in src/ stay as they are), runs the
 // [RuntimeInitializeOnLoadMethod] methods, registers the scenes the code loads with the bootstrap
-// objects they hold and the engine content it loads (GameHost.Content.cs), loads the first scene
+// objects they hold and the engine content it loads (GameHost.Content*.cs), loads the first scene
 // and runs frames. The program (HostProgram) and the
 // tests use it alike.
 using System;
