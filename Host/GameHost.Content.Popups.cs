@@ -33,7 +33,7 @@ namespace Host
 			"UI/Popups/Shards/ShardsBankPopup", "UI/Popups/Shards/ShardsInfoPopup", "UI/Popups/Shards/ShardsPurchasedPopup",
 			"UI/Popups/Shards/ShardsSellPopup", "UI/Popups/Shards/ShardsRobotPurchasedPopup", "UI/Popups/SupportTopicSelectorPopup",
 			"UI/Popups/VideoBonusPopup", "UI/Popups/WelcomeBonusCustom", "UI/Popups/WinBonusPopup", "UI/Popups/YouTubeWelcomeBonusPopup", "UI/Offers/OfferPurchaseConfirmationPopup",
-			"UI/Popups/LeagueInfoPopup", "UI/ClanQuestsStatusPopup", "UI/Popups/GenericCurrencyPurchasedPopup", "UI/Popups/SelectCountryPopup",
+			"UI/ClanQuestsStatusPopup", "UI/Popups/GenericCurrencyPurchasedPopup", "UI/Popups/SelectCountryPopup",
 		};
 
 		// The universal popup and the popups built on it.
@@ -93,10 +93,15 @@ namespace Host
 			Popup("UI/Popups/FBInviteGiftPopup", "GameUI.FacebookNeedToLoginPopup");
 			Popup("UI/Popups/FBLoginPopup", "GameUI.FacebookConflictPopup");
 			Popup("UI/Popups/FBPlatformPopup", "GameUI.FacebookPlatformPopup");
-			Popup("UI/Popups/Festival/FestivalStartPopup", "GameUI.FestivalStartPopup");
-			Popup("UI/Popups/Festival/PermanentStartPopup", "GameUI.FestivalStartPopup");
+			// The festival popups of each mode, a permanent festival's holding the same class.
+			foreach (string mode in new[] { "Announce", "Start", "AboutToFinish", "Finish", "BeforeCompensation" })
+				Popup("UI/Popups/Festival/Festival" + mode + "Popup", null);
+			foreach (string mode in new[] { "Start", "AboutToFinish", "Finish", "BeforeCompensation" })
+				Popup("UI/Popups/Festival/Permanent" + mode + "Popup", "GameUI.Festival" + mode + "Popup");
 			Popup("UI/Popups/FestivalOpenAllPopup", "GameUI.FestivalHistoryPopup");
 			Popup("UI/Popups/Gacha/RefreshGachaPopup", "MVCS.View.Gacha.Popup.Reset.ResetGachaPopup");
+			// The league popup's chest block shows when chests are on, as it is set up.
+			Popup("UI/Popups/LeagueInfoPopup", null, ("#chestRewardContainer", Hidden));
 			Popup("UI/Popups/MinRatingToJoinClanChanged", "MinRatingChangedPopup");
 			Popup("UI/Popups/PromotionsLevelList", "GameUI.PromotionStatsListPopup");
 			Popup("UI/Popups/SelectionModePopup", "GameUI.SelectModePopup");

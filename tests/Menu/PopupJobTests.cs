@@ -34,6 +34,14 @@ namespace Tests.Menu
 				garage.customParamsMessage.ShardsFeatureEnabled = true;
 				garage.customParamsMessage.ShardsInfoMessage.List = new Collection<ShardInfoMessage> { new ShardInfoMessage { Id = Shard, IconKey = Shard, LocaleKey = Shard, SellPriceSoft = 10, SkuList = new Collection<string>() } };
 				garage.types.mechTypes = new Collection<MechFullTypeMessage> { new MechFullTypeMessage { id = "walker", level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), shardPrice = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 40 } } } };
+				// The walker can be promoted to a second rank, whose stats the server's balance gives.
+				garage.types.mechTypes.Add(new MechFullTypeMessage { id = "walker", level = 1, rank = 2, fmPrice = new Collection<IdWithLong>(), shardPrice = new Collection<IdWithLong>() });
+				garage.customParamsMessage.ServerBalanceDataEnabled = true;
+				Reply("balance/actual/null", new BattleMechs.Client.Message.balance.BalanceMessage { Signature = "v1", Data = new BattleMechs.Client.Message.balance.BalanceDataMessage
+				{
+					Mechs = new Collection<BattleMechs.Client.Message.balance.MechBalance> { new BattleMechs.Client.Message.balance.MechBalance { TypeId = "walker", Level = 1, Rank = 1, HealthPoints = 100 }, new BattleMechs.Client.Message.balance.MechBalance { TypeId = "walker", Level = 1, Rank = 2, HealthPoints = 150 } },
+					Equips = new Collection<BattleMechs.Client.Message.balance.EquipBalance> { new BattleMechs.Client.Message.balance.EquipBalance { TypeId = "gun", Level = 1, Rank = 1 } },
+				} });
 				garage.fullPlayer.Shards = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 50 } };
 				garage.products.productsLite = new Collection<ProductLiteMessage>
 				{
@@ -104,10 +112,9 @@ namespace Tests.Menu
 
 		// Every popup and window the code creates, by its Create call; but those that need the player's
 		// squad, duel or clan (without them they close at once, as they mean to), the Facebook friends
-		// list and gift (the Facebook stand-in is never signed in; the gift renders the friend's mech),
-		// the promotions and league details (they read the server's balance and league data), the level
-		// up (it shows the unlocks of a level up), the loading splash (no dialog), and the views whose data
-		// the code that opens them binds first (the buff, lottery and currency views; their jobs open them).
+		// list and gift (the Facebook stand-in is never signed in; the gift renders the friend's mech), the
+		// level up (it shows the unlocks of a level up), the loading splash (no dialog), and the views whose
+		// data the code that opens them binds first (the buff, lottery and currency views; their jobs open them).
 		private static List<(string Name, Func<object> Create, bool OkCloses)> Popups()
 		{
 			var list = new List<(string Name, Func<object> Create, bool OkCloses)>();
@@ -186,6 +193,12 @@ namespace Tests.Menu
 			Add("ClanPlayerBasePopup", () => ClanPlayerBasePopup.Create(new ClanPlayerProfileWrapper(new BattleMechs.Client.Api.V1.Players.Player { Id = "p2", ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() }), "search"));
 			Add("FestivalMoneyGiftPopup", () => FestivalMoneyGiftPopup.Create(new Game.Mail.ClanGiftMailMessage(Inbox("CLAN_GIFT")), null));
 			Add("FestivalStartPopup", () => FestivalPopupFactory.Create(new Game.Inbox.FestivalPopupStartNotification(FestivalPopupMode.Start)));
+			Add("FestivalAnnouncePopup", () => FestivalPopupFactory.Create(new Game.Inbox.FestivalPopupAnnouncementNotification(FestivalPopupMode.Announcement)));
+			Add("FestivalAboutToFinishPopup", () => FestivalPopupFactory.Create(new Game.Inbox.FestivalPopupNotification(FestivalPopupMode.AboutToFinish)));
+			Add("FestivalFinishPopup", () => FestivalPopupFactory.Create(new Game.Inbox.FestivalPopupFinishNotification(FestivalPopupMode.Finish)));
+			Add("PromotionPopup", () => PromotionPopup.CreatePromotionPopup(mech, "menu"));
+			Add("PromotionStatsListPopup", () => { PromotionStatsListPopup.CreatePromotionPopup(mech, "menu"); return null; });
+			Add("LeagueInfoPopup", () => LeagueInfoPopup.CreateLeagueDetails(new BattleMechs.Client.Api.V1.Leagues.DivisionInfo { League = "INTERN", Number = 1 }));
 			Add("GenericCurrencyPurchasedPopup", () => UI_2._0.Popups.GenericCurrencyPurchasedPopup.Create(MoneyController.ProductBySku("premium_week"), Price.CurrencyType.Generic("LUCKY_TOKEN")));
 			Add("ShardsBankPopup", () => ShardsBankPopup.Create(Shard));
 			Add("ShardsSellPopup", () => ShardsSellPopup.Create(Shard));
@@ -247,6 +260,31 @@ namespace Tests.Menu
 			Assert.Contains("2", Label(popup, "_goldLabel"));
 			Click(popup, "OnHideButtonClick");
 			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		// A permanent festival's compensation reaches the inbox: its notice shows, and its OK shows what
+		// the festival's history entry gave for the currency left.
+		[AppJob]
+		public void AFestivalCompensationRecordShowsItsNoticeWhoseOkShowsTheCompensation()
+		{
+			BootMenu();
+			Reply("gacha/history/hist-7", new AllRewardMessage { items = new Collection<RewardItemMessage> { new RewardItemMessage { deltaHard = 40 }, new RewardItemMessage { deltaSoft = 2500 } } });
+			string record = "{\"PopupType\":\"FestivalCompensation\",\"happeningId\":\"fest-1\",\"happeningType\":\"PERMANENT_GACHA\",\"FestivalCompensation\":\"hist-7\",\"CurrencyValue\":\"300\",\"ShowAt\":\"0\",\"HideAt\":\"4102444800000\"}";
+			ReplyHangar("inbox-v1/GetInbox", new List<BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop>
+			{
+				new BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop { Id = "fest-comp", Type = BattleMechs.Client.Api.V1.NotificationType.Festival, CreatedAt = DateTime.UtcNow, Data = System.Text.Encoding.UTF8.GetBytes(record) },
+			});
+
+			var notice = (FestivalBeforeCompensationPopup)Opened("compensation notice", () => { MenuContext.InboxService.Fetch(); return null; });
+			Assert.StartsWith("PermanentBeforeCompensationPopup", notice.name);
+			Click(notice, "OnOKButtonClick");
+
+			var compensation = (FestivalCompensationPopup)Opened("compensation", () => null);
+			Assert.True(notice == null);
+			Assert.Equal(2, compensation.GetComponentsInChildren<FestivalHistoryElement>().Length);
+			Assert.Equal(UIUtils.GetFormattedStringForMoney(300), Label(compensation, "_currencyValue"));
+			Click(compensation, "OnHideButtonClick");
+			Assert.True(RunUntil(() => compensation == null), Log);
 		}
 
 		private static string Label(Component popup, string name)

@@ -5,8 +5,8 @@ namespace BattleMechs.Client.Message
         EQUIPMENT,
         MECH,
         ITEM,
-        UPGRADE_TYPE_KEEPER,
         // The other spellings the server and the code use for the same two kinds: equal values.
+        UPGRADE_TYPE_KEEPER = MECH,
         ROBOT = MECH,
         Equipment = EQUIPMENT,
         Mech = MECH,
