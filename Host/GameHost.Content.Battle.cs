@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Game.Match;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -138,9 +139,25 @@ namespace Host
 			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damage", 10f), ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f));
 			Weapon("laser", "Game.Weapon.Laser");
 
-			// The battle UI the location's gameplay controller loads: the HUD and the spawn panel,
-			// whose presenter hands the match's garage on to the spawn service.
-			Component ui = Build("UI/GameplayUI", "GameplayUI");
+			// The battle UI the location's gameplay controller loads: the HUD, the spawn panel,
+			// whose presenter hands the match's garage on to the spawn service, and the provider of
+			// the keyboard hints its controls ask for (a hint a text on a picture).
+			Component ui = Build("UI/GameplayUI", "GameplayUI", ("", new Part("KeyboardLabelProvider", ("labelPrefab#Label", new Part("UnityEngine.UI.Text")))));
+			// The HUD's look pad turns the camera and fires the player's weapons through its weapon
+			// buttons, one for each of the four fire buttons the slots name. Its fire-all button
+			// sits on the pad: the editor's event trigger passes the button's press and release to
+			// the button's delay controller, which the pad reads.
+			GameObject pad = BlankChild((GameObject)ValueAt(ui, "_hud"), "LookPad");
+			Component lookPad = Built(pad, "WeaponLookPad", ("_fireAllBtn._touchPad", pad),
+				("_weaponManager", new Part("WeaponButtonsController", ("_fireButtons", Array.ConvertAll(new Part[4], none => new Part("Game.UI.WeaponButton"))))));
+			var fireAll = (Component)ValueAt(lookPad, "_fireAllBtn");
+			var events = fireAll.gameObject.AddComponent<EventTrigger>();
+			foreach (var type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
+			{
+				var entry = new EventTrigger.Entry { eventID = type };
+				entry.callback.AddPersistentListener(fireAll, "On" + type);
+				events.triggers.Add(entry);
+			}
 			Component spawnPanel = Built(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel");
 			// Its spawn point button, with the beacon it shows, is hidden but in the modes with a map.
 			var pointButton = (GameObject)ValueAt(spawnPanel, "_selectPointButton");

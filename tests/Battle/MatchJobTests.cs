@@ -129,8 +129,10 @@ namespace Tests.Battle
 			Assert.Same(mech, slots[1].equipment.actor);
 		}
 
+		// The player turns the camera to the bot and holds the HUD's fire-all button; the look pad
+		// aims the mech where the camera looks.
 		[AppJob]
-		public void ThePlayerAimsAtTheEnemyBotAndItsGunDamagesIt()
+		public void ThePlayerHoldsTheFireButtonAndTheGunDamagesTheEnemyBot()
 		{
 			KOHBotMatch match = StartedBotMatch(5);
 			Mech player = SpawnedPlayer();
@@ -138,20 +140,20 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress && enemies.Members.Count == 1), Log);
 			var bot = (Mech)enemies.Members[0];
 			var gun = (Game.Weapon.ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
-
 			float hits = 0;
 			Damage(bot).HPChangedEvent += (damage, info) => hits += info != null && info.causer == (object)gun ? 1 : 0;
+			GameObject fire = UnityEngine.Object.FindObjectOfType<WeaponLookPad>().transform.Find("_fireAllBtn").gameObject;
+			// As a drag on the look pad turns it.
+			Vector3 toBot = bot.transform.position - player.transform.position;
+			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw = Mathf.Atan2(toBot.x, toBot.z) * Mathf.Rad2Deg;
 
-			// As the look pad and the fire button do.
-			var aim = Game.Common.Iface.FindIface<Game.Weapon.IAimingController>(player);
-			aim.isAiming = true;
-			aim.direction = (bot.transform.position - player.transform.position).normalized;
-			gun.scheduledShotCount = int.MaxValue;
+			var press = UnityEngine.EventSystems.EventSystem.PointerDown(fire);
 
 			Assert.True(RunUntil(() => hits > 0), Log);
 			var targets = Game.Common.Iface.FindIface<Game.Weapon.ITargetController>(player);
 			Assert.True(RunUntil(() => targets.target == (object)bot), Log);
-			gun.scheduledShotCount = 0;
+			UnityEngine.EventSystems.EventSystem.PointerUp(press, fire);
+			Assert.True(RunUntil(() => gun.scheduledShotCount == 0), Log);
 		}
 
 		[AppJob]

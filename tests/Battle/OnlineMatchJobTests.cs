@@ -30,7 +30,8 @@ namespace Tests.Battle
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
 			ReplyHangar("matchmaking/join", new JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
 			ReplyHangar("matchmaking/leave", "");
-			// The game server's answer to the room's join: the player's mechs in this match.
+			// The game server's answer to the room's join: the player's mechs in this match, with their
+			// weapons.
 			ReplyHangar("room/join", new BattleMechs.Client.Game.PlayerGameInfo
 			{
 				MechsPresets = new System.Collections.Generic.List<BattleMechs.Client.Message.Preset>
@@ -39,7 +40,8 @@ namespace Tests.Battle
 					{
 						Mechs = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.PresetMech>
 						{
-							new BattleMechs.Client.Message.PresetMech { Id = "mech-1", ItemId = GameHost.MechType, Level = 1, Rank = 1, PresetIndex = 0, SlotNumber = 0, IsAlive = true },
+							new BattleMechs.Client.Message.PresetMech { Id = "mech-1", ItemId = GameHost.MechType, Level = 1, Rank = 1, PresetIndex = 0, SlotNumber = 0, IsAlive = true,
+								Equip = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.PresetMechEquip> { new BattleMechs.Client.Message.PresetMechEquip { ItemId = "gun", Level = 1, Rank = 1 } } },
 						},
 					},
 				},
