@@ -36,22 +36,24 @@ namespace UnityEngine.Events
 			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 		}
 
-		// Calls each persistent listener's method, with the event's arguments where it takes them.
+		// Calls each persistent listener's method: the one taking the event's arguments, else the
+		// one taking none.
 		protected void InvokePersistent(params object[] args)
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
 				if (call.target == null)
 					continue;
+				MethodInfo none = null, taking = null;
 				foreach (MethodInfo m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					int count = m.GetParameters().Length;
-					if (m.Name == call.methodName && (count == 0 || count == args.Length))
-					{
-						m.Invoke(call.target, count == 0 ? null : args);
-						break;
-					}
-				}
+					if (m.Name == call.methodName && m.GetParameters().Length == 0)
+						none = none ?? m;
+					else if (m.Name == call.methodName && args.Length > 0 && m.GetParameters().Length == args.Length)
+						taking = taking ?? m;
+				if (taking != null)
+					taking.Invoke(call.target, args);
+				else if (none != null)
+					none.Invoke(call.target, null);
 			}
 		}
 
