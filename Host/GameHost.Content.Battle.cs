@@ -6,7 +6,7 @@
 // shots), and the parts of a prefab that fields refer to (mount points, colliders).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using Game.Match;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -97,12 +97,7 @@ namespace Host
 		// An asset with no folder lists no entries.
 		private static T Provider<T>(string folder, params string[] ids) where T : ScriptableObject
 		{
-			T asset = ScriptableObject.CreateInstance<T>();
-			Set(asset, "_resources", Array.ConvertAll(ids, id => new Game.Resource.ResourceEntry { id = id, path = folder + id.Split('#')[0] }));
-			Set(asset, "_autoFillFromPath", "");
-			// Enabled again with its entries, as the deserialized asset is.
-			typeof(T).GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(asset, null);
-			return asset;
+			return (T)Asset(typeof(T), 1, new List<Type>(), ("_resources", Array.ConvertAll(ids, id => new Game.Resource.ResourceEntry { id = id, path = folder + id.Split('#')[0] })));
 		}
 
 		// The prefabs a battle loads.
@@ -242,10 +237,8 @@ namespace Host
 		private static GameObject Weapon(string id, string kind, params (string Field, object Value)[] values)
 		{
 			GameObject go = Prefab("Equipment/" + id);
-			Component weapon = Built(go, kind, ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
-				("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_isReloadLockShooting", true), ("_maxRange", 100f), ("_damage", 1f));
-			foreach (var value in values)
-				SetPath(weapon, value.Field, value.Value);
+			Component weapon = Built(go, kind, new (string, object)[] { ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
+				("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_isReloadLockShooting", true), ("_maxRange", 100f), ("_damage", 1f) }.Concat(values).ToArray());
 			Built(go, "Game.Equipment.Equipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
 			Build("Equipment/Configs/" + id, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + id), ("equipmentName", id));
 			return go;

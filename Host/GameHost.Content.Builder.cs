@@ -27,18 +27,16 @@ namespace Host
 
 		/// <summary>
 		/// A value of the tables: links the UnityEvent of the field it is given for (of a button, or of
-		/// another object or a link made a button: its click) to a method of the prefab's root (or of
-		/// the component of the target field path), as the editor does.
+		/// another object or a link made a button: its click) to a method of the prefab's root, as the
+		/// editor does.
 		/// </summary>
 		private sealed class Handler
 		{
 			public readonly string Method;
-			public readonly string Target;
 
-			public Handler(string method, string target = null)
+			public Handler(string method)
 			{
 				Method = method;
-				Target = target;
 			}
 		}
 
@@ -95,10 +93,22 @@ namespace Host
 		/// <summary>Builds the asset at path: the ScriptableObject, filled from its fields' types, then the values given.</summary>
 		private static ScriptableObject BuildAsset(string path, string className, params (string Field, object Value)[] values)
 		{
-			var asset = (ScriptableObject)Made(Game.GetType(className, true), _prefabs, "", 0, new List<Type>());
+			ScriptableObject asset = Asset(Game.GetType(className, true), 1, new List<Type>(), values);
+			Resources.Register(path, asset);
+			return asset;
+		}
+
+		// A ScriptableObject as deserialized: made, filled from its fields' types, given its values,
+		// then enabled again with them.
+		private static ScriptableObject Asset(Type type, int depth, List<Type> outer, params (string Field, object Value)[] values)
+		{
+			var asset = ScriptableObject.CreateInstance(type);
+			Fill(asset, depth, outer);
 			foreach (var value in values)
 				SetPath(asset, value.Field, value.Value);
-			Resources.Register(path, asset);
+			MethodInfo onEnable = type.GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (onEnable != null && type.Assembly == Game)
+				onEnable.Invoke(asset, null);
 			return asset;
 		}
 
@@ -170,15 +180,7 @@ namespace Host
 			if (type == null)
 				return null;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
-			{
-				var asset = ScriptableObject.CreateInstance(type);
-				Fill(asset, depth + 1, outer);
-				// Enabled again with its values, as the deserialized asset is.
-				MethodInfo onEnable = type.GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (onEnable != null && type.Assembly == Game)
-					onEnable.Invoke(asset, null);
-				return asset;
-			}
+				return Asset(type, depth + 1, outer);
 			if (!typeof(Component).IsAssignableFrom(type) || type.IsGenericTypeDefinition)
 				return null;
 			return Held(BlankChild(owner, name), type, depth + 1, outer);
@@ -522,14 +524,13 @@ namespace Host
 		// Links the event to the handler's method; for a button (or another object, made a button): its click.
 		private static void Listen(object root, object linked, Handler handler)
 		{
-			object listener = handler.Target == null ? root : ValueAt(root, handler.Target);
 			if (linked is Component && !(linked is UnityEngine.UI.Button))
 				linked = ((Component)linked).gameObject;
 			if (linked is GameObject)
 				linked = ((GameObject)linked).GetComponent<UnityEngine.UI.Button>() ?? ((GameObject)linked).AddComponent<UnityEngine.UI.Button>();
 			if (linked is UnityEngine.UI.Button)
 				linked = ((UnityEngine.UI.Button)linked).onClick;
-			((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)listener, handler.Method);
+			((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)root, handler.Method);
 		}
 
 		private static object ValueAt(object root, string path)

@@ -193,7 +193,7 @@ namespace Host
 		private static Component Clicks(Component root, params string[] methods)
 		{
 			foreach (string method in methods)
-				BlankChild(root.gameObject, method).AddComponent<UnityEngine.UI.Button>().onClick.AddPersistentListener(root, method);
+				Listen(root, BlankChild(root.gameObject, method), new Handler(method));
 			return root;
 		}
 

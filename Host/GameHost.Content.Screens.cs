@@ -101,7 +101,7 @@ namespace Host
 			Build("UI/InfoElements/RobotInfoElement", "GameUI.BaseInfoPanelElement");
 			// The rows of the screens' lists, each holding the class it is named after.
 			foreach (string element in new[] { "PrecombatSquadListElement", "BuffListElement", "SkinListElement", "FestivalHistoryElement", "ClanMemberListElementSingle", "ClanListElementSingle" })
-				Build("UI/ListElements/" + element, Game.GetTypes().First(t => t.Name == element).FullName);
+				Build("UI/ListElements/" + element, ClassNamed(element).FullName);
 
 			// The inbox's slots of news, the last one a slide of offer tiles.
 			Build(NewsSlot, "Game.Inbox.UI.NewsSlot", ("_slideWithTilesPrefabPath", "UI/Inbox/SlideWithTiles"));

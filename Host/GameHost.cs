@@ -10,8 +10,6 @@ using System.IO;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
-using Game;
-using Game.LOD;
 using GameServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -368,22 +366,11 @@ namespace Host
 			return go.AddComponent(type);
 		}
 
-		// Sets a serialized field, as the scene file would.
 		/// <summary>Sets a serialized field of a component, as its asset holds it (null component: nothing).</summary>
 		public static void Set(object component, string field, object value)
 		{
-			if (component == null)
-				return;
-			for (Type t = component.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(component, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(component.GetType().FullName, field);
+			if (component != null)
+				MemberOf(component.GetType(), field).SetValue(component, value);
 		}
 	}
 }

@@ -69,7 +69,7 @@ namespace Tests.Screens
 			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
 		}
 
-		private static bool Showing(Screen screen)
+		internal static bool Showing(Screen screen)
 		{
 			return !Manager.InTransition && Manager.GetCurrentScreenType() == screen;
 		}
@@ -92,7 +92,7 @@ namespace Tests.Screens
 		// the permanent gacha's one; a squad and a duel the player creates and leaves.
 		private static void Replies()
 		{
-			var garage = ReadGarage();
+			var garage = Tests.Menu.ShopJobTests.ShippedGarage();
 			garage.fullPlayer.mechs.Add(new BattleMechs.Client.Message.MechMessage { hangarSlot = 0, id = "mech-1", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 });
 			foreach (string preset in new[] { "LOTTERY", "PERMANENT_GACHA" })
 				garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new BattleMechs.Client.Message.Gacha.GarageBadgeMessage
@@ -155,12 +155,6 @@ namespace Tests.Screens
 			});
 			ReplyHangar("v1/duels/leave", "");
 			ReplyHangar("v1/duels/unready", "");
-		}
-
-		private static BattleMechs.Client.Message.GarageMessage ReadGarage()
-		{
-			using (var stream = System.IO.File.OpenRead(System.IO.Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml")))
-				return (BattleMechs.Client.Message.GarageMessage)new System.Xml.Serialization.XmlSerializer(typeof(BattleMechs.Client.Message.GarageMessage)).Deserialize(stream);
 		}
 
 		[AppJob]
@@ -230,10 +224,9 @@ namespace Tests.Screens
 		public void TheMusicToggleIsSavedAndReadByTheNextStart()
 		{
 			BootMenu(() => { });
-			var manager = MenuContext.CoreGameUI.UIRoot.ScreensManager;
-			Assert.True(RunUntil(() => !manager.InTransition && manager.GetCurrentScreenType() == ScreensManager.Screens.Garage), Log);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(ScreensManager.Screens.Garage)), Log);
 			UIScreen.Show(ScreensManager.Screens.Menu);
-			Assert.True(RunUntil(() => !manager.InTransition && manager.GetCurrentScreenType() == ScreensManager.Screens.Menu), Log);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(ScreensManager.Screens.Menu)), Log);
 			Assert.True(MusicToggle().isOn);
 
 			MusicToggle().isOn = false;
@@ -243,12 +236,10 @@ namespace Tests.Screens
 			UnityEngine.Object.Destroy(MusicController.instance.gameObject);
 			AppJobs.Host.Step();
 			UnityEngine.SceneManagement.SceneManager.LoadScene(global::Host.GameHost.MenuScene);
-			Assert.True(RunUntil(() => MusicController.instance != null && MenuContext.CoreGameUI != null && !MenuContext.CoreGameUI.UIRoot.ScreensManager.InTransition
-				&& MenuContext.CoreGameUI.UIRoot.ScreensManager.GetCurrentScreenType() == ScreensManager.Screens.Garage), Log);
+			Assert.True(RunUntil(() => MusicController.instance != null && MenuContext.CoreGameUI != null && ScreenJobTests.Showing(ScreensManager.Screens.Garage)), Log);
 			Assert.False(MusicController.instance.isMusicEnabled);
-			manager = MenuContext.CoreGameUI.UIRoot.ScreensManager;
 			UIScreen.Show(ScreensManager.Screens.Menu);
-			Assert.True(RunUntil(() => !manager.InTransition && manager.GetCurrentScreenType() == ScreensManager.Screens.Menu), Log);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(ScreensManager.Screens.Menu)), Log);
 			Assert.False(MusicToggle().isOn);
 		}
 

@@ -85,33 +85,13 @@ namespace Tests.Social
 			Assert.Equal(ShowResult.Failed, failed);
 		}
 
-		// The regular chests screen as its prefab holds it: the view, with its linked back button,
-		// chest list (and its item), page arrows and league widget.
+		// The regular chests screen the menu shows, with its view.
 		private static MVCS.View.Chest.RegularChestView RegularChestScreen()
 		{
-			var screen = new GameObject("RegularChestsScreen");
-			screen.SetActive(false);
-			var view = screen.AddComponent<MVCS.View.Chest.RegularChestView>();
-			Link(screen, "#backButton").AddComponent<UnityEngine.UI.Button>();
-			GameObject chests = Link(screen, "#chestDataGroup");
-			chests.AddComponent<WWR.UI.Components.DynamicScrollParams>();
-			Link(chests, "#item");
-			foreach (string arrow in new[] { "#leftArrow", "#rightArrow" })
-			{
-				GameObject switcher = Link(screen, arrow);
-				switcher.AddComponent<HorizontalScrollrectPageSwitcher>();
-				Link(switcher, "#image").AddComponent<UnityEngine.UI.Image>();
-			}
-			Link(screen, "#leagueWidget").AddComponent<MVCS.View.Chest.Widgets.LeagueDescriptionWidget>();
-			screen.SetActive(true);
-			return view;
-		}
-
-		private static GameObject Link(GameObject parent, string name)
-		{
-			var child = new GameObject(name);
-			child.transform.SetParent(parent.transform, false);
-			return child;
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Garage)), Log);
+			GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.RegularChestsScreen);
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.RegularChestsScreen)), Log);
+			return MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<MVCS.View.Chest.RegularChestView>();
 		}
 
 		[AppJob]

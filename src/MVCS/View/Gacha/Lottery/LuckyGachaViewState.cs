@@ -8,7 +8,8 @@ namespace MVCS.View.Gacha.Lottery
 		FirstRun,
 		Run,
 		ExcludeItems,
-		ShowNextReward,
-		ShowContinue
+		// The monopoly lottery's names for its two stages: before the first move, and moving on.
+		ShowNextReward = FirstRun,
+		ShowContinue = Run
 	}
 }

@@ -86,8 +86,8 @@ namespace MVCS.View.Gacha.Lottery
 		protected override LuckyGachaViewState CalculateCurrentState()
 		{
 			return _container.Monopoly.CurrentPosition >= 0
-				? LuckyGachaViewState.Run
-				: LuckyGachaViewState.FirstRun;
+				? LuckyGachaViewState.ShowContinue
+				: LuckyGachaViewState.ShowNextReward;
 		}
 
 		public int GetNewDiceSide(PlayerRewardMessage receivedReward)
