@@ -896,10 +896,9 @@ public static class Player
 				{
 					LoginById(playerId, associatedSocialId, onSuccess, onFail);
 				};
-				if (eulaService.ResolveMessage(err, emsg, retryAttempt))
-				{
-					return;
-				}
+				// Unlike LoginBySocial and CreateNew, the result of ResolveMessage is ignored, so
+				// onFail is reported even when a retry is scheduled.
+				eulaService.ResolveMessage(err, emsg, retryAttempt);
 				
 				var failInfo = RestClientUtils.GetFailInfo(errCode, err, emsg);
 				onFail.SafeInvoke(failInfo);

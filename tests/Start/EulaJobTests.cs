@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using BattleMechs.Client.Message;
@@ -9,11 +10,15 @@ using static Tests.AppJobs;
 namespace Tests.Start
 {
 	// The licence job, as the app joins it: the server refuses the login until the licence is
-	// accepted; the EULA service shows its popup, and accepting it retries the login.
+	// accepted; the EULA service shows its popup, and accepting it retries the login. A new player
+	// is refused at the login after being created, a returning one at the login with the kept id.
 	[Collection("Engine")]
-	public class EulaJobTests
+	public abstract class EulaJob
 	{
 		private const string LoginRoute = "login/byidentity";
+
+		// Frames past the garage loader's login timeout (15 s at the loop's 30 frames a second).
+		private const int PastLoginTimeout = 16 * 30;
 
 		// The popups made from a prefab (the prefab itself is kept under the host's "Prefabs").
 		private static T[] Popups<T>() where T : UnityEngine.Component
@@ -25,24 +30,24 @@ namespace Tests.Start
 		// The licence as the server keeps it: a manifest of documents by language, and the English one.
 		private static void LicenceReplies()
 		{
+			Directory.CreateDirectory(Path.Combine(Replies, "eula"));
 			Reply(LoginRoute, new LoginErrorMessage { code = "EULA_ACCEPT_REQUIRED", EulaUrl = "http://${SERVER_HOST}:${SERVER_PORT}/eula/manifest" });
 			File.WriteAllText(Path.Combine(Replies, "eula", "manifest.xml"), "{\"en\": {\"DownloadUrl\": \"eula/en\", \"HashCode\": \"1\"}}");
 			File.WriteAllText(Path.Combine(Replies, "eula", "en.xml"), "You agree to play fair.\nThe rest of the licence.");
 		}
 
+		// Boots the app to its first frame, the player as this class's start has it.
+		protected abstract GameHost BootWithLicenceReplies(Action licenceReplies);
+
 		[AppJob]
 		public void ALoginRefusedForTheLicenceShowsItsPopupWhichReadsItAndLoadsThePlayerOnlyOnceAccepted()
 		{
-			GameHost host = Boot(() =>
-			{
-				Directory.CreateDirectory(Path.Combine(Replies, "eula"));
-				LicenceReplies();
-			});
+			GameHost host = BootWithLicenceReplies(LicenceReplies);
 
 			Assert.True(host.RunUntil(() => Popups<EulaNotificationPopup>().Length == 1, 600), Log);
-			// Past the garage loader's wait after a failed login (5 s): the refusal the EULA
-			// service took is no failure, so no no-connection popup comes over it.
-			host.RunUntil(() => false, 180);
+			// Past the garage loader's login timeout: the refusal the EULA service took stops it,
+			// so no no-connection popup comes over the licence.
+			host.RunUntil(() => false, PastLoginTimeout);
 			Assert.Empty(Popups<GameUI.ErrorPopup>());
 			Assert.False(host.PlayerLoaded);
 			Assert.False(Game.Core.ApplicationContext.EulaService.EulaChecked);
@@ -60,6 +65,28 @@ namespace Tests.Start
 
 			Assert.True(host.RunUntilPlayerLoaded(600), Log);
 			Assert.True(contents == null);
+			host.RunUntil(() => false, PastLoginTimeout);
+			Assert.Empty(Popups<GameUI.ErrorPopup>());
+		}
+	}
+
+	// A new player: created, then refused at the login.
+	public class EulaJobTests : EulaJob
+	{
+		protected override GameHost BootWithLicenceReplies(Action licenceReplies)
+		{
+			return Boot(licenceReplies);
+		}
+	}
+
+	// A returning player: the id kept from an earlier start is refused at the login.
+	public class EulaReturningPlayerJobTests : EulaJob
+	{
+		protected override GameHost BootWithLicenceReplies(Action licenceReplies)
+		{
+			GameHost host = Boot(licenceReplies);
+			Player.SetPersistentString(Player._playerIdKey, "standin-player-1");
+			return host;
 		}
 	}
 
@@ -83,6 +110,12 @@ namespace Tests.Start
 		public void TheLicenceJobPassesInAStartOfItsOwn()
 		{
 			AppJobs.RunInOwnProcess(typeof(EulaJobTests));
+		}
+
+		[Fact]
+		public void TheReturningPlayersLicenceJobPassesInAStartOfItsOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(EulaReturningPlayerJobTests));
 		}
 	}
 }

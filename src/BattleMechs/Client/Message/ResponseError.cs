@@ -49,8 +49,6 @@ namespace BattleMechs.Client.Message
         ERROR_BALANCE_CACHED,
         EULA_ACCEPT_NEEDS_UPDATE,
         EULA_ACCEPT_REQUIRED,
-        EULA_NOT_ACCEPTED,
-        EULA_VERSION_CHANGED,
         E_ECLANISFULL,
         E_ECLANLEVELREQUIREMENTSARENOTMET,
         E_ECLANNOTFOUND,
@@ -125,5 +123,8 @@ namespace BattleMechs.Client.Message
         applicationBlocked,
         client_exception,
         internalServerError,
+        // The server's other names for the two licence codes: equal values.
+        EULA_NOT_ACCEPTED = EULA_ACCEPT_REQUIRED,
+        EULA_VERSION_CHANGED = EULA_ACCEPT_NEEDS_UPDATE,
     }
 }
