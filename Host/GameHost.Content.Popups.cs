@@ -19,7 +19,7 @@ namespace Host
 		private static readonly string[] Windows =
 		{
 			"UI/Popups/AboutPopup", "UI/Popups/AccountDetailsBuyPopup", "UI/Popups/AccountSuspendedPopup", "UI/Popups/AppStoreUpdatePopup",
-			"UI/Popups/ChangeNicknamePopup", "UI/Popups/ChangeSquadLeadershipPopup", "UI/Popups/ChooseGameModePopup", "UI/Popups/ClanErrorPopup",
+			"UI/Popups/ChangeSquadLeadershipPopup", "UI/Popups/ChooseGameModePopup", "UI/Popups/ClanErrorPopup",
 			"UI/Popups/ClanExpansionInfoPopup", "UI/Popups/ClanPlayerBasePopup", "UI/Popups/ClanSettingsPopup", "UI/Popups/CreateClanPopup",
 			"UI/Popups/DronPopup", "UI/Popups/DronSalePopup", "UI/Popups/DronStarterPopup", "UI/Popups/DuelChangePreferencesPopup",
 			"UI/Popups/EditClanSloganPopup", "UI/Popups/FeedbackPopup", "UI/Popups/FeedbackTestPopup", "UI/Popups/FestivalCompensationPopup",
@@ -74,10 +74,12 @@ namespace Host
 			foreach (string path in UniversalPopups)
 				Popup(path, null, ("_hideButton", new Handler("OnHideButtonClick")));
 			Popup("UI/Popups/InfluenceRobotsPopup", "GameUI.UniversalPopup", ("_hideButton", new Handler("OnHideButtonClick")));
-			// The popup buttons; one shows its loading.
+			// The popup buttons, each with its loading, hidden but on the one that shows it.
 			foreach (string path in new[] { "UI/Popups/ButtonForPopup", "UI/Popups/ButtonForPopupGreen", "UI/Popups/LockedButtonForPopup", "UI/Popups/LockedMinRatingButtonForPopup", "UI/Popups/MinRatingButtonForPopup" })
-				Build(path, "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")), ("_loadingAnimationObject", null));
+				Build(path, "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")), ("_loadingAnimationObject", Hidden));
 			Build("UI/Popups/LoadingButtonForPopup", "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")));
+			// The rename popup checks the name typed when its field's editing ends.
+			Popup("UI/Popups/ChangeNicknamePopup", null, ("_inputText.onEndEdit", new Handler("OnInputLostFocus")));
 
 			Popup("UI/Popups/BuffConflictPopup", "MVCS.View.Buffs.BuffConflictPopupView");
 			Popup("UI/Popups/BuffInfoPopup", "MVCS.View.Buffs.BuffInfoPopupView");

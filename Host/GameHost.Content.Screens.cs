@@ -100,8 +100,12 @@ namespace Host
 				Build("UI/InfoElements/" + element, "GameUI.BankInfoElement");
 			Build("UI/InfoElements/RobotInfoElement", "GameUI.BaseInfoPanelElement");
 			// The rows of the screens' lists, each holding the class it is named after.
-			foreach (string element in new[] { "PrecombatSquadListElement", "BuffListElement", "SkinListElement", "FestivalHistoryElement", "ClanMemberListElementSingle", "ClanListElementSingle" })
+			foreach (string element in new[] { "PrecombatSquadListElement", "BuffListElement", "SkinListElement", "FestivalHistoryElement", "ClanMemberListElementSingle", "ClanListElementSingle",
+				"DreamSquadQuestListElement", "FacebookQuestListElement", "FestivalQuestListElement", "PaymentQuestListElement", "TutorialQuestListElement" })
 				Build("UI/ListElements/" + element, ClassNamed(element).FullName);
+			// The quest rows named otherwise: the common one is the base row.
+			Build("UI/ListElements/CommonQuestListElement", "GameUI.BaseQuestListElement");
+			Build("UI/ListElements/YouTubeQuestListElement", "GameUI.YoutubeQuestListElement");
 
 			// The inbox's slots of news, the last one a slide of offer tiles.
 			Build(NewsSlot, "Game.Inbox.UI.NewsSlot", ("_slideWithTilesPrefabPath", "UI/Inbox/SlideWithTiles"));
@@ -109,12 +113,14 @@ namespace Host
 			Build("UI/Inbox/NewsToggle", "Game.Inbox.UI.NewsToggle");
 			// The block of the buffs for the next battle the squad and matchmaking screens show.
 			Build("UI/Popups/Buffs/BuffsForBattleBlock", "MVCS.View.Buffs.BattleBuffsView");
+			Build("UI/Popups/Buffs/BattleBuffElement", "MVCS.View.Buffs.BattleBuffElement");
 
 			// The garage's 3D list of mechs, a slot (a prefab by path) for each, showing the player's
-			// mechs as their hangar models (the hangar mech provider lists the host's mech).
+			// mechs as their hangar models (the hangar mech provider lists the host's mech); the first
+			// mech is in the centre slot of its 15, near which the slots hold models.
 			Build("HangarMechs/" + MechType, "HangarMech", ("_id", MechType));
 			Build(MechSlot, "GameUI.Garage3DSlot");
-			Build("UI/Screens/" + Garage3D, "GameUI.GarageUI3DScreen", ("MechList.slotPrefab", MechSlot));
+			Build("UI/Screens/" + Garage3D, "GameUI.GarageUI3DScreen", ("MechList.slotPrefab", MechSlot), ("MechList.slotsOffset", 7));
 			Build("UI/Screens/" + MechView3D, "GameUI.MechViewUI3DScreen");
 		}
 

@@ -30,6 +30,10 @@ namespace Tests.Menu
 				GarageMessage garage = ShopJobTests.ShippedGarage();
 				garage.fullPlayer.mechs = new Collection<MechMessage> { ShopJobTests.Mech("m1", 1) };
 				garage.fullPlayer.nextNDayBonusTime = DateTimeOffset.UtcNow.AddHours(1).ToUnixTimeMilliseconds();
+				// A name is 3 to 16 long, and the player has a free rename.
+				garage.customParamsMessage.minNameLength = 3;
+				garage.customParamsMessage.maxNameLength = 16;
+				garage.fullPlayer.freeRenames = 1;
 				// The walker is also made of 40 shards, of which the player holds 50.
 				garage.customParamsMessage.ShardsFeatureEnabled = true;
 				garage.customParamsMessage.ShardsInfoMessage.List = new Collection<ShardInfoMessage> { new ShardInfoMessage { Id = Shard, IconKey = Shard, LocaleKey = Shard, SellPriceSoft = 10, SkuList = new Collection<string>() } };
@@ -285,6 +289,35 @@ namespace Tests.Menu
 			Assert.Equal(UIUtils.GetFormattedStringForMoney(300), Label(compensation, "_currencyValue"));
 			Click(compensation, "OnHideButtonClick");
 			Assert.True(RunUntil(() => compensation == null), Log);
+		}
+
+		// A name typed in the rename popup is checked by the server as its field's editing ends; a valid
+		// one enables the rename button, whose click renames the player. An empty one shows its error.
+		[AppJob]
+		public void TheRenamePopupsButtonRenamesThePlayerToAValidNewName()
+		{
+			BootMenu();
+			Reply("player/checkname", new RenameResponse { errors = new Collection<RenameError>() });
+			Reply("player/renameuniq", new RenameResponse { errors = new Collection<RenameError>() });
+			var popup = (ChangeNicknamePopup)Opened("rename", () => ChangeNicknamePopup.Create());
+			var field = popup.GetComponentInChildren<UnityEngine.UI.InputField>();
+			ButtonForPopup rename = popup.buttons.ButtonList[1];
+			Action<string> type = name =>
+			{
+				field.OnPointerClick(new PointerEventData(EventSystem.current));
+				field.text = name;
+				field.DeactivateInputField();
+			};
+
+			type("");
+			Assert.True(popup.transform.Find("_errorText").gameObject.activeSelf);
+			Assert.Equal(Game.Localization.Localization.GetText("hangar/error_name_forbidden"), Label(popup, "_errorText"));
+			Assert.False(rename.button.interactable);
+
+			type("Ace");
+			Assert.True(RunUntil(() => rename.button.interactable && !Player.waitResponse), Log);
+			rename.button.OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.True(RunUntil(() => Player.name == "Ace" && popup == null), Log);
 		}
 
 		private static string Label(Component popup, string name)

@@ -87,13 +87,16 @@ namespace Tests.Screens
 			return string.Join("\n", AppJobs.Host.Log.Skip(from).Where(l => l.StartsWith("Exception")));
 		}
 
-		// The player's garage as shipped, with a mech in the first hangar slot, a lottery and the
+		// The player's garage as shipped, with a mech in each of two hangar slots, a lottery and the
 		// permanent gacha running, and the chests on; the lottery's three kinds of containers and
-		// the permanent gacha's one; a squad and a duel the player creates and leaves.
+		// the permanent gacha's one; a quest of each kind and an active buff; a squad and a duel the
+		// player creates and leaves.
 		private static void Replies()
 		{
 			var garage = Tests.Menu.ShopJobTests.ShippedGarage();
 			garage.fullPlayer.mechs.Add(new BattleMechs.Client.Message.MechMessage { hangarSlot = 0, id = "mech-1", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 });
+			garage.fullPlayer.mechs.Add(new BattleMechs.Client.Message.MechMessage { hangarSlot = 1, id = "mech-2", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 });
+			garage.fullPlayer.hangarSlotsCount = 2;
 			foreach (string preset in new[] { "LOTTERY", "PERMANENT_GACHA" })
 				garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new BattleMechs.Client.Message.Gacha.GarageBadgeMessage
 				{
@@ -125,6 +128,12 @@ namespace Tests.Screens
 				Gachas = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings> { container("bronze", null, "BRONZE"), container("silver", null, "SILVER"), container("golden", null, "GOLDEN") },
 				PermaGachaBonusSettings = new BattleMechs.Client.Message.Gacha.PermaGachaBonusSettings(),
 			});
+			Reply("quest/list", new BattleMechs.Client.Message.QuestList { quests = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.QuestInfo>(Quests.Select(Quest)) });
+			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage
+			{
+				BuffInfos = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Buff.BuffInfo> { new BattleMechs.Client.Message.Buff.BuffInfo { Id = "armor", Classifier = "armor", Type = "ARMOR", Kind = "SMALL", Prices = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() } },
+				PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage { ActiveBuffs = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Buff.ActiveBuff> { new BattleMechs.Client.Message.Buff.ActiveBuff { id = "armor", Classifier = "armor", ActiveTill = long.MaxValue / 2 } } },
+			});
 			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage
 			{
 				ChestRewardMessages = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
@@ -155,6 +164,26 @@ namespace Tests.Screens
 			});
 			ReplyHangar("v1/duels/leave", "");
 			ReplyHangar("v1/duels/unready", "");
+		}
+
+		// The quests the server gives, by the label of their kind (none: a common one; TUTORIAL: one
+		// with the tutorial's highlights), in the bonus tab, with the class of the row listing each.
+		private static readonly (string Label, string Row)[] Quests =
+		{
+			(null, "BaseQuestListElement"), ("TUTORIAL", "TutorialQuestListElement"), ("LINK_FB", "FacebookQuestListElement"),
+			("BIRTHDAY_QUEST", "FestivalQuestListElement"), ("DREAM_SQUAD", "DreamSquadQuestListElement"),
+			("PAYMENT_QUEST", "PaymentQuestListElement"), ("YOUTUBE_QUEST", "YoutubeQuestListElement"),
+		};
+
+		private static BattleMechs.Client.Message.QuestInfo Quest((string Label, string Row) kind)
+		{
+			bool tutorial = kind.Label == "TUTORIAL";
+			return new BattleMechs.Client.Message.QuestInfo
+			{
+				id = "quest-" + kind.Row, name = "Quest " + kind.Row, description = "", tab = "BONUS", target = 3, firstReadTime = 1, duration = 1000,
+				labels = new BattleMechs.Client.Message.Collection<string>(kind.Label == null || tutorial ? new string[0] : new[] { kind.Label }),
+				highlights = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.TutorialHighlights>(tutorial ? new[] { new BattleMechs.Client.Message.TutorialHighlights { elementId = "quest-target" } } : new BattleMechs.Client.Message.TutorialHighlights[0]),
+			};
 		}
 
 		[AppJob]
@@ -193,6 +222,58 @@ namespace Tests.Screens
 					failed.Add(shown.Screen + ": " + Exceptions(from));
 			}
 			Assert.True(failed.Count == 0, string.Join("\n", failed));
+		}
+
+		// The quests screen, as the garage opens it, lists the server's quests with the row of each
+		// one's kind, showing its name.
+		[AppJob]
+		public void TheQuestsScreenListsAQuestOfEachKindByName()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			int from = AppJobs.Host.Log.Count;
+
+			UIScreen.Show(Screen.QuestsScreen);
+
+			Func<BaseQuestListElement[]> rows = () => Manager.currentScreen.GetComponentsInChildren<BaseQuestListElement>();
+			Assert.True(RunUntil(() => Showing(Screen.QuestsScreen) && rows().Length == Quests.Length), Log);
+			foreach (var kind in Quests)
+			{
+				var row = rows().Single(r => r.Quest.id == "quest-" + kind.Row);
+				Assert.Equal(kind.Row, row.GetType().Name);
+				Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(true), text => text.text == "Quest " + kind.Row);
+			}
+			Assert.Equal("", Exceptions(from));
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+		}
+
+		// The squad screen, as the garage's squad button opens it, shows the player's active buff.
+		[AppJob]
+		public void TheSquadScreenShowsTheActiveBuff()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			int from = AppJobs.Host.Log.Count;
+
+			MenuContext.DuelSquadUiService.SquadJoinOrCreate(null);
+
+			Assert.True(RunUntil(() => Showing(Screen.Squad) && Manager.currentScreen.GetComponentInChildren<MVCS.View.Buffs.BattleBuffElement>() != null), Log);
+			Assert.Single(Manager.currentScreen.GetComponentsInChildren<MVCS.View.Buffs.BattleBuffElement>());
+			Assert.Equal("", Exceptions(from));
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+		}
+
+		// The garage's 3D scene shows a model of each of the player's two mechs.
+		[AppJob]
+		public void TheGarageShowsAModelOfEachMech()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+
+			Func<Garage3DSlot[]> shown = () => UnityEngine.Object.FindObjectsOfType<Garage3DSlot>().Where(slot => slot.mechInstance != null && slot.mechInstance.root.gameObject.activeInHierarchy).ToArray();
+			Assert.True(RunUntil(() => shown().Length == 2), shown().Length + "\n" + Log);
 		}
 
 		// The bank, as the plus of the garage's gold row opens it, shows its resource panel: a row
