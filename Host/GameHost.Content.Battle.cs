@@ -62,11 +62,11 @@ namespace Host
 			RegisterLocations();
 		}
 
-		// The location scenes: a bot match's and an online match's.
+		// The location scenes: a bot match's and an online match's of each mode.
 		private static void RegisterLocations()
 		{
 			SceneManager.RegisterBuilder(BattleLocation, () => BuildLocation(MatchType.BotKOH));
-			SceneManager.RegisterBuilder(OnlineLocation, () => BuildLocation(MatchType.KOH));
+			SceneManager.RegisterBuilder(OnlineLocation, () => BuildLocation(MatchType.KOH | MatchType.KingOfTheHill | MatchType.FreeForAll));
 		}
 
 		// The provider assets ResourcesInit holds (by its field), made once a run, each enabled
@@ -114,12 +114,15 @@ namespace Host
 			Built(botMatch.gameObject, "BotMasterController",
 				("friendsPresets", new[] { new BotMasterController.BotsPreset { botIds = new[] { Bots[0] } } }));
 
-			// The online match starts half a second after the master client sets it up, lasts ten
-			// minutes, leaves an empty team's defeat to the server, logs itself and shows its finish
-			// message.
+			// The online match of each mode starts half a second after the master client sets it up,
+			// lasts ten minutes, leaves an empty team's defeat to the server, logs itself (a team
+			// deathmatch with its own logger) and shows its finish message.
 			GameObject logger = Build("Matches/KOHLogger", "Game.Logger.KOHLogger").gameObject;
-			Build("Matches/KOHMatch", "KOHMatch", ("_matchStartTimeout", 0.5f), ("_maxMatchDuration", 600f),
-				("_teamDestructedTimeout", -1f), ("_matchAdditiveScene", additive), ("_matchLoggerPrefab", logger));
+			GameObject tdmLogger = Build("Matches/TDMLogger", "Game.Logger.TDMLogger").gameObject;
+			foreach (var (name, kind, log) in new[] { ("KOHMatch", "KOHMatch", logger), ("TDMMatch", "Game.Match.TDMMatch", tdmLogger),
+				("KingOfTheHillMatch", "Game.Match.KingOfTheHillMatch", logger), ("FreeForAllMatch", "FreeForAllMatch", logger) })
+				Build("Matches/" + name, kind, ("_matchStartTimeout", 0.5f), ("_maxMatchDuration", 600f),
+					("_teamDestructedTimeout", -1f), ("_matchAdditiveScene", additive), ("_matchLoggerPrefab", log));
 
 			// The player's mech is a networked object: its view and its network parts.
 			GameObject mech = MechPrefab("Mechs/" + MechType);
@@ -181,7 +184,7 @@ namespace Host
 
 		// A mech: a body the engine moves, hits and animates, its damage, its turret (aiming at
 		// its target, with two weapon mount points) and the mech with its motion and target
-		// settings.
+		// settings, disabled: the match that places it in its team starts it, the engine does not.
 		private static GameObject MechPrefab(string path)
 		{
 			GameObject mech = Prefab(path);
@@ -197,13 +200,13 @@ namespace Host
 			torso.transform.localPosition = new Vector3(0, 2, 0);
 			Component turret = Built(torso, "Game.Weapon.Turret", ("_maxTargetDistance", 100f), ("_horizRotationSpeed", 180f), ("_vertRotationSpeed", 180f));
 			Built(mech, "MechPorts", ("ports", new MechEquipmentSlotCollection.Config { slots = new[] { Mount(torso, -1), Mount(torso, 1) } }));
-			Built(mech, "Mech", ("_aimPointHeight", 2f), ("_aimingControllerComponent", turret),
+			((Behaviour)Built(mech, "Mech", ("_aimPointHeight", 2f), ("_aimingControllerComponent", turret),
 				("animControllerConfig.velocityDamping", 5f), ("animJumpingConfig.jumpVertImpulse", 12f), ("animJumpingConfig.jumpHorizImpulse", 4f),
 				("mechDynamicsConfig.sqVertVelocityTreshold", 0.01f), ("mechDynamicsConfig.groundTestDistance", 50f), ("mechDynamicsConfig.maxDistanceToGround", 0.5f),
 				("mechDynamicsConfig.minLandingVertVelocity", -1f), ("mechDynamicsConfig.minLandingDistance", 1f),
 				("targetControllerConfig.targetDetectionHorizontalAngle", 30f), ("targetControllerConfig.targetDetectionVerticalAngle", 30f),
 				("targetControllerConfig.maxDetectDistance", 100f), ("targetControllerConfig.targetLockTime", 1f), ("targetControllerConfig.maxTargetLockDistance", 50f),
-				("targetControllerConfig.originTransform", null));
+				("targetControllerConfig.originTransform", null))).enabled = false;
 			return mech;
 		}
 
@@ -247,7 +250,8 @@ namespace Host
 		// A location: its battle camera and what it spectates, its gameplay controller (which loads
 		// the battle UI), a base for each team, the second to the east of the first, each with a
 		// spawn point for a team's second member ahead of it, all facing the other team (spawn
-		// points for the matches of the mask), and a King of the Hill capture zone between the bases.
+		// points for the matches of the mask; a team deathmatch's a set for each team), and a King
+		// of the Hill capture zone between the bases.
 		private static void BuildLocation(MatchType matchTypes)
 		{
 			GameObject level = Inactive("Level");
@@ -267,10 +271,13 @@ namespace Host
 			camera.AddComponent<SpectatorController>();
 			Built(level, "Game.Core.GameplayController");
 			Built(level, "Game.Match.SpawnPoints", ("_matchTypeMask", matchTypes), ("_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = points } }));
+			for (int team = 0; team < 2; team++)
+				Built(Child(level, "TDMSpawnPoints" + team), "Game.Match.TDMSpawnPoints", ("_matchTypeMask", MatchType.TDM), ("_teamId", (TeamId)team),
+					("_spawnPointSets", new[] { new SpawnPointSet { spawnPoints = new[] { points[team], points[team + 2] } } }));
 
 			var captureZone = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(CaptureZonePrefab), ZonePosition, Quaternion.identity, level.transform).GetComponent<CaptureZone>();
 			captureZone.gameObject.SetActive(false);
-			Built(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH),
+			Built(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH | MatchType.KingOfTheHill),
 				("_captureZoneSets", new[] { new CaptureZones.CaptureZoneSet { captureZones = new[] { captureZone } } }));
 			level.SetActive(true);
 		}

@@ -100,8 +100,9 @@ public class SimplePeer : LoadbalancingPeer
 /// PUN's battle connection. Battles with other players are not played here: the peer reaches the
 /// game server stand-in (a loopback address; any other is unreachable), and the room it joins is
 /// made in this process, as PUN's offline mode does: the local player is its only actor and its
-/// master client, and RPCs run on the local views (the game server's answer to a ping, a pong,
-/// comes back at the next Service); a disconnect raises PUN's left-room and disconnect messages.
+/// master client, and RPCs run on the local views (the game server's answers to a ping, a pong,
+/// and to a spawn request, its spawn point, come back at the next Service); a disconnect raises
+/// PUN's left-room and disconnect messages.
 /// The game server's answer to the join (the player's game info, under parameter 1) is its reply
 /// to the route "room/join". Answers reach the battle's connection (the listener the app sets)
 /// from Service, which PhotonHandler calls every frame while the message queue runs.
@@ -211,16 +212,28 @@ public class NetworkingPeer : LoadbalancingPeer
 	}
 
 	/// <summary>
-	/// What the game server sends back to an RPC of the room's views: it answers "Ping" with "Pong"
-	/// (the same request id) to the sender, which reaches the view at the next Service().
+	/// What the game server sends back to an RPC of the room's views, reaching the view at the next
+	/// Service(): it answers "Ping" with "Pong" (the same request id) to the sender, and a spawn
+	/// request with the spawn point set it names and the first point the client lists, else the
+	/// set's first.
 	/// </summary>
 	internal void AnswerRpc(PhotonView view, string methodName, object[] parameters)
 	{
+		string answer = null;
+		object[] args = parameters;
 		if (methodName == "Ping")
+			answer = "Pong";
+		else if (methodName == "SpawnPointRequestV2")
+		{
+			answer = "SpawnPointResponseV2";
+			var listed = parameters[1] as byte[];
+			args = new object[] { parameters[0], listed != null && listed.Length > 0 ? listed[0] : 0 };
+		}
+		if (answer != null)
 			Deliver(() =>
 			{
 				if (view != null)
-					view.RPC("Pong", mLocalActor, parameters);
+					view.RPC(answer, mLocalActor, args);
 			});
 	}
 

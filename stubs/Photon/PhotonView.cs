@@ -2,7 +2,8 @@
 // PhotonView) and PhotonView (a networked object's id and owner). In the room the stand-in makes
 // in this process, an RPC to all, the master client or the local player runs on this view's
 // [RPC] methods; one to others reaches nobody, and outside a room nothing is sent. The game
-// server answers the room's "Ping" with "Pong" (NetworkingPeer.AnswerRpc).
+// server answers the room's "Ping" with "Pong" and a spawn request with its spawn point
+// (NetworkingPeer.AnswerRpc).
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -93,7 +94,7 @@ public class PhotonView : Photon.MonoBehaviour
 		{
 			for (Type type = behaviour.GetType(); type != null && type != typeof(UnityEngine.MonoBehaviour); type = type.BaseType)
 			{
-				MethodInfo method = FindRpc(type, methodName, parameters.Length, flags | BindingFlags.DeclaredOnly);
+				MethodInfo method = FindRpc(type, methodName, parameters, flags | BindingFlags.DeclaredOnly);
 				if (method == null)
 					continue;
 				var args = parameters;
@@ -109,14 +110,21 @@ public class PhotonView : Photon.MonoBehaviour
 		}
 	}
 
-	private static MethodInfo FindRpc(Type type, string methodName, int count, BindingFlags flags)
+	/// <summary>The [RPC] method taking the parameters' types (a null fits any), as PUN matches it.</summary>
+	private static MethodInfo FindRpc(Type type, string methodName, object[] parameters, BindingFlags flags)
 	{
+		int count = parameters.Length;
 		foreach (var method in type.GetMethods(flags))
 		{
 			if (method.Name != methodName || !method.IsDefined(typeof(RPC), true))
 				continue;
 			var declared = method.GetParameters();
-			if (declared.Length == count || (declared.Length == count + 1 && declared[count].ParameterType == typeof(PhotonMessageInfo)))
+			if (declared.Length != count && (declared.Length != count + 1 || declared[count].ParameterType != typeof(PhotonMessageInfo)))
+				continue;
+			int i = 0;
+			while (i < count && (parameters[i] == null || declared[i].ParameterType.IsInstanceOfType(parameters[i])))
+				i++;
+			if (i == count)
 				return method;
 		}
 		return null;

@@ -5,17 +5,20 @@ using ExitGames.Client.Photon;
 using Game.Core;
 using Game.Match;
 using Host;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Tests.AppJobs;
+using MatchType = Game.Match.MatchType;
 
 namespace Tests.Battle
 {
-	// The online match jobs, run as the program joins them: the menu's matchmaking joins the
-	// hangar's queue (the stand-in server answers), the hangar server's room notice sends the
+	// The online match jobs, run as the program joins them: the play button's matchmaking joins
+	// the hangar's queue (the stand-in server answers), the hangar server's room notice sends the
 	// player to the match's location, and the match joins its room, which the Photon stand-in makes
-	// in this process (the player is its master client). Where the game server would answer an
-	// RPC, the test sends the server's RPC to the match's view.
+	// in this process (the player is its master client; its game server answers pings and spawn
+	// requests). Where the game server would send an RPC of its own, the test sends it to the
+	// match's view.
 	[Collection("Engine")]
 	public class OnlineMatchJobTests
 	{
@@ -48,35 +51,53 @@ namespace Tests.Battle
 			});
 		}
 
-		// As the hangar server pushes it after the queue's join: the room the matchmaker made, as a
-		// notification event.
-		private static void RoomCreatedOnJoin()
+		// As the hangar server pushes it after the queue's join: the room the matchmaker made for a
+		// match of the mode, as a notification event.
+		private static void RoomCreatedOnJoin(GameMode mode)
 		{
 			var notice = new BattleMechs.Client.Message.GameRoomCreated
 			{
-				GameRoom = new GameRoomInfo { GameId = RoomId, GameMode = GameMode.KOTH, GameType = GameType.Regular, Location = GameHost.OnlineLocation, TeamIndex = 0, UdpAddress = "127.0.0.1:" + AppJobs.Host.Server.Port },
+				GameRoom = new GameRoomInfo { GameId = RoomId, GameMode = mode, GameType = GameType.Regular, Location = GameHost.OnlineLocation, TeamIndex = 0, UdpAddress = "127.0.0.1:" + AppJobs.Host.Server.Port },
 			};
 			ReplyHangar("matchmaking/join.event." + (int)NotificationType.GameRoomCreated, notice);
 		}
 
 		private static MatchMakingController _matchmaking;
 
-		private static KOHMatch ConnectedMatch()
+		// The connected online match of the mode, the running one or a new one that the play
+		// button starts (a running match of another kind ends first, at the server's finish). The
+		// play button shows the matchmaking screen, whose view starts the matchmaking; where the
+		// screen is a blank one, the test starts it as the view does.
+		private static T ConnectedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
 		{
 			AppJobs.BootMenu(Replies);
+			if (Match.instance != null && !(Match.instance is T))
+				Finish();
 			if (Match.instance == null)
 			{
 				// Back in the menu after a match, once its context has begun again.
 				Assert.True(RunUntil(() => MenuContext.MatchmakingController != _matchmaking), Log);
 				_matchmaking = MenuContext.MatchmakingController;
-				RoomCreatedOnJoin();
-				MenuContext.MatchmakingController.GameType = GameType.Regular;
-				MenuContext.MatchmakingController.StartMatchmaking();
-				MatchMakingController matchmaking = MenuContext.MatchmakingController;
-				Assert.True(RunUntil(() => matchmaking.State == MatchmakerState.Joined || matchmaking.State == MatchmakerState.GoingToMatch), Log);
+				RoomCreatedOnJoin(mode);
+				_matchmaking.GameType = GameType.Regular;
+				new GameObject("PlayButton").AddComponent<StartMatchmakingButton>().StartMatch();
+				if (!RunUntil(() => _matchmaking.State != MatchmakerState.Idle, 60))
+					_matchmaking.StartMatchmaking();
 			}
-			Assert.True(RunUntil(() => Match.instance is KOHMatch && ((KOHMatch)Match.instance).isConnected), Log);
-			return (KOHMatch)Match.instance;
+			Assert.True(RunUntil(() => Match.instance is T && ((T)Match.instance).isConnected), Log);
+			return (T)Match.instance;
+		}
+
+		private static KOHMatch ConnectedMatch()
+		{
+			return ConnectedMatch<KOHMatch>();
+		}
+
+		// The game server's finish: the player's team lost on scores; the app goes back to the menu.
+		private static void Finish()
+		{
+			MatchView.RPC("BattleFinishedV2", PhotonTargets.All, (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Lose, 2);
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
 		}
 
 		// The match's own view, where the game server's RPCs arrive.
@@ -85,16 +106,10 @@ namespace Tests.Battle
 			get { return PhotonView.Find(PhotonNetwork.MAX_VIEW_IDS - 1); }
 		}
 
-		// The player's mech in the started match: the spawn panel's presenter spawns the only mech,
-		// and the game server grants the first base.
+		// The player's mech in the started match: the spawn panel's presenter spawns the only mech
+		// once the match has the garage, and the game server grants the spawn point it asks for.
 		private static Mech SpawnedPlayer()
 		{
-			ConnectedMatch();
-			if (!(Game.Actor.PlayerActor.instance is Mech))
-			{
-				MatchContext.SpawnService.MatchGarageLoadedMessage(new MatchGarageLoadedMessage());
-				MatchView.RPC("SpawnPointResponseV2", PhotonTargets.All, "base", 0);
-			}
 			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
 			return (Mech)Game.Actor.PlayerActor.instance;
 		}
@@ -116,9 +131,70 @@ namespace Tests.Battle
 			Assert.Contains(mech, match.team.Members);
 		}
 
+		// The game server grants the spawn the match asks for (its team's base); the player's mech
+		// there is active, holds the fire-all button on an enemy ahead until it is hit, and the
+		// server's finish ends the match.
+		[AppJob]
+		public void ThePlayerSpawnsAtTheServersGrantAndItsMechDamagesAnEnemyUntilTheServersFinish()
+		{
+			KOHMatch match = ConnectedMatch();
+			Mech player = SpawnedPlayer();
+			Assert.Equal(Vector3.zero, player.transform.position);
+			Assert.Equal(Game.Actor.ActorState.Active, player.actorState);
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
+
+			// Another player's mech 20 m ahead, set up in the enemy team as the match sets up the
+			// mechs the server instantiates: its view is that player's, it joins the team, starts.
+			var enemy = Object.Instantiate(Resources.Load<GameObject>("Mechs/" + GameHost.MechType), new Vector3(0, 0, 20), Quaternion.identity).GetComponent<Mech>();
+			enemy.GetComponent<PhotonView>().viewID = 2 * PhotonNetwork.MAX_VIEW_IDS + 1;
+			Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index).Add(enemy);
+			enemy.Start();
+			var gun = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+			// A remote mech's hit points follow its owner's updates; the hits the player's gun
+			// makes on it are what the client reports.
+			float hits = 0;
+			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(enemy).WillHPChangeEvent += (damage, info) => hits += info.causer == (object)gun ? info.damage : 0;
+			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw = 0;
+			GameObject fire = Object.FindObjectOfType<WeaponLookPad>().transform.Find("_fireAllBtn").gameObject;
+
+			var press = UnityEngine.EventSystems.EventSystem.PointerDown(fire);
+
+			Assert.True(RunUntil(() => hits > 0), Log);
+			UnityEngine.EventSystems.EventSystem.PointerUp(press, fire);
+			Finish();
+			Assert.Equal(MatchState.Defeat, match.matchState);
+		}
+
+		// A room of each other mode loads its mode's match, which spawns the player at the server's
+		// grant (the team's base; in a free-for-all the first of the points the match lists, all
+		// equally far from the enemies where there are none), and keeps its logger after the finish.
+		[AppJob]
+		public void AnOnlineMatchOfEachModeLoadsItsMatchAndSpawnsThePlayer()
+		{
+			Spawns<TDMMatch>(GameMode.TDM, MatchType.TDM);
+			Spawns<KingOfTheHillMatch>(GameMode.KingOfTheHill, MatchType.KingOfTheHill);
+			Spawns<FreeForAllMatch>(GameMode.FFA, MatchType.FreeForAll);
+		}
+
+		private static void Spawns<T>(GameMode mode, MatchType type) where T : NetworkMatch
+		{
+			T match = ConnectedMatch<T>(mode);
+			// Where the mode spawns no mech by itself, the player picks the garage's mech in the
+			// spawn panel, whose presenter hands the slot to the spawn service.
+			if (!match.NeedLaunchAutospawn)
+				MatchContext.SpawnService.SlotSelected(0);
+			Mech mech = SpawnedPlayer();
+			Assert.Contains(mech, match.team.Members);
+			Assert.Equal(Vector3.zero, mech.transform.position);
+			Assert.Equal(Game.Actor.ActorState.Active, mech.actorState);
+			Finish();
+			Assert.Equal(type, ApplicationContext.MatchStorage.LastMatchInfo.MatchType);
+		}
+
 		[AppJob]
 		public void TheServersHpUpdateIsExecutedOnThePlayersMechView()
 		{
+			ConnectedMatch();
 			Mech mech = SpawnedPlayer();
 			var damage = Game.Common.Iface.FindIface<Game.Damage.IDamageController>(mech);
 			Assert.Equal(100, damage.hp);
@@ -157,6 +233,7 @@ namespace Tests.Battle
 		public void WhenTheConnectionDropsTheMatchJoinsItsRoomAgain()
 		{
 			KOHMatch match = ConnectedMatch();
+			Mech mech = SpawnedPlayer();
 			Room room = PhotonNetwork.room;
 
 			// As the connection check does after six missed pings.
@@ -167,6 +244,7 @@ namespace Tests.Battle
 			Assert.Equal(RoomId, PhotonNetwork.room.name);
 			Assert.NotSame(room, PhotonNetwork.room);
 			Assert.Same(match, Match.instance);
+			Assert.Same(mech, Game.Actor.PlayerActor.instance);
 		}
 	}
 
