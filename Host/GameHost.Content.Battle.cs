@@ -77,10 +77,10 @@ namespace Host
 		{
 			_providers = new Dictionary<string, ScriptableObject>
 			{
-				{ "_actorProviderObject", Provider<MechProviderAsset>("Mechs/", MechType + "#1#1") },
+				{ "_actorProviderObject", Provider<MechProviderAsset>("Mechs/", Array.ConvertAll(MechTypes, id => id + "#1#1")) },
 				{ "_actorConfigProviderObject", Provider<MechConfigProviderAsset>(null) },
 				{ "_hangarEquipProviderObject", Provider<Game.Equipment.HangarEquipmentProviderAsset>(null) },
-				{ "_hangarMechsProviderObject", Provider<HangarMechProviderAsset>("HangarMechs/", MechType) },
+				{ "_hangarMechsProviderObject", Provider<HangarMechProviderAsset>("HangarMechs/", MechTypes) },
 				{ "_equipmentProviderObject", Provider<Game.Equipment.EquipmentProviderAsset>("Equipment/", Array.ConvertAll(Weapons, id => id + "#1#1")) },
 				{ "_equipmentConfigProviderObject", Provider<Game.Equipment.EquipmentConfigProviderAsset>("Equipment/Configs/", Weapons) },
 				{ "_botsProviderObject", Provider<BotProviderAsset>("Bots/", Bots) },
@@ -177,6 +177,7 @@ namespace Host
 			GameObject backImage = Child(battleBg, "BackImage");
 			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
+			RegisterAbilities();
 		}
 
 		// A mech: a body the engine moves, hits and animates, its damage, its turret (aiming at

@@ -24,7 +24,7 @@ namespace Tests.Battle
 		// The player's garage as shipped, with bot matches after a short wait that start half a
 		// second after they load, where an empty team loses after a minute, the battle chests on,
 		// and one of the host's mechs in the first hangar slot, carrying two of the host's weapons.
-		private static void GarageReplies()
+		internal static void GarageReplies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			garage = garage
@@ -72,7 +72,7 @@ namespace Tests.Battle
 		// play button starts (a running match with less time left is waited out first). The play
 		// button shows the matchmaking screen, whose view starts the matchmaking; where the screen
 		// is a blank one (nothing leaves the menu), the test starts it as the view does.
-		private static KOHBotMatch StartedBotMatch(float seconds = 0)
+		internal static KOHBotMatch StartedBotMatch(float seconds = 0)
 		{
 			AppJobs.BootMenu(GarageReplies);
 			var running = Match.instance as Match;

@@ -199,7 +199,7 @@ namespace Game.Abilities
         {
             if (abilityView != null)
             {
-                abilityView.SetState(active ? AbilityView.State.Active : AbilityView.State.Reloading, actionTimeUI);
+                abilityView.SetState(active ? AbilityView.State.Active : AbilityView.State.Inactive, actionTimeUI);
             }
         }
 
