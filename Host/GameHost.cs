@@ -218,6 +218,7 @@ namespace Host
 			RegisterProviders();
 			RegisterScreens();
 			RegisterPopups();
+			RegisterLists();
 			RegisterBattleAssets();
 		}
 

@@ -37,11 +37,16 @@ namespace Tests.Battle
 					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + Slot(0, "gun") + Slot(1, "burst") + "</slots></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
-			// The match's result: its reward and experience, and the battle chests' honor after it
-			// (the honor reward the match earned takes it from 20 to 45).
+			// The match's result: its reward and experience, the scores of the player and the bot, and
+			// the battle chests' honor after it (the honor reward the match earned takes it from 20 to 45).
 			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
 			{
 				complete = true,
+				scores = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Battle.ScoreLineMessage>
+				{
+					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "standin-player-1", teamId = "0", kills = 1, money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
+					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "bot-1", teamId = "1", money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
+				},
 				rewards = new System.Collections.Generic.List<BattleMechs.Client.Message.Battle.Reward>
 				{
 					new BattleMechs.Client.Message.Battle.Reward { rewardType = "TOTAL", softAmount = 120, expAmount = 30 },
@@ -215,6 +220,15 @@ namespace Tests.Battle
 			Assert.Equal("120", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text);
 			Assert.Equal("+25", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#honorVal").text);
 			Assert.Equal("+30", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text);
+
+			// Its share button makes the snapshot of the result: the agent gives its view the match's
+			// profiles and renders it (the snapshot goes once rendered).
+			var made = new Tests.Screens.SnapshotMade<Game.Snapshot.PostCombatSnapshotScoreView>();
+			int from = AppJobs.Host.Log.Count;
+			view.OnShareButtonClick();
+			Assert.True(RunUntil(() => made.Held && made.View == null && view.ShareButton.enabled), Log);
+			Assert.IsType<Game.Snapshot.PostCombatSnapshotSettings>(made.Settings);
+			Assert.DoesNotContain(System.Linq.Enumerable.Skip(AppJobs.Host.Log, from), line => line.StartsWith("Exception"));
 		}
 
 		[AppJob]

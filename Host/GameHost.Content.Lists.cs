@@ -1,0 +1,85 @@
+// The rows, pointers, snapshots and pictures the menu's screens and popups load by path, made by the
+// one builder (GameHost.Content.Builder.cs). The table gives only what the code cannot tell: a class
+// the path does not name, the editor's links the jobs go through, the snapshot agent each snapshot
+// holds (found by its tag, rendering through its camera), and the parts of the screens that show
+// these rows (the league screen's tabs, the duel screen's team blocks, the inventory's list).
+using UnityEngine;
+
+namespace Host
+{
+	public sealed partial class GameHost
+	{
+		// The rows and parts whose class the path's last name names.
+		private static readonly string[] ListParts =
+		{
+			"UI/ListElements/League/LeagueFriendListElement", "UI/ListElements/League/LeagueMemberListElement", "UI/ListElements/League/LeagueTopListElement",
+			"UI/ListElements/SkinList", "UI/Shards/ShardInventoryListElement", "UI/Slides/YouTubeSlide", "UI/Snapshot/ProfileSnapshotMech", "UI/Snapshot/DreamSquadSnapshotItem",
+		};
+
+		private static void RegisterLists()
+		{
+			foreach (string path in ListParts)
+				Popup(path, null);
+			// The duel popups' rows: one row holds both the mode's and the map's class.
+			Build("UI/ListElements/ChangeDuelPreferencesListElement", "DuelModeListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")),
+				("", new Part("GameUI.DuelMapListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")))));
+			Build("UI/ListElements/ChangeDuelTeamLeaderListElement", "DuelChangeTeamLeaderElement");
+			Build("UI/ListElements/DuelTeamInfoElement", "DuelTeamListElement");
+			Build("UI/ListElements/FFAPrecombatSquadListElement", "PrecombatSquadListElement");
+			Build("UI/ListElements/InfluenceShopElement", "InfluenceShopListElement");
+			Build("UI/ListElements/ReferralListElement", "ReferralListItem");
+			Build("UI/ListElements/DreamSquadListElement", "DreamSqualListItem");
+			foreach (string element in new[] { "RobotInfoIcon", "RobotInfoSeparator", "RobotSlotInfoElement" })
+				Build("UI/InfoElements/" + element, "GameUI.BaseInfoPanelElement");
+			foreach (string pointer in new[] { "TutorialPointerElement", "TutorialPointerBattle" })
+				Build("UI/InfoElements/" + pointer, "GameUI.TutorialPointerElement");
+			Popup("UI/BattleModeHintPopup", "GameUI.UniversalPopup", ("_hideButton", new Handler("OnHideButtonClick")));
+			Build("UI/Popups/FacebookButton", "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")), ("_loadingAnimationObject", null));
+
+			// The snapshots: a canvas holding the view that takes the snapshot's settings, and under it
+			// its agent.
+			Build("UI/Snapshot/PostCombatSnapshotUI", "Game.Snapshot.PostCombatSnapshotScoreView", SnapshotAgent("Game.Snapshot.BattleScoreSnapshotAgent"));
+			foreach (string view in new[] { "PostCombatSnapshotFFAView", "PostCombatSnapshotTeammateView" })
+				Build("UI/Snapshot/" + view, "Game.Snapshot.BattleScoreTeammateView");
+			Build("UI/Snapshot/ProfileSnapshotUI", "ProfileSnapshot", SnapshotAgent("Game.Snapshot.ProfileSnapshotAgent"));
+			Build("UI/Snapshot/DreamSquadSnapshotUI", "DreamSquadSnapshot", SnapshotAgent("Game.Snapshot.DreamSquadSnapshotAgent"));
+
+			// The pictures: the parameters' icons and the red skin's.
+			foreach (string icon in new[] { "ch_Damage", "ch_Recharge", "ch_Reload", "ch_Shield", "ch_Speed" })
+				Resources.Register("UI/Icons/Params/" + icon, (Sprite)Made(typeof(Sprite), _prefabs, icon, 0, new System.Collections.Generic.List<System.Type>()));
+			Resources.Register("UI/Icons/Skins/red", new Texture2D(1, 1));
+
+			// The screens that show these rows: the inbox's slides by template, the league's tabs,
+			// the duel's team blocks and the inventory's list.
+			Set(Loaded<Game.Inbox.UI.NewsSlot>(NewsSlot), "_slideTemplatesPath", "UI/Slides");
+			var league = Loaded<GameUI.LeagueScreenPart>("UI/Screens/League");
+			SetPath(league, "_modeTabController.tabButtons", Tabs(3));
+			SetPath(league, "_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel"))));
+			SetPath(league, "_friendsPanel", new Part("LeagueFriendsTab"));
+			SetPath(league, "_topPanel", new Part("LeagueTopTab"));
+			// The duel's teams by their numbers, 1 and 2, their toggles in one group.
+			var duel = Loaded<GameUI.DuelScreenPart>("UI/Screens/Duel");
+			Component teams = Built(BlankChild(duel.gameObject, "#teams"), "UnityEngine.UI.ToggleGroup");
+			for (int team = 1; team <= 2; team++)
+				SetPath(duel, "#teams#team" + team, new Part("DuelTeamBlock", ("_teamIndex", team), ("_toggle.group", teams),
+					("_panelRed", new Part("ChangeIconById")), ("_panelBlue", new Part("ChangeIconById"))));
+			SetPath(Loaded<GameUI.UIScreen>("UI/Screens/Inventory"), "_childParts", new Part("GameUI.ShardsInventoryListUIScreenPart"));
+		}
+
+		// A snapshot's canvas and its agent: found by its tag, rendering through its camera.
+		private static (string, object)[] SnapshotAgent(string className)
+		{
+			return new (string, object)[]
+			{
+				("", new Part("Game.Snapshot.SnapshotCanvasScaler")),
+				("#agent", new Part(className, ("gameObject.tag", "SnapshotAgent"), ("_cameras", new Part("UnityEngine.Camera")))),
+			};
+		}
+
+		// The component of the class in the prefab built at the path.
+		private static T Loaded<T>(string path) where T : Component
+		{
+			return ((GameObject)Resources.Load(path)).GetComponentInChildren<T>(true);
+		}
+	}
+}

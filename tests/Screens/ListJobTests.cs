@@ -1,0 +1,235 @@
+using System.Collections.Generic;
+using System.Linq;
+using BattleMechs.Client.Api.V1.Leagues;
+using BattleMechs.Client.Message;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+using Duels = BattleMechs.Client.Api.V1.Duels;
+using Screen = GameUI.ScreensManager.Screens;
+
+namespace Tests.Screens
+{
+	// The rows, pointers and snapshots the menu's screens and popups load by path, run as the program
+	// joins them: the host boots the app to the menu with the replies written here (a garage whose
+	// walker and gun are bought with shards, with the tutorial on), and each screen, opened as the
+	// menu opens it, lists the rows of its replies.
+	[Collection("Engine")]
+	public class ListJobTests
+	{
+		private const string Me = "standin-player-1";
+
+		private static BattleMechs.Client.Api.V1.Players.Player Pilot(string id, int level)
+		{
+			return new BattleMechs.Client.Api.V1.Players.Player { Id = id, Name = "Pilot " + id, Level = level };
+		}
+
+		private static ScoreboardEntry Entry(string id, long scores, DivisionInfo division)
+		{
+			return new ScoreboardEntry { Player = Pilot(id, 3), Scores = scores, Division = division };
+		}
+
+		// A player of the legend league, with its trophies.
+		private static ScoreboardEntry Legend(string id, long scores)
+		{
+			ScoreboardEntry entry = Entry(id, scores, null);
+			entry.LegendaryTrophies = 3;
+			return entry;
+		}
+
+		private static Collection<IdWithLong> Shards(string shard)
+		{
+			return new Collection<IdWithLong> { new IdWithLong { id = shard, value = 40 } };
+		}
+
+		private static void Replies()
+		{
+			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
+			garage.customParamsMessage.tutorialQuestsEnabled = true;
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), shardPrice = Shards("shard_walker") });
+			garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = "gun", level = 1, rank = 1, shardPrice = Shards("shard_gun") });
+			Reply("garagewithtypes2", garage);
+			// A tutorial quest leading to the rename popup's OK.
+			Reply("quest/list", new QuestList
+			{
+				quests = new Collection<QuestInfo>
+				{
+					new QuestInfo { id = "rename", name = "Rename", description = "Rename", target = 1, labels = new Collection<string>(), highlights = new Collection<TutorialHighlights> { new TutorialHighlights { elementId = "NICKNAME_CHANGE" } } },
+				},
+			});
+			var bronze = new DivisionInfo { League = "BRONZE", Number = 1, ScoresStart = 0, ScoresEnd = 100 };
+			ReplyHangar("leagues/GetDivisions", new List<DivisionInfo> { bronze, new DivisionInfo { League = "SILVER", Number = 1, ScoresStart = 100, ScoresEnd = 200 } });
+			ReplyHangar("leagues/GetCurrentDivisionScoreboard", new DivisionScoreboard { Scoreboard = new List<ScoreboardEntry> { Entry(Me, 10, bronze), Entry("p2", 40, bronze) } });
+			ReplyHangar("leagues/GetTopPlayersScoreboard", new DivisionScoreboard { Scoreboard = new List<ScoreboardEntry> { Legend("ace", 9000), Legend("p3", 8000) } });
+			ReplyHangar("referral/list", new ReferralInfoMessage
+			{
+				Invitees = new Collection<Referral> { new Referral { Invitee = Pilot("r1", 4), Influence = 5 }, new Referral { Invitee = Pilot("r2", 6), Influence = 7 } },
+			});
+			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse
+			{
+				DuelId = "duel-1",
+				State = new Duels.Duel
+				{
+					MasterId = Me,
+					Team1 = new Duels.DuelTeam { LeaderId = Me, Slots = new List<Duels.DuelTeam.Slot> { new Duels.DuelTeam.OnlineMember { PlayerId = Me } } },
+					Team2 = new Duels.DuelTeam { LeaderId = "p2", Slots = new List<Duels.DuelTeam.Slot> { new Duels.DuelTeam.OnlineMember { PlayerId = "p2" } } },
+					DuelPreferences = new Duels.DuelPreferences(),
+				},
+			});
+			ReplyHangar("v1/player/get-player-info", new BattleMechs.Client.Api.V1.Clans.GetPlayersResponse
+			{
+				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { new BattleMechs.Client.Api.V1.Clans.PlayerProfile { Player = Pilot(Me, 2) }, new BattleMechs.Client.Api.V1.Clans.PlayerProfile { Player = Pilot("p2", 5) } },
+			});
+			Reply("player/viewinfo/" + Me, new PlayerViewMessage { name = "Pilot", tag = "PILOT", level = 2,
+				mechs = new Collection<MechViewMessage> { new MechViewMessage { typeId = global::Host.GameHost.MechType, level = 1, rank = 1, equipments = new Collection<IdWithType>() } } });
+		}
+
+		private static ScreensManager Manager
+		{
+			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
+		}
+
+		// The menu, showing the screen the opener shows.
+		private static void Open(Screen screen, System.Action opener = null)
+		{
+			BootMenu(Replies);
+			if (MenuContext.CoreGameUI != null && !ScreenJobTests.Showing(Screen.Garage))
+				UIScreen.Show(Screen.Garage);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Garage)), Log);
+			(opener ?? (() => UIScreen.Show(screen)))();
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(screen)), Log);
+		}
+
+		// The texts of the rows of the type under the object, each row's joined.
+		private static string[] Rows<T>(Component under) where T : Component
+		{
+			return under.GetComponentsInChildren<T>().Select(row => string.Join(" ", row.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text))).ToArray();
+		}
+
+		private static string Exceptions(int from)
+		{
+			return string.Join("\n", AppJobs.Host.Log.Skip(from).Where(l => l.StartsWith("Exception")));
+		}
+
+		// The league screen lists the player's division, and its top tab the top players.
+		[AppJob]
+		public void TheLeagueScreenListsTheDivisionAndTheTopPlayers()
+		{
+			Open(Screen.League);
+			LeagueMyPanel my = null;
+			Assert.True(RunUntil(() => (my = Manager.currentScreen.GetComponentInChildren<LeagueMyPanel>()) != null && my.GetComponentsInChildren<LeagueMemberListElement>().Length == 2), Log);
+			Assert.Contains("Pilot p2", Rows<LeagueMemberListElement>(my)[0]);
+
+			Manager.currentScreen.GetComponentInChildren<BaseTabController>().tabButtons[2].OnClick();
+
+			LeagueTopPanel top = null;
+			Assert.True(RunUntil(() => (top = Manager.currentScreen.GetComponentInChildren<LeagueTopPanel>()) != null && top.GetComponentsInChildren<LeagueTopListElement>().Length == 2), Log);
+			Assert.Contains("Pilot ace", Rows<LeagueTopListElement>(top)[0]);
+		}
+
+		// The referral screen lists the invitees of the server's referral list.
+		[AppJob]
+		public void TheReferralScreenListsTheInvitees()
+		{
+			Open(Screen.Referrals);
+
+			string[] rows = Rows<ReferralListItem>(Manager.currentScreen);
+
+			Assert.Equal(2, rows.Length);
+			Assert.Contains("Pilot r2", rows[1]);
+		}
+
+		// The inventory lists a row for each thing bought with shards.
+		[AppJob]
+		public void TheInventoryListsTheThingsBoughtWithShards()
+		{
+			Open(Screen.Inventory);
+
+			Assert.Equal(2, Manager.currentScreen.GetComponentsInChildren<ShardInventoryListElement>().Length);
+		}
+
+		// The duel the player creates shows its two teams in their six slots, a member in each team
+		// once the members' profiles come.
+		[AppJob]
+		public void TheDuelScreenListsAMemberOfEachTeam()
+		{
+			Open(Screen.Duel, () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null));
+
+			var blocks = Manager.currentScreen.GetComponentsInChildren<DuelTeamBlock>();
+			Assert.Equal(2, blocks.Length);
+			Assert.True(RunUntil(() => Rows<DuelTeamListElement>(blocks[1]).Count(row => row.Contains("Pilot p2")) == 1), Log);
+			Assert.Equal(6, Rows<DuelTeamListElement>(blocks[1]).Length);
+			Assert.Equal(1, Rows<DuelTeamListElement>(blocks[0]).Count(row => row.Contains("Pilot " + Me)));
+		}
+
+		// The rename popup's OK, where the tutorial quest leads, shows the tutorial's pointer.
+		[AppJob]
+		public void TheTutorialPointerShowsOnTheRenamePopupsOk()
+		{
+			BootMenu(Replies);
+			Assert.True(RunUntil(() => MenuContext.TutorialQuests != null && MenuContext.TutorialQuests.NeedArrowForId("NICKNAME_CHANGE")), Log);
+
+			ChangeNicknamePopup popup = ChangeNicknamePopup.Create();
+
+			Assert.True(RunUntil(() => popup.GetComponentInChildren<TutorialPointerElement>() != null), Log);
+			var ok = popup.GetComponentsInChildren<TutorialTarget>().Single();
+			Assert.Same(ok.transform.parent, popup.GetComponentInChildren<TutorialPointerElement>().transform.parent);
+			popup.Close();
+		}
+
+		// The profile's share button makes the profile's snapshot: its agent gives its view the
+		// player's profile and renders it.
+		[AppJob]
+		public void TheProfilesShareMakesItsSnapshot()
+		{
+			Open(Screen.Profile, () => UIScreen.Show(Screen.Profile, new Dictionary<string, string> { { "player_id", Player.id } }));
+			var part = Manager.currentScreen.GetComponentInChildren<ProfileScreenPart>();
+			Assert.True(RunUntil(() => Rows<UnityEngine.UI.Text>(part).Contains("Pilot")), Log);
+			var made = new SnapshotMade<ProfileSnapshot>();
+			int from = AppJobs.Host.Log.Count;
+
+			part.OnShareButtonClick();
+
+			// The snapshot is destroyed once rendered.
+			Assert.True(RunUntil(() => made.Held && made.View == null), Log);
+			Assert.Equal("Pilot", ((Game.Snapshot.ProfileSnapshotSettings)made.Settings).ProfileData.name);
+			Assert.True(Exceptions(from) == "", Exceptions(from));
+		}
+	}
+
+	/// <summary>
+	/// The settings a snapshot's agent gives the view of the snapshot (the mail its view takes), and
+	/// the view of the class the snapshot holds then.
+	/// </summary>
+	internal sealed class SnapshotMade<T> : Game.Mail.IMailSubscriber<Game.Snapshot.SnapshotSettingsChanged> where T : Component
+	{
+		public Game.Snapshot.SnapshotSettings Settings;
+		public T View;
+		public bool Held;
+
+		public SnapshotMade()
+		{
+			Game.Mail.MailMessenger.Subscribe(this);
+		}
+
+		public void MailReceived(Game.Snapshot.SnapshotSettingsChanged message)
+		{
+			Settings = message.Settings;
+			View = Object.FindObjectOfType<T>();
+			Held = View != null;
+			Game.Mail.MailMessenger.Unsubscribe(this);
+		}
+	}
+
+	[Collection("Engine")]
+	public class ListJobProcessTests
+	{
+		[Fact]
+		public void TheListJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(ListJobTests));
+		}
+	}
+}
