@@ -34,7 +34,6 @@ namespace Host
 			foreach (string pointer in new[] { "TutorialPointerElement", "TutorialPointerBattle" })
 				Build("UI/InfoElements/" + pointer, "GameUI.TutorialPointerElement");
 			Popup("UI/BattleModeHintPopup", "GameUI.UniversalPopup", ("_hideButton", new Handler("OnHideButtonClick")));
-			Build("UI/Popups/FacebookButton", "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")), ("_loadingAnimationObject", null));
 
 			// The snapshots: a canvas holding the view that takes the snapshot's settings, and under it
 			// its agent.

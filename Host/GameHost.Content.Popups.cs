@@ -75,7 +75,7 @@ namespace Host
 				Popup(path, null, ("_hideButton", new Handler("OnHideButtonClick")));
 			Popup("UI/Popups/InfluenceRobotsPopup", "GameUI.UniversalPopup", ("_hideButton", new Handler("OnHideButtonClick")));
 			// The popup buttons, each with its loading, hidden but on the one that shows it.
-			foreach (string path in new[] { "UI/Popups/ButtonForPopup", "UI/Popups/ButtonForPopupGreen", "UI/Popups/LockedButtonForPopup", "UI/Popups/LockedMinRatingButtonForPopup", "UI/Popups/MinRatingButtonForPopup" })
+			foreach (string path in new[] { "UI/Popups/ButtonForPopup", "UI/Popups/ButtonForPopupGreen", "UI/Popups/LockedButtonForPopup", "UI/Popups/LockedMinRatingButtonForPopup", "UI/Popups/MinRatingButtonForPopup", "UI/Popups/FacebookButton" })
 				Build(path, "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")), ("_loadingAnimationObject", Hidden));
 			Build("UI/Popups/LoadingButtonForPopup", "GameUI.ButtonForPopup", ("_button", new Handler("OnClickButton")));
 			// The rename popup checks the name typed when its field's editing ends.
