@@ -153,11 +153,26 @@ namespace Host
 				entry.callback.AddPersistentListener(fireAll, "On" + type);
 				events.triggers.Add(entry);
 			}
-			Component spawnPanel = Built(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel");
+			// The battle UI is a canvas, which gives its pictures their size on the screen.
+			ui.gameObject.AddComponent<Canvas>();
+			// The HUD's move stick steers the player's mech (as far as a drag of its radius goes).
+			Built(BlankChild((GameObject)ValueAt(ui, "_hud"), "MoveStick"), "Game.UI.MoveJoystick", ("_maxRadius", StickRadius), ("_speedScale", 1f));
+			// The spawn panel holds a slot element for each hangar slot, a mech's picked by a click
+			// on it, its picture drawn by a renderer.
+			Part slot = new Part("SpawnElementView", ("_mechSlot._renderer", new Part("EquipmentRenderer")), ("_mechSlot", new Handler("OnClick")));
+			Component spawnPanel = Built(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel", ("SpawnElementsView", Enumerable.Repeat(slot, HangarSlots).ToArray()));
 			// Its spawn point button, with the beacon it shows, is hidden but in the modes with a map.
 			var pointButton = (GameObject)ValueAt(spawnPanel, "_selectPointButton");
 			((Component)ValueAt(spawnPanel, "_pointKohBeaconProvider")).transform.SetParent(pointButton.transform, false);
 			pointButton.SetActive(false);
+			// The map panel, with the map its loader puts in it (the location's, else the default
+			// one) and links to the panel and the layers, links the prefabs leave empty; on the map
+			// a spawn point is a marker.
+			GameObject mapPanel = Built(Child(ui.gameObject, "MapPanel"), "MapPanelView").gameObject;
+			Built(Child(mapPanel, "Map"), "Game.UI.Battle.Map.MapForSceneLoader", ("_mapPanel", mapPanel), ("_mapMechs.MapInfo", null), ("_mapBeacons.MapInfo", null),
+				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView")));
+			foreach (string map in new[] { "Scene" + BattleLocation, "Scene" + OnlineLocation, "MapDefault" })
+				Build("UI/Battle/Maps/" + map, "Game.UI.Battle.Map.MapContainer", ("MapPanel", null));
 
 			// A location's King of the Hill capture zone: its trigger, its ray and its projected area.
 			GameObject zone = Prefab(CaptureZonePrefab);
@@ -178,6 +193,12 @@ namespace Host
 			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
 		}
+
+		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>
+		public const int HangarSlots = 2;
+
+		/// <summary>How far (screen units) the HUD's move stick is pushed at full speed.</summary>
+		public const float StickRadius = 100;
 
 		// A mech: a body the engine moves, hits and animates, its damage, its turret (aiming at
 		// its target, with two weapon mount points) and the mech with its motion and target

@@ -316,6 +316,8 @@ public class SpawnService : Service, IMailSubscriber<ZoneStateChanged>
         }
         else
         {
+            // The panel's slots offer the active preset's mechs.
+            Match.instance.SelectMechsPreset(MatchContext.MatchPresetsService.ActivePreset);
             StartSpawnFlow();
         }
     }

@@ -21,22 +21,13 @@ namespace Tests.Battle
 		public const string Location = GameHost.BattleLocation;
 		public const float BaseDistance = GameHost.BaseDistance;
 
-		// The player's garage as shipped, with bot matches after a short wait that start half a
-		// second after they load, where an empty team loses after a minute, the battle chests on,
-		// and one of the host's mechs in the first hangar slot, carrying two of the host's weapons.
+		// The player's garage as the server gives it, with one of the host's mechs in the first
+		// hangar slot, carrying two of the host's weapons.
+		private static readonly string FirstMech = GarageMech(0, "mech-1", Slot(0, "gun") + Slot(1, "burst"));
+
 		private static void GarageReplies()
 		{
-			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
-			garage = garage
-				.Replace("<botWaitTimings />", "<botWaitTimings>" + string.Concat(System.Linq.Enumerable.Repeat("<float>0.1</float>", 10)) + "</botWaitTimings>")
-				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>10<")
-				.Replace("<BotTeamDestructionTimeout>0<", "<BotTeamDestructionTimeout>60<")
-				.Replace("<botStartDelay>0<", "<botStartDelay>0.5<")
-				.Replace("<BattleChestsEnabled>false<", "<BattleChestsEnabled>true<")
-				.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
-					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + Slot(0, "gun") + Slot(1, "burst") + "</slots></MechMessage></mechs>");
-			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
-			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
+			Garage(FirstMech);
 			// The match's result: its reward and experience, and the battle chests' honor after it
 			// (the honor reward the match earned takes it from 20 to 45).
 			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
@@ -60,6 +51,31 @@ namespace Tests.Battle
 					},
 				},
 			});
+		}
+
+		// The player's garage as shipped, with bot matches after a short wait that start half a
+		// second after they load, where an empty team loses after a minute, the battle chests on,
+		// the host's hangar slots and the mechs given.
+		private static void Garage(string mechs)
+		{
+			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+			garage = garage
+				.Replace("<botWaitTimings />", "<botWaitTimings>" + string.Concat(System.Linq.Enumerable.Repeat("<float>0.1</float>", 10)) + "</botWaitTimings>")
+				.Replace("<maxGamesWithBots>0<", "<maxGamesWithBots>10<")
+				.Replace("<BotTeamDestructionTimeout>0<", "<BotTeamDestructionTimeout>60<")
+				.Replace("<botStartDelay>0<", "<botStartDelay>0.5<")
+				.Replace("<BattleChestsEnabled>false<", "<BattleChestsEnabled>true<")
+				.Replace("<hangarSlotsCount>1<", "<hangarSlotsCount>" + GameHost.HangarSlots + "<")
+				.Replace("<mechs />", "<mechs>" + mechs + "</mechs>");
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
+		}
+
+		// A mech of the host's in a hangar slot of the garage, carrying the weapons of the slots.
+		private static string GarageMech(int hangarSlot, string id, string slots)
+		{
+			return "<MechMessage><hangarSlot>" + hangarSlot + "</hangarSlot><id>" + id + "</id><itemId>" + GameHost.MechType
+				+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + slots + "</slots></MechMessage>";
 		}
 
 		// A weapon of the host's in a slot of the garage's mech.
@@ -127,6 +143,75 @@ namespace Tests.Battle
 			Assert.Equal("gun#1#1", slots[0].equipment.id);
 			Assert.Equal("burst#1#1", slots[1].equipment.id);
 			Assert.Same(mech, slots[1].equipment.actor);
+		}
+
+		// The spawn panel, once it shows with the slot drawn, picks the slot's mech as a click on
+		// it does.
+		private static Mech PickedOnTheSpawnPanel(int slot)
+		{
+			Func<SpawnElementView> view = () => UnityEngine.Object.FindObjectOfType<SpawnPanel>() == null ? null
+				: ((GameUI.ISpawnPanelForTest)UnityEngine.Object.FindObjectOfType<SpawnPanel>()).SpawnElementsView[slot];
+			Assert.True(RunUntil(() => view() != null && view().IsRenderFinished, 600), Log);
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(view().transform.Find("_mechSlot").gameObject));
+			return SpawnedPlayer();
+		}
+
+		// With a second mech in the garage's second slot, which the menu loads when the player
+		// leaves a match, a new match shows the spawn panel; the player picks the second mech, and
+		// once it is destroyed the panel shows again for the first.
+		[AppJob]
+		public void WithTwoMechsThePlayerPicksOnTheSpawnPanelAndAfterADeathTheOther()
+		{
+			AppJobs.BootMenu(GarageReplies);
+			Garage(FirstMech + GarageMech(1, "mech-2", Slot(0, "rocket")));
+			try
+			{
+				StartedBotMatch().LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && Player.Mechs.Count == 2, 600), Log);
+			}
+			finally
+			{
+				Garage(FirstMech);
+			}
+			KOHBotMatch match = StartedBotMatch();
+
+			Mech mech = PickedOnTheSpawnPanel(1);
+
+			Assert.Equal("mech-2", mech.inventoryId);
+			Assert.Equal("rocket#1#1", Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[0].equipment.id);
+			Damage(mech).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
+			Assert.Equal("mech-1", PickedOnTheSpawnPanel(0).inventoryId);
+			// The player leaves, and the menu loads the one mech again.
+			match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && Player.Mechs.Count == 1, 600), Log);
+		}
+		// The player pushes the HUD's move stick halfway to the right and lets it go, then holds
+		// the keyboard's forward axis and lets it go.
+		[AppJob]
+		public void TheMoveStickAndTheKeyboardSteerThePlayersMechWhereTheCameraLooks()
+		{
+			StartedBotMatch(3);
+			var motion = Game.Common.Iface.FindIface<Game.Actor.IMotion>(SpawnedPlayer());
+			// The stick shows with the player's mech.
+			AppJobs.Host.Step();
+			var stick = UnityEngine.Object.FindObjectOfType<Game.UI.MoveJoystick>().gameObject;
+			Func<Vector3> ahead = () => Vector3.Scale(Game.Camera.CameraController.instance.cameraForward, new Vector3(1, 0, 1)).normalized;
+
+			var press = UnityEngine.EventSystems.EventSystem.PointerDown(stick, (Vector2)stick.transform.position + new Vector2(GameHost.StickRadius / 2, 0));
+			AppJobs.Host.Step();
+
+			Assert.Equal(0.5f, motion.speedFactor, 3);
+			Assert.True(Vector3.Distance(Quaternion.Euler(0, 90, 0) * ahead(), motion.moveDirection) < 0.01f, motion.moveDirection.ToString());
+			UnityEngine.EventSystems.EventSystem.PointerUp(press, stick);
+			Assert.Equal(0, motion.speedFactor);
+
+			Input.HoldAxis("Vertical", 1);
+			AppJobs.Host.Step();
+			Assert.Equal(1, motion.speedFactor);
+			Assert.True(Vector3.Distance(ahead(), motion.moveDirection) < 0.01f, motion.moveDirection.ToString());
+			Input.HoldAxis("Vertical", 0);
+			AppJobs.Host.Step();
+			Assert.Equal(0, motion.speedFactor);
 		}
 
 		// The player turns the camera to the bot and holds the HUD's fire-all button; the look pad

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode, Cursor, CursorLockMode
-// and Resolution. There is no device here: no button, axis or touch is ever down, and a key only
-// when the host delivers its press (PressKey).
+// and Resolution. There is no device here: no button or touch is ever down, a key only when the
+// host delivers its press (PressKey), and an axis only while the host holds it (HoldAxis).
 namespace UnityEngine
 {
     public static class Input
@@ -37,7 +37,19 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return false; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
-        public static float GetAxis(string axisName) { return 0f; }
+        static readonly System.Collections.Generic.Dictionary<string, float> _axes = new System.Collections.Generic.Dictionary<string, float>();
+
+        /// <summary>The host's hold of an axis (as of a keyboard's keys): it reads the value until the host sets another.</summary>
+        public static void HoldAxis(string axisName, float value)
+        {
+            _axes[axisName] = value;
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return _axes.TryGetValue(axisName, out value) ? value : 0f;
+        }
         public static string[] GetJoystickNames() { return new string[0]; }
     }
 
