@@ -30,7 +30,7 @@ namespace Tests.Battle
 				mechs += "<MechMessage><hangarSlot>" + (i + 1) + "</hangarSlot><id>" + GameHost.AbilityMechs[i] + "</id><itemId>" + GameHost.AbilityMechs[i]
 					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, "gun") + MatchJobTests.Slot(1, "burst") + "</slots></MechMessage>";
 			Garage(garage => garage.Replace("</MechMessage></mechs>", "</MechMessage>" + mechs + "</mechs>")
-				.Replace("<hangarSlotsCount>1<", "<hangarSlotsCount>" + (1 + GameHost.AbilityMechs.Length) + "<").Replace("<showTutorial>false<", "<showTutorial>true<"));
+				.Replace("<hangarSlotsCount>" + GameHost.HangarSlots + "<", "<hangarSlotsCount>" + (1 + GameHost.AbilityMechs.Length) + "<").Replace("<showTutorial>false<", "<showTutorial>true<"));
 		}
 
 		// The server's garage from now on, changed.
