@@ -1,8 +1,7 @@
 // The rows, pointers, snapshots and pictures the menu's screens and popups load by path, made by the
 // one builder (GameHost.Content.Builder.cs). The table gives only what the code cannot tell: a class
 // the path does not name, the editor's links the jobs go through, the snapshot agent each snapshot
-// holds (found by its tag, rendering through its camera), and the parts of the screens that show
-// these rows (the league screen's tabs, the duel screen's team blocks, the inventory's list).
+// holds (found by its tag, rendering through its camera), and the duel screen's team blocks.
 using UnityEngine;
 
 namespace Host
@@ -48,21 +47,13 @@ namespace Host
 				Resources.Register("UI/Icons/Params/" + icon, (Sprite)Made(typeof(Sprite), _prefabs, icon, 0, new System.Collections.Generic.List<System.Type>()));
 			Resources.Register("UI/Icons/Skins/red", new Texture2D(1, 1));
 
-			// The screens that show these rows: the inbox's slides by template, the league's tabs,
-			// the duel's team blocks and the inventory's list.
-			Set(Loaded<Game.Inbox.UI.NewsSlot>(NewsSlot), "_slideTemplatesPath", "UI/Slides");
-			var league = Loaded<GameUI.LeagueScreenPart>("UI/Screens/League");
-			SetPath(league, "_modeTabController.tabButtons", Tabs(3));
-			SetPath(league, "_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel"))));
-			SetPath(league, "_friendsPanel", new Part("LeagueFriendsTab"));
-			SetPath(league, "_topPanel", new Part("LeagueTopTab"));
-			// The duel's teams by their numbers, 1 and 2, their toggles in one group.
-			var duel = Loaded<GameUI.DuelScreenPart>("UI/Screens/Duel");
+			// The duel screen's team blocks, by their numbers, 1 and 2, their toggles in one group
+			// (the block reads the group, an object the screen's table cannot name before it is made).
+			var duel = ((GameObject)Resources.Load("UI/Screens/Duel")).GetComponentInChildren<GameUI.DuelScreenPart>(true);
 			Component teams = Built(BlankChild(duel.gameObject, "#teams"), "UnityEngine.UI.ToggleGroup");
 			for (int team = 1; team <= 2; team++)
 				SetPath(duel, "#teams#team" + team, new Part("DuelTeamBlock", ("_teamIndex", team), ("_toggle.group", teams),
 					("_panelRed", new Part("ChangeIconById")), ("_panelBlue", new Part("ChangeIconById"))));
-			SetPath(Loaded<GameUI.UIScreen>("UI/Screens/Inventory"), "_childParts", new Part("GameUI.ShardsInventoryListUIScreenPart"));
 		}
 
 		// A snapshot's canvas and its agent: found by its tag, rendering through its camera.
@@ -73,12 +64,6 @@ namespace Host
 				("", new Part("Game.Snapshot.SnapshotCanvasScaler")),
 				("#agent", new Part(className, ("gameObject.tag", "SnapshotAgent"), ("_cameras", new Part("UnityEngine.Camera")))),
 			};
-		}
-
-		// The component of the class in the prefab built at the path.
-		private static T Loaded<T>(string path) where T : Component
-		{
-			return ((GameObject)Resources.Load(path)).GetComponentInChildren<T>(true);
 		}
 	}
 }

@@ -63,7 +63,8 @@ namespace Host
 				{ Screens.PermanentGacha, ("GameUI.PermanentGachaScreen", new[] { ChildPart("GameUI.FestivalScreenPart"), resources }) },
 				{ Screens.BankFestival, ("GameUI.BankClanmateScreen", new[] { ChildPart("GameUI.BankClanmateFestivalScreenPart") }) },
 				{ Screens.ClanExpansion, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ClanExpansionScreenPart") }) },
-				{ Screens.League, ("GameUI.LeagueScreen", new[] { ChildPart("GameUI.LeagueScreenPart") }) },
+				{ Screens.League, ("GameUI.LeagueScreen", new[] { ChildPart("GameUI.LeagueScreenPart", ("_modeTabController.tabButtons", Tabs(3)),
+					("_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel")))), ("_friendsPanel", new Part("LeagueFriendsTab")), ("_topPanel", new Part("LeagueTopTab"))) }) },
 				{ Screens.Inbox, ("GameUI.InboxScreen", new[] { ("#inbox", (object)new Part("Game.Inbox.UI.InboxView", ("_newsListView", new Part("Game.Inbox.UI.NewsListViewConfig", ("_prefabPath", NewsSlot), ("", new Part("Game.Inbox.UI.NewsListView")))),
 					("_newsSwitch._togglePrefabPath", "UI/Inbox/NewsToggle"))) }) },
 				{ Screens.Menu, ("GameUI.UIScreen", new[] { ChildPart("GameUI.MenuScreenPart", ("_soundToggle.onValueChanged", new Handler("ChangeSound")),
@@ -74,7 +75,7 @@ namespace Host
 				{ Screens.Offers, ("Game.Offers.UI.OffersScreen", new (string, object)[0]) },
 				{ Screens.Duel, ("GameUI.DuelScreen", new[] { ChildPart("GameUI.DuelScreenPart") }) },
 				{ Screens.MatchmakingDuel, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingDuelUI")) }) },
-				{ Screens.Inventory, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ShardsInventoryUIScreenPart") }) },
+				{ Screens.Inventory, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ShardsInventoryUIScreenPart"), ChildPart("GameUI.ShardsInventoryListUIScreenPart") }) },
 				{ Screens.CardsLottery, ("MVCS.View.Gacha.LuckyGachaScreen", new[] { ChildPart("MVCS.View.Gacha.Lottery.CardsLotteryView", Cards()), generic }) },
 				{ Screens.LotteryList, ("GameUI.UIScreen", new[] { ChildPart("MVCS.View.Gacha.List.LotteryListView") }) },
 				{ Screens.WheelOfFortuneLottery, ("MVCS.View.Gacha.LuckyGachaScreen", new[] { ChildPart("MVCS.View.Gacha.Lottery.WheelOfFortuneLotteryView", Cards()), generic }) },
@@ -108,7 +109,7 @@ namespace Host
 			Build("UI/ListElements/YouTubeQuestListElement", "GameUI.YoutubeQuestListElement");
 
 			// The inbox's slots of news, the last one a slide of offer tiles.
-			Build(NewsSlot, "Game.Inbox.UI.NewsSlot", ("_slideWithTilesPrefabPath", "UI/Inbox/SlideWithTiles"));
+			Build(NewsSlot, "Game.Inbox.UI.NewsSlot", ("_slideWithTilesPrefabPath", "UI/Inbox/SlideWithTiles"), ("_slideTemplatesPath", "UI/Slides"));
 			Build("UI/Inbox/SlideWithTiles", "Game.Inbox.UI.SlideWithTiles", ("_switch", new Part("Game.Inbox.UI.TileSwitch")));
 			Build("UI/Inbox/NewsToggle", "Game.Inbox.UI.NewsToggle");
 			// The block of the buffs for the next battle the squad and matchmaking screens show.

@@ -229,20 +229,29 @@ namespace Tests.Screens
 		[AppJob]
 		public void TheQuestsScreenListsAQuestOfEachKindByName()
 		{
+			FromTheGarage(() =>
+			{
+				UIScreen.Show(Screen.QuestsScreen);
+
+				Func<BaseQuestListElement[]> rows = () => Manager.currentScreen.GetComponentsInChildren<BaseQuestListElement>();
+				Assert.True(RunUntil(() => Showing(Screen.QuestsScreen) && rows().Length == Quests.Length), Log);
+				foreach (var kind in Quests)
+				{
+					var row = rows().Single(r => r.Quest.id == "quest-" + kind.Row);
+					Assert.Equal(kind.Row, row.GetType().Name);
+					Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(true), text => text.text == "Quest " + kind.Row);
+				}
+			});
+		}
+
+		// Boots to the garage and runs the job there; no exception is logged meanwhile, and back
+		// returns to the garage.
+		private static void FromTheGarage(Action job)
+		{
 			Menu = BootMenu(Replies);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
 			int from = AppJobs.Host.Log.Count;
-
-			UIScreen.Show(Screen.QuestsScreen);
-
-			Func<BaseQuestListElement[]> rows = () => Manager.currentScreen.GetComponentsInChildren<BaseQuestListElement>();
-			Assert.True(RunUntil(() => Showing(Screen.QuestsScreen) && rows().Length == Quests.Length), Log);
-			foreach (var kind in Quests)
-			{
-				var row = rows().Single(r => r.Quest.id == "quest-" + kind.Row);
-				Assert.Equal(kind.Row, row.GetType().Name);
-				Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(true), text => text.text == "Quest " + kind.Row);
-			}
+			job();
 			Assert.Equal("", Exceptions(from));
 			Input.PressKey(KeyCode.Escape);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
@@ -252,17 +261,13 @@ namespace Tests.Screens
 		[AppJob]
 		public void TheSquadScreenShowsTheActiveBuff()
 		{
-			Menu = BootMenu(Replies);
-			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
-			int from = AppJobs.Host.Log.Count;
+			FromTheGarage(() =>
+			{
+				MenuContext.DuelSquadUiService.SquadJoinOrCreate(null);
 
-			MenuContext.DuelSquadUiService.SquadJoinOrCreate(null);
-
-			Assert.True(RunUntil(() => Showing(Screen.Squad) && Manager.currentScreen.GetComponentInChildren<MVCS.View.Buffs.BattleBuffElement>() != null), Log);
-			Assert.Single(Manager.currentScreen.GetComponentsInChildren<MVCS.View.Buffs.BattleBuffElement>());
-			Assert.Equal("", Exceptions(from));
-			Input.PressKey(KeyCode.Escape);
-			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+				Assert.True(RunUntil(() => Showing(Screen.Squad) && Manager.currentScreen.GetComponentInChildren<MVCS.View.Buffs.BattleBuffElement>() != null), Log);
+				Assert.Single(Manager.currentScreen.GetComponentsInChildren<MVCS.View.Buffs.BattleBuffElement>());
+			});
 		}
 
 		// The garage's 3D scene shows a model of each of the player's two mechs.

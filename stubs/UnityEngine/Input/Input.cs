@@ -21,6 +21,7 @@ namespace UnityEngine
 
         static KeyCode _pressed;
         static int _pressedFrame = -1;
+        static readonly System.Collections.Generic.Dictionary<string, float> _axes = new System.Collections.Generic.Dictionary<string, float>();
 
         /// <summary>The host's key press: the key goes down in the next frame.</summary>
         public static void PressKey(KeyCode key)
@@ -37,8 +38,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return false; }
         public static bool GetButton(string buttonName) { return false; }
         public static bool GetButtonDown(string buttonName) { return false; }
-        static readonly System.Collections.Generic.Dictionary<string, float> _axes = new System.Collections.Generic.Dictionary<string, float>();
-
         /// <summary>The host's hold of an axis (as of a keyboard's keys): it reads the value until the host sets another.</summary>
         public static void HoldAxis(string axisName, float value)
         {
