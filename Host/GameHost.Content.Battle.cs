@@ -196,6 +196,7 @@ namespace Host
 			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
 			RegisterAbilities();
+			RegisterHud();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>
@@ -228,6 +229,7 @@ namespace Host
 				("mechDynamicsConfig.minLandingVertVelocity", -1f), ("mechDynamicsConfig.minLandingDistance", 1f),
 				("targetControllerConfig.targetDetectionHorizontalAngle", 30f), ("targetControllerConfig.targetDetectionVerticalAngle", 30f),
 				("targetControllerConfig.maxDetectDistance", 100f), ("targetControllerConfig.targetLockTime", 1f), ("targetControllerConfig.maxTargetLockDistance", 50f),
+				("targetControllerConfig.isTargetLockingEnabledByDefault", true),
 				("targetControllerConfig.originTransform", null))).enabled = false;
 			return mech;
 		}

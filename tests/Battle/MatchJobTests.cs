@@ -152,7 +152,7 @@ namespace Tests.Battle
 
 		// The spawn panel, once it shows with the slot drawn, picks the slot's mech as a click on
 		// it does.
-		private static Mech PickedOnTheSpawnPanel(int slot)
+		internal static Mech PickedOnTheSpawnPanel(int slot)
 		{
 			Func<SpawnElementView> view = () => UnityEngine.Object.FindObjectOfType<SpawnPanel>() == null ? null
 				: ((GameUI.ISpawnPanelForTest)UnityEngine.Object.FindObjectOfType<SpawnPanel>()).SpawnElementsView[slot];

@@ -1,0 +1,78 @@
+// The battle HUD's parts over and about the mechs (DESIGN.md "Engine content"), made by the one
+// builder (GameHost.Content.Builder.cs) in the battle UI's HUD: a marker over each mech with its
+// name and health bar, the player's target (its marker, lock, name, distance and bars), the
+// player's own gauges, the match timer, and the match's resurrection tokens. The table holds only
+// what the code cannot tell: the classes the editor placed, the values a job needs (the markers'
+// distances, a gauge's period, the text formats) and the links of a part to the object it sits on.
+using System;
+using Game.UI;
+using UnityEngine;
+
+namespace Host
+{
+	public sealed partial class GameHost
+	{
+		private static void RegisterHud()
+		{
+			GameObject hud = (GameObject)ValueAt(Resources.Load<GameObject>("UI/GameplayUI").GetComponent<GameplayUI>(), "_hud");
+
+			// The marker over a mech, which the HUD's marker manager makes for each team member
+			// within 100 m: its name, and its health bar on the screen where the player's setting
+			// shows it.
+			Component marker = Build("UI/Battle/ActorMarker", "Game.UI.ActorMarker");
+			SetPath(marker, "_name._marker", marker);
+			SetPath(marker, "_crown._marker", marker);
+			Built(BlankChild(marker.gameObject, "HealthBar"), "GameUI.ActorMarkerHealthBarController", ("_actorMarker", marker),
+				("_watchedStates", new[] { ActorMarker.MarkerState.OnScreen }), ("_watchedTypes", MarkerTypes.Friend | MarkerTypes.Squad | MarkerTypes.Enemy),
+				("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
+			const float markerDistance = 100 * 100;
+			Built(BlankChild(hud, "Markers"), "Game.UI.ActorMarkerManager", ("_markerPrefab", marker.gameObject),
+				("_maxEnemyMarkerDistance", markerDistance), ("_maxFriendMarkerDistance", markerDistance), ("_maxSquadMarkerDistance", markerDistance));
+
+			// The player's target where it shows on the screen: its marker, its marker once locked
+			// and the lock's limits, its name, distance and bars, the crosshair, and the lock
+			// button cycling the locked targets where the player's settings have it.
+			GameObject target = BlankChild(hud, "Target");
+			Built(target, "Game.UI.PlayerTargetUIMetrics");
+			foreach (string kind in new[] { "Marker", "LockingMarker" })
+				Built(BlankChild(target, kind), "Game.UI.PlayerTarget" + kind, ("_baseDistance", 100f), ("_convergenceSpeed", 1f), ("_skipUpdateFrameCount", 1));
+			Limits(Built(BlankChild(target, "LockLimits"), "Game.UI.PlayerTargetLockLimits"));
+			Built(BlankChild(target, "Name"), "Game.UI.PlayerTargetNameText");
+			Built(BlankChild(target, "Distance"), "Game.UI.PlayerTargetDistanceText", ("_format", "{0:0} m"));
+			Built(BlankChild(target, "Health"), "GameUI.TargetHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
+			Built(BlankChild(target, "Shield"), "GameUI.TargetEnergyShieldBar", ("_energyShieldBarController._energyShieldBarView._hpDelegates", Bar()));
+			Built(BlankChild(target, "Crosshair"), "Game.UI.ContextCrosshair", ("_highlightSecondsCount", 0.5f));
+			Component lockView = Built(BlankChild(target, "Lock"), "Game.UI.LockTargetView", ("_btn", new Handler("OnClickNext")));
+			Limits((Component)ValueAt(lockView, "_lockLimits"));
+
+			// The player's own gauges: health, energy shield and speed.
+			Built(BlankChild(hud, "Health"), "GameUI.PlayerHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
+			Built(BlankChild(hud, "Shield"), "GameUI.PlayerEnergyShieldBar", ("_energyShieldBarController._energyShieldBarView._hpDelegates", Bar()));
+			Built(BlankChild(hud, "Speed"), "SpeedView", ("_updatePeriod", 0.5f));
+
+			// The time left to the match's end.
+			Built(BlankChild(hud, "Timer"), "Game.Match.MatchEndTimeoutProvider");
+
+			// The match's resurrection tokens, shown in every state of the panel and the player's
+			// mech, what a kill brings, and the notice of a mech brought back.
+			const UI.Battle.Resurrection.MatchSpawnPanelState panel = (UI.Battle.Resurrection.MatchSpawnPanelState)7;
+			const UI.Battle.Resurrection.MatchActorState actor = (UI.Battle.Resurrection.MatchActorState)7;
+			Built(BlankChild(hud, "Tokens"), "UI.Battle.Resurrection.MatchCurrency", ("_currencyType", global::Game.Core.ResurrectionService.MatchCurrencyType.Token),
+				("_panelState", panel), ("_actorState", actor));
+			Built(BlankChild(hud, "TokensAcquired"), "UI.Battle.Resurrection.TokenAcquiredLabel");
+			Built(BlankChild(hud, "Resurrected"), "UI.Battle.Resurrection.ResurrectionNotificationPanel");
+		}
+
+		// A bar's view of a value: a picture filled as far as the value goes.
+		private static Part[] Bar()
+		{
+			return new[] { new Part("GameUI.Tools.ValueViewDelegates.ImageFloatValueViewDelegate") };
+		}
+
+		// The two edges of a lock's limits, about its target.
+		private static void Limits(Component limits)
+		{
+			SetPath(limits, "_elements", new[] { BlankChild(limits.gameObject, "Left"), BlankChild(limits.gameObject, "Right") });
+		}
+	}
+}
