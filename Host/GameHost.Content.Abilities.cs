@@ -20,7 +20,7 @@ namespace Host
 		// The mech types the providers list: the placeholder mech and the ability mechs.
 		private static string[] MechTypes
 		{
-			get { return AbilityMechs.Prepend(MechType).ToArray(); }
+			get { return AbilityMechs.Append(ChargesMech).Prepend(MechType).ToArray(); }
 		}
 
 		private static void RegisterAbilities()

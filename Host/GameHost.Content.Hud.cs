@@ -12,6 +12,9 @@ namespace Host
 {
 	public sealed partial class GameHost
 	{
+		/// <summary>The mech type carrying an ability of charges, whose control watches them.</summary>
+		public const string ChargesMech = "stacker";
+
 		private static void RegisterHud()
 		{
 			GameObject hud = (GameObject)ValueAt(Resources.Load<GameObject>("UI/GameplayUI").GetComponent<GameplayUI>(), "_hud");
@@ -61,6 +64,26 @@ namespace Host
 				("_panelState", panel), ("_actorState", actor));
 			Built(BlankChild(hud, "TokensAcquired"), "UI.Battle.Resurrection.TokenAcquiredLabel");
 			Built(BlankChild(hud, "Resurrected"), "UI.Battle.Resurrection.ResurrectionNotificationPanel");
+
+			// A mech's ability that spends one of its two charges on a click, then cools down for
+			// a second and is ready again while a charge is left; a charge comes back every 5 s.
+			// Its control shows the panel of each state, the cooldown's time left, and watches the
+			// charges: their count, the time to the next one, and a mark while it is ready.
+			Component charges = Ability(ChargesMech, "Game.Abilities.NetworkAbilityCustomizable", null,
+				("_chargeContainer._charges", 2), ("_chargeContainer._maxCharges", 2), ("_chargeContainer._regenerationPeriod", 5f));
+			SetPath(charges, "_states", new[] { new Part("Game.Abilities.States.Charges.AbilityStateWaitForClickWithCharges", ("_id", "Ready")),
+				new Part("Game.Abilities.States.Charges.AbilityStateWithCooldownAndCharges", ("_id", "Cooldown"), ("_cooldown", 1f)) });
+			Component control = Clicks(Build("UI/Abilities/" + ChargesMech, "GameUI.Gameplay.Abilities.AbilityCustomizableController"), "OnClick");
+			Func<string, string, (string, object)[], GameUI.Gameplay.Abilities.IdAbilityStateControllerPair> pair = (id, kind, values) => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(
+				("_id", id), ("_abilityStateController", Built(BlankChild(control.gameObject, id), "GameUI.Gameplay.Abilities.States.AbilityUiState" + kind + "Controller", values)));
+			SetPath(control, "_idAbilityStateControllerPairs", new[] { pair("Ready", "", new (string, object)[0]),
+				pair("Cooldown", "WithCooldownAndCharges", new (string, object)[] { ("_abilityStateWithDurationView._durationViewDelegates", Bar()) }) });
+			SetPath(control, "_continuousWatchersController._abilityContinouosWatchers", new[]
+			{
+				new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerWatcher", ("_chargeContainerView._regenerationViewDelegates", Bar()),
+					("_chargeContainerView._chargeViewDelegates", new[] { new Part("GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate") })),
+				new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.WatcherOverStates", ("_stateIds", new[] { "Ready" })),
+			});
 		}
 
 		// A bar's view of a value: a picture filled as far as the value goes.

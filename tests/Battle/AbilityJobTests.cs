@@ -42,7 +42,7 @@ namespace Tests.Battle
 
 		// The player's mech of the garage slot, spawned (in place of the one before) in a running
 		// match with at least the seconds given still to run.
-		private static Mech Spawned(int slot, float seconds)
+		internal static Mech Spawned(int slot, float seconds)
 		{
 			AppJobs.BootMenu(GarageReplies);
 			KOHBotMatch match = MatchJobTests.StartedBotMatch(seconds);
@@ -64,7 +64,7 @@ namespace Tests.Battle
 		}
 
 		// The button of the ability control the HUD's ability controller placed.
-		private static GameObject Control()
+		internal static GameObject Control()
 		{
 			var buttons = AbilityController.Instance.GetComponentsInChildren<UnityEngine.UI.Button>();
 			return buttons.Length == 1 ? buttons[0].gameObject : null;
@@ -77,7 +77,7 @@ namespace Tests.Battle
 			return states;
 		}
 
-		private static void Press()
+		internal static void Press()
 		{
 			Assert.True(EventSystem.Click(Control()));
 		}

@@ -20,8 +20,8 @@ namespace Tests.Battle
 	[Collection("Engine")]
 	public class HudJobTests
 	{
-		// The match jobs' garage, whose HUD settings have the player's target lock on, and the
-		// online match jobs' replies, whose game server gives the player two resurrection tokens
+		// The match jobs' garage, with the host's mech of charges in its second slot, whose HUD
+		// settings have the player's target lock on, and the online match jobs' replies, whose game server gives the player two resurrection tokens
 		// in a match where a resurrection costs one.
 		private static void Replies()
 		{
@@ -35,17 +35,23 @@ namespace Tests.Battle
 			MatchJobTests.GarageReplies();
 			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
 				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file)).Replace("<BooleanConfig />",
-					"<BooleanConfig><HUDMessageParamBoolean><Editable>true</Editable><Name>lockOnTarget</Name><Value>true</Value></HUDMessageParamBoolean></BooleanConfig>"));
+					"<BooleanConfig><HUDMessageParamBoolean><Editable>true</Editable><Name>lockOnTarget</Name><Value>true</Value></HUDMessageParamBoolean></BooleanConfig>")
+					.Replace("</MechMessage></mechs>", "</MechMessage><MechMessage><hangarSlot>1</hangarSlot><id>" + GameHost.ChargesMech + "</id><itemId>" + GameHost.ChargesMech
+						+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, "gun") + "</slots></MechMessage></mechs>"));
 		}
 
-		// A running bot match with at least the seconds given to run, the player's mech and the
-		// enemy bot, the camera turned to the bot as a drag on the look pad turns it.
+		// A running bot match with at least the seconds given to run, the player's mech (the first
+		// slot's, picked on the spawn panel where there is none) and the enemy bot, the camera
+		// turned to the bot as a drag on the look pad turns it.
 		private static (Mech player, Mech bot) Fight(float seconds)
 		{
 			AppJobs.BootMenu(Replies);
 			KOHBotMatch match = MatchJobTests.StartedBotMatch(seconds);
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
+			if (Game.Actor.PlayerActor.instance == null)
+				MatchJobTests.PickedOnTheSpawnPanel(0);
 			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
-			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech && match.matchState == MatchState.InProgress && enemies.Members.Count == 1), Log);
+			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
 			var player = (Mech)Game.Actor.PlayerActor.instance;
 			var bot = (Mech)enemies.Members[0];
 			Vector3 toBot = bot.transform.position - player.transform.position;
@@ -195,6 +201,34 @@ namespace Tests.Battle
 			{
 				Player.serverCustomParamsData.maxGamesWithBots = botMatches;
 			}
+		}
+
+		// The mech of charges spends one on a click: its control's watchers show the count fall
+		// and the time to the next charge, its mark of the ready state goes while the cooldown's
+		// panel shows, and once the cooldown ends it is ready again; the charge comes back.
+		[AppJob]
+		public void TheAbilityControlsChargeViewsFollowTheCharges()
+		{
+			AppJobs.BootMenu(Replies);
+			var ability = AbilityJobTests.Spawned(1, 8).GetComponent<Game.Abilities.NetworkAbilityCustomizable>();
+			Assert.True(RunUntil(() => AbilityJobTests.Control() != null), Log);
+			Transform control = AbilityJobTests.Control().transform.parent;
+			Text count = control.GetComponentInChildren<GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate>().transform.Find("_text").GetComponent<Text>();
+			Transform ready = control.GetComponentInChildren<GameUI.Gameplay.Abilities.ContinuousWatchers.WatcherOverStates>(true).transform;
+			Assert.Equal("2", count.text);
+			Assert.True(ready.gameObject.activeSelf);
+
+			AbilityJobTests.Press();
+
+			Assert.Equal("1", count.text);
+			Assert.Equal("Cooldown", ability.CurrentState.Id);
+			Assert.False(ready.gameObject.activeSelf);
+			Assert.True(control.Find("Cooldown").gameObject.activeSelf);
+			Transform regeneration = control.GetComponentInChildren<GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerView>().transform;
+			Assert.Equal(1, Fill(regeneration));
+			Assert.True(RunUntil(() => ready.gameObject.activeSelf), Log);
+			Assert.InRange(Fill(regeneration), 0.01f, 0.99f);
+			Assert.True(RunUntil(() => count.text == "2", 300), Log);
 		}
 	}
 
