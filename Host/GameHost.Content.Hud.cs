@@ -1,9 +1,10 @@
 // The battle HUD's parts over and about the mechs (DESIGN.md "Engine content"), made by the one
 // builder (GameHost.Content.Builder.cs) in the battle UI's HUD: a marker over each mech with its
 // name and health bar, the player's target (its marker, lock, name, distance and bars), the
-// player's own gauges, the match timer, and the match's resurrection tokens. The table holds only
-// what the code cannot tell: the classes the editor placed, the values a job needs (the markers'
-// distances, a gauge's period, the text formats) and the links of a part to the object it sits on.
+// player's own gauges, the match timer, the match's resurrection tokens, and a mech whose
+// ability's charges its control watches. The table holds only what the code cannot tell: the
+// classes the editor placed, the values a job needs (the markers' distances, a gauge's period, the
+// text formats, the ability's charges) and the links of a part to the object it sits on.
 using System;
 using Game.UI;
 using UnityEngine;

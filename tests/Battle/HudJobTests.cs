@@ -89,7 +89,8 @@ namespace Tests.Battle
 		}
 
 		// The HUD's marker manager puts a marker over the bot with its name; with the player's
-		// setting on, its health bar shows the bot's health, which falls as the player's gun hits it.
+		// setting on, its health bar shows the bot's health, which falls as the player's gun hits
+		// it, while the crosshair shows the hit.
 		[AppJob]
 		public void AnEnemyMechShowsItsMarkerWithItsNameAndAHealthBarThatFallsWhenItIsHit()
 		{
@@ -103,6 +104,8 @@ namespace Tests.Battle
 			Assert.Equal(Damage(bot).hp / Damage(bot).maxHP, Fill(bar), 3);
 			float before = Fill(bar);
 			Hit(player, bot);
+			AppJobs.Host.Step();
+			Assert.True(Hud("Target/Crosshair/_hitIndicator").gameObject.activeSelf);
 			Assert.True(Fill(bar) < before);
 			Assert.Equal(Damage(bot).hp / Damage(bot).maxHP, Fill(bar), 3);
 		}
