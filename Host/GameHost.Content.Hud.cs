@@ -1,0 +1,102 @@
+// The battle HUD's parts over and about the mechs (DESIGN.md "Engine content"), made by the one
+// builder (GameHost.Content.Builder.cs) in the battle UI's HUD: a marker over each mech with its
+// name and health bar, the player's target (its marker, lock, name, distance and bars), the
+// player's own gauges, the match timer, the match's resurrection tokens, and a mech whose
+// ability's charges its control watches. The table holds only what the code cannot tell: the
+// classes the editor placed, the values a job needs (the markers' distances, a gauge's period, the
+// text formats, the ability's charges) and the links of a part to the object it sits on.
+using System;
+using Game.UI;
+using UnityEngine;
+
+namespace Host
+{
+	public sealed partial class GameHost
+	{
+		/// <summary>The mech type carrying an ability of charges, whose control watches them.</summary>
+		public const string ChargesMech = "stacker";
+
+		private static void RegisterHud()
+		{
+			GameObject hud = (GameObject)ValueAt(Resources.Load<GameObject>("UI/GameplayUI").GetComponent<GameplayUI>(), "_hud");
+
+			// The marker over a mech, which the HUD's marker manager makes for each team member
+			// within 100 m: its name, and its health bar on the screen where the player's setting
+			// shows it.
+			Component marker = Build("UI/Battle/ActorMarker", "Game.UI.ActorMarker");
+			SetPath(marker, "_name._marker", marker);
+			SetPath(marker, "_crown._marker", marker);
+			Built(BlankChild(marker.gameObject, "HealthBar"), "GameUI.ActorMarkerHealthBarController", ("_actorMarker", marker),
+				("_watchedStates", new[] { ActorMarker.MarkerState.OnScreen }), ("_watchedTypes", MarkerTypes.Friend | MarkerTypes.Squad | MarkerTypes.Enemy),
+				("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
+			const float markerDistance = 100 * 100;
+			Built(BlankChild(hud, "Markers"), "Game.UI.ActorMarkerManager", ("_markerPrefab", marker.gameObject),
+				("_maxEnemyMarkerDistance", markerDistance), ("_maxFriendMarkerDistance", markerDistance), ("_maxSquadMarkerDistance", markerDistance));
+
+			// The player's target where it shows on the screen: its marker, its marker once locked
+			// and the lock's limits, its name, distance and bars, the crosshair, and the lock
+			// button cycling the locked targets where the player's settings have it.
+			GameObject target = BlankChild(hud, "Target");
+			Built(target, "Game.UI.PlayerTargetUIMetrics");
+			foreach (string kind in new[] { "Marker", "LockingMarker" })
+				Built(BlankChild(target, kind), "Game.UI.PlayerTarget" + kind, ("_baseDistance", 100f), ("_convergenceSpeed", 1f), ("_skipUpdateFrameCount", 1));
+			Limits(Built(BlankChild(target, "LockLimits"), "Game.UI.PlayerTargetLockLimits"));
+			Built(BlankChild(target, "Name"), "Game.UI.PlayerTargetNameText");
+			Built(BlankChild(target, "Distance"), "Game.UI.PlayerTargetDistanceText", ("_format", "{0:0} m"));
+			Built(BlankChild(target, "Health"), "GameUI.TargetHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
+			Built(BlankChild(target, "Shield"), "GameUI.TargetEnergyShieldBar", ("_energyShieldBarController._energyShieldBarView._hpDelegates", Bar()));
+			Built(BlankChild(target, "Crosshair"), "Game.UI.ContextCrosshair", ("_highlightSecondsCount", 0.5f));
+			Component lockView = Built(BlankChild(target, "Lock"), "Game.UI.LockTargetView", ("_btn", new Handler("OnClickNext")));
+			Limits((Component)ValueAt(lockView, "_lockLimits"));
+
+			// The player's own gauges: health, energy shield and speed.
+			Built(BlankChild(hud, "Health"), "GameUI.PlayerHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
+			Built(BlankChild(hud, "Shield"), "GameUI.PlayerEnergyShieldBar", ("_energyShieldBarController._energyShieldBarView._hpDelegates", Bar()));
+			Built(BlankChild(hud, "Speed"), "SpeedView", ("_updatePeriod", 0.5f));
+
+			// The time left to the match's end.
+			Built(BlankChild(hud, "Timer"), "Game.Match.MatchEndTimeoutProvider");
+
+			// The match's resurrection tokens, shown in every state of the panel and the player's
+			// mech, what a kill brings, and the notice of a mech brought back.
+			const UI.Battle.Resurrection.MatchSpawnPanelState panel = (UI.Battle.Resurrection.MatchSpawnPanelState)7;
+			const UI.Battle.Resurrection.MatchActorState actor = (UI.Battle.Resurrection.MatchActorState)7;
+			Built(BlankChild(hud, "Tokens"), "UI.Battle.Resurrection.MatchCurrency", ("_currencyType", global::Game.Core.ResurrectionService.MatchCurrencyType.Token),
+				("_panelState", panel), ("_actorState", actor));
+			Built(BlankChild(hud, "TokensAcquired"), "UI.Battle.Resurrection.TokenAcquiredLabel");
+			Built(BlankChild(hud, "Resurrected"), "UI.Battle.Resurrection.ResurrectionNotificationPanel");
+
+			// A mech's ability that spends one of its two charges on a click, then cools down for
+			// a second and is ready again while a charge is left; a charge comes back every 5 s.
+			// Its control shows the panel of each state, the cooldown's time left, and watches the
+			// charges: their count, the time to the next one, and a mark while it is ready.
+			Component charges = Ability(ChargesMech, "Game.Abilities.NetworkAbilityCustomizable", null,
+				("_chargeContainer._charges", 2), ("_chargeContainer._maxCharges", 2), ("_chargeContainer._regenerationPeriod", 5f));
+			SetPath(charges, "_states", new[] { new Part("Game.Abilities.States.Charges.AbilityStateWaitForClickWithCharges", ("_id", "Ready")),
+				new Part("Game.Abilities.States.Charges.AbilityStateWithCooldownAndCharges", ("_id", "Cooldown"), ("_cooldown", 1f)) });
+			Component control = Clicks(Build("UI/Abilities/" + ChargesMech, "GameUI.Gameplay.Abilities.AbilityCustomizableController"), "OnClick");
+			Func<string, string, (string, object)[], GameUI.Gameplay.Abilities.IdAbilityStateControllerPair> pair = (id, kind, values) => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(
+				("_id", id), ("_abilityStateController", Built(BlankChild(control.gameObject, id), "GameUI.Gameplay.Abilities.States.AbilityUiState" + kind + "Controller", values)));
+			SetPath(control, "_idAbilityStateControllerPairs", new[] { pair("Ready", "", new (string, object)[0]),
+				pair("Cooldown", "WithCooldownAndCharges", new (string, object)[] { ("_abilityStateWithDurationView._durationViewDelegates", Bar()) }) });
+			SetPath(control, "_continuousWatchersController._abilityContinouosWatchers", new[]
+			{
+				new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerWatcher", ("_chargeContainerView._regenerationViewDelegates", Bar()),
+					("_chargeContainerView._chargeViewDelegates", new[] { new Part("GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate") })),
+				new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.WatcherOverStates", ("_stateIds", new[] { "Ready" })),
+			});
+		}
+
+		// A bar's view of a value: a picture filled as far as the value goes.
+		private static Part[] Bar()
+		{
+			return new[] { new Part("GameUI.Tools.ValueViewDelegates.ImageFloatValueViewDelegate") };
+		}
+
+		// The two edges of a lock's limits, about its target.
+		private static void Limits(Component limits)
+		{
+			SetPath(limits, "_elements", new[] { BlankChild(limits.gameObject, "Left"), BlankChild(limits.gameObject, "Right") });
+		}
+	}
+}
