@@ -213,12 +213,13 @@ namespace Host
 			Built(Child(Prefab("Core/ShadowsController", "ShadowsRenderer"), "ShadowsBlur"), "Game.PostEffects.ShadowsBlur");
 			RegisterQualityAssets();
 			RegisterAdsPlacements();
-			// The loading background shown while the menu loads: a picture, nothing more.
+			// The loading background shown while the menu loads (its parts: RegisterMenuParts).
 			Prefab("UI/gamebg");
 			RegisterProviders();
 			RegisterScreens();
 			RegisterPopups();
 			RegisterLists();
+			RegisterMenuParts();
 			RegisterBattleAssets();
 		}
 

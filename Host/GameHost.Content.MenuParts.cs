@@ -1,0 +1,32 @@
+// The menu's parts the screens, popups and the start hold (the loading background, the battle mode
+// hint's button, ...), made by the one builder (GameHost.Content.Builder.cs) on the content the
+// other tables build. The table gives only what the code cannot tell: the class a prefab holds, the
+// editor's links of buttons to handlers and the values a job needs.
+using UnityEngine;
+
+namespace Host
+{
+	public sealed partial class GameHost
+	{
+		private static void RegisterMenuParts()
+		{
+			// The loading background the start shows until the menu's first screen fades in: a logo
+			// kept over the scene loads, its splash fitted to its picture and a turning spinner.
+			GameObject background = (GameObject)Resources.Load("UI/gamebg");
+			background.AddComponent<RectTransform>();
+			background.AddComponent<Canvas>();
+			Built(background, "GameUI.LogoShower");
+			Built(BlankChild(background, "Splash"), "ChangeLoadingSplash").GetComponent<UnityEngine.UI.RawImage>().texture = new Texture2D(16, 9);
+			Built(BlankChild(background, "Spinner"), "LoadingRotation");
+
+			// The battle mode popup's hint button shows the new mode's hint.
+			SetPath(Loaded<GameUI.ChooseGameModePopup>("UI/Popups/ChooseGameModePopup"), "_newModeHintButton", new Handler("ShowLeagueHintPopup"));
+		}
+
+		// The component of the class on a prefab built already.
+		private static T Loaded<T>(string path) where T : Component
+		{
+			return ((GameObject)Resources.Load(path)).GetComponentInChildren<T>(true);
+		}
+	}
+}

@@ -1,0 +1,119 @@
+using System.Linq;
+using BattleMechs.Client.Message;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+using Screen = GameUI.ScreensManager.Screens;
+
+namespace Tests.Screens
+{
+	// The menu's parts, run as the program joins them: the host boots the app with the replies
+	// written here (three mechs in the hangar's slots and a fourth outside every preset, a new game
+	// mode), and each part is reached from its button in the booted menu.
+	[Collection("Engine")]
+	public class MenuPartJobTests
+	{
+		private static bool _booted;
+		private static bool _loadingShown;
+
+		private static MechMessage Mech(string id, int slot)
+		{
+			return new MechMessage { hangarSlot = slot, presetIndex = slot < 0 ? -1 : 0, id = id, itemId = global::Host.GameHost.MechType, level = 1, rank = 1 };
+		}
+
+		private static void Replies()
+		{
+			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
+			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
+			garage.fullPlayer.hangarSlotsCount = 3;
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
+			garage.customParamsMessage.modes = new ModesMessage
+			{
+				modeParamsList = new Collection<ModeParams> { new ModeParams { modeName = "KingOfHill", modeType = "Default", modeEnabled = true, NewMode = true, modeFinish = long.MaxValue / 2 } },
+			};
+			Reply("garagewithtypes2", garage);
+		}
+
+		private static ScreensManager Manager
+		{
+			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
+		}
+
+		// The booted menu (once a process) showing the garage; the start notes whether its loading
+		// background showed.
+		private static void Garage()
+		{
+			if (!_booted)
+			{
+				_booted = true;
+				Boot(Replies);
+				Assert.True(AppJobs.Host.RunUntil(() => (_loadingShown |= Object.FindObjectOfType<LogoShower>() != null) && AppJobs.Host.PlayerLoaded, 600), Log);
+			}
+			if (!ScreenJobTests.Showing(Screen.Garage))
+				UIScreen.Show(Screen.Garage);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Garage)), Log);
+		}
+
+		private static T Part<T>() where T : Component
+		{
+			return Manager.currentScreen.GetComponentInChildren<T>();
+		}
+
+		// The loading background shows while the app starts, and goes once the menu's garage is up.
+		[AppJob]
+		public void TheLoadingBackgroundShowsWhileTheAppStarts()
+		{
+			Garage();
+
+			Assert.True(_loadingShown);
+			Assert.Null(Object.FindObjectOfType<LogoShower>());
+		}
+
+		// The garage's mech switch, with a mech outside every preset, opens the depot showing that
+		// mech and its robot info.
+		[AppJob]
+		public void TheMechSwitchShowsTheRobotInfoOfTheMechOutsideTheHangar()
+		{
+			Garage();
+
+			Part<HangarViewUIScreenPart>().OnMechSwitchClick();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
+			var info = Part<MechsSwitchUIScreenPart>().robotInfoPanel;
+			Assert.True(RunUntil(() => info.GetComponentsInChildren<BaseInfoPanelElement>().Length >= 2), Log);
+			Assert.Equal("m4", MenuContext.CoreGameUI.MechListSelectedMech.Id);
+			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetStringForBigValues(MenuContext.CoreGameUI.MechListSelectedMech.HealthPoints, UIUtils.RoundRule.Ceiling));
+		}
+
+		// The start button, with a new game mode on, offers the modes; the new mode's hint button
+		// shows the battle mode hint.
+		[AppJob]
+		public void TheNewModesHintButtonShowsTheBattleModeHint()
+		{
+			Garage();
+			Object.FindObjectOfType<StartMatchScreenPart>().OnStartButtonClick();
+			ChooseGameModePopup modes = null;
+			Assert.True(RunUntil(() => (modes = Object.FindObjectOfType<ChooseGameModePopup>()) != null), Log);
+
+			modes.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "_newModeHintButton").onClick.Invoke();
+
+			UniversalPopup hint = null;
+			Assert.True(RunUntil(() => (hint = Object.FindObjectsOfType<UniversalPopup>().FirstOrDefault(p => p.name.StartsWith("BattleModeHintPopup"))) != null), Log);
+			Assert.Contains(hint.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == Game.Localization.Localization.GetText(ModeNamingUtils.GetModeLeagueTooltipKey(BattleMechs.Client.Api.V1.Matchmaking2.GameMode.KING_OF_THE_HILL)));
+			hint.Close();
+			modes.Close();
+		}
+	}
+
+	[Collection("Engine")]
+	public class MenuPartJobProcessTests
+	{
+		[Fact]
+		public void TheMenuPartJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(MenuPartJobTests));
+		}
+	}
+}
