@@ -8,6 +8,9 @@ namespace Host
 {
 	public sealed partial class GameHost
 	{
+		/// <summary>The full id of the mech's skin the skins' provider lists.</summary>
+		public const string RedSkin = MechType + "_red";
+
 		private static void RegisterMenuParts()
 		{
 			// The loading background the start shows until the menu's first screen fades in: a logo
@@ -18,6 +21,10 @@ namespace Host
 			Built(background, "GameUI.LogoShower");
 			Built(BlankChild(background, "Splash"), "ChangeLoadingSplash").GetComponent<UnityEngine.UI.RawImage>().texture = new Texture2D(16, 9);
 			Built(BlankChild(background, "Spinner"), "LoadingRotation");
+
+			// The mech's red skin: its description, named and pictured, listed by the skins' provider.
+			Build("Skins/" + RedSkin, "Game.Skin.SkinDescription", ("_id", "red"), ("_locKey", "skins/red"), ("_iconPath", "red"));
+			_providers["_skinProviderObject"] = Provider<Game.Skin.SkinProviderAsset>("Skins/", RedSkin);
 
 			// The battle mode popup's hint button shows the new mode's hint.
 			SetPath(Loaded<GameUI.ChooseGameModePopup>("UI/Popups/ChooseGameModePopup"), "_newModeHintButton", new Handler("ShowLeagueHintPopup"));

@@ -20,7 +20,7 @@ namespace Tests.Screens
 
 		private static MechMessage Mech(string id, int slot)
 		{
-			return new MechMessage { hangarSlot = slot, presetIndex = slot < 0 ? -1 : 0, id = id, itemId = global::Host.GameHost.MechType, level = 1, rank = 1 };
+			return new MechMessage { hangarSlot = slot, presetIndex = slot < 0 ? -1 : 0, id = id, itemId = global::Host.GameHost.MechType, level = 1, rank = 1, skin = "default" };
 		}
 
 		private static void Replies()
@@ -29,6 +29,8 @@ namespace Tests.Screens
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
 			garage.fullPlayer.hangarSlotsCount = 3;
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
+			garage.customParamsMessage.skinsEnabled = true;
+			garage.types.skinTypes = new System.Collections.Generic.List<SkinTypeMessage> { new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 } };
 			garage.customParamsMessage.modes = new ModesMessage
 			{
 				modeParamsList = new Collection<ModeParams> { new ModeParams { modeName = "KingOfHill", modeType = "Default", modeEnabled = true, NewMode = true, modeFinish = long.MaxValue / 2 } },
@@ -85,6 +87,24 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => info.GetComponentsInChildren<BaseInfoPanelElement>().Length >= 2), Log);
 			Assert.Equal("m4", MenuContext.CoreGameUI.MechListSelectedMech.Id);
 			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetStringForBigValues(MenuContext.CoreGameUI.MechListSelectedMech.HealthPoints, UIUtils.RoundRule.Ceiling));
+		}
+
+		// The view of a mech from the mech switch, with skins on, lists the skins on sale for it.
+		[AppJob]
+		public void TheMechViewListsTheMechsSkins()
+		{
+			Garage();
+			Part<HangarViewUIScreenPart>().OnMechSwitchClick();
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
+
+			Part<MechsSwitchUIScreenPart>().OnMechViewClick();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechView)), Log);
+			var skin = Part<SkinListElement>();
+			Assert.Equal(SkinListElement.SkinState.SALE, skin.State);
+			var texts = skin.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text).ToArray();
+			Assert.Contains("700", texts);
+			Assert.Contains(Game.Localization.Localization.GetText("skins/red", true), texts);
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button
