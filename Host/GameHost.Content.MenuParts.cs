@@ -26,6 +26,15 @@ namespace Host
 			Build("Skins/" + RedSkin, "Game.Skin.SkinDescription", ("_id", "red"), ("_locKey", "skins/red"), ("_iconPath", "red"));
 			_providers["_skinProviderObject"] = Provider<Game.Skin.SkinProviderAsset>("Skins/", RedSkin);
 
+			// The bank's promo rows: a mech's and a gun's, each sold by its product.
+			GameObject promoRow = Build("UI/ListElements/BankPromoListElement", "GameUI.BankPromoListElement").gameObject;
+			SetPath(Loaded<GameUI.BankPromoPart>("UI/Screens/BankPromo"), "_listItemPrefab", promoRow);
+			SetPath(Loaded<GameUI.BankPromoPart>("UI/Screens/BankPromo"), "_elements", new[]
+			{
+				new GameUI.BankPromoPart.PromoElementInfo { id = 1, name = "promo/walker", sku = "promo_walker", fakeSku = "walker", requiredLevel = 1, discount = 50, typeId = MechType, equipmentIds = new string[0] },
+				new GameUI.BankPromoPart.PromoElementInfo { id = 2, name = "promo/gun", sku = "promo_gun", fakeSku = "gun", requiredLevel = 1, discount = 30, typeId = "gun", isEquip = true, equipmentIds = new string[0] },
+			});
+
 			// The battle mode popup's hint button shows the new mode's hint.
 			SetPath(Loaded<GameUI.ChooseGameModePopup>("UI/Popups/ChooseGameModePopup"), "_newModeHintButton", new Handler("ShowLeagueHintPopup"));
 		}

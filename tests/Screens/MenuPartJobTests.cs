@@ -35,6 +35,10 @@ namespace Tests.Screens
 			{
 				modeParamsList = new Collection<ModeParams> { new ModeParams { modeName = "KingOfHill", modeType = "Default", modeEnabled = true, NewMode = true, modeFinish = long.MaxValue / 2 } },
 			};
+			// The birthday offer, for a day.
+			var offer = new ProposalMessage { id = "birthday", ppId = "birthday", type = "WR_BIRTHDAY_OFFER", isPromo = true, playerEndShow = 86400000, showFirstPromo = true, showSecondPromo = true };
+			garage.proposals = new Collection<ProposalMessage> { offer };
+			Reply("proposal/active", new AllProposalsMessage { proposals = new Collection<ProposalMessage> { offer } });
 			Reply("garagewithtypes2", garage);
 		}
 
@@ -105,6 +109,19 @@ namespace Tests.Screens
 			var texts = skin.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text).ToArray();
 			Assert.Contains("700", texts);
 			Assert.Contains(Game.Localization.Localization.GetText("skins/red", true), texts);
+		}
+
+		// The garage's promo button, with the birthday offer on, opens the bank of its promo rows.
+		[AppJob]
+		public void ThePromoButtonOpensTheBanksPromoRows()
+		{
+			Garage();
+
+			Part<HangarViewUIScreenPart>().OnPromoClick();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.BankPromo) && Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Length == 2), Log);
+			var rows = Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>();
+			Assert.Contains(rows[1].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "30%");
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button
