@@ -35,6 +35,10 @@ namespace Host
 				new GameUI.BankPromoPart.PromoElementInfo { id = 2, name = "promo/gun", sku = "promo_gun", fakeSku = "gun", requiredLevel = 1, discount = 30, typeId = "gun", isEquip = true, equipmentIds = new string[0] },
 			});
 
+			// A quest row's completed mark is its reward button.
+			foreach (string row in new[] { "Common", "YouTube", "DreamSquad", "Facebook", "Festival", "Payment", "Tutorial" })
+				SetPath(Loaded<GameUI.BaseQuestListElement>("UI/ListElements/" + row + "QuestListElement"), "_completedMark", new Handler("OnGetRewardClick"));
+
 			// The battle mode popup's hint button shows the new mode's hint.
 			SetPath(Loaded<GameUI.ChooseGameModePopup>("UI/Popups/ChooseGameModePopup"), "_newModeHintButton", new Handler("ShowLeagueHintPopup"));
 		}

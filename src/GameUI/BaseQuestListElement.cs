@@ -59,6 +59,16 @@ namespace GameUI
             _completedMark.TrySetActive(info.current >= info.target);
         }
 
+        /// <summary>
+        /// The completed quest's reward button: the server finishes the quest, whose reward then
+        /// shows; the row loads meanwhile.
+        /// </summary>
+        public void OnGetRewardClick()
+        {
+            SetLoadingState(true);
+            MenuContext.QuestsManager.finish(_questInfo.id, quest => SetLoadingState(false), (status, code, message) => SetLoadingState(false));
+        }
+
         protected virtual void SetLoadingState(bool value)
         {
             _loadingIndicator.TrySetActive(value);

@@ -40,6 +40,11 @@ namespace Tests.Screens
 			garage.proposals = new Collection<ProposalMessage> { offer };
 			Reply("proposal/active", new AllProposalsMessage { proposals = new Collection<ProposalMessage> { offer } });
 			Reply("garagewithtypes2", garage);
+			// A quest done, its reward soft currency.
+			var done = new QuestInfo { id = "done", name = "Done", description = "", tab = "BONUS", target = 1, current = 1, labels = new Collection<string>(), highlights = new Collection<TutorialHighlights>(),
+				reward = new QuestRewardMessage { Rewards = new Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo> { new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 250 } } } };
+			Reply("quest/list", new QuestList { quests = new Collection<QuestInfo> { done } });
+			Reply("quest/finish", new QuestEndResult { quests = new Collection<QuestInfo>() });
 		}
 
 		private static ScreensManager Manager
@@ -122,6 +127,22 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.BankPromo) && Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Length == 2), Log);
 			var rows = Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>();
 			Assert.Contains(rows[1].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "30%");
+		}
+
+		// A done quest's reward button, on the quests screen, finishes it and shows its reward.
+		[AppJob]
+		public void ADoneQuestsRewardButtonShowsItsReward()
+		{
+			Garage();
+			UIScreen.Show(Screen.QuestsScreen);
+			BaseQuestListElement row = null;
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.QuestsScreen) && (row = Part<BaseQuestListElement>()) != null), Log);
+
+			row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_completedMark").onClick.Invoke();
+
+			GenericRewardPopup reward = null;
+			Assert.True(RunUntil(() => (reward = Object.FindObjectOfType<GenericRewardPopup>()) != null), Log);
+			Assert.Contains(reward.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text.Contains("250"));
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button
