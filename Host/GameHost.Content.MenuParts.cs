@@ -11,6 +11,8 @@ namespace Host
 		/// <summary>The full id of the mech's skin the skins' provider lists.</summary>
 		public const string RedSkin = MechType + "_red";
 
+		private const string EquipmentRow = "UI/ListElements/EquipmentView";
+
 		private static void RegisterMenuParts()
 		{
 			// The loading background the start shows until the menu's first screen fades in: a logo
@@ -38,6 +40,17 @@ namespace Host
 			// A quest row's completed mark is its reward button.
 			foreach (string row in new[] { "Common", "YouTube", "DreamSquad", "Facebook", "Festival", "Payment", "Tutorial" })
 				SetPath(Loaded<GameUI.BaseQuestListElement>("UI/ListElements/" + row + "QuestListElement"), "_completedMark", new Handler("OnGetRewardClick"));
+
+			// The mech equip screen's slots, one a mount point of the mech, each opening its slot's
+			// equipment; that screen's list of equipment rows with its focus and fade, its depot and
+			// shop tabs.
+			Part slot = new Part("GameUI.UIWeaponEquipSlotController", ("gameObject", new Handler("OnSlotClick")));
+			SetPath(Loaded<GameUI.EquipSlotsUIScreenPart>("UI/Screens/MechEquip"), "_slots", new[] { slot, slot });
+			Build(EquipmentRow, "GameUI.EquipmentView");
+			Component equipment = Loaded<GameUI.WeaponEquipUIScreenPart>("UI/Screens/ChangeEquipment");
+			SetPath(equipment, "weaponListTabs.tabButtons", Tabs(2));
+			SetPath(equipment, "equipmentsListView", new Part("GameUI.EquipmentsListView", ("", new Part("GameUI.EquipmentsListViewConfig", ("_prefabPath", EquipmentRow),
+				("_focusSpeed", 600f), ("_maxFadeDistance", 400f), ("_scale", 0.6f), ("_maxFade", 1f)))));
 
 			// The battle mode popup's hint button shows the new mode's hint.
 			SetPath(Loaded<GameUI.ChooseGameModePopup>("UI/Popups/ChooseGameModePopup"), "_newModeHintButton", new Handler("ShowLeagueHintPopup"));

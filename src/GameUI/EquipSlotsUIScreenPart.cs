@@ -51,6 +51,7 @@ namespace GameUI
                 _slots[i].gameObject.SetActive(visible);
                 if (visible)
                 {
+                    _slots[i].slotIdx = i;
                     _slots[i].equipment = _selectedMech.GetEquipmentInSlot(i);
                 }
             }

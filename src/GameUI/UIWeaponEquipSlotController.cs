@@ -80,6 +80,13 @@ public class UIWeaponEquipSlotController : MonoBehaviour {
     
     public int slotIdx { get; set; }
     
+    /// <summary>
+    /// The slot's click: the equipment screen for this slot of the selected mech.
+    /// </summary>
+    public void OnSlotClick() {
+        UIScreen.Show(ScreensManager.Screens.ChangeEquipment, new System.Collections.Generic.Dictionary<string, string> { { "Slot", slotIdx.ToString() } });
+    }
+
     public void SetVisible(bool isVisible) {
         gameObject.SetActive (isVisible);
     }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using BattleMechs.Client.Message;
 using Game.Core;
@@ -15,6 +16,9 @@ namespace Tests.Screens
 	[Collection("Engine")]
 	public class MenuPartJobTests
 	{
+		// The flags of a weapon and of a slot taking it: its place, kind and group.
+		private const int Weapon = 1 | 128 | 2048;
+
 		private static bool _booted;
 		private static bool _loadingShown;
 
@@ -28,6 +32,24 @@ namespace Tests.Screens
 			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
 			garage.fullPlayer.hangarSlotsCount = 3;
+			// The first mech carries a gun in the first of its two slots; a rocket launcher is free.
+			garage.fullPlayer.mechs[0].slots = new Collection<SlotsKeyValuePair> { new SlotsKeyValuePair { key = 0, value = new IdWithType { id = "gun-1", typeId = "gun", level = 1, rank = 1 } } };
+			garage.fullPlayer.equipment = new Collection<Equipment>
+			{
+				new Equipment { id = "gun-1", itemId = "gun", level = 1, rank = 1, mechId = "m1", slotNumber = 0 },
+				new Equipment { id = "rocket-1", itemId = "rocket", level = 1, rank = 1, slotNumber = -1 },
+			};
+			garage.customParamsMessage.ServerBalanceDataEnabled = true;
+			Reply("balance/actual/null", new BattleMechs.Client.Message.balance.BalanceMessage { Signature = "parts", Data = new BattleMechs.Client.Message.balance.BalanceDataMessage
+			{
+				Mechs = new Collection<BattleMechs.Client.Message.balance.MechBalance> { new BattleMechs.Client.Message.balance.MechBalance { TypeId = global::Host.GameHost.MechType, Level = 1, Rank = 1, HealthPoints = 900, EquipSlotFlags = new Collection<int> { Weapon, Weapon } } },
+				Equips = new Collection<BattleMechs.Client.Message.balance.EquipBalance>(new[] { "gun", "rocket" }.Select(id => new BattleMechs.Client.Message.balance.EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon })),
+			} });
+			foreach (string weapon in new[] { "gun", "rocket" })
+				garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = weapon, level = 1, rank = 1 });
+			// The equip request's reply holds no data (an empty file).
+			Directory.CreateDirectory(Path.Combine(AppJobs.Replies, "equipment"));
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "equipment", "equip.xml"), "");
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
 			garage.customParamsMessage.skinsEnabled = true;
 			garage.types.skinTypes = new System.Collections.Generic.List<SkinTypeMessage> { new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 } };
@@ -143,6 +165,30 @@ namespace Tests.Screens
 			GenericRewardPopup reward = null;
 			Assert.True(RunUntil(() => (reward = Object.FindObjectOfType<GenericRewardPopup>()) != null), Log);
 			Assert.Contains(reward.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text.Contains("250"));
+		}
+
+		// The garage's equip button shows the mech's weapons in its slots; the empty slot's button
+		// lists the free rocket launcher, and equipping it is sent.
+		[AppJob]
+		public void TheEquipSlotsShowTheWeaponsAndEquipOne()
+		{
+			Garage();
+			Part<HangarViewUIScreenPart>().OnMechEquipClick();
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechEquip)), Log);
+			var slots = Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>();
+			Assert.Equal(2, slots.Length);
+			Assert.Equal("gun-1", slots[0].equipment.Id);
+			Assert.True(slots[0].weaponIconImage.gameObject.activeSelf);
+			Assert.Null(slots[1].equipment);
+
+			slots[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeEquipment)), Log);
+			var part = Part<WeaponEquipUIScreenPart>();
+			Assert.Equal("rocket-1", part.equipmentsListView.Items.Single().Data.Id);
+			part.OnToggleEquipButtonClicked();
+			Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
+			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button

@@ -247,7 +247,8 @@ namespace UnityEngine
 
         internal static Object CloneLoose(Object original)
         {
-            Object copy = (Object)NewInstance(original.GetType());
+            // A material's copy holds its values, as the engine's does.
+            Object copy = original is Material ? new Material((Material)original) : (Object)NewInstance(original.GetType());
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceComparer.Instance);
             map[original] = copy;
             CopyFields(original, copy, map);
