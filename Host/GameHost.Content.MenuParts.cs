@@ -11,6 +11,9 @@ namespace Host
 		/// <summary>The full id of the mech's skin the skins' provider lists.</summary>
 		public const string RedSkin = MechType + "_red";
 
+		/// <summary>The id of the festival's entry point in the hangar.</summary>
+		public const string FestivalEntryPoint = "festival";
+
 		private const string EquipmentRow = "UI/ListElements/EquipmentView";
 
 		private static void RegisterMenuParts()
@@ -51,6 +54,14 @@ namespace Host
 			SetPath(equipment, "weaponListTabs.tabButtons", Tabs(2));
 			SetPath(equipment, "equipmentsListView", new Part("GameUI.EquipmentsListView", ("", new Part("GameUI.EquipmentsListViewConfig", ("_prefabPath", EquipmentRow),
 				("_focusSpeed", 600f), ("_maxFadeDistance", 400f), ("_scale", 0.6f), ("_maxFade", 1f)))));
+
+			// The festival's entry point among the hangar's gacha entry points, opening the permanent
+			// gacha; the festival's roll of reward rows.
+			Component hangar = Loaded<GameUI.HangarViewUIScreenPart>("UI/Screens/Garage");
+			SetPath(hangar, "_gachaEntryPointsContainer#festival", new Part("Festivals.FestivalEntryPoint", ("_entryPointId", FestivalEntryPoint)));
+			SetPath(hangar, "_gachaEntryPointsContainer#festival", new Handler("OnGachaClick"));
+			Component roll = Build("UI/ListElements/FestivalRollElement", "GameUI.FestivalRollElement");
+			SetPath(Loaded<GameUI.FestivalScreenPart>("UI/Screens/PermanentGacha"), "_scroll", new Part("CycledRollListData", ("ElementPrefab", roll), ("", new Part("CycledRollList", ("onValueChanged", new Handler("OnValueChanged"))))));
 
 			// The battle mode popup's hint button shows the new mode's hint.
 			SetPath(Loaded<GameUI.ChooseGameModePopup>("UI/Popups/ChooseGameModePopup"), "_newModeHintButton", new Handler("ShowLeagueHintPopup"));

@@ -51,6 +51,21 @@ namespace Tests.Screens
 			Directory.CreateDirectory(Path.Combine(AppJobs.Replies, "equipment"));
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "equipment", "equip.xml"), "");
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
+			// The permanent festival, its entry point the hangar's; each chest's roll of two rewards.
+			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new BattleMechs.Client.Message.Gacha.GarageBadgeMessage
+			{
+				Id = "permanent", GachaPresetType = "PERMANENT_GACHA", EntryPoint = global::Host.GameHost.FestivalEntryPoint,
+				DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
+			});
+			Reply("gacha/container/list/PERMANENT_GACHA", new BattleMechs.Client.Message.Gacha.GachaClientSettings
+			{
+				Gachas = new Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new BattleMechs.Client.Message.Gacha.GachaContainerSettings
+				{
+					Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = "FEST", value = 10 },
+					Items = new System.Collections.Generic.List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100 }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
+				})),
+				PermaGachaBonusSettings = new BattleMechs.Client.Message.Gacha.PermaGachaBonusSettings(),
+			});
 			garage.customParamsMessage.skinsEnabled = true;
 			garage.types.skinTypes = new System.Collections.Generic.List<SkinTypeMessage> { new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 } };
 			garage.customParamsMessage.modes = new ModesMessage
@@ -189,6 +204,21 @@ namespace Tests.Screens
 			part.OnToggleEquipButtonClicked();
 			Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
 			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
+		}
+
+		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards.
+		[AppJob]
+		public void TheFestivalEntryPointOpensTheFestivalsRoll()
+		{
+			Garage();
+			var entry = Part<HangarViewUIScreenPart>().GetComponentInChildren<Festivals.FestivalEntryPoint>();
+
+			entry.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.PermanentGacha)), Log);
+			FestivalRollElement[] rolls = null;
+			Assert.True(RunUntil(() => (rolls = Part<FestivalScreenPart>().GetComponentsInChildren<FestivalRollElement>()).Length > 0), Log);
+			Assert.Contains(rolls[0].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetFormattedStringForMoney(100));
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button

@@ -108,7 +108,8 @@ namespace Tests.Screens
 			garage.customParamsMessage.BattleChestsEnabled = true;
 			Reply("garagewithtypes2", garage);
 			var price = new BattleMechs.Client.Message.IdWithLong { id = "token", value = 10 };
-			// Each container's rewards: soft currency, one lap of them on the monopoly board.
+			// Each container's rewards: soft currency, one lap of them on the monopoly board, and the
+			// items its roll shows.
 			Func<BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage>> rewards = () => new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage>
 			{
 				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r1", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 100 } },
@@ -117,6 +118,7 @@ namespace Tests.Screens
 			Func<string, string, string, BattleMechs.Client.Message.Gacha.GachaContainerSettings> container = (id, view, chest) => new BattleMechs.Client.Message.Gacha.GachaContainerSettings
 			{
 				Id = id, GachaViewType = view, ChestType = chest, OpenPrice = price, Rewards = rewards(),
+				Items = new List<BattleMechs.Client.Message.RewardItemMessage> { new BattleMechs.Client.Message.RewardItemMessage { chestId = "r1", deltaSoft = 100 } },
 				Monopoly = new BattleMechs.Client.Message.Gacha.MonopolyContainerSettings { CurrentPosition = 0, LapRewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage> { rewards()[0] } },
 			};
 			Reply("gacha/container/list/LOTTERY", new BattleMechs.Client.Message.Gacha.GachaClientSettings
