@@ -1,6 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.balance;
+using BattleMechs.Client.Message.Gacha;
+using BattleMechs.Client.Message.Gacha.Reward;
 using Game.Core;
 using GameUI;
 using UnityEngine;
@@ -11,8 +15,9 @@ using Screen = GameUI.ScreensManager.Screens;
 namespace Tests.Screens
 {
 	// The menu's parts, run as the program joins them: the host boots the app with the replies
-	// written here (three mechs in the hangar's slots and a fourth outside every preset, a new game
-	// mode), and each part is reached from its button in the booted menu.
+	// written here (three mechs in the hangar's slots and a fourth outside every preset, their
+	// weapons, a festival, skins, a new game mode, an offer and a done quest), and each part is
+	// reached from its button in the booted menu.
 	[Collection("Engine")]
 	public class MenuPartJobTests
 	{
@@ -32,6 +37,7 @@ namespace Tests.Screens
 			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
 			garage.fullPlayer.hangarSlotsCount = 3;
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
 			// The first mech carries a gun in the first of its two slots; a rocket launcher is free.
 			garage.fullPlayer.mechs[0].slots = new Collection<SlotsKeyValuePair> { new SlotsKeyValuePair { key = 0, value = new IdWithType { id = "gun-1", typeId = "gun", level = 1, rank = 1 } } };
 			garage.fullPlayer.equipment = new Collection<Equipment>
@@ -39,47 +45,49 @@ namespace Tests.Screens
 				new Equipment { id = "gun-1", itemId = "gun", level = 1, rank = 1, mechId = "m1", slotNumber = 0 },
 				new Equipment { id = "rocket-1", itemId = "rocket", level = 1, rank = 1, slotNumber = -1 },
 			};
-			garage.customParamsMessage.ServerBalanceDataEnabled = true;
-			Reply("balance/actual/null", new BattleMechs.Client.Message.balance.BalanceMessage { Signature = "parts", Data = new BattleMechs.Client.Message.balance.BalanceDataMessage
-			{
-				Mechs = new Collection<BattleMechs.Client.Message.balance.MechBalance> { new BattleMechs.Client.Message.balance.MechBalance { TypeId = global::Host.GameHost.MechType, Level = 1, Rank = 1, HealthPoints = 900, EquipSlotFlags = new Collection<int> { Weapon, Weapon } } },
-				Equips = new Collection<BattleMechs.Client.Message.balance.EquipBalance>(new[] { "gun", "rocket" }.Select(id => new BattleMechs.Client.Message.balance.EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon })),
-			} });
 			foreach (string weapon in new[] { "gun", "rocket" })
 				garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = weapon, level = 1, rank = 1 });
+			garage.customParamsMessage.ServerBalanceDataEnabled = true;
+			Reply("balance/actual/null", new BalanceMessage { Signature = "parts", Data = new BalanceDataMessage
+			{
+				Mechs = new Collection<MechBalance> { new MechBalance { TypeId = global::Host.GameHost.MechType, Level = 1, Rank = 1, HealthPoints = 900, EquipSlotFlags = new Collection<int> { Weapon, Weapon } } },
+				Equips = new Collection<EquipBalance>(new[] { "gun", "rocket" }.Select(id => new EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon })),
+			} });
 			// The equip request's reply holds no data (an empty file).
 			Directory.CreateDirectory(Path.Combine(AppJobs.Replies, "equipment"));
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "equipment", "equip.xml"), "");
-			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
+
 			// The permanent festival, its entry point the hangar's; each chest's roll of two rewards.
-			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new BattleMechs.Client.Message.Gacha.GarageBadgeMessage
+			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
 			{
 				Id = "permanent", GachaPresetType = "PERMANENT_GACHA", EntryPoint = global::Host.GameHost.FestivalEntryPoint,
 				DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
 			});
-			Reply("gacha/container/list/PERMANENT_GACHA", new BattleMechs.Client.Message.Gacha.GachaClientSettings
+			Reply("gacha/container/list/PERMANENT_GACHA", new GachaClientSettings
 			{
-				Gachas = new Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new BattleMechs.Client.Message.Gacha.GachaContainerSettings
+				Gachas = new Collection<GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new GachaContainerSettings
 				{
 					Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = "FEST", value = 10 },
-					Items = new System.Collections.Generic.List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100 }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
+					Items = new List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100 }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
 				})),
-				PermaGachaBonusSettings = new BattleMechs.Client.Message.Gacha.PermaGachaBonusSettings(),
+				PermaGachaBonusSettings = new PermaGachaBonusSettings(),
 			});
+
+			// Skins on, the walker's red one on sale; a new game mode; the birthday offer for a day.
 			garage.customParamsMessage.skinsEnabled = true;
-			garage.types.skinTypes = new System.Collections.Generic.List<SkinTypeMessage> { new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 } };
+			garage.types.skinTypes = new List<SkinTypeMessage> { new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 } };
 			garage.customParamsMessage.modes = new ModesMessage
 			{
 				modeParamsList = new Collection<ModeParams> { new ModeParams { modeName = "KingOfHill", modeType = "Default", modeEnabled = true, NewMode = true, modeFinish = long.MaxValue / 2 } },
 			};
-			// The birthday offer, for a day.
 			var offer = new ProposalMessage { id = "birthday", ppId = "birthday", type = "WR_BIRTHDAY_OFFER", isPromo = true, playerEndShow = 86400000, showFirstPromo = true, showSecondPromo = true };
 			garage.proposals = new Collection<ProposalMessage> { offer };
 			Reply("proposal/active", new AllProposalsMessage { proposals = new Collection<ProposalMessage> { offer } });
 			Reply("garagewithtypes2", garage);
+
 			// A quest done, its reward soft currency.
 			var done = new QuestInfo { id = "done", name = "Done", description = "", tab = "BONUS", target = 1, current = 1, labels = new Collection<string>(), highlights = new Collection<TutorialHighlights>(),
-				reward = new QuestRewardMessage { Rewards = new Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo> { new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 250 } } } };
+				reward = new QuestRewardMessage { Rewards = new Collection<ContentItemInfo> { new ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 250 } } } };
 			Reply("quest/list", new QuestList { quests = new Collection<QuestInfo> { done } });
 			Reply("quest/finish", new QuestEndResult { quests = new Collection<QuestInfo>() });
 		}
