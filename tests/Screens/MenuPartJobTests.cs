@@ -1,0 +1,261 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.balance;
+using BattleMechs.Client.Message.Gacha;
+using BattleMechs.Client.Message.Gacha.Reward;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+using Screen = GameUI.ScreensManager.Screens;
+
+namespace Tests.Screens
+{
+	// The menu's parts, run as the program joins them: the host boots the app with the replies
+	// written here (three mechs in the hangar's slots and a fourth outside every preset, their
+	// weapons, a festival, skins, a new game mode, an offer and a done quest), and each part is
+	// reached from its button in the booted menu.
+	[Collection("Engine")]
+	public class MenuPartJobTests
+	{
+		// The flags of a weapon and of a slot taking it: its place, kind and group.
+		private const int Weapon = 1 | 128 | 2048;
+
+		private static bool _booted;
+		private static bool _loadingShown;
+
+		private static MechMessage Mech(string id, int slot)
+		{
+			return new MechMessage { hangarSlot = slot, presetIndex = slot < 0 ? -1 : 0, id = id, itemId = global::Host.GameHost.MechType, level = 1, rank = 1, skin = "default" };
+		}
+
+		private static void Replies()
+		{
+			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
+			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
+			garage.fullPlayer.hangarSlotsCount = 3;
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
+			// The first mech carries a gun in the first of its two slots; a rocket launcher is free.
+			garage.fullPlayer.mechs[0].slots = new Collection<SlotsKeyValuePair> { new SlotsKeyValuePair { key = 0, value = new IdWithType { id = "gun-1", typeId = "gun", level = 1, rank = 1 } } };
+			garage.fullPlayer.equipment = new Collection<Equipment>
+			{
+				new Equipment { id = "gun-1", itemId = "gun", level = 1, rank = 1, mechId = "m1", slotNumber = 0 },
+				new Equipment { id = "rocket-1", itemId = "rocket", level = 1, rank = 1, slotNumber = -1 },
+			};
+			foreach (string weapon in new[] { "gun", "rocket" })
+				garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = weapon, level = 1, rank = 1 });
+			garage.customParamsMessage.ServerBalanceDataEnabled = true;
+			Reply("balance/actual/null", new BalanceMessage { Signature = "parts", Data = new BalanceDataMessage
+			{
+				Mechs = new Collection<MechBalance> { new MechBalance { TypeId = global::Host.GameHost.MechType, Level = 1, Rank = 1, HealthPoints = 900, EquipSlotFlags = new Collection<int> { Weapon, Weapon } } },
+				Equips = new Collection<EquipBalance>(new[] { "gun", "rocket" }.Select(id => new EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon })),
+			} });
+			// The equip request's reply holds no data (an empty file).
+			Directory.CreateDirectory(Path.Combine(AppJobs.Replies, "equipment"));
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "equipment", "equip.xml"), "");
+
+			// The permanent festival, its entry point the hangar's; each chest's roll of two rewards.
+			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
+			{
+				Id = "permanent", GachaPresetType = "PERMANENT_GACHA", EntryPoint = global::Host.GameHost.FestivalEntryPoint,
+				DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
+			});
+			Reply("gacha/container/list/PERMANENT_GACHA", new GachaClientSettings
+			{
+				Gachas = new Collection<GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new GachaContainerSettings
+				{
+					Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = "FEST", value = 10 },
+					Items = new List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100 }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
+				})),
+				PermaGachaBonusSettings = new PermaGachaBonusSettings(),
+			});
+
+			// Skins on, the walker's red one on sale; a new game mode; the birthday offer for a day.
+			garage.customParamsMessage.skinsEnabled = true;
+			garage.types.skinTypes = new List<SkinTypeMessage> { new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 } };
+			garage.customParamsMessage.modes = new ModesMessage
+			{
+				modeParamsList = new Collection<ModeParams> { new ModeParams { modeName = "KingOfHill", modeType = "Default", modeEnabled = true, NewMode = true, modeFinish = long.MaxValue / 2 } },
+			};
+			var offer = new ProposalMessage { id = "birthday", ppId = "birthday", type = "WR_BIRTHDAY_OFFER", isPromo = true, playerEndShow = 86400000, showFirstPromo = true, showSecondPromo = true };
+			garage.proposals = new Collection<ProposalMessage> { offer };
+			Reply("proposal/active", new AllProposalsMessage { proposals = new Collection<ProposalMessage> { offer } });
+			Reply("garagewithtypes2", garage);
+
+			// A quest done, its reward soft currency.
+			var done = new QuestInfo { id = "done", name = "Done", description = "", tab = "BONUS", target = 1, current = 1, labels = new Collection<string>(), highlights = new Collection<TutorialHighlights>(),
+				reward = new QuestRewardMessage { Rewards = new Collection<ContentItemInfo> { new ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 250 } } } };
+			Reply("quest/list", new QuestList { quests = new Collection<QuestInfo> { done } });
+			Reply("quest/finish", new QuestEndResult { quests = new Collection<QuestInfo>() });
+		}
+
+		private static ScreensManager Manager
+		{
+			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
+		}
+
+		// The booted menu (once a process) showing the garage; the start notes whether its loading
+		// background showed.
+		private static void Garage()
+		{
+			if (!_booted)
+			{
+				_booted = true;
+				Boot(Replies);
+				Assert.True(AppJobs.Host.RunUntil(() => (_loadingShown |= Object.FindObjectOfType<LogoShower>() != null) && AppJobs.Host.PlayerLoaded, 600), Log);
+			}
+			if (!ScreenJobTests.Showing(Screen.Garage))
+				UIScreen.Show(Screen.Garage);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Garage)), Log);
+		}
+
+		private static T Part<T>() where T : Component
+		{
+			return Manager.currentScreen.GetComponentInChildren<T>();
+		}
+
+		// The loading background shows while the app starts, and goes once the menu's garage is up.
+		[AppJob]
+		public void TheLoadingBackgroundShowsWhileTheAppStarts()
+		{
+			Garage();
+
+			Assert.True(_loadingShown);
+			Assert.Null(Object.FindObjectOfType<LogoShower>());
+		}
+
+		// The garage's mech switch, with a mech outside every preset, opens the depot showing that
+		// mech and its robot info.
+		[AppJob]
+		public void TheMechSwitchShowsTheRobotInfoOfTheMechOutsideTheHangar()
+		{
+			Garage();
+
+			Part<HangarViewUIScreenPart>().OnMechSwitchClick();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
+			var info = Part<MechsSwitchUIScreenPart>().robotInfoPanel;
+			Assert.True(RunUntil(() => info.GetComponentsInChildren<BaseInfoPanelElement>().Length >= 2), Log);
+			Assert.Equal("m4", MenuContext.CoreGameUI.MechListSelectedMech.Id);
+			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetStringForBigValues(MenuContext.CoreGameUI.MechListSelectedMech.HealthPoints, UIUtils.RoundRule.Ceiling));
+		}
+
+		// The view of a mech from the mech switch, with skins on, lists the skins on sale for it.
+		[AppJob]
+		public void TheMechViewListsTheMechsSkins()
+		{
+			Garage();
+			Part<HangarViewUIScreenPart>().OnMechSwitchClick();
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
+
+			Part<MechsSwitchUIScreenPart>().OnMechViewClick();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechView)), Log);
+			var skin = Part<SkinListElement>();
+			Assert.Equal(SkinListElement.SkinState.SALE, skin.State);
+			var texts = skin.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text).ToArray();
+			Assert.Contains("700", texts);
+			Assert.Contains(Game.Localization.Localization.GetText("skins/red", true), texts);
+		}
+
+		// The garage's promo button, with the birthday offer on, opens the bank of its promo rows.
+		[AppJob]
+		public void ThePromoButtonOpensTheBanksPromoRows()
+		{
+			Garage();
+
+			Part<HangarViewUIScreenPart>().OnPromoClick();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.BankPromo) && Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Length == 2), Log);
+			var rows = Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>();
+			Assert.Contains(rows[1].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "30%");
+		}
+
+		// A done quest's reward button, on the quests screen, finishes it and shows its reward.
+		[AppJob]
+		public void ADoneQuestsRewardButtonShowsItsReward()
+		{
+			Garage();
+			UIScreen.Show(Screen.QuestsScreen);
+			BaseQuestListElement row = null;
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.QuestsScreen) && (row = Part<BaseQuestListElement>()) != null), Log);
+
+			row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_completedMark").onClick.Invoke();
+
+			GenericRewardPopup reward = null;
+			Assert.True(RunUntil(() => (reward = Object.FindObjectOfType<GenericRewardPopup>()) != null), Log);
+			Assert.Contains(reward.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text.Contains("250"));
+		}
+
+		// The garage's equip button shows the mech's weapons in its slots; the empty slot's button
+		// lists the free rocket launcher, and equipping it is sent.
+		[AppJob]
+		public void TheEquipSlotsShowTheWeaponsAndEquipOne()
+		{
+			Garage();
+			Part<HangarViewUIScreenPart>().OnMechEquipClick();
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechEquip)), Log);
+			var slots = Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>();
+			Assert.Equal(2, slots.Length);
+			Assert.Equal("gun-1", slots[0].equipment.Id);
+			Assert.True(slots[0].weaponIconImage.gameObject.activeSelf);
+			Assert.Null(slots[1].equipment);
+
+			slots[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeEquipment)), Log);
+			var part = Part<WeaponEquipUIScreenPart>();
+			Assert.Equal("rocket-1", part.equipmentsListView.Items.Single().Data.Id);
+			part.OnToggleEquipButtonClicked();
+			Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
+			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
+		}
+
+		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards.
+		[AppJob]
+		public void TheFestivalEntryPointOpensTheFestivalsRoll()
+		{
+			Garage();
+			var entry = Part<HangarViewUIScreenPart>().GetComponentInChildren<Festivals.FestivalEntryPoint>();
+
+			entry.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.PermanentGacha)), Log);
+			FestivalRollElement[] rolls = null;
+			Assert.True(RunUntil(() => (rolls = Part<FestivalScreenPart>().GetComponentsInChildren<FestivalRollElement>()).Length > 0), Log);
+			Assert.Contains(rolls[0].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetFormattedStringForMoney(100));
+		}
+
+		// The start button, with a new game mode on, offers the modes; the new mode's hint button
+		// shows the battle mode hint.
+		[AppJob]
+		public void TheNewModesHintButtonShowsTheBattleModeHint()
+		{
+			Garage();
+			Object.FindObjectOfType<StartMatchScreenPart>().OnStartButtonClick();
+			ChooseGameModePopup modes = null;
+			Assert.True(RunUntil(() => (modes = Object.FindObjectOfType<ChooseGameModePopup>()) != null), Log);
+
+			modes.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "_newModeHintButton").onClick.Invoke();
+
+			UniversalPopup hint = null;
+			Assert.True(RunUntil(() => (hint = Object.FindObjectsOfType<UniversalPopup>().FirstOrDefault(p => p.name.StartsWith("BattleModeHintPopup"))) != null), Log);
+			Assert.Contains(hint.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == Game.Localization.Localization.GetText(ModeNamingUtils.GetModeLeagueTooltipKey(BattleMechs.Client.Api.V1.Matchmaking2.GameMode.KING_OF_THE_HILL)));
+			hint.Close();
+			modes.Close();
+		}
+	}
+
+	[Collection("Engine")]
+	public class MenuPartJobProcessTests
+	{
+		[Fact]
+		public void TheMenuPartJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(MenuPartJobTests));
+		}
+	}
+}
