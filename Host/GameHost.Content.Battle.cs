@@ -104,13 +104,12 @@ namespace Host
 		private static void RegisterBattleAssets()
 		{
 			Build("UI/Battle/MatchFinishMessage", "MatchFinishMessage", ("_showMessageTimeout", 0.2f), ("_leaveTimeout", 0.2f));
-			string[] additive = { "UI/Battle/MatchFinishMessage" };
 
 			// The bot match puts a bot in each team, lasts a short while, logs itself and shows its
 			// finish message.
 			GameObject botLogger = Build("Matches/BotKOHLogger", "Game.Logger.BotKOHLogger").gameObject;
 			Component botMatch = Build("Matches/KOHBotMatch", "KOHBotMatch",
-				("_maxMatchDuration", BotMatchSeconds), ("_matchLoggerPrefab", botLogger), ("_matchAdditiveScene", additive));
+				("_maxMatchDuration", BotMatchSeconds), ("_matchLoggerPrefab", botLogger), ("_matchAdditiveScene", MatchScenes["KOHBotMatch"]));
 			Built(botMatch.gameObject, "BotMasterController",
 				("friendsPresets", new[] { new BotMasterController.BotsPreset { botIds = new[] { Bots[0] } } }));
 
@@ -122,7 +121,7 @@ namespace Host
 			foreach (var (name, kind, log) in new[] { ("KOHMatch", "KOHMatch", logger), ("TDMMatch", "Game.Match.TDMMatch", tdmLogger),
 				("KingOfTheHillMatch", "Game.Match.KingOfTheHillMatch", logger), ("FreeForAllMatch", "FreeForAllMatch", logger) })
 				Build("Matches/" + name, kind, ("_matchStartTimeout", 0.5f), ("_maxMatchDuration", 600f),
-					("_teamDestructedTimeout", -1f), ("_matchAdditiveScene", additive), ("_matchLoggerPrefab", log));
+					("_teamDestructedTimeout", -1f), ("_matchAdditiveScene", MatchScenes[name]), ("_matchLoggerPrefab", log));
 
 			// The player's mech is a networked object: its view and its network parts.
 			GameObject mech = MechPrefab("Mechs/" + MechType);
@@ -196,6 +195,7 @@ namespace Host
 			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
 			RegisterAbilities();
+			RegisterMatches();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>
@@ -301,6 +301,7 @@ namespace Host
 			captureZone.gameObject.SetActive(false);
 			Built(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH | MatchType.KingOfTheHill),
 				("_captureZoneSets", new[] { new CaptureZones.CaptureZoneSet { captureZones = new[] { captureZone } } }));
+			MapCorners(level);
 			level.SetActive(true);
 		}
 	}

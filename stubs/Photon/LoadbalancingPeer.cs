@@ -104,7 +104,7 @@ public class SimplePeer : LoadbalancingPeer
 /// and to a spawn request, its spawn point, come back at the next Service); a disconnect raises
 /// PUN's left-room and disconnect messages.
 /// The game server's answer to the join (the player's game info, under parameter 1) is its reply
-/// to the route "room/join". Answers reach the battle's connection (the listener the app sets)
+/// to the route "room/join"; the room's properties are those a test sets (TestSetRoomProperties). Answers reach the battle's connection (the listener the app sets)
 /// from Service, which PhotonHandler calls every frame while the message queue runs.
 /// </summary>
 public class NetworkingPeer : LoadbalancingPeer
@@ -115,6 +115,15 @@ public class NetworkingPeer : LoadbalancingPeer
 	private const string JoinRoute = "room/join";
 
 	private Room _joining;
+
+	// The properties the game server gives the rooms joined from now on: none unless a test's
+	// own call sets them.
+	private static Hashtable _serverRoomProperties = new Hashtable();
+
+	public static void TestSetRoomProperties(Hashtable properties)
+	{
+		_serverRoomProperties = properties;
+	}
 
 	public string mGameserver;
 	public Room mRoomToGetInto;
@@ -174,6 +183,8 @@ public class NetworkingPeer : LoadbalancingPeer
 			if (response.ReturnCode == ErrorCode.Ok)
 			{
 				room.playerCount = 1;
+				foreach (var property in _serverRoomProperties)
+					room.customProperties[property.Key] = property.Value;
 				CurrentRoom = room;
 				mLocalActor.ID = LocalActorNr;
 				mActors.Clear();

@@ -112,7 +112,7 @@ namespace Tests.Battle
 
 		// The player's mech of this match, which the spawn panel's presenter spawns once the match
 		// has the garage.
-		private static Mech SpawnedPlayer()
+		internal static Mech SpawnedPlayer()
 		{
 			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
 			return (Mech)Game.Actor.PlayerActor.instance;

@@ -260,6 +260,8 @@ namespace UnityEngine
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             GameObject root = CreateShell(source, null, map, pairs);
             foreach (KeyValuePair<Component, Component> p in pairs) CopyFields(p.Key, p.Value, map);
+            // A copy is deserialized: a picture hears that it was loaded, as the engine tells it.
+            foreach (KeyValuePair<Component, Component> p in pairs) if (p.Value is UI.Image) ((UI.Image)p.Value).OnAfterDeserialize();
             return root;
         }
 

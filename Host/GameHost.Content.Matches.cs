@@ -1,0 +1,103 @@
+// The match parts (DESIGN.md "Engine content"), made by the one builder (GameHost.Content.Builder.cs):
+// each mode's score HUD, a prefab under UI/Battle/ that its match puts up with its finish message
+// (the team deathmatch and the free-for-all each their own), the notices and the match's timers on
+// the battle UI's HUD, and the minimap's corners, on its maps and in the locations, with the zone's
+// marker on its beacons' layer. The table holds only what the code cannot tell: the classes of the
+// parts a field holds as a plain behaviour (a score a bar, a count a text), the formats of the
+// texts, the corners, and the values the notices need.
+using System;
+using System.Collections.Generic;
+using Game.Match;
+using Game.UI.Battle.Map;
+using UnityEngine;
+
+namespace Host
+{
+	public sealed partial class GameHost
+	{
+		/// <summary>The corners of the area a location's minimap covers, in the location's world.</summary>
+		public static readonly Vector3 MapWorldLeftBot = new Vector3(-10, 0, -10);
+		public static readonly Vector3 MapWorldRightTop = new Vector3(40, 0, 40);
+
+		/// <summary>The corners of a minimap on its picture: the left bottom one at 0, the right top one here.</summary>
+		public static readonly Vector2 MapRightTop = new Vector2(200, 200);
+
+		// The prefabs a match of each kind puts up as it starts (Match._matchAdditiveScene): its
+		// finish message and its mode's score HUD.
+		private static readonly Dictionary<string, string[]> MatchScenes = new Dictionary<string, string[]>
+		{
+			{ "KOHBotMatch", new[] { "UI/Battle/MatchFinishMessage", "UI/Battle/KOHScore" } },
+			{ "KOHMatch", new[] { "UI/Battle/MatchFinishMessage", "UI/Battle/KOHScore" } },
+			{ "TDMMatch", new[] { "UI/Battle/TDMatchFinishMessage", "UI/Battle/TDMScore" } },
+			{ "KingOfTheHillMatch", new[] { "UI/Battle/MatchFinishMessage", "UI/Battle/KothScore" } },
+			{ "FreeForAllMatch", new[] { "UI/Battle/FFAMatchFinishMessage", "UI/Battle/FFAScore" } },
+		};
+
+		private static void RegisterMatches()
+		{
+			// The mode's own finish messages, each result hidden until the finish shows it.
+			var timeouts = new (string, object)[] { ("_showMessageTimeout", 0.2f), ("_leaveTimeout", 0.2f) };
+			Build("UI/Battle/TDMatchFinishMessage", "TDMatchFinishMessage", ("_win", Hidden), ("_lose", Hidden), ("_draw", Hidden), timeouts[0], timeouts[1]);
+			Build("UI/Battle/FFAMatchFinishMessage", "FFAMatchFinishMessage", ("_firstResult", Hidden), ("_secondResult", Hidden), ("_thirdResult", Hidden),
+				("_looserResult", Hidden), timeouts[0], timeouts[1]);
+
+			// Each mode's score: the teams' scores on bars, King of the Hill's with its beacon; the team deathmatch's scores and robots as texts;
+			// the free-for-all's kills and place; and the robots left in each team.
+			Part bar = new Part("Game.UI.SliderFloatValueRange");
+			Part count = new Part("Game.UI.TextFloatValue", ("_format", "{0}"));
+			Build("UI/Battle/KOHScore", "KOHTeamScoreHUD", ("friendlyTeam", true), ("_scoreComponent", bar), ("#Enemy", new Part("KOHTeamScoreHUD", ("_scoreComponent", bar))),
+				("#AllyRobots", new Part("TeamRobotsProvider", ("_isMine", true))), ("#EnemyRobots", new Part("TeamRobotsProvider")));
+			Build("UI/Battle/TDMScore", "Game.Match.TDMMatchUIView",
+				("#Robots", new Part("Game.Match.TeamMemberCountProvider", ("_allyCountDependentComponent", count), ("_enemyCountDependentComponent", count))));
+			Build("UI/Battle/KothScore", "KothTeamScoreHUD", ("_friendlyTeam", true), ("_scoreComponent", bar), ("#Enemy", new Part("KothTeamScoreHUD", ("_scoreComponent", bar))),
+				("#Beacon", new Part("KothBeaconProvider", ("_view._capturingProgress.max", 1f), ("_view._beaconCapacity.max", 1f))));
+			Build("UI/Battle/FFAScore", "FreeForAllScoreProvider", ("#Robots", new Part("FFATeamRobotsProvider")));
+
+			// The HUD's notices and timers: the mode's name and the countdown before the start, the
+			// match's time left, the kills (four lines, each shown for five seconds: the killer,
+			// the weapon and the destroyed in their colours), the multi-kill banner's place, the
+			// player's mech's critical damage, the connection's state, and the player's mech
+			// destroyed after the app was away half a minute.
+			var ui = Resources.Load<GameObject>("UI/GameplayUI").GetComponent<GameplayUI>();
+			GameObject hud = (GameObject)ValueAt(ui, "_hud");
+			Built(BlankChild(hud, "ModeLabel"), "Game.Match.GameModeLabelProvider");
+			Built(BlankChild(hud, "StartTimer"), "Game.Match.MatchStartTimeoutProvider");
+			Built(BlankChild(hud, "MatchTimer"), "Game.Match.MatchEndTimeoutProvider");
+			Part line = new Part("GameUI.MatchMessageDestroy", ("_timeToHide", 5f));
+			Built(BlankChild(hud, "Messages"), "GameUI.MatchMessageController", ("_destroyedByWeaponMessageFormat", "<color={0}>{1}</color> [{2}] <color={3}>{4}</color>"),
+				("_multiKillMessageFormat", "{0} <color={1}>{2}</color>"),
+				("_container#Line0", line), ("_container#Line1", line), ("_container#Line2", line), ("_container#Line3", line));
+			Built(BlankChild(hud, "MultiKill"), "MultiKillAnchor");
+			Built(BlankChild(hud, "CriticalNotifications"), "CriticalNotificationController", ("_showWeaponMessages", true), ("_showMotionMessages", true),
+				("_showTowerMessages", true), ("_showJumpMessages", true), ("_showTargetingMessages", true));
+			Built(BlankChild(hud, "Connection"), "ConnectionStateIndicator");
+			Built(BlankChild(hud, "Downtime"), "NetActorDowntimeController", ("_maxPauseDuration", 30f));
+
+			// The HUD's minimap, a map of the location without the map panel, and the map panel's
+			// map, whose zone marker is a button to spawn there while the player's team holds it
+			// (in the modes with zones); the corners on each map.
+			MapLayers(Built(BlankChild(hud, "Minimap"), "Game.UI.Battle.Map.MapForSceneLoader", ("_mapPanel", null), ("_mapMechs.MapInfo", null), ("_mapBeacons.MapInfo", null),
+				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView"))), new Part("UnityEngine.UI.Image"));
+			MapLayers(ui.GetComponentInChildren<MapPanelView>(true).GetComponentInChildren<MapForSceneLoader>(true), new Part("SpawnPointHUD"),
+				new Part("SpawnPointsUI", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH | MatchType.KingOfTheHill)));
+			foreach (string map in new[] { "Scene" + BattleLocation, "Scene" + OnlineLocation, "MapDefault" })
+				SetPath(Resources.Load<GameObject>("UI/Battle/Maps/" + map).GetComponent<MapContainer>(), "_rightTopTransform.anchoredPosition", MapRightTop);
+		}
+
+		// A map loader's layers, hidden until it shows those the match needs: the mechs' markers
+		// pictures, the zone's marker holding the parts given.
+		private static void MapLayers(Component loader, params Part[] zone)
+		{
+			foreach (string layer in new[] { "_mapMechs", "_mapBeacons", "_mapSpawnPoints" })
+				SetPath(loader, layer, Hidden);
+			SetPath(loader, "_mapMechs._markerOrigin", new Part("UnityEngine.RectTransform", ("", new Part("UnityEngine.UI.Image"))));
+			SetPath(loader, "_mapBeacons._kohPointHuds", new[] { new Part("UnityEngine.RectTransform", Array.ConvertAll(zone, part => ("", (object)part))) });
+		}
+
+		// The corners of the area the location's minimap covers.
+		private static void MapCorners(GameObject level)
+		{
+			Built(Child(level, "MapWorldMarkers"), "MapWorldMarkers", ("leftBotPoint.position", MapWorldLeftBot), ("rightTopPoint.position", MapWorldRightTop));
+		}
+	}
+}

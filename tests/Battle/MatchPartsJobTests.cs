@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using BattleMechs.Client.Api.V1.Matchmaking2;
+using Game.Core;
+using Game.Match;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.AppJobs;
+
+namespace Tests.Battle
+{
+	// The match parts, run as the program joins them: the play button starts a bot match
+	// (MatchJobTests) or, with the players' queue on, an online match of the mode the hangar
+	// server's room names (OnlineMatchJobTests, whose game server's RPCs the test sends to the
+	// match's view); each match puts up its mode's score HUD and finish message, and the battle
+	// UI's HUD holds the notices and the minimap.
+	[Collection("Engine")]
+	public class MatchPartsJobTests
+	{
+		// The online jobs' hangar replies with the bot jobs' garage, where a bot match, while the
+		// player's setting allows them, is matched without the players' queue; the game server's
+		// rooms are for eight players, King of the Hill's played to 100.
+		private static void Replies()
+		{
+			OnlineMatchJobTests.Replies();
+			MatchJobTests.GarageReplies();
+			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
+				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file))
+					.Replace("<disabledMatchesWithPlayersBeforeBots>false<", "<disabledMatchesWithPlayersBeforeBots>true<"));
+			NetworkingPeer.TestSetRoomProperties(new ExitGames.Client.Photon.Hashtable { { "MaxPlayersInBattle", 8 }, { "KothTargetScores", 100 } });
+		}
+
+		// The player's setting of bot matches: off, the play button joins the players' queue.
+		private static void Bots(bool on)
+		{
+			PlayerPrefs.SetInt("EnableBots", on ? 1 : 0);
+		}
+
+		// A bot match with at least five seconds to run, an online match finished first.
+		private static KOHBotMatch BotMatch()
+		{
+			AppJobs.BootMenu(Replies);
+			Bots(true);
+			if (Match.instance is NetworkMatch)
+				OnlineMatchJobTests.Finish();
+			return MatchJobTests.StartedBotMatch(5);
+		}
+
+		// The connected online match of the mode, a bot match left first.
+		private static T Online<T>(GameMode mode) where T : NetworkMatch
+		{
+			AppJobs.BootMenu(Replies);
+			Bots(false);
+			if (Match.instance is KOHBotMatch)
+			{
+				((KOHBotMatch)Match.instance).LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+				Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null, 600), Log);
+			}
+			return OnlineMatchJobTests.ConnectedMatch<T>(mode);
+		}
+
+		// The game server's RPC to the match.
+		private static void Rpc(string method, params object[] values)
+		{
+			OnlineMatchJobTests.MatchView.RPC(method, PhotonTargets.All, values);
+		}
+
+		// A part's child as the builder names it after its field (a path of names).
+		private static T Part<T>(Component root, string path) where T : Component
+		{
+			return root.transform.Find(path).GetComponent<T>();
+		}
+
+		private static T Hud<T>(Func<T, bool> which = null) where T : Component
+		{
+			T found = null;
+			Assert.True(RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(which ?? (t => true))) != null), Log);
+			return found;
+		}
+
+		// The robots a team's view shows lit.
+		private static int Robots(Component provider)
+		{
+			Transform view = provider.transform.Find("_view");
+			return view.Cast<Transform>().Count(icon => icon.name.StartsWith("_teamMemberForeground") && icon.gameObject.activeSelf);
+		}
+
+		private static bool Shows(Text text, string value)
+		{
+			return RunUntil(() => text.text == value, 60);
+		}
+
+		// The bot match's HUD shows both teams' robots and their scores' bars; the server's score
+		// updates reach each online mode's HUD: King of the Hill's beacon too.
+		[AppJob]
+		public void EachModesHudShowsItsScoreRobotsAndBeacon()
+		{
+			KOHBotMatch bot = BotMatch();
+			Assert.True(RunUntil(() => bot.matchState == MatchState.InProgress && bot.team.Members.Count == 2), Log);
+			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - bot.team.index);
+			var kohScore = Hud<KOHTeamScoreHUD>(h => h.friendlyTeam);
+			Assert.True(RunUntil(() => Robots(kohScore.transform.Find("#AllyRobots")) == 2 && Robots(kohScore.transform.Find("#EnemyRobots")) == enemies.Members.Count), Log);
+			Assert.Equal(bot.winScore, Part<Game.UI.SliderFloatValueRange>(kohScore, "_scoreComponent").maxValue);
+
+			// A team's bar counts down the points it still needs (team 0 the player's).
+			Online<KOHMatch>(GameMode.KOTH);
+			kohScore = Hud<KOHTeamScoreHUD>(h => h.friendlyTeam);
+			Rpc("SyncStateRPC", 0L, 5L | 7L << 16);
+			Assert.True(RunUntil(() => Part<Slider>(kohScore, "_scoreComponent").value == 95 && Part<Slider>(kohScore, "#Enemy/_scoreComponent").value == 93, 60), Log);
+
+			Online<KingOfTheHillMatch>(GameMode.KingOfTheHill);
+			var kothScore = Hud<KothTeamScoreHUD>();
+			// Zone 0 on, its handle at 7/15 on the player's side, its pool at 31/63.
+			Rpc("KothSyncStateRpc", new[] { 0x1000 | 31 << 6 | 7 }, 4L | 2L << 16);
+			Assert.True(RunUntil(() => Part<Slider>(kothScore, "_scoreComponent").value == 96 && Part<Slider>(kothScore, "#Enemy/_scoreComponent").value == 98, 60), Log);
+			Assert.True(RunUntil(() => Mathf.Approximately(Part<Image>(kothScore, "#Beacon/_view/_capturingProgress").fillAmount, 7 / 15f)
+				&& Mathf.Approximately(Part<Image>(kothScore, "#Beacon/_view/_beaconCapacity").fillAmount, 31 / 63f), 60), Log);
+
+			Online<TDMMatch>(GameMode.TDM);
+			var tdmScore = Hud<TDMMatchUIView>();
+			Rpc("TdmScoresChanged", new[] { 3, 1 });
+			Assert.True(Shows(Part<Text>(tdmScore, "_allyScore"), "3") && Shows(Part<Text>(tdmScore, "_enemyScore"), "1"), Log);
+
+			// The player (actor 1) with three kills, the first place.
+			Online<FreeForAllMatch>(GameMode.FFA);
+			var ffaScore = Hud<FreeForAllScoreView>();
+			Rpc("FreeForAllSyncState", new[] { 1 << 8 | 3 });
+			Assert.True(Shows(Part<Text>(ffaScore, "_killsCountLabel"), "3") && Shows(Part<Text>(ffaScore, "_placeLabel"), "1"), Log);
+		}
+
+		// The server's finish after the player's three kills: the free-for-all shows the first
+		// place, the team deathmatch the lost match, each with its own message, then the menu.
+		[AppJob]
+		public void AFreeForAllAndATeamDeathmatchEndWithTheirOwnFinishMessages()
+		{
+			Online<FreeForAllMatch>(GameMode.FFA);
+			Rpc("FreeForAllSyncState", new[] { 1 << 8 | 3 });
+			var ffa = Hud<FFAMatchFinishMessage>();
+			Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
+			Assert.True(RunUntil(() => ffa != null && ffa.transform.Find("_firstResult").gameObject.activeSelf, 60), Log);
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+
+			Online<TDMMatch>(GameMode.TDM);
+			var tdm = Hud<TDMatchFinishMessage>();
+			Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Kills, (byte)BattleMechs.Client.Game.FinishResult.Lose, 2);
+			Assert.True(RunUntil(() => tdm != null && tdm.transform.Find("_lose").gameObject.activeSelf, 60), Log);
+			Assert.False(tdm.transform.Find("_win").gameObject.activeSelf);
+			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+		}
+
+		// The minimap of the bot match's location: the player's mech at its base and the zone,
+		// each where the map's corners put their place in the location.
+		[AppJob]
+		public void TheMinimapShowsThePlayersMechAndTheZone()
+		{
+			KOHBotMatch match = BotMatch();
+			Mech player = MatchJobTests.SpawnedPlayer();
+			float scale = GameHost.MapRightTop.x / (GameHost.MapWorldRightTop.x - GameHost.MapWorldLeftBot.x);
+			Func<Vector3, Vector2> onMap = world => new Vector2(world.x - GameHost.MapWorldLeftBot.x, world.z - GameHost.MapWorldLeftBot.z) * scale;
+			var mechs = Hud<Game.UI.Battle.Map.MapMechs>();
+
+			Func<RectTransform> marker = () => (RectTransform)mechs.transform.Find("Marker_Team" + match.team.index + "_" + ((Game.Team.ITeamMember)player).Index);
+			Assert.True(RunUntil(() => marker() != null && marker().gameObject.activeSelf && marker().anchoredPosition == onMap(player.root.position)), Log);
+			Assert.Equal(onMap(GameHost.ZonePosition), Part<RectTransform>(Hud<Game.UI.Battle.Map.MapBeacons>(), "_kohPointHuds0").anchoredPosition);
+		}
+
+		// The player's gun destroys the enemy bot: the HUD's kill line names the player, the gun
+		// and the bot.
+		[AppJob]
+		public void AKillShowsItsNoticeInTheHud()
+		{
+			KOHBotMatch match = BotMatch();
+			Mech player = MatchJobTests.SpawnedPlayer();
+			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
+			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
+			var gun = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+			var messages = Hud<GameUI.MatchMessageController>();
+
+			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(enemies.Members[0]).AffectHp(new Game.Damage.DamageInfo(1000, gun, 0));
+
+			Text line = messages.GetComponentsInChildren<GameUI.MatchMessageDestroy>().Select(l => Part<Text>(l, "_text")).Single(text => text.text.Length > 0);
+			Assert.Matches("^<color=#\\w+>" + Player.name + "</color> \\[.*gun.*\\] <color=#\\w+>" + GameHost.Bots[1] + "</color>$", line.text);
+		}
+	}
+
+	[Collection("Engine")]
+	public class MatchPartsJobProcessTests
+	{
+		[Fact]
+		public void TheMatchPartsJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(MatchPartsJobTests));
+		}
+	}
+}
