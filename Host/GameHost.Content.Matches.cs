@@ -53,6 +53,10 @@ namespace Host
 				("#Beacon", new Part("KothBeaconProvider", ("_view._capturingProgress.max", 1f), ("_view._beaconCapacity.max", 1f))));
 			Build("UI/Battle/FFAScore", "FreeForAllScoreProvider", ("#Robots", new Part("FFATeamRobotsProvider")));
 
+			// The bot match scales the damage to and from the player's mech by the server's bands of
+			// its health.
+			Built(Resources.Load<GameObject>("Matches/KOHBotMatch"), "Game.Match.BotMatch.KOHBotMatchHelper");
+
 			// The HUD's notices and timers: the mode's name and the countdown before the start, the
 			// match's time left, the kills (four lines, each shown for five seconds: the killer,
 			// the weapon and the destroyed in their colours), the multi-kill banner's place, the

@@ -22,15 +22,19 @@ namespace Tests.Battle
 	public class MatchPartsJobTests
 	{
 		// The online jobs' hangar replies with the bot jobs' garage, where a bot match, while the
-		// player's setting allows them, is matched without the players' queue; the game server's
-		// rooms are for eight players, King of the Hill's played to 100.
+		// player's setting allows them, is matched without the players' queue, and its damage is
+		// scaled by one band of the player's health: the player takes half and deals twice; the game
+		// server's rooms are for eight players, King of the Hill's played to 100.
+		private const string DamageBand = "<rangeModifiers><BotGameDamageRangeModifier><fromHpPercent>100</fromHpPercent><incomePercent>50</incomePercent>"
+			+ "<outcomePercent>200</outcomePercent></BotGameDamageRangeModifier></rangeModifiers>";
+
 		private static void Replies()
 		{
 			OnlineMatchJobTests.Replies();
 			MatchJobTests.GarageReplies();
 			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
 				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file))
-					.Replace("<disabledMatchesWithPlayersBeforeBots>false<", "<disabledMatchesWithPlayersBeforeBots>true<"));
+					.Replace("<disabledMatchesWithPlayersBeforeBots>false<", "<disabledMatchesWithPlayersBeforeBots>true<").Replace("<rangeModifiers />", DamageBand));
 			NetworkingPeer.TestSetRoomProperties(new ExitGames.Client.Photon.Hashtable { { "MaxPlayersInBattle", 8 }, { "KothTargetScores", 100 } });
 		}
 
@@ -184,6 +188,27 @@ namespace Tests.Battle
 
 			Text line = messages.GetComponentsInChildren<GameUI.MatchMessageDestroy>().Select(l => Part<Text>(l, "_text")).Single(text => text.text.Length > 0);
 			Assert.Matches("^<color=#\\w+>" + Player.name + "</color> \\[.*gun.*\\] <color=#\\w+>" + GameHost.Bots[1] + "</color>$", line.text);
+		}
+
+		// The bot match's band: a hit on the player's mech takes half, the player's gun's on its
+		// wingman twice.
+		[AppJob]
+		public void ABotMatchScalesTheDamageByTheServersBand()
+		{
+			KOHBotMatch match = BotMatch();
+			Mech player = MatchJobTests.SpawnedPlayer();
+			Assert.True(RunUntil(() => match.team.Members.Count == 2), Log);
+			var wingman = match.team.Members.First(member => member != (Game.Team.ITeamMember)player);
+			var gun = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+			var playerDamage = Game.Common.Iface.FindIface<Game.Damage.IDamageController>(player);
+			var wingmanDamage = Game.Common.Iface.FindIface<Game.Damage.IDamageController>(wingman);
+			float playerHp = playerDamage.hp, wingmanHp = wingmanDamage.hp;
+
+			playerDamage.AffectHp(new Game.Damage.DamageInfo(10, null, 0));
+			wingmanDamage.AffectHp(new Game.Damage.DamageInfo(10, gun, 0));
+
+			Assert.Equal(playerHp - 5, playerDamage.hp);
+			Assert.Equal(wingmanHp - 20, wingmanDamage.hp);
 		}
 	}
 
