@@ -1,8 +1,8 @@
 // The match parts (DESIGN.md "Engine content"), made by the one builder (GameHost.Content.Builder.cs):
 // each mode's score HUD, a prefab under UI/Battle/ that its match puts up with its finish message
-// (the team deathmatch and the free-for-all each their own), the notices and the match's timers on
-// the battle UI's HUD, and the minimap's corners, on its maps and in the locations, with the zone's
-// marker on its beacons' layer. The table holds only what the code cannot tell: the classes of the
+// (the team deathmatch and the free-for-all each their own), the bot match's damage bands, the
+// notices, the match's timers and a minimap on the battle UI's HUD, and the maps' corners, on the
+// maps and in the locations. The table holds only what the code cannot tell: the classes of the
 // parts a field holds as a plain behaviour (a score a bar, a count a text), the formats of the
 // texts, the corners, and the values the notices need.
 using System;
@@ -41,8 +41,9 @@ namespace Host
 			Build("UI/Battle/FFAMatchFinishMessage", "FFAMatchFinishMessage", ("_firstResult", Hidden), ("_secondResult", Hidden), ("_thirdResult", Hidden),
 				("_looserResult", Hidden), timeouts[0], timeouts[1]);
 
-			// Each mode's score: the teams' scores on bars, King of the Hill's with its beacon; the team deathmatch's scores and robots as texts;
-			// the free-for-all's kills and place; and the robots left in each team.
+			// Each mode's score: the teams' scores on bars, King of the Hill's with its beacon, and
+			// the robots left in each team; the team deathmatch's scores and robots as texts; the
+			// free-for-all's kills and place, and the robots of the others.
 			Part bar = new Part("Game.UI.SliderFloatValueRange");
 			Part count = new Part("Game.UI.TextFloatValue", ("_format", "{0}"));
 			Build("UI/Battle/KOHScore", "KOHTeamScoreHUD", ("friendlyTeam", true), ("_scoreComponent", bar), ("#Enemy", new Part("KOHTeamScoreHUD", ("_scoreComponent", bar))),
