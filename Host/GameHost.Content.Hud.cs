@@ -1,7 +1,7 @@
 // The battle HUD's parts over and about the mechs (DESIGN.md "Engine content"), made by the one
 // builder (GameHost.Content.Builder.cs) in the battle UI's HUD: a marker over each mech with its
 // name and health bar, the player's target (its marker, lock, name, distance and bars), the
-// player's own gauges, the match timer, the match's resurrection tokens, and a mech whose
+// player's own gauges, the match's resurrection tokens, and a mech whose
 // ability's charges its control watches. The table holds only what the code cannot tell: the
 // classes the editor placed, the values a job needs (the markers' distances, a gauge's period, the
 // text formats, the ability's charges) and the links of a part to the object it sits on.
@@ -53,9 +53,6 @@ namespace Host
 			Built(BlankChild(hud, "Health"), "GameUI.PlayerHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
 			Built(BlankChild(hud, "Shield"), "GameUI.PlayerEnergyShieldBar", ("_energyShieldBarController._energyShieldBarView._hpDelegates", Bar()));
 			Built(BlankChild(hud, "Speed"), "SpeedView", ("_updatePeriod", 0.5f));
-
-			// The time left to the match's end.
-			Built(BlankChild(hud, "Timer"), "Game.Match.MatchEndTimeoutProvider");
 
 			// The match's resurrection tokens, shown in every state of the panel and the player's
 			// mech, what a kill brings, and the notice of a mech brought back.

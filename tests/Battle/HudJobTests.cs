@@ -138,7 +138,7 @@ namespace Tests.Battle
 		public void ThePlayersGaugesFollowItsMechAndTheMatchTimerCountsDown()
 		{
 			var (player, bot) = Fight(5);
-			Text timer = Hud("Timer/_timer/_text").GetComponent<Text>();
+			Text timer = Hud("MatchTimer/_timer/_text").GetComponent<Text>();
 			string time = timer.text;
 			Assert.InRange(TimeSpan.ParseExact(time, @"mm\:ss", null).TotalSeconds, 5, GameHost.BotMatchSeconds);
 			Assert.True(RunUntil(() => timer.text != time), Log);

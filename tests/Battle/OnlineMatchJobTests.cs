@@ -101,7 +101,7 @@ namespace Tests.Battle
 		}
 
 		// The match's own view, where the game server's RPCs arrive.
-		private static PhotonView MatchView
+		internal static PhotonView MatchView
 		{
 			get { return PhotonView.Find(PhotonNetwork.MAX_VIEW_IDS - 1); }
 		}
