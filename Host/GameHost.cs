@@ -219,6 +219,7 @@ namespace Host
 			RegisterScreens();
 			RegisterPopups();
 			RegisterLists();
+			RegisterSocial();
 			RegisterBattleAssets();
 		}
 
@@ -320,6 +321,7 @@ namespace Host
 			GameObject parts = Child(uiRoot, "ScreenPartsContainer");
 			foreach (string part in new[] { "GameUI.StartMatchScreenPart", "GameUI.RecommendationUIScreenPart", "ChatScreenPart" })
 				Built(BlankChild(parts, part), part);
+			ChatPart(parts);
 			Add(parts, "GameUI.ScreenPartsContainer");
 
 			GameObject dialogs = Child(uiRoot, "DialogManager");

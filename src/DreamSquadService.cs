@@ -19,7 +19,9 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
     , IMailSubscriber<InviterRewardMailMessage>, IMailSubscriber<QuestFinishedMailMessage> {
     public DreamSquad Squad { get; private set; }
 
-    public override void Begin() {}
+    public override void Begin() {
+        Squad = new DreamSquad();
+    }
 
     public override void End() {
         Holder.SafeRelease(ref _appRequestHolder);

@@ -103,7 +103,7 @@ namespace Tests.Screens
 		}
 
 		// The texts of the rows of the type under the object, each row's joined.
-		private static string[] Rows<T>(Component under) where T : Component
+		internal static string[] Rows<T>(Component under) where T : Component
 		{
 			return under.GetComponentsInChildren<T>().Select(row => string.Join(" ", row.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text))).ToArray();
 		}
