@@ -84,10 +84,12 @@ namespace Host
 			return clickable ? Clicks(row, "OnHeaderClick") : row;
 		}
 
-		// A scrolling list whose rows are copies of the row.
+		// A vertical scrolling list, taller than a row, whose rows are copies of the row; its scrolling
+		// loads the rows it shows.
 		private static Part Listing(Component row)
 		{
-			return new Part("DynamicScrollableList", ("", new Part("DynamicScrollableListData", ("ElementPrefab", row))));
+			return new Part("DynamicScrollableList", ("", new Part("DynamicScrollableListData", ("ElementPrefab", row))), ("horizontal", false),
+				("transform.sizeDelta", new Vector2(400, 600)), ("onValueChanged", new Handler("OnValueChanged")));
 		}
 
 		// The invite list of the squad and duel screens: its rows, and the accordion's buttons over it,

@@ -49,7 +49,7 @@ namespace GameUI {
             // ClanPlayer.Clan is dereferenced here; the role check is what stops this running for
             // players outside a clan.
             if (Game.Core.MenuContext.ClanController.IsClanMember && 
-                ClanPlayer.Role != ClanRole.Unknown &&
+                ClanPlayer.Role > ClanRole.Unknown &&
                 ClanPlayer.Clan.Details.Id == Game.Core.MenuContext.ClanController.MyClanInstance.Id) {
                     // Members of the viewer's own clan get a separate caption.
                     _captionText.text = Game.Localization.Localization.GetText(_clanMemberTag);

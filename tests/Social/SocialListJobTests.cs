@@ -76,7 +76,9 @@ namespace Tests.Social
 		private static UIScreen Open(Screen screen, Action opener = null)
 		{
 			BootMenu(Replies);
-			if (MenuContext.CoreGameUI != null && !Tests.Screens.ScreenJobTests.Showing(Screen.Garage))
+			// A screen a dialog hid shows again once the dialog has gone.
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && Manager.currentScreen != null && Manager.currentScreen.gameObject.activeSelf), string.Join(",", UnityEngine.Object.FindObjectsOfType<Window>().Select(w => w.name + ":" + w.GetType().Name)) + Log);
+			if (!Tests.Screens.ScreenJobTests.Showing(Screen.Garage))
 				UIScreen.Show(Screen.Garage);
 			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
 			(opener ?? (() => UIScreen.Show(screen)))();
@@ -87,10 +89,30 @@ namespace Tests.Social
 		// The clan screen, showing the clan the server now gives (none: the no-clan tabs).
 		private static ClanScreenPart ClanScreen(GetClanDetailsResponse clan)
 		{
+			BootMenu(Replies);
 			ReplyHangar("v1/clan/details", clan);
-			var part = Open(Screen.Clan).GetComponentInChildren<ClanScreenPart>();
-			Assert.True(RunUntil(() => MenuContext.ClanController.IsClanMember == (clan.Clan != null) && part.GetComponentInChildren<ClanViewPanelElementListBase>() != null), Log);
+			Open(Screen.Clan);
+			ClanScreenPart part = null;
+			Assert.True(RunUntil(() => (part = Manager.currentScreen.GetComponentInChildren<ClanScreenPart>()) != null && MenuContext.ClanController.IsClanMember == (clan.Clan != null)
+				&& part.GetComponentInChildren<ClanViewPanelElementListBase>() != null), Log);
 			return part;
+		}
+
+		// Clicks the popup's button of the action with the text of the key; the popup closes once the
+		// server has answered.
+		private static void Act(Window popup, string key)
+		{
+			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText(key))), "_button");
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		// Acts as Act does, and the clan's notification tells the action is sent, until it is closed.
+		private static void Sent(Window popup, string key)
+		{
+			var told = Click.Opened("clan notification", () => { Act(popup, key); return null; });
+			Assert.IsType<ClanNotificationPopup>(told);
+			Click.Click(told, "_hideButton");
+			Assert.True(RunUntil(() => told == null), Log);
 		}
 
 		// The clan screen lists the recommended clans; a search by name finds one, whose row opens
@@ -107,11 +129,55 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => Lists.Rows<ClanFilterListElement>(found).Length == 1), Log);
 			Assert.Contains("Clan 8", Lists.Rows<ClanFilterListElement>(found)[0]);
 
-			var popup = (ClanBasePopup)Click.Opened("clan", () => { Click.Click(found.GetComponentInChildren<ClanFilterListElement>(), "OnHeaderClick"); return null; });
+			var popup = Click.Opened("clan", () => { Click.Click(found.GetComponentInChildren<ClanFilterListElement>(), "OnHeaderClick"); return null; });
 			ReplyHangar("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan> { new PlayerRequestToClan { Clan = ClanOf(8), Status = ClanMembershipStatus.Pending } } });
-			// The popup's buttons: the clan's rating label, then the join.
-			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Last(), "_button");
-			Assert.True(RunUntil(() => popup == null && MenuContext.ClanController.GetActiveRequestsCount() == 1), Log);
+			Sent(popup, "clan/button_send_request");
+			Assert.True(RunUntil(() => MenuContext.ClanController.GetActiveRequestsCount() == 1), Log);
+		}
+
+		// The player's own clan lists its members; its invites and requests tab lists a player's
+		// request, whose row opens the player's popup, and its accept button sends the answer.
+		[AppJob]
+		public void TheOwnClanListsItsMembersAndRequestsAndAcceptsOne()
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/clan/requests", new GetClanRequestsOfMembershipResponse { Requests = new List<ClanRequestsOfMembership> { new ClanRequestsOfMembership { Requester = Pilot("p4"), Status = ClanMembershipStatus.Requested } } });
+			ReplyHangar("v1/clan/invites", new GetClanInvitesOfMembershipResponse { Invites = new List<InviteToClan>() });
+			ReplyHangar("v1/clan/resolve-join-to-clan-request", new GetClanDetailsResponse());
+			var part = ClanScreen(MyClan());
+			Assert.True(RunUntil(() => Lists.Rows<ClanMemberListElement>(part).Length == 3), Log);
+			Assert.Contains(Lists.Rows<ClanMemberListElement>(part), row => row.Contains("Pilot p2"));
+
+			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.InvitesAndRequests).OnClick();
+
+			ClanInviteRequestListElement request = null;
+			Assert.True(RunUntil(() => (request = part.GetComponentsInChildren<ClanInviteRequestListElement>().FirstOrDefault(row => row.InviteRequest != null)) != null), Log);
+			Assert.Contains("Pilot p4", Lists.Rows<ClanInviteRequestListElement>(part)[1]);
+			var popup = Click.Opened("player", () => { Click.Click(request, "OnHeaderClick"); return null; });
+			Act(popup, "clan/button_accept_request");
+		}
+
+		// The clan's find player tab searches players by name and lists them; a player's row opens
+		// the player's popup, and its invite button sends the invite.
+		[AppJob]
+		public void APlayerSearchListsPlayersAndSendsAnInvite()
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/player/players-from-last-games", new GetPlayersFromLastGamesResponse { Players = new List<BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle>() });
+			ReplyHangar("player/search", new GetPlayersResponse { Players = new[] { "p5", "p6" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
+			ReplyHangar("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
+			var part = ClanScreen(MyClan());
+			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.FindPlayer).OnClick();
+			ClanViewPanelPlayerList panel = null;
+			Assert.True(RunUntil(() => (panel = part.GetComponentInChildren<ClanViewPanelPlayerList>()) != null), Log);
+
+			panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>().text = "Pilot";
+			Click.Click(panel, "_searchButton");
+
+			Assert.True(RunUntil(() => Lists.Rows<SearchPlayerListElement>(panel).Length == 2), Log);
+			Assert.Contains("Pilot p6", Lists.Rows<SearchPlayerListElement>(panel)[1]);
+			var popup = Click.Opened("player", () => { Click.Click(panel.GetComponentInChildren<SearchPlayerListElement>(), "OnHeaderClick"); return null; });
+			Sent(popup, "clan/button_send_invite");
 		}
 	}
 

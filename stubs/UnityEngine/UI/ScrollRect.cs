@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.UI): ScrollRect. It keeps its settings and its
 // normalized position, moves its content when the content is larger than the viewport, follows
 // drags, and raises onValueChanged in LateUpdate when the position changed. There is no elastic
-// or inertial motion: velocity is only held.
+// or inertial motion: velocity is only held. A scroll view enabled in a frame is laid out at that
+// frame's end (its LateUpdate), as the canvas rebuilds the layout it was marked for on enable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -30,6 +31,7 @@ namespace UnityEngine.UI
 		[NonSerialized] private bool m_Dragging;
 		private Vector2 m_HeldPosition;
 		[NonSerialized] private Vector2 m_PrevPosition;
+		[NonSerialized] private bool m_LayoutPending;
 
 		protected ScrollRect()
 		{ }
@@ -146,6 +148,7 @@ namespace UnityEngine.UI
 		{
 			base.OnEnable();
 			m_PrevPosition = normalizedPosition;
+			m_LayoutPending = true;
 		}
 
 		protected override void OnDisable()
@@ -161,12 +164,19 @@ namespace UnityEngine.UI
 		}
 
 		/// <summary>
-		/// Raises onValueChanged once a frame when the normalized position moved.
+		/// Lays the view out after it was enabled; raises onValueChanged once a frame when the
+		/// normalized position moved.
 		/// </summary>
 		protected virtual void LateUpdate()
 		{
 			if (m_Content == null)
 				return;
+			if (m_LayoutPending)
+			{
+				m_LayoutPending = false;
+				SetLayoutHorizontal();
+				SetLayoutVertical();
+			}
 			var position = normalizedPosition;
 			if (position != m_PrevPosition)
 			{
