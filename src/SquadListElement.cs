@@ -209,6 +209,7 @@ public class SquadListElement : BasePlayerListElement
 
         switch (ElementType)
         {
+            case Relation.ClanMember:
             case Relation.Clanmate:
                 isOnline = ClanPlayerProfileWrapperData.Player.PlayerOnlineState != PlayerOnlineState.Offline;
                 _levelLabel.text = ClanPlayerProfileWrapperData.Player.Level.ToString();

@@ -16,6 +16,7 @@ using ApiPlayer = BattleMechs.Client.Api.V1.Players.Player;
 using Click = Tests.Menu.PopupJobTests;
 using Lists = Tests.Screens.ListJobTests;
 using Screen = GameUI.ScreensManager.Screens;
+using Duels = BattleMechs.Client.Api.V1.Duels;
 using Squads = BattleMechs.Client.Api.V1.Squads2;
 
 namespace Tests.Social
@@ -178,6 +179,57 @@ namespace Tests.Social
 			Assert.Contains("Pilot p6", Lists.Rows<SearchPlayerListElement>(panel)[1]);
 			var popup = Click.Opened("player", () => { Click.Click(panel.GetComponentInChildren<SearchPlayerListElement>(), "OnHeaderClick"); return null; });
 			Sent(popup, "clan/button_send_invite");
+		}
+
+		// The player is in the clan the server now gives.
+		private static void InClan(GetClanDetailsResponse clan)
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/clan/details", clan);
+			bool updated = false;
+			MenuContext.ClanController.UpdateMyClanDetails(() => updated = true, null);
+			Assert.True(RunUntil(() => updated), Log);
+		}
+
+		// The squad the garage's squad button makes lists its members in their slots and the
+		// player's clanmates to invite; the leader's slot changes the leader through the list of
+		// members, and the change is sent.
+		[AppJob]
+		public void TheSquadListsItsRowsAndItsLeaderIsChangedThroughItsList()
+		{
+			InClan(MyClan());
+			var squad = new Squads.Squad { Slots = new List<Squads.Squad.Slot> { new Squads.Squad.OnlineMember { PlayerId = Me }, new Squads.Squad.OnlineMember { PlayerId = "p2" } } };
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = squad });
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = squad });
+			ReplyHangar("squads-v2/change-leader", "");
+			var screen = Open(Screen.Squad, () => MenuContext.DuelSquadUiService.SquadJoinOrCreate(null));
+
+			Assert.True(RunUntil(() => Lists.Rows<SquadListElement>(screen).Length == 2), Log);
+			Assert.Contains("Pilot p3", Lists.Rows<SquadListElement>(screen)[1]);
+			SquadInfoElement mine = null;
+			Assert.True(RunUntil(() => (mine = screen.GetComponentsInChildren<SquadInfoElement>().FirstOrDefault(slot => Lists.Rows<UnityEngine.UI.Text>(slot).Contains("Pilot " + Me))) != null), Log);
+			Assert.Contains(Lists.Rows<SquadInfoElement>(screen), slot => slot.Contains("Pilot p2"));
+
+			var popup = Click.Opened("squad leadership", () => { Click.Click(mine, "_changeLeaderButton"); return null; });
+			Assert.Contains("Pilot p2", Lists.Rows<ChangeSquadLeadershipListElement>(popup).Single());
+			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("squad/squadwindow_button_changeleader", true))), "_button");
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		// The duel the garage's duel button makes lists the player's clanmates to invite.
+		[AppJob]
+		public void TheDuelListsItsRows()
+		{
+			InClan(MyClan());
+			var team = new Duels.DuelTeam { LeaderId = Me, Slots = new List<Duels.DuelTeam.Slot> { new Duels.DuelTeam.OnlineMember { PlayerId = Me } } };
+			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse { DuelId = "duel-1", State = new Duels.Duel { MasterId = Me, Team1 = team, Team2 = new Duels.DuelTeam(), DuelPreferences = new Duels.DuelPreferences() } });
+			ReplyHangar("v1/duels/leave", "");
+			var screen = Open(Screen.Duel, () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null));
+
+			Assert.True(RunUntil(() => Lists.Rows<DuelListElement>(screen).Length == 2), Log);
+			Assert.Contains("Pilot p2", Lists.Rows<DuelListElement>(screen)[0]);
+			screen.GetComponentInChildren<DuelScreenPart>().OnLeaveDuelButtonClick();
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
 		}
 	}
 
