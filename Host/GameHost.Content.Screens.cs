@@ -131,12 +131,12 @@ namespace Host
 			return ("_childParts", new Part(className, values));
 		}
 
-		// The buttons of a row of tabs, each with its index.
-		private static Part[] Tabs(int count)
+		// The buttons of a row of tabs, each with its index (from the first).
+		private static Part[] Tabs(int count, int first = 0)
 		{
 			var tabs = new Part[count];
 			for (int i = 0; i < count; i++)
-				tabs[i] = new Part("GameUI.BaseTabButton", ("index", i));
+				tabs[i] = new Part("GameUI.BaseTabButton", ("index", first + i));
 			return tabs;
 		}
 

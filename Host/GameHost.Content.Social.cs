@@ -36,7 +36,7 @@ namespace Host
 			// The clan screen: its two rows of tabs (the no-clan tabs 0 and 1, the member tabs 2 to 5)
 			// and the panels each tab shows.
 			Built(ScreenPrefab("Clan").GetComponentInChildren<ClanScreenPart>(true).gameObject, "ClanScreenPart",
-				("_noClanTabController.tabButtons", ClanTabs(0, 2)), ("_clanMemberTabController.tabButtons", ClanTabs(2, 4)),
+				("_noClanTabController.tabButtons", Tabs(2)), ("_clanMemberTabController.tabButtons", Tabs(4, 2)),
 				("_noClan_ClanListPrefabs", ClanPanelPaths("ClanViewPanelElementInfo", "ClanViewPanelRecommendedClans")),
 				("_noClan_RequestsPrefabs", ClanPanelPaths("ClanViewPanelElementInfo", "ClanViewPanelInviteRequestList")),
 				("_myClanPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelMemberList")),
@@ -55,8 +55,11 @@ namespace Host
 			Built(((GameObject)Resources.Load("UI/Popups/ChangeSquadLeadershipPopup")), "GameUI.ChangeSquadLeadershipPopup",
 				("_toggleGroup", new Part("UnityEngine.UI.ToggleGroup")), ("_slotPrefab", Row("ChangeSquadLeadershipListElement", false)));
 
-			// The clan chat: its messages' list and its send button.
-			_clanChat = Row("ChatUI", false, ("_messageList", Listing(Row("ChatMessageElement", false))), ("_sendButton", new Handler("SendMessage"))).gameObject;
+			// The clan chat: its messages' list (a message sized by its layout element) and its send
+			// button. It holds no Animation (whose clips' events would end its showing and hiding), so
+			// it shows and hides at once.
+			_clanChat = Row("ChatUI", false, ("_messageList", Listing(Row("ChatMessageElement", false, ("", new Part("UnityEngine.UI.LayoutElement"))))), ("_sendButton", new Handler("SendMessage"))).gameObject;
+			UnityEngine.Object.DestroyImmediate(_clanChat.GetComponent<Animation>());
 
 			// The dream squad quest's call button shows the dream squad.
 			SetPath(((GameObject)Resources.Load("UI/ListElements/DreamSquadQuestListElement")).GetComponent<GameUI.DreamSquadQuestListElement>(), "_callButton", new Handler("OnShareButtonClick"));
@@ -99,12 +102,6 @@ namespace Host
 			return new[] { GameUI.PlayerList.FillingStrategy.Friends, GameUI.PlayerList.FillingStrategy.ClanMembers, GameUI.PlayerList.FillingStrategy.History }
 				.Select(strategy => ("_accordeon._accordeonButtons", (object)new Part("GameUI.AccordionButton", ("fillingStrategy", strategy), ("toggleComponent.onValueChanged", new Handler("OnToggleValueChanged")))))
 				.Append(("_friendList", (object)Listing(row))).ToArray();
-		}
-
-		// Tab buttons of the indexes from the first.
-		private static Part[] ClanTabs(int first, int count)
-		{
-			return Enumerable.Range(first, count).Select(i => new Part("GameUI.BaseTabButton", ("index", i))).ToArray();
 		}
 
 		private static string[] ClanPanelPaths(params string[] panels)

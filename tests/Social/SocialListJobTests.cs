@@ -13,6 +13,7 @@ using Xunit;
 using static Tests.AppJobs;
 using ApiClan = BattleMechs.Client.Api.V1.Clans.Clan;
 using ApiPlayer = BattleMechs.Client.Api.V1.Players.Player;
+using PlayerFromLastBattle = BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle;
 using Click = Tests.Menu.PopupJobTests;
 using Lists = Tests.Screens.ListJobTests;
 using Screen = GameUI.ScreensManager.Screens;
@@ -24,7 +25,8 @@ namespace Tests.Social
 	// The social lists and the chat, run as the program joins them: the host boots the app to the
 	// menu with the replies written here, each screen opens from its button, and the rows its lists
 	// show and the requests their buttons send go to the stand-in server. A job that needs the player
-	// in a clan or out of one writes the clan the server gives and has the clan screen fetch it.
+	// in a clan or out of one writes the clan the server gives and has the clan screen (or, before
+	// the squad, duel and chat, the clan controller) fetch it.
 	[Collection("Engine")]
 	public class SocialListJobTests
 	{
@@ -52,6 +54,13 @@ namespace Tests.Social
 			return new GetClanDetailsResponse { Clan = new ClanWithParticipants { Id = 11, Name = "Clan 11", Abbreviation = "C11", Participants = members, ActivityScores = new ActivityScores() } };
 		}
 
+		private static ChannelMessageEnvelop ClanMessage(string sender, string text, int minutes)
+		{
+			var stream = new MemoryStream();
+			ProtoBuf.Serializer.Serialize(stream, new TextMessage { Channel = new ClanChannel(11), SenderId = sender, Text = text });
+			return new ChannelMessageEnvelop { Id = sender + minutes, CreatedAt = new DateTime(2026, 1, 2, 0, minutes, 0, DateTimeKind.Utc), Data = stream.ToArray() };
+		}
+
 		private static void Replies()
 		{
 			ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
@@ -65,6 +74,14 @@ namespace Tests.Social
 			ReplyHangar("v1/clan/create-join-to-clan-request", new GetClanDetailsResponse());
 			ReplyHangar("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan>() });
 			ReplyHangar("v1/player/invites", new GetPlayerInvitesToClanResponse { Invites = new List<PlayerInviteToClan>() });
+			// The clan chat's history: a clanmate's message.
+			ReplyHangar("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { ClanMessage("p2", "Hi all", 1) });
+			var mechs = new[] { "walker", "gun" }.Select(mech => new InvitePostGoalInfo.MechData { typeId = mech, localizationKey = mech });
+			Reply("quest/list", new QuestList { quests = new Collection<QuestInfo> { new QuestInfo
+			{
+				id = "dream", name = "Dream squad", description = "", tab = "BONUS", target = 5, firstReadTime = 1, duration = 1000, labels = new Collection<string> { "DREAM_SQUAD" },
+				highlights = new Collection<TutorialHighlights>(), goalInfo = new GoalInfo { invitePost = new InvitePostGoalInfo { mechs = new Collection<InvitePostGoalInfo.MechData>(mechs) } },
+			} } });
 			ReplyHangar("v1/player/get-player-info", new GetPlayersResponse { Players = new[] { Me, "p2", "p3", "p4" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
 		}
 
@@ -78,7 +95,7 @@ namespace Tests.Social
 		{
 			BootMenu(Replies);
 			// A screen a dialog hid shows again once the dialog has gone.
-			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && Manager.currentScreen != null && Manager.currentScreen.gameObject.activeSelf), string.Join(",", UnityEngine.Object.FindObjectsOfType<Window>().Select(w => w.name + ":" + w.GetType().Name)) + Log);
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && Manager.currentScreen != null && Manager.currentScreen.gameObject.activeSelf), Log);
 			if (!Tests.Screens.ScreenJobTests.Showing(Screen.Garage))
 				UIScreen.Show(Screen.Garage);
 			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
@@ -97,6 +114,16 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => (part = Manager.currentScreen.GetComponentInChildren<ClanScreenPart>()) != null && MenuContext.ClanController.IsClanMember == (clan.Clan != null)
 				&& part.GetComponentInChildren<ClanViewPanelElementListBase>() != null), Log);
 			return part;
+		}
+
+		// The player is in the clan the server now gives.
+		private static void InClan(GetClanDetailsResponse clan)
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/clan/details", clan);
+			bool updated = false;
+			MenuContext.ClanController.UpdateMyClanDetails(() => updated = true, null);
+			Assert.True(RunUntil(() => updated), Log);
 		}
 
 		// Clicks the popup's button of the action with the text of the key; the popup closes once the
@@ -164,7 +191,7 @@ namespace Tests.Social
 		public void APlayerSearchListsPlayersAndSendsAnInvite()
 		{
 			BootMenu(Replies);
-			ReplyHangar("v1/player/players-from-last-games", new GetPlayersFromLastGamesResponse { Players = new List<BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle>() });
+			ReplyHangar("v1/player/players-from-last-games", new GetPlayersFromLastGamesResponse { Players = new List<PlayerFromLastBattle>() });
 			ReplyHangar("player/search", new GetPlayersResponse { Players = new[] { "p5", "p6" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
 			ReplyHangar("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
 			var part = ClanScreen(MyClan());
@@ -179,16 +206,6 @@ namespace Tests.Social
 			Assert.Contains("Pilot p6", Lists.Rows<SearchPlayerListElement>(panel)[1]);
 			var popup = Click.Opened("player", () => { Click.Click(panel.GetComponentInChildren<SearchPlayerListElement>(), "OnHeaderClick"); return null; });
 			Sent(popup, "clan/button_send_invite");
-		}
-
-		// The player is in the clan the server now gives.
-		private static void InClan(GetClanDetailsResponse clan)
-		{
-			BootMenu(Replies);
-			ReplyHangar("v1/clan/details", clan);
-			bool updated = false;
-			MenuContext.ClanController.UpdateMyClanDetails(() => updated = true, null);
-			Assert.True(RunUntil(() => updated), Log);
 		}
 
 		// The squad the garage's squad button makes lists its members in their slots and the
@@ -230,6 +247,49 @@ namespace Tests.Social
 			Assert.Contains("Pilot p2", Lists.Rows<DuelListElement>(screen)[0]);
 			screen.GetComponentInChildren<DuelScreenPart>().OnLeaveDuelButtonClick();
 			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
+		}
+
+		// The garage's clan chat button, showing a message has come, opens the clan chat, which shows
+		// the clanmate's message; the player's message, sent with its send button, comes back through
+		// the channel and shows too; the chat closes back to the garage.
+		[AppJob]
+		public void TheChatShowsASentMessageAndOneThatCame()
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/publish_chat_message", new TextMessage { Channel = new ClanChannel(11), SenderId = Me, Text = "Hello" });
+			ReplyHangar("v1/publish_chat_message.event", ClanMessage(Me, "Hello", 2));
+			InClan(MyClan());
+			Open(Screen.Garage);
+			var part = UnityEngine.Object.FindObjectOfType<ChatScreenPart>();
+			Assert.True(RunUntil(() => part.transform.Find("_clanChatButton/_withBadge").gameObject.activeInHierarchy), Log);
+
+			Click.Click(part, "_clanChatButton/_withBadge");
+			ChatUI chat = null;
+			// The sender's name comes with the sender's profile.
+			Assert.True(RunUntil(() => (chat = part.GetComponentInChildren<ChatUI>()) != null && (Lists.Rows<ChatMessageElement>(chat).SingleOrDefault() ?? "").StartsWith("Pilot p2 Hi all")), Log);
+			chat.transform.Find("_inputField").GetComponent<UnityEngine.UI.InputField>().text = "Hello";
+			Click.Click(chat, "_sendButton");
+
+			Assert.True(RunUntil(() => Lists.Rows<ChatMessageElement>(chat).Length == 2), Log);
+			Assert.Contains("Hello", Lists.Rows<ChatMessageElement>(chat)[0]);
+			chat.Hide();
+			Assert.True(RunUntil(() => !chat.isOpen && Manager.currentScreen.gameObject.activeSelf), Log);
+		}
+
+		// The dream squad quest's call button fills the dream squad with the quest's mechs and, with
+		// the player not signed in to Facebook, offers the Facebook button.
+		[AppJob]
+		public void TheDreamSquadQuestsButtonFillsTheDreamSquadAndOffersFacebook()
+		{
+			var screen = Open(Screen.QuestsScreen);
+			DreamSquadQuestListElement row = null;
+			Assert.True(RunUntil(() => (row = screen.GetComponentInChildren<DreamSquadQuestListElement>()) != null), Log);
+
+			var popup = Click.Opened("facebook", () => { Click.Click(row, "_callButton"); return null; });
+
+			Assert.Equal(new[] { "walker", "gun", "", "", "" }, MenuContext.DreamSquadService.Squad.Members.Select(member => member.MechId));
+			Assert.Contains(popup.GetComponentsInChildren<ButtonForPopup>(), button => button.name.StartsWith("FacebookButton"));
+			popup.Close();
 		}
 	}
 
