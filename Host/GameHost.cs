@@ -220,6 +220,7 @@ namespace Host
 			RegisterPopups();
 			RegisterLists();
 			RegisterMenuParts();
+			RegisterSocial();
 			RegisterBattleAssets();
 		}
 
@@ -321,6 +322,7 @@ namespace Host
 			GameObject parts = Child(uiRoot, "ScreenPartsContainer");
 			foreach (string part in new[] { "GameUI.StartMatchScreenPart", "GameUI.RecommendationUIScreenPart", "ChatScreenPart" })
 				Built(BlankChild(parts, part), part);
+			ChatPart(parts);
 			Add(parts, "GameUI.ScreenPartsContainer");
 
 			GameObject dialogs = Child(uiRoot, "DialogManager");

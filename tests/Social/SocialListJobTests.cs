@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BattleMechs.Client.Api.V1.Clans;
+using BattleMechs.Client.Api.V1.Communication;
+using BattleMechs.Client.Api.V1.Server;
+using BattleMechs.Client.Message;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+using ApiClan = BattleMechs.Client.Api.V1.Clans.Clan;
+using ApiPlayer = BattleMechs.Client.Api.V1.Players.Player;
+using PlayerFromLastBattle = BattleMechs.Client.Api.V1.Players.PlayerFromLastBattle;
+using Click = Tests.Menu.PopupJobTests;
+using Lists = Tests.Screens.ListJobTests;
+using Screen = GameUI.ScreensManager.Screens;
+using Duels = BattleMechs.Client.Api.V1.Duels;
+using Squads = BattleMechs.Client.Api.V1.Squads2;
+
+namespace Tests.Social
+{
+	// The social lists and the chat, run as the program joins them: the host boots the app to the
+	// menu with the replies written here, each screen opens from its button, and the rows its lists
+	// show and the requests their buttons send go to the stand-in server. A job that needs the player
+	// in a clan or out of one writes the clan the server gives and has the clan screen (or, before
+	// the squad, duel and chat, the clan controller) fetch it.
+	[Collection("Engine")]
+	public class SocialListJobTests
+	{
+		private const string Me = "standin-player-1";
+
+		private static ApiPlayer Pilot(string id)
+		{
+			return new ApiPlayer { Id = id, Name = "Pilot " + id, Level = 3, ActivityScores = new ActivityScores(), League = new PlayerLeague() };
+		}
+
+		private static ApiClan ClanOf(long id)
+		{
+			return new ApiClan { Id = id, Name = "Clan " + id, Abbreviation = "C" + id, ParticipantsCount = 3, Owner = Pilot("owner" + id), ActivityScores = new ActivityScores() };
+		}
+
+		private static ClanParticipant Member(string id, string role)
+		{
+			return new ClanParticipant { Player = Pilot(id), RoleId = role, ActivityScores = new ActivityScores() };
+		}
+
+		// The player's clan, led by the player, with two members.
+		private static GetClanDetailsResponse MyClan()
+		{
+			var members = new List<ClanParticipant> { Member(Me, "clan.owner"), Member("p2", "clan.participant"), Member("p3", "clan.participant") };
+			return new GetClanDetailsResponse { Clan = new ClanWithParticipants { Id = 11, Name = "Clan 11", Abbreviation = "C11", Participants = members, ActivityScores = new ActivityScores() } };
+		}
+
+		private static ChannelMessageEnvelop ClanMessage(string sender, string text, int minutes)
+		{
+			var stream = new MemoryStream();
+			ProtoBuf.Serializer.Serialize(stream, new TextMessage { Channel = new ClanChannel(11), SenderId = sender, Text = text });
+			return new ChannelMessageEnvelop { Id = sender + minutes, CreatedAt = new DateTime(2026, 1, 2, 0, minutes, 0, DateTimeKind.Utc), Data = stream.ToArray() };
+		}
+
+		private static void Replies()
+		{
+			ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
+			{
+				ChangeNamePrice = new Price(), CreateClanPrice = new Price(), MaxClanParticipantsCount = 30,
+				Validation = new ClanValidationSettings { Abbreviation = new ClanPropertyValidationSettings(), Name = new ClanPropertyValidationSettings { MaxLength = 20 }, Slogan = new ClanPropertyValidationSettings() },
+			});
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse());
+			ReplyHangar("clan/recommended-clans", new GetRecommendedClansResponse { Clans = new Collection<ApiClan> { ClanOf(7), ClanOf(8) } });
+			ReplyHangar("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { ClanOf(8) } });
+			ReplyHangar("v1/clan/create-join-to-clan-request", new GetClanDetailsResponse());
+			ReplyHangar("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan>() });
+			ReplyHangar("v1/player/invites", new GetPlayerInvitesToClanResponse { Invites = new List<PlayerInviteToClan>() });
+			// The clan chat's history: a clanmate's message.
+			ReplyHangar("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { ClanMessage("p2", "Hi all", 1) });
+			var mechs = new[] { "walker", "gun" }.Select(mech => new InvitePostGoalInfo.MechData { typeId = mech, localizationKey = mech });
+			Reply("quest/list", new QuestList { quests = new Collection<QuestInfo> { new QuestInfo
+			{
+				id = "dream", name = "Dream squad", description = "", tab = "BONUS", target = 5, firstReadTime = 1, duration = 1000, labels = new Collection<string> { "DREAM_SQUAD" },
+				highlights = new Collection<TutorialHighlights>(), goalInfo = new GoalInfo { invitePost = new InvitePostGoalInfo { mechs = new Collection<InvitePostGoalInfo.MechData>(mechs) } },
+			} } });
+			ReplyHangar("v1/player/get-player-info", new GetPlayersResponse { Players = new[] { Me, "p2", "p3", "p4" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
+		}
+
+		private static ScreensManager Manager
+		{
+			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
+		}
+
+		// The menu, from the garage showing the screen the opener shows.
+		private static UIScreen Open(Screen screen, Action opener = null)
+		{
+			BootMenu(Replies);
+			// A screen a dialog hid shows again once the dialog has gone.
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && Manager.currentScreen != null && Manager.currentScreen.gameObject.activeSelf), Log);
+			if (!Tests.Screens.ScreenJobTests.Showing(Screen.Garage))
+				UIScreen.Show(Screen.Garage);
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
+			(opener ?? (() => UIScreen.Show(screen)))();
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(screen)), Log);
+			return Manager.currentScreen;
+		}
+
+		// The clan screen, showing the clan the server now gives (none: the no-clan tabs).
+		private static ClanScreenPart ClanScreen(GetClanDetailsResponse clan)
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/clan/details", clan);
+			Open(Screen.Clan);
+			ClanScreenPart part = null;
+			Assert.True(RunUntil(() => (part = Manager.currentScreen.GetComponentInChildren<ClanScreenPart>()) != null && MenuContext.ClanController.IsClanMember == (clan.Clan != null)
+				&& part.GetComponentInChildren<ClanViewPanelElementListBase>() != null), Log);
+			return part;
+		}
+
+		// The player is in the clan the server now gives.
+		private static void InClan(GetClanDetailsResponse clan)
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/clan/details", clan);
+			bool updated = false;
+			MenuContext.ClanController.UpdateMyClanDetails(() => updated = true, null);
+			Assert.True(RunUntil(() => updated), Log);
+		}
+
+		// Clicks the popup's button of the action with the text of the key; the popup closes once the
+		// server has answered.
+		private static void Act(Window popup, string key)
+		{
+			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText(key))), "_button");
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		// Acts as Act does, and the clan's notification tells the action is sent, until it is closed.
+		private static void Sent(Window popup, string key)
+		{
+			var told = Click.Opened("clan notification", () => { Act(popup, key); return null; });
+			Assert.IsType<ClanNotificationPopup>(told);
+			Click.Click(told, "_hideButton");
+			Assert.True(RunUntil(() => told == null), Log);
+		}
+
+		// The clan screen lists the recommended clans; a search by name finds one, whose row opens
+		// the clan's popup, and its join button sends the request.
+		[AppJob]
+		public void TheClanScreenListsClansFindsOneByNameAndSendsAJoinRequest()
+		{
+			var panel = ClanScreen(new GetClanDetailsResponse()).GetComponentInChildren<ClanViewPanelRecommendedClans>();
+			Assert.True(RunUntil(() => Lists.Rows<ClanFilterListElement>(panel).Count(row => row.Contains("Clan ")) == 2), Log);
+
+			panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>().text = "Clan 8";
+			Click.Click(panel, "_searchButton");
+			var found = panel.transform.Find("_searchResult");
+			Assert.True(RunUntil(() => Lists.Rows<ClanFilterListElement>(found).Length == 1), Log);
+			Assert.Contains("Clan 8", Lists.Rows<ClanFilterListElement>(found)[0]);
+
+			var popup = Click.Opened("clan", () => { Click.Click(found.GetComponentInChildren<ClanFilterListElement>(), "OnHeaderClick"); return null; });
+			ReplyHangar("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan> { new PlayerRequestToClan { Clan = ClanOf(8), Status = ClanMembershipStatus.Pending } } });
+			Sent(popup, "clan/button_send_request");
+			Assert.True(RunUntil(() => MenuContext.ClanController.GetActiveRequestsCount() == 1), Log);
+		}
+
+		// The player's own clan lists its members; its invites and requests tab lists a player's
+		// request, whose row opens the player's popup, and its accept button sends the answer.
+		[AppJob]
+		public void TheOwnClanListsItsMembersAndRequestsAndAcceptsOne()
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/clan/requests", new GetClanRequestsOfMembershipResponse { Requests = new List<ClanRequestsOfMembership> { new ClanRequestsOfMembership { Requester = Pilot("p4"), Status = ClanMembershipStatus.Requested } } });
+			ReplyHangar("v1/clan/invites", new GetClanInvitesOfMembershipResponse { Invites = new List<InviteToClan>() });
+			ReplyHangar("v1/clan/resolve-join-to-clan-request", new GetClanDetailsResponse());
+			var part = ClanScreen(MyClan());
+			Assert.True(RunUntil(() => Lists.Rows<ClanMemberListElement>(part).Length == 3), Log);
+			Assert.Contains(Lists.Rows<ClanMemberListElement>(part), row => row.Contains("Pilot p2"));
+
+			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.InvitesAndRequests).OnClick();
+
+			ClanInviteRequestListElement request = null;
+			Assert.True(RunUntil(() => (request = part.GetComponentsInChildren<ClanInviteRequestListElement>().FirstOrDefault(row => row.InviteRequest != null)) != null), Log);
+			Assert.Contains("Pilot p4", Lists.Rows<ClanInviteRequestListElement>(part)[1]);
+			var popup = Click.Opened("player", () => { Click.Click(request, "OnHeaderClick"); return null; });
+			Act(popup, "clan/button_accept_request");
+		}
+
+		// The clan's find player tab searches players by name and lists them; a player's row opens
+		// the player's popup, and its invite button sends the invite.
+		[AppJob]
+		public void APlayerSearchListsPlayersAndSendsAnInvite()
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/player/players-from-last-games", new GetPlayersFromLastGamesResponse { Players = new List<PlayerFromLastBattle>() });
+			ReplyHangar("player/search", new GetPlayersResponse { Players = new[] { "p5", "p6" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
+			ReplyHangar("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
+			var part = ClanScreen(MyClan());
+			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.FindPlayer).OnClick();
+			ClanViewPanelPlayerList panel = null;
+			Assert.True(RunUntil(() => (panel = part.GetComponentInChildren<ClanViewPanelPlayerList>()) != null), Log);
+
+			panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>().text = "Pilot";
+			Click.Click(panel, "_searchButton");
+
+			Assert.True(RunUntil(() => Lists.Rows<SearchPlayerListElement>(panel).Length == 2), Log);
+			Assert.Contains("Pilot p6", Lists.Rows<SearchPlayerListElement>(panel)[1]);
+			var popup = Click.Opened("player", () => { Click.Click(panel.GetComponentInChildren<SearchPlayerListElement>(), "OnHeaderClick"); return null; });
+			Sent(popup, "clan/button_send_invite");
+		}
+
+		// The squad the garage's squad button makes lists its members in their slots and the
+		// player's clanmates to invite; the leader's slot changes the leader through the list of
+		// members, and the change is sent.
+		[AppJob]
+		public void TheSquadListsItsRowsAndItsLeaderIsChangedThroughItsList()
+		{
+			InClan(MyClan());
+			var squad = new Squads.Squad { Slots = new List<Squads.Squad.Slot> { new Squads.Squad.OnlineMember { PlayerId = Me }, new Squads.Squad.OnlineMember { PlayerId = "p2" } } };
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = squad });
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = squad });
+			ReplyHangar("squads-v2/change-leader", "");
+			var screen = Open(Screen.Squad, () => MenuContext.DuelSquadUiService.SquadJoinOrCreate(null));
+
+			Assert.True(RunUntil(() => Lists.Rows<SquadListElement>(screen).Length == 2), Log);
+			Assert.Contains("Pilot p3", Lists.Rows<SquadListElement>(screen)[1]);
+			SquadInfoElement mine = null;
+			Assert.True(RunUntil(() => (mine = screen.GetComponentsInChildren<SquadInfoElement>().FirstOrDefault(slot => Lists.Rows<UnityEngine.UI.Text>(slot).Contains("Pilot " + Me))) != null), Log);
+			Assert.Contains(Lists.Rows<SquadInfoElement>(screen), slot => slot.Contains("Pilot p2"));
+
+			var popup = Click.Opened("squad leadership", () => { Click.Click(mine, "_changeLeaderButton"); return null; });
+			Assert.Contains("Pilot p2", Lists.Rows<ChangeSquadLeadershipListElement>(popup).Single());
+			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("squad/squadwindow_button_changeleader", true))), "_button");
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		// The duel the garage's duel button makes lists the player's clanmates to invite.
+		[AppJob]
+		public void TheDuelListsItsRows()
+		{
+			InClan(MyClan());
+			var team = new Duels.DuelTeam { LeaderId = Me, Slots = new List<Duels.DuelTeam.Slot> { new Duels.DuelTeam.OnlineMember { PlayerId = Me } } };
+			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse { DuelId = "duel-1", State = new Duels.Duel { MasterId = Me, Team1 = team, Team2 = new Duels.DuelTeam(), DuelPreferences = new Duels.DuelPreferences() } });
+			ReplyHangar("v1/duels/leave", "");
+			var screen = Open(Screen.Duel, () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null));
+
+			Assert.True(RunUntil(() => Lists.Rows<DuelListElement>(screen).Length == 2), Log);
+			Assert.Contains("Pilot p2", Lists.Rows<DuelListElement>(screen)[0]);
+			screen.GetComponentInChildren<DuelScreenPart>().OnLeaveDuelButtonClick();
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
+		}
+
+		// The garage's clan chat button, showing a message has come, opens the clan chat, which shows
+		// the clanmate's message; the player's message, sent with its send button, comes back through
+		// the channel and shows too; the chat closes back to the garage.
+		[AppJob]
+		public void TheChatShowsASentMessageAndOneThatCame()
+		{
+			BootMenu(Replies);
+			ReplyHangar("v1/publish_chat_message", new TextMessage { Channel = new ClanChannel(11), SenderId = Me, Text = "Hello" });
+			ReplyHangar("v1/publish_chat_message.event", ClanMessage(Me, "Hello", 2));
+			InClan(MyClan());
+			Open(Screen.Garage);
+			var part = UnityEngine.Object.FindObjectOfType<ChatScreenPart>();
+			Assert.True(RunUntil(() => part.transform.Find("_clanChatButton/_withBadge").gameObject.activeInHierarchy), Log);
+
+			Click.Click(part, "_clanChatButton/_withBadge");
+			ChatUI chat = null;
+			// The sender's name comes with the sender's profile.
+			Assert.True(RunUntil(() => (chat = part.GetComponentInChildren<ChatUI>()) != null && (Lists.Rows<ChatMessageElement>(chat).SingleOrDefault() ?? "").StartsWith("Pilot p2 Hi all")), Log);
+			chat.transform.Find("_inputField").GetComponent<UnityEngine.UI.InputField>().text = "Hello";
+			Click.Click(chat, "_sendButton");
+
+			Assert.True(RunUntil(() => Lists.Rows<ChatMessageElement>(chat).Length == 2), Log);
+			Assert.Contains("Hello", Lists.Rows<ChatMessageElement>(chat)[0]);
+			chat.Hide();
+			Assert.True(RunUntil(() => !chat.isOpen && Manager.currentScreen.gameObject.activeSelf), Log);
+		}
+
+		// The dream squad quest's call button fills the dream squad with the quest's mechs and, with
+		// the player not signed in to Facebook, offers the Facebook button.
+		[AppJob]
+		public void TheDreamSquadQuestsButtonFillsTheDreamSquadAndOffersFacebook()
+		{
+			var screen = Open(Screen.QuestsScreen);
+			DreamSquadQuestListElement row = null;
+			Assert.True(RunUntil(() => (row = screen.GetComponentInChildren<DreamSquadQuestListElement>()) != null), Log);
+
+			var popup = Click.Opened("facebook", () => { Click.Click(row, "_callButton"); return null; });
+
+			Assert.Equal(new[] { "walker", "gun", "", "", "" }, MenuContext.DreamSquadService.Squad.Members.Select(member => member.MechId));
+			Assert.Contains(popup.GetComponentsInChildren<ButtonForPopup>(), button => button.name.StartsWith("FacebookButton"));
+			popup.Close();
+		}
+	}
+
+	[Collection("Engine")]
+	public class SocialListJobProcessTests
+	{
+		[Fact]
+		public void TheSocialListJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(SocialListJobTests));
+		}
+	}
+}
