@@ -15,7 +15,7 @@ namespace Host
 	public sealed partial class GameHost
 	{
 		/// <summary>The mech types carrying an ability, in the order of the abilities below.</summary>
-		public static readonly string[] AbilityMechs = { "jumper", "rhino", "bastion", "jammer", "carnage", "swapper", "charger", "shield" };
+		public static readonly string[] AbilityMechs = { "jumper", "rhino", "bastion", "jammer", "carnage", "swapper", "charger", "shield", "dash", "glide" };
 
 		// The mech types the providers list: the placeholder mech and the ability mechs.
 		private static string[] MechTypes
@@ -55,12 +55,19 @@ namespace Host
 				new Part("Game.Abilities.States.AbilityStateWaitForClick", ("_id", "Ready")),
 				new Part("Game.Abilities.States.AbilityStateWithDuration", ("_id", "Shield"), ("_duration", 1f),
 					("_components", new[] { new Part("Game.Abilities.Components.EnableDisableComponent", ("_gameObjects", new[] { shield })) })),
-				new Part("Game.Abilities.States.AbilityStateWithTimer", ("_id", "Cooldown")),
+				new Part("Game.Abilities.States.AbilityStateWithTimer", ("_id", "Cooldown"), ("_forceNew", true)),
 			});
 			Component control = Clicks(Build("UI/Abilities/shield", "GameUI.Gameplay.Abilities.AbilityCustomizableController"), "OnClick");
 			var panels = new[] { ("Ready", ""), ("Shield", "WithDuration"), ("Cooldown", "WithTimer") };
 			SetPath(control, "_idAbilityStateControllerPairs", Array.ConvertAll(panels, panel => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(("_id", panel.Item1),
 				("_abilityStateController", Built(BlankChild(control.gameObject, panel.Item1), "GameUI.Gameplay.Abilities.States.AbilityUiState" + panel.Item2 + "Controller")))));
+			// The dash pushes the mech along its move direction, the glide lifts it off the ground;
+			// each uses a charge.
+			Ability("dash", "Game.Abilities.DashAbility", new Part("AbilityViewWithCharges", ("_abilityChargeView", new Part("AbilityChargeViewWithBar"))),
+				("_duration", 0.5f), ("_maxChargesCount", 2), ("_chargeRegenerationTime", 5f), ("_impulseX", 40f));
+			Ability("glide", "Game.Abilities.GlideAbility", new Part("AbilityViewWithCharges", ("_abilityChargeView", new Part("AbilityChargeViewWithBar"))),
+				("_duration", 0.5f), ("_maxChargesCount", 2), ("_chargeRegenerationTime", 5f), ("_offGroundForce", Serialized(typeof(global::Game.Abilities.GlideAbility)
+				.GetNestedType("ForceInfo", System.Reflection.BindingFlags.NonPublic), ("UpwardForce", 10f), ("ForceMode", ForceMode.VelocityChange))));
 
 			// The HUD's ability controller places a control where its one placeholder is, and
 			// passes a drag on a control to the look pad.

@@ -196,6 +196,7 @@ namespace Host
 			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
 			RegisterAbilities();
+			RegisterViews();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>

@@ -24,7 +24,7 @@ namespace Tests.Battle
 	{
 		public const string RoomId = "room-1";
 
-		private static void Replies()
+		internal static void Replies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			garage = garage.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
@@ -68,7 +68,7 @@ namespace Tests.Battle
 		// button starts (a running match of another kind ends first, at the server's finish). The
 		// play button shows the matchmaking screen, whose view starts the matchmaking; where the
 		// screen is a blank one, the test starts it as the view does.
-		private static T ConnectedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
+		internal static T ConnectedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
 		{
 			AppJobs.BootMenu(Replies);
 			if (Match.instance != null && !(Match.instance is T))
@@ -94,7 +94,7 @@ namespace Tests.Battle
 		}
 
 		// The game server's finish: the player's team lost on scores; the app goes back to the menu.
-		private static void Finish()
+		internal static void Finish()
 		{
 			MatchView.RPC("BattleFinishedV2", PhotonTargets.All, (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Lose, 2);
 			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);

@@ -72,11 +72,16 @@ namespace Game.Camera
 		#endregion
 
 		#region Start
+		// The state the camera starts in.
+		[SerializeField] private State _startState;
+
 		public virtual void Start()
 		{
 			if(!UpdateQueue.IsUpdating(this))
 			{
 				InitCamera();
+				_startState.Init(this);
+				SetStartState(_startState);
 				this.bindTransform = _bindTransform;
 				UpdateQueue.AddToUpdateQueue(this);
 			}

@@ -1,13 +1,21 @@
 // Stand-in for the Unity engine (UnityEngine): the legacy Animation component, AnimationState and
 // AnimationClip, and AnimationCurve with Keyframe (evaluated as the engine does). Nothing moves: an
-// animation state only keeps its time, which runs with the game clock while it plays.
+// animation state only keeps its time, which runs with the game clock while it plays. The one thing a
+// clip does here is its animation events, as the content gives them: a played clip's messages are sent
+// to the animation's object at the start of the next frame, in their order.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public class AnimationEvent
+    {
+        public string functionName { get; set; }
+    }
+
     public class AnimationClip : Object
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; }
     }
 
     public class AnimationState
@@ -150,7 +158,11 @@ namespace UnityEngine
                     other.Halt();
             }
             if (!state.playing)
+            {
                 state.Start();
+                foreach (AnimationEvent e in state.clip.events ?? new AnimationEvent[0])
+                    EngineLoop.AtFrameStart(() => { if (this && gameObject.activeInHierarchy) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver); });
+            }
             return true;
         }
 
