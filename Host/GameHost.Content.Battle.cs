@@ -197,6 +197,7 @@ namespace Host
 			RegisterAbilities();
 			RegisterHud();
 			RegisterMatches();
+			RegisterViews();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>
