@@ -14,8 +14,8 @@ namespace Host
 {
 	public sealed partial class GameHost
 	{
-		/// <summary>The mech types carrying an ability, in the order of the abilities below.</summary>
-		public static readonly string[] AbilityMechs = { "jumper", "rhino", "bastion", "jammer", "carnage", "swapper", "charger", "shield" };
+		/// <summary>The mech types carrying an ability, in the order of the abilities below, then of the customizable ones of GameHost.Content.Mechs.cs.</summary>
+		public static readonly string[] AbilityMechs = { "jumper", "rhino", "bastion", "jammer", "carnage", "swapper", "charger", "shield", "leaper", "medic", "stalker", "switcher", "rusher" };
 
 		// The mech types the providers list: the placeholder mech and the ability mechs.
 		private static string[] MechTypes
@@ -28,7 +28,9 @@ namespace Host
 			Ability("jumper", "Game.Abilities.JumpAbility", View, ("_duration", 1f), ("_activateCooldown", 2f));
 			// The rush's shield is the equipment of slot 0.
 			Ability("rhino", "Game.Abilities.RhinoRushAbility", View, ("_equipmentSlotIndex", new[] { 0 }));
-			Ability("bastion", "Game.Abilities.BastionSiegeAbility", View, ("_massModifier", 3f));
+			// The siege also makes the mech half as tough again, through its mutator (off until the siege is on).
+			Ability("bastion", "Game.Abilities.BastionSiegeAbility", View, ("_massModifier", 3f),
+				("mutatorComponents", new[] { new Part("Game.Mutator.MechMutator", ("healthMutator", 50), ("enabled", false)) }));
 			Ability("jammer", "Game.Abilities.JammerAbility", View, ("_duration", 1f), ("_activateCooldown", 2f));
 			// The wings show while the ability is on, glowing with its charge.
 			Component carnage = Ability("carnage", "Game.Abilities.CarnageWingsAbility", View, ("_duration", 1f), ("_activateCooldown", 2f));
@@ -87,6 +89,7 @@ namespace Host
 				}
 				Set(root, "_steps", steps);
 			}
+			RegisterMechs();
 		}
 
 		// The control of an ability that has no states: its view.

@@ -78,11 +78,11 @@ namespace Host
 			_providers = new Dictionary<string, ScriptableObject>
 			{
 				{ "_actorProviderObject", Provider<MechProviderAsset>("Mechs/", Array.ConvertAll(MechTypes, id => id + "#1#1")) },
-				{ "_actorConfigProviderObject", Provider<MechConfigProviderAsset>(null) },
+				{ "_actorConfigProviderObject", Provider<MechConfigProviderAsset>("Mechs/Configs/", MechTypes) },
 				{ "_hangarEquipProviderObject", Provider<Game.Equipment.HangarEquipmentProviderAsset>(null) },
 				{ "_hangarMechsProviderObject", Provider<HangarMechProviderAsset>("HangarMechs/", MechTypes) },
-				{ "_equipmentProviderObject", Provider<Game.Equipment.EquipmentProviderAsset>("Equipment/", Array.ConvertAll(Weapons, id => id + "#1#1")) },
-				{ "_equipmentConfigProviderObject", Provider<Game.Equipment.EquipmentConfigProviderAsset>("Equipment/Configs/", Weapons) },
+				{ "_equipmentProviderObject", Provider<Game.Equipment.EquipmentProviderAsset>("Equipment/", Array.ConvertAll(Equipments, id => id + "#1#1")) },
+				{ "_equipmentConfigProviderObject", Provider<Game.Equipment.EquipmentConfigProviderAsset>("Equipment/Configs/", Equipments) },
 				{ "_botsProviderObject", Provider<BotProviderAsset>("Bots/", Bots) },
 				{ "_skinProviderObject", Provider<Game.Skin.SkinProviderAsset>(null) },
 			};
@@ -264,7 +264,7 @@ namespace Host
 			GameObject go = Prefab("Equipment/" + id);
 			Component weapon = Built(go, kind, new (string, object)[] { ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
 				("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_isReloadLockShooting", true), ("_maxRange", 100f), ("_damage", 1f) }.Concat(values).ToArray());
-			Built(go, "Game.Equipment.Equipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
+			Built(go, "MechEquipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
 			Build("Equipment/Configs/" + id, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + id), ("equipmentName", id));
 			return go;
 		}

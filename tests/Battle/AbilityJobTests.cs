@@ -22,7 +22,7 @@ namespace Tests.Battle
 		// The match jobs' garage with a mech of each ability type in the hangar slots after the
 		// walker's (its id its type), each carrying a gun and a burst gun, and a new player's battle
 		// tutorial still to do.
-		private static void GarageReplies()
+		internal static void GarageReplies()
 		{
 			MatchJobTests.GarageReplies();
 			string mechs = "";
@@ -34,7 +34,7 @@ namespace Tests.Battle
 		}
 
 		// The server's garage from now on, changed.
-		private static void Garage(Func<string, string> change)
+		internal static void Garage(Func<string, string> change)
 		{
 			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
 				File.WriteAllText(Path.Combine(Replies, file), change(File.ReadAllText(Path.Combine(Replies, file))));
@@ -42,7 +42,7 @@ namespace Tests.Battle
 
 		// The player's mech of the garage slot, spawned (in place of the one before) in a running
 		// match with at least the seconds given still to run.
-		private static Mech Spawned(int slot, float seconds)
+		internal static Mech Spawned(int slot, float seconds)
 		{
 			AppJobs.BootMenu(GarageReplies);
 			KOHBotMatch match = MatchJobTests.StartedBotMatch(seconds);
@@ -56,7 +56,7 @@ namespace Tests.Battle
 		}
 
 		// The ability of the player's mech of the type, spawned, once its control is in the HUD.
-		private static T Spawned<T>(string type, float seconds) where T : Ability
+		internal static T Spawned<T>(string type, float seconds) where T : Ability
 		{
 			var ability = Spawned(Array.IndexOf(GameHost.AbilityMechs, type) + 1, seconds).GetComponent<T>();
 			Assert.True(RunUntil(() => Control() != null), Log);
@@ -64,20 +64,20 @@ namespace Tests.Battle
 		}
 
 		// The button of the ability control the HUD's ability controller placed.
-		private static GameObject Control()
+		internal static GameObject Control()
 		{
 			var buttons = AbilityController.Instance.GetComponentsInChildren<UnityEngine.UI.Button>();
 			return buttons.Length == 1 ? buttons[0].gameObject : null;
 		}
 
-		private static List<bool> States(NetworkAbility ability)
+		internal static List<bool> States(NetworkAbility ability)
 		{
 			var states = new List<bool>();
 			ability.ActiveStateChanged += states.Add;
 			return states;
 		}
 
-		private static void Press()
+		internal static void Press()
 		{
 			Assert.True(EventSystem.Click(Control()));
 		}

@@ -1,0 +1,187 @@
+using System.Linq;
+using Game.Abilities;
+using Game.Common;
+using Game.Damage;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+using static Tests.Battle.AbilityJobTests;
+
+namespace Tests.Battle
+{
+	// The mechs' configuration and the components through which abilities act, run as the program
+	// joins them: the ability jobs' garage (AbilityJobTests), where the medic carries the medkit in
+	// its second slot; the player spawns a mech from it and presses its ability's control.
+	[Collection("Engine")]
+	public class AbilityComponentJobTests
+	{
+		private static void Replies()
+		{
+			GarageReplies();
+			string medic = "<itemId>medic</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, "gun");
+			Garage(garage => garage.Replace(medic + MatchJobTests.Slot(1, "burst"), medic + MatchJobTests.Slot(1, "medkit")));
+		}
+
+		// The customizable ability of the player's mech of the type, spawned in a match with at
+		// least the seconds given still to run, once its control is in the HUD.
+		private static NetworkAbilityCustomizable Customizable(string type, float seconds)
+		{
+			BootMenu(Replies);
+			return Spawned<NetworkAbilityCustomizable>(type, seconds);
+		}
+
+		private static Rigidbody Body(Ability ability)
+		{
+			return ability.actor.root.GetComponent<Rigidbody>();
+		}
+
+		// The factory makes the player's mech through its type's configurator, which stays in it
+		// and has given it its id and values.
+		[AppJob]
+		public void TheMechIsMadeThroughItsConfiguratorWhichGivesItItsValues()
+		{
+			BootMenu(Replies);
+			Mech mech = Spawned(0, 1);
+			var configurator = mech.GetComponentInChildren<Game.MechConfigurator>();
+			Assert.Equal(GameHost.MechType + "#1#1", configurator.id);
+			Assert.Equal(configurator.id, mech.id);
+			Assert.Equal(5, mech.averageSpeed);
+		}
+
+		// The jump's force pushes the mech up and off the ground; a click in the air stops its rise,
+		// and once it lands and its cooldown ends it is ready again.
+		[AppJob]
+		public void TheJumpsForcePushesTheMechUpAndAClickInTheAirStopsItsRise()
+		{
+			var jump = Customizable("leaper", 4);
+			var dynamics = Iface.FindIface<MechDynamics>(jump.actor);
+			Press();
+			Assert.Equal("Jump", jump.CurrentState.Id);
+			Assert.Equal(10, Body(jump).velocity.y);
+			Assert.True(RunUntil(() => !dynamics.isGrounded), Log);
+			Press();
+			Assert.Equal("Hover", jump.CurrentState.Id);
+			Assert.Equal(0, Body(jump).velocity.y);
+			Assert.True(RunUntil(() => jump.CurrentState.Id == "Cooldown" && dynamics.isGrounded), Log);
+			Assert.True(RunUntil(() => jump.CurrentState.Id == "Ready"), Log);
+		}
+
+		// The heal restores the medkit's damage to each ally in its sphere, the player's mech and
+		// its team's bot, and to the mech itself again every half second, its emitter unfolded
+		// while it lasts; the mech's destruction heals the allies around once more.
+		[AppJob]
+		public void TheHealRestoresHealthToTheAlliesInItsSphere()
+		{
+			var heal = Customizable("medic", 3);
+			var mech = (Mech)heal.actor;
+			var ally = mech.Team.Members.First(member => member != mech);
+			var hurt = new[] { Iface.FindIface<IDamageController>(mech), Iface.FindIface<IDamageController>(ally) };
+			foreach (var damage in hurt)
+				damage.AffectHp(new DamageInfo(80, null, 0));
+			float[] before = hurt.Select(damage => damage.hp).ToArray();
+			var emitter = Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[1].equipment.root.Find("Emitter").gameObject;
+			Press();
+			Assert.Equal(new[] { before[0] + 40, before[1] + 20 }, hurt.Select(damage => damage.hp));
+			Assert.True(emitter.activeSelf);
+			// Half a second later it heals itself again (less the points the enemy bot's shots take).
+			Assert.True(RunUntil(() => hurt[0].hp > before[0] + 50), Log);
+			Assert.True(RunUntil(() => heal.CurrentState.Id == "Cooldown"), Log);
+			Assert.False(emitter.activeSelf);
+			float allyHp = hurt[1].hp;
+			hurt[0].AffectHp(new DamageInfo(1000, null, 0));
+			Assert.Equal(allyHp + 20, hurt[1].hp);
+		}
+
+		// The jammer hides the mech under its status effect, its cloak shown to its own team, its
+		// body still shown to its own player; a click ends it.
+		[AppJob]
+		public void TheJammerHidesTheMechUntilAClickEndsIt()
+		{
+			var jammer = Customizable("stalker", 3);
+			var actor = (Game.ActorTools.BaseCombatActor)jammer.actor;
+			var effects = Iface.FindIface<Game.StatusEffects.IStatusEffectManager>(actor);
+			GameObject cloak = jammer.transform.Find("Cloak").gameObject;
+			Press();
+			Assert.True(actor.stealth);
+			Assert.True(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+			Assert.True(cloak.activeSelf);
+			Assert.True(jammer.transform.Find("Body").gameObject.activeSelf);
+			Press();
+			Assert.Equal("Cooldown", jammer.CurrentState.Id);
+			Assert.False(actor.stealth);
+			Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
+			Assert.False(cloak.activeSelf);
+			Assert.True(RunUntil(() => jammer.CurrentState.Id == "Ready"), Log);
+		}
+
+		// The swap locks the weapon of slot 1 while the one of slot 0 shoots; a click swaps them, the
+		// one that comes up reloading, and a while later they swap back.
+		[AppJob]
+		public void TheSwapSwapsTheWeaponGroupsAndSwapsBackAWhileLater()
+		{
+			var swap = Customizable("switcher", 4);
+			var slots = Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(swap.actor);
+			System.Func<int, Game.Weapon.ShootingWeapon> weapon = slot => (Game.Weapon.ShootingWeapon)slots[slot].equipment.components[0];
+			System.Func<int, int> locks = slot => weapon(slot).shootingLockCount;
+			Assert.True(RunUntil(() => locks(0) == 0 && locks(1) == 1), Log);
+			Press();
+			Assert.True(weapon(1).isReloading);
+			Assert.True(RunUntil(() => locks(0) == 1 && locks(1) == 0), Log);
+			Assert.True(RunUntil(() => swap.CurrentState.Id == "Group0" && locks(0) == 0 && locks(1) == 1), Log);
+		}
+
+		// The rush pushes the mech on where it moves, heavier, hitting harder and aiming lower, on
+		// one of its two charges; the charges come back only once both are used.
+		[AppJob]
+		public void TheRushPushesTheMechOnWhereItMovesOnItsCharges()
+		{
+			var rush = Customizable("rusher", 5);
+			var mech = (Mech)rush.actor;
+			var motion = Iface.FindIface<Game.Actor.IMotion>(mech);
+			Input.HoldAxis("Vertical", 1);
+			try
+			{
+				Assert.True(RunUntil(() => motion.isMoving), Log);
+				Press();
+				Assert.Equal(1, rush.ChargeContainer.Charges);
+				Assert.False(rush.ChargeContainer.Regenerating);
+				Assert.True(RunUntil(() => Vector3.Dot(Body(rush).velocity, motion.moveDirection) > 1), Log);
+				Assert.Equal(3, Body(rush).mass);
+				Assert.Equal(1.5f, Iface.FindIface<Game.Actor.Stats.IActorStats>(mech).OutgoingDamageMod);
+				Assert.Equal(1.5f, mech.aimPointHeight);
+			}
+			finally
+			{
+				Input.HoldAxis("Vertical", 0);
+			}
+			Assert.True(RunUntil(() => rush.CurrentState.Id == "Ready"), Log);
+			Assert.Equal(1, Body(rush).mass);
+			Press();
+			Assert.Equal(0, rush.ChargeContainer.Charges);
+			Assert.True(rush.ChargeContainer.Regenerating);
+			Assert.True(RunUntil(() => rush.CurrentState.Id == "Ready" && rush.ChargeContainer.Charges == 1), Log);
+		}
+
+		// The siege's mutator makes the mech half as tough again while the siege is on.
+		[AppJob]
+		public void TheSiegesMutatorRaisesTheMechsHitPoints()
+		{
+			BootMenu(Replies);
+			var siege = Spawned<BastionSiegeAbility>("bastion", 2);
+			var damage = Iface.FindIface<IDamageController>(siege.actor);
+			Press();
+			Assert.True(RunUntil(() => damage.maxHP == 150), Log);
+		}
+	}
+
+	[Collection("Engine")]
+	public class AbilityComponentJobProcessTests
+	{
+		[Fact]
+		public void TheAbilityComponentJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(AbilityComponentJobTests));
+		}
+	}
+}
