@@ -115,7 +115,7 @@ namespace Host
 			Popup("UI/Popups/PCVersion/ScreenResolutionListElement", "ResolutionListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")));
 			Popup("UI/ListElements/ChestDropListElement", "GameUI.FestivalHistoryElement");
 			Popup("UI/Shards/ShardsShopElement", "GameUI.ShardsBankElement");
-			// The offers popups' view configs: no views looked up, no prices styled.
+			// The offers' view configs (their look-ups in GameHost.Content.Windows.cs); no prices styled.
 			foreach (string config in new[] { "CurrencyOfferItemViewConfig", "PriceViewConfig" })
 				Popup("UI/Offers/" + config, null);
 			foreach (string config in new[] { "FullSizeOfferItemCommonViewConfig", "HalfSizeOfferItemCommonViewConfig", "SimpleOfferItemCommonViewConfig" })

@@ -219,6 +219,7 @@ namespace Host
 			RegisterScreens();
 			RegisterPopups();
 			RegisterLists();
+			RegisterWindows();
 			RegisterBattleAssets();
 		}
 

@@ -270,6 +270,12 @@ namespace OnePF
 		{
 			bool paid = _nextPurchaseSucceeds == true;
 			_nextPurchaseSucceeds = null;
+			// The store answers from its own screen: the plugin's message reaches the game at a later frame.
+			UnityEngine.EngineLoop.AtFrameStart(() => Answer(sku, developerPayload, paid));
+		}
+
+		private static void Answer(string sku, string developerPayload, bool paid)
+		{
 			if (!paid)
 			{
 				EventManager.SendMessage("OnPurchaseFailed", UserCancelled);

@@ -1,0 +1,288 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Offer;
+using BattleMechs.Client.Message.Offer.Price;
+using Game.Core;
+using GameUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using static Tests.AppJobs;
+using Screen = GameUI.ScreensManager.Screens;
+
+namespace Tests.Screens
+{
+	// The menu's windows and rows, each from its button in the booted menu, with the replies
+	// written here: the garage of the match jobs (a mech, a played bot match's result), with money,
+	// a product sold as an offer and three presets of which two are bought; two offers, a news,
+	// the laboratory and its new research.
+	[Collection("Engine")]
+	public class MenuWindowJobTests
+	{
+		private static T Read<T>(string route)
+		{
+			using (var stream = File.OpenRead(Path.Combine(AppJobs.Replies, route + ".xml")))
+				return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
+		}
+
+		private static void Replies()
+		{
+			// A small screen: a dialog takes a picture of the screen behind it.
+			UnityEngine.Screen.SetResolution(480, 270, true);
+			Tests.Battle.MatchJobTests.GarageReplies();
+			var garage = Read<GarageMessage>("garagewithtypes2");
+			garage.fullPlayer.softMoney = 10000;
+			garage.fullPlayer.hardMoney = 500;
+			garage.fullPlayer.HangarPresetsCount = 2;
+			garage.customParamsMessage.HangarPresetsConfig = new HangarPresetsConfig { HangarPresetsMaxCount = 3, HangarPresetsPriceHard = 100 };
+			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "offer_gold", productType = "GOLD", amount = 1000, price = 4.99 } };
+			Reply("garagewithtypes2", garage);
+			Reply("garage2", garage);
+			// The match's score lines: the player and the wingman against the gunner.
+			var result = Read<BattleMechs.Client.Message.Battle.BattleResultMessage>("battle/territorycontrol/submit");
+			result.scores = new Collection<BattleMechs.Client.Message.Battle.ScoreLineMessage>(new[] { ("standin-player-1", "0", 30), ("bot-Wingman", "0", 20), ("bot-Gunner", "1", 10) }
+				.Select(line => new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = line.Item1, teamId = line.Item2, CaptureScores = line.Item3, money = new Collection<IdWithLong>() }));
+			Reply("battle/territorycontrol/submit", result);
+
+			// A global offer of gold for real money (one full size item), a personal one of premium
+			// and silver for gold (two halves), from the garage's server time on.
+			Reply("offer/list", new OfferListMessage
+			{
+				offers = new Collection<OfferMessage>
+				{
+					Offer("gold", "GLOBAL_OFFER", new[] { 1 }, new OfferPriceMessage { realPrice = new OfferPriceRealMessage { realSKU = "offer_gold" } },
+						new BattleMechs.Client.Message.Offer.Item.OfferItemMessage { currency = new BattleMechs.Client.Message.Offer.Item.OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
+					Offer("premium", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 50 } },
+						new BattleMechs.Client.Message.Offer.Item.OfferItemMessage { premium = new BattleMechs.Client.Message.Offer.Item.OfferItemPremiumMessage { duration = 72 } },
+						new BattleMechs.Client.Message.Offer.Item.OfferItemMessage { currency = new BattleMechs.Client.Message.Offer.Item.OfferItemCurrencyMessage { type = "SILVER", amount = 5000 } }),
+				},
+				popups = new Collection<BattleMechs.Client.Message.Popup.PopupMessage>(),
+			});
+			Reply("offer/purchase", new VerifyPurchaseResponse { hardCount = 450, softCount = 15000 });
+			Reply("offer/mark-as-read", new OfferMarkAsReadMessage());
+
+			// A news of the "ToBattle" template, shown now in every language the player may have.
+			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\",\"English\"]}";
+			ReplyHangar("inbox-v1/GetInbox", new System.Collections.Generic.List<BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop>
+			{
+				new BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop { Id = "news-1", Type = BattleMechs.Client.Api.V1.NotificationType.NEWS, CreatedAt = System.DateTime.UtcNow, Data = System.Text.Encoding.UTF8.GetBytes(news) },
+			});
+
+			// The laboratory: five slots open, a research done, one under way and one waiting; the
+			// new research the server starts in the fourth.
+			Reply("lab/get", Lab(3));
+			Reply("lab/addsimple", Lab(4));
+			Reply("player/buyhangarpreset", new BattleMechs.Client.Message.Player.PlayerWalletState { Hard = 400, Soft = 10000 });
+		}
+
+		private static OfferMessage Offer(string id, string type, int[] template, OfferPriceMessage price, params BattleMechs.Client.Message.Offer.Item.OfferItemMessage[] items)
+		{
+			return new OfferMessage { id = id, type = type, startTime = 0, duration = 600, template = new Collection<int>(template), price = price, items = new Collection<BattleMechs.Client.Message.Offer.Item.OfferItemMessage>(items) };
+		}
+
+		private static LaboratoryMessage Lab(int researches)
+		{
+			var simple = new ResearchInfo { id = 10, rpReward = 5, softPrice = 100, duration = 600000, remainingTime = 600000 };
+			return new LaboratoryMessage
+			{
+				level = 1, maxLabLevel = 10, nextLevel = 100, slotsCount = 5, toNextDay = 3600000,
+				slotsLevels = new Collection<int> { 0, 0, 0, 0, 0, 5 },
+				checkpoints = new Collection<LaboratoryCheckpoint>(),
+				availableSimpleResearch = simple, availablePremiumResearch = new ResearchInfo { id = 20, rpReward = 50, hardPrice = 10 },
+				researches = new Collection<ResearchInfo>(Enumerable.Range(0, researches).Select(i => new ResearchInfo { id = i + 1, done = i == 0, rpReward = 5, duration = 600000, remainingTime = 600000 })),
+			};
+		}
+
+		private static ScreensManager Manager
+		{
+			get { return MenuContext.CoreGameUI.UIRoot.ScreensManager; }
+		}
+
+		// The log's length when the job began.
+		private static int _from;
+
+		// The booted menu showing the garage.
+		private static HangarViewUIScreenPart Garage()
+		{
+			BootMenu(Replies);
+			_from = AppJobs.Host.Log.Count;
+			if (MenuContext.CoreGameUI != null && !ScreenJobTests.Showing(Screen.Garage))
+				UIScreen.Show(Screen.Garage);
+			// Not suspended under a dialog.
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Garage) && Manager.currentScreen.gameObject.activeInHierarchy), Log);
+			return Manager.currentScreen.GetComponentInChildren<HangarViewUIScreenPart>();
+		}
+
+		// A pointer click on the object's button.
+		private static void Click(Component button)
+		{
+			button.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+		}
+
+		// A serialized field of the object's class, as its prefab holds it.
+		private static T Field<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+		}
+
+		// No exception was logged since the job began.
+		private static void NoExceptions()
+		{
+			Assert.DoesNotContain(AppJobs.Host.Log.Skip(_from), line => line.StartsWith("Exception"));
+		}
+
+		private static string Texts(Component under)
+		{
+			return string.Join(" ", under.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text));
+		}
+
+		// After a played match the post-combat screen's team tab lists a row of each player with its
+		// name and score, and its rewards tab the match's rewards.
+		[AppJob]
+		public void ThePostCombatScreenListsEachPlayersRowAndTheRewards()
+		{
+			Garage();
+			Tests.Battle.MatchJobTests.StartedBotMatch(float.MaxValue);
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && ScreenJobTests.Showing(Screen.PostCombat), 1500), Log);
+			var view = Manager.currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>();
+			Assert.True(RunUntil(() => ApplicationContext.MatchStorage.LastMatchInfo.battleResult != null && !view.LoadingSymbolObject.activeSelf), Log);
+			view.OnSkipAnimationButtonClicked();
+
+			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team].OnClick();
+
+			System.Func<BaseInfoPanel, string[]> rows = panel => panel.GetComponentsInChildren<MVCS.View.PostCombat.PostCombatTeamMemberElement>()
+				.Select(row => Field<UnityEngine.UI.Text>(row, "_nameText").text + " " + Field<UnityEngine.UI.Text>(row, "_captureScoreText").text).ToArray();
+			Assert.Equal(2, rows(view.FriendlyTeamInfoPanel).Length);
+			Assert.Contains(Player.name + " 30", rows(view.FriendlyTeamInfoPanel));
+			Assert.Contains("Wingman 20", rows(view.FriendlyTeamInfoPanel));
+			Assert.Equal(new[] { "Gunner 10" }, rows(view.EnemyTeamInfoPanel));
+			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Rewards].OnClick();
+			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
+			Assert.Equal("120", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text);
+			NoExceptions();
+		}
+
+		// The garage's offers button, its badge counting the two unread offers, opens the offers
+		// screen with a view of each: the gold's bought for real money ends unpaid at the store, the
+		// premium's bought for gold at the server shows what was bought.
+		[AppJob]
+		public void TheOffersButtonOpensTheOffersWhoseBuyButtonsReachTheStoreAndTheServer()
+		{
+			var button = Garage().GetComponentInChildren<Game.Offers.UI.OffersEntryPoint>();
+			Assert.True(RunUntil(() => Field<UnityEngine.UI.Text>(button, "_badgeText").text == "2"), Log);
+
+			Click(button);
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Offers) && Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>().Length == 2), Log);
+			var offers = Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>();
+			Assert.Equal(new[] { "1", "2-2" }, offers.Select(offer => offer.Offer.Template));
+			Assert.Contains("1000", Texts(offers[0]));
+			Assert.Contains("3", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.PremiumOfferItemView>()));
+			var ends = new Tests.Menu.PurchaseEnds();
+			Click(Field<Component>(offers[0], "_buyButton"));
+			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
+			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
+
+			var bought = (Game.Offers.UI.OfferPurchaseConfirmationPopup)Tests.Menu.PopupJobTests.Opened("offer bought", () =>
+			{
+				Click(Field<Component>(offers[1], "_buyButton"));
+				return null;
+			});
+
+			Assert.Single(bought.GetComponentsInChildren<Game.Offers.UI.PremiumOfferItemView>());
+			Assert.Equal(450, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
+			Tests.Menu.PopupJobTests.Click(bought, "OnHideButtonClick");
+			Assert.True(RunUntil(() => bought == null), Log);
+			NoExceptions();
+		}
+
+		// The garage's inbox button shows its marker (the inbox service runs) and a badge counting
+		// the unread news; it opens the inbox, which shows the news's slide and the tiles after it.
+		[AppJob]
+		public void TheInboxButtonShowsItsMarkerAndOpensTheInboxWithItsTiles()
+		{
+			var button = Garage().GetComponentInChildren<Game.Inbox.UI.InboxEntryPoint>();
+			Assert.True(RunUntil(() => Field<UnityEngine.UI.Text>(button, "_badgeText").text == "1"), Log);
+			Assert.Equal(Color.green, button.GetComponent<Game.Inbox.UI.InboxMarker>().GetComponent<UnityEngine.UI.Image>().color);
+
+			Click(button);
+
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Inbox) && Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>() != null), Log);
+			Assert.NotNull(Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.ToBattleSlide>());
+			var tiles = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>().GetComponentsInChildren<Game.Inbox.UI.TileToggle>();
+			Assert.Equal(new[] { "support", "forum" }, tiles.Select(tile => tile.Id));
+			NoExceptions();
+		}
+
+		// The laboratory, as the garage's button opens it, shows each slot in its state: a research
+		// done, one under way, one waiting, the slot to start one in, an open one and a locked one;
+		// starting one is sent, and the slot shows the research the server started waiting.
+		[AppJob]
+		public void TheLaboratoryListsItsResearchesInTheirStatesAndStartingOneIsSent()
+		{
+			Garage().OnLabClick();
+
+			LaboratoryResearchUIScreenPart lab = null;
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Laboratory) && (lab = Manager.currentScreen.GetComponentInChildren<LaboratoryResearchUIScreenPart>()) != null
+				&& lab.commonElements[5].state == CommonResearchElement.States.Locked), Log);
+			var states = new[] { CommonResearchElement.States.Ready, CommonResearchElement.States.InProgress, CommonResearchElement.States.Waiting, CommonResearchElement.States.Available, CommonResearchElement.States.Open, CommonResearchElement.States.Locked };
+			Assert.Equal(states, lab.commonElements.Select(slot => slot.state));
+			Assert.All(lab.commonElements, slot => Assert.True(slot.transform.GetChild((int)slot.state).gameObject.activeSelf));
+			Assert.Equal("100", lab.commonElements[3]._childElement.startPrice.text);
+
+			Click(lab.commonElements[3]._childElement);
+
+			Assert.True(RunUntil(() => lab.commonElements[3].state == CommonResearchElement.States.Waiting), Log);
+			Assert.Equal(CommonResearchElement.States.Available, lab.commonElements[4].state);
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Garage)), Log);
+			NoExceptions();
+		}
+
+		// The presets popup's buttons: a click on the second bought preset makes it the garage's, and
+		// the third, for sale, offers to buy it for its price; bought at the server, it is the garage's.
+		[AppJob]
+		public void ThePresetsPanelSwitchesToAnotherPresetAndOffersToBuyALockedOne()
+		{
+			Garage();
+			try
+			{
+				var popup = (PresetsChoosePopup)Tests.Menu.PopupJobTests.Opened("presets", () => PresetsChoosePopup.Create());
+				var buttons = popup.GetComponentsInChildren<GameUI.Presets.PresetsChooseButton>();
+				Assert.Equal(3, buttons.Length);
+
+				Click(buttons[1]);
+
+				Assert.Equal(1, MenuContext.GaragePresetsService.ActivePreset);
+				Assert.True(RunUntil(() => popup == null), Log);
+				popup = (PresetsChoosePopup)Tests.Menu.PopupJobTests.Opened("presets", () => PresetsChoosePopup.Create());
+				var buy = popup.GetComponentInChildren<GameUI.Presets.PresetsChooseButtonBuyState>();
+				Assert.Same(popup.GetComponentsInChildren<GameUI.Presets.PresetsChooseButton>()[2], buy.GetComponentInParent<GameUI.Presets.PresetsChooseButton>());
+				Assert.Equal("100", Texts(buy));
+				var offer = (UniversalPopup)Tests.Menu.PopupJobTests.Opened("buy preset", () => { Click(buy); return null; });
+				Tests.Menu.PopupJobTests.Click(offer.ButtonsContainer.ButtonList[1], "_button");
+
+				Assert.True(RunUntil(() => popup == null && offer == null), Log);
+				Assert.Equal(3, Player.PresetsServerData.Count);
+				Assert.Equal(2, MenuContext.GaragePresetsService.ActivePreset);
+				NoExceptions();
+			}
+			finally
+			{
+				MenuContext.GaragePresetsService.TryChangeSet(0);
+			}
+		}
+	}
+
+	[Collection("Engine")]
+	public class MenuWindowJobProcessTests
+	{
+		[Fact]
+		public void TheMenuWindowJobsPassInAStartOfTheirOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(MenuWindowJobTests));
+		}
+	}
+}
