@@ -17,23 +17,32 @@ namespace Host
 	{
 		private static void RegisterWindows()
 		{
+			RegisterPostCombatRows();
+			RegisterOffers();
+			RegisterInbox();
+			RegisterResearch();
+			RegisterPresets();
+		}
+
+		private static void RegisterPostCombatRows()
+		{
 			// The post-combat team tabs add a row for each player; a free-for-all lists them in one.
 			var postCombat = OnScreen<MVCS.View.PostCombat.PostCombatView>(Screens.PostCombat);
 			GameObject teamRow = Row("UI/PostCombat/PostCombatTeamMemberElement", "MVCS.View.PostCombat.PostCombatTeamMemberElement");
 			SetPath(postCombat, "FriendlyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "EnemyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "PlayersListInfoPanel.defaultInfoElementPrefab", Row("UI/PostCombat/PostCombatPlayerListElement", "MVCS.View.PostCombat.PostCombatPlayerListElement"));
+		}
 
-			RegisterOffers();
-
+		private static void RegisterInbox()
+		{
 			// The garage's inbox button, with its marker (its hint shows when a fetch ends).
-			var hangar = OnScreen<GameUI.HangarViewUIScreenPart>(Screens.Garage);
-			EntryButton(hangar, "InboxButton", "Game.Inbox.UI.InboxEntryPoint", ("", new Part("Game.Inbox.UI.InboxMarker", ("_hint", Hidden))));
-			// The inbox's last slide: its tiles, each shown in every language, a click on one
-			// passing its id to the slide.
-			Component slide = ((GameObject)Resources.Load("UI/Inbox/SlideWithTiles")).GetComponent<Game.Inbox.UI.SlideWithTiles>();
+			EntryButton(OnScreen<GameUI.HangarViewUIScreenPart>(Screens.Garage), "InboxButton", "Game.Inbox.UI.InboxEntryPoint", ("", new Part("Game.Inbox.UI.InboxMarker", ("_hint", Hidden))));
+			// The inbox's last slide: its tile (the support's), shown in every language, a click on
+			// it passing its id to the slide.
+			Component slide = Resources.Load<GameObject>("UI/Inbox/SlideWithTiles").GetComponent<Game.Inbox.UI.SlideWithTiles>();
 			var tiles = (Game.Inbox.UI.TileSwitch)ValueAt(slide, "_switch");
-			foreach (string tile in new[] { "support", "forum" })
+			foreach (string tile in new[] { "support" })
 			{
 				SetPath(tiles, "_toggles", new Part("Game.Inbox.UI.TileToggle", ("_id", tile)));
 				Component toggle = tiles.GetComponentsInChildren<Game.Inbox.UI.TileToggle>(true).Last();
@@ -44,9 +53,10 @@ namespace Host
 			}
 			// A news of the "ToBattle" template: its button goes to the matchmaking.
 			Clicks(Popup("UI/Slides/ToBattleSlide", null), "GoToMatching");
+		}
 
-			RegisterResearch();
-
+		private static void RegisterPresets()
+		{
 			// The presets popup's buttons, one a preset the store holds: a click picks it, and the
 			// buy view of the one for sale offers to buy it.
 			var panel = (Component)ValueAt(Resources.Load<GameObject>("UI/Popups/PresetsChoosePopup").GetComponent<GameUI.PresetsChoosePopup>(), "_panel");

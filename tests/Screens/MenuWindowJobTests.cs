@@ -2,7 +2,9 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Battle;
 using BattleMechs.Client.Message.Offer;
+using BattleMechs.Client.Message.Offer.Item;
 using BattleMechs.Client.Message.Offer.Price;
 using Game.Core;
 using GameUI;
@@ -41,9 +43,9 @@ namespace Tests.Screens
 			Reply("garagewithtypes2", garage);
 			Reply("garage2", garage);
 			// The match's score lines: the player and the wingman against the gunner.
-			var result = Read<BattleMechs.Client.Message.Battle.BattleResultMessage>("battle/territorycontrol/submit");
-			result.scores = new Collection<BattleMechs.Client.Message.Battle.ScoreLineMessage>(new[] { ("standin-player-1", "0", 30), ("bot-Wingman", "0", 20), ("bot-Gunner", "1", 10) }
-				.Select(line => new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = line.Item1, teamId = line.Item2, CaptureScores = line.Item3, money = new Collection<IdWithLong>() }));
+			var result = Read<BattleResultMessage>("battle/territorycontrol/submit");
+			result.scores = new Collection<ScoreLineMessage>(new[] { ("standin-player-1", "0", 30), ("bot-Wingman", "0", 20), ("bot-Gunner", "1", 10) }
+				.Select(line => new ScoreLineMessage { playerId = line.Item1, teamId = line.Item2, CaptureScores = line.Item3, money = new Collection<IdWithLong>() }));
 			Reply("battle/territorycontrol/submit", result);
 
 			// A global offer of gold for real money (one full size item), a personal one of premium
@@ -53,18 +55,18 @@ namespace Tests.Screens
 				offers = new Collection<OfferMessage>
 				{
 					Offer("gold", "GLOBAL_OFFER", new[] { 1 }, new OfferPriceMessage { realPrice = new OfferPriceRealMessage { realSKU = "offer_gold" } },
-						new BattleMechs.Client.Message.Offer.Item.OfferItemMessage { currency = new BattleMechs.Client.Message.Offer.Item.OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
+						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
 					Offer("premium", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 50 } },
-						new BattleMechs.Client.Message.Offer.Item.OfferItemMessage { premium = new BattleMechs.Client.Message.Offer.Item.OfferItemPremiumMessage { duration = 72 } },
-						new BattleMechs.Client.Message.Offer.Item.OfferItemMessage { currency = new BattleMechs.Client.Message.Offer.Item.OfferItemCurrencyMessage { type = "SILVER", amount = 5000 } }),
+						new OfferItemMessage { premium = new OfferItemPremiumMessage { duration = 72 } },
+						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "SILVER", amount = 5000 } }),
 				},
 				popups = new Collection<BattleMechs.Client.Message.Popup.PopupMessage>(),
 			});
 			Reply("offer/purchase", new VerifyPurchaseResponse { hardCount = 450, softCount = 15000 });
 			Reply("offer/mark-as-read", new OfferMarkAsReadMessage());
 
-			// A news of the "ToBattle" template, shown now in every language the player may have.
-			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\",\"English\"]}";
+			// A news of the "ToBattle" template, shown now in the player's language.
+			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\"]}";
 			ReplyHangar("inbox-v1/GetInbox", new System.Collections.Generic.List<BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop>
 			{
 				new BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop { Id = "news-1", Type = BattleMechs.Client.Api.V1.NotificationType.NEWS, CreatedAt = System.DateTime.UtcNow, Data = System.Text.Encoding.UTF8.GetBytes(news) },
@@ -77,9 +79,9 @@ namespace Tests.Screens
 			Reply("player/buyhangarpreset", new BattleMechs.Client.Message.Player.PlayerWalletState { Hard = 400, Soft = 10000 });
 		}
 
-		private static OfferMessage Offer(string id, string type, int[] template, OfferPriceMessage price, params BattleMechs.Client.Message.Offer.Item.OfferItemMessage[] items)
+		private static OfferMessage Offer(string id, string type, int[] template, OfferPriceMessage price, params OfferItemMessage[] items)
 		{
-			return new OfferMessage { id = id, type = type, startTime = 0, duration = 600, template = new Collection<int>(template), price = price, items = new Collection<BattleMechs.Client.Message.Offer.Item.OfferItemMessage>(items) };
+			return new OfferMessage { id = id, type = type, startTime = 0, duration = 600, template = new Collection<int>(template), price = price, items = new Collection<OfferItemMessage>(items) };
 		}
 
 		private static LaboratoryMessage Lab(int researches)
@@ -130,7 +132,8 @@ namespace Tests.Screens
 		// No exception was logged since the job began.
 		private static void NoExceptions()
 		{
-			Assert.DoesNotContain(AppJobs.Host.Log.Skip(_from), line => line.StartsWith("Exception"));
+			string exceptions = string.Join("\n", AppJobs.Host.Log.Skip(_from).Where(line => line.StartsWith("Exception")));
+			Assert.True(exceptions == "", exceptions);
 		}
 
 		private static string Texts(Component under)
@@ -199,9 +202,9 @@ namespace Tests.Screens
 		}
 
 		// The garage's inbox button shows its marker (the inbox service runs) and a badge counting
-		// the unread news; it opens the inbox, which shows the news's slide and the tiles after it.
+		// the unread news; it opens the inbox, which shows the news's slide and the tile after it.
 		[AppJob]
-		public void TheInboxButtonShowsItsMarkerAndOpensTheInboxWithItsTiles()
+		public void TheInboxButtonShowsItsMarkerAndOpensTheInboxWithItsSupportTile()
 		{
 			var button = Garage().GetComponentInChildren<Game.Inbox.UI.InboxEntryPoint>();
 			Assert.True(RunUntil(() => Field<UnityEngine.UI.Text>(button, "_badgeText").text == "1"), Log);
@@ -211,8 +214,14 @@ namespace Tests.Screens
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Inbox) && Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>() != null), Log);
 			Assert.NotNull(Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.ToBattleSlide>());
-			var tiles = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>().GetComponentsInChildren<Game.Inbox.UI.TileToggle>();
-			Assert.Equal(new[] { "support", "forum" }, tiles.Select(tile => tile.Id));
+			var tile = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>().GetComponentsInChildren<Game.Inbox.UI.TileToggle>().Single();
+			Assert.Equal("support", tile.Id);
+			int opened = Application.OpenedUrls.Count;
+
+			// The support's tile opens the support's page (no help desk runs here).
+			Click(tile);
+
+			Assert.Equal(opened + 1, Application.OpenedUrls.Count);
 			NoExceptions();
 		}
 

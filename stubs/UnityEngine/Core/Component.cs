@@ -67,10 +67,20 @@ namespace UnityEngine
                 if (gameObjectRef != null) gameObjectRef.DestroyNow();
                 return;
             }
-            if (gameObjectRef != null && gameObjectRef.activeInHierarchy) OnGameObjectDeactivated();
-            OnComponentDestroyed();
+            Destroying();
             destroyed = true;
             if (gameObjectRef != null) gameObjectRef.RemoveComponent(this);
+        }
+
+        private bool destroyCalled;
+
+        // Its OnDisable and OnDestroy, once.
+        internal void Destroying()
+        {
+            if (destroyCalled) return;
+            destroyCalled = true;
+            if (gameObjectRef != null && gameObjectRef.activeInHierarchy) OnGameObjectDeactivated();
+            OnComponentDestroyed();
         }
 
         internal virtual void OnComponentDestroyed() { }

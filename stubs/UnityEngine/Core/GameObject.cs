@@ -433,9 +433,11 @@ namespace UnityEngine
             if (destroyed) return;
             destroying = true;
             if (activeInHierarchy) RunDeactivation();
-            // The object's own components go first, while its children are still there, then the children.
-            foreach (Component c in ComponentList.ToArray())
-                if (!(c is Transform)) c.DestroyNow();
+            // The object's own components go first, while its children are still there, then the children;
+            // each one's OnDestroy still finds the others on the object, as the engine keeps them until all are done.
+            Component[] own = ComponentList.FindAll(c => !(c is Transform)).ToArray();
+            foreach (Component c in own) c.Destroying();
+            foreach (Component c in own) c.DestroyNow();
             foreach (Transform child in transformRef.ChildrenSnapshot()) child.gameObject.DestroyNow();
             Transform oldParent = transformRef.parent;
             transformRef.DetachFromParent();
