@@ -221,6 +221,7 @@ namespace Host
 			RegisterLists();
 			RegisterMenuParts();
 			RegisterSocial();
+			RegisterWindows();
 			RegisterBattleAssets();
 		}
 
