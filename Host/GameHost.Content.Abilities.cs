@@ -96,7 +96,6 @@ namespace Host
 				}
 				Set(root, "_steps", steps);
 			}
-			RegisterMechs();
 		}
 
 		// The control of an ability that has no states: its view.

@@ -198,6 +198,7 @@ namespace Host
 			RegisterHud();
 			RegisterMatches();
 			RegisterViews();
+			RegisterMechs();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>
