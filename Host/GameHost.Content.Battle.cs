@@ -29,7 +29,7 @@ namespace Host
 		public static readonly string[] Bots = { "Wingman", "Gunner" };
 
 		/// <summary>The equipment ids of the build's weapons, one of each kind the code has.</summary>
-		public static readonly string[] Weapons = { "gun", "burst", "charge", "rocket", "laser" };
+		public static readonly string[] Weapons = { "gun", "burst", "charge", "rocket", "laser", "stream", "arc", "shocktrain", "swarm", "delayed", "magnum", "lock", "shield" };
 
 		/// <summary>How far apart the two teams' bases of the location are.</summary>
 		public const float BaseDistance = 30;
@@ -196,6 +196,7 @@ namespace Host
 			backImage.AddComponent<MeshRenderer>().sharedMaterial = new Material("BattleBg");
 			Set(battleBg.AddComponent<BattleBgShower>(), "_backImage", backImage.GetComponent<MeshRenderer>());
 			RegisterAbilities();
+			RegisterWeaponKinds();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>

@@ -34,7 +34,7 @@ namespace Tests.Battle
 		}
 
 		// The server's garage from now on, changed.
-		private static void Garage(Func<string, string> change)
+		internal static void Garage(Func<string, string> change)
 		{
 			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
 				File.WriteAllText(Path.Combine(Replies, file), change(File.ReadAllText(Path.Combine(Replies, file))));
@@ -42,7 +42,7 @@ namespace Tests.Battle
 
 		// The player's mech of the garage slot, spawned (in place of the one before) in a running
 		// match with at least the seconds given still to run.
-		private static Mech Spawned(int slot, float seconds)
+		internal static Mech Spawned(int slot, float seconds)
 		{
 			AppJobs.BootMenu(GarageReplies);
 			KOHBotMatch match = MatchJobTests.StartedBotMatch(seconds);

@@ -77,7 +77,7 @@ namespace Tests.Battle
 		}
 
 		// A mech of the host's in a hangar slot of the garage, carrying the weapons of the slots.
-		private static string GarageMech(int hangarSlot, string id, string slots)
+		internal static string GarageMech(int hangarSlot, string id, string slots)
 		{
 			return "<MechMessage><hangarSlot>" + hangarSlot + "</hangarSlot><id>" + id + "</id><itemId>" + GameHost.MechType
 				+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + slots + "</slots></MechMessage>";
@@ -118,7 +118,7 @@ namespace Tests.Battle
 			return (Mech)Game.Actor.PlayerActor.instance;
 		}
 
-		private static Game.Damage.IDamageController Damage(Mech mech)
+		internal static Game.Damage.IDamageController Damage(Mech mech)
 		{
 			return Game.Common.Iface.FindIface<Game.Damage.IDamageController>(mech);
 		}

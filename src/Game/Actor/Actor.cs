@@ -54,11 +54,11 @@ namespace Game.Actor
                 component.OnActorStart();
             }
 
+            Activate();
+            // After the components' own handlers, which see the actor still active.
             _lifeDamageController = Iface.FindIface<IDamageController>(this);
             if (_lifeDamageController != null)
                 _lifeDamageController.DestructedEvent += OnDestructed;
-
-            Activate();
         }
 
         private void Activate()

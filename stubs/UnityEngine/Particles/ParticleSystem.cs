@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): ParticleSystem with its Particle, EmitParams, main and
 // emission modules, MinMaxGradient, ParticleCollisionEvent and ParticleSystemStopBehavior. The system
-// holds the particles emitted into it; nothing simulates or draws them, and nothing collides.
+// holds the particles emitted into it and simulates them each frame while its object is active (a
+// particle moves by its velocity and dies when its lifetime runs out); nothing draws them, and
+// nothing collides.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,6 +12,7 @@ namespace UnityEngine
         readonly List<Particle> _particles = new List<Particle>();
         bool _playing;
         bool _emissionEnabled = true;
+        bool _simulating;
 
         public Color startColor { get; set; } = Color.white;
         public float startSize { get; set; } = 1f;
@@ -61,11 +64,13 @@ namespace UnityEngine
         {
             for (int i = 0; i < count; i++)
                 _particles.Add(NewParticle());
+            Simulated();
         }
 
         public void Emit(Particle particle)
         {
             _particles.Add(particle);
+            Simulated();
         }
 
         public void Emit(EmitParams emitParams, int count)
@@ -90,6 +95,7 @@ namespace UnityEngine
                     particle.randomSeed = emitParams.randomSeed;
                 _particles.Add(particle);
             }
+            Simulated();
         }
 
         public int GetParticles(Particle[] particles)
@@ -104,6 +110,38 @@ namespace UnityEngine
             _particles.Clear();
             for (int i = 0; i < size && i < particles.Length; i++)
                 _particles.Add(particles[i]);
+            Simulated();
+        }
+
+        // Simulates the particles at the start of the next frame, while any are alive.
+        void Simulated()
+        {
+            if (_simulating || _particles.Count == 0)
+                return;
+            _simulating = true;
+            EngineLoop.AtFrameStart(Simulate);
+        }
+
+        void Simulate()
+        {
+            _simulating = false;
+            if (this == null)
+                return;
+            if (gameObject.activeInHierarchy)
+            {
+                float dt = Time.deltaTime;
+                for (int i = _particles.Count - 1; i >= 0; i--)
+                {
+                    Particle particle = _particles[i];
+                    particle.remainingLifetime -= dt;
+                    particle.position += particle.velocity * dt;
+                    if (particle.remainingLifetime <= 0f)
+                        _particles.RemoveAt(i);
+                    else
+                        _particles[i] = particle;
+                }
+            }
+            Simulated();
         }
 
         public int GetCollisionEvents(GameObject go, ParticleCollisionEvent[] collisionEvents)
