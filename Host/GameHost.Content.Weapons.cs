@@ -2,8 +2,9 @@
 // by the one builder (GameHost.Content.Builder.cs): a content weapon of each kind the code has beside
 // the five of GameHost.Content.Battle.cs (a stream, an arc whose damage falls with distance, a
 // shocktrain, swarm and delayed rocket launchers, a magnum and a gun that fires by itself once its
-// target is locked), an energy shield generator with the shield system it puts round its mech, and on
-// every mech its critical damage stages and its destruction, with the destruction manager's prefab.
+// target is locked), an energy shield generator with the shield system it puts round its mech, the
+// ammo and reload gauges of the HUD's weapon buttons, and on every mech its critical damage stage
+// and its destruction, with the destruction manager's prefab.
 // The table holds only what the code cannot tell: the values a weapon's damage needs, the parts
 // fields refer to (the shield's collider, the weapon a part works on) and the crit stages.
 using System.Linq;
@@ -42,8 +43,9 @@ namespace Host
 			launcher.transform.localPosition = new Vector3(0.5f, 0, 0);
 			Equipment(swarm, launcher);
 			Weapon("delayed", "Game.Weapon.DelayedRocketLauncher", rockets.Append(("_delayEmitParticle", 0.5f)).ToArray());
-			// The magnum's damage is twice its own at its muzzle, falling to its own over tens of metres.
-			Weapon("magnum", "Magnum", ("_projectileSpeed", 200f), ("_k1", 1f), ("_k2", 1f), ("_k3", 10f));
+			// The magnum's damage is twice its own at its muzzle, falling to its own over tens of
+			// metres; it holds two shots.
+			Weapon("magnum", "Magnum", ("_projectileSpeed", 200f), ("_k1", 1f), ("_k2", 1f), ("_k3", 10f), ("_ammoCapacity", 2f));
 			// The locking gun's shooting waits for its mech's target lock; locked, it fires by
 			// itself in bursts of three a second apart.
 			GameObject lockGun = Weapon("lock", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f));
@@ -53,16 +55,30 @@ namespace Host
 			Built(lockGun, "Game.Weapon.WeaponAutoShooting", ("_weaponComponent", gun));
 
 			// The energy shield generator puts its shield system round its mech: a sphere taking
-			// the hits of five, not built up again once it has broken.
+			// the hits of five, not built up again once it has broken. The generator is a part of
+			// ten hit points of its own (a small sphere inside its mech's body, on its mech's
+			// layer), which, destroyed, leaves its slot (with no effect shown).
 			Component system = Build("Equipment/EnergyShield", "Game.Weapon.EnergyShieldSystem", ("_updateInterval", 0.5f), ("_hitVisualizationDuration", 0.5f));
 			SphereCollider sphere = system.gameObject.AddComponent<SphereCollider>();
 			sphere.radius = 3;
 			system.gameObject.AddComponent<MeshRenderer>().material = new Material("EnergyShield");
-			Built(system.gameObject, "Game.Damage.DamageController", ("_isShield", true), ("_secureMaxHp", new Game.Secure.SecureFloat(1)));
-			Built(system.gameObject, "Game.Damage.Hitable", ("_damageController", system.gameObject));
+			Hit(system.gameObject, 1, ("_isShield", true));
 			SetPath(system, "_colliders", new[] { new Part("Game.Weapon.EnergyShieldCollider", ("_collider", sphere)) });
 			GameObject generator = Prefab("Equipment/shield");
-			Equipment(generator, Built(generator, "Game.Weapon.EnergyShieldSource", ("_maxHP", 5f), ("_activateHP", 5f), ("_shieldSystemPrefab", system.gameObject)));
+			generator.AddComponent<SphereCollider>().radius = 0.5f;
+			Component part = Hit(generator, 10);
+			Component equipment = Equipment(generator, Built(generator, "Game.Weapon.EnergyShieldSource", ("_maxHP", 5f), ("_activateHP", 5f), ("_shieldSystemPrefab", system.gameObject)),
+				("_objectsToAssignActorLayer", new[] { generator }));
+			Built(generator, "Game.ActorTools.EquipmentDestruction", ("_damageControllerComponent", part), ("_equipmentComponent", equipment), ("_destructionEffectConfig", null));
+
+			// The HUD's weapon buttons show their weapons' ammo left on a bar (a charge weapon's
+			// charge while it charges) and, while a reload stops them, the seconds it has left.
+			foreach (Component button in Resources.Load<GameObject>("UI/GameplayUI").GetComponentsInChildren<Game.UI.WeaponButton>(true))
+			{
+				Built(button.gameObject, "Game.Weapon.WeaponCollectionAmmoProvider", ("_weaponCollectionComponent", button), ("_valueDependentComponents", new[] { new Part("Game.UI.ImageFloatValueRange") }));
+				Built(button.gameObject, "Game.Weapon.WeaponCollectionReloadingDurationProvider", ("_weaponCollectionComponent", button),
+					("_valueDependentComponents", new[] { new Part("Game.UI.TextFloatValue", ("_format", "{0:0.00}")) }));
+			}
 
 			// Every mech: below half its health a certain critical hit destroys the equipment of
 			// its second slot, and its destruction hands it to the destruction manager, which
@@ -79,10 +95,19 @@ namespace Host
 
 		// The equipment of the prefab (its id the prefab's name) holding the component, on its root
 		// or a part of it, with its configurator naming it.
-		private static void Equipment(GameObject root, Component component)
+		private static Component Equipment(GameObject root, Component component, params (string Field, object Value)[] values)
 		{
-			Built(root, "MechEquipment", ("_root", root.transform), ("_components", new[] { (MonoBehaviour)component }));
 			Build("Equipment/Configs/" + root.name, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + root.name), ("equipmentName", root.name));
+			return Built(root, "MechEquipment", values.Prepend(("_components", new[] { (MonoBehaviour)component })).Prepend(("_root", root.transform)).ToArray());
+		}
+
+		// A part of the object that weapons hit and damage: its damage controller of the hit points
+		// given, which its hits reach.
+		private static Component Hit(GameObject go, float hp, params (string Field, object Value)[] values)
+		{
+			Component damage = Built(go, "Game.Damage.DamageController", values.Append(("_secureMaxHp", new Game.Secure.SecureFloat(hp))).ToArray());
+			Built(go, "Game.Damage.Hitable", ("_damageController", damage));
+			return damage;
 		}
 	}
 }

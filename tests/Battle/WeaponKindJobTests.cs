@@ -34,7 +34,7 @@ namespace Tests.Battle
 
 		// The player's mech of the garage slot (1 and on: the kinds'), spawned in a match with the
 		// seconds given still to run and turned to the enemy bot (as a drag on the look pad turns
-		// the camera), with the bot and the weapon of its first slot.
+		// the camera), with the bot and the weapon of its first slot (if a weapon).
 		private static (Mech player, Mech bot, ShootingWeapon weapon) Aimed(int slot, float seconds = 3)
 		{
 			AppJobs.BootMenu(GarageReplies);
@@ -44,7 +44,7 @@ namespace Tests.Battle
 			var bot = (Mech)enemies.Members[0];
 			Vector3 toBot = bot.transform.position - player.transform.position;
 			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw = Mathf.Atan2(toBot.x, toBot.z) * Mathf.Rad2Deg;
-			var weapon = (ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+			var weapon = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0] as ShootingWeapon;
 			return (player, bot, weapon);
 		}
 
@@ -73,6 +73,12 @@ namespace Tests.Battle
 			MatchJobTests.Damage(bot).HPChangedEvent -= hit;
 			foreach (var (taken, expected) in hits)
 				Assert.Equal(expected, taken, 3);
+		}
+
+		// The HUD's weapon button of the weapon alone.
+		private static Game.UI.WeaponButton Button(IShootingWeapon weapon)
+		{
+			return Array.Find(UnityEngine.Object.FindObjectsOfType<Game.UI.WeaponButton>(), button => button.count == 1 && button[0] == weapon);
 		}
 
 		// How far from the weapon's last shot a hit landed.
@@ -109,7 +115,9 @@ namespace Tests.Battle
 		{
 			var (player, bot, shocktrain) = Aimed("shocktrain");
 			var charge = (IChargeWeapon)shocktrain;
-			Assert.True(RunUntil(() => charge.chargeValue == charge.maxCharge), Log);
+			// Its button's bar shows its charge of its ammo.
+			var bar = Button(shocktrain).GetComponentInChildren<Game.UI.ImageFloatValueRange>();
+			Assert.True(RunUntil(() => charge.chargeValue == charge.maxCharge && bar.fillAmount == charge.maxCharge / shocktrain.ammoCapacity), Log);
 			Hits(bot, shocktrain, 1, hit => shocktrain.Damage * charge.maxCharge);
 			Assert.Equal(charge.maxCharge, shocktrain.shotCounter);
 		}
@@ -145,7 +153,14 @@ namespace Tests.Battle
 		public void TheMagnumsDamageFallsFromTwiceItsOwnWithTheHitsDistance()
 		{
 			var (player, bot, magnum) = Aimed("magnum");
+			// Its two shots spent, it reloads: its button shows the seconds the reload has left, then none.
+			var countdown = Button(magnum).GetComponentInChildren<Game.UI.TextFloatValue>();
+			var shown = new List<(string Text, float Left)>();
+			magnum.ReloadingEvent += (reloading, was, by, weapon) => shown.Add((countdown.text, magnum.reloadingEndTime - Time.time));
 			Hits(bot, magnum, 2, hit => magnum.Damage * (1 + Mathf.Exp(-Distance(magnum, hit) / 10)));
+			Assert.True(RunUntil(() => !magnum.isReloading), Log);
+			Assert.Equal(shown[0].Left.ToString("0.00"), shown[0].Text);
+			Assert.Equal("0.00", countdown.text);
 		}
 
 		// Nobody presses: the locking gun fires by itself once its mech has locked the bot.
@@ -197,6 +212,30 @@ namespace Tests.Battle
 			Assert.Equal(damage.maxHP, damage.hp);
 			Assert.True(RunUntil(() => damage.hp < damage.maxHP), Log);
 			Assert.False(shield.IsShieldActive);
+		}
+
+		// In a new match, a hit of the bot's gun takes the last hit points of the player's shield
+		// generator: it leaves its slot and is destroyed, its shield gone with it, and the mech
+		// takes nothing.
+		[AppJob]
+		public void ADestroyedShieldGeneratorLeavesItsSlotAndItsShieldGoes()
+		{
+			AppJobs.BootMenu(GarageReplies);
+			Leave();
+			var (player, bot, none) = Aimed("shield");
+			var slot = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0];
+			var generator = (Component)slot.equipment;
+			EnergyShieldSystem shield = Game.Common.Iface.FindIface<IEnergyShieldOwner>(player).GetShieldSystem("EnergyShield");
+			IDamageController part = generator.GetComponent<IDamageController>();
+			var gun = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(bot)[0].equipment.components[0];
+			Assert.True(shield.IsShieldActive);
+			part.AffectHp(new DamageInfo(part.hp, gun, 0));
+
+			Assert.True(RunUntil(() => generator == null), Log);
+			Assert.Null(slot.equipment);
+			Assert.False(shield.IsShieldActive);
+			Assert.Equal(0, shield.MaxHp);
+			Assert.Equal(MatchJobTests.Damage(player).maxHP, MatchJobTests.Damage(player).hp);
 		}
 
 		// In a new match, the player's gun takes the bot just below its crit health: its certain
