@@ -81,8 +81,8 @@ namespace Host
 			}
 
 			// Every mech: below half its health a certain critical hit destroys the equipment of
-			// its second slot, and its destruction hands it to the destruction manager, which
-			// hides it and, a second later, destroys it.
+			// its second slot (its turret's crit names no turret), and its destruction hands it to
+			// the destruction manager, which hides it and, a second later, destroys it.
 			foreach (string path in MechTypes.Select(type => "Mechs/" + type).Concat(Bots.Select(bot => "Bots/" + bot)))
 			{
 				GameObject mech = Resources.Load<GameObject>(path);
@@ -101,8 +101,8 @@ namespace Host
 			return Built(root, "MechEquipment", values.Prepend(("_components", new[] { (MonoBehaviour)component })).Prepend(("_root", root.transform)).ToArray());
 		}
 
-		// A part of the object that weapons hit and damage: its damage controller of the hit points
-		// given, which its hits reach.
+		// Makes the object a part that hits damage: a damage controller of the hit points (and
+		// values) given, to which its hitable hands the hits.
 		private static Component Hit(GameObject go, float hp, params (string Field, object Value)[] values)
 		{
 			Component damage = Built(go, "Game.Damage.DamageController", values.Append(("_secureMaxHp", new Game.Secure.SecureFloat(hp))).ToArray());

@@ -238,13 +238,11 @@ namespace Tests.Battle
 			Assert.Equal(MatchJobTests.Damage(player).maxHP, MatchJobTests.Damage(player).hp);
 		}
 
-		// In a new match, the player's gun takes the bot just below its crit health: its certain
-		// crit destroys the equipment of its crit slot, which leaves the slot.
+		// The player's gun takes the bot just below its crit health: its certain crit destroys the
+		// equipment of its crit slot, which leaves the slot.
 		[AppJob]
 		public void ACriticalHitDestroysTheEquipmentOfTheBotsCritSlot()
 		{
-			AppJobs.BootMenu(GarageReplies);
-			Leave();
 			var (player, bot, gun) = Aimed(0);
 			var crits = new List<int>();
 			bot.GetComponent<MechCritDamageController>().CritEventExecutedEvent += (damage, index, attacker) => crits.Add(index);
