@@ -29,7 +29,7 @@ namespace Host
 		public static readonly string[] Bots = { "Wingman", "Gunner" };
 
 		/// <summary>The equipment ids of the build's weapons, one of each kind the code has.</summary>
-		public static readonly string[] Weapons = { "gun", "burst", "charge", "rocket", "laser" };
+		public static readonly string[] Weapons = { "gun", "burst", "charge", "rocket", "laser", "stream", "arc", "shocktrain", "swarm", "delayed", "magnum", "lock", "shield" };
 
 		/// <summary>How far apart the two teams' bases of the location are.</summary>
 		public const float BaseDistance = 30;
@@ -198,6 +198,7 @@ namespace Host
 			RegisterHud();
 			RegisterMatches();
 			RegisterViews();
+			RegisterWeaponKinds();
 			RegisterMechs();
 		}
 
@@ -268,8 +269,7 @@ namespace Host
 			GameObject go = Prefab("Equipment/" + id);
 			Component weapon = Built(go, kind, new (string, object)[] { ("_shotInterval", 0.25f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f),
 				("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_isReloadLockShooting", true), ("_maxRange", 100f), ("_damage", 1f) }.Concat(values).ToArray());
-			Built(go, "MechEquipment", ("_root", go.transform), ("_components", new MonoBehaviour[] { (MonoBehaviour)weapon }));
-			Build("Equipment/Configs/" + id, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + id), ("equipmentName", id));
+			Equipment(go, weapon);
 			return go;
 		}
 
