@@ -257,6 +257,15 @@ namespace Host
 			Set(init, "_networkManager", network);
 			SetProviders(init);
 
+			// The app's lifecycle parts, kept over loads: back from a long pause the game reloads to
+			// the menu, the battle connection's fallback acknowledgements wait out a pause, and the
+			// object's awake, start and destroy are tracked.
+			GameObject lifecycle = Inactive("AppLifecycle");
+			Built(lifecycle, "ReloadGameOnPause", ("dontDestroy", true));
+			Add(lifecycle, "AndroidACKController");
+			Add(lifecycle, "LifecycleAppMatrTracker");
+
+			lifecycle.SetActive(true);
 			resources.SetActive(true);
 			go.SetActive(true);
 		}

@@ -247,6 +247,25 @@ namespace Tests.Screens
 			hint.Close();
 			modes.Close();
 		}
+
+		// The app paused in the garage and resumed at once stays as it was; resumed after longer than
+		// its minimal delay (5 s) the game reloads to the menu, which loads the player again.
+		[AppJob]
+		public void ResumedAfterALongPauseTheGameReloadsToTheMenu()
+		{
+			Garage();
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+			Assert.True(Player.isLoaded);
+			var menu = Object.FindObjectOfType<CoreGameUIRoot>();
+
+			EngineLoop.Pause(true);
+			System.Threading.Thread.Sleep(6000);
+			EngineLoop.Pause(false);
+
+			Assert.False(Player.isLoaded);
+			Assert.True(RunUntil(() => menu == null && Player.isLoaded && Object.FindObjectOfType<CoreGameUIRoot>() != null, 600), Log);
+		}
 	}
 
 	[Collection("Engine")]

@@ -7,7 +7,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     // Owns the frame: advances Time, runs scene loads, Start, FixedUpdate, trigger messages, Update, Invoke timers,
-    // coroutines, LateUpdate, end-of-frame coroutines and the end-of-frame destroys.
+    // coroutines, LateUpdate, end-of-frame coroutines and the end-of-frame destroys; and the app's pause and quit.
     public static class EngineLoop
     {
         public const float DefaultDeltaTime = 1f / 30f;
@@ -254,6 +254,14 @@ namespace UnityEngine
         {
             QuitRequested = true;
             DoQuit();
+        }
+
+        // The app sent to the background (paused) or back (resumed), as the device does: every live
+        // behaviour hears OnApplicationPause.
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (!mb.destroyed && mb.gameObjectRef != null && mb.gameObjectRef.activeInHierarchy) MessageCache.Call(mb, "OnApplicationPause", paused);
         }
 
         private static void DoQuit()
