@@ -1,6 +1,6 @@
 // The battle's own views and controls (DESIGN.md "Engine content"), made by the one builder
 // (GameHost.Content.Builder.cs) in the battle UI: the pause menu, the change mech, leave and exit
-// confirmations, the spectator, connection and active buffs views (each makes and registers its
+// confirmations, the spectator, connection, busy and active buffs views (each makes and registers its
 // presenter as it wakes), the menu button that opens the pause menu, the spawn panel's buttons, the
 // look pad's drag, the move stick's knob, the cameras that draw the mech pictures and the battle
 // tutorial's hints. The table holds only what the code cannot tell: the editor's links of the
@@ -23,6 +23,7 @@ namespace Host
 				BattleView(ui, "GameUI." + confirmation, new[] { "OnOkButtonClick", "OnCancelButtonClick" });
 			BattleView(ui, "GameUI.SpectatorView", new[] { "OnLeftButtonClick", "OnRightButtonClick", "OnLeaveButtonClick" });
 			BattleView(ui, "GameUI.BattleConnectionView", new string[0], ("_button", new Handler("OnOkButtonClick")));
+			BattleView(ui, "BusyMessageView", new[] { "OnOkButtonClick" });
 			// The active buffs view lists a row for each buff, copied from its first.
 			BattleView(ui, "GameUI.ActiveBuffsView", new[] { "OnCancelButtonClick" }, ("_initial", new Part("GameUI.ActiveBuffsListElement")));
 			var spawnPanel = ui.GetComponentInChildren<SpawnPanel>(true);

@@ -321,24 +321,67 @@ namespace Tests.Battle
 			Assert.DoesNotContain(false, cameras.Hooked);
 		}
 
-		// An online match the play button starts once the player has left the running one, with bot
-		// matches turned off meanwhile (as a player who never took them); the game server's finish
-		// ends it after the job.
-		private static void InAnOnlineMatch(Action<KOHMatch> job)
+		// The job starting an online match from the play button once the player has left the running
+		// one, with bot matches turned off meanwhile (as a player who never took them).
+		private static void Online(Action job)
 		{
 			NewMatch().LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
 			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
 			PlayerPrefs.SetInt("EnableBots", 0);
 			try
 			{
-				job(OnlineMatchJobTests.ConnectedMatch<KOHMatch>());
+				job();
 			}
 			finally
 			{
 				System.IO.File.Delete(System.IO.Path.Combine(AppJobs.Replies, "matchmaking", "join.event." + (int)BattleMechs.Client.Api.V1.NotificationType.GameRoomCreated + ".bin"));
 				PlayerPrefs.SetInt("EnableBots", 1);
-				OnlineMatchJobTests.Finish();
 			}
+		}
+
+		// An online match the play button starts; the game server's finish ends it after the job.
+		private static void InAnOnlineMatch(Action<KOHMatch> job)
+		{
+			Online(() =>
+			{
+				try
+				{
+					job(OnlineMatchJobTests.ConnectedMatch<KOHMatch>());
+				}
+				finally
+				{
+					OnlineMatchJobTests.Finish();
+				}
+			});
+		}
+
+		// The game server refuses the room's join as busy (its return code 30001): the aborted match
+		// shows the busy view, whose OK leaves it back to the menu.
+		[AppJob]
+		public void AMatchTheServerAbortsAsBusyShowsTheBusyViewWhoseOkLeavesToTheMenu()
+		{
+			Online(() =>
+			{
+				string join = System.IO.Path.Combine(AppJobs.Replies, "room", "join.bin");
+				System.IO.File.Move(join, join + ".kept");
+				ReplyHangar("room/join", "", 30001);
+				BusyMessageView busy = null;
+				try
+				{
+					KOHMatch match = OnlineMatchJobTests.StartedMatch<KOHMatch>();
+					Assert.True(RunUntil(() => (busy = UnityEngine.Object.FindObjectOfType<BusyMessageView>()) != null), Log);
+					Assert.Equal(MatchState.Abort, match.matchState);
+				}
+				finally
+				{
+					System.IO.File.Delete(System.IO.Path.Combine(AppJobs.Replies, "room", "join.30001.bin"));
+					System.IO.File.Move(join + ".kept", join);
+				}
+
+				Click(busy, "OnOkButtonClick");
+
+				Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null, 600), Log);
+			});
 		}
 
 		// The device loses its network and the match its room: the connection view counts the

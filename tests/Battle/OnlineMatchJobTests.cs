@@ -70,6 +70,14 @@ namespace Tests.Battle
 		// screen is a blank one, the test starts it as the view does.
 		internal static T ConnectedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
 		{
+			T match = StartedMatch<T>(mode);
+			Assert.True(RunUntil(() => match.isConnected), Log);
+			return match;
+		}
+
+		// The online match of the mode, the running one or a new one that the play button starts.
+		internal static T StartedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
+		{
 			AppJobs.BootMenu(Replies);
 			if (Match.instance != null && !(Match.instance is T))
 				Finish();
@@ -84,7 +92,7 @@ namespace Tests.Battle
 				if (!RunUntil(() => _matchmaking.State != MatchmakerState.Idle, 60))
 					_matchmaking.StartMatchmaking();
 			}
-			Assert.True(RunUntil(() => Match.instance is T && ((T)Match.instance).isConnected), Log);
+			Assert.True(RunUntil(() => Match.instance is T), Log);
 			return (T)Match.instance;
 		}
 
