@@ -305,6 +305,8 @@ namespace Host
 			Built(level, "CaptureZones", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH | MatchType.KingOfTheHill),
 				("_captureZoneSets", new[] { new CaptureZones.CaptureZoneSet { captureZones = new[] { captureZone } } }));
 			MapCorners(level);
+			if (matchTypes != MatchType.BotKOH)
+				MapZones(level);
 			level.SetActive(true);
 		}
 	}

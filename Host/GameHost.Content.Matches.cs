@@ -1,10 +1,10 @@
 // The match parts (DESIGN.md "Engine content"), made by the one builder (GameHost.Content.Builder.cs):
 // each mode's score HUD, a prefab under UI/Battle/ that its match puts up with its finish message
 // (the team deathmatch and the free-for-all each their own), the bot match's damage bands, the
-// notices, the match's timers and a minimap on the battle UI's HUD, and the maps' corners, on the
-// maps and in the locations. The table holds only what the code cannot tell: the classes of the
-// parts a field holds as a plain behaviour (a score a bar, a count a text), the formats of the
-// texts, the corners, and the values the notices need.
+// notices, the match's timers and a minimap on the battle UI's HUD, the maps' corners, on the
+// maps and in the locations, and the online location's map zone. The table holds only what the
+// code cannot tell: the classes of the parts a field holds as a plain behaviour (a score a bar, a
+// count a text), the formats of the texts, the corners, the zone, and the values the notices need.
 using System;
 using System.Collections.Generic;
 using Game.Match;
@@ -21,6 +21,10 @@ namespace Host
 
 		/// <summary>The corners of a minimap on its picture: the left bottom one at 0, the right top one here.</summary>
 		public static readonly Vector2 MapRightTop = new Vector2(200, 200);
+
+		/// <summary>The id of the online location's map zone, ahead of the first team's base, and its place.</summary>
+		public const string MapZoneId = "ahead";
+		public static readonly Vector3 MapZonePosition = new Vector3(10, 0, 0);
 
 		// The prefabs a match of each kind puts up as it starts (Match._matchAdditiveScene): its
 		// finish message and its mode's score HUD.
@@ -103,6 +107,14 @@ namespace Host
 		private static void MapCorners(GameObject level)
 		{
 			Built(Child(level, "MapWorldMarkers"), "MapWorldMarkers", ("leftBotPoint.position", MapWorldLeftBot), ("rightTopPoint.position", MapWorldRightTop));
+		}
+
+		// The online location's map zones, which the online modes' matches watch: one zone, a trigger.
+		private static void MapZones(GameObject level)
+		{
+			Built(Child(level, "MapZones"), "Game.Environment.MapZones", ("_matchTypeMask", MatchType.KOH | MatchType.TDM | MatchType.KingOfTheHill | MatchType.FreeForAll),
+				("_zones", new[] { new Part("Game.Environment.MapZone", ("_id", MapZoneId), ("transform.position", MapZonePosition),
+					("", new Part("UnityEngine.BoxCollider", ("isTrigger", true), ("size", new Vector3(4, 4, 4))))) }));
 		}
 	}
 }

@@ -210,6 +210,34 @@ namespace Tests.Battle
 			Assert.Equal(playerHp - 5, playerDamage.hp);
 			Assert.Equal(wingmanHp - 20, wingmanDamage.hp);
 		}
+
+		// What the match's view hears as the master client (the player here): the zone presences.
+		private sealed class ZonePresence : MonoBehaviour
+		{
+			public readonly System.Collections.Generic.List<string> Sent = new System.Collections.Generic.List<string>();
+
+			[RPC]
+			private void MapZoneActorPresence(string zoneId, bool isInside)
+			{
+				Sent.Add(zoneId + (isInside ? " in" : " out"));
+			}
+		}
+
+		// The player's mech walks ahead from its base into the online location's zone (the stand-in's
+		// animator gives no root motion, so the test moves it there as its walk would): the match
+		// tells the master client that the player is in it.
+		[AppJob]
+		public void ThePlayersMechWalkingIntoAZoneSendsItsPresenceToTheMasterClient()
+		{
+			Online<KOHMatch>(GameMode.KOTH);
+			Mech player = MatchJobTests.SpawnedPlayer();
+			var presence = OnlineMatchJobTests.MatchView.gameObject.AddComponent<ZonePresence>();
+
+			player.transform.position = GameHost.MapZonePosition;
+
+			Assert.True(RunUntil(() => presence.Sent.Count > 0, 10), Log);
+			Assert.Equal(new[] { GameHost.MapZoneId + " in" }, presence.Sent);
+		}
 	}
 
 	[Collection("Engine")]
