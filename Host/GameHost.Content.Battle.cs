@@ -198,8 +198,8 @@ namespace Host
 			RegisterHud();
 			RegisterMatches();
 			RegisterViews();
-			RegisterWeaponKinds();
 			RegisterMechs();
+			RegisterWeaponKinds();
 		}
 
 		/// <summary>The hangar slots a garage has: the battle's spawn panel holds an element for each.</summary>

@@ -77,8 +77,11 @@ namespace Host
 				("_multiKillMessageFormat", "{0} <color={1}>{2}</color>"),
 				("_container#Line0", line), ("_container#Line1", line), ("_container#Line2", line), ("_container#Line3", line));
 			Built(BlankChild(hud, "MultiKill"), "MultiKillAnchor");
-			Built(BlankChild(hud, "CriticalNotifications"), "CriticalNotificationController", ("_showWeaponMessages", true), ("_showMotionMessages", true),
-				("_showTowerMessages", true), ("_showJumpMessages", true), ("_showTargetingMessages", true));
+			Component critical = Built(BlankChild(hud, "CriticalNotifications"), "CriticalNotificationController", ("_showWeaponMessages", true), ("_showMotionMessages", true),
+				("_showTowerMessages", true), ("_showJumpMessages", true), ("_showTargetingMessages", true),
+				("_notificationPanel._maxBlocksCount", 3), ("_notificationPanel._blockTtl", 3f));
+			// Its notices go after their time, when the block's hide animation ends.
+			Animated((Component)ValueAt(critical, "_notificationPanel._notificationBlockPrefab"), "_animator", "Hide", "OnHideAnimationFinishedEvent");
 			Built(BlankChild(hud, "Connection"), "ConnectionStateIndicator");
 			Built(BlankChild(hud, "Downtime"), "NetActorDowntimeController", ("_maxPauseDuration", 30f));
 

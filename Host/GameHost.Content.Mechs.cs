@@ -43,16 +43,16 @@ namespace Host
 				State("AbilityStateWaitForGrounded", "Hover", ("_components", new[] { new Part(Components + "StopMovingUpComponent") })),
 				Cooldown() });
 
-			// The heal: a pulse healing each ally in the range of the medkit of slot 1 by its
+			// The heal: a pulse healing each ally in the range of the medkit of slot 0 by its
 			// damage, and the mech itself again every half second while it lasts, the medkit's
 			// emitter unfolded; the mech's destruction heals the allies around once more.
 			Func<string, Part> allies = component => new Part(Components + "Health." + component,
-				("_targetSelector", new Part(Components + "Health.SphereTargetSelector", ("_healthAffector._damageSlotIndex", 1))));
+				("_targetSelector", new Part(Components + "Health.SphereTargetSelector", ("_healthAffector._damageSlotIndex", 0))));
 			SetPath(Customizable("medic"), "_states", new[] { State("AbilityStateWaitForClick", "Ready", ("_components", new[] { allies("OnDestructionHealthAffectorComponent") })),
 				State("AbilityStateWithDuration", "Heal", ("_duration", 1f), ("_components", new[] { allies("HealthAffectorComponent"),
 					new Part(Components + "Health.PeriodicHealthAffectorComponent", ("_period", 0.5f),
-						("_targetSelector", new Part(Components + "Health.SelfTargetSelector", ("_healthAffector._damageSlotIndex", 1)))),
-					new Part(Components + "AnimatedEquipmentComponent", ("_equipmentSlotIndex", new[] { 1 })) })),
+						("_targetSelector", new Part(Components + "Health.SelfTargetSelector", ("_healthAffector._damageSlotIndex", 0)))),
+					new Part(Components + "AnimatedEquipmentComponent", ("_equipmentSlotIndex", new[] { 0 })) })),
 				Cooldown() });
 
 			// The jammer: hidden, under the jammer's status effect, until its timer or a click ends

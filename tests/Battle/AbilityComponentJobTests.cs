@@ -12,15 +12,15 @@ namespace Tests.Battle
 {
 	// The mechs' configuration and the components through which abilities act, run as the program
 	// joins them: the ability jobs' garage (AbilityJobTests), where the medic carries the medkit in
-	// its second slot; the player spawns a mech from it and presses its ability's control.
+	// its first slot (the second is the one a critical hit takes); the player spawns a mech from it and presses its ability's control.
 	[Collection("Engine")]
 	public class AbilityComponentJobTests
 	{
 		private static void Replies()
 		{
 			GarageReplies();
-			string medic = "<itemId>medic</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, "gun");
-			Garage(garage => garage.Replace(medic + MatchJobTests.Slot(1, "burst"), medic + MatchJobTests.Slot(1, "medkit")));
+			string medic = "<itemId>medic</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>";
+			Garage(garage => garage.Replace(medic + MatchJobTests.Slot(0, "gun"), medic + MatchJobTests.Slot(0, "medkit")));
 		}
 
 		// The customizable ability of the player's mech of the type, spawned in a match with at
@@ -80,7 +80,7 @@ namespace Tests.Battle
 			foreach (var damage in hurt)
 				damage.AffectHp(new DamageInfo(80, null, 0));
 			float[] before = hurt.Select(damage => damage.hp).ToArray();
-			var emitter = Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[1].equipment.root.Find("Emitter").gameObject;
+			var emitter = Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[0].equipment.root.Find("Emitter").gameObject;
 			Press();
 			Assert.Equal(new[] { before[0] + 40, before[1] + 20 }, hurt.Select(damage => damage.hp));
 			Assert.True(emitter.activeSelf);

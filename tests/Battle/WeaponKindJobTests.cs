@@ -239,9 +239,10 @@ namespace Tests.Battle
 		}
 
 		// The player's gun takes the bot just below its crit health: its certain crit destroys the
-		// equipment of its crit slot, which leaves the slot.
+		// equipment of its crit slot, which leaves the slot. The bot's gun does the same to the
+		// player's mech, whose crit shows its notice in the HUD.
 		[AppJob]
-		public void ACriticalHitDestroysTheEquipmentOfTheBotsCritSlot()
+		public void ACriticalHitDestroysTheEquipmentOfItsCritSlotAndThePlayersShowsItsNotice()
 		{
 			var (player, bot, gun) = Aimed(0);
 			var crits = new List<int>();
@@ -254,6 +255,13 @@ namespace Tests.Battle
 			Assert.Equal(new[] { 0 }, crits);
 			Assert.Null(slot.equipment);
 			Assert.True(RunUntil(() => equipment == null), Log);
+
+			var notices = UnityEngine.Object.FindObjectOfType<NotificationPanel>();
+			int shown = notices.GetComponentsInChildren<NotificationBlock>().Length;
+			var botGun = (Component)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(bot)[0].equipment.components[0];
+			health = MatchJobTests.Damage(player);
+			health.AffectHp(new DamageInfo(health.hp - health.maxHP * GameHost.CritHealth + 0.5f, botGun, 0));
+			Assert.Equal(shown + 1, notices.GetComponentsInChildren<NotificationBlock>().Length);
 		}
 
 		// In a new match, the player's gun destroys the bot: the destruction manager hides it at
