@@ -29,6 +29,9 @@ namespace Host
 			Build(ClanPanels + "ClanViewPanelMemberList", "ClanViewPanelMemberList", ("_clanList", Listing(Row("ClanMemberListElement", true))));
 			Build(ClanPanels + "ClanViewPanelInviteRequestList", "ClanViewPanelInviteRequestList", ("ClanInviteRequestListElementPrefab", Row("ClanInviteRequestListElement", true)),
 				("PlayerInviteRequestListElementPrefab", Row("PlayerInviteRequestListElement", true)));
+			Component ratingRow = Row("ClanListElement", true);
+			Build(ClanPanels + "ClanViewPanelClanList", "ClanViewPanelClanList", ("_clanList", Listing(ratingRow)), ("_searchResult", Listing(ratingRow)),
+				("_searchButton", new Handler("OnPanelButtonClick")), ("_clearSearchButton", new Handler("OnCancelButtonClick")));
 			Component memberRow = Row("ClanMemberListElement", true), searchRow = Row("SearchPlayerListElement", true);
 			Build(ClanPanels + "ClanViewPanelPlayerList", "ClanViewPanelPlayerList", ("_clanList", Listing(memberRow)), ("_searchResult", Listing(searchRow)),
 				("ClanMemberListElementPrefab", memberRow), ("SearchPlayerListElementPrefab", searchRow), ("_searchButton", new Handler("OnPanelButtonClick")));
@@ -40,6 +43,7 @@ namespace Host
 				("_noClan_ClanListPrefabs", ClanPanelPaths("ClanViewPanelElementInfo", "ClanViewPanelRecommendedClans")),
 				("_noClan_RequestsPrefabs", ClanPanelPaths("ClanViewPanelElementInfo", "ClanViewPanelInviteRequestList")),
 				("_myClanPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelMemberList")),
+				("_clanRatingPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelClanList")),
 				("_clanInvitationsPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelInviteRequestList")),
 				("_searchPlayersPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelPlayerList")));
 

@@ -208,6 +208,29 @@ namespace Tests.Social
 			Sent(popup, "clan/button_send_invite");
 		}
 
+		// The own clan's rating tab lists the clans the server gives; a search by name lists the one
+		// found, and clearing the search lists the clans again.
+		[AppJob]
+		public void TheClanRatingTabListsClansAndFindsOneByName()
+		{
+			var part = ClanScreen(MyClan());
+			ReplyHangar("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { ClanOf(7), ClanOf(8) } });
+			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.ClanRating).OnClick();
+			ClanViewPanelClanList panel = null;
+			Assert.True(RunUntil(() => (panel = part.GetComponentInChildren<ClanViewPanelClanList>()) != null && Lists.Rows<ClanListElement>(panel).Length == 2), Log);
+
+			ReplyHangar("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { ClanOf(8) } });
+			panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>().text = "Clan 8";
+			Click.Click(panel, "_searchButton");
+			var found = panel.transform.Find("_searchResult");
+			Assert.True(RunUntil(() => Lists.Rows<ClanListElement>(found).Length == 1 && Lists.Rows<ClanListElement>(panel).Length == 1), Log);
+			Assert.Contains("Clan 8", Lists.Rows<ClanListElement>(found)[0]);
+
+			// The list the server now gives (the one clan, as the other jobs have it) shows again.
+			Click.Click(panel, "_clearSearchButton");
+			Assert.True(RunUntil(() => Lists.Rows<ClanListElement>(panel).Length == 1 && Lists.Rows<ClanListElement>(found).Length == 0), Log);
+		}
+
 		// The squad the garage's squad button makes lists its members in their slots and the
 		// player's clanmates to invite; the leader's slot changes the leader through the list of
 		// members, and the change is sent.
