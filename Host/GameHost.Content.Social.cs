@@ -1,10 +1,10 @@
 // The social content, made by the one builder (GameHost.Content.Builder.cs): the panels the clan
 // screen's tabs show (loaded by the paths its tabs list), the rows of the clan, squad, duel and chat
 // lists (each list's row, the class its list casts to), the squad screen's member slots, the squad
-// and duel screens' accordions over their invite lists, the squad leadership popup's rows and the
-// clan chat that the chat part opens. The screens and popups are built already; this adds the parts
-// the code cannot tell: a row a list copies, the paths a tab shows, an editor's link of a button to
-// its handler.
+// and duel screens' accordions over their invite lists, the squad leadership popup's rows, the clan
+// expansion's capacity rows and the clan chat that the chat part opens. The screens and popups are
+// built already; this adds the parts the code cannot tell: a row a list copies, the paths a tab
+// shows, an editor's link of a button to its handler.
 using System.Linq;
 using UnityEngine;
 
@@ -26,7 +26,7 @@ namespace Host
 			Component clanRow = Row("ClanFilterListElement", true);
 			Build(ClanPanels + "ClanViewPanelRecommendedClans", "ClanViewPanelRecommendedClans", ("_clanList", Listing(clanRow)), ("_searchResult", Listing(clanRow)),
 				("_searchButton", new Handler("OnPanelButtonClick")));
-			Build(ClanPanels + "ClanViewPanelMemberList", "ClanViewPanelMemberList", ("_clanList", Listing(Row("ClanMemberListElement", true))));
+			Component members = Build(ClanPanels + "ClanViewPanelMemberList", "ClanViewPanelMemberList", ("_clanList", Listing(Row("ClanMemberListElement", true))), ("_capacityPanel", Hidden));
 			Build(ClanPanels + "ClanViewPanelInviteRequestList", "ClanViewPanelInviteRequestList", ("ClanInviteRequestListElementPrefab", Row("ClanInviteRequestListElement", true)),
 				("PlayerInviteRequestListElementPrefab", Row("PlayerInviteRequestListElement", true)));
 			Component ratingRow = Row("ClanListElement", true);
@@ -46,6 +46,13 @@ namespace Host
 				("_clanRatingPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelClanList")),
 				("_clanInvitationsPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelInviteRequestList")),
 				("_searchPlayersPrefabs", ClanPanelPaths("MyClanLeftPanel", "ClanViewPanelPlayerList")));
+
+			// The member list's capacity panel, shown while the clan expansion runs, opens the expansion
+			// screen, whose info button shows the capacity steps, a row each.
+			Clicks(members.GetComponentInChildren<ClanMemberCapacityIncreasePanel>(true), "OnEventClicked");
+			Clicks(ScreenPrefab("ClanExpansion").GetComponentInChildren<GameUI.ClanExpansionScreenPart>(true), "OnInfoButtonClick");
+			Built((GameObject)Resources.Load("UI/Popups/ClanExpansionInfoPopup"), "GameUI.ClanExpansionInfoPopup",
+				("_elementPrefab", Row("ClanSizeListElement", false, ("_bg", new Part("UnityEngine.CanvasGroup")), ("_myBg", Hidden))));
 
 			// The squad screen: a slot for each member in its places (the leader's slot changes the
 			// leader), and the list of players to invite under its accordion; the duel screen's list.

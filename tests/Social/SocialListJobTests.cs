@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Communication;
+using BattleMechs.Client.Api.V1.Festival;
 using BattleMechs.Client.Api.V1.Server;
 using BattleMechs.Client.Message;
 using Game.Core;
@@ -66,9 +67,13 @@ namespace Tests.Social
 			ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
 			{
 				ChangeNamePrice = new Price(), CreateClanPrice = new Price(), MaxClanParticipantsCount = 30,
+				// The clan expansion runs (the shipped server clock starts at the epoch).
+				ExpansionSettings = new ClanExpansionSettings { AvailableFrom = DateTime.UnixEpoch, AvailableTo = DateTime.UtcNow.AddDays(10) },
 				Validation = new ClanValidationSettings { Abbreviation = new ClanPropertyValidationSettings(), Name = new ClanPropertyValidationSettings { MaxLength = 20 }, Slogan = new ClanPropertyValidationSettings() },
 			});
 			ReplyHangar("v1/clan/details", new GetClanDetailsResponse());
+			var steps = new List<ClanLevelProgressionStep> { new ClanLevelProgressionStep { Exp = 0, Capacity = 30 }, new ClanLevelProgressionStep { Exp = 100, Capacity = 40 } };
+			ReplyHangar("v1/clan/festival/get_info", new FestivalInfo { CurrentState = steps[0], Progression = steps });
 			ReplyHangar("clan/recommended-clans", new GetRecommendedClansResponse { Clans = new Collection<ApiClan> { ClanOf(7), ClanOf(8) } });
 			ReplyHangar("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { ClanOf(8) } });
 			ReplyHangar("v1/clan/create-join-to-clan-request", new GetClanDetailsResponse());
@@ -229,6 +234,26 @@ namespace Tests.Social
 			// The list the server now gives (the one clan, as the other jobs have it) shows again.
 			Click.Click(panel, "_clearSearchButton");
 			Assert.True(RunUntil(() => Lists.Rows<ClanListElement>(panel).Length == 1 && Lists.Rows<ClanListElement>(found).Length == 0), Log);
+		}
+
+		// The own clan's capacity panel, shown while the clan expansion runs, opens the expansion
+		// screen, whose info button lists the capacity steps, the clan's own marked.
+		[AppJob]
+		public void TheCapacityPanelOpensTheExpansionWhoseInfoListsTheCapacitySteps()
+		{
+			var part = ClanScreen(MyClan());
+			ClanMemberCapacityIncreasePanel capacity = null;
+			Assert.True(RunUntil(() => (capacity = part.GetComponentInChildren<ClanMemberCapacityIncreasePanel>()) != null), Log);
+			Click.Click(capacity, "OnEventClicked");
+			ClanExpansionScreenPart expansion = null;
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.ClanExpansion)
+				&& (expansion = Manager.currentScreen.GetComponentInChildren<ClanExpansionScreenPart>()).transform.Find("_capacity").GetComponent<UnityEngine.UI.Text>().text == "30"), Log);
+
+			var popup = Click.Opened("clan expansion info", () => { Click.Click(expansion, "OnInfoButtonClick"); return null; });
+			var rows = popup.GetComponentsInChildren<ClanSizeListElement>();
+			Assert.Equal(new[] { "0 30", "100 40" }, rows.Select(row => string.Join(" ", row.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text))));
+			Assert.Equal(new[] { true, false }, rows.Select(row => row.transform.Find("_myBg").gameObject.activeSelf));
+			popup.Close();
 		}
 
 		// The squad the garage's squad button makes lists its members in their slots and the
