@@ -2,7 +2,7 @@
 // show, made by the one builder (GameHost.Content.Builder.cs) and added to those screens once they
 // are built: the post-combat rows of the players, the offers (the garage's offers button and its
 // presenters, the offer views each offer's template picks, the views of its items and the views'
-// look-up tables), the garage's inbox button with its marker and the inbox's tiles, the
+// look-up tables, the balloon the UI root holds), the garage's inbox button with its marker and the inbox's tiles, the
 // laboratory's research rows and the presets popup's buttons. The table gives only what the code
 // cannot tell: the classes, the editor's links and the values the jobs need.
 using System;
@@ -94,6 +94,15 @@ namespace Host
 			LookUps("UI/Offers/FullSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/HalfSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/CurrencyOfferItemViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());
+		}
+
+		// The balloon over the screens (it outlives their changes, hiding on those its list does not
+		// keep), floating to the mount point the garage's tooltip presenter sets and back: its
+		// button linked to its click, its tween's curve from start to target.
+		private static void Balloon(GameObject uiRoot)
+		{
+			Built(BlankChild(uiRoot, "BaloonTooltip"), "Game.Offers.UI.BaloonTooltip", ("_button", new Handler("OnTransitionButtonClick")),
+				("_tweeningBehaviour._curve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1))));
 		}
 
 		// An offer's view for a template, in its placeholder (which measures its own rect), with its

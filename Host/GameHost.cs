@@ -352,6 +352,7 @@ namespace Host
 			Set(fadeController, "blurShader", Shader.Find("Hidden/FastBlur"));
 
 			Add(Child(uiRoot, "UpgradeNotificationController"), "UpgradeNotificationController");
+			Balloon(uiRoot);
 			return uiRoot;
 		}
 

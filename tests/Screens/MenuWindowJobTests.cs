@@ -251,7 +251,8 @@ namespace Tests.Screens
 		}
 
 		// The presets popup's buttons: a click on the second bought preset makes it the garage's, and
-		// the third, for sale, offers to buy it for its price; bought at the server, it is the garage's.
+		// the third, for sale, offers to buy it for its price; bought at the server, it is the garage's,
+		// and the balloon says so, going after its idle time.
 		[AppJob]
 		public void ThePresetsPanelSwitchesToAnotherPresetAndOffersToBuyALockedOne()
 		{
@@ -276,6 +277,12 @@ namespace Tests.Screens
 				Assert.True(RunUntil(() => popup == null && offer == null), Log);
 				Assert.Equal(3, Player.PresetsServerData.Count);
 				Assert.Equal(2, MenuContext.GaragePresetsService.ActivePreset);
+				var balloon = MenuContext.CoreGameUI.UIRoot.GetComponentInChildren<Game.Offers.UI.BaloonTooltip>(true);
+				Assert.True(balloon.gameObject.activeSelf);
+				Assert.Equal(Game.Localization.Localization.GetText("hangars/purchased_text"), Field<UnityEngine.UI.Text>(balloon, "_tooltipText").text);
+				float shown = Time.time;
+				Assert.True(RunUntil(() => !balloon.gameObject.activeSelf), Log);
+				Assert.True(Time.time - shown >= 2);
 				NoExceptions();
 			}
 			finally
