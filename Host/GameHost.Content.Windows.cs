@@ -73,7 +73,8 @@ namespace Host
 		// offers) and the garage's parts that show the offers' popups and place their balloon; the
 		// view of an offer of each template the offers screen (and the purchase's confirmation) looks
 		// up, holding a view of each of its items in its place: one full size (template 1), two
-		// halves (2-2); each item's view by its kind, a currency's by its type.
+		// halves (2-2); each item's view by its kind (a currency, a mech, an equipment, premium or
+		// shards), a currency's by its type.
 		private static void RegisterOffers()
 		{
 			var garage = OnScreen<GameUI.UIScreen>(Screens.Garage);
@@ -86,11 +87,8 @@ namespace Host
 			LookUps("UI/Offers/OfferViewOriginalLookUpTable", Template("1", "UI/Offers/OfferViewFullSize", full), Template("2-2", "UI/Offers/OfferViewHalves", half, half));
 			LookUps("UI/Offers/OfferItemGroupViewOriginalLookUpTable", new (string, object)[] { ("Template", "2-2"),
 				("Original", Build("UI/Offers/OfferItemGroupViewHalves", "Game.Offers.UI.OfferItemGroupView", ("_itemViews", half), ("_itemViews", half)).gameObject) });
-			var items = new[]
-			{
-				new (string, object)[] { ("OfferItemType", global::Game.Offers.OfferItemType.Currency), ("OfferItemViewOriginal", Popup("UI/Offers/CurrencyOfferItemView", null).gameObject) },
-				new (string, object)[] { ("OfferItemType", global::Game.Offers.OfferItemType.Premium), ("OfferItemViewOriginal", Popup("UI/Offers/PremiumOfferItemView", null).gameObject) },
-			};
+			var items = ((global::Game.Offers.OfferItemType[])Enum.GetValues(typeof(global::Game.Offers.OfferItemType)))
+				.Select(type => new (string, object)[] { ("OfferItemType", type), ("OfferItemViewOriginal", Popup("UI/Offers/" + type + "OfferItemView", null).gameObject) }).ToArray();
 			LookUps("UI/Offers/FullSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/HalfSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/CurrencyOfferItemViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());

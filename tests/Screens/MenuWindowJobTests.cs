@@ -18,7 +18,7 @@ namespace Tests.Screens
 {
 	// The menu's windows and rows, each from its button in the booted menu, with the replies
 	// written here: the garage of the match jobs (a mech, a played bot match's result), with money,
-	// a product sold as an offer and three presets of which two are bought; two offers, a news,
+	// a product sold as an offer and three presets of which two are bought; three offers, a news,
 	// the laboratory and its new research.
 	[Collection("Engine")]
 	public class MenuWindowJobTests
@@ -48,20 +48,6 @@ namespace Tests.Screens
 				.Select(line => new ScoreLineMessage { playerId = line.Item1, teamId = line.Item2, CaptureScores = line.Item3, money = new Collection<IdWithLong>() }));
 			Reply("battle/territorycontrol/submit", result);
 
-			// A global offer of gold for real money (one full size item), a personal one of premium
-			// and silver for gold (two halves), from the garage's server time on.
-			Reply("offer/list", new OfferListMessage
-			{
-				offers = new Collection<OfferMessage>
-				{
-					Offer("gold", "GLOBAL_OFFER", new[] { 1 }, new OfferPriceMessage { realPrice = new OfferPriceRealMessage { realSKU = "offer_gold" } },
-						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
-					Offer("premium", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 50 } },
-						new OfferItemMessage { premium = new OfferItemPremiumMessage { duration = 72 } },
-						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "SILVER", amount = 5000 } }),
-				},
-				popups = new Collection<BattleMechs.Client.Message.Popup.PopupMessage>(),
-			});
 			Reply("offer/purchase", new VerifyPurchaseResponse { hardCount = 450, softCount = 15000 });
 			Reply("offer/mark-as-read", new OfferMarkAsReadMessage());
 
@@ -77,6 +63,29 @@ namespace Tests.Screens
 			Reply("lab/get", Lab(3));
 			Reply("lab/addsimple", Lab(4));
 			Reply("player/buyhangarpreset", new BattleMechs.Client.Message.Player.PlayerWalletState { Hard = 400, Soft = 10000 });
+		}
+
+		// The offers, answered once the player has loaded (asked before, the list waits for the
+		// manager's next try): a mech's item needs the garage's mech types. A global offer of gold
+		// for real money (one full size item), personal ones of premium and shards and of a mech
+		// and a gun for gold (two halves), from the garage's server time on.
+		private static void Offers()
+		{
+			Reply("offer/list", new OfferListMessage
+			{
+				offers = new Collection<OfferMessage>
+				{
+					Offer("gold", "GLOBAL_OFFER", new[] { 1 }, new OfferPriceMessage { realPrice = new OfferPriceRealMessage { realSKU = "offer_gold" } },
+						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
+					Offer("premium", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 50 } },
+						new OfferItemMessage { premium = new OfferItemPremiumMessage { duration = 72 } },
+						new OfferItemMessage { shards = new OfferItemShardsMessage { shardId = Host.GameHost.MechType, count = 30 } }),
+					Offer("kit", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 100 } },
+						new OfferItemMessage { mech = new OfferItemMechMessage { typeId = Host.GameHost.MechType, level = 1, rank = 1 } },
+						new OfferItemMessage { equip = new OfferItemEquipMessage { typeId = "gun", level = 1, rank = 1 } }),
+				},
+				popups = new Collection<BattleMechs.Client.Message.Popup.PopupMessage>(),
+			});
 		}
 
 		private static OfferMessage Offer(string id, string type, int[] template, OfferPriceMessage price, params OfferItemMessage[] items)
@@ -109,6 +118,7 @@ namespace Tests.Screens
 		private static HangarViewUIScreenPart Garage()
 		{
 			BootMenu(Replies);
+			Offers();
 			_from = AppJobs.Host.Log.Count;
 			if (MenuContext.CoreGameUI != null && !ScreenJobTests.Showing(Screen.Garage))
 				UIScreen.Show(Screen.Garage);
@@ -167,22 +177,26 @@ namespace Tests.Screens
 			NoExceptions();
 		}
 
-		// The garage's offers button, its badge counting the two unread offers, opens the offers
-		// screen with a view of each: the gold's bought for real money ends unpaid at the store, the
-		// premium's bought for gold at the server shows what was bought.
+		// The garage's offers button, its badge counting the three unread offers, opens the offers
+		// screen with a view of each, holding a view of each of its items by its kind: the gold's
+		// bought for real money ends unpaid at the store, the premium's bought for gold at the
+		// server shows what was bought.
 		[AppJob]
 		public void TheOffersButtonOpensTheOffersWhoseBuyButtonsReachTheStoreAndTheServer()
 		{
 			var button = Garage().GetComponentInChildren<Game.Offers.UI.OffersEntryPoint>();
-			Assert.True(RunUntil(() => Field<UnityEngine.UI.Text>(button, "_badgeText").text == "2"), Log);
+			Assert.True(RunUntil(() => Field<UnityEngine.UI.Text>(button, "_badgeText").text == "3"), Log);
 
 			Click(button);
 
-			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Offers) && Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>().Length == 2), Log);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Offers) && Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>().Length == 3), Log);
 			var offers = Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>();
-			Assert.Equal(new[] { "1", "2-2" }, offers.Select(offer => offer.Offer.Template));
+			Assert.Equal(new[] { "1", "2-2", "2-2" }, offers.Select(offer => offer.Offer.Template));
 			Assert.Contains("1000", Texts(offers[0]));
 			Assert.Contains("3", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.PremiumOfferItemView>()));
+			Assert.Contains("30", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.ShardsOfferItemView>()));
+			Assert.NotNull(offers[2].GetComponentInChildren<Game.Offers.UI.MechOfferItemView>());
+			Assert.NotNull(offers[2].GetComponentInChildren<Game.Offers.UI.EquipOfferItemView>());
 			var ends = new Tests.Menu.PurchaseEnds();
 			Click(Field<Component>(offers[0], "_buyButton"));
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
