@@ -2,7 +2,7 @@
 // show, made by the one builder (GameHost.Content.Builder.cs) and added to those screens once they
 // are built: the post-combat rows of the players, the offers (the garage's offers button and its
 // presenters, the offer views each offer's template picks, the views of its items and the views'
-// look-up tables), the garage's inbox button with its marker and the inbox's tiles, the
+// look-up tables, the balloon the UI root holds), the garage's inbox button with its marker and the inbox's tiles, the
 // laboratory's research rows and the presets popup's buttons. The table gives only what the code
 // cannot tell: the classes, the editor's links and the values the jobs need.
 using System;
@@ -73,7 +73,8 @@ namespace Host
 		// offers) and the garage's parts that show the offers' popups and place their balloon; the
 		// view of an offer of each template the offers screen (and the purchase's confirmation) looks
 		// up, holding a view of each of its items in its place: one full size (template 1), two
-		// halves (2-2); each item's view by its kind, a currency's by its type.
+		// halves (2-2); each item's view by its kind (a currency, a mech, an equipment, premium or
+		// shards), a currency's by its type.
 		private static void RegisterOffers()
 		{
 			var garage = OnScreen<GameUI.UIScreen>(Screens.Garage);
@@ -86,14 +87,20 @@ namespace Host
 			LookUps("UI/Offers/OfferViewOriginalLookUpTable", Template("1", "UI/Offers/OfferViewFullSize", full), Template("2-2", "UI/Offers/OfferViewHalves", half, half));
 			LookUps("UI/Offers/OfferItemGroupViewOriginalLookUpTable", new (string, object)[] { ("Template", "2-2"),
 				("Original", Build("UI/Offers/OfferItemGroupViewHalves", "Game.Offers.UI.OfferItemGroupView", ("_itemViews", half), ("_itemViews", half)).gameObject) });
-			var items = new[]
-			{
-				new (string, object)[] { ("OfferItemType", global::Game.Offers.OfferItemType.Currency), ("OfferItemViewOriginal", Popup("UI/Offers/CurrencyOfferItemView", null).gameObject) },
-				new (string, object)[] { ("OfferItemType", global::Game.Offers.OfferItemType.Premium), ("OfferItemViewOriginal", Popup("UI/Offers/PremiumOfferItemView", null).gameObject) },
-			};
+			var items = ((global::Game.Offers.OfferItemType[])Enum.GetValues(typeof(global::Game.Offers.OfferItemType)))
+				.Select(type => new (string, object)[] { ("OfferItemType", type), ("OfferItemViewOriginal", Popup("UI/Offers/" + type + "OfferItemView", null).gameObject) }).ToArray();
 			LookUps("UI/Offers/FullSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/HalfSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/CurrencyOfferItemViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());
+		}
+
+		// The balloon over the screens (it outlives their changes, hiding on those its list does not
+		// keep), floating to the mount point the garage's tooltip presenter sets and back: its
+		// button linked to its click, its tween's curve from start to target.
+		private static void Balloon(GameObject uiRoot)
+		{
+			Built(BlankChild(uiRoot, "BaloonTooltip"), "Game.Offers.UI.BaloonTooltip", ("_button", new Handler("OnTransitionButtonClick")),
+				("_tweeningBehaviour._curve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1))));
 		}
 
 		// An offer's view for a template, in its placeholder (which measures its own rect), with its
