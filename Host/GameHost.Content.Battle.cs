@@ -187,8 +187,8 @@ namespace Host
 			area.AddComponent<Projector>().material = new Material("ZoneArea");
 			Built(zone, "CaptureZone", ("neutralRay", ray), ("neutralZone", area), ("zonesVisibleDistance", 100f), ("zoneToAlphaTime", 2f));
 
-			// The multi-kill banner the match context puts up.
-			Prefab("UI/InfoElements/MultiKill", "GameUI.MultiKillView");
+			// The multi-kill banner the match context puts up, with its sound of a streak.
+			Build("UI/InfoElements/MultiKill", "GameUI.MultiKillView", ("_clips", new[] { new AudioClip() }));
 			// The picture shown while the battle loads.
 			GameObject battleBg = Prefab("UI/battlebg");
 			GameObject backImage = Child(battleBg, "BackImage");

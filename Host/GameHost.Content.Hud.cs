@@ -1,7 +1,7 @@
 // The battle HUD's parts over and about the mechs (DESIGN.md "Engine content"), made by the one
 // builder (GameHost.Content.Builder.cs) in the battle UI's HUD: a marker over each mech with its
 // name and health bar, the player's target (its marker, lock, name, distance and bars), the
-// player's own gauges, the match's resurrection tokens, and a mech whose
+// player's own gauges, the match's resurrection tokens and kill streak, and a mech whose
 // ability's charges its control watches. The table holds only what the code cannot tell: the
 // classes the editor placed, the values a job needs (the markers' distances, a gauge's period, the
 // text formats, the ability's charges) and the links of a part to the object it sits on.
@@ -62,6 +62,8 @@ namespace Host
 				("_panelState", panel), ("_actorState", actor));
 			Built(BlankChild(hud, "TokensAcquired"), "UI.Battle.Resurrection.TokenAcquiredLabel");
 			Built(BlankChild(hud, "Resurrected"), "UI.Battle.Resurrection.ResurrectionNotificationPanel");
+			// The player's mech's kill streak while resurrection for tokens is on.
+			Built(BlankChild(hud, "BonusToken"), "UI.Battle.Resurrection.BonusToken", ("_panelState", panel), ("_actorState", actor));
 
 			// A mech's ability that spends one of its two charges on a click, then cools down for
 			// a second and is ready again while a charge is left; a charge comes back every 5 s.

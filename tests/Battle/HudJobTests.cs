@@ -169,41 +169,69 @@ namespace Tests.Battle
 		[AppJob]
 		public void APlayerWithTokensResurrectsADestroyedMechFromTheSpawnPanelAndTheTokenCountFalls()
 		{
+			Mech mech = OnlineMech();
+			Text tokens = Hud("Tokens/_currencyCount").GetComponent<Text>();
+			Assert.Equal("2", tokens.text);
+
+			// The game server's notice of a kill that brings the player a token.
+			OnlineMatchJobTests.MatchView.RPC("Kill", PhotonTargets.All, -1, 0, 0, (short)1, (short)3, (short)1);
+			Assert.Equal("3", tokens.text);
+			Assert.Equal("1", Hud("TokensAcquired/_resurrectionTokens").GetComponent<Text>().text);
+
+			// The game server's update of the mech's health: destroyed.
+			mech.GetComponent<PhotonView>().RPC("RemoteUpdateHpV2", PhotonTargets.All, 0, 0f, 100f, new int[0]);
+			Mech back = MatchJobTests.PickedOnTheSpawnPanel(0);
+
+			Assert.Equal(mech.inventoryId, back.inventoryId);
+			Assert.Equal("2", tokens.text);
+			Assert.Equal("-1", Hud("Resurrected/_currency").GetComponent<Text>().text);
+			OnlineMatchJobTests.Finish();
+		}
+
+		// In that online match, the game server's notice of a second kill in a row by the player's
+		// mech: the multi-kill banner, moved into the HUD, shows the streak's text with its sound,
+		// and the bonus token shows the streak.
+		[AppJob]
+		public void ThePlayersKillStreakShowsTheMultiKillBannerAndTheBonusToken()
+		{
+			Mech mech = OnlineMech();
+			Transform anchor = Hud("MultiKill");
+			var banner = anchor.GetComponentInChildren<GameUI.MultiKillView>();
+			Assert.NotNull(banner);
+
+			OnlineMatchJobTests.MatchView.RPC("Kill", PhotonTargets.All, mech.GetComponent<PhotonView>().viewID, 1000, 10000, (short)2, (short)2, (short)0);
+
+			Assert.Equal(Game.Localization.Localization.GetText("combat/multikill/kill_2", true), banner.transform.Find("_series").GetComponent<Text>().text);
+			Assert.NotNull(banner.transform.Find("_audio").GetComponent<AudioSource>().clip);
+			Assert.True(Hud("BonusToken").gameObject.activeInHierarchy);
+			Assert.Equal("X2", Hud("BonusToken/_killStreakSize").GetComponent<Text>().text);
+			OnlineMatchJobTests.Finish();
+		}
+
+		// The player's mech in an online match whose game server gives the player two resurrection
+		// tokens, a resurrection costing one (a running bot match is left first, once the menu is
+		// back, and the player has bot matches off).
+		private static Mech OnlineMech()
+		{
 			AppJobs.BootMenu(Replies);
 			if (Match.instance is KOHBotMatch)
 			{
+				MatchMakingController menu = MenuContext.MatchmakingController;
 				((KOHBotMatch)Match.instance).LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
-				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != menu, 600), Log);
 			}
-			// The matchmaking finds no bot match.
-			int botMatches = Player.serverCustomParamsData.maxGamesWithBots;
-			Player.serverCustomParamsData.maxGamesWithBots = 0;
+			int bots = PlayerPrefs.GetInt("EnableBots");
+			PlayerPrefs.SetInt("EnableBots", 0);
 			try
 			{
 				OnlineMatchJobTests.ConnectedMatch<KOHMatch>();
-				Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
-				var mech = (Mech)Game.Actor.PlayerActor.instance;
-				Text tokens = Hud("Tokens/_currencyCount").GetComponent<Text>();
-				Assert.Equal("2", tokens.text);
-
-				// The game server's notice of a kill that brings the player a token.
-				PhotonView.Find(PhotonNetwork.MAX_VIEW_IDS - 1).RPC("Kill", PhotonTargets.All, -1, 0, 0, (short)1, (short)3, (short)1);
-				Assert.Equal("3", tokens.text);
-				Assert.Equal("1", Hud("TokensAcquired/_resurrectionTokens").GetComponent<Text>().text);
-
-				// The game server's update of the mech's health: destroyed.
-				mech.GetComponent<PhotonView>().RPC("RemoteUpdateHpV2", PhotonTargets.All, 0, 0f, 100f, new int[0]);
-				Mech back = MatchJobTests.PickedOnTheSpawnPanel(0);
-
-				Assert.Equal(mech.inventoryId, back.inventoryId);
-				Assert.Equal("2", tokens.text);
-				Assert.Equal("-1", Hud("Resurrected/_currency").GetComponent<Text>().text);
-				OnlineMatchJobTests.Finish();
 			}
 			finally
 			{
-				Player.serverCustomParamsData.maxGamesWithBots = botMatches;
+				PlayerPrefs.SetInt("EnableBots", bots);
 			}
+			Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech), Log);
+			return (Mech)Game.Actor.PlayerActor.instance;
 		}
 
 		// The mech of charges spends one on a click: its control's watchers show the count fall
