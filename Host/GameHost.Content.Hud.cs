@@ -1,10 +1,11 @@
 // The battle HUD's parts over and about the mechs (DESIGN.md "Engine content"), made by the one
 // builder (GameHost.Content.Builder.cs) in the battle UI's HUD: a marker over each mech with its
 // name and health bar, the player's target (its marker, lock, name, distance and bars), the
-// player's own gauges, the match's resurrection tokens and kill streak, and a mech whose
-// ability's charges its control watches. The table holds only what the code cannot tell: the
-// classes the editor placed, the values a job needs (the markers' distances, a gauge's period, the
-// text formats, the ability's charges) and the links of a part to the object it sits on.
+// player's own gauges and healer indicator, the match's resurrection tokens and kill streak, and
+// a mech whose ability's charges its control watches. The table holds only what the code cannot
+// tell: the classes the editor placed, the values a job needs (the markers' distances, a gauge's
+// period, the text formats, the ability's charges) and the links of a part to the object it sits
+// on.
 using System;
 using Game.UI;
 using UnityEngine;
@@ -53,6 +54,9 @@ namespace Host
 			Built(BlankChild(hud, "Health"), "GameUI.PlayerHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
 			Built(BlankChild(hud, "Shield"), "GameUI.PlayerEnergyShieldBar", ("_energyShieldBarController._energyShieldBarView._hpDelegates", Bar()));
 			Built(BlankChild(hud, "Speed"), "SpeedView", ("_updatePeriod", 0.5f));
+			// The player's healer indicator, shown while its mech carries a heal weapon.
+			Built(BlankChild(hud, "Healer"), "GameUI.PlayerHealerInfo",
+				("_healerInfoController._healerInfoView._isHealerViewDelegates", new[] { new Part("GameUI.Tools.BoolViewDelegates.GameObjectBoolViewDelegate") }));
 
 			// The match's resurrection tokens, shown in every state of the panel and the player's
 			// mech, what a kill brings, and the notice of a mech brought back.

@@ -20,8 +20,9 @@ namespace Tests.Battle
 	[Collection("Engine")]
 	public class HudJobTests
 	{
-		// The match jobs' garage, with the host's mech of charges in its second slot, whose HUD
-		// settings have the player's target lock on, and the online match jobs' replies, whose game server gives the player two resurrection tokens
+		// The match jobs' garage, with the host's mech of charges in its second slot and the medic
+		// with its medkit in a third, whose HUD settings have the player's target lock on, and the
+		// online match jobs' replies, whose game server gives the player two resurrection tokens
 		// in a match where a resurrection costs one.
 		private static void Replies()
 		{
@@ -36,19 +37,36 @@ namespace Tests.Battle
 			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
 				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file)).Replace("<BooleanConfig />",
 					"<BooleanConfig><HUDMessageParamBoolean><Editable>true</Editable><Name>lockOnTarget</Name><Value>true</Value></HUDMessageParamBoolean></BooleanConfig>")
-					.Replace("</MechMessage></mechs>", "</MechMessage><MechMessage><hangarSlot>1</hangarSlot><id>" + GameHost.ChargesMech + "</id><itemId>" + GameHost.ChargesMech
-						+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, "gun") + "</slots></MechMessage></mechs>"));
+					.Replace("</MechMessage></mechs>", "</MechMessage>" + MatchJobTests.GarageMech(1, GameHost.ChargesMech, MatchJobTests.Slot(0, "gun"), GameHost.ChargesMech)
+						+ MatchJobTests.GarageMech(2, Medic, MatchJobTests.Slot(0, "medkit"), Medic) + "</mechs>")
+					.Replace("<hangarSlotsCount>" + GameHost.HangarSlots + "<", "<hangarSlotsCount>3<"));
 		}
 
-		// A running bot match with at least the seconds given to run, the player's mech (the first
-		// slot's, picked on the spawn panel where there is none) and the enemy bot, the camera
-		// turned to the bot as a drag on the look pad turns it.
-		private static (Mech player, Mech bot) Fight(float seconds)
+		private const string Medic = "medic";
+
+		// Back in the menu, a running bot match left as the player leaves it.
+		private static void LeftBotMatch()
+		{
+			AppJobs.BootMenu(Replies);
+			if (Match.instance is KOHBotMatch)
+			{
+				MatchMakingController menu = MenuContext.MatchmakingController;
+				((KOHBotMatch)Match.instance).LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != menu, 600), Log);
+			}
+		}
+
+		// A running bot match with at least the seconds given to run, the player's mech (of the
+		// slot given, else the first slot's, picked on the spawn panel where there is none) and the
+		// enemy bot, the camera turned to the bot as a drag on the look pad turns it.
+		private static (Mech player, Mech bot) Fight(float seconds, int slot = -1)
 		{
 			AppJobs.BootMenu(Replies);
 			KOHBotMatch match = MatchJobTests.StartedBotMatch(seconds);
 			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
-			if (Game.Actor.PlayerActor.instance == null)
+			if (slot >= 0)
+				AbilityJobTests.Spawned(slot, 0);
+			else if (Game.Actor.PlayerActor.instance == null)
 				MatchJobTests.PickedOnTheSpawnPanel(0);
 			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
 			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
@@ -108,6 +126,25 @@ namespace Tests.Battle
 			Assert.True(Hud("Target/Crosshair/_hitIndicator").gameObject.activeSelf);
 			Assert.True(Fill(bar) < before);
 			Assert.Equal(Damage(bot).hp / Damage(bot).maxHP, Fill(bar), 3);
+		}
+
+		// In a new match, the walker with its guns shows neither the player's healer indicator nor,
+		// by the default setting (shown to a healer), the bot's health on its marker; the medic
+		// carrying its medkit shows both.
+		[AppJob]
+		public void TheMedicWithItsMedkitShowsTheHealerIndicatorAndTheEnemysHealthBarAndTheWalkerDoesNot()
+		{
+			LeftBotMatch();
+			foreach (var (slot, healer) in new[] { (0, false), (2, true) })
+			{
+				var (_, bot) = Fight(3, slot);
+				ApplicationContext.GameSettingsManager.ActorMarkerHealthBarSettings.ShowSetting = ActorMarkerHealthBarSettings.ShowSettings.OnHealer;
+				GameObject indicator = Hud("Healer").GetComponentInChildren<GameUI.Tools.BoolViewDelegates.GameObjectBoolViewDelegate>(true).gameObject;
+				Func<ActorMarker> marker = () => UnityEngine.Object.FindObjectsOfType<ActorMarker>().SingleOrDefault(m => m.actor == (object)bot);
+				Assert.True(RunUntil(() => marker() != null && marker().State == ActorMarker.MarkerState.OnScreen), Log);
+				Assert.Equal(healer, indicator.activeSelf);
+				Assert.Equal(healer ? Damage(bot).hp / Damage(bot).maxHP : 0, Fill(marker().transform.Find("HealthBar")), 3);
+			}
 		}
 
 		// Aimed at the bot, the player's mech targets it and, a second later, locks it; the HUD's
@@ -213,13 +250,7 @@ namespace Tests.Battle
 		// back, and the player has bot matches off).
 		private static Mech OnlineMech()
 		{
-			AppJobs.BootMenu(Replies);
-			if (Match.instance is KOHBotMatch)
-			{
-				MatchMakingController menu = MenuContext.MatchmakingController;
-				((KOHBotMatch)Match.instance).LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
-				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != menu, 600), Log);
-			}
+			LeftBotMatch();
 			int bots = PlayerPrefs.GetInt("EnableBots");
 			PlayerPrefs.SetInt("EnableBots", 0);
 			try

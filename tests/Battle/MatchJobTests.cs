@@ -76,10 +76,11 @@ namespace Tests.Battle
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
 		}
 
-		// A mech of the host's in a hangar slot of the garage, carrying the weapons of the slots.
-		internal static string GarageMech(int hangarSlot, string id, string slots)
+		// A mech of the host's (of the type given, else the walker) in a hangar slot of the garage,
+		// carrying the weapons of the slots.
+		internal static string GarageMech(int hangarSlot, string id, string slots, string type = GameHost.MechType)
 		{
-			return "<MechMessage><hangarSlot>" + hangarSlot + "</hangarSlot><id>" + id + "</id><itemId>" + GameHost.MechType
+			return "<MechMessage><hangarSlot>" + hangarSlot + "</hangarSlot><id>" + id + "</id><itemId>" + type
 				+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + slots + "</slots></MechMessage>";
 		}
 
