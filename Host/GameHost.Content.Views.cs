@@ -1,11 +1,12 @@
 // The battle's own views and controls (DESIGN.md "Engine content"), made by the one builder
 // (GameHost.Content.Builder.cs) in the battle UI: the pause menu, the change mech, leave and exit
 // confirmations, the spectator, connection, busy and active buffs views (each makes and registers its
-// presenter as it wakes), the menu button that opens the pause menu, the spawn panel's buttons, the
-// look pad's drag, the move stick's knob, the cameras that draw the mech pictures and the battle
-// tutorial's hints. The table holds only what the code cannot tell: the editor's links of the
-// buttons, the slider and the animation events, and the values a control needs.
+// presenter as it wakes), the menu button that opens the pause menu, the spawn panel's buttons and
+// presets row, the look pad's drag, the move stick's knob, the cameras that draw the mech pictures
+// and the battle tutorial's hints. The table holds only what the code cannot tell: the editor's
+// links of the buttons, the slider and the animation events, and the values a control needs.
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -29,6 +30,9 @@ namespace Host
 			var spawnPanel = ui.GetComponentInChildren<SpawnPanel>(true);
 			SetPath(spawnPanel, "_activeBuffsButton", new Handler("OnActiveBuffsClick"));
 			SetPath(spawnPanel, "_cancelButton", new Handler("OnCancelClick"));
+			// Its presets row: a battle preset button for each preset of the garage, a click
+			// choosing it.
+			SetPath(spawnPanel, "_presetsPanel._buttons", Enumerable.Repeat(new Part("GameUI.Presets.PresetChooseBattleButton", ("gameObject", new Handler("OnSelected"))), 3).ToArray());
 
 			// The look pad eases to a drag's move, which turns the camera; the move stick's knob
 			// follows the stick.

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Game.Core;
 using Game.Match;
 using Host;
@@ -162,35 +163,67 @@ namespace Tests.Battle
 			return SpawnedPlayer();
 		}
 
-		// With a second mech in the garage's second slot, which the menu loads when the player
-		// leaves a match, a new match shows the spawn panel; the player picks the second mech, and
-		// once it is destroyed the panel shows again for the first.
-		[AppJob]
-		public void WithTwoMechsThePlayerPicksOnTheSpawnPanelAndAfterADeathTheOther()
+		// The job in a new match with the server's garage of the mechs given (changed as given),
+		// which the menu loads (once loaded holds) when the player leaves the running match; then the
+		// player leaves, and the menu loads the first mech's garage again.
+		private static void InAMatchWithTheGarage(string mechs, Func<string, string> change, Func<bool> loaded, Action job)
 		{
 			AppJobs.BootMenu(GarageReplies);
-			Garage(FirstMech + GarageMech(1, "mech-2", Slot(0, "rocket")));
+			Garage(mechs);
+			AbilityJobTests.Garage(change);
 			try
 			{
 				StartedBotMatch().LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
-				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && Player.Mechs.Count == 2, 600), Log);
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && loaded(), 600), Log);
 			}
 			finally
 			{
 				Garage(FirstMech);
 			}
 			KOHBotMatch match = StartedBotMatch();
-
-			Mech mech = PickedOnTheSpawnPanel(1);
-
-			Assert.Equal("mech-2", mech.inventoryId);
-			Assert.Equal("rocket#1#1", Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[0].equipment.id);
-			Damage(mech).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
-			Assert.Equal("mech-1", PickedOnTheSpawnPanel(0).inventoryId);
-			// The player leaves, and the menu loads the one mech again.
+			job();
 			match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
-			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && Player.Mechs.Count == 1, 600), Log);
+			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && !loaded(), 600), Log);
 		}
+
+		// With a second mech in the garage's second slot, a new match shows the spawn panel; the
+		// player picks the second mech, and once it is destroyed the panel shows again for the first.
+		[AppJob]
+		public void WithTwoMechsThePlayerPicksOnTheSpawnPanelAndAfterADeathTheOther()
+		{
+			InAMatchWithTheGarage(FirstMech + GarageMech(1, "mech-2", Slot(0, "rocket")), garage => garage, () => Player.Mechs.Count == 2, () =>
+			{
+				Mech mech = PickedOnTheSpawnPanel(1);
+
+				Assert.Equal("mech-2", mech.inventoryId);
+				Assert.Equal("rocket#1#1", Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[0].equipment.id);
+				Damage(mech).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
+				Assert.Equal("mech-1", PickedOnTheSpawnPanel(0).inventoryId);
+			});
+		}
+
+		// With a garage of two presets, the walker in the first slot of each (the second carrying a
+		// rocket launcher), a new match's spawn panel shows a button for each preset; the player
+		// chooses the second, whose mech the panel's slot then offers, and picks it.
+		[AppJob]
+		public void ChoosingTheOtherPresetOnTheSpawnPanelOffersItsMechWhichThePlayerPicks()
+		{
+			InAMatchWithTheGarage(FirstMech + GarageMech(0, "mech-2", Slot(0, "rocket")).Replace("<presetIndex>0<", "<presetIndex>1<"),
+				garage => garage.Replace("<HangarPresetsCount>0<", "<HangarPresetsCount>2<").Replace("<HangarPresetsMaxCount>0<", "<HangarPresetsMaxCount>2<"),
+				() => Player.PresetsServerData.Count == 2, () =>
+			{
+				Func<GameUI.Presets.PresetChooseBattleButton[]> buttons = () => UnityEngine.Object.FindObjectsOfType<GameUI.Presets.PresetChooseBattleButton>();
+				Assert.True(RunUntil(() => buttons().Length == 2), Log);
+
+				Assert.True(UnityEngine.EventSystems.EventSystem.Click(buttons().Single(button => button.Index == 1).gameObject));
+
+				Assert.Equal(1, MatchContext.MatchPresetsService.ActivePreset);
+				Mech mech = PickedOnTheSpawnPanel(0);
+				Assert.Equal("mech-2", mech.inventoryId);
+				Assert.Equal("rocket#1#1", Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[0].equipment.id);
+			});
+		}
+
 		// The player pushes the HUD's move stick halfway to the right and lets it go, then holds
 		// the keyboard's forward axis and lets it go.
 		[AppJob]
