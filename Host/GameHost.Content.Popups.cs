@@ -3,9 +3,9 @@
 // a blank object holding the class the code fetches from the path, its serialized fields filled from
 // their types, with the children its views find by name. Every window also refers to the dialog
 // behaviour prefab of its kind, and holds an OK and a close button linked to its OnOKButtonClick and
-// OnHideButtonClick, as the editor links them. The table below gives only what the code cannot tell:
-// a path whose class has another name, the editor's links of buttons to handlers, an animation's
-// event and the values a job needs.
+// OnHideButtonClick, as the editor links them, and its own controls (Controls, by its class) linked to
+// theirs. The table below gives only what the code cannot tell: a path whose class has another name,
+// the editor's links of buttons to handlers, an animation's event and the values a job needs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +50,36 @@ namespace Host
 			"UI/ListElements/League/LeagueListElement", "UI/ListElements/LevelUp/CurrencyWelcomeBonusListElement", "UI/ListElements/LevelUp/EmptyLevelUpListElement",
 			"UI/ListElements/LevelUp/EquipmentLevelUpListElement", "UI/ListElements/LevelUp/FeatureLevelUpListElement", "UI/ListElements/LevelUp/MechLevelUpListElement",
 			"UI/ListElements/LevelUp/PremiumWelcomeBonusListElement",
+		};
+
+		// The windows' own controls beside their OK and close, linked to their handlers as the editor links
+		// them, by the window's class (or a class it is made from): each handler with the field holding its
+		// control (a button, or another object or event made one), or with none where no field shows it (a
+		// button named after it).
+		private static readonly Dictionary<string, (string Field, string Method)[]> Controls = new Dictionary<string, (string Field, string Method)[]>
+		{
+			{ "AccountDetailsBuyPopup", new[] { ("_purchaseButton", "Purchase") } },
+			{ "AccountSuspendedPopup", new[] { ((string)null, "OnContactSupportClick") } },
+			// The rename popup's field, tapped (focused) or typed in, restarts its check; its close is ignored meanwhile.
+			{ "ChangeNicknamePopup", new[] { ("_inputText", "OnInputGotFocus"), ("_inputText.onValueChanged", "OnInputValueChanged"), (null, "OnCloseButtonClick") } },
+			// The game modes' buttons: the random mode's (its label), the new mode's and the skirmish's (shown while they are open).
+			{ "ChooseGameModePopup", new[] { ("_randomModeButtonText", "FindRandomMatch"), ("_newModeAvailable", "FindNewModeMatch"), ("_skirmishAvailable", "FindSkirmishMatch") } },
+			{ "FacebookConflictPopup", new[] { ((string)null, "Attach") } },
+			{ "FacebookNeedToLoginPopup", new[] { ((string)null, "OnConnectFacebookClick") } },
+			// Every festival notice: its social button shows the festival's link, its open button the festival.
+			{ "FestivalInfoPopup`1", new[] { ("_socialButton", "OnInfoButtonClick"), (null, "OnOpenButtonClick") } },
+			{ "FestivalMoneyGiftPopup", new[] { ((string)null, "SendGift") } },
+			{ "GameCenterPopup", new[] { ("_battleTagPanel", "CopyBattleTag") } },
+			{ "PresetsChoosePopup", new[] { ((string)null, "OnInfoClicked") } },
+			{ "PromotionPopup", new[] { ("_okButton._baseButton", "TryPromoteItem"), (null, "ShowPromotionStatList") } },
+			{ "PromotionStatsListPopup", new[] { ("_okButton._baseButton", "TryPromoteItem") } },
+			{ "RateUsPopup", new[] { ((string)null, "OnLaterButtonClick") } },
+			{ "ReferralBonusPopup", new[] { ((string)null, "OnOkClick") } },
+			{ "SaleConfirmationPopup", new[] { ("okButton", "OnSellClick"), (null, "OnCloseClick") } },
+			{ "SalePopup", new[] { ((string)null, "OnSellClick") } },
+			{ "ScreenPreferencesPopup", new[] { ("_selectBtn", "OnSelectClick") } },
+			{ "ShardsSellPopup", new[] { ("_plusButton", "OnPlusClicked"), ("_minusButton", "OnMinusClicked"), ("_okButton", "OnSellClicked") } },
+			{ "VideoBonusPopup", new[] { ((string)null, "OnButtonClick") } },
 		};
 
 		// The dialog behaviour prefabs, by the window's field that names their kind (the base one for the rest).
@@ -129,6 +159,11 @@ namespace Host
 			Clicks(Popup("UI/Popups/Eula/EulaContentsPopup", null, ("BaseBehaviourPrefab", _behaviours["_systemPopupBehaviour"])), "AcceptEula", "Refresh");
 			Clicks(Popup("UI/Popups/Eula/EulaNotificationPopup", null, ("BaseBehaviourPrefab", _behaviours["_systemPopupBehaviour"])), "ReadEula", "AcceptEula");
 			Popup("UI/Popups/PremiumPopup", null, ("_premiumProductsSku", new List<string> { "premium_week", "premium_month" }));
+			// A feedback option is a toggle, which adds or takes away its tag.
+			var option = (Component)ValueAt(Loaded<GameUI.FeedbackPopup>("UI/Popups/FeedbackPopup"), "_optionPrefab");
+			Listen(option, ((UnityEngine.UI.Toggle)Built(option.gameObject, "UnityEngine.UI.Toggle")).onValueChanged, new Handler("OnValueChanged"));
+			// The buffs block (built with the screens) of the game mode choice and the squad: its add button opens the buff shop.
+			Clicks(Loaded<MVCS.View.Buffs.BattleBuffsView>("UI/Popups/Buffs/BuffsForBattleBlock"), "OnAddClick");
 			RewardPopup();
 			RegisterDefinitions();
 		}
@@ -168,7 +203,7 @@ namespace Host
 		/// <summary>
 		/// Builds the prefab at path holding the class (null: the one the path's last name names) with
 		/// the values given, its rows of buttons in a column; a window refers to its dialog behaviours
-		/// and holds its OK and close buttons.
+		/// and holds its own controls (Controls) and its OK and close buttons.
 		/// </summary>
 		private static Component Popup(string path, string className, params (string Field, object Value)[] values)
 		{
@@ -182,6 +217,14 @@ namespace Host
 			foreach (System.Reflection.FieldInfo f in SerializedFields(root.GetType()))
 				if (f.FieldType == typeof(GameUI.DialogBehaviour) && f.GetValue(root) != null && ((Component)f.GetValue(root)).transform.parent == root.transform)
 					SetPath(root, f.Name, _behaviours.ContainsKey(f.Name) ? _behaviours[f.Name] : _behaviours["BaseBehaviourPrefab"]);
+			(string Field, string Method)[] controls;
+			for (Type t = root.GetType(); t != typeof(GameUI.Window); t = t.BaseType)
+				if (Controls.TryGetValue(t.Name, out controls))
+					foreach (var control in controls)
+						if (control.Field == null)
+							Clicks(root, control.Method);
+						else
+							SetPath(root, control.Field, new Handler(control.Method));
 			return Clicks(root, "OnOKButtonClick", "OnHideButtonClick");
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BattleMechs.Client.Api.V1.Matchmaking2;
 using BattleMechs.Client.Message;
 using Game.Core;
 using GameUI;
@@ -34,7 +35,7 @@ namespace Tests.Menu
 				garage.customParamsMessage.minNameLength = 3;
 				garage.customParamsMessage.maxNameLength = 16;
 				garage.fullPlayer.freeRenames = 1;
-				// The walker is also made of 40 shards, of which the player holds 50.
+				// The walker is also made of 40 shards, of which the player holds 90.
 				garage.customParamsMessage.ShardsFeatureEnabled = true;
 				garage.customParamsMessage.ShardsInfoMessage.List = new Collection<ShardInfoMessage> { new ShardInfoMessage { Id = Shard, IconKey = Shard, LocaleKey = Shard, SellPriceSoft = 10, SkuList = new Collection<string>() } };
 				garage.types.mechTypes = new Collection<MechFullTypeMessage> { new MechFullTypeMessage { id = "walker", level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), shardPrice = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 40 } } } };
@@ -46,7 +47,30 @@ namespace Tests.Menu
 					Mechs = new Collection<BattleMechs.Client.Message.balance.MechBalance> { new BattleMechs.Client.Message.balance.MechBalance { TypeId = "walker", Level = 1, Rank = 1, HealthPoints = 100 }, new BattleMechs.Client.Message.balance.MechBalance { TypeId = "walker", Level = 1, Rank = 2, HealthPoints = 150 } },
 					Equips = new Collection<BattleMechs.Client.Message.balance.EquipBalance> { new BattleMechs.Client.Message.balance.EquipBalance { TypeId = "gun", Level = 1, Rank = 1 } },
 				} });
-				garage.fullPlayer.Shards = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 50 } };
+				garage.fullPlayer.Shards = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 90 } };
+				// Items can be sold; two more walkers wait outside the hangar, one to sell and one to promote.
+				garage.customParamsMessage.itemsSaleEnabled = true;
+				garage.fullPlayer.mechs.Add(Outside("m2"));
+				garage.fullPlayer.mechs.Add(Outside("m3"));
+				// Three modes are open: beacon rush, the new king of the hill and, for a day, a skirmish of
+				// team deathmatch; the permanent festival runs.
+				long day = garage.timeMessage.millis + 24 * 60 * 60 * 1000;
+				garage.customParamsMessage.modes = new ModesMessage { modeParamsList = new Collection<ModeParams>
+				{
+					new ModeParams { modeName = "BeaconRush", modeType = "Default", modeEnabled = true },
+					new ModeParams { modeName = "KingOfHill", modeType = "Default", modeEnabled = true, NewMode = true, modeFinish = day },
+					new ModeParams { modeName = "TeamDeathmatch", modeType = "Skirmish", modeEnabled = true, modeFinish = day },
+				} };
+				garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new BattleMechs.Client.Message.Gacha.GarageBadgeMessage
+				{
+					Id = "permanent", GachaPresetType = "PERMANENT_GACHA", EntryPoint = global::Host.GameHost.FestivalEntryPoint,
+					DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
+				});
+				Reply("gacha/container/list/PERMANENT_GACHA", new BattleMechs.Client.Message.Gacha.GachaClientSettings
+				{
+					Gachas = new Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings>(),
+					PermaGachaBonusSettings = new BattleMechs.Client.Message.Gacha.PermaGachaBonusSettings(),
+				});
 				garage.products.productsLite = new Collection<ProductLiteMessage>
 				{
 					new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 },
@@ -60,12 +84,21 @@ namespace Tests.Menu
 			return container;
 		}
 
-		/// <summary>Clicks the button of the object at the path under the root, as a pointer click does.</summary>
+		// A walker outside the hangar, whose promotion costs nothing.
+		private static MechMessage Outside(string id)
+		{
+			MechMessage mech = ShopJobTests.Mech(id, 1);
+			mech.hangarSlot = mech.presetIndex = -1;
+			mech.hardFastUpgradeCost = 0;
+			return mech;
+		}
+
+		/// <summary>Clicks the control of the object at the path under the root, as a touch does.</summary>
 		public static void Click(Component root, string path)
 		{
 			Transform at = root.transform.Find(path);
 			Assert.True(at != null, root.name + " has no " + path);
-			at.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.True(EventSystem.Click(at.gameObject), root.name + ": " + path + " took no click");
 		}
 
 		// The menu shows its screen, over which dialogs show.
@@ -292,9 +325,11 @@ namespace Tests.Menu
 		}
 
 		// A name typed in the rename popup is checked by the server as its field's editing ends; a valid
-		// one enables the rename button, whose click renames the player. An empty one shows its error.
+		// one enables the rename button and shows its check mark, which goes while the name is typed again
+		// (the close waits meanwhile), and the rename button renames the player. An empty one shows its
+		// error. The close closes the popup.
 		[AppJob]
-		public void TheRenamePopupsButtonRenamesThePlayerToAValidNewName()
+		public void TheRenamePopupChecksTheNameTypedItsButtonRenamesThePlayerAndItsCloseClosesIt()
 		{
 			BootMenu();
 			Reply("player/checkname", new RenameResponse { errors = new Collection<RenameError>() });
@@ -304,10 +339,11 @@ namespace Tests.Menu
 			ButtonForPopup rename = popup.buttons.ButtonList[1];
 			Action<string> type = name =>
 			{
-				field.OnPointerClick(new PointerEventData(EventSystem.current));
+				Assert.True(EventSystem.Click(field.gameObject));
 				field.text = name;
 				field.DeactivateInputField();
 			};
+			Func<bool> checkedOk = () => popup.transform.Find("_nameOkIcon").gameObject.activeSelf;
 
 			type("");
 			Assert.True(popup.transform.Find("_errorText").gameObject.activeSelf);
@@ -315,9 +351,18 @@ namespace Tests.Menu
 			Assert.False(rename.button.interactable);
 
 			type("Ace");
-			Assert.True(RunUntil(() => rename.button.interactable && !Player.waitResponse), Log);
-			rename.button.OnPointerClick(new PointerEventData(EventSystem.current));
-			Assert.True(RunUntil(() => Player.name == "Ace" && popup == null), Log);
+			Assert.True(RunUntil(() => rename.button.interactable && !Player.waitResponse && checkedOk()), Log);
+			field.text = "Aces";
+			Assert.False(checkedOk());
+			Click(popup, "OnCloseButtonClick");
+			type("Aces");
+			Assert.True(RunUntil(() => popup != null && checkedOk() && !Player.waitResponse), Log);
+			Assert.True(EventSystem.Click(rename.button.gameObject));
+			Assert.True(RunUntil(() => Player.name == "Aces" && popup == null), Log);
+
+			popup = (ChangeNicknamePopup)Opened("rename again", () => ChangeNicknamePopup.Create());
+			Click(popup, "OnCloseButtonClick");
+			Assert.True(RunUntil(() => popup == null), Log);
 		}
 
 		private static string Label(Component popup, string name)
@@ -366,6 +411,144 @@ namespace Tests.Menu
 			Assert.False(closed);
 			Click(popup, "OnOKButtonClick");
 			Assert.True(RunUntil(() => popup == null && reward == null && closed), Log);
+		}
+	}
+
+	// The popups' own controls, each clicked as a player taps it.
+	partial class PopupJobTests
+	{
+		// The menu back at the garage.
+		private static void Garage()
+		{
+			UIScreen.Show(ScreensManager.Screens.Garage);
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(ScreensManager.Screens.Garage)), Log);
+		}
+
+		// The start button offers the game modes: each mode's button starts the matchmaking of its modes,
+		// which the server joins (and the garage leaves); the choice's buffs block adds buffs in the shop.
+		[AppJob]
+		public void TheGameModeChoicesButtonsStartTheirMatchmakingAndItsBuffsBlockOpensTheBuffShop()
+		{
+			BootMenu();
+			ReplyHangar("matchmaking/join", new JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
+			ReplyHangar("matchmaking/leave", "");
+			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage { BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo>(), PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage() });
+			Func<Window> choice = () => Opened("game modes", () => { UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>().OnStartButtonClick(); return null; });
+			foreach (var (button, type, modes) in new[]
+			{
+				("_randomModeButtonText", GameType.Practice, new[] { GameMode.EXTERMINATION, GameMode.KING_OF_THE_HILL }),
+				("_newModeAvailable", GameType.Practice, new[] { GameMode.KING_OF_THE_HILL }),
+				("_skirmishAvailable", GameType.Skirmish, new[] { GameMode.DEATHMATCH }),
+			})
+			{
+				Garage();
+				MatchMakingController matchmaking = MenuContext.MatchmakingController;
+				Window popup = choice();
+				Click(popup, button);
+				Assert.True(RunUntil(() => popup == null && matchmaking.State == MatchmakerState.Joined), button + "\n" + Log);
+				Assert.Equal(type, matchmaking.GameType);
+				Assert.Equal(modes, matchmaking.GameModes);
+				Garage();
+				Assert.True(RunUntil(() => matchmaking.State == MatchmakerState.Idle), Log);
+			}
+
+			Window chooser = choice();
+			Click(chooser.GetComponentInChildren<MVCS.View.Buffs.BattleBuffsView>(), "OnAddClick");
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(ScreensManager.Screens.BuffShop)), Log);
+			// Back at the garage the choice shows again, to be closed.
+			Garage();
+			Assert.True(RunUntil(() => chooser.gameObject.activeInHierarchy), Log);
+			Click(chooser, "OnHideButtonClick");
+			Assert.True(RunUntil(() => chooser == null), Log);
+		}
+
+		// The shards sell popup's plus and minus step the count to sell by ten, and its sell sends the
+		// count: the server's answer is the player's wallet, and the count starts again.
+		[AppJob]
+		public void TheShardsSellPopupsPlusAndMinusSetTheCountThatItsSellSends()
+		{
+			BootMenu();
+			Reply("shard/sell", new SellResponse { soft = 200, Shards = new Collection<IdWithLong> { new IdWithLong { id = Shard, value = 70 } } });
+			var popup = (ShardsSellPopup)Opened("shards sell", () => ShardsSellPopup.Create(Shard));
+
+			foreach (string button in new[] { "_plusButton", "_plusButton", "_minusButton", "_plusButton" })
+				Click(popup, button);
+			Assert.Equal("20", Label(popup, "_currentShardsText"));
+			Assert.Equal("200", Label(popup, "_currentPriceText"));
+			Click(popup, "_okButton");
+
+			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.Generic(Shard)) == 70 && Label(popup, "_currentShardsText") == "0"), Log);
+			Assert.Equal(200, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.SOFT));
+			Assert.Equal("70", Label(popup, "_totalShardsCountText"));
+			Click(popup, "OnHideButtonClick");
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
+		// A mech's sale popup asks to confirm its sell; the confirmation's close goes back to the sale
+		// popup, and its sell sends the sale: the garage the server gives after it has no such mech.
+		[AppJob]
+		public void TheSalePopupsSellIsConfirmedAndSentAndTheConfirmationsCloseGoesBack()
+		{
+			BootMenu();
+			Reply("mech/sell", new SellResponse { soft = 300 });
+			Reply("mech/all", new MechMessageList { mechs = new Collection<MechMessage>(Player.ServerPlayerData.mechs.Where(m => m.id != "m2")) });
+			Reply("equipment/all", new Collection<Equipment>());
+			var sale = (SalePopup)Opened("sale", () => SalePopup.Create(UpgradeType.mech, "m2"));
+
+			var confirmation = (SaleConfirmationPopup)Opened("sale confirmation", () => { Click(sale, "OnSellClick"); return null; });
+			Assert.True(RunUntil(() => sale == null), Log);
+			sale = (SalePopup)Opened("sale again", () => { Click(confirmation, "OnCloseClick"); return null; });
+			Assert.True(RunUntil(() => confirmation == null), Log);
+			confirmation = (SaleConfirmationPopup)Opened("sale confirmation", () => { Click(sale, "OnSellClick"); return null; });
+			Click(confirmation, "okButton");
+
+			Assert.True(RunUntil(() => confirmation == null && Player.garage.GetMechById("m2") == null), Log);
+			Assert.Equal(300, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.SOFT));
+		}
+
+		// The other popups' own buttons: rate-us later asks for feedback instead, the video bonus asks the
+		// ads for its ad, the referral bonus's OK shows the referrals, a festival notice's open shows the
+		// festival, the clan gift's send shows the bank that gifts its sender back, and the promotion's
+		// promote is sent, the server's mech promoted.
+		[AppJob]
+		public void EachPopupsOwnButtonDoesItsJob()
+		{
+			BootMenu();
+			Window rateUs = Opened("rate us", () => RateUsPopup.Create(false, "menu", null));
+			Window feedback = Opened("feedback", () => { Click(rateUs, "OnLaterButtonClick"); return null; });
+			Assert.True(RunUntil(() => rateUs == null) && feedback is FeedbackPopup, Log);
+			Click(feedback, "OnHideButtonClick");
+
+			var placement = VideoAdInGame.PostcombatPopupIncreaseReward;
+			UnityEngine.Advertisements.Advertisement.TestSetAdReady(placement.ToString(), UnityEngine.Advertisements.ShowResult.Finished);
+			bool watched = false;
+			Window bonus = Opened("video bonus", () => VideoBonusPopup.Create(100, 10, 50, ad => PlayerContext.AdsService.ShowAd(ad, () => watched = true, null)));
+			Click(bonus, "OnButtonClick");
+			Assert.True(RunUntil(() => bonus == null && watched), Log);
+			Assert.False(UnityEngine.Advertisements.Advertisement.IsReady(placement.ToString()));
+
+			Window referral = Opened("referral bonus", () => ReferralBonusPopup.Create(new List<Game.Mail.InviterRewardMailMessage>()));
+			Click(referral, "OnOkClick");
+			Assert.True(RunUntil(() => referral == null && Tests.Screens.ScreenJobTests.Showing(ScreensManager.Screens.Referrals)), Log);
+
+			var announcement = new Game.Inbox.FestivalPopupAnnouncementNotification(FestivalPopupMode.Announcement) { TransitionType = MVCS.Services.Happenings.HappeningPreset.Type.Permanent };
+			Window festival = Opened("festival notice", () => FestivalPopupFactory.Create(announcement));
+			Click(festival, "OnOpenButtonClick");
+			Assert.True(RunUntil(() => festival == null && Tests.Screens.ScreenJobTests.Showing(ScreensManager.Screens.PermanentGacha)), Log);
+
+			Window gift = Opened("clan gift", () => FestivalMoneyGiftPopup.Create(new Game.Mail.ClanGiftMailMessage(Inbox("CLAN_GIFT", "SENDER_ID", "p7", "SENDER_NAME", "Mate")), null));
+			Click(gift, "SendGift");
+			Assert.True(RunUntil(() => gift == null && Tests.Screens.ScreenJobTests.Showing(ScreensManager.Screens.BankFestival)), Log);
+			Assert.Equal("Mate", Label(MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<BankClanmateFestivalScreenPart>(), "nickname"));
+
+			MechMessage promoted = Outside("m3");
+			promoted.rank = 2;
+			Reply("mech/fastupgrade2", new UpgradeEndResponse { id = "m3" });
+			Reply("mech/info/m3", promoted);
+			Window promotion = Opened("promotion", () => PromotionPopup.CreatePromotionPopup(Player.garage.GetMechInfoById("m3"), "garage"));
+			Click(promotion, "_okButton/_baseButton");
+			Assert.True(RunUntil(() => promotion == null && Player.garage.GetMechInfoById("m3").Rank == 2), Log);
+			Garage();
 		}
 	}
 

@@ -13,7 +13,7 @@ namespace BattleMechs.Client.Api.V1.Matchmaking2
 		BOTS,
 		Practice,
 		Skirmish,
-		SKIRMISH,
+		SKIRMISH = Skirmish, // the skirmish as the modes' params name it; the menu reads it as Skirmish
 		Squad,
 		Duel,
 		BM_GT_CUSTOM,
