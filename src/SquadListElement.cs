@@ -127,6 +127,7 @@ public class SquadListElement : BasePlayerListElement
             case Relation.Friend:
                 clanPlayerProfileWrapper = new ClanPlayerProfileWrapper((PlayerProfile)FriendData);
                 break;
+            case Relation.ClanMember:
             case Relation.Clanmate:
                 clanPlayerProfileWrapper = new ClanPlayerProfileWrapper((PlayerProfile)ClanPlayerProfileWrapperData);
                 break;

@@ -57,13 +57,21 @@ namespace Tests.Social
 
 		private static ChannelMessageEnvelop ClanMessage(string sender, string text, int minutes)
 		{
+			return Message(new ClanChannel(11), sender, text, minutes);
+		}
+
+		private static ChannelMessageEnvelop Message(Channel channel, string sender, string text, int minutes)
+		{
 			var stream = new MemoryStream();
-			ProtoBuf.Serializer.Serialize(stream, new TextMessage { Channel = new ClanChannel(11), SenderId = sender, Text = text });
+			ProtoBuf.Serializer.Serialize(stream, new TextMessage { Channel = channel, SenderId = sender, Text = text });
 			return new ChannelMessageEnvelop { Id = sender + minutes, CreatedAt = new DateTime(2026, 1, 2, 0, minutes, 0, DateTimeKind.Utc), Data = stream.ToArray() };
 		}
 
 		private static void Replies()
 		{
+			// The player's garage as shipped, with the duel on.
+			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<duelEnabled>false<", "<duelEnabled>true<"));
 			ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
 			{
 				ChangeNamePrice = new Price(), CreateClanPrice = new Price(), MaxClanParticipantsCount = 30,
@@ -109,12 +117,32 @@ namespace Tests.Social
 			return Manager.currentScreen;
 		}
 
-		// The clan screen, showing the clan the server now gives (none: the no-clan tabs).
+		// Taps the control at the path under the root, as a touch does, once it shows (a screen a
+		// dialog hid shows again once the dialog has gone).
+		private static void Tap(Component root, string path)
+		{
+			Transform control = root.transform.Find(path);
+			Assert.True(control != null && RunUntil(() => control.gameObject.activeInHierarchy) && UnityEngine.EventSystems.EventSystem.Click(control.gameObject), root.name + " has no control " + path + "\n" + Log);
+		}
+
+		private static HangarViewUIScreenPart Garage
+		{
+			get { return Manager.currentScreen.GetComponentInChildren<HangarViewUIScreenPart>(); }
+		}
+
+		// The lobby the garage's squad button's mode popup (the duel is on) opens with its button.
+		private static UIScreen Lobby(Screen screen, string button)
+		{
+			return Open(screen, () => Tap(Click.Opened("mode", () => { Tap(Garage, "_squadButton"); return null; }), button));
+		}
+
+		// The clan screen the garage's clan button opens, showing the clan the server now gives (none:
+		// the no-clan tabs).
 		private static ClanScreenPart ClanScreen(GetClanDetailsResponse clan)
 		{
 			BootMenu(Replies);
 			ReplyHangar("v1/clan/details", clan);
-			Open(Screen.Clan);
+			Open(Screen.Clan, () => Tap(Garage, Garage.transform.Find("_clanButton/_withBadge").gameObject.activeSelf ? "_clanButton/_withBadge" : "_clanButton/_withoutBadge"));
 			ClanScreenPart part = null;
 			Assert.True(RunUntil(() => (part = Manager.currentScreen.GetComponentInChildren<ClanScreenPart>()) != null && MenuContext.ClanController.IsClanMember == (clan.Clan != null)
 				&& part.GetComponentInChildren<ClanViewPanelElementListBase>() != null), Log);
@@ -148,16 +176,21 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => told == null), Log);
 		}
 
-		// The clan screen lists the recommended clans; a search by name finds one, whose row opens
-		// the clan's popup, and its join button sends the request.
+		// The clan screen lists the recommended clans; typing a name shows the clear button and a
+		// search finds the clan, whose row opens the clan's popup, and its join button sends the
+		// request; the clear button lists the recommended clans again.
 		[AppJob]
 		public void TheClanScreenListsClansFindsOneByNameAndSendsAJoinRequest()
 		{
 			var panel = ClanScreen(new GetClanDetailsResponse()).GetComponentInChildren<ClanViewPanelRecommendedClans>();
 			Assert.True(RunUntil(() => Lists.Rows<ClanFilterListElement>(panel).Count(row => row.Contains("Clan ")) == 2), Log);
+			var clear = panel.transform.Find("_clearSearchButton").gameObject;
+			var input = panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>();
+			Assert.False(clear.activeSelf);
 
-			panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>().text = "Clan 8";
-			Click.Click(panel, "_searchButton");
+			input.text = "Clan 8";
+			Assert.True(clear.activeSelf);
+			Tap(panel, "_searchButton");
 			var found = panel.transform.Find("_searchResult");
 			Assert.True(RunUntil(() => Lists.Rows<ClanFilterListElement>(found).Length == 1), Log);
 			Assert.Contains("Clan 8", Lists.Rows<ClanFilterListElement>(found)[0]);
@@ -166,6 +199,11 @@ namespace Tests.Social
 			ReplyHangar("v1/player/requests", new GetPlayerRequestsToClanResponse { Requests = new List<PlayerRequestToClan> { new PlayerRequestToClan { Clan = ClanOf(8), Status = ClanMembershipStatus.Pending } } });
 			Sent(popup, "clan/button_send_request");
 			Assert.True(RunUntil(() => MenuContext.ClanController.GetActiveRequestsCount() == 1), Log);
+
+			Tap(panel, "_clearSearchButton");
+			Assert.True(RunUntil(() => Lists.Rows<ClanFilterListElement>(panel).Count(row => row.Contains("Clan ")) == 2 && Lists.Rows<ClanFilterListElement>(found).Length == 0), Log);
+			Assert.Equal("", input.text);
+			Assert.False(clear.activeSelf);
 		}
 
 		// The player's own clan lists its members; its invites and requests tab lists a player's
@@ -256,21 +294,33 @@ namespace Tests.Social
 			popup.Close();
 		}
 
-		// The squad the garage's squad button makes lists its members in their slots and the
-		// player's clanmates to invite; the leader's slot changes the leader through the list of
-		// members, and the change is sent.
+		// The squad of the given players, the first its leader.
+		private static Squads.Squad SquadOf(params string[] players)
+		{
+			return new Squads.Squad { Slots = players.Select(player => (Squads.Squad.Slot)new Squads.Squad.OnlineMember { PlayerId = player }).ToList() };
+		}
+
+		// The row's click shows the player's popup.
+		private static void ShowsThePlayer(Component row)
+		{
+			Click.Opened("player", () => { Tap(row, "OnRowClicked"); return null; }).Close();
+		}
+
+		// The squad the garage's squad button's mode popup makes lists its members in their slots and
+		// the player's clanmates to invite, a clanmate's row showing the player; the leader's slot
+		// changes the leader through the list of members, and the change is sent.
 		[AppJob]
 		public void TheSquadListsItsRowsAndItsLeaderIsChangedThroughItsList()
 		{
 			InClan(MyClan());
-			var squad = new Squads.Squad { Slots = new List<Squads.Squad.Slot> { new Squads.Squad.OnlineMember { PlayerId = Me }, new Squads.Squad.OnlineMember { PlayerId = "p2" } } };
-			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = squad });
-			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = squad });
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me, "p2") });
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf(Me, "p2") });
 			ReplyHangar("squads-v2/change-leader", "");
-			var screen = Open(Screen.Squad, () => MenuContext.DuelSquadUiService.SquadJoinOrCreate(null));
+			var screen = Lobby(Screen.Squad, "OnCreateSquadClick");
 
 			Assert.True(RunUntil(() => Lists.Rows<SquadListElement>(screen).Length == 2), Log);
 			Assert.Contains("Pilot p3", Lists.Rows<SquadListElement>(screen)[1]);
+			ShowsThePlayer(screen.GetComponentsInChildren<SquadListElement>()[1]);
 			SquadInfoElement mine = null;
 			Assert.True(RunUntil(() => (mine = screen.GetComponentsInChildren<SquadInfoElement>().FirstOrDefault(slot => Lists.Rows<UnityEngine.UI.Text>(slot).Contains("Pilot " + Me))) != null), Log);
 			Assert.Contains(Lists.Rows<SquadInfoElement>(screen), slot => slot.Contains("Pilot p2"));
@@ -281,20 +331,119 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => popup == null), Log);
 		}
 
-		// The duel the garage's duel button makes lists the player's clanmates to invite.
+		// A duel team led by its first player.
+		private static Duels.DuelTeam TeamOf(params string[] players)
+		{
+			return new Duels.DuelTeam { LeaderId = players.FirstOrDefault(), Slots = players.Select(player => (Duels.DuelTeam.Slot)new Duels.DuelTeam.OnlineMember { PlayerId = player }).ToList() };
+		}
+
+		// The duel the player makes (as its master), with the player's team and the opponents' team.
+		private static void DuelReply(Duels.DuelTeam mine, Duels.DuelTeam opponents)
+		{
+			var maps = new Duels.DuelLocationConfig { GameModeLocations = new List<Duels.GameModeLocations> { new Duels.GameModeLocations { GameMode = BattleMechs.Client.Api.V1.Matchmaking2.GameMode.TDM, Location = new List<string> { "Springfield", "Hillside" } } } };
+			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse { DuelId = "duel-1", State = new Duels.Duel { MasterId = Me, Team1 = mine, Team2 = opponents, DuelPreferences = new Duels.DuelPreferences(), LocationConfig = maps } });
+			ReplyHangar("v1/duels/leave", "");
+		}
+
+		// The popup the control opens closes as the server answers its button's request (its refusal
+		// would show the duel's error).
+		private static void Sends(Window popup, string button)
+		{
+			Tap(popup, button);
+			Assert.True(RunUntil(() => popup == null), Log);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<DuelErrorPopup>());
+		}
+
+		// The duel the garage's squad button's mode popup makes lists the player's clanmates to
+		// invite, a clanmate's row showing the player; its master's change map button changes the
+		// map and its change leader button the team's leader, and its go to battle button sets the
+		// team ready, each sent, and goes to the duel's matchmaking.
 		[AppJob]
-		public void TheDuelListsItsRows()
+		public void TheDuelListsItsRowsAndSendsItsMapItsLeaderAndItsBattle()
 		{
 			InClan(MyClan());
-			var team = new Duels.DuelTeam { LeaderId = Me, Slots = new List<Duels.DuelTeam.Slot> { new Duels.DuelTeam.OnlineMember { PlayerId = Me } } };
-			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse { DuelId = "duel-1", State = new Duels.Duel { MasterId = Me, Team1 = team, Team2 = new Duels.DuelTeam(), DuelPreferences = new Duels.DuelPreferences() } });
-			ReplyHangar("v1/duels/leave", "");
-			var screen = Open(Screen.Duel, () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null));
+			DuelReply(TeamOf(Me, "p2", "p3"), TeamOf("p5"));
+			foreach (string route in new[] { "set-duel-preferences", "change-team-leader", "ready" })
+				ReplyHangar("v1/duels/" + route, "");
+			var screen = Lobby(Screen.Duel, "OnCreateDuelClick");
+			var duel = screen.GetComponentInChildren<DuelScreenPart>();
 
 			Assert.True(RunUntil(() => Lists.Rows<DuelListElement>(screen).Length == 2), Log);
 			Assert.Contains("Pilot p2", Lists.Rows<DuelListElement>(screen)[0]);
-			screen.GetComponentInChildren<DuelScreenPart>().OnLeaveDuelButtonClick();
-			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Garage)), Log);
+			ShowsThePlayer(screen.GetComponentInChildren<DuelListElement>());
+
+			// Another map of the popup's list, then its select button.
+			var preferences = Click.Opened("duel preferences", () => { Tap(duel, "_changeMap"); return null; });
+			var map = preferences.transform.Find("_contentMap").GetComponentsInChildren<DuelMapListElement>().Single(row => Lists.Rows<UnityEngine.UI.Text>(row).Contains(Game.Localization.Localization.GetText("map/hillside_name", true)));
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(map.GetComponentsInChildren<UnityEngine.UI.Toggle>().Single(toggle => toggle.group != null).gameObject));
+			Sends(preferences, "_selectBtn");
+
+			// The other member than the one the popup first picks, then its change button.
+			var leader = Click.Opened("duel leader", () => { Tap(duel, "_changeLeader"); return null; });
+			var rows = leader.GetComponentsInChildren<DuelChangeTeamLeaderElement>();
+			Assert.Equal(2, rows.Length);
+			Tap(rows[1], "_toggle");
+			Sends(leader, "_changeText");
+
+			Tap(duel, "_gotoBattleButton/_gotoBattleButton");
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.MatchmakingDuel)), Log);
+			Manager.currentScreen.GetComponentInChildren<MatchmakingDuelUI>().OnClickCancel();
+			Left();
+		}
+
+		// Back in the garage from a left squad or duel, once the hangar client, let out of the lobby's
+		// server, has joined the current one again.
+		private static void Left()
+		{
+			bool left = false;
+			Assert.True(RunUntil(() => (left |= ApplicationContext.HangarClient.State != HangarClientState.READY) && ApplicationContext.HangarClient.State == HangarClientState.READY
+				&& Tests.Screens.ScreenJobTests.Showing(Screen.Garage), 2000), Log);
+		}
+
+		// The lobby's chat button opens its chat: a message typed and sent with its send button
+		// comes back on the lobby's channel and shows.
+		private static T LobbyChat<T>(Component lobby, Channel channel, string text) where T : ChatUI
+		{
+			ReplyHangar("v1/publish_chat_message", new TextMessage { Channel = channel, SenderId = Me, Text = text });
+			ReplyHangar("v1/publish_chat_message.event", Message(channel, Me, text, 3));
+			Tap(lobby, "_chatButton/OpenChat");
+			T chat = null;
+			Assert.True(RunUntil(() => (chat = UnityEngine.Object.FindObjectOfType<T>()) != null && chat.isOpen), Log);
+			chat.transform.Find("_inputField").GetComponent<UnityEngine.UI.InputField>().text = text;
+			Tap(chat, "_sendButton");
+			Assert.True(RunUntil(() => Lists.Rows<ChatMessageElement>(chat).Any(row => row.Contains(text))), Log);
+			Assert.Equal("", chat.transform.Find("_inputField").GetComponent<UnityEngine.UI.InputField>().text);
+			chat.Hide();
+			return chat;
+		}
+
+		// The squad's and the duel's chats, each opened by its chat button, send a message that comes
+		// back on their channel; once the squad's leader hands the lead on through the screen's change
+		// leadership button, the chat opens by itself for the member the player has become.
+		[AppJob]
+		public void TheSquadAndDuelChatsSendAMessageThatComesBackOnTheirChannel()
+		{
+			InClan(MyClan());
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me, "p2") });
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf(Me, "p2") });
+			ReplyHangar("squads-v2/change-leader", "");
+			ReplyHangar("squads-v2/leave", "");
+			var squad = Lobby(Screen.Squad, "OnCreateSquadClick").GetComponentInChildren<SquadUI>();
+			var chat = LobbyChat<SquadChatUI>(squad, new SquadChannel("squad-1"), "Squad up");
+
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf("p2", Me) });
+			var popup = Click.Opened("squad leadership", () => { Tap(squad, "OnChangeLeadershipButtonClick"); return null; });
+			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("squad/squadwindow_button_changeleader", true))), "_button");
+			Assert.True(RunUntil(() => chat.isOpen && Lists.Rows<ChatMessageElement>(chat).Any(row => row.Contains("Squad up"))), Log);
+			chat.Hide();
+			squad.OnLeaveSquadButtonClick();
+			Left();
+
+			DuelReply(TeamOf(Me), new Duels.DuelTeam());
+			var duel = Lobby(Screen.Duel, "OnCreateDuelClick").GetComponentInChildren<DuelScreenPart>();
+			LobbyChat<DuelChatUI>(duel, new DuelChannel("duel-1"), "Ready?");
+			duel.OnLeaveDuelButtonClick();
+			Left();
 		}
 
 		// The garage's clan chat button, showing a message has come, opens the clan chat, which shows
