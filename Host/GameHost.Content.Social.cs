@@ -175,7 +175,7 @@ namespace Host
 
 		/// <summary>
 		/// The chats of the UI root: the screens' chat window, where the lobbies' chat buttons open
-		/// their chats, and the clan chat part, whose button (with and without a badge) opens the clan chat.
+		/// their chats (and which a buffs block closes), and the clan chat part, whose button (with and without a badge) opens the clan chat.
 		/// </summary>
 		private static void ChatPart(GameObject parts)
 		{

@@ -333,8 +333,6 @@ namespace Host
 			foreach (string part in new[] { "GameUI.StartMatchScreenPart", "GameUI.RecommendationUIScreenPart", "ChatScreenPart" })
 				Built(BlankChild(parts, part), part);
 			ChatPart(parts);
-			// The screens' chat window (which a buffs block closes) is the one the chat part opens.
-			Set(screens.GetComponent<GameUI.ScreensManager>(), "_chatUiManager", ValueAt(parts.GetComponentInChildren<ChatScreenPart>(true), "_chatWindow"));
 			Add(parts, "GameUI.ScreenPartsContainer");
 
 			GameObject dialogs = Child(uiRoot, "DialogManager");
