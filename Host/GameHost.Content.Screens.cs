@@ -19,14 +19,26 @@ namespace Host
 		private const string MechSlot = "Garage/MechSlot";
 		private const string NewsSlot = "UI/Inbox/NewsSlot";
 
+		/// <summary>The id of the festival's currency, the resource panel's festival row's.</summary>
+		public const string FestivalCurrency = "FEST";
+
 		private static void RegisterScreens()
 		{
-			// The resource panels: the panel a screen's settings instantiate, and its currency rows.
+			// The resource panels: the panel a screen's settings instantiate, and its rows, each shown
+			// by its own check: the player's level (no plus), the research points, gold, silver,
+			// influence, a shard the screen names (an optional row, shown by the screen's message) and
+			// the festival's currency (while the permanent festival takes it).
 			GameObject panel = Build("UI/ResourcePanel", "ResourcePanel").gameObject;
 			var currencies = new[]
 			{
+				SubPanel("UI/ResourcePanel/Experience", "GameUI.ExperienceSubPanel", false),
+				SubPanel("UI/ResourcePanel/WP", "GameUI.WPSubPanel"),
 				SubPanel("UI/ResourcePanel/Gold", "GameUI.GoldSubPanel"),
 				SubPanel("UI/ResourcePanel/Silver", "GameUI.SilverSubPanel"),
+				SubPanel("UI/ResourcePanel/Influence", "GameUI.InfluenceSubPanel"),
+				SubPanel("UI/ResourcePanel/Shards", "GameUI.ShardsSubPanel", true, true),
+				SubPanel("UI/ResourcePanel/Festival", "GameUI.FestivalSubPanel", true, false, ("currencyId", FestivalCurrency),
+					("happeningPresets", new List<MVCS.Services.Happenings.HappeningPreset.Type> { MVCS.Services.Happenings.HappeningPreset.Type.Permanent })),
 			};
 			var resources = ("_resourcePanelSettings", (object)new Part("ResourcePanelSettings", ("PanelPrefab", panel), ("SubPanels", currencies)));
 			var generic = ("_resourcePanelSettings", (object)new Part("GenericResourcePanelSettings", ("PanelPrefab", Build("UI/GenericResourcePanel", "GenericResourcesPanel").gameObject),
@@ -34,48 +46,92 @@ namespace Host
 
 			// The monopoly lottery's dice, a 3D object its widget copies and renders.
 			Component dice = Build("UI/Gacha/Dice", "MVCS.View.Gacha.Lottery.Widgets.DiceController");
-			// The controls the garage puts over its mechs' slots.
-			Component slotControl = Build("UI/Garage/MechSlotControl", "GameUI.MechSlotFollowingControl", ("mech3DList", null));
+			// The controls the garage puts over its mechs' slots, each a button.
+			Component slotControl = Build("UI/Garage/MechSlotControl", "GameUI.MechSlotFollowingControl", ("mech3DList", null), ("gameObject", new Handler("OnClick")));
 
 			var screens = new Dictionary<Screens, (string Class, (string Field, object Value)[] Values)>
 			{
 				{ Screens.Garage, ("GameUI.GarageScreen", new[] { Scene3D(Garage3D), ChildPart("GameUI.HangarViewUIScreenPart", ("_equipButtonPrefab", slotControl), ("_openSlotButtonPrefab", slotControl), ("_fillSlotButtonPrefab", slotControl), ("_slotNamePrefab", slotControl),
 					// The hangar's panels of the chests and its lottery banner.
-					("#chestsInfoPanel", new Part("MVCS.View.Chest.ChestsInfoPanelView")), ("#battleChestsInfoPanel", new Part("MVCS.View.Chest.Battle.BattleChestsInfoPanelView")), ("#lotteryBanner", new Part("GameUI.Hangar.LotteryBanners.LotteryBannerView", ("#container", new Part("UnityEngine.CanvasGroup"))))), resources }) },
-				{ Screens.ChangeMech, ("GameUI.ChangeMechScreen", new[] { Scene3D(Garage3D), ChildPart("GameUI.MechsSwitchUIScreenPart", ("shopDepotTab.tabButtons", Tabs(2))), resources }) },
-				{ Screens.MechView, ("GameUI.MechViewScreen", new[] { Scene3D(MechView3D), ChildPart("GameUI.MechViewUIScreenPart") }) },
+					("#chestsInfoPanel", new Part("MVCS.View.Chest.ChestsInfoPanelView")), ("#battleChestsInfoPanel", new Part("MVCS.View.Chest.Battle.BattleChestsInfoPanelView")), ("#lotteryBanner", new Part("GameUI.Hangar.LotteryBanners.LotteryBannerView", ("#container", new Part("UnityEngine.CanvasGroup")))),
+					// Its buttons: change and equip the mech, the quests, laboratory and league (each
+					// with and without a badge), the buff shop, the player's name (the profile), the
+					// promo panel's offers and its drone.
+					("_changeMechButton", new Handler("OnMechSwitchClick")), ("_equipMechButton", new Handler("OnMechEquipClick")),
+					("_questListButton._withoutBadge", new Handler("OnQuestsClick")), ("_questListButton._withBadge", new Handler("OnQuestsClick")),
+					("_laboratoryButton._withoutBadge", new Handler("OnLabClick")), ("_laboratoryButton._withBadge", new Handler("OnLabClick")),
+					("_leagueButton._withoutBadge", new Handler("OnLeagueButtonClick")), ("_leagueButton._withBadge", new Handler("OnLeagueButtonClick")),
+					("_buffButton", new Handler("OnBuffShopButtonClick")), ("_playerName", new Handler("OnProfileClick")), ("_promoPanel._spMech", new Handler("OnPromoClick")),
+					("_promoPanel._spDron", new Handler("OnPromoClick")), ("_promoPanel._spNoContent", new Handler("OnPromoClick")), ("_promoPanel._promoMech", new Handler("OnPromoClick")),
+					("_promoPanel._dron", new Handler("OnDronClick"))), resources }) },
+				{ Screens.ChangeMech, ("GameUI.ChangeMechScreen", new[] { Scene3D(Garage3D), ChildPart("GameUI.MechsSwitchUIScreenPart", ("shopDepotTab.tabButtons", Tabs(2)),
+					// Its buttons: assign the mech (with or without its upgrade beside), buy, upgrade or
+					// promote it, its info, sale, view (the skins' button when it has skins) and shards.
+					("setAndUpgradeMechButton._baseButton", new Handler("OnMechAssignClick")), ("setMechButton._baseButton", new Handler("OnMechAssignClick")),
+					("buyMechButton._baseButton", new Handler("OnMechBuyClick")), ("upgradeButton._baseButton", new Handler("OnMechUpgradeClick")),
+					("promoteButton._baseButton", new Handler("OnMechUpgradeClick")), ("infoButton", new Handler("OnInfoButtonClicked")), ("saleButton", new Handler("OnSellButtonClicked")),
+					("viewButton", new Handler("OnMechViewClick")), ("skinButton", new Handler("OnMechViewClick")), ShardsBlock()), resources }) },
+				{ Screens.MechView, ("GameUI.MechViewScreen", new[] { Scene3D(MechView3D), ChildPart("GameUI.MechViewUIScreenPart", ("_btnBuySkin", new Handler("OnBuySkinClick")), ("_btnEquipSkin", new Handler("OnEquipSkinClick")),
+					("_btnShareSnapshot", new Handler("OnShareButtonClick")), ("_btnShowPanel", new Handler("OnShowSkinsClick")), ("_btnHidePanel", new Handler("OnShowSkinsClick"))) }) },
 				{ Screens.QuestsScreen, ("MVCS.View.Quests.QuestsScreenView", new (string, object)[0]) },
 				{ Screens.MechEquip, ("GameUI.MechEquipScreen", new[] { Scene3D(Garage3D), ChildPart("GameUI.EquipSlotsUIScreenPart"), resources }) },
-				{ Screens.ChangeEquipment, ("GameUI.ChangeEquipmentScreen", new[] { Scene3D(Garage3D), ChildPart("GameUI.WeaponEquipUIScreenPart"), resources }) },
+				{ Screens.ChangeEquipment, ("GameUI.ChangeEquipmentScreen", new[] { Scene3D(Garage3D), ChildPart("GameUI.WeaponEquipUIScreenPart", ("saleButton", new Handler("OnSellButtonClicked")), ("infoButton", new Handler("OnInfoButtonClicked")),
+					("buyButton._baseButton", new Handler("OnBuyButtonClicked")), ("upgradeButton._baseButton", new Handler("OnUpgradeButtonClicked")),
+					("promoteButton._baseButton", new Handler("OnUpgradeButtonClicked")), ShardsBlock(),
+					// The equip buttons of its two button groups (alone, and beside the upgrade).
+					("toggleEquipmentButtons", new[] { new Part("GameUI.ShopActionButtonController"), new Part("GameUI.ShopActionButtonController") })), resources }) },
 				{ Screens.Bank, ("GameUI.BankScreen", new[] { ChildPart("GameUI.BankScreenPart"), resources }) },
 				{ Screens.BankClanmate, ("GameUI.BankClanmateScreen", new[] { ChildPart("GameUI.BankClanmateScreenPart") }) },
 				{ Screens.Squad, ("GameUI.SquadScreen", new[] { ChildPart("SquadUI") }) },
 				{ Screens.Laboratory, ("GameUI.LaboratoryScreen", new[] { ChildPart("GameUI.LaboratoryUIScreenPart"), resources }) },
 				{ Screens.Clan, ("GameUI.ClanScreen", new[] { ChildPart("ClanScreenPart") }) },
 				{ Screens.PostCombat, ("MVCS.View.PostCombat.PostCombatScreen", new[] { ChildPart("MVCS.View.PostCombat.PostCombatView", ("ModeTabController.tabButtons", Tabs(4)), ("RewardsInfoGroup", Hidden), ("RewardsInfoGroup#battleChestsTab", null),
-					// The player's tab plays a clip of the kind of its player and result.
+					// The player's tab plays a clip of the kind of its player and result, which ends with
+					// its AnimationFinished event; its win count opens the win bonus.
 					("PersonalStatsPanel", new Part("MVCS.View.PostCombat.PostCombatPlayerTabWidget", ("", new Part("UnityEngine.Animation", new[] { "Normal", "Premium", "LittlePremium" }
-						.SelectMany(kind => new[] { kind + "Win", kind + "Lose" }).Select(clip => ("clip", (object)new AnimationClip { name = clip, length = 1 })).ToArray()))))) }) },
+						.SelectMany(kind => new[] { kind + "Win", kind + "Lose" }).Select(clip => ("clip", (object)new AnimationClip { name = clip, length = 1,
+							events = new[] { new AnimationEvent { functionName = "AnimationFinished" } } })).ToArray())), ("winCountPanel", new Handler("OnWinBonusClick")))),
+					// Its skip, share, back and video buttons.
+					("SkipAnimationButton", new Handler("OnSkipAnimationButtonClicked")), ("ShareButton", new Handler("OnShareButtonClick")), ("BackButton._button", new Handler("OnBackButtonClicked")),
+					("BottomWidget._videoAdButton._button", new Handler("OnVideoAdButtonClick"))) }) },
 				{ Screens.Matchmaking, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingUI")) }) },
-				{ Screens.Profile, ("GameUI.ProfileScreen", new[] { ChildPart("GameUI.ProfileScreenPart") }) },
+				{ Screens.Profile, ("GameUI.ProfileScreen", new[] { ChildPart("GameUI.ProfileScreenPart", ("_btnShare", new Handler("OnShareButtonClick")), ("_id", new Handler("CopyPlayerIDToClipboard")),
+					// The mech list's arrows move it back and forward.
+					("_leftArrow", new Handler("Move", false)), ("_rightArrow", new Handler("Move", true))) }) },
 				{ Screens.BankPromo, ("GameUI.BankScreen", new[] { ChildPart("GameUI.BankPromoPart"), resources }) },
 				{ Screens.MatchmakingSquad, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingSquadUI")) }) },
-				{ Screens.PermanentGacha, ("GameUI.PermanentGachaScreen", new[] { ChildPart("GameUI.FestivalScreenPart"), resources }) },
+				{ Screens.PermanentGacha, ("GameUI.PermanentGachaScreen", new[] { ChildPart("GameUI.FestivalScreenPart", ("_inventoryButton", new Handler("OnInventoryButtonClick")), ("_socialButton", new Handler("OnInfoButtonClick")),
+					// Its roll's buttons: one more chest, all the currency buys, buying the currency, the
+					// super game's chests (its progress shows the super game) and a chest by a video.
+					("_oneButton", new Handler("OnOpenChestButtonClick", false)), ("_allInButton", new Handler("OnOpenChestButtonClick", true)),
+					("_buyCurrencyButton", new Handler("OnBuyFestivalCurrencyButtonClick")), ("_superGameButton", new Handler("OnOpenChestButtonClick", false)),
+					("_superGameProgress", new Handler("OnSuperGameProgressClick")), ("_videoAdButton._button", new Handler("OnOpenBronzeChestByVideoClick")),
+					("_skipRollButton", new Handler("OnSkipRollButtonClick"))), resources }) },
 				{ Screens.BankFestival, ("GameUI.BankClanmateScreen", new[] { ChildPart("GameUI.BankClanmateFestivalScreenPart") }) },
 				{ Screens.ClanExpansion, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ClanExpansionScreenPart") }) },
 				{ Screens.League, ("GameUI.LeagueScreen", new[] { ChildPart("GameUI.LeagueScreenPart", ("_modeTabController.tabButtons", Tabs(3)),
-					("_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel")))), ("_friendsPanel", new Part("LeagueFriendsTab")), ("_topPanel", new Part("LeagueTopTab"))) }) },
+					// Each tab's error panel refreshes it.
+					("_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel")), ("_errorPanel", new Handler("OnRefreshButtonClick")))),
+					("_friendsPanel", new Part("LeagueFriendsTab", ("_errorPanel", new Handler("OnRefreshButtonClick")))),
+					("_topPanel", new Part("LeagueTopTab", ("_errorPanel", new Handler("OnRefreshButtonClick"))))) }) },
 				{ Screens.Inbox, ("GameUI.InboxScreen", new[] { ("#inbox", (object)new Part("Game.Inbox.UI.InboxView", ("_newsListView", new Part("Game.Inbox.UI.NewsListViewConfig", ("_prefabPath", NewsSlot), ("", new Part("Game.Inbox.UI.NewsListView")))),
 					("_newsSwitch._togglePrefabPath", "UI/Inbox/NewsToggle"))) }) },
 				{ Screens.Menu, ("GameUI.UIScreen", new[] { ChildPart("GameUI.MenuScreenPart", ("_soundToggle.onValueChanged", new Handler("ChangeSound")),
-					("_musicToggle.onValueChanged", new Handler("ChangeMusic")), ("_lockTargetToggle.onValueChanged", new Handler("ChangeLockTarget"))) }) },
+					("_musicToggle.onValueChanged", new Handler("ChangeMusic")), ("_lockTargetToggle.onValueChanged", new Handler("ChangeLockTarget")),
+					// Its buttons: the player's name changes it, the id copies it, Facebook, the game
+					// network (Google Play's; Game Center's blocks), referrals, settings, terms, support
+					// (its label's button) and quit.
+					("_nameText", new Handler("ClickName")), ("_idText", new Handler("ClickCopyToClipboard")), ("_facebookLoginButton", new Handler("ClickFacebook")),
+					("_socialNetworkButton", new Handler("ClickConnectGameNetworkGPGS")), ("_gcConnectedBlock", new Handler("ClickConnectGameNetworkGC")),
+					("_gcDisconnectedBlock", new Handler("ClickConnectGameNetworkGC")), ("_referralButton", new Handler("ClickReferrals")), ("_settingsButton", new Handler("ClickSettings")),
+					("_termsButton", new Handler("ClickTerms")), ("_supportButtonText", new Handler("ClickSupport")), ("_quitButton", new Handler("ClickQuitGame"))) }) },
 				{ Screens.DreamSquad, ("GameUI.DreamSquadScreen", new[] { ChildPart("GameUI.DreamSquadScreenPart") }) },
 				{ Screens.Referrals, ("GameUI.ReferralScreen", new[] { ChildPart("GameUI.ReferralScreenPart") }) },
 				{ Screens.InfluenceShop, ("GameUI.UIScreen", new[] { ChildPart("GameUI.InfluenceShopScreenPart") }) },
 				{ Screens.Offers, ("Game.Offers.UI.OffersScreen", new (string, object)[0]) },
 				{ Screens.Duel, ("GameUI.DuelScreen", new[] { ChildPart("GameUI.DuelScreenPart") }) },
 				{ Screens.MatchmakingDuel, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingDuelUI")) }) },
-				{ Screens.Inventory, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ShardsInventoryUIScreenPart"), ChildPart("GameUI.ShardsInventoryListUIScreenPart") }) },
+				{ Screens.Inventory, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ShardsInventoryUIScreenPart", ("_chestButton", new Handler("OpenChestClicked"))), ChildPart("GameUI.ShardsInventoryListUIScreenPart") }) },
 				{ Screens.CardsLottery, ("MVCS.View.Gacha.LuckyGachaScreen", new[] { ChildPart("MVCS.View.Gacha.Lottery.CardsLotteryView", Cards()), generic }) },
 				{ Screens.LotteryList, ("GameUI.UIScreen", new[] { ChildPart("MVCS.View.Gacha.List.LotteryListView") }) },
 				{ Screens.WheelOfFortuneLottery, ("MVCS.View.Gacha.LuckyGachaScreen", new[] { ChildPart("MVCS.View.Gacha.Lottery.WheelOfFortuneLotteryView", Cards()), generic }) },
@@ -131,12 +187,12 @@ namespace Host
 			return ("_childParts", new Part(className, values));
 		}
 
-		// The buttons of a row of tabs, each with its index (from the first).
+		// The buttons of a row of tabs, each with its index (from the first), its click its own.
 		private static Part[] Tabs(int count, int first = 0)
 		{
 			var tabs = new Part[count];
 			for (int i = 0; i < count; i++)
-				tabs[i] = new Part("GameUI.BaseTabButton", ("index", first + i));
+				tabs[i] = new Part("GameUI.BaseTabButton", ("index", first + i), ("gameObject", new Handler("OnClick")));
 			return tabs;
 		}
 
@@ -158,11 +214,60 @@ namespace Host
 			return ("_3DSceneName", name);
 		}
 
-		// A currency row of a resource panel, with its plus button linked to its click handler.
-		private static SubPanelSettings SubPanel(string path, string className)
+		// A currency row of a resource panel (with its values), its plus button linked to its click
+		// handler; an optional row shows when the screen's message names its currency.
+		private static SubPanelSettings SubPanel(string path, string className, bool plus = true, bool optional = false, params (string Field, object Value)[] values)
 		{
-			GameObject row = Build(path, className, ("PlusButton.onClick", new Handler("OnPlusClick"))).gameObject;
-			return new SubPanelSettings { SubPanelPrefab = row, WithPlusBtn = true };
+			GameObject row = Build(path, className, values.Prepend(("PlusButton.onClick", (object)new Handler("OnPlusClick"))).ToArray()).gameObject;
+			return new SubPanelSettings { SubPanelPrefab = row, WithPlusBtn = plus, IsOptional = optional };
+		}
+
+		// The shards' block of an item's screen: its click opens the inventory.
+		private static (string, object) ShardsBlock()
+		{
+			return ("ShardsGarageBlockPanel", new Part("GameUI.ShardsGarageBlockPanel", ("gameObject", new Handler("OnInventoryButtonClicked"))));
+		}
+
+		/// <summary>The parts of the UI root's container the screens take: the play button starts the match, the recommendation's video skips its upgrade.</summary>
+		private static void ContainerParts(GameObject parts)
+		{
+			Built(parts.GetComponentInChildren<GameUI.StartMatchScreenPart>(true).gameObject, "GameUI.StartMatchScreenPart", ("startMatchButton._button", new Handler("OnStartButtonClick")));
+			Built(parts.GetComponentInChildren<GameUI.RecommendationUIScreenPart>(true).gameObject, "GameUI.RecommendationUIScreenPart", ("_videoAdButton._button", new Handler("OnSkipByAdClick")));
+		}
+
+		// The screens' buttons that no field of their parts holds (their back buttons, the league
+		// panels' questions, the festival's chests, ...), once every part is built: a button for each
+		// handler, named after it; and the buttons whose handler is another object's than their own
+		// part's (the equip screen's equip buttons, the post-combat chests tab's video and skip).
+		private static void RegisterScreenButtons()
+		{
+			var buttons = new (Screens Screen, Type Part, string[] Methods)[]
+			{
+				(Screens.Garage, typeof(GameUI.HangarViewUIScreenPart), new[] { "OnMenuClick", "OnPremiumClick" }),
+				(Screens.ChangeMech, typeof(GameUI.MechsSwitchUIScreenPart), new[] { "OnBackClick", "OnMechInfoClick" }),
+				(Screens.MechView, typeof(GameUI.MechViewUIScreenPart), new[] { "OnBackClick" }),
+				(Screens.ChangeEquipment, typeof(GameUI.WeaponEquipUIScreenPart), new[] { "OnBackButtonClicked", "OnLeftArrowClicked", "OnRightArrowClicked" }),
+				(Screens.Bank, typeof(GameUI.BankScreenPart), new[] { "OnBackButtonClick" }),
+				(Screens.PermanentGacha, typeof(GameUI.FestivalScreenPart), new[] { "OnBackButtonClick", "OnHistoryButtonClick", "OnOpenBronzeChestButtonClick", "OnOpenSilverChestButtonClick", "OnOpenGoldenChestButtonClick" }),
+				(Screens.InfluenceShop, typeof(GameUI.InfluenceShopScreenPart), new[] { "OnBackButtonClick" }),
+				(Screens.Laboratory, typeof(GameUI.LaboratoryUIScreenPart), new[] { "OnHangarButtonClicked" }),
+				(Screens.Laboratory, typeof(GameUI.LaboratoryResearchUIScreenPart), new[] { "OnQuestionClick" }),
+				(Screens.League, typeof(GameUI.LeagueMyPanel), new[] { "OnQuestionClick" }),
+				(Screens.League, typeof(GameUI.LeagueQualificationPanel), new[] { "OnGoBattleClick", "OnQuestionClick" }),
+				(Screens.League, typeof(GameUI.LeagueSeasonEndPanel), new[] { "OnGoBattleClick", "OnQuestionClick" }),
+				(Screens.Menu, typeof(GameUI.MenuScreenPart), new[] { "ClickAbout", "OnBackButtonClick" }),
+				(Screens.Referrals, typeof(GameUI.ReferralScreenPart), new[] { "OnBackButtonClick", "OnBuyButtonClick" }),
+				(Screens.Inventory, typeof(GameUI.ShardsInventoryUIScreenPart), new[] { "HelpButtonClicked", "HangarClicked" }),
+			};
+			foreach (var button in buttons)
+				Clicks(Resources.Load<GameObject>("UI/Screens/" + button.Screen).GetComponentInChildren(button.Part, true), button.Methods);
+			var equip = OnScreen<GameUI.WeaponEquipUIScreenPart>(Screens.ChangeEquipment);
+			foreach (GameUI.ShopActionButtonController toggle in equip.toggleEquipmentButtons)
+				Listen(equip, toggle.BaseButton, new Handler("OnToggleEquipButtonClicked"));
+			var postCombat = OnScreen<MVCS.View.PostCombat.PostCombatView>(Screens.PostCombat);
+			var chests = postCombat.GetComponentInChildren<MVCS.View.PostCombat.PostCombatBattleChestsTabWidget>(true);
+			Listen(chests, chests.GetComponentInChildren<VideoAdButton>(true).BaseButton, new Handler("OnVideoAdButtonClick"));
+			SetPath(postCombat, "RewardsInfoGroup#battleChestsTab#skipAnimationButton", new Handler("OnSkipAnimationButtonClicked"));
 		}
 	}
 }

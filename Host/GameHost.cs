@@ -222,6 +222,7 @@ namespace Host
 			RegisterMenuParts();
 			RegisterSocial();
 			RegisterWindows();
+			RegisterScreenButtons();
 			RegisterBattleAssets();
 		}
 
@@ -333,6 +334,7 @@ namespace Host
 			foreach (string part in new[] { "GameUI.StartMatchScreenPart", "GameUI.RecommendationUIScreenPart", "ChatScreenPart" })
 				Built(BlankChild(parts, part), part);
 			ChatPart(parts);
+			ContainerParts(parts);
 			Add(parts, "GameUI.ScreenPartsContainer");
 
 			GameObject dialogs = Child(uiRoot, "DialogManager");

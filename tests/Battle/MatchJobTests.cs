@@ -104,7 +104,7 @@ namespace Tests.Battle
 				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
 			if (Match.instance == null)
 			{
-				new GameObject("PlayButton").AddComponent<StartMatchmakingButton>().StartMatch();
+				Tests.Screens.ScreenJobTests.PressPlay();
 				if (!RunUntil(() => SceneManager.GetActiveScene().name != GameHost.MenuScene, 60))
 					MenuContext.MatchmakingController.StartMatchmaking();
 			}
@@ -332,7 +332,7 @@ namespace Tests.Battle
 			AppJobs.Host.Step();
 
 			// The player skips the widgets' counting up, as the skip button does.
-			view.OnSkipAnimationButtonClicked();
+			Tests.Screens.ScreenJobTests.Click(view, "SkipAnimationButton");
 			AppJobs.Host.Step();
 
 			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
@@ -340,11 +340,12 @@ namespace Tests.Battle
 			Assert.Equal("+25", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#honorVal").text);
 			Assert.Equal("+30", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text);
 
-			// Its share button makes the snapshot of the result: the agent gives its view the match's
-			// profiles and renders it (the snapshot goes once rendered).
+			// Its share button (on the team tab) makes the snapshot of the result: the agent gives its
+			// view the match's profiles and renders it (the snapshot goes once rendered).
 			var made = new Tests.Screens.SnapshotMade<Game.Snapshot.PostCombatSnapshotScoreView>();
 			int from = AppJobs.Host.Log.Count;
-			view.OnShareButtonClick();
+			Tests.Screens.ScreenJobTests.Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team], "");
+			Tests.Screens.ScreenJobTests.Click(view, "ShareButton");
 			Assert.True(RunUntil(() => made.Held && made.View == null && view.ShareButton.enabled), Log);
 			Assert.IsType<Game.Snapshot.PostCombatSnapshotSettings>(made.Settings);
 			Assert.DoesNotContain(System.Linq.Enumerable.Skip(AppJobs.Host.Log, from), line => line.StartsWith("Exception"));

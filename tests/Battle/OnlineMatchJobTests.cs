@@ -88,7 +88,7 @@ namespace Tests.Battle
 				_matchmaking = MenuContext.MatchmakingController;
 				RoomCreatedOnJoin(mode);
 				_matchmaking.GameType = GameType.Regular;
-				new GameObject("PlayButton").AddComponent<StartMatchmakingButton>().StartMatch();
+				Tests.Screens.ScreenJobTests.PressPlay();
 				if (!RunUntil(() => _matchmaking.State != MatchmakerState.Idle, 60))
 					_matchmaking.StartMatchmaking();
 			}

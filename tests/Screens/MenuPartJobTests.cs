@@ -37,7 +37,7 @@ namespace Tests.Screens
 			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
 			garage.fullPlayer.hangarSlotsCount = 3;
-			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>() });
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), inShop = true });
 			// The first mech carries a gun in the first of its two slots; a rocket launcher is free.
 			garage.fullPlayer.mechs[0].slots = new Collection<SlotsKeyValuePair> { new SlotsKeyValuePair { key = 0, value = new IdWithType { id = "gun-1", typeId = "gun", level = 1, rank = 1 } } };
 			garage.fullPlayer.equipment = new Collection<Equipment>
@@ -67,7 +67,7 @@ namespace Tests.Screens
 			{
 				Gachas = new Collection<GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new GachaContainerSettings
 				{
-					Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = "FEST", value = 10 },
+					Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = global::Host.GameHost.FestivalCurrency, value = 10 },
 					Items = new List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100 }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
 				})),
 				PermaGachaBonusSettings = new PermaGachaBonusSettings(),
@@ -128,19 +128,29 @@ namespace Tests.Screens
 		}
 
 		// The garage's mech switch, with a mech outside every preset, opens the depot showing that
-		// mech and its robot info.
+		// mech and its robot info; its shop tab switches to the mechs on sale and its depot tab back
+		// (each once its fade ends).
 		[AppJob]
 		public void TheMechSwitchShowsTheRobotInfoOfTheMechOutsideTheHangar()
 		{
 			Garage();
 
-			Part<HangarViewUIScreenPart>().OnMechSwitchClick();
+			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
-			var info = Part<MechsSwitchUIScreenPart>().robotInfoPanel;
+			var part = Part<MechsSwitchUIScreenPart>();
+			var info = part.robotInfoPanel;
 			Assert.True(RunUntil(() => info.GetComponentsInChildren<BaseInfoPanelElement>().Length >= 2), Log);
 			Assert.Equal("m4", MenuContext.CoreGameUI.MechListSelectedMech.Id);
 			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetStringForBigValues(MenuContext.CoreGameUI.MechListSelectedMech.HealthPoints, UIUtils.RoundRule.Ceiling));
+
+			ScreenJobTests.Click(part.shopDepotTab.tabButtons[1], "");
+
+			Assert.Equal(1, part.shopDepotTab.CurrentTabIndex);
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id != "m4" && part.touchInput.gameObject.activeSelf), Log);
+			Assert.Equal(global::Host.GameHost.MechType, MenuContext.CoreGameUI.MechListSelectedMech.TypeId);
+			ScreenJobTests.Click(part.shopDepotTab.tabButtons[0], "");
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id == "m4" && part.touchInput.gameObject.activeSelf), Log);
 		}
 
 		// The view of a mech from the mech switch, with skins on, lists the skins on sale for it.
@@ -148,10 +158,12 @@ namespace Tests.Screens
 		public void TheMechViewListsTheMechsSkins()
 		{
 			Garage();
-			Part<HangarViewUIScreenPart>().OnMechSwitchClick();
+			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
 
-			Part<MechsSwitchUIScreenPart>().OnMechViewClick();
+			// The view button, or the skins' button in its place (an owned mech with skins on sale).
+			var mechSwitch = Part<MechsSwitchUIScreenPart>();
+			ScreenJobTests.Click(mechSwitch, mechSwitch.skinButton.gameObject.activeSelf ? "skinButton" : "viewButton");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechView)), Log);
 			var skin = Part<SkinListElement>();
@@ -167,7 +179,7 @@ namespace Tests.Screens
 		{
 			Garage();
 
-			Part<HangarViewUIScreenPart>().OnPromoClick();
+			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_promoPanel._promoMech");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.BankPromo) && Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Length == 2), Log);
 			var rows = Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>();
@@ -183,7 +195,7 @@ namespace Tests.Screens
 			BaseQuestListElement row = null;
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.QuestsScreen) && (row = Part<BaseQuestListElement>()) != null), Log);
 
-			row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_completedMark").onClick.Invoke();
+			ScreenJobTests.Click(row, "_completedMark");
 
 			GenericRewardPopup reward = null;
 			Assert.True(RunUntil(() => (reward = Object.FindObjectOfType<GenericRewardPopup>()) != null), Log);
@@ -196,7 +208,7 @@ namespace Tests.Screens
 		public void TheEquipSlotsShowTheWeaponsAndEquipOne()
 		{
 			Garage();
-			Part<HangarViewUIScreenPart>().OnMechEquipClick();
+			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_equipMechButton");
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechEquip)), Log);
 			var slots = Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>();
 			Assert.Equal(2, slots.Length);
@@ -204,12 +216,12 @@ namespace Tests.Screens
 			Assert.True(slots[0].weaponIconImage.gameObject.activeSelf);
 			Assert.Null(slots[1].equipment);
 
-			slots[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			ScreenJobTests.Click(slots[1], "");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeEquipment)), Log);
 			var part = Part<WeaponEquipUIScreenPart>();
 			Assert.Equal("rocket-1", part.equipmentsListView.Items.Single().Data.Id);
-			part.OnToggleEquipButtonClicked();
+			ScreenJobTests.Click(part.toggleEquipmentButtons[0], "_baseButton");
 			Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
 			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
 		}
@@ -221,7 +233,7 @@ namespace Tests.Screens
 			Garage();
 			var entry = Part<HangarViewUIScreenPart>().GetComponentInChildren<Festivals.FestivalEntryPoint>();
 
-			entry.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			ScreenJobTests.Click(entry, "");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.PermanentGacha)), Log);
 			FestivalRollElement[] rolls = null;
@@ -235,11 +247,11 @@ namespace Tests.Screens
 		public void TheNewModesHintButtonShowsTheBattleModeHint()
 		{
 			Garage();
-			Object.FindObjectOfType<StartMatchScreenPart>().OnStartButtonClick();
+			ScreenJobTests.PressPlay();
 			ChooseGameModePopup modes = null;
 			Assert.True(RunUntil(() => (modes = Object.FindObjectOfType<ChooseGameModePopup>()) != null), Log);
 
-			modes.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "_newModeHintButton").onClick.Invoke();
+			ScreenJobTests.Click(modes, "_newModeHintButton");
 
 			UniversalPopup hint = null;
 			Assert.True(RunUntil(() => (hint = Object.FindObjectsOfType<UniversalPopup>().FirstOrDefault(p => p.name.StartsWith("BattleModeHintPopup"))) != null), Log);

@@ -161,7 +161,7 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && ScreenJobTests.Showing(Screen.PostCombat), 1500), Log);
 			var view = Manager.currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>();
 			Assert.True(RunUntil(() => ApplicationContext.MatchStorage.LastMatchInfo.battleResult != null && !view.LoadingSymbolObject.activeSelf), Log);
-			view.OnSkipAnimationButtonClicked();
+			ScreenJobTests.Click(view, "SkipAnimationButton");
 
 			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team].OnClick();
 

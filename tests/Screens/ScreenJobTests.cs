@@ -17,33 +17,34 @@ namespace Tests.Screens
 	public class ScreenJobTests
 	{
 		// Each screen the menu shows, with the class that runs it (its screen class, or the part,
-		// or the view MenuInstaller binds to a mediator, that shows it), how the menu shows it and
-		// the screen it is shown from. (Nothing shows ChangeEquipment or BestPilot, and DreamSquad
-		// only to a player signed in to Facebook, which the stand-in never is.)
+		// or the view MenuInstaller binds to a mediator, that shows it), how the menu shows it (a
+		// click on the garage's control that opens it, or the call that shows it) and the screen it
+		// is shown from. (Nothing shows ChangeEquipment or BestPilot, and DreamSquad only to a
+		// player signed in to Facebook, which the stand-in never is.)
 		private static readonly (Screen Screen, string Class, Action Show, Screen From)[] Shown =
 		{
-			(Screen.ChangeMech, "ChangeMechScreen", null, Screen.Garage),
+			(Screen.ChangeMech, "ChangeMechScreen", () => Click(Hangar(), "_changeMechButton"), Screen.Garage),
 			(Screen.MechView, "MechViewScreen", null, Screen.Garage),
-			(Screen.QuestsScreen, "QuestsScreenView", null, Screen.Garage),
-			(Screen.MechEquip, "MechEquipScreen", null, Screen.Garage),
+			(Screen.QuestsScreen, "QuestsScreenView", () => Click(Hangar(), Badged("_questListButton")), Screen.Garage),
+			(Screen.MechEquip, "MechEquipScreen", () => Click(Hangar(), "_equipMechButton"), Screen.Garage),
 			(Screen.Bank, "BankScreen", null, Screen.Garage),
 			(Screen.BankClanmate, "BankClanmateScreen", () => MoneyController.ShowBankClanmate("mate-1", "Mate", "battle-1"), Screen.Garage),
 			(Screen.Squad, "SquadScreen", () => MenuContext.DuelSquadUiService.SquadJoinOrCreate(null), Screen.Garage),
 			(Screen.MatchmakingSquad, "MatchmakingSquadUI", () => UIScreen.Show(Screen.MatchmakingSquad), Screen.Squad),
-			(Screen.Laboratory, "LaboratoryScreen", null, Screen.Garage),
+			(Screen.Laboratory, "LaboratoryScreen", () => Click(Hangar(), Badged("_laboratoryButton")), Screen.Garage),
 			(Screen.Clan, "ClanScreen", null, Screen.Garage),
 			(Screen.PostCombat, "PostCombatView", null, Screen.Garage),
-			(Screen.Matchmaking, "MatchmakingUI", null, Screen.Garage),
-			(Screen.Profile, "ProfileScreen", () => UIScreen.Show(Screen.Profile, new Dictionary<string, string> { { "player_id", Player.id } }), Screen.Garage),
+			(Screen.Matchmaking, "MatchmakingUI", PressPlay, Screen.Garage),
+			(Screen.Profile, "ProfileScreen", () => Click(Hangar(), "_playerName"), Screen.Garage),
 			(Screen.BankPromo, "BankPromoPart", null, Screen.Garage),
 			(Screen.PermanentGacha, "PermanentGachaScreen", null, Screen.Garage),
 			(Screen.BankFestival, "BankClanmateFestivalScreenPart", () => MoneyController.ShowBankClanmate("mate-1", "Mate", "battle-1", true), Screen.Garage),
 			(Screen.ClanExpansion, "ClanExpansionScreenPart", null, Screen.Garage),
-			(Screen.League, "LeagueScreen", null, Screen.Garage),
+			(Screen.League, "LeagueScreen", () => Click(Hangar(), Badged("_leagueButton")), Screen.Garage),
 			(Screen.Inbox, "InboxScreen", null, Screen.Garage),
-			(Screen.Menu, "MenuScreenPart", null, Screen.Garage),
+			(Screen.Menu, "MenuScreenPart", () => Click(Hangar(), "OnMenuClick"), Screen.Garage),
 			(Screen.Referrals, "ReferralScreen", null, Screen.Garage),
-			(Screen.InfluenceShop, "InfluenceShopScreenPart", null, Screen.Garage),
+			(Screen.InfluenceShop, "InfluenceShopScreenPart", () => Click(Manager.GetComponentInChildren<InfluenceSubPanel>(), "PlusButton"), Screen.Garage),
 			(Screen.Offers, "OffersScreen", null, Screen.Garage),
 			(Screen.Duel, "DuelScreen", () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null), Screen.Garage),
 			(Screen.MatchmakingDuel, "MatchmakingDuelUI", () => UIScreen.Show(Screen.MatchmakingDuel), Screen.Duel),
@@ -54,7 +55,7 @@ namespace Tests.Screens
 			(Screen.MonopolyLottery, "MonopolyLotteryView", () => ShowLottery("monopoly"), Screen.LotteryList),
 			(Screen.RegularChestsScreen, "RegularChestView", null, Screen.Garage),
 			(Screen.BattleChestsScreen, "BattleChestView", null, Screen.Garage),
-			(Screen.BuffShop, "BuffShopView", null, Screen.Garage),
+			(Screen.BuffShop, "BuffShopView", () => Click(Hangar(), "_buffButton"), Screen.Garage),
 		};
 
 		private static Zenject.DiContainer Menu;
@@ -72,6 +73,46 @@ namespace Tests.Screens
 		internal static bool Showing(Screen screen)
 		{
 			return !Manager.InTransition && Manager.GetCurrentScreenType() == screen;
+		}
+
+		private static HangarViewUIScreenPart Hangar()
+		{
+			return Manager.currentScreen.GetComponentInChildren<HangarViewUIScreenPart>();
+		}
+
+		/// <summary>
+		/// A touch on the control at the field path of the part (dotted through fields, a name no field
+		/// has being the child named so, as the content names a button after its handler; "" the part's
+		/// own object), as a user's.
+		/// </summary>
+		internal static void Click(Component part, string path)
+		{
+			object at = part;
+			foreach (string name in path.Split('.').Where(name => name.Length > 0))
+			{
+				System.Reflection.FieldInfo field = null;
+				for (Type type = at.GetType(); field == null && type != null; type = type.BaseType)
+					field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				at = field != null ? field.GetValue(at) : ((Component)at).transform.Find(name);
+			}
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(at as GameObject ?? ((Component)at).gameObject), path + " took no click\n" + Log);
+		}
+
+		/// <summary>A touch on the garage's play button (the garage shown first, once the menu's screen is up), as a user starts a match.</summary>
+		internal static void PressPlay()
+		{
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && Manager.currentScreen != null && !Manager.InTransition, 600), Log);
+			if (!Showing(Screen.Garage))
+				UIScreen.Show(Screen.Garage);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Click(UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>(), "startMatchButton._button");
+		}
+
+		// The shown button of the garage's button with a badge (its button with the badge while it counts).
+		private static string Badged(string field)
+		{
+			var button = (QuestListButton)typeof(HangarViewUIScreenPart).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Hangar());
+			return field + (button.Badge > 0 ? "._withBadge" : "._withoutBadge");
 		}
 
 		// The views of the current screen that MenuInstaller binds but that have no mediator.
@@ -283,15 +324,26 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => shown().Length == 2), shown().Length + "\n" + Log);
 		}
 
-		// The bank, as the plus of the garage's gold row opens it, shows its resource panel: a row
-		// for each of its currencies with the wallet's count, in place of the garage's panel.
+		// The garage's resource panel shows the player's level, research points and influence; the
+		// research points' plus opens the laboratory. The bank, as the plus of the gold row opens it,
+		// shows its resource panel: a row for each of its currencies with the wallet's count, in place
+		// of the garage's panel.
 		[AppJob]
-		public void TheBankShowsItsResourcePanelWithTheWalletsCurrencies()
+		public void TheResourcePanelsShowThePlayersCountersAndTheirPlusesOpenTheirScreens()
 		{
 			Menu = BootMenu(Replies);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Func<BaseSubPanel, string> count = row => ((UnityEngine.UI.Text)typeof(BaseSubPanel).GetField("Count", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row)).text;
+			Assert.Equal(Player.level.ToString(), count(Manager.GetComponentInChildren<ExperienceSubPanel>()));
+			Assert.Equal(UIUtils.GetStringForResourcePanel(MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.WP)), count(Manager.GetComponentInChildren<WPSubPanel>()));
+			Assert.Equal(UIUtils.GetStringForResourcePanel(MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.INFLUENCE)), count(Manager.GetComponentInChildren<InfluenceSubPanel>()));
 
-			Manager.GetComponentInChildren<GoldSubPanel>().GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+			Click(Manager.GetComponentInChildren<WPSubPanel>(), "PlusButton");
+
+			Assert.True(RunUntil(() => Showing(Screen.Laboratory)), Log);
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Click(Manager.GetComponentInChildren<GoldSubPanel>(), "PlusButton");
 
 			Assert.True(RunUntil(() => Showing(Screen.Bank)), Log);
 			var panel = Manager.GetComponentsInChildren<ResourcePanel>().Single();

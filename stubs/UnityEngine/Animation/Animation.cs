@@ -147,10 +147,11 @@ namespace UnityEngine
         }
 
         // As in the engine, playing a state stops the others on the layer; the state keeps a time set before.
+        // An inactive object's animation does not play.
         public bool Play(string animation)
         {
             var state = this[animation];
-            if (state == null)
+            if (state == null || !isActiveAndEnabled)
                 return false;
             foreach (var other in _states.Values)
             {

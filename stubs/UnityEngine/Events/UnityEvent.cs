@@ -25,25 +25,28 @@ namespace UnityEngine.Events
 		{
 			public Object target;
 			public string methodName;
+			// The editor's static argument of the call (a bool, number or string), or none.
+			public object argument;
 		}
 
 		private readonly List<Delegate> _listeners = new List<Delegate>();
 		private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-		/// <summary>The editor's link of the event to a method of an object, by the method's name.</summary>
-		public void AddPersistentListener(Object target, string methodName)
+		/// <summary>The editor's link of the event to a method of an object, by the method's name, with its static argument if given.</summary>
+		public void AddPersistentListener(Object target, string methodName, object argument = null)
 		{
-			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
 		}
 
-		// Calls each persistent listener's method: the one taking the event's arguments, else the
-		// one taking none.
-		protected void InvokePersistent(params object[] args)
+		// Calls each persistent listener's method: the one taking the event's arguments (or the
+		// call's static argument), else the one taking none.
+		protected void InvokePersistent(params object[] given)
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
 				if (call.target == null)
 					continue;
+				object[] args = call.argument != null ? new[] { call.argument } : given;
 				MethodInfo none = null, taking = null;
 				foreach (MethodInfo m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (m.Name == call.methodName && m.GetParameters().Length == 0)
