@@ -46,7 +46,8 @@ namespace Host
 			Ability("charger", "Game.Abilities.NetworkAbilityWithCharges", new Part("AbilityViewWithCharges", ("_abilityChargeView", new Part("AbilityChargeViewWithBar"))),
 				("_duration", 1f), ("_maxChargesCount", 2), ("_chargeRegenerationTime", 5f));
 			// The shield: ready for a click, then on for a while (its shield shown), then cooling
-			// down on the ability's timer; its control shows the panel of each state.
+			// down on the ability's timer; its control shows the panel of each state, whose click
+			// passes on to the ability.
 			Component shieldAbility = Ability("shield", "Game.Abilities.NetworkAbilityCustomizable", null);
 			GameObject shield = Child(shieldAbility.gameObject, "Shield");
 			shield.SetActive(false);
@@ -59,10 +60,11 @@ namespace Host
 					("_components", new[] { new Part("Game.Abilities.Components.EnableDisableComponent", ("_gameObjects", new[] { shield })) })),
 				new Part("Game.Abilities.States.AbilityStateWithTimer", ("_id", "Cooldown"), ("_forceNew", true)),
 			});
-			Component control = Clicks(Build("UI/Abilities/shield", "GameUI.Gameplay.Abilities.AbilityCustomizableController"), "OnClick");
+			Component control = Build("UI/Abilities/shield", "GameUI.Gameplay.Abilities.AbilityCustomizableController");
 			var panels = new[] { ("Ready", ""), ("Shield", "WithDuration"), ("Cooldown", "WithTimer") };
 			SetPath(control, "_idAbilityStateControllerPairs", Array.ConvertAll(panels, panel => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(("_id", panel.Item1),
-				("_abilityStateController", Built(BlankChild(control.gameObject, panel.Item1), "GameUI.Gameplay.Abilities.States.AbilityUiState" + panel.Item2 + "Controller")))));
+				("_abilityStateController", Built(BlankChild(control.gameObject, panel.Item1), "GameUI.Gameplay.Abilities.States.AbilityUiState" + panel.Item2 + "Controller",
+				("gameObject", new Handler("OnClick")))))));
 			// The dash pushes the mech along its move direction, the glide lifts it off the ground;
 			// each uses a charge.
 			Ability("dash", "Game.Abilities.DashAbility", new Part("AbilityViewWithCharges", ("_abilityChargeView", new Part("AbilityChargeViewWithBar"))),

@@ -169,10 +169,10 @@ namespace Host
 			pointButton.SetActive(false);
 			// The map panel, with the map its loader puts in it (the location's, else the default
 			// one) and links to the panel and the layers, links the prefabs leave empty; on the map
-			// a spawn point is a marker.
+			// a spawn point is a marker, whose click chooses it.
 			GameObject mapPanel = Built(Child(ui.gameObject, "MapPanel"), "MapPanelView").gameObject;
 			Built(Child(mapPanel, "Map"), "Game.UI.Battle.Map.MapForSceneLoader", ("_mapPanel", mapPanel), ("_mapMechs.MapInfo", null), ("_mapBeacons.MapInfo", null),
-				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView")));
+				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView", ("gameObject", new Handler("OnClick")))));
 			foreach (string map in new[] { "Scene" + BattleLocation, "Scene" + OnlineLocation, "MapDefault" })
 				Build("UI/Battle/Maps/" + map, "Game.UI.Battle.Map.MapContainer", ("MapPanel", null));
 

@@ -28,15 +28,17 @@ namespace Host
 		/// <summary>
 		/// A value of the tables: links the UnityEvent of the field it is given for (of a button, or of
 		/// another object or a link made a button: its click) to a method of the prefab's root, as the
-		/// editor does.
+		/// editor does (with the static arguments given, as the editor can).
 		/// </summary>
 		private sealed class Handler
 		{
 			public readonly string Method;
+			public readonly object[] Arguments;
 
-			public Handler(string method)
+			public Handler(string method, params object[] arguments)
 			{
 				Method = method;
+				Arguments = arguments;
 			}
 		}
 
@@ -530,7 +532,7 @@ namespace Host
 				linked = ((GameObject)linked).GetComponent<UnityEngine.UI.Button>() ?? ((GameObject)linked).AddComponent<UnityEngine.UI.Button>();
 			if (linked is UnityEngine.UI.Button)
 				linked = ((UnityEngine.UI.Button)linked).onClick;
-			((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)root, handler.Method);
+			((UnityEngine.Events.UnityEventBase)linked).AddPersistentListener((UnityEngine.Object)root, handler.Method, handler.Arguments);
 		}
 
 		private static object ValueAt(object root, string path)

@@ -7,6 +7,7 @@
 // period, the text formats, the ability's charges) and the links of a part to the object it sits
 // on.
 using System;
+using System.Linq;
 using Game.UI;
 using UnityEngine;
 
@@ -71,15 +72,17 @@ namespace Host
 
 			// A mech's ability that spends one of its two charges on a click, then cools down for
 			// a second and is ready again while a charge is left; a charge comes back every 5 s.
-			// Its control shows the panel of each state, the cooldown's time left, and watches the
-			// charges: their count, the time to the next one, and a mark while it is ready.
+			// Its control shows the panel of each state (a click on it passing on to the ability),
+			// the cooldown's time left, and watches the charges: their count, the time to the next
+			// one, and a mark while it is ready.
 			Component charges = Ability(ChargesMech, "Game.Abilities.NetworkAbilityCustomizable", null,
 				("_chargeContainer._charges", 2), ("_chargeContainer._maxCharges", 2), ("_chargeContainer._regenerationPeriod", 5f));
 			SetPath(charges, "_states", new[] { new Part("Game.Abilities.States.Charges.AbilityStateWaitForClickWithCharges", ("_id", "Ready")),
 				new Part("Game.Abilities.States.Charges.AbilityStateWithCooldownAndCharges", ("_id", "Cooldown"), ("_cooldown", 1f)) });
-			Component control = Clicks(Build("UI/Abilities/" + ChargesMech, "GameUI.Gameplay.Abilities.AbilityCustomizableController"), "OnClick");
+			Component control = Build("UI/Abilities/" + ChargesMech, "GameUI.Gameplay.Abilities.AbilityCustomizableController");
 			Func<string, string, (string, object)[], GameUI.Gameplay.Abilities.IdAbilityStateControllerPair> pair = (id, kind, values) => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(
-				("_id", id), ("_abilityStateController", Built(BlankChild(control.gameObject, id), "GameUI.Gameplay.Abilities.States.AbilityUiState" + kind + "Controller", values)));
+				("_id", id), ("_abilityStateController", Built(BlankChild(control.gameObject, id), "GameUI.Gameplay.Abilities.States.AbilityUiState" + kind + "Controller",
+				values.Append(("gameObject", new Handler("OnClick"))).ToArray())));
 			SetPath(control, "_idAbilityStateControllerPairs", new[] { pair("Ready", "", new (string, object)[0]),
 				pair("Cooldown", "WithCooldownAndCharges", new (string, object)[] { ("_abilityStateWithDurationView._durationViewDelegates", Bar()) }) });
 			SetPath(control, "_continuousWatchersController._abilityContinouosWatchers", new[]

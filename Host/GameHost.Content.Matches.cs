@@ -44,6 +44,12 @@ namespace Host
 			Build("UI/Battle/TDMatchFinishMessage", "TDMatchFinishMessage", ("_win", Hidden), ("_lose", Hidden), ("_draw", Hidden), timeouts[0], timeouts[1]);
 			Build("UI/Battle/FFAMatchFinishMessage", "FFAMatchFinishMessage", ("_firstResult", Hidden), ("_secondResult", Hidden), ("_thirdResult", Hidden),
 				("_looserResult", Hidden), timeouts[0], timeouts[1]);
+			// A click on a finish message's result leaves the match at once.
+			string[] results = { "_win", "_lose", "_draw" };
+			foreach (var (message, shown) in new[] { ("MatchFinishMessage", results), ("TDMatchFinishMessage", results),
+				("FFAMatchFinishMessage", new[] { "_firstResult", "_secondResult", "_thirdResult", "_looserResult" }) })
+				foreach (string result in shown)
+					SetPath(Resources.Load<GameObject>("UI/Battle/" + message).GetComponent<BaseMatchFinishMessage>(), result, new Handler("OnClick"));
 
 			// Each mode's score: the teams' scores on bars, King of the Hill's with its beacon, and
 			// the robots left in each team; the team deathmatch's scores and robots as texts; the
@@ -90,8 +96,13 @@ namespace Host
 			// (in the modes with zones); the corners on each map.
 			MapLayers(Built(BlankChild(hud, "Minimap"), "Game.UI.Battle.Map.MapForSceneLoader", ("_mapPanel", null), ("_mapMechs.MapInfo", null), ("_mapBeacons.MapInfo", null),
 				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView"))), new Part("UnityEngine.UI.Image"));
-			MapLayers(ui.GetComponentInChildren<MapPanelView>(true).GetComponentInChildren<MapForSceneLoader>(true), new Part("SpawnPointHUD"),
-				new Part("SpawnPointsUI", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH | MatchType.KingOfTheHill)));
+			var mapLoader = ui.GetComponentInChildren<MapPanelView>(true).GetComponentInChildren<MapForSceneLoader>(true);
+			MapLayers(mapLoader, new Part("SpawnPointHUD"), new Part("SpawnPointsUI", ("_matchTypeMask", MatchType.BotKOH | MatchType.KOH | MatchType.KingOfTheHill)));
+			// On the map panel's map a click on the player's base or on the zone's spawn button
+			// chooses that point to spawn at (the base is the spawn service's point 99).
+			var beacons = (Component)ValueAt(mapLoader, "_mapBeacons");
+			SetPath(beacons, "_friendBase", new Handler("SelectSpawnPoint", SpawnService.MATCH_BASE_SPAWN_POINT_INDEX));
+			Listen(beacons, ValueAt(beacons.GetComponentInChildren<SpawnPointHUD>(true), "_spawnUIElement"), new Handler("SelectSpawnPoint", 0));
 			foreach (string map in new[] { "Scene" + BattleLocation, "Scene" + OnlineLocation, "MapDefault" })
 				SetPath(Resources.Load<GameObject>("UI/Battle/Maps/" + map).GetComponent<MapContainer>(), "_rightTopTransform.anchoredPosition", MapRightTop);
 		}

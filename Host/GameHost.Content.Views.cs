@@ -30,6 +30,10 @@ namespace Host
 			var spawnPanel = ui.GetComponentInChildren<SpawnPanel>(true);
 			SetPath(spawnPanel, "_activeBuffsButton", new Handler("OnActiveBuffsClick"));
 			SetPath(spawnPanel, "_cancelButton", new Handler("OnCancelClick"));
+			// Its spawn point button goes back to the map to change the point; the map's close
+			// button cancels the spawn.
+			SetPath(spawnPanel, "_selectPointButton", new Handler("OnChangePointClick"));
+			SetPath(ui.GetComponentInChildren<MapPanelView>(true), "_closeGameObject", new Handler("OnCancelClick"));
 			// Its presets row: a battle preset button for each preset of the garage, a click
 			// choosing it.
 			SetPath(spawnPanel, "_presetsPanel._buttons", Enumerable.Repeat(new Part("GameUI.Presets.PresetChooseBattleButton", ("gameObject", new Handler("OnSelected"))), 3).ToArray());

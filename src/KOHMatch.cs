@@ -20,7 +20,7 @@ using UnityEngine;
 /// Capture mode match on the client: zones are driven by the server, and it syncs zone and score
 /// state, spawns players and finishes when the server sends the result.
 /// </summary>
-public class KOHMatch : TeamMatch, IKOHMatch
+public class KOHMatch : TeamMatch, IKOHMatch, ICaptureZonesDependent
 {
 	bool _forceUpdate;
 

@@ -146,10 +146,11 @@ namespace Tests.Battle
 			Assert.InRange(bar.fillAmount, 0, 0.49f);
 			Assert.False(Control().GetComponent<UnityEngine.UI.Button>().interactable);
 
-			// The shield: on for its duration, showing its shield and its control's panel of that
-			// state, then cooling down.
+			// The shield: a click on its control's panel of the ready state turns it on for its
+			// duration, showing its shield and its control's panel of that state, then it cools down.
 			var shield = Spawned<NetworkAbilityCustomizable>("shield", 2);
 			Assert.Equal("Ready", shield.CurrentState.Id);
+			Assert.Equal("Ready", Control().name);
 			Press();
 			Assert.Equal("Shield", shield.CurrentState.Id);
 			Assert.True(shield.transform.Find("Shield").gameObject.activeSelf);

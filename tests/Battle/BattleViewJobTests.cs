@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BattleMechs.Client.Api.V1.Matchmaking2;
 using Game.Abilities;
 using Game.Actor;
 using Game.Core;
@@ -32,7 +33,7 @@ namespace Tests.Battle
 			using (var stream = System.IO.File.OpenRead(System.IO.Path.Combine(AppJobs.Replies, "room", "join.bin")))
 				info = ProtoBuf.Serializer.Deserialize<BattleMechs.Client.Game.PlayerGameInfo>(stream);
 			var mechs = info.MechsPresets[0].Mechs;
-			mechs.Add(new BattleMechs.Client.Message.PresetMech { Id = "mech-2", ItemId = GameHost.MechType, Level = 1, Rank = 1, SlotNumber = 1, IsAlive = true, Equip = mechs[0].Equip });
+			mechs.Add(new BattleMechs.Client.Message.PresetMech { Id = "mech-2", ItemId = GameHost.MechType, Level = 1, Rank = 1, PresetIndex = 0, SlotNumber = 1, IsAlive = true, Equip = mechs[0].Equip });
 			ReplyHangar("room/join", info);
 			AbilityJobTests.GarageReplies();
 			// Past the shipped ten bot matches, and a leave offer up to level 3.
@@ -339,14 +340,14 @@ namespace Tests.Battle
 			}
 		}
 
-		// An online match the play button starts; the game server's finish ends it after the job.
-		private static void InAnOnlineMatch(Action<KOHMatch> job)
+		// An online match of the mode the play button starts; the game server's finish ends it after the job.
+		private static void InAnOnlineMatch(Action<KOHMatch> job, GameMode mode = GameMode.KOTH)
 		{
 			Online(() =>
 			{
 				try
 				{
-					job(OnlineMatchJobTests.ConnectedMatch<KOHMatch>());
+					job(OnlineMatchJobTests.ConnectedMatch<KOHMatch>(mode));
 				}
 				finally
 				{
@@ -410,6 +411,46 @@ namespace Tests.Battle
 				Assert.True(match.isConnected);
 				Assert.Equal(OnlineMatchJobTests.RoomId, PhotonNetwork.room.name);
 			});
+		}
+
+		// A match of the beacons shows the spawn map first: a click on the player's base chooses it
+		// and shows the spawn panel, whose point button goes back to the map; there a click on the
+		// zone the player's team holds chooses it, and the slot's click spawns the mech at the zone.
+		// The pause menu's change of mech shows the map again, whose cancel closes it.
+		[AppJob]
+		public void TheSpawnMapsPointsChooseWhereTheMechSpawnsAndItsCancelClosesIt()
+		{
+			InAnOnlineMatch(match =>
+			{
+				var map = View<MapPanelView>();
+				var panel = View<SpawnPanel>();
+				var beacons = map.GetComponentInChildren<Game.UI.Battle.Map.MapBeacons>(true);
+				// Once the match has started, with the map shown and the spawn panel's mech drawn behind it.
+				var slot = ((ISpawnPanelForTest)panel).SpawnElementsView[0];
+				Assert.True(RunUntil(() => match.matchState == MatchState.InProgress && map.gameObject.activeSelf && beacons.gameObject.activeInHierarchy
+					&& slot.IsRenderFinished), Log);
+				Click(beacons, "_friendBase");
+				Assert.True(panel.gameObject.activeSelf);
+				Click(panel, "_selectPointButton");
+				Assert.False(panel.gameObject.activeSelf);
+
+				// The game server's state: the zone captured by the player's team.
+				OnlineMatchJobTests.MatchView.RPC("SyncStateRPC", PhotonTargets.All, 0x3FL, 0L);
+				var zone = beacons.GetComponentInChildren<SpawnPointHUD>();
+				Assert.True(RunUntil(() => map.gameObject.activeSelf && zone.transform.Find("_spawnUIElement").gameObject.activeSelf), Log);
+				Click(zone, "_spawnUIElement");
+				Click(slot, "_mechSlot");
+				Assert.True(RunUntil(() => PlayerActor.instance is Mech), Log);
+				Assert.Equal(GameHost.ZonePosition, ((Mech)PlayerActor.instance).transform.position);
+
+				Click(UnityEngine.Object.FindObjectOfType<GameplayUI>(), "_menuButton");
+				var menu = View<BattleMenuView>();
+				Assert.True(RunUntil(() => menu.transform.Find("_changeMechButton").GetComponent<UnityEngine.UI.Button>().interactable), Log);
+				Click(menu, "_changeMechButton");
+				Assert.True(map.gameObject.activeSelf);
+				Click(map, "_closeGameObject");
+				Assert.False(map.gameObject.activeSelf);
+			}, GameMode.CaptureTheBeacon);
 		}
 
 		// Once the player's mech is destroyed, the spawn panel offers the buffs the game server says

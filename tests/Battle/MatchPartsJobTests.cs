@@ -146,6 +146,8 @@ namespace Tests.Battle
 			var ffa = Hud<FFAMatchFinishMessage>();
 			Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
 			Assert.True(RunUntil(() => ffa != null && ffa.transform.Find("_firstResult").gameObject.activeSelf, 60), Log);
+			// A click on the result leaves the match.
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(ffa.transform.Find("_firstResult").gameObject));
 			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
 
 			Online<TDMMatch>(GameMode.TDM);
@@ -153,6 +155,7 @@ namespace Tests.Battle
 			Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Kills, (byte)BattleMechs.Client.Game.FinishResult.Lose, 2);
 			Assert.True(RunUntil(() => tdm != null && tdm.transform.Find("_lose").gameObject.activeSelf, 60), Log);
 			Assert.False(tdm.transform.Find("_win").gameObject.activeSelf);
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(tdm.transform.Find("_lose").gameObject));
 			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
 		}
 

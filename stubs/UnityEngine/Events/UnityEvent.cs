@@ -25,25 +25,27 @@ namespace UnityEngine.Events
 		{
 			public Object target;
 			public string methodName;
+			public object[] arguments;
 		}
 
 		private readonly List<Delegate> _listeners = new List<Delegate>();
 		private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-		/// <summary>The editor's link of the event to a method of an object, by the method's name.</summary>
-		public void AddPersistentListener(Object target, string methodName)
+		/// <summary>The editor's link of the event to a method of an object, by the method's name (with the static arguments the editor gives it, if any).</summary>
+		public void AddPersistentListener(Object target, string methodName, params object[] arguments)
 		{
-			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, arguments = arguments });
 		}
 
-		// Calls each persistent listener's method: the one taking the event's arguments, else the
-		// one taking none.
-		protected void InvokePersistent(params object[] args)
+		// Calls each persistent listener's method: the one taking its static arguments or else the
+		// event's, else the one taking none.
+		protected void InvokePersistent(params object[] events)
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
 			{
 				if (call.target == null)
 					continue;
+				object[] args = call.arguments != null && call.arguments.Length > 0 ? call.arguments : events;
 				MethodInfo none = null, taking = null;
 				foreach (MethodInfo m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (m.Name == call.methodName && m.GetParameters().Length == 0)
