@@ -22,6 +22,10 @@ namespace Host
 		/// <summary>The corners of a minimap on its picture: the left bottom one at 0, the right top one here.</summary>
 		public static readonly Vector2 MapRightTop = new Vector2(200, 200);
 
+		/// <summary>The colours of the battle's names (BattleUIConfig): the player's, its allies', its enemies' and its squad mates'.</summary>
+		public static readonly Color PlayerColor = new Color(1, 0.8f, 0), FriendColor = new Color(0.2f, 0.6f, 1), EnemyColor = new Color(1, 0.2f, 0.2f),
+			SquadColor = new Color(0.4f, 1, 0.4f);
+
 		/// <summary>The id of the online location's map zone, ahead of the first team's base, and its place.</summary>
 		public const string MapZoneId = "ahead";
 		public static readonly Vector3 MapZonePosition = new Vector3(10, 0, 0);
@@ -70,9 +74,9 @@ namespace Host
 
 			// The HUD's notices and timers: the mode's name and the countdown before the start, the
 			// match's time left, the kills (four lines, each shown for five seconds: the killer,
-			// the weapon and the destroyed in their colours), the multi-kill banner's place, the
-			// player's mech's critical damage, the connection's state, and the player's mech
-			// destroyed after the app was away half a minute.
+			// the weapon and the destroyed, in the colours of their sides), the multi-kill banner's
+			// place, the player's mech's critical damage, the connection's state, and the player's
+			// mech destroyed after the app was away half a minute.
 			var ui = Resources.Load<GameObject>("UI/GameplayUI").GetComponent<GameplayUI>();
 			GameObject hud = (GameObject)ValueAt(ui, "_hud");
 			Built(BlankChild(hud, "ModeLabel"), "Game.Match.GameModeLabelProvider");
@@ -80,7 +84,8 @@ namespace Host
 			Built(BlankChild(hud, "MatchTimer"), "Game.Match.MatchEndTimeoutProvider");
 			Part line = new Part("GameUI.MatchMessageDestroy", ("_timeToHide", 5f));
 			Built(BlankChild(hud, "Messages"), "GameUI.MatchMessageController", ("_destroyedByWeaponMessageFormat", "<color={0}>{1}</color> [{2}] <color={3}>{4}</color>"),
-				("_multiKillMessageFormat", "{0} <color={1}>{2}</color>"),
+				("_multiKillMessageFormat", "{0} <color={1}>{2}</color>"), ("_config._playerColor", PlayerColor), ("_config._friendColor", FriendColor),
+				("_config._enemyColor", EnemyColor), ("_config._squadColor", SquadColor),
 				("_container#Line0", line), ("_container#Line1", line), ("_container#Line2", line), ("_container#Line3", line));
 			Built(BlankChild(hud, "MultiKill"), "MultiKillAnchor");
 			Component critical = Built(BlankChild(hud, "CriticalNotifications"), "CriticalNotificationController", ("_showWeaponMessages", true), ("_showMotionMessages", true),

@@ -129,11 +129,14 @@ namespace Tests.Battle
 			Rpc("TdmScoresChanged", new[] { 3, 1 });
 			Assert.True(Shows(Part<Text>(tdmScore, "_allyScore"), "3") && Shows(Part<Text>(tdmScore, "_enemyScore"), "1"), Log);
 
-			// The player (actor 1) with three kills, the first place.
+			// The player (actor 1) with three kills, the first place, which its mech's marker shows
+			// as the frag leader's crown.
 			Online<FreeForAllMatch>(GameMode.FFA);
 			var ffaScore = Hud<FreeForAllScoreView>();
+			Mech player = MatchJobTests.SpawnedPlayer();
 			Rpc("FreeForAllSyncState", new[] { 1 << 8 | 3 });
 			Assert.True(Shows(Part<Text>(ffaScore, "_killsCountLabel"), "3") && Shows(Part<Text>(ffaScore, "_placeLabel"), "1"), Log);
+			Assert.Equal("I", Part<Text>(Hud<Game.UI.ActorMarker>(marker => marker.actor == (object)player), "_crown/_crown/_position").text);
 		}
 
 		// The server's finish after the player's three kills: the free-for-all shows the first
@@ -175,22 +178,29 @@ namespace Tests.Battle
 			Assert.Equal(onMap(GameHost.ZonePosition), Part<RectTransform>(Hud<Game.UI.Battle.Map.MapBeacons>(), "_kohPointHuds0").anchoredPosition);
 		}
 
-		// The player's gun destroys the enemy bot: the HUD's kill line names the player, the gun
-		// and the bot.
+		// The enemy bot's gun destroys the player's wingman, and the player's gun the enemy bot: the
+		// HUD's kill lines name the killer, the gun and the destroyed, the player, the ally and the
+		// enemy each in the colour of its side. Then the player leaves the match, which has no bot left.
 		[AppJob]
-		public void AKillShowsItsNoticeInTheHud()
+		public void AKillShowsItsNoticeInTheHudWithEachSidesColour()
 		{
 			KOHBotMatch match = BotMatch();
 			Mech player = MatchJobTests.SpawnedPlayer();
 			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
-			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
-			var gun = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+			Assert.True(RunUntil(() => enemies.Members.Count == 1 && match.team.Members.Count == 2), Log);
+			Func<Game.Team.ITeamMember, object> gun = mech => Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[0].equipment.components[0];
+			Func<Color, string, string> named = (color, name) => "<color=" + UIUtils.ColorToHex(color) + ">" + name + "</color>";
 			var messages = Hud<GameUI.MatchMessageController>();
 
-			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(enemies.Members[0]).AffectHp(new Game.Damage.DamageInfo(1000, gun, 0));
+			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(match.team.Members.First(member => member != player)).AffectHp(new Game.Damage.DamageInfo(1000, gun(enemies.Members[0]), 0));
+			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(enemies.Members[0]).AffectHp(new Game.Damage.DamageInfo(1000, gun(player), 0));
 
-			Text line = messages.GetComponentsInChildren<GameUI.MatchMessageDestroy>().Select(l => Part<Text>(l, "_text")).Single(text => text.text.Length > 0);
-			Assert.Matches("^<color=#\\w+>" + Player.name + "</color> \\[.*gun.*\\] <color=#\\w+>" + GameHost.Bots[1] + "</color>$", line.text);
+			string[] lines = messages.GetComponentsInChildren<GameUI.MatchMessageDestroy>().Select(l => Part<Text>(l, "_text").text).Where(text => text.Length > 0).ToArray();
+			Func<string, string, bool> killed = (killer, destroyed) => lines.Any(line => line.StartsWith(killer + " [") && line.Contains("gun") && line.EndsWith("] " + destroyed));
+			Assert.True(killed(named(GameHost.EnemyColor, GameHost.Bots[1]), named(GameHost.FriendColor, GameHost.Bots[0])), string.Join("\n", lines));
+			Assert.True(killed(named(GameHost.PlayerColor, Player.name), named(GameHost.EnemyColor, GameHost.Bots[1])), string.Join("\n", lines));
+			match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
 		}
 
 		// The bot match's band: a hit on the player's mech takes half, the player's gun's on its
