@@ -133,7 +133,9 @@ namespace Host
 			Weapon("gun", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f));
 			Built(Weapon("burst", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f)), "Game.Weapon.WeaponBurstController", ("_burstLength", 3), ("_burstInterval", 1f));
 			Weapon("charge", "Game.Weapon.ChargeParticleGun", ("_projectileSpeed", 200f), ("_maxCharge", 5), ("_chargeRate", 2f));
-			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damage", 10f), ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f));
+			// The rockets, one a second, leave at 20 to 30 m/s and speed up to their full 40 m/s.
+			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f),
+				("_startSpeedMin", 20f), ("_startSpeedRange", 10f), ("_rocketAcceleration", 20f), ("_shotInterval", 1f));
 			Weapon("laser", "Game.Weapon.Laser");
 
 			// The battle UI the location's gameplay controller loads: the HUD, the spawn panel,

@@ -32,11 +32,12 @@ namespace Host
 			// The shocktrain charges up to five shots in half a second and fires them as one.
 			Weapon("shocktrain", "Game.Weapon.Shocktrain.Shocktrain", beam.Concat(arc).Concat(new (string, object)[] { ("_maxCharge", 5), ("_chargeRate", 10f), ("_bounceDelay", 0.1f) }).ToArray());
 			// The rockets leave at their full speed and turn to their target; the swarm's fly
-			// straight on from 5 m before it, from each of its two tubes in turn; the delayed
-			// launcher's leave half a second after it starts a shot.
+			// straight on from 5 m before it, from each of its two tubes in turn, each first running
+			// along its tube for a tenth of a second (4 m), through and clear of its own mech's
+			// body; the delayed launcher's leave half a second after it starts a shot.
 			(string, object)[] rockets = { ("_damage", 2f), ("_damageRadius", 4f), ("_numRocketsPerShot", 2), ("_projectileSpeed", 40f), ("_startSpeedMin", 40f), ("_pathCorrectionConstFactor", 10f), ("_shotInterval", 1f) };
 			GameObject swarm = Prefab("Equipment/swarm");
-			Component launcher = Built(Child(swarm, "Tubes"), "Game.Weapon.SwarmRocketLauncher", rockets.Concat(new (string, object)[] { ("_swarmReleaseDistanceToTarget", 5f),
+			Component launcher = Built(Child(swarm, "Tubes"), "Game.Weapon.SwarmRocketLauncher", rockets.Concat(new (string, object)[] { ("_swarmReleaseDistanceToTarget", 5f), ("_localAccelerationTime", 0.1f),
 				("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 30f), ("_reloadInterval", 0.5f), ("_reloadAmmoPerInterval", 30f), ("_maxRange", 100f) }).ToArray());
 			Built(launcher.gameObject, "Game.Weapon.ShootingPositionQueue", ("_shootingOrigin", launcher.transform), ("_shootingWeaponComponent", launcher),
 				("_localShootingPositions", new[] { new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0) }));
@@ -55,12 +56,13 @@ namespace Host
 			Built(lockGun, "Game.Weapon.WeaponAutoShooting", ("_weaponComponent", gun));
 
 			// The energy shield generator puts its shield system round its mech: a sphere taking
-			// the hits of five, not built up again once it has broken. The generator is a part of
+			// the hits of five, not built up again once it has broken, wide enough that a rocket's
+			// blast on it does not reach the mech's body. The generator is a part of
 			// ten hit points of its own (a small sphere inside its mech's body, on its mech's
 			// layer), which, destroyed, leaves its slot (with no effect shown).
 			Component system = Build("Equipment/EnergyShield", "Game.Weapon.EnergyShieldSystem", ("_updateInterval", 0.5f), ("_hitVisualizationDuration", 0.5f));
 			SphereCollider sphere = system.gameObject.AddComponent<SphereCollider>();
-			sphere.radius = 3;
+			sphere.radius = 6;
 			system.gameObject.AddComponent<MeshRenderer>().material = new Material("EnergyShield");
 			Hit(system.gameObject, 1, ("_isShield", true));
 			SetPath(system, "_colliders", new[] { new Part("Game.Weapon.EnergyShieldCollider", ("_collider", sphere)) });

@@ -20,7 +20,7 @@ namespace Tests.Battle
 	[Collection("Engine")]
 	public class WeaponKindJobTests
 	{
-		private static readonly string[] Kinds = { "stream", "arc", "shocktrain", "swarm", "delayed", "magnum", "lock", "shield" };
+		private static readonly string[] Kinds = { "stream", "arc", "shocktrain", "swarm", "delayed", "magnum", "lock", "shield", "rocket" };
 
 		private static void GarageReplies()
 		{
@@ -122,20 +122,39 @@ namespace Tests.Battle
 			Assert.Equal(charge.maxCharge, shocktrain.shotCounter);
 		}
 
+		// Every rocket of each shot at the bot lands on it, those of both tubes.
 		[AppJob]
 		public void TheSwarmsRocketsBlastTheBotFromEachTubeInTurn()
 		{
-			var (player, bot, swarm) = Aimed("swarm");
-			// Where each shot left, across the launcher.
+			var (player, bot, swarm) = Aimed(Array.IndexOf(Kinds, "swarm") + 1, 8);
+			// Where each shot left, across the launcher, and the shots at the bot.
 			var shots = new List<double>();
+			int atBot = 0, landed = 0;
 			swarm.DidShotEvent += weapon =>
 			{
 				Vector3 position, direction;
 				weapon.GetLastShotMetrics(out position, out direction);
 				shots.Add(Math.Round(swarm.transform.parent.InverseTransformPoint(position).x, 3));
+				atBot += Game.Common.Iface.FindIface<ITargetController>(player).target == (object)bot ? 1 : 0;
 			};
+			MatchJobTests.Damage(bot).HPChangedEvent += (damage, info) => landed += info != null && info.causer == (object)swarm ? 1 : 0;
 			Hits(bot, swarm, 4, hit => swarm.Damage);
 			Assert.Equal(new[] { 0.5, -0.5 }, shots.GetRange(0, 2));
+			Assert.True(RunUntil(() => landed == 2 * atBot), landed + " of " + 2 * atBot);
+		}
+
+		// The rocket launcher's rockets fly to the bot and hit it; the bot's own rockets reach the
+		// player's mech, which stands in their way to the player's team, halfway to the bot.
+		[AppJob]
+		public void TheRocketLaunchersRocketsHitTheBotAndTheBotsRocketsReachThePlayer()
+		{
+			var (player, bot, launcher) = Aimed("rocket");
+			player.transform.position = (player.transform.position + bot.transform.position) / 2;
+			var rockets = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(bot)[1].equipment.components[0];
+			bool reached = false;
+			MatchJobTests.Damage(player).HPChangedEvent += (damage, info) => reached |= info != null && info.causer == (object)rockets;
+			Hits(bot, launcher, 2, hit => launcher.Damage);
+			Assert.True(RunUntil(() => reached), Log);
 		}
 
 		[AppJob]
