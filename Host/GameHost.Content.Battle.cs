@@ -133,7 +133,9 @@ namespace Host
 			Weapon("gun", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f));
 			Built(Weapon("burst", "Game.Weapon.ParticleGun", ("_projectileSpeed", 200f)), "Game.Weapon.WeaponBurstController", ("_burstLength", 3), ("_burstInterval", 1f));
 			Weapon("charge", "Game.Weapon.ChargeParticleGun", ("_projectileSpeed", 200f), ("_maxCharge", 5), ("_chargeRate", 2f));
-			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damage", 10f), ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f));
+			// The rockets, one a second, leave at 20 to 30 m/s and speed up to their full 40 m/s.
+			Weapon("rocket", "Game.Weapon.RocketLauncher", ("_damageRadius", 4f), ("_numRocketsPerShot", 1), ("_projectileSpeed", 40f),
+				("_startSpeedMin", 20f), ("_startSpeedRange", 10f), ("_rocketAcceleration", 20f), ("_shotInterval", 1f));
 			Weapon("laser", "Game.Weapon.Laser");
 
 			// The battle UI the location's gameplay controller loads: the HUD, the spawn panel,
@@ -169,10 +171,10 @@ namespace Host
 			pointButton.SetActive(false);
 			// The map panel, with the map its loader puts in it (the location's, else the default
 			// one) and links to the panel and the layers, links the prefabs leave empty; on the map
-			// a spawn point is a marker.
+			// a spawn point is a marker, whose click chooses it.
 			GameObject mapPanel = Built(Child(ui.gameObject, "MapPanel"), "MapPanelView").gameObject;
 			Built(Child(mapPanel, "Map"), "Game.UI.Battle.Map.MapForSceneLoader", ("_mapPanel", mapPanel), ("_mapMechs.MapInfo", null), ("_mapBeacons.MapInfo", null),
-				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView")));
+				("_mapSpawnPoints.MapInfo", null), ("_mapSpawnPoints._spawnPointMarker", new Part("Game.UI.Battle.Map.SpawnPointView", ("gameObject", new Handler("OnClick")))));
 			foreach (string map in new[] { "Scene" + BattleLocation, "Scene" + OnlineLocation, "MapDefault" })
 				Build("UI/Battle/Maps/" + map, "Game.UI.Battle.Map.MapContainer", ("MapPanel", null));
 
