@@ -11,22 +11,43 @@ namespace Host
 		// The rows and parts whose class the path's last name names.
 		private static readonly string[] ListParts =
 		{
+			"UI/ListElements/SkinList", "UI/Snapshot/ProfileSnapshotMech", "UI/Snapshot/DreamSquadSnapshotItem",
+		};
+
+		// The league's rows of players, each a button opening its player's profile.
+		private static readonly string[] LeagueRows =
+		{
 			"UI/ListElements/League/LeagueFriendListElement", "UI/ListElements/League/LeagueMemberListElement", "UI/ListElements/League/LeagueTopListElement",
-			"UI/ListElements/SkinList", "UI/Shards/ShardInventoryListElement", "UI/Slides/YouTubeSlide", "UI/Snapshot/ProfileSnapshotMech", "UI/Snapshot/DreamSquadSnapshotItem",
 		};
 
 		private static void RegisterLists()
 		{
 			foreach (string path in ListParts)
 				Popup(path, null);
+			foreach (string path in LeagueRows)
+				Popup(path, null, ("gameObject", new Handler("OnClick")));
+			// The league list's rows open their league's details; a skin's row picks its skin.
+			SetPath(Loaded<GameUI.LeagueListElement>("UI/ListElements/League/LeagueListElement"), "gameObject", new Handler("OnClick"));
+			SetPath(Loaded<SkinListElement>("UI/ListElements/SkinListElement"), "gameObject", new Handler("OnItemClick"));
+			// The inventory's row of a shard: its sell, buy, win and finish buttons; the shards bank's
+			// row buys its product.
+			Popup("UI/Shards/ShardInventoryListElement", null, ("_sellButton", new Handler("OnSellClicked")), ("_buyButton", new Handler("OnBuyClicked")),
+				("_winButton", new Handler("OnWinClicked")), ("_finishButton", new Handler("OnFinishClicked")));
+			SetPath(Loaded<GameUI.ShardsBankElement>("UI/Shards/ShardsShopElement"), "_buyButton", new Handler("OnPurchaseClicked"));
+			// A news slide opens its news's link.
+			Popup("UI/Slides/YouTubeSlide", null, ("gameObject", new Handler("OnClick")));
+			// A buff's row: its buy and prolong buttons, active and not, activate it.
+			foreach (string button in new[] { "_buyActiveButton", "_prolongateActiveButton", "_buyInactiveButton", "_prolongateInactiveButton" })
+				SetPath(Loaded<GameUI.BuffListElement>("UI/ListElements/BuffListElement"), button, new Handler("OnBuyButtonClick"));
 			// The duel popups' rows: one row holds both the mode's and the map's class.
 			Build("UI/ListElements/ChangeDuelPreferencesListElement", "DuelModeListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")),
 				("", new Part("GameUI.DuelMapListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")))));
 			Build("UI/ListElements/ChangeDuelTeamLeaderListElement", "DuelChangeTeamLeaderElement");
 			Build("UI/ListElements/DuelTeamInfoElement", "DuelTeamListElement");
 			Build("UI/ListElements/FFAPrecombatSquadListElement", "PrecombatSquadListElement");
-			Build("UI/ListElements/InfluenceShopElement", "InfluenceShopListElement");
-			Build("UI/ListElements/ReferralListElement", "ReferralListItem");
+			// The influence shop's row buys its bundle; a referral's row opens its invitee's profile.
+			Clicks(Build("UI/ListElements/InfluenceShopElement", "InfluenceShopListElement"), "OnBuyButtonClick");
+			Build("UI/ListElements/ReferralListElement", "ReferralListItem", ("gameObject", new Handler("OnItemClick")));
 			Build("UI/ListElements/DreamSquadListElement", "DreamSqualListItem");
 			foreach (string element in new[] { "RobotInfoIcon", "RobotInfoSeparator", "RobotSlotInfoElement" })
 				Build("UI/InfoElements/" + element, "GameUI.BaseInfoPanelElement");

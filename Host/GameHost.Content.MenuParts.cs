@@ -33,8 +33,9 @@ namespace Host
 			Build("Skins/" + RedSkin, "Game.Skin.SkinDescription", ("_id", "red"), ("_locKey", "skins/red"), ("_iconPath", "red"));
 			_providers["_skinProviderObject"] = Provider<Game.Skin.SkinProviderAsset>("Skins/", RedSkin);
 
-			// The bank's promo rows: a mech's and a gun's, each sold by its product.
-			GameObject promoRow = Build("UI/ListElements/BankPromoListElement", "GameUI.BankPromoListElement").gameObject;
+			// The bank's promo rows: a mech's and a gun's, each sold by its product, with its buy and
+			// info buttons.
+			GameObject promoRow = Clicks(Build("UI/ListElements/BankPromoListElement", "GameUI.BankPromoListElement"), "OnBuyButtonClicked", "OnInfoButtonClicked").gameObject;
 			SetPath(Loaded<GameUI.BankPromoPart>("UI/Screens/BankPromo"), "_listItemPrefab", promoRow);
 			SetPath(Loaded<GameUI.BankPromoPart>("UI/Screens/BankPromo"), "_elements", new[]
 			{
@@ -45,13 +46,20 @@ namespace Host
 			// A quest row's completed mark is its reward button.
 			foreach (string row in new[] { "Common", "YouTube", "DreamSquad", "Facebook", "Festival", "Payment", "Tutorial" })
 				SetPath(Loaded<GameUI.BaseQuestListElement>("UI/ListElements/" + row + "QuestListElement"), "_completedMark", new Handler("OnGetRewardClick"));
+			SetPath(Loaded<GameUI.YoutubeQuestListElement>("UI/ListElements/YouTubeQuestListElement"), "_subscribeButton", new Handler("OnSubscribeButtonClick"));
+
+			// The bank's rows buy their product; the banks' store notice sends to the store.
+			foreach (string row in new[] { "BankInfoElement", "BankSCInfoElement", "BankPremiumInfoElement", "BankClanProductInfoElement", "BankClanPremiumInfoElement" })
+				SetPath(Loaded<GameUI.BankInfoElement>("UI/InfoElements/" + row), "buyButton", new Handler("OnClicked"));
+			foreach (string bank in new[] { "Bank", "BankClanmate", "BankFestival" })
+				SetPath(Loaded<GameUI.BankLoginRequireController>("UI/Screens/" + bank), "redirectButton", new Handler("Redirect"));
 
 			// The mech equip screen's slots, one a mount point of the mech, each opening its slot's
 			// equipment; that screen's list of equipment rows with its focus and fade, its depot and
 			// shop tabs.
 			Part slot = new Part("GameUI.UIWeaponEquipSlotController", ("gameObject", new Handler("OnSlotClick")));
 			SetPath(Loaded<GameUI.EquipSlotsUIScreenPart>("UI/Screens/MechEquip"), "_slots", new[] { slot, slot });
-			Build(EquipmentRow, "GameUI.EquipmentView");
+			Build(EquipmentRow, "GameUI.EquipmentView", ("gameObject", new Handler("OnClick")));
 			Component equipment = Loaded<GameUI.WeaponEquipUIScreenPart>("UI/Screens/ChangeEquipment");
 			SetPath(equipment, "weaponListTabs.tabButtons", Tabs(2));
 			SetPath(equipment, "equipmentsListView", new Part("GameUI.EquipmentsListView", ("", new Part("GameUI.EquipmentsListViewConfig", ("_prefabPath", EquipmentRow),
@@ -63,6 +71,15 @@ namespace Host
 			SetPath(hangar, "_gachaEntryPointsContainer#festival", new Part("Festivals.FestivalEntryPoint", ("_entryPointId", FestivalEntryPoint)));
 			SetPath(hangar, "_gachaEntryPointsContainer#festival", new Handler("OnGachaClick"));
 			Component roll = Build("UI/ListElements/FestivalRollElement", "GameUI.FestivalRollElement");
+			// A prize's appearance (on the roll's row copied out of the roll), whose show clip shows its
+			// background and shine, then ends.
+			var prize = roll.gameObject.AddComponent<Animation>();
+			AnimationClip show = Clip("Show", "ShowBg", "ShowShineEffect", "AnimationFinished"), hide = Clip("Hide");
+			prize.clip = hide;
+			prize.clip = show;
+			SetPath(roll, "_PrizeAppearanceAnimation", prize);
+			SetPath(roll, "_showClip", show);
+			SetPath(roll, "_hideClip", hide);
 			SetPath(Loaded<GameUI.FestivalScreenPart>("UI/Screens/PermanentGacha"), "_scroll", new Part("CycledRollListData", ("ElementPrefab", roll), ("", new Part("CycledRollList", ("onValueChanged", new Handler("OnValueChanged"))))));
 
 			// The battle mode popup's hint button shows the new mode's hint.

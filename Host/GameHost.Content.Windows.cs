@@ -51,8 +51,14 @@ namespace Host
 				var rules = (IList)ValueAt(tiles, "_tilesShowRules._rules");
 				rules.Add(Serialized(rules.GetType().GetGenericArguments()[0], ("tileId", (object)tile), ("rule", global::Game.Inbox.UI.TileShowRule.HIDE_NEVER), ("exceptions", new System.Collections.Generic.List<string>())));
 			}
-			// A news of the "ToBattle" template: its button goes to the matchmaking.
-			Clicks(Popup("UI/Slides/ToBattleSlide", null), "GoToMatching");
+			// A news of the "ToBattle" template: its button goes to the matchmaking, the slide opens
+			// its news's link.
+			Clicks(Popup("UI/Slides/ToBattleSlide", null, ("gameObject", new Handler("OnClick"))), "GoToMatching");
+			// The inbox's arrows go to the slide before and after; a toggle of its switch, to its slide.
+			var inbox = OnScreen<Game.Inbox.UI.InboxView>(Screens.Inbox);
+			SetPath(inbox, "_lftButton", new Handler("OnLftButtonClick"));
+			SetPath(inbox, "_rhtButton", new Handler("OnRhtButtonClick"));
+			SetPath(Resources.Load<GameObject>("UI/Inbox/NewsToggle").GetComponent<Game.Inbox.UI.NewsToggle>(), "gameObject", new Handler("OnClick"));
 		}
 
 		private static void RegisterPresets()
@@ -82,13 +88,18 @@ namespace Host
 			SetPath(garage, "_childParts", new Part("Game.Offers.UI.OffersPopupPresenter"));
 			SetPath(garage, "_childParts", new Part("Game.Offers.UI.OfferTooltipPresenter"));
 
-			var full = new Part("Game.Offers.UI.FullSizeOfferItemCommonView");
-			var half = new Part("Game.Offers.UI.HalfSizeOfferItemCommonView");
+			// An item's view is a button (a mech's or an equipment's shows its info); the offers'
+			// scrolling marks those it shows.
+			var full = new Part("Game.Offers.UI.FullSizeOfferItemCommonView", ("gameObject", new Handler("OnClick")));
+			var half = new Part("Game.Offers.UI.HalfSizeOfferItemCommonView", ("gameObject", new Handler("OnClick")));
+			SetPath(OnScreen<Game.Offers.UI.OffersView>(Screens.Offers), "_scrollRect.onValueChanged", new Handler("OnScroll"));
 			LookUps("UI/Offers/OfferViewOriginalLookUpTable", Template("1", "UI/Offers/OfferViewFullSize", full), Template("2-2", "UI/Offers/OfferViewHalves", half, half));
 			LookUps("UI/Offers/OfferItemGroupViewOriginalLookUpTable", new (string, object)[] { ("Template", "2-2"),
 				("Original", Build("UI/Offers/OfferItemGroupViewHalves", "Game.Offers.UI.OfferItemGroupView", ("_itemViews", half), ("_itemViews", half)).gameObject) });
 			var items = ((global::Game.Offers.OfferItemType[])Enum.GetValues(typeof(global::Game.Offers.OfferItemType)))
 				.Select(type => new (string, object)[] { ("OfferItemType", type), ("OfferItemViewOriginal", Popup("UI/Offers/" + type + "OfferItemView", null).gameObject) }).ToArray();
+			// The shards' item view has its info button.
+			Clicks(Resources.Load<GameObject>("UI/Offers/ShardsOfferItemView").GetComponent<Game.Offers.UI.ShardsOfferItemView>(), "OnInfoCLick");
 			LookUps("UI/Offers/FullSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/HalfSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/CurrencyOfferItemViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());

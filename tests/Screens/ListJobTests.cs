@@ -14,8 +14,9 @@ namespace Tests.Screens
 {
 	// The rows, pointers and snapshots the menu's screens and popups load by path, run as the program
 	// joins them: the host boots the app to the menu with the replies written here (a garage whose
-	// walker and gun are bought with shards, with the tutorial on), and each screen, opened as the
-	// menu opens it, lists the rows of its replies.
+	// walker and gun are bought with shards, the walker's all held and the gun's sold in the store,
+	// with the tutorial on), and each screen, opened as the menu opens it, lists the rows of its
+	// replies, each row's buttons reaching their jobs by a click.
 	[Collection("Engine")]
 	public class ListJobTests
 	{
@@ -23,7 +24,7 @@ namespace Tests.Screens
 
 		private static BattleMechs.Client.Api.V1.Players.Player Pilot(string id, int level)
 		{
-			return new BattleMechs.Client.Api.V1.Players.Player { Id = id, Name = "Pilot " + id, Level = level };
+			return new BattleMechs.Client.Api.V1.Players.Player { Id = id, Name = "Pilot " + id, Level = level, ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() };
 		}
 
 		private static ScoreboardEntry Entry(string id, long scores, DivisionInfo division)
@@ -50,7 +51,17 @@ namespace Tests.Screens
 			garage.customParamsMessage.tutorialQuestsEnabled = true;
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), shardPrice = Shards("shard_walker") });
 			garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = "gun", level = 1, rank = 1, shardPrice = Shards("shard_gun") });
+			garage.fullPlayer.Shards = Shards("shard_walker");
+			garage.customParamsMessage.ShardsInfoMessage = new ShardsInfoMessage { List = new Collection<ShardInfoMessage>
+			{
+				new ShardInfoMessage { Id = "shard_walker", SellPriceSoft = 10, SkuList = new Collection<string>() },
+				new ShardInfoMessage { Id = "shard_gun", SellPriceSoft = 10, SkuList = new Collection<string> { "shards_gun" } },
+			} };
+			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "shards_gun", productType = "SHARDS", amount = 10, price = 1.99 } };
 			Reply("garagewithtypes2", garage);
+			// The walker its shards buy.
+			Reply("mech/buy", new MechBuyMessage { mechMessage = new MechMessage { id = "walker-2", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 } });
+			Reply("equipment/all", new Collection<Equipment>());
 			// A tutorial quest leading to the rename popup's OK.
 			Reply("quest/list", new QuestList
 			{
@@ -65,7 +76,7 @@ namespace Tests.Screens
 			ReplyHangar("leagues/GetTopPlayersScoreboard", new DivisionScoreboard { Scoreboard = new List<ScoreboardEntry> { Legend("ace", 9000), Legend("p3", 8000) } });
 			ReplyHangar("referral/list", new ReferralInfoMessage
 			{
-				Invitees = new Collection<Referral> { new Referral { Invitee = Pilot("r1", 4), Influence = 5 }, new Referral { Invitee = Pilot("r2", 6), Influence = 7 } },
+				Invitees = new Collection<Referral> { new Referral { Invitee = Pilot("r1", 4), Influence = 5, Store = "facebook" }, new Referral { Invitee = Pilot("r2", 6), Influence = 7 } },
 			});
 			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse
 			{
@@ -108,6 +119,22 @@ namespace Tests.Screens
 			return under.GetComponentsInChildren<T>().Select(row => string.Join(" ", row.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text))).ToArray();
 		}
 
+		// A touch on the control.
+		private static void Click(Component control)
+		{
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(control.gameObject), control.name + " took no click");
+		}
+
+		// The popup of the type a click on the control opens, closed once checked.
+		private static T Opened<T>(Component control, System.Action<T> check) where T : Window
+		{
+			var popup = (T)Tests.Menu.PopupJobTests.Opened(typeof(T).Name, () => { Click(control); return null; });
+			check(popup);
+			popup.Close();
+			Assert.True(RunUntil(() => popup == null && Manager.currentScreen.gameObject.activeInHierarchy), Log);
+			return popup;
+		}
+
 		private static string Exceptions(int from)
 		{
 			return string.Join("\n", AppJobs.Host.Log.Skip(from).Where(l => l.StartsWith("Exception")));
@@ -121,6 +148,8 @@ namespace Tests.Screens
 			LeagueMyPanel my = null;
 			Assert.True(RunUntil(() => (my = Manager.currentScreen.GetComponentInChildren<LeagueMyPanel>()) != null && my.GetComponentsInChildren<LeagueMemberListElement>().Length == 2), Log);
 			Assert.Contains("Pilot p2", Rows<LeagueMemberListElement>(my)[0]);
+			// A player's row opens the player's profile.
+			Opened<ClanPlayerBasePopup>(my.GetComponentsInChildren<LeagueMemberListElement>()[0], profile => Assert.Equal("p2", profile.ClanPlayer.Player.Id));
 
 			Manager.currentScreen.GetComponentInChildren<BaseTabController>().tabButtons[2].OnClick();
 
@@ -129,9 +158,10 @@ namespace Tests.Screens
 			Assert.Contains("Pilot ace", Rows<LeagueTopListElement>(top)[0]);
 		}
 
-		// The referral screen lists the invitees of the server's referral list.
+		// The referral screen lists the invitees of the server's referral list; an invitee's row of
+		// the player's store opens the invitee's profile.
 		[AppJob]
-		public void TheReferralScreenListsTheInvitees()
+		public void TheReferralScreenListsTheInviteesWhoseRowsOpenTheirProfiles()
 		{
 			Open(Screen.Referrals);
 
@@ -139,15 +169,32 @@ namespace Tests.Screens
 
 			Assert.Equal(2, rows.Length);
 			Assert.Contains("Pilot r2", rows[1]);
+			Opened<ClanPlayerBasePopup>(Manager.currentScreen.GetComponentsInChildren<ReferralListItem>()[0], profile => Assert.Equal("r1", profile.ClanPlayer.Player.Id));
 		}
 
-		// The inventory lists a row for each thing bought with shards.
+		// The inventory lists a row for each thing bought with shards: the gun's sells its shards and
+		// buys more in the shards bank, whose row's purchase ends unpaid at the store; the walker's,
+		// its shards all held, buys the walker.
 		[AppJob]
-		public void TheInventoryListsTheThingsBoughtWithShards()
+		public void TheInventoryListsTheThingsBoughtWithShardsWhoseRowsSellBuyAndFinish()
 		{
+			// Once the store has told the gun's shards' product.
+			BootMenu(Replies);
+			Assert.True(RunUntil(() => PlayerContext.ShardsService.IsShardPurchaseable("shard_gun")), Log);
 			Open(Screen.Inventory);
 
-			Assert.Equal(2, Manager.currentScreen.GetComponentsInChildren<ShardInventoryListElement>().Length);
+			var rows = Manager.currentScreen.GetComponentsInChildren<ShardInventoryListElement>();
+			Assert.Equal(2, rows.Length);
+			System.Func<int, string, Component> button = (row, name) => rows[row].GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == name);
+			Opened<ShardsSellPopup>(button(1, "_sellButton"), sell => { });
+			var ends = new Tests.Menu.PurchaseEnds();
+			Opened<ShardsBankPopup>(button(1, "_buyButton"), bank =>
+			{
+				Click(bank.GetComponentInChildren<ShardsBankElement>().GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "_buyButton"));
+				Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
+				Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
+			});
+			Opened<ShardsRobotPurchasedPopup>(button(0, "_finishButton"), bought => Assert.NotNull(Player.garage.GetMechInfoById("walker-2")));
 		}
 
 		// The duel the player creates shows its two teams in their six slots, a member in each team
