@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Gacha;
 using MVCS.Controller;
@@ -106,7 +107,7 @@ namespace Tests.Menu
 
 		private static BattleMechs.Client.Message.Buff.BuffInfo Buff(string id)
 		{
-			return new BattleMechs.Client.Message.Buff.BuffInfo { Id = id, Classifier = id, Prices = new Collection<IdWithLong> { new IdWithLong { id = "HARD", value = 50 } } };
+			return new BattleMechs.Client.Message.Buff.BuffInfo { Id = id, Classifier = id, Type = "Battle", ShowInShop = true, Prices = new Collection<IdWithLong> { new IdWithLong { id = "HARD", value = 50 } } };
 		}
 
 		private static LuckyHappening RefreshedLottery(DiContainer container)
@@ -213,7 +214,8 @@ namespace Tests.Menu
 			public BattleMechs.Client.Message.Buff.BuffActivateConflictMessage Conflict;
 		}
 
-		// The conflict shows its popup, whose buy button replaces the active buff with the new one.
+		// The buff shop screen lists its buffs; a buff's buy button activates it, and the conflict
+		// shows its popup, whose buy button replaces the active buff with the new one.
 		[AppJob]
 		public void TheBuffShopListsItsBuffsAndAConflictingActivationReplacesTheActiveBuffFromItsPopup()
 		{
@@ -224,8 +226,18 @@ namespace Tests.Menu
 			shop.OnStatusUpdated += () => updated++;
 			Assert.True(RunUntil(() => updated > 0), Log);
 			Assert.NotNull(shop.Find(x => x.Id == "speed"));
+			// The buff shop's battle buffs, from its mode button, once the menu shows the garage.
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Garage)), Log);
+			GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.BuffShop);
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.BuffShop)), Log);
+			var battle = UnityEngine.Object.FindObjectsOfType<MVCS.View.Gacha.Buffs.Widgets.BuffShopModeButton>().Single(mode => mode.Mode == BuffShopMode.Battle);
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(battle.GetComponentInChildren<UnityEngine.UI.Button>().gameObject));
+			GameUI.BuffListElement[] rows = null;
+			Assert.True(RunUntil(() => (rows = UnityEngine.Object.FindObjectsOfType<GameUI.BuffListElement>()).Length == 2), Log);
 
-			shop.Activate("armor");
+			// The armor's buy button (the first row the shop lists).
+			var buy = rows[0].GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_buyInactiveButton");
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(buy.gameObject));
 
 			var reader = new ConflictReader();
 			Assert.True(RunUntil(() => { container.Inject(reader); return reader.Conflict != null; }), Log);

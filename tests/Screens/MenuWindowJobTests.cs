@@ -40,6 +40,9 @@ namespace Tests.Screens
 			garage.fullPlayer.HangarPresetsCount = 2;
 			garage.customParamsMessage.HangarPresetsConfig = new HangarPresetsConfig { HangarPresetsMaxCount = 3, HangarPresetsPriceHard = 100 };
 			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "offer_gold", productType = "GOLD", amount = 1000, price = 4.99 } };
+			// The walker's shards, which an offer sells.
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(),
+				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = "shard_walker", value = 40 } } });
 			Reply("garagewithtypes2", garage);
 			Reply("garage2", garage);
 			// The match's score lines: the player and the wingman against the gunner.
@@ -51,8 +54,8 @@ namespace Tests.Screens
 			Reply("offer/purchase", new VerifyPurchaseResponse { hardCount = 450, softCount = 15000 });
 			Reply("offer/mark-as-read", new OfferMarkAsReadMessage());
 
-			// A news of the "ToBattle" template, shown now in the player's language.
-			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\"]}";
+			// A news of the "ToBattle" template with its link, shown now in the player's language.
+			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ButtonHref\":\"https://news.example/battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\"]}";
 			ReplyHangar("inbox-v1/GetInbox", new System.Collections.Generic.List<BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop>
 			{
 				new BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop { Id = "news-1", Type = BattleMechs.Client.Api.V1.NotificationType.NEWS, CreatedAt = System.DateTime.UtcNow, Data = System.Text.Encoding.UTF8.GetBytes(news) },
@@ -79,7 +82,7 @@ namespace Tests.Screens
 						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
 					Offer("premium", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 50 } },
 						new OfferItemMessage { premium = new OfferItemPremiumMessage { duration = 72 } },
-						new OfferItemMessage { shards = new OfferItemShardsMessage { shardId = Host.GameHost.MechType, count = 30 } }),
+						new OfferItemMessage { shards = new OfferItemShardsMessage { shardId = "shard_walker", count = 30 } }),
 					Offer("kit", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 100 } },
 						new OfferItemMessage { mech = new OfferItemMechMessage { typeId = Host.GameHost.MechType, level = 1, rank = 1 } },
 						new OfferItemMessage { equip = new OfferItemEquipMessage { typeId = "gun", level = 1, rank = 1 } }),
@@ -127,10 +130,10 @@ namespace Tests.Screens
 			return Manager.currentScreen.GetComponentInChildren<HangarViewUIScreenPart>();
 		}
 
-		// A pointer click on the object's button.
+		// A touch on the object's button.
 		private static void Click(Component button)
 		{
-			button.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.True(EventSystem.Click(button.gameObject), button.name + " took no click");
 		}
 
 		// A serialized field of the object's class, as its prefab holds it.
@@ -178,9 +181,9 @@ namespace Tests.Screens
 		}
 
 		// The garage's offers button, its badge counting the three unread offers, opens the offers
-		// screen with a view of each, holding a view of each of its items by its kind: the gold's
-		// bought for real money ends unpaid at the store, the premium's bought for gold at the
-		// server shows what was bought.
+		// screen with a view of each, holding a view of each of its items by its kind (a mech's item
+		// and the shards' info button show their info): the gold's bought for real money ends unpaid
+		// at the store, the premium's bought for gold at the server shows what was bought.
 		[AppJob]
 		public void TheOffersButtonOpensTheOffersWhoseBuyButtonsReachTheStoreAndTheServer()
 		{
@@ -197,6 +200,15 @@ namespace Tests.Screens
 			Assert.Contains("30", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.ShardsOfferItemView>()));
 			Assert.NotNull(offers[2].GetComponentInChildren<Game.Offers.UI.MechOfferItemView>());
 			Assert.NotNull(offers[2].GetComponentInChildren<Game.Offers.UI.EquipOfferItemView>());
+			string walker = new MechFullInfo(Host.GameHost.MechType, 1, 1, string.Empty).Name;
+			foreach (Component info in new Component[] { offers[2].GetComponentInChildren<Game.Offers.UI.MechOfferItemView>().GetComponentInParent<Game.Offers.UI.OfferItemCommonView>(),
+				offers[1].GetComponentInChildren<Game.Offers.UI.ShardsOfferItemView>().transform.Find("OnInfoCLick") })
+			{
+				var popup = (UniversalPopup)Tests.Menu.PopupJobTests.Opened("info", () => { Click(info); return null; });
+				Assert.Contains(walker, Texts(popup));
+				popup.Close();
+				Assert.True(RunUntil(() => popup == null && Manager.currentScreen.gameObject.activeInHierarchy), Log);
+			}
 			var ends = new Tests.Menu.PurchaseEnds();
 			Click(Field<Component>(offers[0], "_buyButton"));
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
@@ -216,7 +228,8 @@ namespace Tests.Screens
 		}
 
 		// The garage's inbox button shows its marker (the inbox service runs) and a badge counting
-		// the unread news; it opens the inbox, which shows the news's slide and the tile after it.
+		// the unread news; it opens the inbox, which shows the news's slide (a click opens its link)
+		// and the tile after it, reached by the arrows and the switch's toggles.
 		[AppJob]
 		public void TheInboxButtonShowsItsMarkerAndOpensTheInboxWithItsSupportTile()
 		{
@@ -227,7 +240,18 @@ namespace Tests.Screens
 			Click(button);
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Inbox) && Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>() != null), Log);
-			Assert.NotNull(Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.ToBattleSlide>());
+			var slide = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.ToBattleSlide>();
+			Click(slide);
+			Assert.Contains("https://news.example/battle", Application.OpenedUrls);
+			var inbox = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.InboxView>();
+			var slides = Field<Game.Inbox.UI.NewsListView>(inbox, "_newsListView");
+			// The right arrow moves the list to the next slide; the switch's second toggle is its.
+			Click(Field<UnityEngine.UI.Button>(inbox, "_rhtButton"));
+			Assert.True(slides.Focusing);
+			Assert.True(RunUntil(() => !slides.Focusing), Log);
+			var toggles = Field<Game.Inbox.UI.NewsSwitch>(inbox, "_newsSwitch");
+			Click(toggles.Toggles[1]);
+			Assert.Equal(1, toggles.ToggleIndex);
 			var tile = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>().GetComponentsInChildren<Game.Inbox.UI.TileToggle>().Single();
 			Assert.Equal("support", tile.Id);
 			int opened = Application.OpenedUrls.Count;
