@@ -56,8 +56,17 @@ namespace Tests.Menu
 				new ProductLiteMessage { sku = "tokens_100", productType = "LUCKY_TOKEN", amount = 100, price = 0.99 },
 				new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 },
 				new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 },
+				new ProductLiteMessage { sku = "influence_100", productType = "INFLUENCE", amount = 100 },
+				new ProductLiteMessage { sku = "promo_walker", productType = "PROMO", amount = 1, price = 2.99 },
 			};
+			// The birthday offer, whose promo rows the bank shows.
+			var offer = new ProposalMessage { id = "birthday", ppId = "birthday", type = "WR_BIRTHDAY_OFFER", isPromo = true, playerEndShow = 86400000, showFirstPromo = true, showSecondPromo = true };
+			garage.proposals = new Collection<ProposalMessage> { offer };
+			Reply("proposal/active", new AllProposalsMessage { proposals = new Collection<ProposalMessage> { offer } });
 			Reply("garagewithtypes2", garage);
+			// A hundred influence for twenty gold.
+			Reply("player/prices/influence", new PricesResponseMessage { prices = new Collection<IntPair> { new IntPair { key = 100, value = 20 } } });
+			Reply("player/convert/influence/100", new VerifyPurchaseResponse { hardCount = 280, softCount = 5000, influenceCount = 100 });
 		}
 
 		public static MechMessage Mech(string id, int level)
@@ -197,19 +206,77 @@ namespace Tests.Menu
 			Assert.Equal(before, MenuContext.Wallet.GetCurrencyCount(tokens));
 		}
 
+		// The menu showing the screen, opened from the garage.
+		private static void Show(GameUI.ScreensManager.Screens screen)
+		{
+			if (!Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Garage))
+				GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.Garage);
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Garage)), Log);
+			GameUI.UIScreen.Show(screen);
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(screen)), Log);
+		}
+
+		private static T Part<T>() where T : Component
+		{
+			return MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<T>();
+		}
+
+		// A touch on the row's button of the name.
+		private static void Click(Component row, string button)
+		{
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == button).gameObject));
+		}
+
+		// The bank's premium row offers premium, whose offer is answered unpaid and grants none.
 		[AppJob]
 		public void ThePremiumOfferIsAnsweredUnpaidAndGrantsNoPremium()
 		{
 			DiContainer container = BootMenu();
 			var ends = new PurchaseEnds();
+			Show(GameUI.ScreensManager.Screens.Bank);
 
-			var popup = (GameUI.PremiumPopup)PopupJobTests.Opened("premium", () => { container.Resolve<MVCS.Services.Premium.IPlayerPremiumService>().StartPurchase("garage", string.Empty); return null; });
+			var popup = (GameUI.PremiumPopup)PopupJobTests.Opened("premium", () => { Click(Part<GameUI.BankInfoElement>(), "buyButton"); return null; });
 			Assert.Equal(2, popup.buttons.ButtonList.Count);
 			PopupJobTests.Click(popup.buttons.ButtonList[1], "_button");
 
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
 			Assert.False(container.Resolve<MVCS.Services.Premium.IPlayerPremiumService>().IsPremium);
+		}
+
+		// The influence shop's row, priced by the server, converts gold to its influence there.
+		[AppJob]
+		public void TheInfluenceShopsRowConvertsGoldToItsInfluence()
+		{
+			BootMenu();
+			Show(GameUI.ScreensManager.Screens.InfluenceShop);
+			InfluenceShopListElement row = null;
+			Assert.True(RunUntil(() => (row = Part<InfluenceShopListElement>()) != null && row.GetComponentsInChildren<UnityEngine.UI.Text>().Any(text => text.text == "20")), Log);
+
+			Click(row, "OnBuyButtonClick");
+
+			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.INFLUENCE) == 100), Log);
+			Assert.Equal(280, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
+		}
+
+		// The bank's promo rows, with the birthday offer on: the mech's info button tells the mech,
+		// its buy button, the offer still on at the server, ends unpaid at the store.
+		[AppJob]
+		public void ThePromoRowsInfoTellsItsMechAndItsPurchaseEndsUnpaid()
+		{
+			BootMenu();
+			var ends = new PurchaseEnds();
+			Show(GameUI.ScreensManager.Screens.BankPromo);
+			var row = Part<GameUI.BankPromoListElement>();
+
+			var info = (GameUI.UniversalPopup)PopupJobTests.Opened("promo info", () => { Click(row, "OnInfoButtonClicked"); return null; });
+			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == new MechFullInfo("walker", 1, 1, string.Empty).Description);
+			info.Close();
+			Assert.True(RunUntil(() => info == null && row.gameObject.activeInHierarchy), Log);
+			Click(row, "OnBuyButtonClicked");
+
+			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
+			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
 		}
 
 		[AppJob]
