@@ -32,6 +32,16 @@ namespace Host
 			SetPath(postCombat, "FriendlyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "EnemyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "PlayersListInfoPanel.defaultInfoElementPrefab", Row("UI/PostCombat/PostCombatPlayerListElement", "MVCS.View.PostCombat.PostCombatPlayerListElement"));
+			// The rewards panel's animation, played as it shows: its stats panel appears, then its rewards.
+			var panel = postCombat.GetComponentInChildren<MVCS.View.Chest.Widgets.BattleRewardWidget>(true);
+			Set(panel.GetComponent<Animator>() ?? panel.gameObject.AddComponent<Animator>(), "m_DefaultClips",
+				new System.Collections.Generic.List<AnimationClip> { Clip("Appear", "OnStatesPanelAppeared", "OnRewardsPanelAppeared") });
+			// The match's rewards are buttons; the silver and gold ones, which premium boosts, offer it.
+			foreach (var reward in postCombat.GetComponentsInChildren<MVCS.View.Chest.Widgets.BattleRewardCurrencyWidget>(true))
+			{
+				Set(reward, "_canBeBoosted", reward.name != "#keysReward");
+				Listen(reward, reward.gameObject, new Handler("OnClick"));
+			}
 		}
 
 		private static void RegisterInbox()

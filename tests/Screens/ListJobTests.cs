@@ -62,14 +62,17 @@ namespace Tests.Screens
 			// The walker its shards buy.
 			Reply("mech/buy", new MechBuyMessage { mechMessage = new MechMessage { id = "walker-2", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 } });
 			Reply("equipment/all", new Collection<Equipment>());
-			// A tutorial quest leading to the rename popup's OK.
+			// A tutorial quest leading to the rename popup's OK; a YouTube quest with its link, whose
+			// click the server takes.
 			Reply("quest/list", new QuestList
 			{
 				quests = new Collection<QuestInfo>
 				{
 					new QuestInfo { id = "rename", name = "Rename", description = "Rename", target = 1, labels = new Collection<string>(), highlights = new Collection<TutorialHighlights> { new TutorialHighlights { elementId = "NICKNAME_CHANGE" } } },
+					new QuestInfo { id = "youtube", name = "Subscribe", description = "", tab = "BONUS", target = 1, link = "https://youtube.example/channel", labels = new Collection<string> { "YOUTUBE_QUEST" }, highlights = new Collection<TutorialHighlights>() },
 				},
 			});
+			Reply("quest/clicklink", new BeanWithId());
 			var bronze = new DivisionInfo { League = "BRONZE", Number = 1, ScoresStart = 0, ScoresEnd = 100 };
 			ReplyHangar("leagues/GetDivisions", new List<DivisionInfo> { bronze, new DivisionInfo { League = "SILVER", Number = 1, ScoresStart = 100, ScoresEnd = 200 } });
 			ReplyHangar("leagues/GetCurrentDivisionScoreboard", new DivisionScoreboard { Scoreboard = new List<ScoreboardEntry> { Entry(Me, 10, bronze), Entry("p2", 40, bronze) } });
@@ -195,6 +198,20 @@ namespace Tests.Screens
 				Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
 			});
 			Opened<ShardsRobotPurchasedPopup>(button(0, "_finishButton"), bought => Assert.NotNull(Player.garage.GetMechInfoById("walker-2")));
+		}
+
+		// The YouTube quest's subscribe button, on the quests screen, opens its link once the server
+		// has taken the click.
+		[AppJob]
+		public void TheYouTubeQuestsSubscribeButtonOpensItsLink()
+		{
+			Open(Screen.QuestsScreen);
+			YoutubeQuestListElement row = null;
+			Assert.True(RunUntil(() => (row = Manager.currentScreen.GetComponentInChildren<YoutubeQuestListElement>()) != null), Log);
+
+			Click(row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_subscribeButton"));
+
+			Assert.True(RunUntil(() => Application.OpenedUrls.Contains("https://youtube.example/channel")), Log);
 		}
 
 		// The duel the player creates shows its two teams in their six slots, a member in each team

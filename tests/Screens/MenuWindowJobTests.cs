@@ -18,8 +18,8 @@ namespace Tests.Screens
 {
 	// The menu's windows and rows, each from its button in the booted menu, with the replies
 	// written here: the garage of the match jobs (a mech, a played bot match's result), with money,
-	// a product sold as an offer and three presets of which two are bought; three offers, a news,
-	// the laboratory and its new research.
+	// a product sold as an offer, premium's products and three presets of which two are bought;
+	// three offers, a news, the laboratory and its new research.
 	[Collection("Engine")]
 	public class MenuWindowJobTests
 	{
@@ -39,7 +39,8 @@ namespace Tests.Screens
 			garage.fullPlayer.hardMoney = 500;
 			garage.fullPlayer.HangarPresetsCount = 2;
 			garage.customParamsMessage.HangarPresetsConfig = new HangarPresetsConfig { HangarPresetsMaxCount = 3, HangarPresetsPriceHard = 100 };
-			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "offer_gold", productType = "GOLD", amount = 1000, price = 4.99 } };
+			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "offer_gold", productType = "GOLD", amount = 1000, price = 4.99 },
+				new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 }, new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 } };
 			// The walker's shards, which an offer sells.
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(),
 				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = "shard_walker", value = 40 } } });
@@ -154,8 +155,9 @@ namespace Tests.Screens
 			return string.Join(" ", under.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text));
 		}
 
-		// After a played match the post-combat screen's team tab lists a row of each player with its
-		// name and score, and its rewards tab the match's rewards.
+		// After a played match the post-combat screen counts the match's rewards up; its team tab lists
+		// a row of each player with its name and score, and its rewards tab the match's rewards, whose
+		// silver offers premium.
 		[AppJob]
 		public void ThePostCombatScreenListsEachPlayersRowAndTheRewards()
 		{
@@ -164,6 +166,10 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && ScreenJobTests.Showing(Screen.PostCombat), 1500), Log);
 			var view = Manager.currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>();
 			Assert.True(RunUntil(() => ApplicationContext.MatchStorage.LastMatchInfo.battleResult != null && !view.LoadingSymbolObject.activeSelf), Log);
+			// The rewards panel's animation counts the match's experience and silver up, unskipped.
+			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
+			Assert.True(RunUntil(() => rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text == "+30"
+				&& rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text == "120"), Log);
 			view.OnSkipAnimationButtonClicked();
 
 			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team].OnClick();
@@ -175,8 +181,12 @@ namespace Tests.Screens
 			Assert.Contains("Wingman 20", rows(view.FriendlyTeamInfoPanel));
 			Assert.Equal(new[] { "Gunner 10" }, rows(view.EnemyTeamInfoPanel));
 			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Rewards].OnClick();
-			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
 			Assert.Equal("120", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text);
+			// The silver reward, which premium boosts, offers premium.
+			var premium = Tests.Menu.PopupJobTests.Opened("premium", () => { Click(rewards.GetComponent<MVCS.View.Chest.Widgets.BattleRewardCurrencyWidget>("#matchRewardsInfoPanel#rewards#silverReward")); return null; });
+			Assert.IsType<PremiumPopup>(premium);
+			premium.Close();
+			Assert.True(RunUntil(() => premium == null), Log);
 			NoExceptions();
 		}
 

@@ -2,7 +2,8 @@
 // StateMachineBehaviour, AvatarTarget and MatchTargetWeightMask. The animator holds its parameters and
 // the state last played on each layer; there is no controller graph, so no state moves on by itself.
 // The one thing its clips do here is their animation events, as the content gives them: the message that
-// the animation a trigger starts ends with, sent to the animator's object at the start of the next frame.
+// the animation a trigger starts ends with, and the events of the clips its default state plays once it
+// is enabled, sent to the animator's object at the start of the next frame.
 using System.Collections.Generic;
 using System.Text;
 
@@ -19,6 +20,9 @@ namespace UnityEngine
         float _speed = 1f;
         // The content's animation events: a trigger's name and the message its animation ends with.
         [SerializeField] Dictionary<string, string> m_EndMessages;
+        // The clips its controller's default state plays once the animator is enabled, as the content
+        // gives them: their events are sent to the animator's object at the start of the next frame.
+        [SerializeField] List<AnimationClip> m_DefaultClips;
 
         public float speed { get { return _speed; } set { _speed = value; } }
         public bool applyRootMotion { get; set; }
@@ -38,6 +42,13 @@ namespace UnityEngine
                     crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
             }
             return (int)~crc;
+        }
+
+        internal override void OnBehaviourEnabled()
+        {
+            foreach (AnimationClip clip in m_DefaultClips ?? new List<AnimationClip>())
+                foreach (AnimationEvent e in clip.events ?? new AnimationEvent[0])
+                    EngineLoop.AtFrameStart(() => { if (this && isActiveAndEnabled) SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver); });
         }
 
         public void SetTrigger(string name)
