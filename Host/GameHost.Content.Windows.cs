@@ -22,6 +22,13 @@ namespace Host
 			RegisterInbox();
 			RegisterResearch();
 			RegisterPresets();
+			// Every infinite list's scrollbar (the clan, squad, duel and chat lists'), its handle on its
+			// sliding area, passes its value on to its list as it is dragged.
+			foreach (ScrollbarInfinite bar in _prefabs.GetComponentsInChildren<ScrollbarInfinite>(true))
+			{
+				Set(bar, "m_HandleRect", BlankChild(BlankChild(bar.gameObject, "Sliding Area"), "Handle").GetComponent<RectTransform>());
+				Listen(bar, bar.onValueChanged, new Handler("OnValueChanged"));
+			}
 		}
 
 		private static void RegisterPostCombatRows()
