@@ -226,10 +226,15 @@ namespace Tests.Menu
 			shop.OnStatusUpdated += () => updated++;
 			Assert.True(RunUntil(() => updated > 0), Log);
 			Assert.NotNull(shop.Find(x => x.Id == "speed"));
-			// The buff shop's battle buffs, from its mode button, once the menu shows the garage.
-			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Garage)), Log);
-			GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.BuffShop);
-			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.BuffShop)), Log);
+			// The buff shop's battle buffs, from its mode button (the shop shown again while a screen
+			// another job opened, such as the lottery list, comes after it).
+			var screens = Game.Core.MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			Assert.True(RunUntil(() =>
+			{
+				if (!screens.InTransition && screens.GetCurrentScreenType() != GameUI.ScreensManager.Screens.BuffShop)
+					GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.BuffShop);
+				return Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.BuffShop);
+			}), Log);
 			var battle = UnityEngine.Object.FindObjectsOfType<MVCS.View.Gacha.Buffs.Widgets.BuffShopModeButton>().Single(mode => mode.Mode == BuffShopMode.Battle);
 			Assert.True(UnityEngine.EventSystems.EventSystem.Click(battle.GetComponentInChildren<UnityEngine.UI.Button>().gameObject));
 			GameUI.BuffListElement[] rows = null;
