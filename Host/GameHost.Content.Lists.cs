@@ -1,7 +1,9 @@
 // The rows, pointers, snapshots and pictures the menu's screens and popups load by path, made by the
 // one builder (GameHost.Content.Builder.cs). The table gives only what the code cannot tell: a class
-// the path does not name, the editor's links the jobs go through, the snapshot agent each snapshot
-// holds (found by its tag, rendering through its camera), and the duel screen's team blocks.
+// the path does not name, the editor's links the jobs go through (the rows' buttons: league,
+// referral, inventory, shards bank, buff, skin and influence shop rows, the news slide), the snapshot
+// agent each snapshot holds (found by its tag, rendering through its camera), and the duel screen's
+// team blocks.
 using UnityEngine;
 
 namespace Host

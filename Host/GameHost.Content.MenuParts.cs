@@ -1,6 +1,7 @@
 // The menu's parts the start, screens, rows and popups hold (the loading background, the skin, the
-// bank's promo rows, the quest rows' reward buttons, the equip slots and equipment rows, the
-// festival's entry point and roll, the battle mode hint's button), made by the one builder
+// bank's rows and promo rows, the quest rows' reward and subscribe buttons, the equip slots and
+// equipment rows, the festival's entry point and roll with its prize's animation, the battle mode
+// hint's button), made by the one builder
 // (GameHost.Content.Builder.cs) on the content the other tables build. The table gives only what the
 // code cannot tell: the class a prefab holds, the editor's links of buttons to handlers and the
 // values a job needs.

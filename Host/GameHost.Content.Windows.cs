@@ -1,10 +1,12 @@
 // The menu's windows and rows that the screens built in GameHost.Content.Screens.cs and .Popups.cs
 // show, made by the one builder (GameHost.Content.Builder.cs) and added to those screens once they
-// are built: the post-combat rows of the players, the offers (the garage's offers button and its
-// presenters, the offer views each offer's template picks, the views of its items and the views'
-// look-up tables, the balloon the UI root holds), the garage's inbox button with its marker and the inbox's tiles, the
-// laboratory's research rows and the presets popup's buttons. The table gives only what the code
-// cannot tell: the classes, the editor's links and the values the jobs need.
+// are built: the post-combat rows of the players and its rewards panel (its animation and reward
+// buttons), the offers (the garage's offers button and its presenters, the offer views each offer's
+// template picks, the views of its items and the views' look-up tables, the balloon the UI root
+// holds), the garage's inbox button with its marker, the inbox's arrows, toggles and tiles, the
+// laboratory's research rows, the presets popup's buttons and the infinite lists' scrollbars. The
+// table gives only what the code cannot tell: the classes, the editor's links and the values the
+// jobs need.
 using System;
 using System.Collections;
 using System.Linq;
