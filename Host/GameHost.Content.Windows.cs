@@ -1,10 +1,12 @@
 // The menu's windows and rows that the screens built in GameHost.Content.Screens.cs and .Popups.cs
 // show, made by the one builder (GameHost.Content.Builder.cs) and added to those screens once they
-// are built: the post-combat rows of the players, the offers (the garage's offers button and its
-// presenters, the offer views each offer's template picks, the views of its items and the views'
-// look-up tables, the balloon the UI root holds), the garage's inbox button with its marker and the inbox's tiles, the
-// laboratory's research rows and the presets popup's buttons. The table gives only what the code
-// cannot tell: the classes, the editor's links and the values the jobs need.
+// are built: the post-combat rows of the players and its rewards panel (its animation and reward
+// buttons), the offers (the garage's offers button and its presenters, the offer views each offer's
+// template picks, the views of its items and the views' look-up tables, the balloon the UI root
+// holds), the garage's inbox button with its marker, the inbox's arrows, toggles and tiles, the
+// laboratory's research rows, the presets popup's buttons and the infinite lists' scrollbars. The
+// table gives only what the code cannot tell: the classes, the editor's links and the values the
+// jobs need.
 using System;
 using System.Collections;
 using System.Linq;
@@ -22,6 +24,13 @@ namespace Host
 			RegisterInbox();
 			RegisterResearch();
 			RegisterPresets();
+			// Every infinite list's scrollbar (the clan, squad, duel and chat lists'), its handle on its
+			// sliding area, passes its value on to its list as it is dragged.
+			foreach (ScrollbarInfinite bar in _prefabs.GetComponentsInChildren<ScrollbarInfinite>(true))
+			{
+				Set(bar, "m_HandleRect", BlankChild(BlankChild(bar.gameObject, "Sliding Area"), "Handle").GetComponent<RectTransform>());
+				Listen(bar, bar.onValueChanged, new Handler("OnValueChanged"));
+			}
 		}
 
 		private static void RegisterPostCombatRows()
@@ -29,9 +38,21 @@ namespace Host
 			// The post-combat team tabs add a row for each player; a free-for-all lists them in one.
 			var postCombat = OnScreen<MVCS.View.PostCombat.PostCombatView>(Screens.PostCombat);
 			GameObject teamRow = Row("UI/PostCombat/PostCombatTeamMemberElement", "MVCS.View.PostCombat.PostCombatTeamMemberElement");
+			// A player's clan info icon shows the player's clan details.
+			SetPath(teamRow.GetComponent<MVCS.View.PostCombat.PostCombatTeamMemberElement>(), "_clanInfoIcon", new Handler("ShowClanMemberInfoDialog"));
 			SetPath(postCombat, "FriendlyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "EnemyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "PlayersListInfoPanel.defaultInfoElementPrefab", Row("UI/PostCombat/PostCombatPlayerListElement", "MVCS.View.PostCombat.PostCombatPlayerListElement"));
+			// The rewards panel's animation, played as it shows: its stats panel appears, then its rewards.
+			var panel = postCombat.GetComponentInChildren<MVCS.View.Chest.Widgets.BattleRewardWidget>(true);
+			Set(panel.GetComponent<Animator>() ?? panel.gameObject.AddComponent<Animator>(), "m_DefaultClips",
+				new System.Collections.Generic.List<AnimationClip> { Clip("Appear", "OnStatesPanelAppeared", "OnRewardsPanelAppeared") });
+			// The match's rewards are buttons; the silver and gold ones, which premium boosts, offer it.
+			foreach (var reward in postCombat.GetComponentsInChildren<MVCS.View.Chest.Widgets.BattleRewardCurrencyWidget>(true))
+			{
+				Set(reward, "_canBeBoosted", reward.name != "#keysReward");
+				Listen(reward, reward.gameObject, new Handler("OnClick"));
+			}
 		}
 
 		private static void RegisterInbox()
@@ -51,8 +72,14 @@ namespace Host
 				var rules = (IList)ValueAt(tiles, "_tilesShowRules._rules");
 				rules.Add(Serialized(rules.GetType().GetGenericArguments()[0], ("tileId", (object)tile), ("rule", global::Game.Inbox.UI.TileShowRule.HIDE_NEVER), ("exceptions", new System.Collections.Generic.List<string>())));
 			}
-			// A news of the "ToBattle" template: its button goes to the matchmaking.
-			Clicks(Popup("UI/Slides/ToBattleSlide", null), "GoToMatching");
+			// A news of the "ToBattle" template: its button goes to the matchmaking, the slide opens
+			// its news's link.
+			Clicks(Popup("UI/Slides/ToBattleSlide", null, ("gameObject", new Handler("OnClick"))), "GoToMatching");
+			// The inbox's arrows go to the slide before and after; a toggle of its switch, to its slide.
+			var inbox = OnScreen<Game.Inbox.UI.InboxView>(Screens.Inbox);
+			SetPath(inbox, "_lftButton", new Handler("OnLftButtonClick"));
+			SetPath(inbox, "_rhtButton", new Handler("OnRhtButtonClick"));
+			SetPath(Resources.Load<GameObject>("UI/Inbox/NewsToggle").GetComponent<Game.Inbox.UI.NewsToggle>(), "gameObject", new Handler("OnClick"));
 		}
 
 		private static void RegisterPresets()
@@ -82,13 +109,18 @@ namespace Host
 			SetPath(garage, "_childParts", new Part("Game.Offers.UI.OffersPopupPresenter"));
 			SetPath(garage, "_childParts", new Part("Game.Offers.UI.OfferTooltipPresenter"));
 
-			var full = new Part("Game.Offers.UI.FullSizeOfferItemCommonView");
-			var half = new Part("Game.Offers.UI.HalfSizeOfferItemCommonView");
+			// An item's view is a button (a mech's or an equipment's shows its info); the offers'
+			// scrolling marks those it shows.
+			var full = new Part("Game.Offers.UI.FullSizeOfferItemCommonView", ("gameObject", new Handler("OnClick")));
+			var half = new Part("Game.Offers.UI.HalfSizeOfferItemCommonView", ("gameObject", new Handler("OnClick")));
+			SetPath(OnScreen<Game.Offers.UI.OffersView>(Screens.Offers), "_scrollRect.onValueChanged", new Handler("OnScroll"));
 			LookUps("UI/Offers/OfferViewOriginalLookUpTable", Template("1", "UI/Offers/OfferViewFullSize", full), Template("2-2", "UI/Offers/OfferViewHalves", half, half));
 			LookUps("UI/Offers/OfferItemGroupViewOriginalLookUpTable", new (string, object)[] { ("Template", "2-2"),
 				("Original", Build("UI/Offers/OfferItemGroupViewHalves", "Game.Offers.UI.OfferItemGroupView", ("_itemViews", half), ("_itemViews", half)).gameObject) });
 			var items = ((global::Game.Offers.OfferItemType[])Enum.GetValues(typeof(global::Game.Offers.OfferItemType)))
 				.Select(type => new (string, object)[] { ("OfferItemType", type), ("OfferItemViewOriginal", Popup("UI/Offers/" + type + "OfferItemView", null).gameObject) }).ToArray();
+			// The shards' item view has its info button.
+			Clicks(Resources.Load<GameObject>("UI/Offers/ShardsOfferItemView").GetComponent<Game.Offers.UI.ShardsOfferItemView>(), "OnInfoCLick");
 			LookUps("UI/Offers/FullSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/HalfSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/CurrencyOfferItemViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());

@@ -18,8 +18,8 @@ namespace Tests.Screens
 {
 	// The menu's windows and rows, each from its button in the booted menu, with the replies
 	// written here: the garage of the match jobs (a mech, a played bot match's result), with money,
-	// a product sold as an offer and three presets of which two are bought; three offers, a news,
-	// the laboratory and its new research.
+	// a product sold as an offer, premium's products and three presets of which two are bought;
+	// three offers, a news, the laboratory and its new research.
 	[Collection("Engine")]
 	public class MenuWindowJobTests
 	{
@@ -39,7 +39,11 @@ namespace Tests.Screens
 			garage.fullPlayer.hardMoney = 500;
 			garage.fullPlayer.HangarPresetsCount = 2;
 			garage.customParamsMessage.HangarPresetsConfig = new HangarPresetsConfig { HangarPresetsMaxCount = 3, HangarPresetsPriceHard = 100 };
-			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "offer_gold", productType = "GOLD", amount = 1000, price = 4.99 } };
+			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "offer_gold", productType = "GOLD", amount = 1000, price = 4.99 },
+				new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 }, new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 } };
+			// The walker's shards, which an offer sells.
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(),
+				shardPrice = new Collection<IdWithLong> { new IdWithLong { id = "shard_walker", value = 40 } } });
 			Reply("garagewithtypes2", garage);
 			Reply("garage2", garage);
 			// The match's score lines: the player and the wingman against the gunner.
@@ -51,8 +55,8 @@ namespace Tests.Screens
 			Reply("offer/purchase", new VerifyPurchaseResponse { hardCount = 450, softCount = 15000 });
 			Reply("offer/mark-as-read", new OfferMarkAsReadMessage());
 
-			// A news of the "ToBattle" template, shown now in the player's language.
-			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\"]}";
+			// A news of the "ToBattle" template with its link, shown now in the player's language.
+			string news = "{\"TemplateType\":\"ToBattle\",\"Title\":\"To battle\",\"ButtonHref\":\"https://news.example/battle\",\"ShowAt\":0,\"HideAt\":4102444800000,\"Locales\":[\"en\"]}";
 			ReplyHangar("inbox-v1/GetInbox", new System.Collections.Generic.List<BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop>
 			{
 				new BattleMechs.Client.Api.V1.Communication.ChannelMessageEnvelop { Id = "news-1", Type = BattleMechs.Client.Api.V1.NotificationType.NEWS, CreatedAt = System.DateTime.UtcNow, Data = System.Text.Encoding.UTF8.GetBytes(news) },
@@ -79,7 +83,7 @@ namespace Tests.Screens
 						new OfferItemMessage { currency = new OfferItemCurrencyMessage { type = "GOLD", amount = 1000 } }),
 					Offer("premium", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 50 } },
 						new OfferItemMessage { premium = new OfferItemPremiumMessage { duration = 72 } },
-						new OfferItemMessage { shards = new OfferItemShardsMessage { shardId = Host.GameHost.MechType, count = 30 } }),
+						new OfferItemMessage { shards = new OfferItemShardsMessage { shardId = "shard_walker", count = 30 } }),
 					Offer("kit", "PERSONAL_OFFER", new[] { 2, 2 }, new OfferPriceMessage { virtualPrice = new OfferPriceVirtualMessage { currency = "GOLD", count = 100 } },
 						new OfferItemMessage { mech = new OfferItemMechMessage { typeId = Host.GameHost.MechType, level = 1, rank = 1 } },
 						new OfferItemMessage { equip = new OfferItemEquipMessage { typeId = "gun", level = 1, rank = 1 } }),
@@ -127,10 +131,10 @@ namespace Tests.Screens
 			return Manager.currentScreen.GetComponentInChildren<HangarViewUIScreenPart>();
 		}
 
-		// A pointer click on the object's button.
+		// A touch on the object's button.
 		private static void Click(Component button)
 		{
-			button.GetComponent<UnityEngine.UI.Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+			Assert.True(EventSystem.Click(button.gameObject), button.name + " took no click");
 		}
 
 		// A serialized field of the object's class, as its prefab holds it.
@@ -151,8 +155,9 @@ namespace Tests.Screens
 			return string.Join(" ", under.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text));
 		}
 
-		// After a played match the post-combat screen's team tab lists a row of each player with its
-		// name and score, and its rewards tab the match's rewards.
+		// After a played match the post-combat screen counts the match's rewards up; its team tab lists
+		// a row of each player with its name and score, and its rewards tab the match's rewards, whose
+		// silver offers premium.
 		[AppJob]
 		public void ThePostCombatScreenListsEachPlayersRowAndTheRewards()
 		{
@@ -161,9 +166,13 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI != null && ScreenJobTests.Showing(Screen.PostCombat), 1500), Log);
 			var view = Manager.currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>();
 			Assert.True(RunUntil(() => ApplicationContext.MatchStorage.LastMatchInfo.battleResult != null && !view.LoadingSymbolObject.activeSelf), Log);
+			// The rewards panel's animation counts the match's experience and silver up, unskipped.
+			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
+			Assert.True(RunUntil(() => rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text == "+30"
+				&& rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text == "120"), Log);
 			ScreenJobTests.Click(view, "SkipAnimationButton");
 
-			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team].OnClick();
+			Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team]);
 
 			System.Func<BaseInfoPanel, string[]> rows = panel => panel.GetComponentsInChildren<MVCS.View.PostCombat.PostCombatTeamMemberElement>()
 				.Select(row => Field<UnityEngine.UI.Text>(row, "_nameText").text + " " + Field<UnityEngine.UI.Text>(row, "_captureScoreText").text).ToArray();
@@ -171,16 +180,20 @@ namespace Tests.Screens
 			Assert.Contains(Player.name + " 30", rows(view.FriendlyTeamInfoPanel));
 			Assert.Contains("Wingman 20", rows(view.FriendlyTeamInfoPanel));
 			Assert.Equal(new[] { "Gunner 10" }, rows(view.EnemyTeamInfoPanel));
-			view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Rewards].OnClick();
-			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
+			Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Rewards]);
 			Assert.Equal("120", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text);
+			// The silver reward, which premium boosts, offers premium.
+			var premium = Tests.Menu.PopupJobTests.Opened("premium", () => { Click(rewards.GetComponent<MVCS.View.Chest.Widgets.BattleRewardCurrencyWidget>("#matchRewardsInfoPanel#rewards#silverReward")); return null; });
+			Assert.IsType<PremiumPopup>(premium);
+			premium.Close();
+			Assert.True(RunUntil(() => premium == null), Log);
 			NoExceptions();
 		}
 
 		// The garage's offers button, its badge counting the three unread offers, opens the offers
-		// screen with a view of each, holding a view of each of its items by its kind: the gold's
-		// bought for real money ends unpaid at the store, the premium's bought for gold at the
-		// server shows what was bought.
+		// screen with a view of each, holding a view of each of its items by its kind (a mech's item
+		// and the shards' info button show their info): the gold's bought for real money ends unpaid
+		// at the store, the premium's bought for gold at the server shows what was bought.
 		[AppJob]
 		public void TheOffersButtonOpensTheOffersWhoseBuyButtonsReachTheStoreAndTheServer()
 		{
@@ -197,6 +210,15 @@ namespace Tests.Screens
 			Assert.Contains("30", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.ShardsOfferItemView>()));
 			Assert.NotNull(offers[2].GetComponentInChildren<Game.Offers.UI.MechOfferItemView>());
 			Assert.NotNull(offers[2].GetComponentInChildren<Game.Offers.UI.EquipOfferItemView>());
+			string walker = new MechFullInfo(Host.GameHost.MechType, 1, 1, string.Empty).Name;
+			foreach (Component info in new Component[] { offers[2].GetComponentInChildren<Game.Offers.UI.MechOfferItemView>().GetComponentInParent<Game.Offers.UI.OfferItemCommonView>(),
+				offers[1].GetComponentInChildren<Game.Offers.UI.ShardsOfferItemView>().transform.Find("OnInfoCLick") })
+			{
+				var popup = (UniversalPopup)Tests.Menu.PopupJobTests.Opened("info", () => { Click(info); return null; });
+				Assert.Contains(walker, Texts(popup));
+				popup.Close();
+				Assert.True(RunUntil(() => popup == null && Manager.currentScreen.gameObject.activeInHierarchy), Log);
+			}
 			var ends = new Tests.Menu.PurchaseEnds();
 			Click(Field<Component>(offers[0], "_buyButton"));
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
@@ -216,7 +238,8 @@ namespace Tests.Screens
 		}
 
 		// The garage's inbox button shows its marker (the inbox service runs) and a badge counting
-		// the unread news; it opens the inbox, which shows the news's slide and the tile after it.
+		// the unread news; it opens the inbox, which shows the news's slide (a click opens its link)
+		// and the tile after it, reached by the arrows and the switch's toggles.
 		[AppJob]
 		public void TheInboxButtonShowsItsMarkerAndOpensTheInboxWithItsSupportTile()
 		{
@@ -227,7 +250,18 @@ namespace Tests.Screens
 			Click(button);
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Inbox) && Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>() != null), Log);
-			Assert.NotNull(Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.ToBattleSlide>());
+			var slide = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.ToBattleSlide>();
+			Click(slide);
+			Assert.Contains("https://news.example/battle", Application.OpenedUrls);
+			var inbox = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.InboxView>();
+			var slides = Field<Game.Inbox.UI.NewsListView>(inbox, "_newsListView");
+			// The right arrow moves the list to the next slide; the switch's second toggle is its.
+			Click(Field<UnityEngine.UI.Button>(inbox, "_rhtButton"));
+			Assert.True(slides.Focusing);
+			Assert.True(RunUntil(() => !slides.Focusing), Log);
+			var toggles = Field<Game.Inbox.UI.NewsSwitch>(inbox, "_newsSwitch");
+			Click(toggles.Toggles[1]);
+			Assert.Equal(1, toggles.ToggleIndex);
 			var tile = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>().GetComponentsInChildren<Game.Inbox.UI.TileToggle>().Single();
 			Assert.Equal("support", tile.Id);
 			int opened = Application.OpenedUrls.Count;
@@ -245,7 +279,7 @@ namespace Tests.Screens
 		[AppJob]
 		public void TheLaboratoryListsItsResearchesInTheirStatesAndStartingOneIsSent()
 		{
-			Garage().OnLabClick();
+			ScreenJobTests.Click(Garage(), ScreenJobTests.Badged("_laboratoryButton"));
 
 			LaboratoryResearchUIScreenPart lab = null;
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Laboratory) && (lab = Manager.currentScreen.GetComponentInChildren<LaboratoryResearchUIScreenPart>()) != null

@@ -109,7 +109,7 @@ namespace Tests.Screens
 		}
 
 		// The shown button of the garage's button with a badge (its button with the badge while it counts).
-		private static string Badged(string field)
+		internal static string Badged(string field)
 		{
 			var button = (QuestListButton)typeof(HangarViewUIScreenPart).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Hangar());
 			return field + (button.Badge > 0 ? "._withBadge" : "._withoutBadge");

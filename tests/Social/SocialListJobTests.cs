@@ -219,7 +219,7 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => Lists.Rows<ClanMemberListElement>(part).Length == 3), Log);
 			Assert.Contains(Lists.Rows<ClanMemberListElement>(part), row => row.Contains("Pilot p2"));
 
-			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.InvitesAndRequests).OnClick();
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.InvitesAndRequests).gameObject));
 
 			ClanInviteRequestListElement request = null;
 			Assert.True(RunUntil(() => (request = part.GetComponentsInChildren<ClanInviteRequestListElement>().FirstOrDefault(row => row.InviteRequest != null)) != null), Log);
@@ -238,7 +238,7 @@ namespace Tests.Social
 			ReplyHangar("player/search", new GetPlayersResponse { Players = new[] { "p5", "p6" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
 			ReplyHangar("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
 			var part = ClanScreen(MyClan());
-			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.FindPlayer).OnClick();
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.FindPlayer).gameObject));
 			ClanViewPanelPlayerList panel = null;
 			Assert.True(RunUntil(() => (panel = part.GetComponentInChildren<ClanViewPanelPlayerList>()) != null), Log);
 
@@ -258,7 +258,7 @@ namespace Tests.Social
 		{
 			var part = ClanScreen(MyClan());
 			ReplyHangar("v1/clan/lookup", new GetClansByNameResponse { Clans = new Collection<ApiClan> { ClanOf(7), ClanOf(8) } });
-			part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.ClanRating).OnClick();
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.ClanRating).gameObject));
 			ClanViewPanelClanList panel = null;
 			Assert.True(RunUntil(() => (panel = part.GetComponentInChildren<ClanViewPanelClanList>()) != null && Lists.Rows<ClanListElement>(panel).Length == 2), Log);
 
