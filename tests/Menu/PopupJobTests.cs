@@ -433,7 +433,7 @@ namespace Tests.Menu
 			ReplyHangar("matchmaking/join", new JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
 			ReplyHangar("matchmaking/leave", "");
 			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage { BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo>(), PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage() });
-			Func<Window> choice = () => Opened("game modes", () => { UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>().OnStartButtonClick(); return null; });
+			Func<Window> choice = () => Opened("game modes", () => { Tests.Screens.ScreenJobTests.Click(UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>(), "startMatchButton._button"); return null; });
 			foreach (var (button, type, modes) in new[]
 			{
 				("_randomModeButtonText", GameType.Practice, new[] { GameMode.EXTERMINATION, GameMode.KING_OF_THE_HILL }),
