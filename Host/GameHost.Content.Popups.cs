@@ -221,11 +221,18 @@ namespace Host
 			for (Type t = root.GetType(); t != typeof(GameUI.Window); t = t.BaseType)
 				if (Controls.TryGetValue(t.Name, out controls))
 					foreach (var control in controls)
-						if (control.Field == null)
-							Clicks(root, control.Method);
-						else
-							SetPath(root, control.Field, new Handler(control.Method));
+						LinkControl(root, control.Field, control.Method);
 			return Clicks(root, "OnOKButtonClick", "OnHideButtonClick");
+		}
+
+		// Links the root's control to its handler: the field holding it (a button, or another object or
+		// event made one), or none: a button of its own, named after the handler.
+		private static void LinkControl(Component root, string field, string method)
+		{
+			if (field == null)
+				Clicks(root, method);
+			else
+				SetPath(root, field, new Handler(method));
 		}
 
 		// The game's component class of the name.

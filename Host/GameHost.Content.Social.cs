@@ -102,13 +102,7 @@ namespace Host
 
 			// The other social controls of the prefabs built already.
 			foreach (var link in SocialLinks)
-			{
-				Component root = ((GameObject)Resources.Load(link.Path)).GetComponentInChildren(link.Class, true);
-				if (link.Control == null)
-					Clicks(root, link.Method);
-				else
-					SetPath(root, link.Control, new Handler(link.Method));
-			}
+				LinkControl(((GameObject)Resources.Load(link.Path)).GetComponentInChildren(link.Class, true), link.Control, link.Method);
 		}
 
 		// The editor's links of social controls on prefabs the other content builds: the prefab, the

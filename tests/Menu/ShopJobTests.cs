@@ -222,7 +222,7 @@ namespace Tests.Menu
 		}
 
 		// A touch on the row's button of the name.
-		private static void Click(Component row, string button)
+		internal static void Click(Component row, string button)
 		{
 			Assert.True(UnityEngine.EventSystems.EventSystem.Click(row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == button).gameObject));
 		}

@@ -122,16 +122,10 @@ namespace Tests.Screens
 			return under.GetComponentsInChildren<T>().Select(row => string.Join(" ", row.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text))).ToArray();
 		}
 
-		// A touch on the control.
-		private static void Click(Component control)
-		{
-			Assert.True(UnityEngine.EventSystems.EventSystem.Click(control.gameObject), control.name + " took no click");
-		}
-
 		// The popup of the type a click on the control opens, closed once checked.
 		private static T Opened<T>(Component control, System.Action<T> check) where T : Window
 		{
-			var popup = (T)Tests.Menu.PopupJobTests.Opened(typeof(T).Name, () => { Click(control); return null; });
+			var popup = (T)Tests.Menu.PopupJobTests.Opened(typeof(T).Name, () => { MenuWindowJobTests.Click(control); return null; });
 			check(popup);
 			popup.Close();
 			Assert.True(RunUntil(() => popup == null && Manager.currentScreen.gameObject.activeInHierarchy), Log);
@@ -154,7 +148,7 @@ namespace Tests.Screens
 			// A player's row opens the player's profile.
 			Opened<ClanPlayerBasePopup>(my.GetComponentsInChildren<LeagueMemberListElement>()[0], profile => Assert.Equal("p2", profile.ClanPlayer.Player.Id));
 
-			Click(Manager.currentScreen.GetComponentInChildren<BaseTabController>().tabButtons[2]);
+			MenuWindowJobTests.Click(Manager.currentScreen.GetComponentInChildren<BaseTabController>().tabButtons[2]);
 
 			LeagueTopPanel top = null;
 			Assert.True(RunUntil(() => (top = Manager.currentScreen.GetComponentInChildren<LeagueTopPanel>()) != null && top.GetComponentsInChildren<LeagueTopListElement>().Length == 2), Log);
@@ -193,7 +187,7 @@ namespace Tests.Screens
 			var ends = new Tests.Menu.PurchaseEnds();
 			Opened<ShardsBankPopup>(button(1, "_buyButton"), bank =>
 			{
-				Click(bank.GetComponentInChildren<ShardsBankElement>().GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "_buyButton"));
+				Tests.Menu.ShopJobTests.Click(bank.GetComponentInChildren<ShardsBankElement>(), "_buyButton");
 				Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 				Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
 			});
@@ -209,7 +203,7 @@ namespace Tests.Screens
 			YoutubeQuestListElement row = null;
 			Assert.True(RunUntil(() => (row = Manager.currentScreen.GetComponentInChildren<YoutubeQuestListElement>()) != null), Log);
 
-			Click(row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_subscribeButton"));
+			Tests.Menu.ShopJobTests.Click(row, "_subscribeButton");
 
 			Assert.True(RunUntil(() => Application.OpenedUrls.Contains("https://youtube.example/channel")), Log);
 		}

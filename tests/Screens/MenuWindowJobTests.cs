@@ -132,7 +132,7 @@ namespace Tests.Screens
 		}
 
 		// A touch on the object's button.
-		private static void Click(Component button)
+		internal static void Click(Component button)
 		{
 			Assert.True(EventSystem.Click(button.gameObject), button.name + " took no click");
 		}
