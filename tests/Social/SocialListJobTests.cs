@@ -234,13 +234,16 @@ namespace Tests.Social
 		public void APlayerSearchListsPlayersAndSendsAnInvite()
 		{
 			BootMenu(Replies);
-			ReplyHangar("v1/player/players-from-last-games", new GetPlayersFromLastGamesResponse { Players = new List<PlayerFromLastBattle>() });
+			ReplyHangar("v1/player/players-from-last-games", new GetPlayersFromLastGamesResponse { Players = new List<PlayerFromLastBattle> { new PlayerFromLastBattle { Player = Pilot("p7") } } });
 			ReplyHangar("player/search", new GetPlayersResponse { Players = new[] { "p5", "p6" }.Select(id => new PlayerProfile { Player = Pilot(id) }).ToList() });
 			ReplyHangar("v1/clan/invite-player-to-clan", new GetClanDetailsResponse());
 			var part = ClanScreen(MyClan());
 			Assert.True(UnityEngine.EventSystems.EventSystem.Click(part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.FindPlayer).gameObject));
 			ClanViewPanelPlayerList panel = null;
 			Assert.True(RunUntil(() => (panel = part.GetComponentInChildren<ClanViewPanelPlayerList>()) != null), Log);
+			// The last games' players are drawn once the friends are in; a search waits for that,
+			// as a late friends answer would draw the default list over the search's.
+			Assert.True(RunUntil(() => Lists.Rows<ClanMemberListElement>(panel).Any(row => row.Contains("Pilot p7"))), Log);
 
 			panel.transform.Find("_searchInput").GetComponent<UnityEngine.UI.InputField>().text = "Pilot";
 			Click.Click(panel, "_searchButton");
