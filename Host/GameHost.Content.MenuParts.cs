@@ -76,6 +76,7 @@ namespace Host
 			// background and shine, then ends.
 			var prize = roll.gameObject.AddComponent<Animation>();
 			AnimationClip show = Clip("Show", "ShowBg", "ShowShineEffect", "AnimationFinished"), hide = Clip("Hide");
+			// Each clip set is kept among the animation's clips; the show clip is its default.
 			prize.clip = hide;
 			prize.clip = show;
 			SetPath(roll, "_PrizeAppearanceAnimation", prize);

@@ -332,7 +332,7 @@ namespace Tests.Battle
 			AppJobs.Host.Step();
 
 			// The player skips the widgets' counting up, as the skip button does.
-			Tests.Screens.ScreenJobTests.Click(view, "SkipAnimationButton");
+			Tests.Menu.PopupJobTests.Click(view, "SkipAnimationButton");
 			AppJobs.Host.Step();
 
 			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
@@ -344,8 +344,8 @@ namespace Tests.Battle
 			// view the match's profiles and renders it (the snapshot goes once rendered).
 			var made = new Tests.Screens.SnapshotMade<Game.Snapshot.PostCombatSnapshotScoreView>();
 			int from = AppJobs.Host.Log.Count;
-			Tests.Screens.ScreenJobTests.Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team], "");
-			Tests.Screens.ScreenJobTests.Click(view, "ShareButton");
+			Tests.Menu.PopupJobTests.Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team], "");
+			Tests.Menu.PopupJobTests.Click(view, "ShareButton");
 			Assert.True(RunUntil(() => made.Held && made.View == null && view.ShareButton.enabled), Log);
 			Assert.IsType<Game.Snapshot.PostCombatSnapshotSettings>(made.Settings);
 			Assert.DoesNotContain(System.Linq.Enumerable.Skip(AppJobs.Host.Log, from), line => line.StartsWith("Exception"));

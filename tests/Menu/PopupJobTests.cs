@@ -93,12 +93,23 @@ namespace Tests.Menu
 			return mech;
 		}
 
-		/// <summary>Clicks the control of the object at the path under the root, as a touch does.</summary>
+		/// <summary>
+		/// Clicks the control at the path under the root, as a touch does: the path dotted through
+		/// fields, a name no field has being the child named so (as the content names a button after
+		/// its handler); "" the root's own object.
+		/// </summary>
 		public static void Click(Component root, string path)
 		{
-			Transform at = root.transform.Find(path);
-			Assert.True(at != null, root.name + " has no " + path);
-			Assert.True(EventSystem.Click(at.gameObject), root.name + ": " + path + " took no click");
+			object at = root;
+			foreach (string name in path.Split('.').Where(name => name.Length > 0))
+			{
+				System.Reflection.FieldInfo field = null;
+				for (Type type = at.GetType(); field == null && type != null; type = type.BaseType)
+					field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				at = field != null ? field.GetValue(at) : ((Component)at).transform.Find(name);
+				Assert.True(at != null, root.name + " has no " + path);
+			}
+			Assert.True(EventSystem.Click(at as GameObject ?? ((Component)at).gameObject), root.name + ": " + path + " took no click\n" + Log);
 		}
 
 		// The menu shows its screen, over which dialogs show.
@@ -433,7 +444,7 @@ namespace Tests.Menu
 			ReplyHangar("matchmaking/join", new JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
 			ReplyHangar("matchmaking/leave", "");
 			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage { BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo>(), PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage() });
-			Func<Window> choice = () => Opened("game modes", () => { Tests.Screens.ScreenJobTests.Click(UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>(), "startMatchButton._button"); return null; });
+			Func<Window> choice = () => Opened("game modes", () => { Tests.Menu.PopupJobTests.Click(UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>(), "startMatchButton._button"); return null; });
 			foreach (var (button, type, modes) in new[]
 			{
 				("_randomModeButtonText", GameType.Practice, new[] { GameMode.EXTERMINATION, GameMode.KING_OF_THE_HILL }),

@@ -221,12 +221,6 @@ namespace Tests.Menu
 			return MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<T>();
 		}
 
-		// A touch on the row's button of the name.
-		internal static void Click(Component row, string button)
-		{
-			Assert.True(UnityEngine.EventSystems.EventSystem.Click(row.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == button).gameObject));
-		}
-
 		// The bank's premium row offers premium, whose offer is answered unpaid and grants none.
 		[AppJob]
 		public void ThePremiumOfferIsAnsweredUnpaidAndGrantsNoPremium()
@@ -235,7 +229,7 @@ namespace Tests.Menu
 			var ends = new PurchaseEnds();
 			Show(GameUI.ScreensManager.Screens.Bank);
 
-			var popup = (GameUI.PremiumPopup)PopupJobTests.Opened("premium", () => { Click(Part<GameUI.BankInfoElement>(), "buyButton"); return null; });
+			var popup = (GameUI.PremiumPopup)PopupJobTests.Opened("premium", () => { PopupJobTests.Click(Part<GameUI.BankInfoElement>(), "buyButton"); return null; });
 			Assert.Equal(2, popup.buttons.ButtonList.Count);
 			PopupJobTests.Click(popup.buttons.ButtonList[1], "_button");
 
@@ -253,7 +247,7 @@ namespace Tests.Menu
 			InfluenceShopListElement row = null;
 			Assert.True(RunUntil(() => (row = Part<InfluenceShopListElement>()) != null && row.GetComponentsInChildren<UnityEngine.UI.Text>().Any(text => text.text == "20")), Log);
 
-			Click(row, "OnBuyButtonClick");
+			PopupJobTests.Click(row, "OnBuyButtonClick");
 
 			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.INFLUENCE) == 100), Log);
 			Assert.Equal(280, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
@@ -269,11 +263,11 @@ namespace Tests.Menu
 			Show(GameUI.ScreensManager.Screens.BankPromo);
 			var row = Part<GameUI.BankPromoListElement>();
 
-			var info = (GameUI.UniversalPopup)PopupJobTests.Opened("promo info", () => { Click(row, "OnInfoButtonClicked"); return null; });
+			var info = (GameUI.UniversalPopup)PopupJobTests.Opened("promo info", () => { PopupJobTests.Click(row, "OnInfoButtonClicked"); return null; });
 			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == new MechFullInfo("walker", 1, 1, string.Empty).Description);
 			info.Close();
 			Assert.True(RunUntil(() => info == null && row.gameObject.activeInHierarchy), Log);
-			Click(row, "OnBuyButtonClicked");
+			PopupJobTests.Click(row, "OnBuyButtonClicked");
 
 			Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 			Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);

@@ -232,7 +232,7 @@ namespace Tests.Menu
 			Assert.True(view.LoadingSymbolObject.activeSelf, Log);
 			Assert.IsType<PostCombatTeamTabWidget>(view.TeamTabWidget);
 
-			Tests.Screens.ScreenJobTests.Click(view, "BackButton._button");
+			Tests.Menu.PopupJobTests.Click(view, "BackButton._button");
 
 			Assert.Null(ApplicationContext.MatchStorage.LastMatchInfo);
 		}

@@ -187,7 +187,7 @@ namespace Tests.Screens
 			var ends = new Tests.Menu.PurchaseEnds();
 			Opened<ShardsBankPopup>(button(1, "_buyButton"), bank =>
 			{
-				Tests.Menu.ShopJobTests.Click(bank.GetComponentInChildren<ShardsBankElement>(), "_buyButton");
+				Tests.Menu.PopupJobTests.Click(bank.GetComponentInChildren<ShardsBankElement>(), "_buyButton");
 				Assert.True(RunUntil(() => ends.Results.Count == 1), Log);
 				Assert.Equal(MoneyController.PurchaseResult.Canceled, ends.Results[0]);
 			});
@@ -203,7 +203,7 @@ namespace Tests.Screens
 			YoutubeQuestListElement row = null;
 			Assert.True(RunUntil(() => (row = Manager.currentScreen.GetComponentInChildren<YoutubeQuestListElement>()) != null), Log);
 
-			Tests.Menu.ShopJobTests.Click(row, "_subscribeButton");
+			Tests.Menu.PopupJobTests.Click(row, "_subscribeButton");
 
 			Assert.True(RunUntil(() => Application.OpenedUrls.Contains("https://youtube.example/channel")), Log);
 		}
@@ -248,7 +248,7 @@ namespace Tests.Screens
 			var made = new SnapshotMade<ProfileSnapshot>();
 			int from = AppJobs.Host.Log.Count;
 
-			ScreenJobTests.Click(part, "_btnShare");
+			Tests.Menu.PopupJobTests.Click(part, "_btnShare");
 
 			// The snapshot is destroyed once rendered.
 			Assert.True(RunUntil(() => made.Held && made.View == null), Log);

@@ -135,7 +135,7 @@ namespace Tests.Screens
 		{
 			Garage();
 
-			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
+			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
 			var part = Part<MechsSwitchUIScreenPart>();
@@ -144,12 +144,12 @@ namespace Tests.Screens
 			Assert.Equal("m4", MenuContext.CoreGameUI.MechListSelectedMech.Id);
 			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetStringForBigValues(MenuContext.CoreGameUI.MechListSelectedMech.HealthPoints, UIUtils.RoundRule.Ceiling));
 
-			ScreenJobTests.Click(part.shopDepotTab.tabButtons[1], "");
+			Tests.Menu.PopupJobTests.Click(part.shopDepotTab.tabButtons[1], "");
 
 			Assert.Equal(1, part.shopDepotTab.CurrentTabIndex);
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id != "m4" && part.touchInput.gameObject.activeSelf), Log);
 			Assert.Equal(global::Host.GameHost.MechType, MenuContext.CoreGameUI.MechListSelectedMech.TypeId);
-			ScreenJobTests.Click(part.shopDepotTab.tabButtons[0], "");
+			Tests.Menu.PopupJobTests.Click(part.shopDepotTab.tabButtons[0], "");
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id == "m4" && part.touchInput.gameObject.activeSelf), Log);
 		}
 
@@ -158,12 +158,12 @@ namespace Tests.Screens
 		public void TheMechViewListsTheMechsSkins()
 		{
 			Garage();
-			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
+			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
 
 			// The view button, or the skins' button in its place (an owned mech with skins on sale).
 			var mechSwitch = Part<MechsSwitchUIScreenPart>();
-			ScreenJobTests.Click(mechSwitch, mechSwitch.skinButton.gameObject.activeSelf ? "skinButton" : "viewButton");
+			Tests.Menu.PopupJobTests.Click(mechSwitch, mechSwitch.skinButton.gameObject.activeSelf ? "skinButton" : "viewButton");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechView)), Log);
 			var skin = Part<SkinListElement>();
@@ -179,7 +179,7 @@ namespace Tests.Screens
 		{
 			Garage();
 
-			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_promoPanel._promoMech");
+			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_promoPanel._promoMech");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.BankPromo) && Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Length == 2), Log);
 			var rows = Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>();
@@ -195,7 +195,7 @@ namespace Tests.Screens
 			BaseQuestListElement row = null;
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.QuestsScreen) && (row = Part<BaseQuestListElement>()) != null), Log);
 
-			ScreenJobTests.Click(row, "_completedMark");
+			Tests.Menu.PopupJobTests.Click(row, "_completedMark");
 
 			GenericRewardPopup reward = null;
 			Assert.True(RunUntil(() => (reward = Object.FindObjectOfType<GenericRewardPopup>()) != null), Log);
@@ -208,7 +208,7 @@ namespace Tests.Screens
 		public void TheEquipSlotsShowTheWeaponsAndEquipOne()
 		{
 			Garage();
-			ScreenJobTests.Click(Part<HangarViewUIScreenPart>(), "_equipMechButton");
+			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_equipMechButton");
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechEquip)), Log);
 			var slots = Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>();
 			Assert.Equal(2, slots.Length);
@@ -216,12 +216,12 @@ namespace Tests.Screens
 			Assert.True(slots[0].weaponIconImage.gameObject.activeSelf);
 			Assert.Null(slots[1].equipment);
 
-			ScreenJobTests.Click(slots[1], "");
+			Tests.Menu.PopupJobTests.Click(slots[1], "");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeEquipment)), Log);
 			var part = Part<WeaponEquipUIScreenPart>();
 			Assert.Equal("rocket-1", part.equipmentsListView.Items.Single().Data.Id);
-			ScreenJobTests.Click(part.toggleEquipmentButtons[0], "_baseButton");
+			Tests.Menu.PopupJobTests.Click(part.toggleEquipmentButtons[0], "_baseButton");
 			Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
 			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
 		}
@@ -233,7 +233,7 @@ namespace Tests.Screens
 			Garage();
 			var entry = Part<HangarViewUIScreenPart>().GetComponentInChildren<Festivals.FestivalEntryPoint>();
 
-			ScreenJobTests.Click(entry, "");
+			Tests.Menu.PopupJobTests.Click(entry, "");
 
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.PermanentGacha)), Log);
 			FestivalRollElement[] rolls = null;
@@ -251,7 +251,7 @@ namespace Tests.Screens
 			ChooseGameModePopup modes = null;
 			Assert.True(RunUntil(() => (modes = Object.FindObjectOfType<ChooseGameModePopup>()) != null), Log);
 
-			ScreenJobTests.Click(modes, "_newModeHintButton");
+			Tests.Menu.PopupJobTests.Click(modes, "_newModeHintButton");
 
 			UniversalPopup hint = null;
 			Assert.True(RunUntil(() => (hint = Object.FindObjectsOfType<UniversalPopup>().FirstOrDefault(p => p.name.StartsWith("BattleModeHintPopup"))) != null), Log);

@@ -170,7 +170,7 @@ namespace Tests.Screens
 			var rewards = new Solvovel.App.Components.Links.LinkNode().SetRoot(view.BattleChestsWidget.transform);
 			Assert.True(RunUntil(() => rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text == "+30"
 				&& rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#rewards#silverReward#value").text == "120"), Log);
-			ScreenJobTests.Click(view, "SkipAnimationButton");
+			Tests.Menu.PopupJobTests.Click(view, "SkipAnimationButton");
 
 			Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team]);
 
@@ -279,7 +279,7 @@ namespace Tests.Screens
 		[AppJob]
 		public void TheLaboratoryListsItsResearchesInTheirStatesAndStartingOneIsSent()
 		{
-			ScreenJobTests.Click(Garage(), ScreenJobTests.Badged("_laboratoryButton"));
+			Tests.Menu.PopupJobTests.Click(Garage(), ScreenJobTests.Badged("_laboratoryButton"));
 
 			LaboratoryResearchUIScreenPart lab = null;
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Laboratory) && (lab = Manager.currentScreen.GetComponentInChildren<LaboratoryResearchUIScreenPart>()) != null

@@ -23,28 +23,28 @@ namespace Tests.Screens
 		// player signed in to Facebook, which the stand-in never is.)
 		private static readonly (Screen Screen, string Class, Action Show, Screen From)[] Shown =
 		{
-			(Screen.ChangeMech, "ChangeMechScreen", () => Click(Hangar(), "_changeMechButton"), Screen.Garage),
+			(Screen.ChangeMech, "ChangeMechScreen", () => Tests.Menu.PopupJobTests.Click(Hangar(), "_changeMechButton"), Screen.Garage),
 			(Screen.MechView, "MechViewScreen", null, Screen.Garage),
-			(Screen.QuestsScreen, "QuestsScreenView", () => Click(Hangar(), Badged("_questListButton")), Screen.Garage),
-			(Screen.MechEquip, "MechEquipScreen", () => Click(Hangar(), "_equipMechButton"), Screen.Garage),
+			(Screen.QuestsScreen, "QuestsScreenView", () => Tests.Menu.PopupJobTests.Click(Hangar(), Badged("_questListButton")), Screen.Garage),
+			(Screen.MechEquip, "MechEquipScreen", () => Tests.Menu.PopupJobTests.Click(Hangar(), "_equipMechButton"), Screen.Garage),
 			(Screen.Bank, "BankScreen", null, Screen.Garage),
 			(Screen.BankClanmate, "BankClanmateScreen", () => MoneyController.ShowBankClanmate("mate-1", "Mate", "battle-1"), Screen.Garage),
 			(Screen.Squad, "SquadScreen", () => MenuContext.DuelSquadUiService.SquadJoinOrCreate(null), Screen.Garage),
 			(Screen.MatchmakingSquad, "MatchmakingSquadUI", () => UIScreen.Show(Screen.MatchmakingSquad), Screen.Squad),
-			(Screen.Laboratory, "LaboratoryScreen", () => Click(Hangar(), Badged("_laboratoryButton")), Screen.Garage),
+			(Screen.Laboratory, "LaboratoryScreen", () => Tests.Menu.PopupJobTests.Click(Hangar(), Badged("_laboratoryButton")), Screen.Garage),
 			(Screen.Clan, "ClanScreen", null, Screen.Garage),
 			(Screen.PostCombat, "PostCombatView", null, Screen.Garage),
 			(Screen.Matchmaking, "MatchmakingUI", PressPlay, Screen.Garage),
-			(Screen.Profile, "ProfileScreen", () => Click(Hangar(), "_playerName"), Screen.Garage),
+			(Screen.Profile, "ProfileScreen", () => Tests.Menu.PopupJobTests.Click(Hangar(), "_playerName"), Screen.Garage),
 			(Screen.BankPromo, "BankPromoPart", null, Screen.Garage),
 			(Screen.PermanentGacha, "PermanentGachaScreen", null, Screen.Garage),
 			(Screen.BankFestival, "BankClanmateFestivalScreenPart", () => MoneyController.ShowBankClanmate("mate-1", "Mate", "battle-1", true), Screen.Garage),
 			(Screen.ClanExpansion, "ClanExpansionScreenPart", null, Screen.Garage),
-			(Screen.League, "LeagueScreen", () => Click(Hangar(), Badged("_leagueButton")), Screen.Garage),
+			(Screen.League, "LeagueScreen", () => Tests.Menu.PopupJobTests.Click(Hangar(), Badged("_leagueButton")), Screen.Garage),
 			(Screen.Inbox, "InboxScreen", null, Screen.Garage),
-			(Screen.Menu, "MenuScreenPart", () => Click(Hangar(), "OnMenuClick"), Screen.Garage),
+			(Screen.Menu, "MenuScreenPart", () => Tests.Menu.PopupJobTests.Click(Hangar(), "OnMenuClick"), Screen.Garage),
 			(Screen.Referrals, "ReferralScreen", null, Screen.Garage),
-			(Screen.InfluenceShop, "InfluenceShopScreenPart", () => Click(Manager.GetComponentInChildren<InfluenceSubPanel>(), "PlusButton"), Screen.Garage),
+			(Screen.InfluenceShop, "InfluenceShopScreenPart", () => Tests.Menu.PopupJobTests.Click(Manager.GetComponentInChildren<InfluenceSubPanel>(), "PlusButton"), Screen.Garage),
 			(Screen.Offers, "OffersScreen", null, Screen.Garage),
 			(Screen.Duel, "DuelScreen", () => MenuContext.DuelSquadUiService.DuelJoinOrCreate(null), Screen.Garage),
 			(Screen.MatchmakingDuel, "MatchmakingDuelUI", () => UIScreen.Show(Screen.MatchmakingDuel), Screen.Duel),
@@ -55,7 +55,7 @@ namespace Tests.Screens
 			(Screen.MonopolyLottery, "MonopolyLotteryView", () => ShowLottery("monopoly"), Screen.LotteryList),
 			(Screen.RegularChestsScreen, "RegularChestView", null, Screen.Garage),
 			(Screen.BattleChestsScreen, "BattleChestView", null, Screen.Garage),
-			(Screen.BuffShop, "BuffShopView", () => Click(Hangar(), "_buffButton"), Screen.Garage),
+			(Screen.BuffShop, "BuffShopView", () => Tests.Menu.PopupJobTests.Click(Hangar(), "_buffButton"), Screen.Garage),
 		};
 
 		private static Zenject.DiContainer Menu;
@@ -80,24 +80,6 @@ namespace Tests.Screens
 			return Manager.currentScreen.GetComponentInChildren<HangarViewUIScreenPart>();
 		}
 
-		/// <summary>
-		/// A touch on the control at the field path of the part (dotted through fields, a name no field
-		/// has being the child named so, as the content names a button after its handler; "" the part's
-		/// own object), as a user's.
-		/// </summary>
-		internal static void Click(Component part, string path)
-		{
-			object at = part;
-			foreach (string name in path.Split('.').Where(name => name.Length > 0))
-			{
-				System.Reflection.FieldInfo field = null;
-				for (Type type = at.GetType(); field == null && type != null; type = type.BaseType)
-					field = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-				at = field != null ? field.GetValue(at) : ((Component)at).transform.Find(name);
-			}
-			Assert.True(UnityEngine.EventSystems.EventSystem.Click(at as GameObject ?? ((Component)at).gameObject), path + " took no click\n" + Log);
-		}
-
 		/// <summary>A touch on the garage's play button (the garage shown first, once the menu's screen is up), as a user starts a match.</summary>
 		internal static void PressPlay()
 		{
@@ -105,7 +87,7 @@ namespace Tests.Screens
 			if (!Showing(Screen.Garage))
 				UIScreen.Show(Screen.Garage);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
-			Click(UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>(), "startMatchButton._button");
+			Tests.Menu.PopupJobTests.Click(UnityEngine.Object.FindObjectOfType<StartMatchScreenPart>(), "startMatchButton._button");
 		}
 
 		// The shown button of the garage's button with a badge (its button with the badge while it counts).
@@ -338,12 +320,12 @@ namespace Tests.Screens
 			Assert.Equal(UIUtils.GetStringForResourcePanel(MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.WP)), count(Manager.GetComponentInChildren<WPSubPanel>()));
 			Assert.Equal(UIUtils.GetStringForResourcePanel(MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.INFLUENCE)), count(Manager.GetComponentInChildren<InfluenceSubPanel>()));
 
-			Click(Manager.GetComponentInChildren<WPSubPanel>(), "PlusButton");
+			Tests.Menu.PopupJobTests.Click(Manager.GetComponentInChildren<WPSubPanel>(), "PlusButton");
 
 			Assert.True(RunUntil(() => Showing(Screen.Laboratory)), Log);
 			Input.PressKey(KeyCode.Escape);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
-			Click(Manager.GetComponentInChildren<GoldSubPanel>(), "PlusButton");
+			Tests.Menu.PopupJobTests.Click(Manager.GetComponentInChildren<GoldSubPanel>(), "PlusButton");
 
 			Assert.True(RunUntil(() => Showing(Screen.Bank)), Log);
 			var panel = Manager.GetComponentsInChildren<ResourcePanel>().Single();

@@ -122,7 +122,8 @@ namespace Tests.Social
 		private static void Tap(Component root, string path)
 		{
 			Transform control = root.transform.Find(path);
-			Assert.True(control != null && RunUntil(() => control.gameObject.activeInHierarchy) && UnityEngine.EventSystems.EventSystem.Click(control.gameObject), root.name + " has no control " + path + "\n" + Log);
+			Assert.True(control != null && RunUntil(() => control.gameObject.activeInHierarchy), root.name + " shows no control " + path + "\n" + Log);
+			Click.Click(root, path);
 		}
 
 		private static HangarViewUIScreenPart Garage
@@ -134,6 +135,17 @@ namespace Tests.Social
 		private static UIScreen Lobby(Screen screen, string button)
 		{
 			return Open(screen, () => Tap(Click.Opened("mode", () => { Tap(Garage, "_squadButton"); return null; }), button));
+		}
+
+		// The squad the garage's squad button's mode popup makes: the player leads it, with a clanmate
+		// in it, and the server takes a change of its leader.
+		private static UIScreen Squad()
+		{
+			InClan(MyClan());
+			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me, "p2") });
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf(Me, "p2") });
+			ReplyHangar("squads-v2/change-leader", "");
+			return Lobby(Screen.Squad, "OnCreateSquadClick");
 		}
 
 		// The clan screen the garage's clan button opens, showing the clan the server now gives (none:
@@ -315,11 +327,7 @@ namespace Tests.Social
 		[AppJob]
 		public void TheSquadListsItsRowsAndItsLeaderIsChangedThroughItsList()
 		{
-			InClan(MyClan());
-			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me, "p2") });
-			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf(Me, "p2") });
-			ReplyHangar("squads-v2/change-leader", "");
-			var screen = Lobby(Screen.Squad, "OnCreateSquadClick");
+			var screen = Squad();
 
 			Assert.True(RunUntil(() => Lists.Rows<SquadListElement>(screen).Length == 2), Log);
 			Assert.Contains("Pilot p3", Lists.Rows<SquadListElement>(screen)[1]);
@@ -426,12 +434,8 @@ namespace Tests.Social
 		[AppJob]
 		public void TheSquadAndDuelChatsSendAMessageThatComesBackOnTheirChannel()
 		{
-			InClan(MyClan());
-			ReplyHangar("squads-v2/create", new Squads.CreateSquadResponse { SquadId = "squad-1", State = SquadOf(Me, "p2") });
-			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf(Me, "p2") });
-			ReplyHangar("squads-v2/change-leader", "");
+			var squad = Squad().GetComponentInChildren<SquadUI>();
 			ReplyHangar("squads-v2/leave", "");
-			var squad = Lobby(Screen.Squad, "OnCreateSquadClick").GetComponentInChildren<SquadUI>();
 			var chat = LobbyChat<SquadChatUI>(squad, new SquadChannel("squad-1"), "Squad up");
 
 			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse { State = SquadOf("p2", Me) });
