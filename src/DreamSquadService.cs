@@ -21,9 +21,17 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
 
     public override void Begin() {
         Squad = new DreamSquad();
+        MailMessenger.Subscribe<FacebookInvitableFriendsUpdated>(this);
+        MailMessenger.Subscribe<InvitedRewardMessage>(this);
+        MailMessenger.Subscribe<InviterRewardMailMessage>(this);
+        MailMessenger.Subscribe<QuestFinishedMailMessage>(this);
     }
 
     public override void End() {
+        MailMessenger.Unsubscribe<FacebookInvitableFriendsUpdated>(this);
+        MailMessenger.Unsubscribe<InvitedRewardMessage>(this);
+        MailMessenger.Unsubscribe<InviterRewardMailMessage>(this);
+        MailMessenger.Unsubscribe<QuestFinishedMailMessage>(this);
         Holder.SafeRelease(ref _appRequestHolder);
         if (_waitForRewardMesssagesCoroutine != null)
             ApplicationContext.CoroutineRunner.Stop(_waitForRewardMesssagesCoroutine);

@@ -34,6 +34,10 @@ public class FacebookViralService : Service, IMailSubscriber<FacebookPermissions
 
 	public override void Begin()
 	{
+		MailMessenger.Subscribe<FacebookPermissionsUpdated>(this);
+		MailMessenger.Subscribe<FacebookLinkChangedMailMessage>(this);
+		MailMessenger.Subscribe<FacebookLoggedOut>(this);
+		Player.playerLevelUpEvent += OnPlayerLevelUp;
 	}
 
 	private const int LevelToShowFacebookPopup = 5;
@@ -41,6 +45,10 @@ public class FacebookViralService : Service, IMailSubscriber<FacebookPermissions
 	Coroutine _wait;
 	public override void End()
 	{
+		MailMessenger.Unsubscribe<FacebookPermissionsUpdated>(this);
+		MailMessenger.Unsubscribe<FacebookLinkChangedMailMessage>(this);
+		MailMessenger.Unsubscribe<FacebookLoggedOut>(this);
+		Player.playerLevelUpEvent -= OnPlayerLevelUp;
 		if (_wait != null)
 		{
 			ApplicationContext.CoroutineRunner.Stop(_wait);
@@ -124,6 +132,14 @@ public class FacebookViralService : Service, IMailSubscriber<FacebookPermissions
 
 	public void ReloadInvitableFriends(bool force = false)
 	{
+		// A load already running is not started again unless forced.
+		if (_loadingInProgress && !force)
+		{
+			return;
+		}
+		_loadingInProgress = true;
+		_invitableFriends.Clear();
+		RequestInvitableFriends();
 	}
 
 	protected void OnLoginFailed()

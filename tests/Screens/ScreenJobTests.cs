@@ -372,6 +372,41 @@ namespace Tests.Screens
 		}
 	}
 
+	// The chests are on, but the server has no chests' status at the start; a resumed app asks for
+	// it again, and the garage's chests panel gets it.
+	[Collection("Engine")]
+	public class ChestResumeJobTests
+	{
+		[AppJob]
+		public void AResumedAppAsksTheChestsStatusAgain()
+		{
+			var garage = Tests.Menu.ShopJobTests.ShippedGarage();
+			garage.customParamsMessage.RegularChestsEnabled = true;
+			var chests = BootMenu(() => Reply("garagewithtypes2", garage)).Resolve<MVCS.Services.Chests.IChestService>();
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(ScreensManager.Screens.Garage) && !MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<MVCS.View.Chest.ChestsInfoPanelView>(true).gameObject.activeSelf), Log);
+			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage
+			{
+				ChestRewardMessages = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Chest.ChestRewardMessage>(),
+				RegularChestInfoLite = new BattleMechs.Client.Message.Chest.RegularChestInfoLite { CurrentCount = 2, Capacity = 3, ServerDeltaTime = 600000 },
+			});
+
+			EngineLoop.Pause(true);
+			EngineLoop.Pause(false);
+
+			Assert.True(RunUntil(() => chests.NextChestDelta > 500), Log);
+		}
+	}
+
+	[Collection("Engine")]
+	public class ChestResumeJobProcessTests
+	{
+		[Fact]
+		public void TheChestResumeJobPassesInAStartOfItsOwn()
+		{
+			AppJobs.RunInOwnProcess(typeof(ChestResumeJobTests));
+		}
+	}
+
 	[Collection("Engine")]
 	public class MenuSettingsJobProcessTests
 	{

@@ -132,6 +132,49 @@ namespace Tests.Social
 				.Replace("<RegularChestsEnabled>false<", "<RegularChestsEnabled>true<")
 				.Replace("<VideoAdEnabled>false<", "<VideoAdEnabled>true<");
 			File.WriteAllText(Path.Combine(Replies, "garagewithtypes2.xml"), garage);
+			// The garage a reload gives: the player has reached level 5, with the dream squad on.
+			File.WriteAllText(Path.Combine(Replies, "garage2.xml"), garage.Replace("<level>1</level>", "<level>5</level>")
+				.Replace("<dreamSquadEnabled>false<", "<dreamSquadEnabled>true<").Replace("</garageReward>", "<title>LEVEL_UP</title></garageReward>"));
+		}
+
+		// Not logged in to Facebook, the player reaching level 5 is asked to log in once, though the level up comes twice.
+		[AppJob]
+		public void ReachingLevelFiveWithTheDreamSquadOnAsksOnceForAFacebookLogin()
+		{
+			BootMenu();
+			for (int i = 0; i < 2; i++)
+			{
+				bool loaded = false;
+				Assert.True(RunUntil(() => !Player.waitResponse), Log);
+				Player.Load(() => loaded = true, null);
+				Assert.True(RunUntil(() => loaded), Log);
+				AppJobs.Host.Step();
+			}
+
+			Assert.Equal(5, Player.level);
+			Assert.Single(Object.FindObjectsOfType<GameUI.FacebookNeedToLoginPopup>()).Close();
+		}
+
+		// Two inviters' rewards and a join-by-post reward come in the player's inbox.
+		[AppJob]
+		public void InboxReferralRewardsShowOneBonusPopupWithBothAndAJoinRewardTheFriendGift()
+		{
+			BootMenu();
+			var inbox = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.InboxMessage>();
+			foreach (var (id, type, key, value) in new[] { ("r1", "INVITEE_REWARD", "name", "Ann"), ("r2", "INVITEE_REWARD", "name", "Bob"), ("g1", "JOIN_BY_POST_REWARD", "mech_type_id", global::Host.GameHost.MechType) })
+				inbox.Add(new BattleMechs.Client.Message.InboxMessage { id = id, type = type, parameters = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.StringToString> { new BattleMechs.Client.Message.StringToString { key = key, value = value } } });
+			Reply("player/lightinfo", new BattleMechs.Client.Message.FullPlayer { name = "Pilot", level = 13, inboxMessages = inbox });
+			Assert.True(RunUntil(() => !Player.waitResponse), Log);
+
+			Player.LoadLightInfo(null, null);
+
+			GameUI.ReferralBonusPopup referral = null;
+			GameUI.FbFriendGiftPopup gift = null;
+			Assert.True(RunUntil(() => (referral = Object.FindObjectOfType<GameUI.ReferralBonusPopup>()) != null && referral.GetComponentsInChildren<ReferralListItem>().Length == 2
+				&& (gift = Object.FindObjectOfType<GameUI.FbFriendGiftPopup>()) != null), Log);
+			Assert.Single(Object.FindObjectsOfType<GameUI.ReferralBonusPopup>());
+			referral.Close();
+			gift.Close();
 		}
 
 		// Two regular chests of three, and the third for a watched video ad.

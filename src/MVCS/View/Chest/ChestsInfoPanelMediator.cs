@@ -31,6 +31,7 @@ namespace MVCS.View.Chest
             _view.OnOpenRegularChests.MapListener(OpenRegularChestsScreen).DisposeWith(_view);
             _view.OnUpdateRegularChests.MapListener(RefreshChestStatus).DisposeWith(_view);
             _chestStatusChanged.MapListener(RefreshChestStatus).DisposeWith(_view);
+            MailMessenger.SubscribeAsDisposable<AppPauseMessage>(this).DisposeWith(_view);
 
             if (_chestService.RegularChestsEnabled)
             {

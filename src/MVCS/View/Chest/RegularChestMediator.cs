@@ -50,6 +50,7 @@ namespace MVCS.View.Chest {
 			_view.OnOpenChestRewardDetails.MapListener<ChestRewardMessageWrapper>(OpenChestRewardDetails).DisposeWith(_view);
 			_view.OnShowVideoAd.MapListener<ChestRewardMessageWrapper>(ShowVideoAd).DisposeWith(_view);
 			_chestStatusChanged.MapListener(RefreshChestStatus).DisposeWith(_view);
+			MailMessenger.SubscribeAsDisposable<AppPauseMessage>(this).DisposeWith(_view);
 			// Fills the screen at once from the cached status; a later status-changed signal
 			// refreshes it again.
 			_chestService.CachedStatus().CancelWith(_view).Done(SetChestStatus);
