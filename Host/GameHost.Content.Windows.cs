@@ -168,8 +168,9 @@ namespace Host
 
 		// The laboratory's research part: its six slots and the premium one, each a row holding a
 		// child for each of its states in the order of their numbers (the row shows the child of its
-		// state), each a button; the progress bar's four prizes with their three states; the click
-		// lock the rows report their clicks to.
+		// state, fading from one to the next), each a button; the progress bar's four prizes with
+		// their three states; the click lock the rows report their clicks to; the effects' flying
+		// text, a prefab they copy.
 		private static void RegisterResearch()
 		{
 			string[] states = { "ResearchReadyElement", "ResearchInprogressElement", "ResearchWaitingElement", "ResearchLockedElement", "ResearchAvailableElement", "ResearchOpenElement" };
@@ -180,13 +181,16 @@ namespace Host
 			foreach (GameUI.CommonResearchElement slot in research.commonElements.Concat(research.premiumElements))
 				for (int i = 0; i < states.Length; i++)
 				{
-					Component state = Built(BlankChild(slot.gameObject, states[i]), "GameUI." + states[i], ("parent", slot), ("isPremium", research.premiumElements.Contains(slot)));
+					Component state = Built(BlankChild(slot.gameObject, states[i]), "GameUI." + states[i], ("parent", slot), ("isPremium", research.premiumElements.Contains(slot)), ("", new Part("UnityEngine.CanvasGroup")));
 					state.transform.SetSiblingIndex(i);
 					Listen(state, state.gameObject, new Handler("OnClick"));
 				}
 			foreach (GameUI.ProgressBarPrizeElement prize in research.barElements)
 				prize.states = Enumerable.Range(0, 3).Select(i => BlankChild(prize.gameObject, "state" + i)).ToArray();
 			Built(BlankChild(research.gameObject, "ClickDisabler"), "ClickDisabler");
+			GameObject flyout = Child(_prefabs, "FlyoutText");
+			flyout.AddComponent<RectTransform>();
+			SetPath(research, "effects.flyoutText", Built(flyout, "FlyoutText").gameObject);
 		}
 
 		// A row of a post-combat tab, its squad marker in a panel of its own (the row hides the

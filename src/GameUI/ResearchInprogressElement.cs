@@ -29,6 +29,8 @@ namespace GameUI
 
 		public override void OnClick()
 		{
+			base.OnClick();
+			screenPart.OnBoost(researchInfo, parent.researchId, (int)researchInfo.boostPriceSoft, 0, (int)researchInfo.rpReward);
 		}
 
 		void Update()

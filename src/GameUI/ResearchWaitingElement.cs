@@ -25,10 +25,12 @@ namespace GameUI
 		}
 
 		/// <summary>
-		/// Clicks on a waiting slot do nothing, and the click disabler is not notified.
+		/// Boosts the queued research, as the in-progress slot does.
 		/// </summary>
 		public override void OnClick()
 		{
+			base.OnClick();
+			screenPart.OnBoost(researchInfo, parent.researchId, (int)researchInfo.boostPriceSoft, 0, (int)researchInfo.rpReward, true);
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Tests.Screens
 	// The menu's windows and rows, each from its button in the booted menu, with the replies
 	// written here: the garage of the match jobs (a mech, a played bot match's result), with money,
 	// a product sold as an offer, premium's products and three presets of which two are bought;
-	// three offers, a news, the laboratory and its new research.
+	// three offers, a news, the laboratory, its new research, its take and its boost.
 	[Collection("Engine")]
 	public class MenuWindowJobTests
 	{
@@ -63,9 +63,11 @@ namespace Tests.Screens
 			});
 
 			// The laboratory: five slots open, a research done, one under way and one waiting; the
-			// new research the server starts in the fourth.
+			// new research the server starts in the fourth, the done one taken, the one under way done.
 			Reply("lab/get", Lab(3));
 			Reply("lab/addsimple", Lab(4));
+			Reply("lab/absorb", Lab(2, 0));
+			Reply("lab/boost", Lab(3, 2));
 			Reply("player/buyhangarpreset", new BattleMechs.Client.Message.Player.PlayerWalletState { Hard = 400, Soft = 10000 });
 		}
 
@@ -97,16 +99,16 @@ namespace Tests.Screens
 			return new OfferMessage { id = id, type = type, startTime = 0, duration = 600, template = new Collection<int>(template), price = price, items = new Collection<OfferItemMessage>(items) };
 		}
 
-		private static LaboratoryMessage Lab(int researches)
+		private static LaboratoryMessage Lab(int researches, int done = 1)
 		{
 			var simple = new ResearchInfo { id = 10, rpReward = 5, softPrice = 100, duration = 600000, remainingTime = 600000 };
 			return new LaboratoryMessage
 			{
-				level = 1, maxLabLevel = 10, nextLevel = 100, slotsCount = 5, toNextDay = 3600000,
+				level = 1, maxLabLevel = 10, nextLevel = 100, slotsCount = 5, toNextDay = 3600000, soft = 10000, hard = 500,
 				slotsLevels = new Collection<int> { 0, 0, 0, 0, 0, 5 },
 				checkpoints = new Collection<LaboratoryCheckpoint>(),
 				availableSimpleResearch = simple, availablePremiumResearch = new ResearchInfo { id = 20, rpReward = 50, hardPrice = 10 },
-				researches = new Collection<ResearchInfo>(Enumerable.Range(0, researches).Select(i => new ResearchInfo { id = i + 1, done = i == 0, rpReward = 5, duration = 600000, remainingTime = 600000 })),
+				researches = new Collection<ResearchInfo>(Enumerable.Range(0, researches).Select(i => new ResearchInfo { id = i + 1, done = i < done, rpReward = 5, duration = 600000, remainingTime = 600000 })),
 			};
 		}
 
@@ -279,13 +281,8 @@ namespace Tests.Screens
 		[AppJob]
 		public void TheLaboratoryListsItsResearchesInTheirStatesAndStartingOneIsSent()
 		{
-			Tests.Menu.PopupJobTests.Click(Garage(), ScreenJobTests.Badged("_laboratoryButton"));
+			var lab = Laboratory();
 
-			LaboratoryResearchUIScreenPart lab = null;
-			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Laboratory) && (lab = Manager.currentScreen.GetComponentInChildren<LaboratoryResearchUIScreenPart>()) != null
-				&& lab.commonElements[5].state == CommonResearchElement.States.Locked), Log);
-			var states = new[] { CommonResearchElement.States.Ready, CommonResearchElement.States.InProgress, CommonResearchElement.States.Waiting, CommonResearchElement.States.Available, CommonResearchElement.States.Open, CommonResearchElement.States.Locked };
-			Assert.Equal(states, lab.commonElements.Select(slot => slot.state));
 			Assert.All(lab.commonElements, slot => Assert.True(slot.transform.GetChild((int)slot.state).gameObject.activeSelf));
 			Assert.Equal("100", lab.commonElements[3]._childElement.startPrice.text);
 
@@ -295,6 +292,45 @@ namespace Tests.Screens
 			Assert.Equal(CommonResearchElement.States.Available, lab.commonElements[4].state);
 			Input.PressKey(KeyCode.Escape);
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Garage)), Log);
+			NoExceptions();
+		}
+
+		// The laboratory, as the garage's button opens it, once its slots show the server's
+		// researches: one done, one under way, one waiting, the slot to start one in, an open one
+		// and a locked one.
+		private static LaboratoryResearchUIScreenPart Laboratory()
+		{
+			Tests.Menu.PopupJobTests.Click(Garage(), ScreenJobTests.Badged("_laboratoryButton"));
+			var states = new[] { CommonResearchElement.States.Ready, CommonResearchElement.States.InProgress, CommonResearchElement.States.Waiting, CommonResearchElement.States.Available, CommonResearchElement.States.Open, CommonResearchElement.States.Locked };
+			LaboratoryResearchUIScreenPart lab = null;
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Laboratory) && (lab = Manager.currentScreen.GetComponentInChildren<LaboratoryResearchUIScreenPart>()) != null
+				&& lab.commonElements.Select(slot => slot.state).SequenceEqual(states)), Log);
+			return lab;
+		}
+
+		// The done research's take flies its points up and is sent: the server's laboratory holds
+		// it no more.
+		[AppJob]
+		public void ALaboratoryResearchDoneIsTakenWithItsPoints()
+		{
+			var lab = Laboratory();
+
+			Click(lab.commonElements[0]._childElement);
+
+			Assert.Contains(lab.GetComponentsInChildren<FlyoutText>(), fly => fly.text.text == "+5");
+			Assert.True(RunUntil(() => lab.commonElements[0].state == CommonResearchElement.States.InProgress), Log);
+			NoExceptions();
+		}
+
+		// The research under way is boosted at the server, which answers it done.
+		[AppJob]
+		public void ALaboratoryResearchUnderWayIsBoosted()
+		{
+			var lab = Laboratory();
+
+			Click(lab.commonElements[1]._childElement);
+
+			Assert.True(RunUntil(() => lab.commonElements[1].state == CommonResearchElement.States.Ready), Log);
 			NoExceptions();
 		}
 
