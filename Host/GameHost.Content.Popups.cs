@@ -138,8 +138,9 @@ namespace Host
 			Popup("UI/Popups/PromotionsLevelList", "GameUI.PromotionStatsListPopup");
 			Popup("UI/Popups/SelectionModePopup", "GameUI.SelectModePopup");
 			Popup("UI/Popups/SpecialOfferPopup", "Game.Offers.UI.OffersPopup");
-			// The upgrade popup changes its buy button's picture by id.
-			Popup("UI/Popups/Upgrade/UpgradePopup", null, ("_buyButton", new Part("GameUI.ShopActionButtonController", ("", new Part("UnityEngine.UI.Image")))));
+			// The upgrade popup changes its buy button's picture by id; its skip is a video of the upgrade's placement.
+			Popup("UI/Popups/Upgrade/UpgradePopup", null, ("_buyButton", new Part("GameUI.ShopActionButtonController", ("", new Part("UnityEngine.UI.Image")))),
+				("_skipButton._placement", VideoAdInGame.UpgradePopupProgress));
 			// The loading splash is no dialog: the core UI shows and hides its picture.
 			Popup("UI/Popups/LoadingPopup", null, ("BaseBehaviourPrefab", null));
 			Popup("UI/Popups/PCVersion/ScreenResolutionListElement", "ResolutionListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")));
@@ -168,14 +169,14 @@ namespace Host
 			RegisterDefinitions();
 		}
 
-		// The definition assets: the bank's generic currencies (the lottery tokens, sold as one product,
-		// with its icon), the currency icon and buff duration ranges (none), the upgrade popup's
-		// settings and the scratch cards popup of every store.
+		// The definition assets: the bank's generic currencies (the lottery tokens and the festival's
+		// currency, each sold as one product, with the tokens' icon), the currency icon and buff duration
+		// ranges (none), the upgrade popup's settings and the scratch cards popup of every store.
 		private static void RegisterDefinitions()
 		{
-			var tokens = Serialized<Definitions.BankCurrencyDefinition>(("_currencyId", "LUCKY_TOKEN"),
-				("_iaps", new List<Definitions.IapBankDefinition> { Serialized<Definitions.IapBankDefinition>(("_sku", "tokens_100"), ("_viewId", "tokens")) }));
-			BuildAsset("Definitions/BankDefinition", "Definitions.BankDefinition", ("_bankDefs", new List<Definitions.BankCurrencyDefinition> { tokens }),
+			Func<string, string, Definitions.BankCurrencyDefinition> bank = (currency, sku) => Serialized<Definitions.BankCurrencyDefinition>(("_currencyId", currency),
+				("_iaps", new List<Definitions.IapBankDefinition> { Serialized<Definitions.IapBankDefinition>(("_sku", sku), ("_viewId", "tokens")) }));
+			BuildAsset("Definitions/BankDefinition", "Definitions.BankDefinition", ("_bankDefs", new List<Definitions.BankCurrencyDefinition> { bank("LUCKY_TOKEN", "tokens_100"), bank(FestivalCurrency, FestivalProduct) }),
 				("_resourceSpriteCollection._resourceFolder", "UI/Bank/"), ("_resourceSpriteCollection._defaultViewId", "tokens"));
 			Resources.Register("UI/Bank/tokens", (Sprite)Made(typeof(Sprite), _prefabs, "", 0, new List<Type>()));
 			BuildAsset("Definitions/CurrencyIconRangesDefinition", "Definitions.CurrencyIconRangesDefinition");

@@ -22,6 +22,9 @@ namespace Host
 		/// <summary>The id of the festival's currency, the resource panel's festival row's.</summary>
 		public const string FestivalCurrency = "FEST";
 
+		/// <summary>The product that sells the festival's currency, as the bank's definition lists it.</summary>
+		public const string FestivalProduct = "fest_100";
+
 		private static void RegisterScreens()
 		{
 			// The resource panels: the panel a screen's settings instantiate, and its rows, each shown
@@ -91,9 +94,9 @@ namespace Host
 					("PersonalStatsPanel", new Part("MVCS.View.PostCombat.PostCombatPlayerTabWidget", ("", new Part("UnityEngine.Animation", new[] { "Normal", "Premium", "LittlePremium" }
 						.SelectMany(kind => new[] { kind + "Win", kind + "Lose" }).Select(clip => ("clip", (object)new AnimationClip { name = clip, length = 1,
 							events = new[] { new AnimationEvent { functionName = "AnimationFinished" } } })).ToArray())), ("winCountPanel", new Handler("OnWinBonusClick")))),
-					// Its skip, share, back and video buttons.
+					// Its skip, share, back and video buttons (the video doubling the match's reward).
 					("SkipAnimationButton", new Handler("OnSkipAnimationButtonClicked")), ("ShareButton", new Handler("OnShareButtonClick")), ("BackButton._button", new Handler("OnBackButtonClicked")),
-					("BottomWidget._videoAdButton._button", new Handler("OnVideoAdButtonClick"))) }) },
+					("BottomWidget._videoAdButton._button", new Handler("OnVideoAdButtonClick")), ("BottomWidget._videoAdButton._placement", VideoAdInGame.PostcombatDoubleReward)) }) },
 				{ Screens.Matchmaking, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingUI")) }) },
 				{ Screens.Profile, ("GameUI.ProfileScreen", new[] { ChildPart("GameUI.ProfileScreenPart", ("_btnShare", new Handler("OnShareButtonClick")), ("_id", new Handler("CopyPlayerIDToClipboard")),
 					// The mech list's arrows move it back and forward.
@@ -102,11 +105,12 @@ namespace Host
 				{ Screens.MatchmakingSquad, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingSquadUI")) }) },
 				{ Screens.PermanentGacha, ("GameUI.PermanentGachaScreen", new[] { ChildPart("GameUI.FestivalScreenPart", ("_inventoryButton", new Handler("OnInventoryButtonClick")), ("_socialButton", new Handler("OnInfoButtonClick")),
 					// Its roll's buttons: one more chest, all the currency buys, buying the currency, the
-					// super game's chests (its progress shows the super game) and a chest by a video.
+					// super game's chests (its progress shows the super game) and a chest by a video (the
+					// gacha's video placement).
 					("_oneButton", new Handler("OnOpenChestButtonClick", false)), ("_allInButton", new Handler("OnOpenChestButtonClick", true)),
 					("_buyCurrencyButton", new Handler("OnBuyFestivalCurrencyButtonClick")), ("_superGameButton", new Handler("OnOpenChestButtonClick", false)),
 					("_superGameProgress", new Handler("OnSuperGameProgressClick")), ("_videoAdButton._button", new Handler("OnOpenBronzeChestByVideoClick")),
-					("_skipRollButton", new Handler("OnSkipRollButtonClick"))), resources }) },
+					("_videoAdButton._placement", VideoAdInGame.GachaOpenChest), ("_skipRollButton", new Handler("OnSkipRollButtonClick"))), resources }) },
 				{ Screens.BankFestival, ("GameUI.BankClanmateScreen", new[] { ChildPart("GameUI.BankClanmateFestivalScreenPart") }) },
 				{ Screens.ClanExpansion, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ClanExpansionScreenPart") }) },
 				{ Screens.League, ("GameUI.LeagueScreen", new[] { ChildPart("GameUI.LeagueScreenPart", ("_modeTabController.tabButtons", Tabs(3)),
@@ -160,6 +164,8 @@ namespace Host
 			foreach (string element in new[] { "PrecombatSquadListElement", "BuffListElement", "SkinListElement", "FestivalHistoryElement", "ClanMemberListElementSingle", "ClanListElementSingle",
 				"DreamSquadQuestListElement", "FacebookQuestListElement", "FestivalQuestListElement", "PaymentQuestListElement", "TutorialQuestListElement" })
 				Build("UI/ListElements/" + element, ClassNamed(element).FullName);
+			// A buff's row shows its price.
+			SetPath(Loaded<GameUI.BuffListElement>("UI/ListElements/BuffListElement"), "_prices", new[] { new Part("UnityEngine.UI.Text") });
 			// The quest rows named otherwise: the common one is the base row.
 			Build("UI/ListElements/CommonQuestListElement", "GameUI.BaseQuestListElement");
 			Build("UI/ListElements/YouTubeQuestListElement", "GameUI.YoutubeQuestListElement");
@@ -232,13 +238,15 @@ namespace Host
 		private static void ContainerParts(GameObject parts)
 		{
 			Built(parts.GetComponentInChildren<GameUI.StartMatchScreenPart>(true).gameObject, "GameUI.StartMatchScreenPart", ("startMatchButton._button", new Handler("OnStartButtonClick")));
-			Built(parts.GetComponentInChildren<GameUI.RecommendationUIScreenPart>(true).gameObject, "GameUI.RecommendationUIScreenPart", ("_videoAdButton._button", new Handler("OnSkipByAdClick")));
+			Built(parts.GetComponentInChildren<GameUI.RecommendationUIScreenPart>(true).gameObject, "GameUI.RecommendationUIScreenPart", ("_videoAdButton._button", new Handler("OnSkipByAdClick")),
+				("_videoAdButton._placement", VideoAdInGame.RecommendationProgress));
 		}
 
 		// The screens' buttons that no field of their parts holds (their back buttons, the league
 		// panels' questions, the festival's chests, ...), once every part is built: a button for each
 		// handler, named after it; and the buttons whose handler is another object's than their own
-		// part's (the equip screen's equip buttons, the post-combat chests tab's video and skip).
+		// part's (the equip screen's equip buttons, the post-combat chests tab's video and skip); the
+		// video buttons of the post-combat chests tab and of the regular chests, each for its placement.
 		private static void RegisterScreenButtons()
 		{
 			var buttons = new (Screens Screen, Type Part, string[] Methods)[]
@@ -267,6 +275,8 @@ namespace Host
 			var postCombat = OnScreen<MVCS.View.PostCombat.PostCombatView>(Screens.PostCombat);
 			var chests = postCombat.GetComponentInChildren<MVCS.View.PostCombat.PostCombatBattleChestsTabWidget>(true);
 			Listen(chests, chests.GetComponentInChildren<VideoAdButton>(true).BaseButton, new Handler("OnVideoAdButtonClick"));
+			Set(chests.GetComponentInChildren<VideoAdButton>(true), "_placement", VideoAdInGame.PostcombatBattleChestTabReward);
+			Set(OnScreen<MVCS.View.Chest.RegularChestView>(Screens.RegularChestsScreen).GetComponentInChildren<VideoAdButton>(true), "_placement", VideoAdInGame.RegularChestSkip);
 			SetPath(postCombat, "RewardsInfoGroup#battleChestsTab#skipAnimationButton", new Handler("OnSkipAnimationButtonClicked"));
 		}
 	}

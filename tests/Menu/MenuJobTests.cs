@@ -214,8 +214,8 @@ namespace Tests.Menu
 			public BattleMechs.Client.Message.Buff.BuffActivateConflictMessage Conflict;
 		}
 
-		// The buff shop screen lists its buffs; a buff's buy button activates it, and the conflict
-		// shows its popup, whose buy button replaces the active buff with the new one.
+		// The buff shop screen lists its buffs with their prices; a buff's buy button activates it,
+		// and the conflict shows its popup, whose buy button replaces the active buff with the new one.
 		[AppJob]
 		public void TheBuffShopListsItsBuffsAndAConflictingActivationReplacesTheActiveBuffFromItsPopup()
 		{
@@ -239,6 +239,7 @@ namespace Tests.Menu
 			Assert.True(UnityEngine.EventSystems.EventSystem.Click(battle.GetComponentInChildren<UnityEngine.UI.Button>().gameObject));
 			GameUI.BuffListElement[] rows = null;
 			Assert.True(RunUntil(() => (rows = UnityEngine.Object.FindObjectsOfType<GameUI.BuffListElement>()).Length == 2), Log);
+			Assert.All(rows, row => Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "50"));
 
 			// The armor's buy button (the first row the shop lists).
 			var buy = rows[0].GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_buyInactiveButton");

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
 using BattleMechs.Client.Message;
+using BattleMechs.Client.Message.Gacha;
 using Game.Core;
 using UnityEngine;
 using Xunit;
@@ -58,7 +59,20 @@ namespace Tests.Menu
 				new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 },
 				new ProductLiteMessage { sku = "influence_100", productType = "INFLUENCE", amount = 100 },
 				new ProductLiteMessage { sku = "promo_walker", productType = "PROMO", amount = 1, price = 2.99 },
+				new ProductLiteMessage { sku = Host.GameHost.FestivalProduct, productType = Host.GameHost.FestivalCurrency, amount = 100, price = 0.99 },
 			};
+			// The permanent festival, whose chests open for its currency; video ads on.
+			garage.customParamsMessage.VideoAdEnabled = true;
+			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
+			{
+				Id = "permanent", GachaPresetType = "PERMANENT_GACHA", DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
+			});
+			Reply("gacha/container/list/PERMANENT_GACHA", new GachaClientSettings
+			{
+				Gachas = new Collection<GachaContainerSettings> { new GachaContainerSettings
+					{ Id = "BRONZE", ChestType = "BRONZE", OpenPrice = new IdWithLong { id = Host.GameHost.FestivalCurrency, value = 10 }, Items = new List<RewardItemMessage>() } },
+				PermaGachaBonusSettings = new PermaGachaBonusSettings(),
+			});
 			// The birthday offer, whose promo rows the bank shows.
 			var offer = new ProposalMessage { id = "birthday", ppId = "birthday", type = "WR_BIRTHDAY_OFFER", isPromo = true, playerEndShow = 86400000, showFirstPromo = true, showSecondPromo = true };
 			garage.proposals = new Collection<ProposalMessage> { offer };
@@ -85,9 +99,10 @@ namespace Tests.Menu
 
 		private static void QuestReplies()
 		{
+			// The server's video ad state: an ad may be watched.
 			Reply("quest/list", new QuestList
 			{
-				skipPrice = 7,
+				skipPrice = 7, VideoAd = new VideoAdStateMessage { Available = true },
 				quests = new Collection<QuestInfo> { new QuestInfo { id = "win3", name = "Win three", description = "Win three battles" } },
 			});
 		}
@@ -251,6 +266,43 @@ namespace Tests.Menu
 
 			Assert.True(RunUntil(() => MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.INFLUENCE) == 100), Log);
 			Assert.Equal(280, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
+		}
+
+		// The festival's currency row's plus, on the festival's screen, offers the festival's product
+		// (the row shows on a panel made once the festival's chests, priced in its currency, are in:
+		// from the festival's second opening on).
+		[AppJob]
+		public void TheFestivalCurrencysPlusOffersItsProduct()
+		{
+			BootMenu();
+			Show(GameUI.ScreensManager.Screens.PermanentGacha);
+			Show(GameUI.ScreensManager.Screens.PermanentGacha);
+			GameUI.FestivalSubPanel row = null;
+			Assert.True(RunUntil(() => (row = UnityEngine.Object.FindObjectOfType<GameUI.FestivalSubPanel>()) != null), Log);
+
+			var popup = PopupJobTests.Opened("festival currency", () => { PopupJobTests.Click(row, "PlusButton"); return null; });
+
+			Assert.IsType<UI_2._0.Popups.BuyGenericCurrencyPopup>(popup);
+			Assert.NotNull(popup.transform.Find("#itemsDataGroup/#content/item-0"));
+			popup.Close();
+		}
+
+		// With an ad ready, the festival's chest by a video shows; its click asks the ads for the
+		// gacha's video, which, skipped, is told.
+		[AppJob]
+		public void WithAnAdReadyTheFestivalsVideoButtonAsksForTheGachasAd()
+		{
+			BootMenu();
+			string placement = VideoAdInGame.GachaOpenChest.ToString();
+			UnityEngine.Advertisements.Advertisement.TestSetAdReady(placement, UnityEngine.Advertisements.ShowResult.Skipped);
+			Show(GameUI.ScreensManager.Screens.PermanentGacha);
+			var video = Part<GameUI.FestivalScreenPart>().GetComponentInChildren<VideoAdButton>(true);
+			Assert.True(RunUntil(() => video.BaseButton.gameObject.activeInHierarchy && video.BaseButton.interactable), Log);
+
+			var told = PopupJobTests.Opened("video error", () => { PopupJobTests.Click(video, "_button"); return null; });
+
+			Assert.False(UnityEngine.Advertisements.Advertisement.IsReady(placement));
+			told.Close();
 		}
 
 		// The bank's promo rows, with the birthday offer on: the mech's info button tells the mech,

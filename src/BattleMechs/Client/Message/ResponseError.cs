@@ -17,7 +17,6 @@ namespace BattleMechs.Client.Message
         BUFF_ACTIVATE_CONFLICT,
         BadRequest,
         BmBS_SellForbidden,
-        BmBS_SellInUpgrade,
         BmBS_SellPresetAloneMech,
         BmBS_SlotAlreadyExist,
         CAN_NOT_BE_SOLD,
@@ -126,5 +125,7 @@ namespace BattleMechs.Client.Message
         // The server's other names for the two licence codes: equal values.
         EULA_NOT_ACCEPTED = EULA_ACCEPT_REQUIRED,
         EULA_VERSION_CHANGED = EULA_ACCEPT_NEEDS_UPDATE,
+        // The hangar's name for a sale refused while the item upgrades: the unfinished upgrade's code.
+        BmBS_SellInUpgrade = HANGAR_SELL_UNFINISHED_UPGRADE,
     }
 }
