@@ -19,7 +19,7 @@ namespace Host
 		private static readonly string[] Windows =
 		{
 			"UI/Popups/AboutPopup", "UI/Popups/AccountDetailsBuyPopup", "UI/Popups/AccountSuspendedPopup", "UI/Popups/AppStoreUpdatePopup",
-			"UI/Popups/ChangeSquadLeadershipPopup", "UI/Popups/ChooseGameModePopup", "UI/Popups/ClanErrorPopup",
+			"UI/Popups/ChangeSquadLeadershipPopup", "UI/Popups/ClanErrorPopup",
 			"UI/Popups/ClanExpansionInfoPopup", "UI/Popups/ClanPlayerBasePopup", "UI/Popups/ClanSettingsPopup", "UI/Popups/CreateClanPopup",
 			"UI/Popups/DronPopup", "UI/Popups/DronSalePopup", "UI/Popups/DronStarterPopup", "UI/Popups/DuelChangePreferencesPopup",
 			"UI/Popups/EditClanSloganPopup", "UI/Popups/FeedbackPopup", "UI/Popups/FeedbackTestPopup", "UI/Popups/FestivalCompensationPopup",
@@ -132,6 +132,8 @@ namespace Host
 				Popup("UI/Popups/Festival/Permanent" + mode + "Popup", "GameUI.Festival" + mode + "Popup");
 			Popup("UI/Popups/FestivalOpenAllPopup", "GameUI.FestivalHistoryPopup");
 			Popup("UI/Popups/Gacha/RefreshGachaPopup", "MVCS.View.Gacha.Popup.Reset.ResetGachaPopup");
+			// The game mode choice's new mode shows its not-available view only in a squad or once its timer ends.
+			Popup("UI/Popups/ChooseGameModePopup", null, ("_newModeNotAvailable", Hidden));
 			// The league popup's chest block shows when chests are on, as it is set up.
 			Popup("UI/Popups/LeagueInfoPopup", null, ("#chestRewardContainer", Hidden));
 			Popup("UI/Popups/MinRatingToJoinClanChanged", "MinRatingChangedPopup");
@@ -159,8 +161,11 @@ namespace Host
 			Clicks(Popup("UI/Popups/Eula/EulaContentsPopup", null, ("BaseBehaviourPrefab", _behaviours["_systemPopupBehaviour"])), "AcceptEula", "Refresh");
 			Clicks(Popup("UI/Popups/Eula/EulaNotificationPopup", null, ("BaseBehaviourPrefab", _behaviours["_systemPopupBehaviour"])), "ReadEula", "AcceptEula");
 			Popup("UI/Popups/PremiumPopup", null, ("_premiumProductsSku", new List<string> { "premium_week", "premium_month" }));
-			// A feedback option is a toggle, which adds or takes away its tag.
-			var option = (Component)ValueAt(Loaded<GameUI.FeedbackPopup>("UI/Popups/FeedbackPopup"), "_optionPrefab");
+			// The feedback's options with check boxes, each a toggle, which adds or takes away its tag (the
+			// key of its label, sent as it is).
+			var feedback = Loaded<GameUI.FeedbackPopup>("UI/Popups/FeedbackPopup");
+			SetPath(feedback, "_optionTags", new[] { "feedback/option_bugs", "feedback/option_controls", "feedback/option_balance" });
+			var option = (Component)ValueAt(feedback, "_optionPrefab");
 			Listen(option, ((UnityEngine.UI.Toggle)Built(option.gameObject, "UnityEngine.UI.Toggle")).onValueChanged, new Handler("OnValueChanged"));
 			// The buffs block (built with the screens) of the game mode choice and the squad: its add button opens the buff shop.
 			Clicks(Loaded<MVCS.View.Buffs.BattleBuffsView>("UI/Popups/Buffs/BuffsForBattleBlock"), "OnAddClick");

@@ -4,9 +4,12 @@
 // and duel screens' accordions over their invite lists, the squad leadership popup's rows, the clan
 // expansion's capacity rows, the clan chat that the chat part opens and the squad and duel chats their
 // chat buttons open. The screens and popups are built already; this adds the parts the code cannot
-// tell: a row a list copies, the paths a tab shows, an editor's link of a button to its handler.
+// tell: a row a list copies, the paths a tab shows, an editor's link of a button to its handler, and
+// a value a job needs (the roles an edit widget shows for, the expansion's progress format).
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using BattleMechs.Client.Api.V1.Clans;
 using UnityEngine;
 
 namespace Host
@@ -56,6 +59,8 @@ namespace Host
 			Clicks(members.GetComponentInChildren<ClanEventPanel>(true), "OnEventClicked");
 			Component expansion = Clicks(ScreenPrefab("ClanExpansion").GetComponentInChildren<GameUI.ClanExpansionScreenPart>(true), "OnInfoButtonClick");
 			SetPath(expansion, "_buyCurrencyPanel", new Handler("OnBuyCurrencyButtonClick"));
+			// Its progress label shows the points given of the next step's, as the left panel's member count ("{0}/{1}").
+			SetPath(expansion, "_counterFormat", "{0}/{1}");
 			foreach (ClanExpansionDonateButton pack in expansion.GetComponentsInChildren<ClanExpansionDonateButton>(true))
 				Clicks(pack, "OnClicked");
 			Built((GameObject)Resources.Load("UI/Popups/ClanExpansionInfoPopup"), "GameUI.ClanExpansionInfoPopup",
@@ -100,6 +105,16 @@ namespace Host
 			// The dream squad quest's call button shows the dream squad.
 			SetPath(((GameObject)Resources.Load("UI/ListElements/DreamSquadQuestListElement")).GetComponent<GameUI.DreamSquadQuestListElement>(), "_callButton", new Handler("OnShareButtonClick"));
 
+			// The clan's edit widgets (the left panel's name and slogan, the settings' details, motto,
+			// minimum rating and hiding) show for the roles above a member, whose changes the clan code
+			// sends (as the slogan's popup does).
+			foreach (string path in new[] { ClanPanels + "MyClanLeftPanel", "UI/Popups/ClanSettingsPopup" })
+				foreach (ClanDetails.EditClanDetailsWidget widget in ((GameObject)Resources.Load(path)).GetComponentsInChildren<ClanDetails.EditClanDetailsWidget>(true))
+					SetPath(widget, "_allowedRoles", new List<ClanRole> { ClanRole.Officer, ClanRole.Admin, ClanRole.Owner });
+
+			// The slogan's field holds its placeholder, which the field hides while it shows an error.
+			SetPath(Loaded<GameUI.EditClanSloganPopup>("UI/Popups/EditClanSloganPopup"), "_inputText.InputText.placeholder", new Part("UnityEngine.UI.Text"));
+
 			// The other social controls of the prefabs built already.
 			foreach (var link in SocialLinks)
 				LinkControl(((GameObject)Resources.Load(link.Path)).GetComponentInChildren(link.Class, true), link.Control, link.Method);
@@ -117,9 +132,15 @@ namespace Host
 			("UI/Screens/Garage", typeof(GameUI.HangarViewUIScreenPart), "_squadButton", "OnSquadButtonClick"),
 			("UI/Popups/SelectionModePopup", typeof(GameUI.SelectModePopup), null, "OnCreateSquadClick"),
 			("UI/Popups/SelectionModePopup", typeof(GameUI.SelectModePopup), null, "OnCreateDuelClick"),
-			// The clan's settings: hiding it from the recommended clans, its slogan and its minimal rating.
+			// The clan screen's left panel buttons (a member's opens the clan's settings, the no-clan
+			// one creates a clan, as the screen sets them), each linked as the popups' buttons are.
+			(ClanPanels + "MyClanLeftPanel", typeof(GameUI.ButtonForPopup), "_button", "OnClickButton"),
+			(ClanPanels + "ClanViewPanelElementInfo", typeof(GameUI.ButtonForPopup), "_button", "OnClickButton"),
+			// The clan's settings: hiding it from the recommended clans, its slogan (checked as its typing
+			// ends) and its minimal rating.
 			("UI/Popups/ClanSettingsPopup", typeof(GameUI.ClanSettingsPopup), "_hideInRecommendedClansToggle.onValueChanged", "OnHideInRecommendedToggleChanged"),
 			("UI/Popups/EditClanSloganPopup", typeof(GameUI.EditClanSloganPopup), "_inputText.InputText.onValueChanged", "OnValueChanged"),
+			("UI/Popups/EditClanSloganPopup", typeof(GameUI.EditClanSloganPopup), "_inputText.InputText.onEndEdit", "OnEndEdit"),
 			("UI/Popups/SetMinRatingPopup", typeof(SetMinRatingPopup), "_ratingInput.onEndEdit", "OnEndEdit"),
 			// The ids a clan's and a player's rows and the profile show copy them.
 			("UI/ListElements/ClanListElementSingle", typeof(ClanListElementSingle), "ClanIdLabel", "CopyClanIDToClipboard"),

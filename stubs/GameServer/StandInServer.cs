@@ -2,8 +2,10 @@
 // X-ZIPPED and X-DATA headers) and the hangar server reached through Photon operations. A plain
 // loopback server on 127.0.0.1 that keeps no game rules: each route is answered with the reply
 // file kept for it in the replies folder the run gives (see README.md), or with an error reply;
-// an event file kept beside a hangar route's reply is pushed to the peer after that route's answer.
+// an event file kept beside a hangar route's reply is pushed to the peer after that route's answer;
+// the body of the last request each route took is kept, for a test to read what the client sent.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -41,6 +43,9 @@ namespace GameServer
 		private readonly Thread _thread;
 
 		public int Port { get; }
+
+		/// <summary>The body of the last request each route took (a hangar route under HangarPrefix), as the client sent it.</summary>
+		public readonly ConcurrentDictionary<string, byte[]> Received = new ConcurrentDictionary<string, byte[]>();
 
 		/// <summary>The URL to give the build config as its profile API URL.</summary>
 		public string ApiUrl => $"http://{Host}:{Port}";
@@ -132,11 +137,13 @@ namespace GameServer
 			var response = context.Response;
 			try
 			{
-				// The request body is read and dropped: the stand-in keeps no game rules.
-				using (var sink = new MemoryStream())
-					context.Request.InputStream.CopyTo(sink);
-
+				// The request body is kept as the route's last (Received) and acted on by no game rule.
 				string route = context.Request.Url.AbsolutePath.Trim('/');
+				using (var sink = new MemoryStream())
+				{
+					context.Request.InputStream.CopyTo(sink);
+					Received[route] = sink.ToArray();
+				}
 				if (route.StartsWith(HangarPrefix, StringComparison.Ordinal))
 					AnswerHangar(route.Substring(HangarPrefix.Length), response);
 				else

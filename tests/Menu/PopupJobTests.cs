@@ -455,6 +455,8 @@ namespace Tests.Menu
 				Garage();
 				MatchMakingController matchmaking = MenuContext.MatchmakingController;
 				Window popup = choice();
+				// One view of the new mode shows, the available one.
+				Assert.False(popup.transform.Find("_newModeNotAvailable").gameObject.activeSelf);
 				Click(popup, button);
 				Assert.True(RunUntil(() => popup == null && matchmaking.State == MatchmakerState.Joined), button + "\n" + Log);
 				Assert.Equal(type, matchmaking.GameType);
@@ -517,19 +519,36 @@ namespace Tests.Menu
 			Assert.Equal(300, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.SOFT));
 		}
 
-		// The other popups' own buttons: rate-us later asks for feedback instead, the video bonus asks the
-		// ads for its ad, the referral bonus's OK shows the referrals, a festival notice's open shows the
-		// festival, the clan gift's send shows the bank that gifts its sender back, and the promotion's
-		// promote is sent, the server's mech promoted.
+		// A rate-us with check boxes: its later asks for feedback instead, which shows its options, and its
+		// OK sends the answer with the option ticked.
+		[AppJob]
+		public void ARateUsWithCheckBoxesAsksForFeedbackWhoseTickedOptionIsSent()
+		{
+			BootMenu();
+			Window rateUs = Opened("rate us", () => RateUsPopup.Create(true, "menu", null));
+			Window feedback = Opened("feedback", () => { Click(rateUs, "OnLaterButtonClick"); return null; });
+			Assert.True(RunUntil(() => rateUs == null) && feedback is FeedbackPopup, Log);
+			var options = feedback.transform.Find("_optionsGrid").GetComponentsInChildren<FeedbackGridElement>();
+			Assert.Equal(3, options.Length);
+
+			Click(options[1], "");
+			AppJobs.Host.Server.Received.TryRemove("rateApp", out _);
+			Click(feedback, "OnOKButtonClick");
+
+			byte[] sent = null;
+			Assert.True(RunUntil(() => feedback == null && AppJobs.Host.Server.Received.TryGetValue("rateApp", out sent)), Log);
+			var answer = (RateAppMessage)new System.Xml.Serialization.XmlSerializer(typeof(RateAppMessage)).Deserialize(new System.IO.MemoryStream(sent));
+			Assert.Equal(BattleMechs.Client.RateAppResponses.NO_SEND, answer.id);
+			Assert.Equal(new[] { "feedback/option_controls" }, answer.rates);
+		}
+
+		// The other popups' own buttons: the video bonus asks the ads for its ad, the referral bonus's OK
+		// shows the referrals, a festival notice's open shows the festival, the clan gift's send shows the
+		// bank that gifts its sender back, and the promotion's promote is sent, the server's mech promoted.
 		[AppJob]
 		public void EachPopupsOwnButtonDoesItsJob()
 		{
 			BootMenu();
-			Window rateUs = Opened("rate us", () => RateUsPopup.Create(false, "menu", null));
-			Window feedback = Opened("feedback", () => { Click(rateUs, "OnLaterButtonClick"); return null; });
-			Assert.True(RunUntil(() => rateUs == null) && feedback is FeedbackPopup, Log);
-			Click(feedback, "OnHideButtonClick");
-
 			var placement = VideoAdInGame.PostcombatPopupIncreaseReward;
 			UnityEngine.Advertisements.Advertisement.TestSetAdReady(placement.ToString(), UnityEngine.Advertisements.ShowResult.Finished);
 			bool watched = false;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BattleMechs.Client.Api.V1.Clans;
 using BattleMechs.Client.Api.V1.Communication;
 using BattleMechs.Client.Api.V1.Festival;
@@ -13,6 +14,7 @@ using Zenject;
 using static Tests.AppJobs;
 using ApiPlayer = BattleMechs.Client.Api.V1.Players.Player;
 using ApiClan = BattleMechs.Client.Api.V1.Clans.Clan;
+using Click = Tests.Menu.PopupJobTests;
 
 namespace Tests.Social
 {
@@ -28,14 +30,14 @@ namespace Tests.Social
 			return AppJobs.BootMenu(() =>
 			{
 				// The player's garage as shipped, with the server's clock at now (the expansion event runs
-				// now) and gifts to clanmates open an hour after joining.
+				// now), gifts to clanmates open an hour after joining and the gold a clan costs.
 				string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 				File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<millis>0</millis>", "<millis>" + DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + "</millis>")
-					.Replace("<ClanGiftUiAvailableAfterMinutes>0<", "<ClanGiftUiAvailableAfterMinutes>60<"));
+					.Replace("<ClanGiftUiAvailableAfterMinutes>0<", "<ClanGiftUiAvailableAfterMinutes>60<").Replace("<hardMoney>0<", "<hardMoney>100<"));
 				ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
 				{
 					ChangeNamePrice = new Price { Hard = 500 },
-					CreateClanPrice = new Price { Hard = 0 },
+					CreateClanPrice = new Price { Hard = 100 },
 					Validation = new ClanValidationSettings { Abbreviation = new ClanPropertyValidationSettings(), Name = new ClanPropertyValidationSettings(), Slogan = new ClanPropertyValidationSettings() },
 					ExpansionSettings = new ClanExpansionSettings { AvailableFrom = DateTime.UtcNow.AddDays(-10), AvailableTo = DateTime.UtcNow.AddDays(10) },
 				});
@@ -53,7 +55,7 @@ namespace Tests.Social
 			var participants = new List<ClanParticipant> { new ClanParticipant { Player = new ApiPlayer { Id = global::Player.id }, RoleId = myRole, ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() } };
 			foreach (string other in others)
 				participants.Add(new ClanParticipant { Player = new ApiPlayer { Id = other }, RoleId = myRole == "clan.owner" ? "clan.participant" : "clan.owner", ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() });
-			return new ClanWithParticipants { Id = id, Name = "Clan " + id, Abbreviation = "C" + id, Slogan = slogan, Participants = participants };
+			return new ClanWithParticipants { Id = id, Name = "Clan " + id, Abbreviation = "C" + id, Slogan = slogan, Participants = participants, ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores() };
 		}
 
 		/// <summary>Brings the controller to the clan the server now gives (none, or the one written).</summary>
@@ -152,14 +154,20 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => !service.IsClanMember), Log);
 		}
 
+		// The member list's capacity panel opens the expansion, which shows the points given of the next
+		// step's; the member donates to it.
 		[AppJob]
 		public void AMemberDonatesToTheClanExpansionWhileTheEventRuns()
 		{
 			BootMenu();
-			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant", "p1") });
-			Refreshed();
 			var pack = new ClanExpansionPrice { Currency = "HARD", Price = 100, Experience = 10 };
 			ReplyHangar("v1/clan/festival/get_info", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 0, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
+			ClanMemberCapacityIncreasePanel capacity = null;
+			var screen = SocialListJobTests.ClanScreen(new GetClanDetailsResponse { Clan = Clan(10, "", "clan.participant", "p1") });
+			Assert.True(RunUntil(() => (capacity = screen.GetComponentInChildren<ClanMemberCapacityIncreasePanel>()) != null), Log);
+			Click.Click(capacity, "OnEventClicked");
+			Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<GameUI.ClanExpansionScreenPart>() is var part && part != null
+				&& part.transform.Find("_progressLabel").GetComponent<UnityEngine.UI.Text>().text == "0/100"), Log);
 			ReplyHangar("v1/clan/festival/donate_funds", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 10, Capacity = 30 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 100, Capacity = 40 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
 			ClanExpansionEventService expansion = MenuContext.ClanExpansionEventService;
 			bool? active = null;
@@ -189,6 +197,54 @@ namespace Tests.Social
 			clan.Participants[0].CreatedAt = DateTime.UtcNow.AddMinutes(-61);
 			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = clan });
 			Assert.True(Refreshed().GiftsAvailable);
+		}
+
+		// The clan screen's left panel button: without a clan it opens the clan's creation, in a clan
+		// the clan's settings, whose edit widgets a plain member does not see.
+		[AppJob]
+		public void TheClanScreensLeftPanelButtonOpensTheClansCreationOrItsSettings()
+		{
+			BootMenu();
+			var info = SocialListJobTests.ClanScreen(new GetClanDetailsResponse()).GetComponentInChildren<ClanViewPanelElementInfo>();
+			GameUI.Window creation = Click.Opened("clan creation", () => { Click.Click(info, "_button._button"); return null; });
+			Assert.IsType<GameUI.CreateClanPopup>(creation);
+			creation.Close();
+
+			GameUI.Window settings = Settings("clan.participant", false);
+			Assert.IsType<GameUI.ClanSettingsPopup>(settings);
+			settings.Close();
+		}
+
+		// The clan settings the left panel's button opens to the player of the role in a clan; its edit
+		// widgets and the left panel's show as the role may edit or not.
+		private static GameUI.Window Settings(string role, bool editable)
+		{
+			var screen = SocialListJobTests.ClanScreen(new GetClanDetailsResponse { Clan = Clan(14, "", role, "p1") });
+			MyClanLeftPanel panel = null;
+			Assert.True(RunUntil(() => (panel = screen.GetComponentInChildren<MyClanLeftPanel>()) != null), Log);
+			GameUI.Window settings = Click.Opened("clan settings", () => { Click.Click(panel, "_button._button"); return null; });
+			var widgets = panel.GetComponentsInChildren<ClanDetails.EditClanDetailsWidget>(true).Concat(settings.GetComponentsInChildren<ClanDetails.EditClanDetailsWidget>(true));
+			Assert.Equal(Enumerable.Repeat(editable, 6), widgets.Select(widget => widget.gameObject.activeSelf));
+			return settings;
+		}
+
+		// The clan's edit widgets, on the left panel and in the settings, show for its owner; the owner's
+		// motto, typed in its popup, is checked as the typing ends.
+		[AppJob]
+		public void TheClansEditWidgetsShowForItsOwnerAndTheMottoIsCheckedAsItsTypingEnds()
+		{
+			BootMenu();
+			ReplyHangar("v1/clan/validate_properties", new ValidateClanPropertiesResponse { SloganValidationResult = ClanValidationResult.OFFENSIVE });
+			var settings = Settings("clan.owner", true);
+
+			var motto = Click.Opened("motto", () => { Click.Click(settings, "_editMotto.EditButton"); return null; });
+			var field = motto.GetComponentInChildren<UnityEngine.UI.InputField>();
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(field.gameObject));
+			field.text = "Onward";
+			field.DeactivateInputField();
+			Assert.True(RunUntil(() => motto.transform.Find("_inputText/ErrorText").GetComponent<UnityEngine.UI.Text>().text == Game.Localization.Localization.GetText("clan/error_motto_forbidden", false)), Log);
+			motto.Close();
+			settings.Close();
 		}
 
 		private static ChannelMessageEnvelop ClanMessage(long clan, string sender, string text, int minutes)

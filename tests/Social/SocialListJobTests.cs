@@ -150,7 +150,7 @@ namespace Tests.Social
 
 		// The clan screen the garage's clan button opens, showing the clan the server now gives (none:
 		// the no-clan tabs).
-		private static ClanScreenPart ClanScreen(GetClanDetailsResponse clan)
+		internal static ClanScreenPart ClanScreen(GetClanDetailsResponse clan)
 		{
 			BootMenu(Replies);
 			ReplyHangar("v1/clan/details", clan);
