@@ -2,9 +2,10 @@
 // one builder (GameHost.Content.Builder.cs). The table gives only what the code cannot tell: a class
 // the path does not name, the editor's links the jobs go through (the rows' buttons: league,
 // referral, inventory, shards bank, buff, skin and influence shop rows, the news slide), the snapshot
-// agent each snapshot holds (found by its tag, rendering through its camera), and the duel screen's
-// team blocks.
+// agent each snapshot holds (found by its tag, rendering through its camera), the duel screen's
+// team blocks, and the list views' rows of items (ListRow).
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -70,6 +71,9 @@ namespace Host
 				Resources.Register("UI/Icons/Params/" + icon, (Sprite)Made(typeof(Sprite), _prefabs, icon, 0, new System.Collections.Generic.List<System.Type>()));
 			Resources.Register("UI/Icons/Skins/red", new Texture2D(1, 1));
 
+			// The inbox's list of news is a row of its slots.
+			ListRow(Loaded<Game.Inbox.UI.NewsListView>("UI/Screens/Inbox"));
+
 			// The duel screen's team blocks, by their numbers, 1 and 2, their toggles in one group
 			// (the block reads the group, an object the screen's table cannot name before it is made).
 			var duel = ((GameObject)Resources.Load("UI/Screens/Duel")).GetComponentInChildren<GameUI.DuelScreenPart>(true);
@@ -77,6 +81,15 @@ namespace Host
 			for (int team = 1; team <= 2; team++)
 				SetPath(duel, "#teams#team" + team, new Part("DuelTeamBlock", ("_teamIndex", team), ("_toggle.group", teams),
 					("_panelRed", new Part("ChangeIconById")), ("_panelBlue", new Part("ChangeIconById"))));
+		}
+
+		// A list view as the editor lays it out: its content a row of its items, as wide as they
+		// are, and its scroll position passed on to the list, which picks the item it centres.
+		private static void ListRow(ScrollRect list)
+		{
+			list.content.gameObject.AddComponent<HorizontalLayoutGroup>();
+			list.content.gameObject.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+			Listen(list, list.onValueChanged, new Handler("OnScroll"));
 		}
 
 		// A snapshot's canvas and its agent: found by its tag, rendering through its camera.

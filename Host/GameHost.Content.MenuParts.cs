@@ -65,6 +65,7 @@ namespace Host
 			SetPath(equipment, "weaponListTabs.tabButtons", Tabs(2));
 			SetPath(equipment, "equipmentsListView", new Part("GameUI.EquipmentsListView", ("", new Part("GameUI.EquipmentsListViewConfig", ("_prefabPath", EquipmentRow),
 				("_focusSpeed", 600f), ("_maxFadeDistance", 400f), ("_scale", 0.6f), ("_maxFade", 1f)))));
+			ListRow(((GameUI.WeaponEquipUIScreenPart)equipment).equipmentsListView);
 
 			// The festival's entry point among the hangar's gacha entry points, opening the permanent
 			// gacha; the festival's roll of reward rows.

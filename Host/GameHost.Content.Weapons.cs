@@ -96,10 +96,10 @@ namespace Host
 		}
 
 		// The equipment of the prefab (its id the prefab's name) holding the component, on its root
-		// or a part of it, with its configurator naming it.
+		// or a part of it, with its configurator naming and describing it.
 		private static Component Equipment(GameObject root, Component component, params (string Field, object Value)[] values)
 		{
-			Build("Equipment/Configs/" + root.name, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + root.name), ("equipmentName", root.name));
+			Build("Equipment/Configs/" + root.name, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + root.name), ("equipmentName", root.name), ("equipmentDesc", root.name + " desc"));
 			return Built(root, "MechEquipment", values.Prepend(("_components", new[] { (MonoBehaviour)component })).Prepend(("_root", root.transform)).ToArray());
 		}
 

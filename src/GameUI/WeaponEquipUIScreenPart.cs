@@ -668,12 +668,18 @@ namespace GameUI
 			ShardsGarageBlockPanel.Disable();
 		}
 
+		/// <summary>
+		/// The arrows focus the list on the item after or before the selected one; FocusOn keeps
+		/// within the list.
+		/// </summary>
 		public void OnRightArrowClicked()
 		{
+			equipmentsListView.FocusOn(equipmentsListView.SelectedItemIndex + 1, true);
 		}
 
 		public void OnLeftArrowClicked()
 		{
+			equipmentsListView.FocusOn(equipmentsListView.SelectedItemIndex - 1, true);
 		}
 
 		public void OnBackButtonClicked()

@@ -45,17 +45,25 @@ namespace Tests.Screens
 				new Equipment { id = "gun-1", itemId = "gun", level = 1, rank = 1, mechId = "m1", slotNumber = 0 },
 				new Equipment { id = "rocket-1", itemId = "rocket", level = 1, rank = 1, slotNumber = -1 },
 			};
+			// Both on sale, the gun for more silver than the player has; twelve damage a particle, five a shot.
+			garage.fullPlayer.softMoney = 300;
 			foreach (string weapon in new[] { "gun", "rocket" })
-				garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = weapon, level = 1, rank = 1 });
+				garage.types.equipmentTypes.Add(new EquipmentFullTypeMessage { id = weapon, level = 1, rank = 1, inShop = true, softPrice = weapon == "gun" ? 500 : 100 });
 			garage.customParamsMessage.ServerBalanceDataEnabled = true;
 			Reply("balance/actual/null", new BalanceMessage { Signature = "parts", Data = new BalanceDataMessage
 			{
 				Mechs = new Collection<MechBalance> { new MechBalance { TypeId = global::Host.GameHost.MechType, Level = 1, Rank = 1, HealthPoints = 900, EquipSlotFlags = new Collection<int> { Weapon, Weapon } } },
-				Equips = new Collection<EquipBalance>(new[] { "gun", "rocket" }.Select(id => new EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon })),
+				Equips = new Collection<EquipBalance>(new[] { "gun", "rocket" }.Select(id => new EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon, DamagePerParticle = 12, ParticlesPerShot = 5 })),
 			} });
 			// The equip request's reply holds no data (an empty file).
 			Directory.CreateDirectory(Path.Combine(AppJobs.Replies, "equipment"));
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "equipment", "equip.xml"), "");
+			// The 200 silver the gun lacks for 20 gold, and the gun bought.
+			Reply("player/price/200", new IntBean { value = 20 });
+			Reply("player/convert/200", new VerifyPurchaseResponse { softCount = 500 });
+			Reply("equipment/add", new BeanWithId { id = "gun-2" });
+			Reply("equipment/get/gun-2", new Equipment { id = "gun-2", itemId = "gun", level = 1, rank = 1, slotNumber = -1 });
+			Reply("equipment/all", garage.fullPlayer.equipment);
 
 			// The permanent festival, its entry point the hangar's; each chest's roll of two rewards.
 			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
@@ -224,6 +232,82 @@ namespace Tests.Screens
 			Tests.Menu.PopupJobTests.Click(part.toggleEquipmentButtons[0], "_baseButton");
 			Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
 			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
+		}
+
+		// The equip screen's shop tab for the garage's mech's empty slot, once its fade ends: the two
+		// weapons on sale.
+		private static WeaponEquipUIScreenPart Shop()
+		{
+			Garage();
+			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_equipMechButton");
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechEquip)), Log);
+			MenuWindowJobTests.Click(Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>()[1]);
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeEquipment)), Log);
+			var part = Part<WeaponEquipUIScreenPart>();
+			MenuWindowJobTests.Click(part.weaponListTabs.tabButtons[1]);
+			Assert.True(RunUntil(() => part.equipmentsListView.Items.Count == 2 && part.equipmentsListView.Items[0].Data.IsNew
+				&& !MenuContext.CoreGameUI.UIRoot.FadeInOutController.canvasGroup.gameObject.activeSelf), Log);
+			return part;
+		}
+
+		// The equip screen's shop lists the weapons on sale, the first, the gun, shown with its name,
+		// stats and (its info) description; its buy, with too little silver, offers the conversion at
+		// the server's price, whose buy converts and sends the purchase: the bought gun is in the slot.
+		[AppJob]
+		public void TheShopTabListsTheWeaponsOnSaleWithTheirInfoAndBuysOne()
+		{
+			var part = Shop();
+			string[] rows = ListJobTests.Rows<EquipmentView>(part.equipmentsListView);
+			Assert.Contains("gun", rows[0]);
+			Assert.Contains("rocket", rows[1]);
+			Assert.Contains(part.equipmentInfoPanel.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "60");
+			var info = (UniversalPopup)Tests.Menu.PopupJobTests.Opened("info", () => { Tests.Menu.PopupJobTests.Click(part, "infoButton"); return null; });
+			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "gun desc");
+			info.Close();
+			Assert.True(RunUntil(() => info == null && part.gameObject.activeInHierarchy), Log);
+
+			Tests.Menu.PopupJobTests.Click(part.buyButton, "_baseButton");
+
+			ConversionPopup conversion = null;
+			Assert.True(RunUntil(() => (conversion = Object.FindObjectOfType<ConversionPopup>()) != null && conversion.ButtonsContainer.ButtonList[1].HasPrice), Log);
+			Assert.Contains("20", conversion.ButtonsContainer.ButtonList[1].transform.Find("_priceText").GetComponent<UnityEngine.UI.Text>().text);
+			try
+			{
+				Tests.Menu.PopupJobTests.Click(conversion.ButtonsContainer.ButtonList[1], "_button");
+				Assert.True(RunUntil(() => Player.equipment.GetEquipmentInSlot("m1", 1) != null), Log);
+				Assert.Equal("gun-2", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
+			}
+			finally
+			{
+				// The player's weapons as the server keeps them, for the other jobs.
+				Player.equipment.LoadEquipment(null, null);
+				Assert.True(RunUntil(() => Player.equipment.GetServerEquipment("gun-2") == null), Log);
+			}
+		}
+
+		// In the equip screen's shop a tap on the second weapon's row selects it: its buy shows its price.
+		[AppJob]
+		public void ATapOnAWeaponsRowSelectsIt()
+		{
+			var part = Shop();
+
+			MenuWindowJobTests.Click(part.equipmentsListView.Items[1]);
+
+			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
+			Assert.Contains("100", ListJobTests.Rows<UnityEngine.UI.Text>(part.buyButton));
+		}
+
+		// The equip screen's arrows select the next weapon and the one before.
+		[AppJob]
+		public void TheWeaponArrowsSelectTheNextAndThePreviousWeapon()
+		{
+			var part = Shop();
+
+			Tests.Menu.PopupJobTests.Click(part, "OnRightArrowClicked");
+
+			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
+			Tests.Menu.PopupJobTests.Click(part, "OnLeftArrowClicked");
+			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 0 && !part.equipmentsListView.Focusing), Log);
 		}
 
 		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards.

@@ -255,13 +255,15 @@ namespace Tests.Screens
 			Assert.Contains("https://news.example/battle", Application.OpenedUrls);
 			var inbox = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.InboxView>();
 			var slides = Field<Game.Inbox.UI.NewsListView>(inbox, "_newsListView");
-			// The right arrow moves the list to the next slide; the switch's second toggle is its.
+			// The right arrow moves the list to the next slide, the switch's second toggle; the first
+			// toggle moves it back.
 			Click(Field<UnityEngine.UI.Button>(inbox, "_rhtButton"));
 			Assert.True(slides.Focusing);
-			Assert.True(RunUntil(() => !slides.Focusing), Log);
+			Assert.True(RunUntil(() => !slides.Focusing && slides.SelectedItemIndex == 1), Log);
 			var toggles = Field<Game.Inbox.UI.NewsSwitch>(inbox, "_newsSwitch");
-			Click(toggles.Toggles[1]);
 			Assert.Equal(1, toggles.ToggleIndex);
+			Click(toggles.Toggles[0]);
+			Assert.Equal(0, slides.SelectedItemIndex);
 			var tile = Manager.currentScreen.GetComponentInChildren<Game.Inbox.UI.SlideWithTiles>().GetComponentsInChildren<Game.Inbox.UI.TileToggle>().Single();
 			Assert.Equal("support", tile.Id);
 			int opened = Application.OpenedUrls.Count;

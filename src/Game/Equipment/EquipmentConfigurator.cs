@@ -8,7 +8,7 @@ namespace Game.Equipment
 	/// The configurable part of an equipment item: it names the base prefab, gives the built
 	/// equipment its id, names and weapon balance, and keeps the numbers the menu shows.
 	/// </summary>
-	public class EquipmentConfigurator : Configurator
+	public class EquipmentConfigurator : Configurator, IEquipmentInfo
 	{
 		[Header("Equipment")]
 		public string equipmentName;
@@ -19,6 +19,34 @@ namespace Game.Equipment
 		public int projectilesCount = 1;
 		public float reloadTime;
 		public float maxRange;
+
+		#region IEquipmentInfo
+
+		public string GetEquipmentName()
+		{
+			return equipmentName;
+		}
+
+		public string GetEquipmentDesc()
+		{
+			return equipmentDesc;
+		}
+
+		public EquipmentFlags GetSuitFlags()
+		{
+			return 0;
+		}
+
+		public float GetEnergyRequirements()
+		{
+			return 0.0f;
+		}
+
+		public float GetWeightRequirements()
+		{
+			return 0.0f;
+		}
+		#endregion
 
 		public override void TryUpdateFromServerBalance()
 		{

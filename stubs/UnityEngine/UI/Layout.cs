@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.UI): the layout interfaces, LayoutElement, the layout
-// groups, ContentSizeFitter, AspectRatioFitter and LayoutRebuilder. The groups hold their settings
-// and do not arrange their children; a content size fitter sizes its rect to the preferred or
-// minimum size of the layout elements on it.
+// groups, ContentSizeFitter, AspectRatioFitter and LayoutRebuilder. The groups hold their settings;
+// a horizontal group lays its children out in a row (the others do not arrange theirs); a content
+// size fitter sizes its rect to the preferred or minimum size of the layout elements on it.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -99,13 +99,60 @@ namespace UnityEngine.UI
 		public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
 	}
 
+	/// <summary>
+	/// Lays its active children out in a row from its left edge after its padding, spacing them,
+	/// each at the preferred width its LayoutElement gives, else at its own width; its preferred
+	/// width is the row's. The children keep their heights and vertical places.
+	/// </summary>
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
 	{
+		private float m_RowWidth;
+
 		protected HorizontalLayoutGroup()
 		{ }
 
+		public override float preferredWidth { get { return m_RowWidth; } }
+
+		private List<RectTransform> Row()
+		{
+			var row = new List<RectTransform>();
+			foreach (Transform child in transform)
+			{
+				var ignorer = child.GetComponent<ILayoutIgnorer>();
+				if (child is RectTransform rect && child.gameObject.activeInHierarchy && (ignorer == null || !ignorer.ignoreLayout))
+					row.Add(rect);
+			}
+			return row;
+		}
+
+		private static float Width(RectTransform child)
+		{
+			var element = child.GetComponent<LayoutElement>();
+			return element != null && element.preferredWidth >= 0 ? element.preferredWidth : child.rect.width;
+		}
+
+		public override void CalculateLayoutInputHorizontal()
+		{
+			var row = Row();
+			m_RowWidth = padding.horizontal + spacing * Mathf.Max(0, row.Count - 1);
+			foreach (var child in row)
+				m_RowWidth += Width(child);
+		}
+
 		public override void CalculateLayoutInputVertical() { }
-		public override void SetLayoutHorizontal() { }
+
+		public override void SetLayoutHorizontal()
+		{
+			float x = ((RectTransform)transform).rect.xMin + padding.left;
+			foreach (var child in Row())
+			{
+				float width = Width(child);
+				child.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
+				child.anchoredPosition = new Vector2(x + width * child.pivot.x, child.anchoredPosition.y);
+				x += width + spacing;
+			}
+		}
+
 		public override void SetLayoutVertical() { }
 	}
 
