@@ -103,8 +103,6 @@ namespace Host
 		// The prefabs a battle loads.
 		private static void RegisterBattleAssets()
 		{
-			Build("UI/Battle/MatchFinishMessage", "MatchFinishMessage", ("_showMessageTimeout", 0.2f), ("_leaveTimeout", 0.2f));
-
 			// The bot match puts a bot in each team, lasts a short while, logs itself and shows its
 			// finish message.
 			GameObject botLogger = Build("Matches/BotKOHLogger", "Game.Logger.BotKOHLogger").gameObject;

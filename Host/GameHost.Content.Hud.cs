@@ -28,9 +28,11 @@ namespace Host
 			Component marker = Build("UI/Battle/ActorMarker", "Game.UI.ActorMarker");
 			SetPath(marker, "_name._marker", marker);
 			SetPath(marker, "_crown._marker", marker);
-			// The free-for-all's frag leader's crown over it, its picture one level below the
-			// builder's depth.
+			// The free-for-all's frag leader's crown over it and at the screen's edge, in the places'
+			// colours, its picture one level below the builder's depth.
 			SetPath(marker, "_crown._crown._winnerCrown._image", new Part("UnityEngine.UI.Image"));
+			Crown(marker, "_crown._crown._winnerCrown");
+			Crown(marker, "_crown._offscreenCrown");
 			Built(BlankChild(marker.gameObject, "HealthBar"), "GameUI.ActorMarkerHealthBarController", ("_actorMarker", marker),
 				("_watchedStates", new[] { ActorMarker.MarkerState.OnScreen }), ("_watchedTypes", MarkerTypes.Friend | MarkerTypes.Squad | MarkerTypes.Enemy),
 				("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));

@@ -4,9 +4,11 @@
 // notices, the match's timers and a minimap on the battle UI's HUD, the maps' corners, on the
 // maps and in the locations, and the online location's map zone. The table holds only what the
 // code cannot tell: the classes of the parts a field holds as a plain behaviour (a score a bar, a
-// count a text), the formats of the texts, the corners, the zone, and the values the notices need.
+// count a text), the formats of the texts, the corners, the zone, the free-for-all's places'
+// colours, and the values the notices need.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Game.Match;
 using Game.UI.Battle.Map;
 using UnityEngine;
@@ -26,6 +28,9 @@ namespace Host
 		public static readonly Color PlayerColor = new Color(1, 0.8f, 0), FriendColor = new Color(0.2f, 0.6f, 1), EnemyColor = new Color(1, 0.2f, 0.2f),
 			SquadColor = new Color(0.4f, 1, 0.4f);
 
+		/// <summary>The free-for-all's places' colours: the first's, the second's, the third's and the places' below them.</summary>
+		public static readonly Color[] PlaceColors = { new Color(1, 0.8f, 0), new Color(0.75f, 0.75f, 0.8f), new Color(0.8f, 0.5f, 0.2f), new Color(0.4f, 0.4f, 0.4f) };
+
 		/// <summary>The id of the online location's map zone, ahead of the first team's base, and its place.</summary>
 		public const string MapZoneId = "ahead";
 		public static readonly Vector3 MapZonePosition = new Vector3(10, 0, 0);
@@ -43,9 +48,11 @@ namespace Host
 
 		private static void RegisterMatches()
 		{
-			// The mode's own finish messages, each result hidden until the finish shows it.
+			// The finish messages (the bot and beacons matches' and the mode's own), each result
+			// hidden until the finish shows it.
 			var timeouts = new (string, object)[] { ("_showMessageTimeout", 0.2f), ("_leaveTimeout", 0.2f) };
-			Build("UI/Battle/TDMatchFinishMessage", "TDMatchFinishMessage", ("_win", Hidden), ("_lose", Hidden), ("_draw", Hidden), timeouts[0], timeouts[1]);
+			foreach (string message in new[] { "MatchFinishMessage", "TDMatchFinishMessage" })
+				Build("UI/Battle/" + message, message, ("_win", Hidden), ("_lose", Hidden), ("_draw", Hidden), timeouts[0], timeouts[1]);
 			Build("UI/Battle/FFAMatchFinishMessage", "FFAMatchFinishMessage", ("_firstResult", Hidden), ("_secondResult", Hidden), ("_thirdResult", Hidden),
 				("_looserResult", Hidden), timeouts[0], timeouts[1]);
 			// A click on a finish message's result leaves the match at once.
@@ -66,7 +73,7 @@ namespace Host
 				("#Robots", new Part("Game.Match.TeamMemberCountProvider", ("_allyCountDependentComponent", count), ("_enemyCountDependentComponent", count))));
 			Build("UI/Battle/KothScore", "KothTeamScoreHUD", ("_friendlyTeam", true), ("_scoreComponent", bar), ("#Enemy", new Part("KothTeamScoreHUD", ("_scoreComponent", bar))),
 				("#Beacon", new Part("KothBeaconProvider", ("_view._capturingProgress.max", 1f), ("_view._beaconCapacity.max", 1f))));
-			Build("UI/Battle/FFAScore", "FreeForAllScoreProvider", ("#Robots", new Part("FFATeamRobotsProvider")));
+			Crown(Build("UI/Battle/FFAScore", "FreeForAllScoreProvider", ("#Robots", new Part("FFATeamRobotsProvider"))), "_view._crownImage");
 
 			// The bot match scales the damage to and from the player's mech by the server's bands of
 			// its health.
@@ -110,6 +117,19 @@ namespace Host
 			Listen(beacons, ValueAt(beacons.GetComponentInChildren<SpawnPointHUD>(true), "_spawnUIElement"), new Handler("SelectSpawnPoint", 0));
 			foreach (string map in new[] { "Scene" + BattleLocation, "Scene" + OnlineLocation, "MapDefault" })
 				SetPath(Resources.Load<GameObject>("UI/Battle/Maps/" + map).GetComponent<MapContainer>(), "_rightTopTransform.anchoredPosition", MapRightTop);
+		}
+
+		// A free-for-all crown in the colours of the first three places (below them it keeps none and hides).
+		private static void Crown(Component root, string crown)
+		{
+			foreach (var (field, place) in new[] { ("_firstColor", 0), ("_secondColor", 1), ("_thirdColor", 2) })
+				SetPath(root, crown + "." + field, PlaceColors[place]);
+		}
+
+		// The post-combat header's colour sets of the free-for-all's places, each its place's colour.
+		private static List<MVCS.View.PostCombat.HeaderColorSet> PlaceHeaderColors()
+		{
+			return PlaceColors.Select(color => new MVCS.View.PostCombat.HeaderColorSet { BgColor = color, GlowColor = color }).ToList();
 		}
 
 		// A map loader's layers, hidden until it shows those the match needs: the mechs' markers

@@ -91,6 +91,9 @@ namespace Host
 					("PersonalStatsPanel", new Part("MVCS.View.PostCombat.PostCombatPlayerTabWidget", ("", new Part("UnityEngine.Animation", new[] { "Normal", "Premium", "LittlePremium" }
 						.SelectMany(kind => new[] { kind + "Win", kind + "Lose" }).Select(clip => ("clip", (object)new AnimationClip { name = clip, length = 1,
 							events = new[] { new AnimationEvent { functionName = "AnimationFinished" } } })).ToArray())), ("winCountPanel", new Handler("OnWinBonusClick")))),
+					// Its header's and its chests background's colour sets of the free-for-all's places.
+					("HeaderWidget._resultDataBlock._ffaColors", PlaceHeaderColors()),
+					("#battleResultBackgroundWidget#chestBackground#glow", new Part("MVCS.View.PostCombat.PostCombatHeaderResultData", ("_ffaColors", PlaceHeaderColors()))),
 					// Its skip, share, back and video buttons.
 					("SkipAnimationButton", new Handler("OnSkipAnimationButtonClicked")), ("ShareButton", new Handler("OnShareButtonClick")), ("BackButton._button", new Handler("OnBackButtonClicked")),
 					("BottomWidget._videoAdButton._button", new Handler("OnVideoAdButtonClick"))) }) },

@@ -129,14 +129,14 @@ namespace Tests.Battle
 			Rpc("TdmScoresChanged", new[] { 3, 1 });
 			Assert.True(Shows(Part<Text>(tdmScore, "_allyScore"), "3") && Shows(Part<Text>(tdmScore, "_enemyScore"), "1"), Log);
 
-			// The player (actor 1) with three kills, the first place, which its mech's marker shows
-			// as the frag leader's crown.
+			// The player (actor 1) with three kills, the first place, which its mech's marker (hidden,
+			// as the player's own) holds as the frag leader's crown.
 			Online<FreeForAllMatch>(GameMode.FFA);
 			var ffaScore = Hud<FreeForAllScoreView>();
 			Mech player = MatchJobTests.SpawnedPlayer();
 			Rpc("FreeForAllSyncState", new[] { 1 << 8 | 3 });
 			Assert.True(Shows(Part<Text>(ffaScore, "_killsCountLabel"), "3") && Shows(Part<Text>(ffaScore, "_placeLabel"), "1"), Log);
-			Assert.Equal("I", Part<Text>(Hud<Game.UI.ActorMarker>(marker => marker.actor == (object)player), "_crown/_crown/_position").text);
+			Assert.Equal("I", Part<Text>(UnityEngine.Object.FindObjectsOfType<Game.UI.ActorMarker>(true).Single(marker => marker.actor == (object)player), "_crown/_crown/_position").text);
 		}
 
 		// The server's finish after the player's three kills: the free-for-all shows the first
@@ -160,6 +160,67 @@ namespace Tests.Battle
 			Assert.False(tdm.transform.Find("_win").gameObject.activeSelf);
 			Assert.True(UnityEngine.EventSystems.EventSystem.Click(tdm.transform.Find("_lose").gameObject));
 			Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+		}
+
+		// The bot and beacons matches' finish message: no result while they run, nor a tap on one
+		// taken; at the end only the result reached (the bot match's draw at its time, the server's
+		// victory), whose click leaves the match.
+		[AppJob]
+		public void TheBotAndBeaconsMatchesShowOnlyTheResultReachedAtTheirEnd()
+		{
+			string[] results = { "_win", "_lose", "_draw" };
+			Func<MatchFinishMessage, string[]> shown = message => results.Where(result => message.transform.Find(result).gameObject.activeSelf).ToArray();
+			foreach (var (start, reached) in new (Action, string)[] { (() => BotMatch(), "_draw"), (() => Online<KOHMatch>(GameMode.KOTH), "_win") })
+			{
+				start();
+				var message = Hud<MatchFinishMessage>();
+				Assert.Empty(shown(message));
+				Assert.DoesNotContain(results, result => UnityEngine.EventSystems.EventSystem.Click(message.transform.Find(result).gameObject));
+				if (Match.instance is KOHMatch)
+					Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
+				Assert.True(RunUntil(() => shown(message).Length > 0, 600), Log);
+				Assert.Equal(new[] { reached }, shown(message));
+				Assert.True(UnityEngine.EventSystems.EventSystem.Click(message.transform.Find(reached).gameObject));
+				Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == GameHost.MenuScene && Match.instance == null), Log);
+			}
+		}
+
+		// The player's place in a free-for-all (the others' kills ahead of its own): the HUD's crown
+		// shows in its place's colour at the first three, and hides below.
+		[AppJob]
+		public void TheFreeForAllsHudCrownShowsInThePlacesColourAtTheFirstThree()
+		{
+			Online<FreeForAllMatch>(GameMode.FFA);
+			var score = Hud<FreeForAllScoreView>();
+			var crown = Part<Image>(score, "_crownImage/_image");
+			for (int place = 1; place <= 4; place++)
+			{
+				Rpc("FreeForAllSyncState", Enumerable.Range(2, place - 1).Select(other => other << 8 | 5).Append(1 << 8 | 3).ToArray());
+				Assert.True(Shows(Part<Text>(score, "_placeLabel"), place.ToString()), Log);
+				Assert.Equal(place <= 3, crown.gameObject.activeSelf);
+				if (place <= 3)
+					Assert.Equal(GameHost.PlaceColors[place - 1], crown.color);
+			}
+		}
+
+		// A free-for-all that the server finishes once it runs, whose result (the bot match's, the
+		// player's kill its frag) gives the player the first place: the post-combat screen then shows
+		// its header in the first place's colours.
+		[AppJob]
+		public void AfterAFreeForAllThePostCombatHeaderShowsThePlacesColours()
+		{
+			FreeForAllMatch match = Online<FreeForAllMatch>(GameMode.FFA);
+			int from = AppJobs.Host.Log.Count;
+			string results = Path.Combine(AppJobs.Replies, "battle", "territorycontrol");
+			File.WriteAllText(Path.Combine(results, "result.xml"), new System.Text.RegularExpressions.Regex("<Frags>0<").Replace(File.ReadAllText(Path.Combine(results, "submit.xml")), "<Frags>1<", 1));
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
+			Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
+			Func<GameUI.ScreensManager> screens = () => MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			Assert.True(RunUntil(() => Match.instance == null && MenuContext.CoreGameUI != null && screens().GetCurrentScreenType() == GameUI.ScreensManager.Screens.PostCombat, 600), Log);
+			var header = screens().currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>().HeaderWidget;
+			Assert.True(RunUntil(() => Part<Image>(header, "_resultDataBlock/_backgroundLeft").color == GameHost.PlaceColors[0]), Log);
+			Assert.Equal(GameHost.PlaceColors[0], Part<Image>(header, "_resultDataBlock/_glow").color);
+			Assert.DoesNotContain(AppJobs.Host.Log.Skip(from), line => line.StartsWith("Exception"));
 		}
 
 		// The minimap of the bot match's location: the player's mech at its base and the zone,
