@@ -156,7 +156,7 @@ namespace Tests.Screens
 			Reply("quest/list", new BattleMechs.Client.Message.QuestList { quests = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.QuestInfo>(Quests.Select(Quest)) });
 			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage
 			{
-				BuffInfos = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Buff.BuffInfo> { new BattleMechs.Client.Message.Buff.BuffInfo { Id = "armor", Classifier = "armor", Type = "ARMOR", Kind = "SMALL", Prices = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() } },
+				BuffInfos = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Buff.BuffInfo> { new BattleMechs.Client.Message.Buff.BuffInfo { Id = "armor", Classifier = "armor", Type = "ARMOR", Kind = "SMALL", Prices = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong> { new BattleMechs.Client.Message.IdWithLong { id = "HARD", value = 50 } } } },
 				PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage { ActiveBuffs = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Buff.ActiveBuff> { new BattleMechs.Client.Message.Buff.ActiveBuff { id = "armor", Classifier = "armor", ActiveTill = long.MaxValue / 2 } } },
 			});
 			Reply("chest/regular/status", new BattleMechs.Client.Message.Chest.RegularChestStatusMessage

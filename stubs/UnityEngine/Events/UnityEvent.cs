@@ -3,6 +3,7 @@
 // editor links them, kept and copied with the object) first, then the runtime ones.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.Events
@@ -39,7 +40,7 @@ namespace UnityEngine.Events
 		}
 
 		// Calls each persistent listener's method: the one taking the event's arguments (or the
-		// call's static argument), else the one taking none.
+		// call's static argument, by their types), else the one taking none.
 		protected void InvokePersistent(params object[] given)
 		{
 			foreach (PersistentCall call in m_PersistentCalls.ToArray())
@@ -51,7 +52,8 @@ namespace UnityEngine.Events
 				foreach (MethodInfo m in call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (m.Name == call.methodName && m.GetParameters().Length == 0)
 						none = none ?? m;
-					else if (m.Name == call.methodName && args.Length > 0 && m.GetParameters().Length == args.Length)
+					else if (m.Name == call.methodName && args.Length > 0 && m.GetParameters().Length == args.Length
+						&& m.GetParameters().Select((p, i) => args[i] == null || p.ParameterType.IsInstanceOfType(args[i])).All(fits => fits))
 						taking = taking ?? m;
 				if (taking != null)
 					taking.Invoke(call.target, args);
