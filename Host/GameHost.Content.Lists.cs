@@ -81,6 +81,18 @@ namespace Host
 			for (int team = 1; team <= 2; team++)
 				SetPath(duel, "#teams#team" + team, new Part("DuelTeamBlock", ("_teamIndex", team), ("_toggle.group", teams),
 					("_panelRed", new Part("ChangeIconById")), ("_panelBlue", new Part("ChangeIconById"))));
+			// A selected team's title takes its side's colour (the player's blue, the other red); the duel
+			// matchmaking's team headers too.
+			foreach (DuelTeamBlock block in duel.GetComponentsInChildren<DuelTeamBlock>(true))
+			{
+				SetPath(block, "_colorTextBlue", Color.blue);
+				SetPath(block, "_colorTextRed", Color.red);
+			}
+			foreach (MatchmakingDuelTeam team in ScreenPrefab("MatchmakingDuel").GetComponentsInChildren<MatchmakingDuelTeam>(true))
+			{
+				SetPath(team, "_myTeamColor", Color.blue);
+				SetPath(team, "_opponentTeamColor", Color.red);
+			}
 		}
 
 		// A list view as the editor lays it out: its content a row of its items, as wide as they

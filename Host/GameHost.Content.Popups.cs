@@ -166,7 +166,9 @@ namespace Host
 			// key of its label, sent as it is).
 			var feedback = Loaded<GameUI.FeedbackPopup>("UI/Popups/FeedbackPopup");
 			SetPath(feedback, "_optionTags", new[] { "feedback/option_bugs", "feedback/option_controls", "feedback/option_balance" });
-			var option = (Component)ValueAt(feedback, "_optionPrefab");
+			// The option template is a prefab of its own, not a shown child of the popup.
+			Component option = Row("GameUI.FeedbackGridElement", false);
+			SetPath(feedback, "_optionPrefab", option);
 			Listen(option, ((UnityEngine.UI.Toggle)Built(option.gameObject, "UnityEngine.UI.Toggle")).onValueChanged, new Handler("OnValueChanged"));
 			// The buffs block (built with the screens) of the game mode choice and the squad: its add button opens the buff shop.
 			Clicks(Loaded<MVCS.View.Buffs.BattleBuffsView>("UI/Popups/Buffs/BuffsForBattleBlock"), "OnAddClick");

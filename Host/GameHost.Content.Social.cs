@@ -61,6 +61,10 @@ namespace Host
 			SetPath(expansion, "_buyCurrencyPanel", new Handler("OnBuyCurrencyButtonClick"));
 			// Its progress label shows the points given of the next step's, as the left panel's member count ("{0}/{1}").
 			SetPath(expansion, "_counterFormat", "{0}/{1}");
+			// Its level-up clip, which its animation plays when a donation completes a step.
+			AnimationClip levelUp = new AnimationClip { name = "LevelUp", length = 1 };
+			((Animation)ValueAt(expansion, "_animation")).clip = levelUp;
+			SetPath(expansion, "_animationClip", levelUp);
 			foreach (ClanExpansionDonateButton pack in expansion.GetComponentsInChildren<ClanExpansionDonateButton>(true))
 				Clicks(pack, "OnClicked");
 			Built((GameObject)Resources.Load("UI/Popups/ClanExpansionInfoPopup"), "GameUI.ClanExpansionInfoPopup",
@@ -98,6 +102,10 @@ namespace Host
 			// buttons open in the screens' chat window; a message's sender and text are its buttons.
 			Component message = Row("ChatMessageElement", false, ("", new Part("UnityEngine.UI.LayoutElement")), ("_senderNameLabel", new Handler("OnHeaderClick")),
 				("_messageText", new Handler("OnMessageClick")));
+			// A player's message's text and sender, a system message's and an admin's, each its colour.
+			SetPath(message, "_messageTextColor", Color.white);
+			SetPath(message, "_systemMessageTextColor", Color.yellow);
+			SetPath(message, "_adminMessageTextColor", Color.red);
 			_clanChat = Chat("ChatUI", message);
 			ChatButton(squad, Chat("SquadChatUI", message));
 			ChatButton(duel, Chat("DuelChatUI", message));
@@ -114,6 +122,13 @@ namespace Host
 
 			// The slogan's field holds its placeholder, which the field hides while it shows an error.
 			SetPath(Loaded<GameUI.EditClanSloganPopup>("UI/Popups/EditClanSloganPopup"), "_inputText.InputText.placeholder", new Part("UnityEngine.UI.Text"));
+
+			// The clan creation's (and rename's) tag and name fields, each checked as its typing ends;
+			// the name field checks a name.
+			var creation = Loaded<GameUI.CreateClanPopup>("UI/Popups/CreateClanPopup");
+			SetPath(creation, "_clanNameField._type", Enum.Parse(typeof(ClanPropertiesInputField).GetNestedType("ClanPropertyType", System.Reflection.BindingFlags.NonPublic), "Name"));
+			foreach (string field in new[] { "_clanAbbrField", "_clanNameField" })
+				SetPath(ValueAt(creation, field), "InputText.onEndEdit", new Handler("EndEdit"));
 
 			// The other social controls of the prefabs built already.
 			foreach (var link in SocialLinks)

@@ -519,8 +519,8 @@ namespace Tests.Menu
 			Assert.Equal(300, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.SOFT));
 		}
 
-		// A rate-us with check boxes: its later asks for feedback instead, which shows its options, and its
-		// OK sends the answer with the option ticked.
+		// A rate-us with check boxes: its later asks for feedback instead, which shows its three options,
+		// and its OK sends the answer with the option ticked.
 		[AppJob]
 		public void ARateUsWithCheckBoxesAsksForFeedbackWhoseTickedOptionIsSent()
 		{
@@ -528,7 +528,7 @@ namespace Tests.Menu
 			Window rateUs = Opened("rate us", () => RateUsPopup.Create(true, "menu", null));
 			Window feedback = Opened("feedback", () => { Click(rateUs, "OnLaterButtonClick"); return null; });
 			Assert.True(RunUntil(() => rateUs == null) && feedback is FeedbackPopup, Log);
-			var options = feedback.transform.Find("_optionsGrid").GetComponentsInChildren<FeedbackGridElement>();
+			var options = feedback.GetComponentsInChildren<FeedbackGridElement>();
 			Assert.Equal(3, options.Length);
 
 			Click(options[1], "");

@@ -183,6 +183,18 @@ namespace Tests.Social
 
 			Assert.True(RunUntil(() => after != null), Log);
 			Assert.Equal(10, after.Info.CurrentState.Exp);
+
+			// The screen's pack donates, completing the step: the bar fills, the level-up clip plays, and
+			// the bar goes on to the next step's share.
+			ReplyHangar("v1/clan/festival/donate_funds", new FestivalInfo { CurrentState = new ClanLevelProgressionStep { Exp = 10, Capacity = 40 }, NextStateRequirements = new ClanLevelProgressionStep { Exp = 200, Capacity = 50 }, ExpansionPrices = new List<ClanExpansionPrice> { pack } });
+			var shown = UnityEngine.Object.FindObjectOfType<GameUI.ClanExpansionScreenPart>();
+			var animation = shown.transform.Find("_animation").GetComponent<UnityEngine.Animation>();
+			var bar = shown.transform.Find("_progress").GetComponent<UnityEngine.UI.Slider>();
+			Click.Click(shown, "_firstPackButton.OnClicked");
+			Assert.True(RunUntil(() => animation.IsPlaying("LevelUp"), 2000), Log);
+			Assert.True(RunUntil(() => bar.value >= 0.05f && !shown.transform.Find("_firstPackButton/_throbber").gameObject.activeSelf, 2000), Log);
+			Assert.Equal("10/200", shown.transform.Find("_progressLabel").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal("40", shown.transform.Find("_capacity").GetComponent<UnityEngine.UI.Text>().text);
 		}
 
 		[AppJob]
@@ -199,16 +211,40 @@ namespace Tests.Social
 			Assert.True(Refreshed().GiftsAvailable);
 		}
 
-		// The clan screen's left panel button: without a clan it opens the clan's creation, in a clan
-		// the clan's settings, whose edit widgets a plain member does not see.
+		// The clan screen's left panel button: without a clan it opens the clan's creation, whose tag
+		// and name are checked as their typing ends, which turns its OK on; its OK, the name taken
+		// meanwhile, tells so, and then creates the clan. In a clan it opens the clan's settings, whose
+		// edit widgets a plain member does not see.
 		[AppJob]
 		public void TheClanScreensLeftPanelButtonOpensTheClansCreationOrItsSettings()
 		{
 			BootMenu();
 			var info = SocialListJobTests.ClanScreen(new GetClanDetailsResponse()).GetComponentInChildren<ClanViewPanelElementInfo>();
 			GameUI.Window creation = Click.Opened("clan creation", () => { Click.Click(info, "_button._button"); return null; });
-			Assert.IsType<GameUI.CreateClanPopup>(creation);
-			creation.Close();
+			var popup = Assert.IsType<GameUI.CreateClanPopup>(creation);
+			ReplyHangar("v1/clan/validate_properties", new ValidateClanPropertiesResponse { AbbreviationValidationResult = ClanValidationResult.Valid, NameValidationResult = ClanValidationResult.Valid });
+			Assert.True(RunUntil(() => popup.OkButton != null), Log);
+			Assert.False(popup.OkButton.button.interactable);
+			foreach (var (field, text) in new[] { (popup.ClanAbbrField, "IW"), (popup.ClanNameField, "Iron Wolves") })
+			{
+				Assert.True(UnityEngine.EventSystems.EventSystem.Click(field.InputText.gameObject));
+				field.InputText.text = text;
+				field.InputText.DeactivateInputField();
+				Assert.True(RunUntil(() => field.State == ClanPropsFieldState.Valid), Log);
+			}
+			Assert.True(popup.OkButton.button.interactable);
+
+			string create = Path.Combine(AppJobs.Replies, "v1", "clan", "create");
+			File.Delete(create + ".bin");
+			ReplyHangar("v1/clan/create", new ErrorMessage { code = nameof(ResponseError.E_EMCLANNAMETAKEN) }, 409);
+			var error = Click.Opened("clan error", () => { Click.Click(popup.OkButton, "_button"); return null; });
+			Assert.Equal(Game.Localization.Localization.GetText("clan/error_name_taken", false), error.transform.Find("_errorText").GetComponent<UnityEngine.UI.Text>().text);
+			error.Close();
+			File.Delete(create + ".409.bin");
+			ReplyHangar("v1/clan/create", new CreateClanResponse { Clan = Clan(15, "", "clan.owner") });
+			Click.Click(popup.OkButton, "_button");
+			Assert.True(RunUntil(() => creation == null && MenuContext.ClanController.IsClanMember), Log);
+			Assert.Equal("Clan 15", MenuContext.ClanController.MyClanInstance.Name);
 
 			GameUI.Window settings = Settings("clan.participant", false);
 			Assert.IsType<GameUI.ClanSettingsPopup>(settings);

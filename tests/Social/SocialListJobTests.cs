@@ -381,6 +381,10 @@ namespace Tests.Social
 
 			Assert.True(RunUntil(() => Lists.Rows<DuelListElement>(screen).Length == 2), Log);
 			Assert.Contains("Pilot p2", Lists.Rows<DuelListElement>(screen)[0]);
+			// The teams' titles show selected, each in its side's colour.
+			var blocks = duel.GetComponentsInChildren<DuelTeamBlock>();
+			Assert.Equal(Color.blue, blocks[0].transform.Find("_titleBlue").GetComponent<UnityEngine.UI.Text>().color);
+			Assert.Equal(Color.red, blocks[1].transform.Find("_titleRed").GetComponent<UnityEngine.UI.Text>().color);
 			ShowsThePlayer(screen.GetComponentInChildren<DuelListElement>());
 
 			// Another map of the popup's list, then its select button.
@@ -398,7 +402,11 @@ namespace Tests.Social
 
 			Tap(duel, "_gotoBattleButton/_gotoBattleButton");
 			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.MatchmakingDuel)), Log);
-			Manager.currentScreen.GetComponentInChildren<MatchmakingDuelUI>().OnClickCancel();
+			// Its headers tell the player's team from the opponents'.
+			var matchmaking = Manager.currentScreen.GetComponentInChildren<MatchmakingDuelUI>();
+			Assert.True(RunUntil(() => new[] { "_firstTeam", "_secondTeam" }.Select(team => matchmaking.transform.Find(team + "/_header").GetComponent<UnityEngine.UI.Image>().color)
+				.SequenceEqual(new[] { Color.blue, Color.red })), Log);
+			matchmaking.OnClickCancel();
 			Left();
 		}
 
@@ -471,6 +479,9 @@ namespace Tests.Social
 			ChatUI chat = null;
 			// The sender's name comes with the sender's profile.
 			Assert.True(RunUntil(() => (chat = part.GetComponentInChildren<ChatUI>()) != null && (Lists.Rows<ChatMessageElement>(chat).SingleOrDefault() ?? "").StartsWith("Pilot p2 Hi all")), Log);
+			// Its sender and text show, in a player's message's colour.
+			foreach (string label in new[] { "_senderNameLabel", "_messageText" })
+				Assert.Equal(Color.white, chat.GetComponentInChildren<ChatMessageElement>().transform.Find(label).GetComponent<UnityEngine.UI.Text>().color);
 			chat.transform.Find("_inputField").GetComponent<UnityEngine.UI.InputField>().text = "Hello";
 			Click.Click(chat, "_sendButton");
 
