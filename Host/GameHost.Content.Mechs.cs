@@ -107,6 +107,33 @@ namespace Host
 					("maxHp", new Game.Secure.SecureFloat(100)), ("averageSpeed", 5f));
 				Built(Resources.Load<GameObject>("Mechs/" + type), "Game.MechCommonComponents", ("_components", new[] { new Game.MechCommonComponents.Config { prefab = common } }));
 			}
+			NameAbilities();
+		}
+
+		// Each mech type's configurator names its mech's ability and the ability's icon, which the
+		// menu's mech info shows, as the ability names them (none where the ability names none).
+		private static void NameAbilities()
+		{
+			foreach (string type in MechTypes)
+			{
+				var mech = Resources.Load<GameObject>("Mechs/" + type).GetComponent<Mech>();
+				Component config = Loaded<global::Game.MechConfigurator>("Mechs/Configs/" + type);
+				SetPath(config, "abilityName", mech.GetAbilityName());
+				SetPath(config, "abilityIcon", mech.GetAbilityIcon());
+			}
+		}
+
+		/// <summary>
+		/// The lottery's reward widgets (the lottery list's and its start popup's) picture each ability
+		/// icon the mechs' configurators name, once the screens and the mechs are built.
+		/// </summary>
+		private static void LotteryAbilityIcons()
+		{
+			var icons = MechTypes.Select(type => Loaded<global::Game.MechConfigurator>("Mechs/Configs/" + type).abilityIcon).Where(icon => icon.Length > 0).Distinct()
+				.Select(icon => new ChangeIconById.IconById { id = icon, icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) }).ToArray();
+			Part map = new Part("MVCS.View.Gacha.Lottery.Widgets.IconMap", ("_storage", icons));
+			SetPath(Loaded<MVCS.View.Gacha.List.LotteryListView>("UI/Screens/LotteryList"), "#setWidget#scrollView#ability#icon", map);
+			SetPath(Loaded<MVCS.View.Gacha.LotteryStartPopup.LotteryStartPopup>("UI/Popups/Gacha/LotteryStartPopup"), "#setWidget#scrollView#ability#icon", map);
 		}
 
 		// A mech of the type carrying a customizable ability with a timer of a second, and its

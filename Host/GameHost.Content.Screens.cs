@@ -44,6 +44,11 @@ namespace Host
 					("happeningPresets", new List<MVCS.Services.Happenings.HappeningPreset.Type> { MVCS.Services.Happenings.HappeningPreset.Type.Permanent })),
 			};
 			var resources = ("_resourcePanelSettings", (object)new Part("ResourcePanelSettings", ("PanelPrefab", panel), ("SubPanels", currencies)));
+			// The festival screen's own: the same rows, its festival row optional, shown by the
+			// screen's message naming the festival's currency.
+			var festivalRows = currencies.Select(row => row.SubPanelPrefab.GetComponent<GameUI.FestivalSubPanel>() == null ? row
+				: new SubPanelSettings { SubPanelPrefab = row.SubPanelPrefab, WithPlusBtn = row.WithPlusBtn, IsOptional = true }).ToArray();
+			var festivalResources = ("_resourcePanelSettings", (object)new Part("ResourcePanelSettings", ("PanelPrefab", panel), ("SubPanels", festivalRows)));
 			var generic = ("_resourcePanelSettings", (object)new Part("GenericResourcePanelSettings", ("PanelPrefab", Build("UI/GenericResourcePanel", "GenericResourcesPanel").gameObject),
 				("SubPanelPrefab", SubPanel("UI/ResourcePanel/Generic", "GameUI.GenericCurrencySubPanel").SubPanelPrefab)));
 
@@ -113,7 +118,7 @@ namespace Host
 					("_oneButton", new Handler("OnOpenChestButtonClick", false)), ("_allInButton", new Handler("OnOpenChestButtonClick", true)),
 					("_buyCurrencyButton", new Handler("OnBuyFestivalCurrencyButtonClick")), ("_superGameButton", new Handler("OnOpenChestButtonClick", false)),
 					("_superGameProgress", new Handler("OnSuperGameProgressClick")), ("_videoAdButton._button", new Handler("OnOpenBronzeChestByVideoClick")),
-					("_videoAdButton._placement", VideoAdInGame.GachaOpenChest), ("_skipRollButton", new Handler("OnSkipRollButtonClick"))), resources }) },
+					("_videoAdButton._placement", VideoAdInGame.GachaOpenChest), ("_skipRollButton", new Handler("OnSkipRollButtonClick"))), festivalResources }) },
 				{ Screens.BankFestival, ("GameUI.BankClanmateScreen", new[] { ChildPart("GameUI.BankClanmateFestivalScreenPart") }) },
 				{ Screens.ClanExpansion, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ClanExpansionScreenPart") }) },
 				{ Screens.League, ("GameUI.LeagueScreen", new[] { ChildPart("GameUI.LeagueScreenPart", ("_modeTabController.tabButtons", Tabs(3)),
@@ -273,6 +278,7 @@ namespace Host
 			foreach (var button in buttons)
 				Clicks(Resources.Load<GameObject>("UI/Screens/" + button.Screen).GetComponentInChildren(button.Part, true), button.Methods);
 			var equip = OnScreen<GameUI.WeaponEquipUIScreenPart>(Screens.ChangeEquipment);
+			EquipButtonGroups(equip);
 			foreach (GameUI.ShopActionButtonController toggle in equip.toggleEquipmentButtons)
 				Listen(equip, toggle.BaseButton, new Handler("OnToggleEquipButtonClicked"));
 			var postCombat = OnScreen<MVCS.View.PostCombat.PostCombatView>(Screens.PostCombat);
@@ -281,6 +287,23 @@ namespace Host
 			Set(chests.GetComponentInChildren<VideoAdButton>(true), "_placement", VideoAdInGame.PostcombatBattleChestTabReward);
 			Set(OnScreen<MVCS.View.Chest.RegularChestView>(Screens.RegularChestsScreen).GetComponentInChildren<VideoAdButton>(true), "_placement", VideoAdInGame.RegularChestSkip);
 			SetPath(postCombat, "RewardsInfoGroup#battleChestsTab#skipAnimationButton", new Handler("OnSkipAnimationButtonClicked"));
+		}
+
+		// The equip screen's buttons, each inside the group its mode shows (the equip buttons alone
+		// and beside the upgrade, the buy, the upgrade, the promotion), tagged as the buttons the
+		// screen locks while its list moves and unlocks after.
+		private static void EquipButtonGroups(GameUI.WeaponEquipUIScreenPart equip)
+		{
+			var groups = new (GameUI.ShopActionButtonController Button, GameObject Group)[]
+			{
+				(equip.toggleEquipmentButtons[0], equip.setButtonsGroup), (equip.toggleEquipmentButtons[1], equip.setAndUpgradeButtonsGroup),
+				(equip.buyButton, equip.buyButtonsGroup), (equip.upgradeButton, equip.upgradeButtonGroup), (equip.promoteButton, equip.promoteButtonGroup),
+			};
+			foreach (var group in groups)
+			{
+				group.Button.transform.SetParent(group.Group.transform, false);
+				group.Button.gameObject.tag = (string)ValueAt(equip, "_lockableButtonTag");
+			}
 		}
 	}
 }

@@ -96,10 +96,12 @@ namespace Host
 		}
 
 		// The equipment of the prefab (its id the prefab's name) holding the component, on its root
-		// or a part of it, with its configurator naming and describing it.
+		// or a part of it, with its configurator naming and describing it and giving a weapon's range
+		// (the menu shows it).
 		private static Component Equipment(GameObject root, Component component, params (string Field, object Value)[] values)
 		{
-			Build("Equipment/Configs/" + root.name, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + root.name), ("equipmentName", root.name), ("equipmentDesc", root.name + " desc"));
+			Build("Equipment/Configs/" + root.name, "Game.Equipment.EquipmentConfigurator", ("gamePrefab", "Equipment/" + root.name), ("equipmentName", root.name), ("equipmentDesc", root.name + " desc"),
+				("maxRange", component is global::Game.Weapon.IShootingWeapon weapon ? weapon.maxRange : 0f));
 			return Built(root, "MechEquipment", values.Prepend(("_components", new[] { (MonoBehaviour)component })).Prepend(("_root", root.transform)).ToArray());
 		}
 

@@ -224,6 +224,7 @@ namespace Host
 			RegisterWindows();
 			RegisterScreenButtons();
 			RegisterBattleAssets();
+			LotteryAbilityIcons();
 		}
 
 		private static GameObject Prefab(string path, params string[] components)

@@ -16,8 +16,8 @@ namespace Tests.Screens
 {
 	// The menu's parts, run as the program joins them: the host boots the app with the replies
 	// written here (three mechs in the hangar's slots and a fourth outside every preset, their
-	// weapons, a festival, skins, a new game mode, an offer and a done quest), and each part is
-	// reached from its button in the booted menu.
+	// weapons, mechs on sale, a festival, skins, a new game mode, an offer and a done quest), and
+	// each part is reached from its button in the booted menu.
 	[Collection("Engine")]
 	public class MenuPartJobTests
 	{
@@ -37,6 +37,8 @@ namespace Tests.Screens
 			GarageMessage garage = Tests.Menu.ShopJobTests.ShippedGarage();
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
 			garage.fullPlayer.hangarSlotsCount = 3;
+			// On sale: a jumper (a mech whose ability names itself), then the walker.
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = "jumper", level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), inShop = true });
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), inShop = true });
 			// The first mech carries a gun in the first of its two slots; a rocket launcher is free.
 			garage.fullPlayer.mechs[0].slots = new Collection<SlotsKeyValuePair> { new SlotsKeyValuePair { key = 0, value = new IdWithType { id = "gun-1", typeId = "gun", level = 1, rank = 1 } } };
@@ -136,8 +138,8 @@ namespace Tests.Screens
 		}
 
 		// The garage's mech switch, with a mech outside every preset, opens the depot showing that
-		// mech and its robot info; its shop tab switches to the mechs on sale and its depot tab back
-		// (each once its fade ends).
+		// mech and its robot info; its shop tab switches to the mechs on sale, the first, the jumper,
+		// showing its ability, and its depot tab back (each once its fade ends).
 		[AppJob]
 		public void TheMechSwitchShowsTheRobotInfoOfTheMechOutsideTheHangar()
 		{
@@ -156,7 +158,8 @@ namespace Tests.Screens
 
 			Assert.Equal(1, part.shopDepotTab.CurrentTabIndex);
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id != "m4" && part.touchInput.gameObject.activeSelf), Log);
-			Assert.Equal(global::Host.GameHost.MechType, MenuContext.CoreGameUI.MechListSelectedMech.TypeId);
+			Assert.Equal("jumper", MenuContext.CoreGameUI.MechListSelectedMech.TypeId);
+			Assert.True(RunUntil(() => info.GetComponentsInChildren<UnityEngine.UI.Text>().Any(text => text.text == Game.Localization.Localization.GetText("JumpingRobot"))), Log);
 			Tests.Menu.PopupJobTests.Click(part.shopDepotTab.tabButtons[0], "");
 			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id == "m4" && part.touchInput.gameObject.activeSelf), Log);
 		}
@@ -238,21 +241,66 @@ namespace Tests.Screens
 		// weapons on sale.
 		private static WeaponEquipUIScreenPart Shop()
 		{
+			return EquipScreen(1, 1);
+		}
+
+		// The equip screen's depot tab for the garage's mech's first slot, once its fade ends: the gun
+		// in the slot, then the free rocket launcher.
+		private static WeaponEquipUIScreenPart Depot()
+		{
+			return EquipScreen(0, 0);
+		}
+
+		// The equip screen for the garage's mech's slot, on its tab (the depot's owned weapons, the
+		// shop's new ones), listing two weapons.
+		private static WeaponEquipUIScreenPart EquipScreen(int slot, int tab)
+		{
 			Garage();
 			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_equipMechButton");
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.MechEquip)), Log);
-			MenuWindowJobTests.Click(Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>()[1]);
+			MenuWindowJobTests.Click(Part<EquipSlotsUIScreenPart>().GetComponentsInChildren<UIWeaponEquipSlotController>()[slot]);
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeEquipment)), Log);
 			var part = Part<WeaponEquipUIScreenPart>();
-			MenuWindowJobTests.Click(part.weaponListTabs.tabButtons[1]);
-			Assert.True(RunUntil(() => part.equipmentsListView.Items.Count == 2 && part.equipmentsListView.Items[0].Data.IsNew
+			MenuWindowJobTests.Click(part.weaponListTabs.tabButtons[tab]);
+			Assert.True(RunUntil(() => part.equipmentsListView.Items.Count == 2 && part.equipmentsListView.Items[0].Data.IsNew == (tab == 1)
 				&& !MenuContext.CoreGameUI.UIRoot.FadeInOutController.canvasGroup.gameObject.activeSelf), Log);
 			return part;
 		}
 
+		// A click on the equip screen's action button sends its request to the route, and its weapon
+		// is bought or equipped; then the player's weapons are as the server keeps them, for the other
+		// jobs.
+		private static void Sends(string route, ShopActionButtonController button, System.Func<bool> done)
+		{
+			AppJobs.Host.Server.Received.TryRemove(route, out _);
+			try
+			{
+				Tests.Menu.PopupJobTests.Click(button, "_baseButton");
+				Assert.True(RunUntil(() => AppJobs.Host.Server.Received.ContainsKey(route) && done()), Log);
+			}
+			finally
+			{
+				Player.equipment.LoadEquipment(null, null);
+				Assert.True(RunUntil(() => Player.equipment.GetServerEquipment("gun-2") == null && Player.equipment.GetEquipmentInSlot("m1", 0).Id == "gun-1"), Log);
+			}
+		}
+
+		// The shop's second weapon, the rocket launcher, bought.
+		private static bool Bought()
+		{
+			return Player.equipment.GetServerEquipment("gun-2") != null;
+		}
+
+		// The depot's second weapon, the rocket launcher, equipped in the first slot.
+		private static bool Equipped()
+		{
+			return Player.equipment.GetEquipmentInSlot("m1", 0).Id == "rocket-1";
+		}
+
 		// The equip screen's shop lists the weapons on sale, the first, the gun, shown with its name,
-		// stats and (its info) description; its buy, with too little silver, offers the conversion at
-		// the server's price, whose buy converts and sends the purchase: the bought gun is in the slot.
+		// stats (its range too) and (its info) description, with no upgrade button; its buy, with too
+		// little silver, offers the conversion at the server's price, whose buy converts and sends the
+		// purchase: the bought gun is in the slot.
 		[AppJob]
 		public void TheShopTabListsTheWeaponsOnSaleWithTheirInfoAndBuysOne()
 		{
@@ -261,6 +309,9 @@ namespace Tests.Screens
 			Assert.Contains("gun", rows[0]);
 			Assert.Contains("rocket", rows[1]);
 			Assert.Contains(part.equipmentInfoPanel.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "60");
+			Assert.Contains(part.equipmentInfoPanel.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "100");
+			Assert.True(part.buyButton.gameObject.activeInHierarchy);
+			Assert.False(part.upgradeButton.gameObject.activeInHierarchy);
 			var info = (UniversalPopup)Tests.Menu.PopupJobTests.Opened("info", () => { Tests.Menu.PopupJobTests.Click(part, "infoButton"); return null; });
 			Assert.Contains(info.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "gun desc");
 			info.Close();
@@ -285,7 +336,8 @@ namespace Tests.Screens
 			}
 		}
 
-		// In the equip screen's shop a tap on the second weapon's row selects it: its buy shows its price.
+		// In the equip screen's shop a tap on the second weapon's row selects it: its buy shows its
+		// price, and buys it; in the depot, the equip of the weapon a tap selects equips it.
 		[AppJob]
 		public void ATapOnAWeaponsRowSelectsIt()
 		{
@@ -295,9 +347,15 @@ namespace Tests.Screens
 
 			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
 			Assert.Contains("100", ListJobTests.Rows<UnityEngine.UI.Text>(part.buyButton));
+			Sends("equipment/add", part.buyButton, Bought);
+			part = Depot();
+			MenuWindowJobTests.Click(part.equipmentsListView.Items[1]);
+			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
+			Sends("equipment/equip", part.toggleEquipmentButtons.Single(button => button.gameObject.activeInHierarchy), Equipped);
 		}
 
-		// The equip screen's arrows select the next weapon and the one before.
+		// The equip screen's arrows select the next weapon and the one before; the buy of the shop's
+		// weapon an arrow selects buys it, the equip of the depot's equips it.
 		[AppJob]
 		public void TheWeaponArrowsSelectTheNextAndThePreviousWeapon()
 		{
@@ -308,9 +366,17 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
 			Tests.Menu.PopupJobTests.Click(part, "OnLeftArrowClicked");
 			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 0 && !part.equipmentsListView.Focusing), Log);
+			Tests.Menu.PopupJobTests.Click(part, "OnRightArrowClicked");
+			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
+			Sends("equipment/add", part.buyButton, Bought);
+			part = Depot();
+			Tests.Menu.PopupJobTests.Click(part, "OnRightArrowClicked");
+			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 1 && !part.equipmentsListView.Focusing), Log);
+			Sends("equipment/equip", part.toggleEquipmentButtons.Single(button => button.gameObject.activeInHierarchy), Equipped);
 		}
 
-		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards.
+		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards and
+		// whose resource panel its currency's row.
 		[AppJob]
 		public void TheFestivalEntryPointOpensTheFestivalsRoll()
 		{
@@ -323,6 +389,7 @@ namespace Tests.Screens
 			FestivalRollElement[] rolls = null;
 			Assert.True(RunUntil(() => (rolls = Part<FestivalScreenPart>().GetComponentsInChildren<FestivalRollElement>()).Length > 0), Log);
 			Assert.Contains(rolls[0].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetFormattedStringForMoney(100));
+			Assert.True(RunUntil(() => Object.FindObjectOfType<FestivalSubPanel>() != null), Log);
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button
