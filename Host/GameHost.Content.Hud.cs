@@ -29,8 +29,9 @@ namespace Host
 			SetPath(marker, "_name._marker", marker);
 			SetPath(marker, "_crown._marker", marker);
 			// The free-for-all's frag leader's crown over it and at the screen's edge, in the places'
-			// colours, its picture one level below the builder's depth.
+			// colours, its picture one level below the builder's depth, with its place's number.
 			SetPath(marker, "_crown._crown._winnerCrown._image", new Part("UnityEngine.UI.Image"));
+			Places(marker, "_crown._crown");
 			Crown(marker, "_crown._crown._winnerCrown");
 			Crown(marker, "_crown._offscreenCrown");
 			Built(BlankChild(marker.gameObject, "HealthBar"), "GameUI.ActorMarkerHealthBarController", ("_actorMarker", marker),

@@ -61,8 +61,23 @@ namespace Host
 			// The snapshots: a canvas holding the view that takes the snapshot's settings, and under it
 			// its agent.
 			Build("UI/Snapshot/PostCombatSnapshotUI", "Game.Snapshot.PostCombatSnapshotScoreView", SnapshotAgent("Game.Snapshot.BattleScoreSnapshotAgent"));
+			// Its header's colour sets of the free-for-all's places and its titles and colours of the
+			// battle's results.
+			SetPath(Loaded<Game.Snapshot.PostCombatSnapshotScoreView>("UI/Snapshot/PostCombatSnapshotUI"), "_header._resultDataBlock._ffaColors", PlaceHeaderColors());
+			SetPath(Loaded<Game.Snapshot.PostCombatSnapshotScoreView>("UI/Snapshot/PostCombatSnapshotUI"), "_header._resultDataBlock._commonColors", ResultHeaderColors());
+			// Its rows (each its squad mark in a panel of its own): the names' colours (the player's, its
+			// team's and the enemies', which the squad marks take too), the festival's reward's, and the
+			// crown in the places' colours with its place's number.
 			foreach (string view in new[] { "PostCombatSnapshotFFAView", "PostCombatSnapshotTeammateView" })
-				Build("UI/Snapshot/" + view, "Game.Snapshot.BattleScoreTeammateView");
+			{
+				Component row = Row("UI/Snapshot/" + view, "Game.Snapshot.BattleScoreTeammateView").GetComponent<Game.Snapshot.BattleScoreTeammateView>();
+				SetPath(row, "_playerLineTextColor", PlayerColor);
+				SetPath(row, "_friendlyTeamTextColor", FriendColor);
+				SetPath(row, "_enemyTeamTextColor", EnemyColor);
+				SetPath(row, "_festivalCurrencyTextColor", new Color(0, 1, 1));
+				Crown(row, "_crown._winnerCrown");
+				Places(row, "_crown");
+			}
 			Build("UI/Snapshot/ProfileSnapshotUI", "ProfileSnapshot", SnapshotAgent("Game.Snapshot.ProfileSnapshotAgent"));
 			Build("UI/Snapshot/DreamSquadSnapshotUI", "DreamSquadSnapshot", SnapshotAgent("Game.Snapshot.DreamSquadSnapshotAgent"));
 

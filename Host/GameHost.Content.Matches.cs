@@ -9,6 +9,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BattleMechs.Client.Message.Battle.Event;
 using Game.Match;
 using Game.UI.Battle.Map;
 using UnityEngine;
@@ -30,6 +31,13 @@ namespace Host
 
 		/// <summary>The free-for-all's places' colours: the first's, the second's, the third's and the places' below them.</summary>
 		public static readonly Color[] PlaceColors = { new Color(1, 0.8f, 0), new Color(0.75f, 0.75f, 0.8f), new Color(0.8f, 0.5f, 0.2f), new Color(0.4f, 0.4f, 0.4f) };
+
+		/// <summary>The post-combat crowns' place numbers' colours: of the first three's with a frag, and of the others'.</summary>
+		public static readonly Color WinnerPlaceColor = Color.yellow, LooserPlaceColor = Color.white;
+
+		/// <summary>The post-combat header's colour and title of a won, a lost and a drawn battle.</summary>
+		public static readonly Color WinColor = Color.green, DefeatColor = Color.red, DrawColor = new Color(1, 0.6f, 0);
+		public const string WinTitle = "hangar/postcombat/victory", DefeatTitle = "hangar/postcombat/defeat", DrawTitle = "hangar/postcombat/draw";
 
 		/// <summary>The id of the online location's map zone, ahead of the first team's base, and its place.</summary>
 		public const string MapZoneId = "ahead";
@@ -130,6 +138,27 @@ namespace Host
 		private static List<MVCS.View.PostCombat.HeaderColorSet> PlaceHeaderColors()
 		{
 			return PlaceColors.Select(color => new MVCS.View.PostCombat.HeaderColorSet { BgColor = color, GlowColor = color }).ToList();
+		}
+
+		// The post-combat header's entry of each battle result: a won, a lost or a drawn battle's
+		// title, in its colours.
+		private static List<MVCS.View.PostCombat.CommonHeaderColor> ResultHeaderColors()
+		{
+			return Enum.GetValues(typeof(BattleResult)).Cast<BattleResult>().Select(result =>
+			{
+				bool lost = result == BattleResult.DEFEAT || result == BattleResult.LOSE;
+				Color color = result == BattleResult.DRAW ? DrawColor : lost ? DefeatColor : WinColor;
+				return new MVCS.View.PostCombat.CommonHeaderColor { Result = result, TitleKey = result == BattleResult.DRAW ? DrawTitle : lost ? DefeatTitle : WinTitle,
+					ColorSet = new MVCS.View.PostCombat.HeaderColorSet { BgColor = color, GlowColor = color } };
+			}).ToList();
+		}
+
+		// A post-combat free-for-all crown's place number: in the winners' colour at the first three
+		// (with a frag), in the others' below.
+		private static void Places(Component root, string crown)
+		{
+			SetPath(root, crown + "._winnerPlace", WinnerPlaceColor);
+			SetPath(root, crown + "._looserPlace", LooserPlaceColor);
 		}
 
 		// A map loader's layers, hidden until it shows those the match needs: the mechs' markers

@@ -94,9 +94,12 @@ namespace Host
 					("PersonalStatsPanel", new Part("MVCS.View.PostCombat.PostCombatPlayerTabWidget", ("", new Part("UnityEngine.Animation", new[] { "Normal", "Premium", "LittlePremium" }
 						.SelectMany(kind => new[] { kind + "Win", kind + "Lose" }).Select(clip => ("clip", (object)new AnimationClip { name = clip, length = 1,
 							events = new[] { new AnimationEvent { functionName = "AnimationFinished" } } })).ToArray())), ("winCountPanel", new Handler("OnWinBonusClick")))),
-					// Its header's and its chests background's colour sets of the free-for-all's places.
-					("HeaderWidget._resultDataBlock._ffaColors", PlaceHeaderColors()),
-					("#battleResultBackgroundWidget#chestBackground#glow", new Part("MVCS.View.PostCombat.PostCombatHeaderResultData", ("_ffaColors", PlaceHeaderColors()))),
+					// Its header's and its chests background's colour sets of the free-for-all's places, and
+					// their titles and colours of the battle's results.
+					("HeaderWidget._resultDataBlock._ffaColors", PlaceHeaderColors()), ("HeaderWidget._resultDataBlock._commonColors", ResultHeaderColors()),
+					("#battleResultBackgroundWidget#chestBackground#glow", new Part("MVCS.View.PostCombat.PostCombatHeaderResultData", ("_ffaColors", PlaceHeaderColors()), ("_commonColors", ResultHeaderColors()))),
+					// The colours of its rows' names: the player's, its team's and the enemies'.
+					("PlayerLineTextColor", PlayerColor), ("FriendlyTeamTextColor", FriendColor), ("EnemyTeamTextColor", EnemyColor),
 					// Its skip, share, back and video buttons (the video doubling the match's reward).
 					("SkipAnimationButton", new Handler("OnSkipAnimationButtonClicked")), ("ShareButton", new Handler("OnShareButtonClick")), ("BackButton._button", new Handler("OnBackButtonClicked")),
 					("BottomWidget._videoAdButton._button", new Handler("OnVideoAdButtonClick")), ("BottomWidget._videoAdButton._placement", VideoAdInGame.PostcombatDoubleReward)) }) },

@@ -40,9 +40,19 @@ namespace Host
 			GameObject teamRow = Row("UI/PostCombat/PostCombatTeamMemberElement", "MVCS.View.PostCombat.PostCombatTeamMemberElement");
 			// A player's clan info icon shows the player's clan details.
 			SetPath(teamRow.GetComponent<MVCS.View.PostCombat.PostCombatTeamMemberElement>(), "_clanInfoIcon", new Handler("ShowClanMemberInfoDialog"));
+			// A player's squad mark in its team's colour: the player's team's or the enemies'.
+			SetPath(teamRow.GetComponent<MVCS.View.PostCombat.PostCombatTeamMemberElement>(), "_squadAllyColor", FriendColor);
+			SetPath(teamRow.GetComponent<MVCS.View.PostCombat.PostCombatTeamMemberElement>(), "_squadEnemyColor", EnemyColor);
 			SetPath(postCombat, "FriendlyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "EnemyTeamInfoPanel.defaultInfoElementPrefab", teamRow);
 			SetPath(postCombat, "PlayersListInfoPanel.defaultInfoElementPrefab", Row("UI/PostCombat/PostCombatPlayerListElement", "MVCS.View.PostCombat.PostCombatPlayerListElement"));
+			// A free-for-all row: its name in the player's or the enemies' colour, its crown in the
+			// places' colours and its place's number.
+			var playerRow = postCombat.PlayersListInfoPanel.defaultInfoElementPrefab.GetComponent<MVCS.View.PostCombat.PostCombatPlayerListElement>();
+			SetPath(playerRow, "_myColor", PlayerColor);
+			SetPath(playerRow, "_enemyColor", EnemyColor);
+			Crown(playerRow, "_crown._winnerCrown");
+			Places(playerRow, "_crown");
 			// The rewards panel's animation, played as it shows: its stats panel appears, then its rewards.
 			var panel = postCombat.GetComponentInChildren<MVCS.View.Chest.Widgets.BattleRewardWidget>(true);
 			Set(panel.GetComponent<Animator>() ?? panel.gameObject.AddComponent<Animator>(), "m_DefaultClips",
@@ -193,8 +203,8 @@ namespace Host
 			SetPath(research, "effects.flyoutText", Built(flyout, "FlyoutText").gameObject);
 		}
 
-		// A row of a post-combat tab, its squad marker in a panel of its own (the row hides the
-		// panel for a player in no squad).
+		// A row of a post-combat tab or of its snapshot, its squad marker in a panel of its own (the
+		// row hides the panel for a player in no squad).
 		private static GameObject Row(string path, string className)
 		{
 			Component row = Build(path, className);

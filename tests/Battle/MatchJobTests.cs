@@ -37,7 +37,7 @@ namespace Tests.Battle
 				scores = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Battle.ScoreLineMessage>
 				{
 					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "standin-player-1", teamId = "0", kills = 1, money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
-					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "bot-1", teamId = "1", money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
+					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "bot-Gunner", teamId = "1", money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
 				},
 				rewards = new System.Collections.Generic.List<BattleMechs.Client.Message.Battle.Reward>
 				{
@@ -340,14 +340,32 @@ namespace Tests.Battle
 			Assert.Equal("+25", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#honorVal").text);
 			Assert.Equal("+30", rewards.GetComponent<UnityEngine.UI.Text>("#matchRewardsInfoPanel#valPanel#expVal").text);
 
-			// Its share button (on the team tab) makes the snapshot of the result: the agent gives its
-			// view the match's profiles and renders it (the snapshot goes once rendered).
-			var made = new Tests.Screens.SnapshotMade<Game.Snapshot.PostCombatSnapshotScoreView>();
-			int from = AppJobs.Host.Log.Count;
+			// Its header and its chests' background show the result's title in the result's colour (a
+			// draw), and its team tab each player's name: the player's in its own colour, the bot's in
+			// the enemies'.
+			foreach (Transform header in new[] { view.HeaderWidget.transform.Find("_resultDataBlock"), view.BattleResultBackgroundWidget.transform.Find("#chestBackground/#glow") })
+			{
+				Assert.Equal(Game.Localization.Localization.GetText(GameHost.DrawTitle), header.Find("_title").GetComponent<UnityEngine.UI.Text>().text);
+				Assert.Equal(GameHost.DrawColor, header.Find("_backgroundLeft").GetComponent<UnityEngine.UI.Image>().color);
+			}
 			Tests.Menu.PopupJobTests.Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.Team], "");
+			var names = new GameUI.BaseInfoPanel[] { view.FriendlyTeamInfoPanel, view.EnemyTeamInfoPanel }
+				.Select(panel => panel.GetComponentInChildren<MVCS.View.PostCombat.PostCombatTeamMemberElement>().transform.Find("_nameText").GetComponent<UnityEngine.UI.Text>()).ToArray();
+			Assert.Equal(new[] { GameHost.PlayerColor, GameHost.EnemyColor }, names.Select(name => name.color));
+			Assert.All(names, name => Assert.NotEmpty(name.text));
+
+			// Its share button (on the team tab) makes the snapshot of the result: the agent gives its
+			// view the match's profiles and renders it (the snapshot goes once rendered), its header in
+			// the result's colour and its rows' names in theirs.
+			var shared = new System.Collections.Generic.List<Color>();
+			var made = new Tests.Screens.SnapshotMade<Game.Snapshot.PostCombatSnapshotScoreView>(snapshot => shared.AddRange(snapshot.GetComponentsInChildren<Game.Snapshot.BattleScoreTeammateView>()
+				.Select(row => row.transform.Find("_playerNameText").GetComponent<UnityEngine.UI.Text>().color)
+				.Prepend(snapshot.transform.Find("_header/_resultDataBlock/_backgroundLeft").GetComponent<UnityEngine.UI.Image>().color)));
+			int from = AppJobs.Host.Log.Count;
 			Tests.Menu.PopupJobTests.Click(view, "ShareButton");
 			Assert.True(RunUntil(() => made.Held && made.View == null && view.ShareButton.enabled), Log);
 			Assert.IsType<Game.Snapshot.PostCombatSnapshotSettings>(made.Settings);
+			Assert.Equal(new[] { GameHost.DrawColor, GameHost.PlayerColor, GameHost.EnemyColor }, shared);
 			Assert.DoesNotContain(System.Linq.Enumerable.Skip(AppJobs.Host.Log, from), line => line.StartsWith("Exception"));
 		}
 

@@ -130,13 +130,14 @@ namespace Tests.Battle
 			Assert.True(Shows(Part<Text>(tdmScore, "_allyScore"), "3") && Shows(Part<Text>(tdmScore, "_enemyScore"), "1"), Log);
 
 			// The player (actor 1) with three kills, the first place, which its mech's marker (hidden,
-			// as the player's own) holds as the frag leader's crown.
+			// as the player's own) holds as the frag leader's crown, its number in the winners' colour.
 			Online<FreeForAllMatch>(GameMode.FFA);
 			var ffaScore = Hud<FreeForAllScoreView>();
 			Mech player = MatchJobTests.SpawnedPlayer();
 			Rpc("FreeForAllSyncState", new[] { 1 << 8 | 3 });
 			Assert.True(Shows(Part<Text>(ffaScore, "_killsCountLabel"), "3") && Shows(Part<Text>(ffaScore, "_placeLabel"), "1"), Log);
-			Assert.Equal("I", Part<Text>(UnityEngine.Object.FindObjectsOfType<Game.UI.ActorMarker>(true).Single(marker => marker.actor == (object)player), "_crown/_crown/_position").text);
+			Text leader = Part<Text>(UnityEngine.Object.FindObjectsOfType<Game.UI.ActorMarker>(true).Single(marker => marker.actor == (object)player), "_crown/_crown/_position");
+			Assert.Equal(("I", GameHost.WinnerPlaceColor), (leader.text, leader.color));
 		}
 
 		// The server's finish after the player's three kills: the free-for-all shows the first
@@ -203,24 +204,61 @@ namespace Tests.Battle
 			}
 		}
 
-		// A free-for-all that the server finishes once it runs, whose result (the bot match's, the
-		// player's kill its frag) gives the player the first place: the post-combat screen then shows
-		// its header in the first place's colours.
+		// A free-for-all that the server finishes once it runs, whose result (the bot match's, with
+		// four players: the player first with three frags, then two, one and one) gives the player
+		// the first place: the post-combat screen then shows its header in the first place's
+		// colours, and its players' list each row's name in its colour (the player's, the others'),
+		// each row's place number (the first three's in the winners' colour) and the first three's
+		// crowns in their places' colours; its share makes the snapshot of the same.
 		[AppJob]
-		public void AfterAFreeForAllThePostCombatHeaderShowsThePlacesColours()
+		public void AfterAFreeForAllThePostCombatShowsThePlacesColoursCrownsAndNumbersAndSharesThem()
 		{
 			FreeForAllMatch match = Online<FreeForAllMatch>(GameMode.FFA);
 			int from = AppJobs.Host.Log.Count;
-			string results = Path.Combine(AppJobs.Replies, "battle", "territorycontrol");
-			File.WriteAllText(Path.Combine(results, "result.xml"), new System.Text.RegularExpressions.Regex("<Frags>0<").Replace(File.ReadAllText(Path.Combine(results, "submit.xml")), "<Frags>1<", 1));
+			var result = (BattleMechs.Client.Message.Battle.BattleResultMessage)new System.Xml.Serialization.XmlSerializer(typeof(BattleMechs.Client.Message.Battle.BattleResultMessage))
+				.Deserialize(new StringReader(File.ReadAllText(Path.Combine(AppJobs.Replies, "battle", "territorycontrol", "submit.xml"))));
+			result.scores = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Battle.ScoreLineMessage>();
+			foreach (var (player, frags) in new[] { ("standin-player-1", 3), ("bot-Gunner", 2), ("bot-Scout", 1), ("bot-Wingman", 1) })
+				result.scores.Add(new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = player, teamId = player, Frags = frags, kills = frags,
+					money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() });
+			Reply("battle/territorycontrol/result", result);
 			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
 			Rpc("BattleFinishedV2", (byte)KOHGame.FinishReason.Scores, (byte)BattleMechs.Client.Game.FinishResult.Victory, 1);
 			Func<GameUI.ScreensManager> screens = () => MenuContext.CoreGameUI.UIRoot.ScreensManager;
 			Assert.True(RunUntil(() => Match.instance == null && MenuContext.CoreGameUI != null && screens().GetCurrentScreenType() == GameUI.ScreensManager.Screens.PostCombat, 600), Log);
-			var header = screens().currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>().HeaderWidget;
-			Assert.True(RunUntil(() => Part<Image>(header, "_resultDataBlock/_backgroundLeft").color == GameHost.PlaceColors[0]), Log);
-			Assert.Equal(GameHost.PlaceColors[0], Part<Image>(header, "_resultDataBlock/_glow").color);
+			var view = screens().currentScreen.GetComponentInChildren<MVCS.View.PostCombat.PostCombatView>();
+			Assert.True(RunUntil(() => Part<Image>(view.HeaderWidget, "_resultDataBlock/_backgroundLeft").color == GameHost.PlaceColors[0]), Log);
+			Assert.Equal(GameHost.PlaceColors[0], Part<Image>(view.HeaderWidget, "_resultDataBlock/_glow").color);
+
+			var places = new (Color, Color?, string, Color)[]
+			{
+				(GameHost.PlayerColor, GameHost.PlaceColors[0], "I", GameHost.WinnerPlaceColor), (GameHost.EnemyColor, GameHost.PlaceColors[1], "2", GameHost.WinnerPlaceColor),
+				(GameHost.EnemyColor, GameHost.PlaceColors[2], "3", GameHost.WinnerPlaceColor), (GameHost.EnemyColor, null, "4", GameHost.LooserPlaceColor),
+			};
+			Tests.Menu.PopupJobTests.Click(view.ModeTabController.tabButtons[(int)MVCS.View.PostCombat.PostCombatMode.PlayersList], "");
+			Assert.Equal(places, view.PlayersListInfoPanel.GetComponentsInChildren<MVCS.View.PostCombat.PostCombatPlayerListElement>().Select(row => Place(row, "_nameText")));
+
+			(Color, Color?, string, Color)[] shared = null;
+			Color sharedHeader = Color.clear;
+			var made = new Tests.Screens.SnapshotMade<Game.Snapshot.PostCombatSnapshotScoreView>(snapshot =>
+			{
+				shared = snapshot.GetComponentsInChildren<Game.Snapshot.BattleScoreTeammateView>().Select(row => Place(row, "_playerNameText")).ToArray();
+				sharedHeader = Part<Image>(snapshot, "_header/_resultDataBlock/_backgroundLeft").color;
+			});
+			Tests.Menu.PopupJobTests.Click(view, "ShareButton");
+			Assert.True(RunUntil(() => made.Held && made.View == null && view.ShareButton.enabled), Log);
+			Assert.Equal(places, shared);
+			Assert.Equal(GameHost.PlaceColors[0], sharedHeader);
 			Assert.DoesNotContain(AppJobs.Host.Log.Skip(from), line => line.StartsWith("Exception"));
+		}
+
+		// A free-for-all row as it shows: its name's colour, its crown's (none where it hides) and its
+		// place's number in its colour.
+		private static (Color, Color?, string, Color) Place(Component row, string name)
+		{
+			Image crown = Part<Image>(row, "_crown/_winnerCrown/_image");
+			Text place = Part<Text>(row, "_crown/_position");
+			return (Part<Text>(row, name).color, crown.gameObject.activeSelf ? crown.color : (Color?)null, place.text, place.color);
 		}
 
 		// The minimap of the bot match's location: the player's mech at its base and the zone,

@@ -259,16 +259,19 @@ namespace Tests.Screens
 
 	/// <summary>
 	/// The settings a snapshot's agent gives the view of the snapshot (the mail its view takes), and
-	/// the view of the class the snapshot holds then.
+	/// the view of the class the snapshot holds then; what is given runs with that view as it is
+	/// drawn (the settings taken, at the end of the frame, before the agent renders it).
 	/// </summary>
 	internal sealed class SnapshotMade<T> : Game.Mail.IMailSubscriber<Game.Snapshot.SnapshotSettingsChanged> where T : Component
 	{
 		public Game.Snapshot.SnapshotSettings Settings;
 		public T View;
 		public bool Held;
+		private readonly System.Action<T> _drawn;
 
-		public SnapshotMade()
+		public SnapshotMade(System.Action<T> drawn = null)
 		{
+			_drawn = drawn;
 			Game.Mail.MailMessenger.Subscribe(this);
 		}
 
@@ -278,6 +281,9 @@ namespace Tests.Screens
 			View = Object.FindObjectOfType<T>();
 			Held = View != null;
 			Game.Mail.MailMessenger.Unsubscribe(this);
+			T view = View;
+			if (_drawn != null && Held)
+				Game.Core.ApplicationContext.CoroutineRunner.ExecuteAtEndOfFrame(() => _drawn(view));
 		}
 	}
 
