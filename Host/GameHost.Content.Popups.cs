@@ -111,7 +111,8 @@ namespace Host
 			// The rename popup checks the name typed when its field's editing ends.
 			Popup("UI/Popups/ChangeNicknamePopup", null, ("_inputText.onEndEdit", new Handler("OnInputLostFocus")));
 
-			Popup("UI/Popups/BuffConflictPopup", "MVCS.View.Buffs.BuffConflictPopupView");
+			// The buff conflict popup colours the new buff's values as better (or as good) or worse.
+			Popup("UI/Popups/BuffConflictPopup", "MVCS.View.Buffs.BuffConflictPopupView", ("_goodChangeColor", Color.green), ("_badChangeColor", Color.red));
 			Popup("UI/Popups/BuffInfoPopup", "MVCS.View.Buffs.BuffInfoPopupView");
 			Popup("UI/Popups/BuffShopDetailsPopup", "MVCS.View.Buffs.BuffShopDetailsPopupView");
 			Popup("UI/Popups/ChangeDuelTeamLeaderPopup", "GameUI.DuelChangeTeamLeaderPopup");

@@ -49,6 +49,11 @@ namespace Host
 
 			// The monopoly lottery's dice, a 3D object its widget copies and renders.
 			Component dice = Build("UI/Gacha/Dice", "MVCS.View.Gacha.Lottery.Widgets.DiceController");
+			// Its angle for each face (1 to 6), which turns that face the same way as it lands; its
+			// spin's and hop's curves, blank as a new asset holds them.
+			SetPath(dice, "_angleByEdge", new[] { Vector3.zero, new Vector3(0, 0, -90), new Vector3(0, 90, 0), new Vector3(0, -90, 0), new Vector3(0, 0, 90), new Vector3(0, 180, 0) });
+			SetPath(dice, "_animationProperties._spinSpeed", new AnimationCurve());
+			SetPath(dice, "_animationProperties._hopHeight", new AnimationCurve());
 			// The controls the garage puts over its mechs' slots, each a button.
 			Component slotControl = Build("UI/Garage/MechSlotControl", "GameUI.MechSlotFollowingControl", ("mech3DList", null), ("gameObject", new Handler("OnClick")));
 
@@ -169,6 +174,8 @@ namespace Host
 				Build("UI/ListElements/" + element, ClassNamed(element).FullName);
 			// A buff's row shows its price.
 			SetPath(Loaded<GameUI.BuffListElement>("UI/ListElements/BuffListElement"), "_prices", new[] { new Part("UnityEngine.UI.Text") });
+			// The buff shop shows the count of the active buffs.
+			SetPath(Loaded<MVCS.View.Buffs.BuffShopView>("UI/Screens/BuffShop"), "_activeBuffsCount", new[] { new Part("UnityEngine.UI.Text") });
 			// The quest rows named otherwise: the common one is the base row.
 			Build("UI/ListElements/CommonQuestListElement", "GameUI.BaseQuestListElement");
 			Build("UI/ListElements/YouTubeQuestListElement", "GameUI.YoutubeQuestListElement");

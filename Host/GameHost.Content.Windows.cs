@@ -94,6 +94,9 @@ namespace Host
 				var buy = (Component)ValueAt(button, "_buyState");
 				Listen(buy, buy.gameObject, new Handler("OnBuyClicked"));
 			}
+			// The profile's presets row: a button for each preset with mechs, a click showing its mechs.
+			SetPath(OnScreen<GameUI.ProfileScreenPart>(Screens.Profile), "_presetsPanel._buttons",
+				Enumerable.Repeat(new Part("GameUI.Presets.BasePresetsChooseButton", ("gameObject", new Handler("OnSelected"))), 3).ToArray());
 		}
 
 		// The offers: the garage's button to the offers screen (its badge counting the unread

@@ -223,6 +223,7 @@ namespace Host
 			RegisterSocial();
 			RegisterWindows();
 			RegisterScreenButtons();
+			RegisterGacha();
 			RegisterBattleAssets();
 		}
 

@@ -89,7 +89,7 @@ namespace Tests.Menu
 		{
 			Reply("buff/shop", new BattleMechs.Client.Message.Buff.BuffsInfoMessage
 			{
-				BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo> { Buff("armor"), Buff("speed") },
+				BuffInfos = new Collection<BattleMechs.Client.Message.Buff.BuffInfo> { Buff("armor", 20, 5), Buff("speed", 10, 10) },
 				PlayerBuffs = new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage(),
 			});
 			Reply("buff/activate", new BattleMechs.Client.Message.Buff.BuffActivateConflictMessage
@@ -105,9 +105,11 @@ namespace Tests.Menu
 			});
 		}
 
-		private static BattleMechs.Client.Message.Buff.BuffInfo Buff(string id)
+		// A battle buff with its personal and clan percentages.
+		private static BattleMechs.Client.Message.Buff.BuffInfo Buff(string id, decimal personal, decimal clan)
 		{
-			return new BattleMechs.Client.Message.Buff.BuffInfo { Id = id, Classifier = id, Type = "Battle", ShowInShop = true, Prices = new Collection<IdWithLong> { new IdWithLong { id = "HARD", value = 50 } } };
+			return new BattleMechs.Client.Message.Buff.BuffInfo { Id = id, Classifier = id, Type = "Battle", Percentage = personal, ClanPercentage = clan, ShowInShop = true,
+				Prices = new Collection<IdWithLong> { new IdWithLong { id = "HARD", value = 50 } } };
 		}
 
 		private static LuckyHappening RefreshedLottery(DiContainer container)
@@ -214,8 +216,10 @@ namespace Tests.Menu
 			public BattleMechs.Client.Message.Buff.BuffActivateConflictMessage Conflict;
 		}
 
-		// The buff shop screen lists its buffs with their prices; a buff's buy button activates it,
-		// and the conflict shows its popup, whose buy button replaces the active buff with the new one.
+		// The buff shop screen lists its buffs with their prices, in their type's colour, and counts the
+		// active ones; a buff's buy button activates it, and the conflict shows its popup, the new
+		// buff's values coloured better or worse, whose buy button replaces the active buff with the
+		// new one.
 		[AppJob]
 		public void TheBuffShopListsItsBuffsAndAConflictingActivationReplacesTheActiveBuffFromItsPopup()
 		{
@@ -240,6 +244,9 @@ namespace Tests.Menu
 			GameUI.BuffListElement[] rows = null;
 			Assert.True(RunUntil(() => (rows = UnityEngine.Object.FindObjectsOfType<GameUI.BuffListElement>()).Length == 2), Log);
 			Assert.All(rows, row => Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "50"));
+			Assert.All(rows, row => Assert.Equal(global::Host.GameHost.BuffColor(BuffShopMode.Battle), row.transform.Find("_bg").GetComponent<UnityEngine.UI.Image>().color));
+			Func<string> count = () => UnityEngine.Object.FindObjectOfType<MVCS.View.Buffs.BuffShopView>().transform.Find("_activeBuffsCount0").GetComponent<UnityEngine.UI.Text>().text;
+			Assert.Equal("0", count());
 
 			// The armor's buy button (the first row the shop lists).
 			var buy = rows[0].GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_buyInactiveButton");
@@ -252,9 +259,14 @@ namespace Tests.Menu
 
 			MVCS.View.Buffs.BuffConflictPopupView popup = null;
 			Assert.True(RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<MVCS.View.Buffs.BuffConflictPopupView>()) != null && popup.gameObject.activeInHierarchy), Log);
+			Func<string, UnityEngine.UI.Text> value = name => popup.transform.Find(name).GetComponent<UnityEngine.UI.Text>();
+			Assert.Equal(("20%", Color.green), (value("_newPersonal").text, value("_newPersonal").color));
+			Assert.Equal(("5%", Color.red), (value("_newClan").text, value("_newClan").color));
+			Assert.Equal(global::Host.GameHost.BuffColor(BuffShopMode.Battle), popup.transform.Find("_color").GetComponent<UnityEngine.UI.Image>().color);
 			PopupJobTests.Click(popup, "_buyButton");
 			Assert.True(RunUntil(() => popup == null && shop.Active.Count == 1), Log);
 			Assert.Equal("armor", shop.Active[0].id);
+			Assert.Equal("1", count());
 		}
 	}
 

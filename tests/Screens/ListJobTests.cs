@@ -58,6 +58,10 @@ namespace Tests.Screens
 				new ShardInfoMessage { Id = "shard_gun", SellPriceSoft = 10, SkuList = new Collection<string> { "shards_gun" } },
 			} };
 			garage.products.productsLite = new Collection<ProductLiteMessage> { new ProductLiteMessage { sku = "shards_gun", productType = "SHARDS", amount = 10, price = 1.99 } };
+			// Two presets bought, each with a walker in its hangar.
+			garage.fullPlayer.HangarPresetsCount = 2;
+			garage.customParamsMessage.HangarPresetsConfig.HangarPresetsMaxCount = 2;
+			garage.fullPlayer.mechs = new Collection<MechMessage>(new[] { 0, 1 }.Select(preset => new MechMessage { id = "walker-p" + preset, itemId = global::Host.GameHost.MechType, level = 1, rank = 1, presetIndex = preset }));
 			Reply("garagewithtypes2", garage);
 			// The walker its shards buy.
 			Reply("mech/buy", new MechBuyMessage { mechMessage = new MechMessage { id = "walker-2", itemId = global::Host.GameHost.MechType, level = 1, rank = 1 } });
@@ -97,7 +101,7 @@ namespace Tests.Screens
 				Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile> { new BattleMechs.Client.Api.V1.Clans.PlayerProfile { Player = Pilot(Me, 2) }, new BattleMechs.Client.Api.V1.Clans.PlayerProfile { Player = Pilot("p2", 5) } },
 			});
 			Reply("player/viewinfo/" + Me, new PlayerViewMessage { name = "Pilot", tag = "PILOT", level = 2,
-				mechs = new Collection<MechViewMessage> { new MechViewMessage { typeId = global::Host.GameHost.MechType, level = 1, rank = 1, equipments = new Collection<IdWithType>() } } });
+				mechs = new Collection<MechViewMessage>(new[] { 0, 1 }.Select(preset => new MechViewMessage { typeId = global::Host.GameHost.MechType, level = 1, rank = 1, PresetIndex = preset, equipments = new Collection<IdWithType>() })) });
 		}
 
 		private static ScreensManager Manager
@@ -237,16 +241,22 @@ namespace Tests.Screens
 			popup.Close();
 		}
 
-		// The profile's share button makes the profile's snapshot: its agent gives its view the
-		// player's profile and renders it.
+		// The profile's preset buttons show each preset's mechs; its share button makes the profile's
+		// snapshot: its agent gives its view the player's profile and renders it.
 		[AppJob]
-		public void TheProfilesShareMakesItsSnapshot()
+		public void TheProfilesPresetButtonsSwitchItsMechsAndItsShareMakesItsSnapshot()
 		{
 			Open(Screen.Profile, () => UIScreen.Show(Screen.Profile, new Dictionary<string, string> { { "player_id", Player.id } }));
 			var part = Manager.currentScreen.GetComponentInChildren<ProfileScreenPart>();
 			Assert.True(RunUntil(() => Rows<UnityEngine.UI.Text>(part).Contains("Pilot")), Log);
-			var made = new SnapshotMade<ProfileSnapshot>();
+			System.Func<int[]> presets = () => part.transform.Find("_mechsPanel").GetComponentsInChildren<ProfileMechListElement>().Select(mech => mech.Mech.PresetIndex).ToArray();
+			Assert.True(RunUntil(() => presets().SequenceEqual(new[] { 0 })), Log);
 			int from = AppJobs.Host.Log.Count;
+
+			MenuWindowJobTests.Click(part.GetComponentsInChildren<GameUI.Presets.BasePresetsChooseButton>()[1]);
+
+			Assert.True(RunUntil(() => presets().SequenceEqual(new[] { 1 })), Log);
+			var made = new SnapshotMade<ProfileSnapshot>();
 
 			Tests.Menu.PopupJobTests.Click(part, "_btnShare");
 

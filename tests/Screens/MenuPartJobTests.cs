@@ -65,10 +65,12 @@ namespace Tests.Screens
 			Reply("equipment/get/gun-2", new Equipment { id = "gun-2", itemId = "gun", level = 1, rank = 1, slotNumber = -1 });
 			Reply("equipment/all", garage.fullPlayer.equipment);
 
-			// The permanent festival, its entry point the hangar's; each chest's roll of two rewards.
+			// The permanent festival, its entry point the hangar's, with its link; each chest's roll of
+			// two rewards.
 			garage.customParamsMessage.GarageBadgesSettings.GarageBadgeMessages.Add(new GarageBadgeMessage
 			{
 				Id = "permanent", GachaPresetType = "PERMANENT_GACHA", EntryPoint = global::Host.GameHost.FestivalEntryPoint,
+				ExternalLinks = new ExternalLinks { link = "https://festival.example/", styleKey = global::Host.GameHost.LinkStyle },
 				DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
 			});
 			Reply("gacha/container/list/PERMANENT_GACHA", new GachaClientSettings
@@ -76,7 +78,7 @@ namespace Tests.Screens
 				Gachas = new Collection<GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new GachaContainerSettings
 				{
 					Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = global::Host.GameHost.FestivalCurrency, value = 10 },
-					Items = new List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100 }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
+					Items = new List<RewardItemMessage> { new RewardItemMessage { chestId = "soft", deltaSoft = 100, rarity = Rarity.Rare }, new RewardItemMessage { chestId = "hard", deltaHard = 5 } },
 				})),
 				PermaGachaBonusSettings = new PermaGachaBonusSettings(),
 			});
@@ -310,7 +312,9 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => part.equipmentsListView.SelectedItemIndex == 0 && !part.equipmentsListView.Focusing), Log);
 		}
 
-		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards.
+		// The festival's entry point in the hangar opens the festival, whose roll shows its rewards,
+		// each in its rarity's colour (a rare one's, the third rank's), and whose link's button opens
+		// its link.
 		[AppJob]
 		public void TheFestivalEntryPointOpensTheFestivalsRoll()
 		{
@@ -323,6 +327,14 @@ namespace Tests.Screens
 			FestivalRollElement[] rolls = null;
 			Assert.True(RunUntil(() => (rolls = Part<FestivalScreenPart>().GetComponentsInChildren<FestivalRollElement>()).Length > 0), Log);
 			Assert.Contains(rolls[0].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == UIUtils.GetFormattedStringForMoney(100));
+			// Its background and frame.
+			var element = rolls[0].transform.Find("_element");
+			Color rare = Game.Utils.PromotionUtils.GetLevelColor32(2);
+			Assert.Equal((rare, rare), (element.Find("_bgImage").GetComponent<UnityEngine.UI.Image>().color, element.Find("_glowFrame").GetComponent<UnityEngine.UI.Image>().color));
+
+			Tests.Menu.PopupJobTests.Click(Part<FestivalScreenPart>(), "_socialButton." + global::Host.GameHost.LinkStyle);
+
+			Assert.Contains("https://festival.example/", Application.OpenedUrls);
 		}
 
 		// The start button, with a new game mode on, offers the modes; the new mode's hint button

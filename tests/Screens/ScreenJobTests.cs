@@ -4,6 +4,7 @@ using System.Linq;
 using Game.Core;
 using GameUI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static Tests.AppJobs;
 using Screen = GameUI.ScreensManager.Screens;
@@ -127,6 +128,8 @@ namespace Tests.Screens
 					GachaPresetType = preset,
 					DateRangeWithId = new BattleMechs.Client.Message.DateRangeWithId { id = preset, fromTime = 0, toTime = long.MaxValue / 2 },
 				});
+			// The lottery's tokens, a roll's price.
+			garage.fullPlayer.festivalMoney = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong> { new BattleMechs.Client.Message.IdWithLong { id = "token", value = 10 } };
 			garage.customParamsMessage.RegularChestsEnabled = true;
 			garage.customParamsMessage.BattleChestsEnabled = true;
 			Reply("garagewithtypes2", garage);
@@ -135,8 +138,8 @@ namespace Tests.Screens
 			// items its roll shows.
 			Func<BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage>> rewards = () => new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage>
 			{
-				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r1", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 100 } },
-				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r2", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 200 } },
+				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r1", Rarity = "RARE", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 100 } },
+				new BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage { Id = "r2", Rarity = "SELDOM", ContentItemInfo = new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 200 } },
 			};
 			Func<string, string, string, BattleMechs.Client.Message.Gacha.GachaContainerSettings> container = (id, view, chest) => new BattleMechs.Client.Message.Gacha.GachaContainerSettings
 			{
@@ -148,6 +151,10 @@ namespace Tests.Screens
 			{
 				Gachas = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings> { container("cards", "CARDS", null), container("wheel", "WHEEL_OF_FORTUNE", null), container("monopoly", "MONOPOLY", null) },
 			});
+			// The monopoly's roll moves one step on, to the second card.
+			var moved = container("monopoly", "MONOPOLY", null);
+			moved.Monopoly.CurrentPosition = 1;
+			Reply("gacha/container/open", new BattleMechs.Client.Message.PlayerRewardMessage { Rewards = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.Reward.GachaRewardMessage> { rewards()[1] }, OverrideContainer = moved });
 			Reply("gacha/container/list/PERMANENT_GACHA", new BattleMechs.Client.Message.Gacha.GachaClientSettings
 			{
 				Gachas = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings> { container("bronze", null, "BRONZE"), container("silver", null, "SILVER"), container("golden", null, "GOLDEN") },
@@ -293,6 +300,49 @@ namespace Tests.Screens
 				Assert.True(RunUntil(() => Showing(Screen.Squad) && Manager.currentScreen.GetComponentInChildren<MVCS.View.Buffs.BattleBuffElement>() != null), Log);
 				Assert.Single(Manager.currentScreen.GetComponentsInChildren<MVCS.View.Buffs.BattleBuffElement>());
 			});
+		}
+
+		// The monopoly lottery, opened from its container in the lottery list, shows its cards' backs in
+		// their rarity's colour; its roll throws the dice, which lands on the face of the server's move,
+		// and the chip moves on to the card won, which the reward popup shows in its rarity's glow.
+		[AppJob]
+		public void AMonopolyRollLandsTheDiceOnItsFaceAndMovesTheChip()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			int from = AppJobs.Host.Log.Count;
+			Menu.Resolve<MVCS.Controller.ShowLotteryListSignal>().Dispatch();
+			Assert.True(RunUntil(() => Showing(Screen.LotteryList)), Log);
+			var list = Manager.currentScreen.GetComponentInChildren<MVCS.View.Gacha.List.LotteryListView>();
+			Func<Component, string, Transform[]> named = (under, name) => under.GetComponentsInChildren<Transform>().Where(t => t.name == name).ToArray();
+			Assert.True(EventSystem.Click(named(list, "#normal")[2].gameObject));
+			Assert.True(EventSystem.Click(named(list, "#setWidget")[0].Find("#button").gameObject));
+
+			Assert.True(RunUntil(() => Showing(Screen.MonopolyLottery)), Log);
+			var view = Manager.currentScreen.GetComponentInChildren<MVCS.View.Gacha.Lottery.MonopolyLotteryView>();
+			Assert.Equal(new[] { "RARE", "SELDOM" }.Select(global::Host.GameHost.RarityColor), named(view, "#rarityBack").Select(back => back.GetComponent<WWR.UI.Components.TintSwitcher>()).Where(back => back != null)
+				.Select(back => back.GetComponent<UnityEngine.UI.Image>().color));
+			Func<string> steps = () => named(view, "#stepToFinish")[0].Find("#value").GetComponent<UnityEngine.UI.Text>().text;
+			Assert.Equal("2", steps());
+
+			Assert.True(EventSystem.Click(named(view, "#roll-button")[0].gameObject));
+
+			GenericRewardPopup reward = null;
+			Assert.True(RunUntil(() => (reward = UnityEngine.Object.FindObjectOfType<GenericRewardPopup>()) != null), Log);
+			// The dice landed on the face of the one step, turned as that face lands.
+			var dice = UnityEngine.Object.FindObjectsOfType<MVCS.View.Gacha.Lottery.Widgets.DiceController>().Single();
+			Assert.True(Vector3.Angle(dice.GetComponentsInChildren<Transform>().Single(t => t.name == "_rotataionTransform").rotation * Vector3.right, Vector3.right) < 1);
+			Assert.Equal("1", steps());
+			var marker = named(view, "#positionMarker").Where(t => t.parent.name == "#normalCardState").Select(t => t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash);
+			Assert.Equal(new[] { Animator.StringToHash("fade-out"), Animator.StringToHash("fade-in") }, marker);
+			Assert.Equal(global::Host.GameHost.RarityColor("SELDOM"), reward.transform.Find("_glowImage").GetComponent<UnityEngine.UI.Image>().color);
+			Tests.Menu.PopupJobTests.Click(reward, "#confirmButton");
+			Assert.True(RunUntil(() => reward == null && named(view, "#roll-button").Length == 1), Log);
+			Assert.Equal("", Exceptions(from));
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => Showing(Screen.LotteryList)), Log);
+			Input.PressKey(KeyCode.Escape);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
 		}
 
 		// The garage's 3D scene shows a model of each of the player's two mechs.
