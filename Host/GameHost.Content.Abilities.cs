@@ -26,8 +26,8 @@ namespace Host
 		private static void RegisterAbilities()
 		{
 			Ability("jumper", "Game.Abilities.JumpAbility", View, ("_duration", 1f), ("_activateCooldown", 2f));
-			// The rush's shield is the equipment of slot 0.
-			Ability("rhino", "Game.Abilities.RhinoRushAbility", View, ("_equipmentSlotIndex", new[] { 0 }));
+			// The rush's shield is the equipment of slot 0; the weapon of slot 1 is locked while it lasts.
+			Ability("rhino", "Game.Abilities.RhinoRushAbility", View, ("_equipmentSlotIndex", new[] { 0 }), ("_blockWeaponSlotIndexes", new[] { 1 }));
 			// The siege also makes the mech half as tough again, through its mutator (off until the siege is on).
 			Ability("bastion", "Game.Abilities.BastionSiegeAbility", View, ("_massModifier", 3f),
 				("mutatorComponents", new[] { new Part("Game.Mutator.MechMutator", ("healthMutator", 50), ("enabled", false)) }));
@@ -46,8 +46,8 @@ namespace Host
 			Ability("charger", "Game.Abilities.NetworkAbilityWithCharges", new Part("AbilityViewWithCharges", ("_abilityChargeView", new Part("AbilityChargeViewWithBar"))),
 				("_duration", 1f), ("_maxChargesCount", 2), ("_chargeRegenerationTime", 5f));
 			// The shield: ready for a click, then on for a while (its shield shown), then cooling
-			// down on the ability's timer; its control shows the panel of each state, whose click
-			// passes on to the ability.
+			// down on the ability's timer; its control shows the panel of each state (the time left
+			// on and cooling down), whose click passes on to the ability.
 			Component shieldAbility = Ability("shield", "Game.Abilities.NetworkAbilityCustomizable", null);
 			GameObject shield = Child(shieldAbility.gameObject, "Shield");
 			shield.SetActive(false);
@@ -60,11 +60,7 @@ namespace Host
 					("_components", new[] { new Part("Game.Abilities.Components.EnableDisableComponent", ("_gameObjects", new[] { shield })) })),
 				new Part("Game.Abilities.States.AbilityStateWithTimer", ("_id", "Cooldown"), ("_forceNew", true)),
 			});
-			Component control = Build("UI/Abilities/shield", "GameUI.Gameplay.Abilities.AbilityCustomizableController");
-			var panels = new[] { ("Ready", ""), ("Shield", "WithDuration"), ("Cooldown", "WithTimer") };
-			SetPath(control, "_idAbilityStateControllerPairs", Array.ConvertAll(panels, panel => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(("_id", panel.Item1),
-				("_abilityStateController", Built(BlankChild(control.gameObject, panel.Item1), "GameUI.Gameplay.Abilities.States.AbilityUiState" + panel.Item2 + "Controller",
-				("gameObject", new Handler("OnClick")))))));
+			StatePanels(Build("UI/Abilities/shield", "GameUI.Gameplay.Abilities.AbilityCustomizableController"), ("Ready", ""), ("Shield", "WithDuration"), ("Cooldown", "WithTimer"));
 			// The dash pushes the mech along its move direction, the glide lifts it off the ground;
 			// each uses a charge.
 			Ability("dash", "Game.Abilities.DashAbility", new Part("AbilityViewWithCharges", ("_abilityChargeView", new Part("AbilityChargeViewWithBar"))),
@@ -103,6 +99,12 @@ namespace Host
 		// The control of an ability that has no states: its view.
 		private static readonly Part View = new Part("AbilityView");
 
+		// The colour of a control's icon (an ability's, a weapon's) while it cannot act: dimmed.
+		private static Color DisabledIcon
+		{
+			get { return Color.gray; }
+		}
+
 		// A mech of the type with its weapons' mount points and its hangar model, carrying the
 		// ability of the class with the values given, and the ability's control (the view given,
 		// whose button starts it) at its UIPrefabPath, the type.
@@ -113,8 +115,19 @@ namespace Host
 			mech.AddComponent<PhotonView>();
 			Built(mech, "NetMech");
 			if (view != null)
-				Build("UI/Abilities/" + type, view.ClassName, view.Values.Append(("_button", new Handler("OnClick"))).ToArray());
+				Build("UI/Abilities/" + type, view.ClassName, view.Values.Append(("_button", new Handler("OnClick"))).Append(("_disabledIcon", DisabledIcon)).ToArray());
 			return Built(mech, className, values.Concat(new (string, object)[] { ("_uiPrefabPath", type), ("_isEnabled", true) }).ToArray());
+		}
+
+		// A customizable ability's control's panel for each of its ability's states (its id and the
+		// kind of the state: a state with a duration, a timer or a cooldown shows its time left on a
+		// bar), whose click passes on to the ability.
+		private static void StatePanels(Component control, params (string Id, string Kind)[] panels)
+		{
+			SetPath(control, "_idAbilityStateControllerPairs", Array.ConvertAll(panels, panel => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(("_id", panel.Id),
+				("_abilityStateController", Built(BlankChild(control.gameObject, panel.Id), "GameUI.Gameplay.Abilities.States.AbilityUiState" + panel.Kind + "Controller",
+				new (string, object)[] { ("gameObject", new Handler("OnClick")) }.Concat(panel.Kind.Length == 0 ? new (string, object)[0]
+					: new (string, object)[] { ("_abilityStateWithDurationView._durationViewDelegates", Bar()) }).ToArray())))));
 		}
 	}
 }

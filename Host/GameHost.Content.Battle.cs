@@ -146,7 +146,7 @@ namespace Host
 			// the button's delay controller, which the pad reads.
 			GameObject pad = BlankChild((GameObject)ValueAt(ui, "_hud"), "LookPad");
 			Component lookPad = Built(pad, "WeaponLookPad", ("_fireAllBtn._touchPad", pad),
-				("_weaponManager", new Part("WeaponButtonsController", ("_fireButtons", Array.ConvertAll(new Part[4], none => new Part("Game.UI.WeaponButton"))))));
+				("_weaponManager", new Part("WeaponButtonsController", ("_fireButtons", Array.ConvertAll(new Part[4], none => new Part("Game.UI.WeaponButton", WeaponButtonColors))))));
 			var fireAll = (Component)ValueAt(lookPad, "_fireAllBtn");
 			var events = fireAll.gameObject.AddComponent<EventTrigger>();
 			foreach (var type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
@@ -163,6 +163,12 @@ namespace Host
 			// on it, its picture drawn by a renderer.
 			Part slot = new Part("SpawnElementView", ("_mechSlot._renderer", new Part("EquipmentRenderer")), ("_mechSlot", new Handler("OnClick")));
 			Component spawnPanel = Built(Child(ui.gameObject, "SpawnPanel"), "SpawnPanel", ("SpawnElementsView", Enumerable.Repeat(slot, HangarSlots).ToArray()));
+			// Each slot shows its mech's picture (its renderer's) and its name and level.
+			foreach (Component element in (Array)ValueAt(spawnPanel, "SpawnElementsView"))
+			{
+				((List<UnityEngine.UI.RawImage>)ValueAt(element, "_mechSlot._mechSprites")).Add(((Component)ValueAt(element, "_mechSlot._renderer")).GetComponent<UnityEngine.UI.RawImage>());
+				SetPath(element, "_mechSlot._mechInfos", new Part("ItemNameAndLevelBlock"));
+			}
 			// Its spawn point button, with the beacon it shows, is hidden but in the modes with a map.
 			var pointButton = (GameObject)ValueAt(spawnPanel, "_selectPointButton");
 			((Component)ValueAt(spawnPanel, "_pointKohBeaconProvider")).transform.SetParent(pointButton.transform, false);
@@ -186,6 +192,10 @@ namespace Host
 			GameObject area = Child(zone, "Area");
 			area.AddComponent<Projector>().material = new Material("ZoneArea");
 			Built(zone, "CaptureZone", ("neutralRay", ray), ("neutralZone", area), ("zonesVisibleDistance", 100f), ("zoneToAlphaTime", 2f));
+			// Its ray and area take the colour of who holds it: no one, the player's team (its allies'
+			// colour), the enemy (its enemies'), or the colour of the zone to be opened next.
+			foreach (var (field, color) in new[] { ("neutralColor", Color.white), ("friendColor", FriendColor), ("foeColor", EnemyColor), ("nextColor", Color.yellow) })
+				SetPath(zone.GetComponent<CaptureZone>(), field, color);
 
 			// The multi-kill banner the match context puts up, with its sound of a streak.
 			Build("UI/InfoElements/MultiKill", "GameUI.MultiKillView", ("_clips", new[] { new AudioClip() }));
@@ -310,5 +320,10 @@ namespace Host
 				MapZones(level);
 			level.SetActive(true);
 		}
+
+		// A weapon button's colours: its icon dimmed while none of its weapons can shoot, its number
+		// (a keyboard's) bright while the button is among those fired together, dim while not.
+		private static readonly (string, object)[] WeaponButtonColors = { ("_disabledIconColor", DisabledIcon),
+			("_statusIndicator.selectedTextColor", Color.white), ("_statusIndicator.deselectedTextColor", Color.gray) };
 	}
 }

@@ -55,6 +55,11 @@ namespace Host
 			Built(BlankChild(target, "Crosshair"), "Game.UI.ContextCrosshair", ("_highlightSecondsCount", 0.5f));
 			Component lockView = Built(BlankChild(target, "Lock"), "Game.UI.LockTargetView", ("_btn", new Handler("OnClickNext")));
 			Limits((Component)ValueAt(lockView, "_lockLimits"));
+			// The target's overlays show their parts while the target is on the screen, and hide
+			// them when it leaves it.
+			foreach (string overlay in new[] { "Marker", "LockingMarker", "Crosshair" })
+				Limits(target.transform.Find(overlay).GetComponent<ViewportDependentObject>());
+			Limits((Component)ValueAt(lockView, "_doubleMarker"));
 
 			// The player's own gauges: health, energy shield and speed.
 			Built(BlankChild(hud, "Health"), "GameUI.PlayerHealthBar", ("_healthBarController._healthBarView._hitPointsViewDelegates", Bar()));
@@ -63,6 +68,13 @@ namespace Host
 			// The player's healer indicator, shown while its mech carries a heal weapon.
 			Built(BlankChild(hud, "Healer"), "GameUI.PlayerHealerInfo",
 				("_healerInfoController._healerInfoView._isHealerViewDelegates", new[] { new Part("GameUI.Tools.BoolViewDelegates.GameObjectBoolViewDelegate") }));
+			// The health bars (the markers', the target's and the player's) also show the heal
+			// limit and a mark once healed up to it, the shield bars a mark while the shield is up;
+			// each bar's view shows only while it has a mech, or a shield.
+			foreach (Component health in hud.GetComponentsInChildren<GameUI.HealthBarController>(true).Concat(marker.GetComponentsInChildren<GameUI.HealthBarController>(true)))
+				BarViews((Component)ValueAt(health, "_healthBarView"), ("_healLimitViewDelegates", Bar()), ("_healLimitAchievedViewDelegates", Shown()));
+			foreach (Component shield in hud.GetComponentsInChildren<GameUI.EnergyShieldBarController>(true))
+				BarViews((Component)ValueAt(shield, "_energyShieldBarView"), ("_activeDelagates", Shown()));
 
 			// The match's resurrection tokens, shown in every state of the panel and the player's
 			// mech, what a kill brings, and the notice of a mech brought back.
@@ -104,7 +116,22 @@ namespace Host
 			return new[] { new Part("GameUI.Tools.ValueViewDelegates.ImageFloatValueViewDelegate") };
 		}
 
-		// The two edges of a lock's limits, about its target.
+		// A mark shown while what it marks holds.
+		private static Part[] Shown()
+		{
+			return new[] { new Part("GameUI.Tools.BoolViewDelegates.GameObjectBoolViewDelegate") };
+		}
+
+		// A bar's view with the views given, shown only while its bar has what it shows (its own
+		// object the view of that).
+		private static void BarViews(Component view, params (string Field, object Value)[] values)
+		{
+			foreach (var value in values)
+				SetPath(view, value.Field, value.Value);
+			SetPath(view, "_availabilityViewDelegates", new GameUI.Tools.BoolViewDelegates.BoolViewDelegate[] { view.gameObject.AddComponent<GameUI.Tools.BoolViewDelegates.GameObjectBoolViewDelegate>() });
+		}
+
+		// The two edges of a target's overlay (a lock's limits, a marker, the crosshair), about its target.
 		private static void Limits(Component limits)
 		{
 			SetPath(limits, "_elements", new[] { BlankChild(limits.gameObject, "Left"), BlankChild(limits.gameObject, "Right") });

@@ -81,7 +81,8 @@ namespace Host
 
 			// The HUD's notices and timers: the mode's name and the countdown before the start, the
 			// match's time left, the kills (four lines, each shown for five seconds: the killer,
-			// the weapon and the destroyed, in the colours of their sides), the multi-kill banner's
+			// the weapon and the destroyed, in the colours of their sides, or with no weapon behind
+			// it the destroyed alone, a text the localization passes on as it is), the multi-kill banner's
 			// place, the player's mech's critical damage, the connection's state, and the player's
 			// mech destroyed after the app was away half a minute.
 			var ui = Resources.Load<GameObject>("UI/GameplayUI").GetComponent<GameplayUI>();
@@ -91,6 +92,7 @@ namespace Host
 			Built(BlankChild(hud, "MatchTimer"), "Game.Match.MatchEndTimeoutProvider");
 			Part line = new Part("GameUI.MatchMessageDestroy", ("_timeToHide", 5f));
 			Built(BlankChild(hud, "Messages"), "GameUI.MatchMessageController", ("_destroyedByWeaponMessageFormat", "<color={0}>{1}</color> [{2}] <color={3}>{4}</color>"),
+				("_destroyedMessageFormat", "<color={0}>{1}</color> destroyed"),
 				("_multiKillMessageFormat", "{0} <color={1}>{2}</color>"), ("_config._playerColor", PlayerColor), ("_config._friendColor", FriendColor),
 				("_config._enemyColor", EnemyColor), ("_config._squadColor", SquadColor),
 				("_container#Line0", line), ("_container#Line1", line), ("_container#Line2", line), ("_container#Line3", line));

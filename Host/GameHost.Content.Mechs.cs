@@ -35,7 +35,7 @@ namespace Host
 
 			// The jump: pushed up off the ground (its root motion off, so that the push stays); a
 			// click in the air stops the rise; ready again a while after it lands.
-			SetPath(Customizable("leaper"), "_states", new[] { State("AbilityStateWaitForClick", "Ready"),
+			SetPath(Customizable("leaper", ("Ready", ""), ("Jump", ""), ("Hover", ""), ("Cooldown", "WithTimer")), "_states", new[] { State("AbilityStateWaitForClick", "Ready"),
 				State("AbilityStateWaitForClickOrGrounded", "Jump", ("_timeGuard", 1f), ("_stateIndexIfClicked", 2), ("_stateIndexIfGrounded", 3),
 					("_components", new[] { new Part(Components + "JumpComponent"), new Part(Components + "ApplyRootMotionComponent"),
 						new Part(Forces + "ForceAdderComponent", ("_forceMode", ForceMode.VelocityChange),
@@ -48,7 +48,7 @@ namespace Host
 			// emitter unfolded; the mech's destruction heals the allies around once more.
 			Func<string, Part> allies = component => new Part(Components + "Health." + component,
 				("_targetSelector", new Part(Components + "Health.SphereTargetSelector", ("_healthAffector._damageSlotIndex", 0))));
-			SetPath(Customizable("medic"), "_states", new[] { State("AbilityStateWaitForClick", "Ready", ("_components", new[] { allies("OnDestructionHealthAffectorComponent") })),
+			SetPath(Customizable("medic", ("Ready", ""), ("Heal", "WithDuration"), ("Cooldown", "WithTimer")), "_states", new[] { State("AbilityStateWaitForClick", "Ready", ("_components", new[] { allies("OnDestructionHealthAffectorComponent") })),
 				State("AbilityStateWithDuration", "Heal", ("_duration", 1f), ("_components", new[] { allies("HealthAffectorComponent"),
 					new Part(Components + "Health.PeriodicHealthAffectorComponent", ("_period", 0.5f),
 						("_targetSelector", new Part(Components + "Health.SelfTargetSelector", ("_healthAffector._damageSlotIndex", 0)))),
@@ -57,7 +57,7 @@ namespace Host
 
 			// The jammer: hidden, under the jammer's status effect, until its timer or a click ends
 			// it; its cloak shows to its own team, and its body hides from the other players.
-			Component stalker = Customizable("stalker");
+			Component stalker = Customizable("stalker", ("Ready", ""), ("Stealth", "WithTimer"), ("Cooldown", "WithDuration"));
 			GameObject body = Child(stalker.gameObject, "Body");
 			GameObject cloak = Child(stalker.gameObject, "Cloak");
 			cloak.SetActive(false);
@@ -72,7 +72,7 @@ namespace Host
 			// The swap: the weapon of slot 0 shoots while the one of slot 1 is held; a click swaps
 			// them (the one that comes up reloaded), and a while later, or at the next click, they
 			// swap back.
-			Component switcher = Customizable("switcher");
+			Component switcher = Customizable("switcher", ("Group0", ""), ("Group1", ""));
 			Type group = typeof(Game.Abilities.Components.Swap.SwappedGroupsController).GetNestedType("Group", BindingFlags.NonPublic);
 			Array groups = Array.CreateInstance(group, 2);
 			for (int i = 0; i < groups.Length; i++)
@@ -86,7 +86,7 @@ namespace Host
 			// The rush: each takes one of two charges, which come back one a second only once both
 			// are used; while it lasts a force pushes the mech on where it moves (its root motion
 			// off), heavier, hitting harder and aiming lower.
-			Component rusher = Customizable("rusher");
+			Component rusher = Customizable("rusher", ("Ready", ""), ("Rush", "WithDuration"), ("Cooldown", "WithCooldownAndCharges"));
 			SetPath(rusher, "_chargeContainer", new Part("Game.Abilities.States.Charges.ChargeContainerWithRegenerationThreshold",
 				("_charges", 2), ("_maxCharges", 2), ("_regenerationPeriod", 1f)));
 			SetPath(rusher, "_states", new[] { State("Charges.AbilityStateWaitForClickWithCharges", "Ready"),
@@ -96,6 +96,10 @@ namespace Host
 					new Part(Components + "MassModifier", ("_modifier", 2f)), new Part(Components + "OutgoingDamageModComponent", ("_outgoingDamageMod", 0.5f)),
 					new Part(Components + "AimHeightModifier", ("_modifier", -0.5f)) })),
 				State("Charges.AbilityStateWithCooldownAndCharges", "Cooldown", ("_cooldown", 0.5f)) });
+			// Its control watches the charges: their count and the time to the next one.
+			SetPath(Resources.Load<GameObject>("UI/Abilities/rusher").GetComponent<GameUI.Gameplay.Abilities.AbilityCustomizableController>(), "_continuousWatchersController._abilityContinouosWatchers",
+				new[] { new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerWatcher", ("_chargeContainerView._regenerationViewDelegates", Bar()),
+					("_chargeContainerView._chargeViewDelegates", new[] { new Part("GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate") })) });
 
 			// Each mech type's configurator names the mech's prefab and gives it its hit points and
 			// its speed shown in the menu; each mech clones the common components into itself.
@@ -110,10 +114,10 @@ namespace Host
 		}
 
 		// A mech of the type carrying a customizable ability with a timer of a second, and its
-		// control, whose click passes on to the ability.
-		private static Component Customizable(string type)
+		// control with the panels of its states given (StatePanels).
+		private static Component Customizable(string type, params (string Id, string Kind)[] panels)
 		{
-			Clicks(Build("UI/Abilities/" + type, "GameUI.Gameplay.Abilities.AbilityCustomizableController"), "OnClick");
+			StatePanels(Build("UI/Abilities/" + type, "GameUI.Gameplay.Abilities.AbilityCustomizableController"), panels);
 			return Ability(type, "Game.Abilities.NetworkAbilityCustomizable", null, ("_timer", new Part("Game.Utils.Timers.RealTimeTimer", ("_time", 1f))));
 		}
 

@@ -71,6 +71,8 @@ namespace Host
 			Component part = Hit(generator, 10);
 			Component equipment = Equipment(generator, Built(generator, "Game.Weapon.EnergyShieldSource", ("_maxHP", 5f), ("_activateHP", 5f), ("_shieldSystemPrefab", system.gameObject)),
 				("_objectsToAssignActorLayer", new[] { generator }));
+			// It is also the shield of a rhino's rush, the animated equipment of its ability's slot.
+			Built(generator, "AnimatedEquipment");
 			Built(generator, "Game.ActorTools.EquipmentDestruction", ("_damageControllerComponent", part), ("_equipmentComponent", equipment), ("_destructionEffectConfig", null));
 
 			// The HUD's weapon buttons show their weapons' ammo left on a bar (a charge weapon's

@@ -36,6 +36,12 @@ namespace Tests.Battle
 			return ability.actor.root.GetComponent<Rigidbody>();
 		}
 
+		// The ability's control shows the panel of its state, the one the player presses.
+		private static void ShowsItsState(NetworkAbilityCustomizable ability)
+		{
+			Assert.Equal(ability.CurrentState.Id, Control().name);
+		}
+
 		// The factory makes the player's mech through its type's configurator, which stays in it
 		// and has given it its id and values.
 		[AppJob]
@@ -50,7 +56,7 @@ namespace Tests.Battle
 		}
 
 		// The jump's force pushes the mech up and off the ground; a click in the air stops its rise,
-		// and once it lands and its cooldown ends it is ready again.
+		// and once it lands and its cooldown ends it is ready again; its control shows each state.
 		[AppJob]
 		public void TheJumpsForcePushesTheMechUpAndAClickInTheAirStopsItsRise()
 		{
@@ -58,18 +64,22 @@ namespace Tests.Battle
 			var dynamics = Iface.FindIface<MechDynamics>(jump.actor);
 			Press();
 			Assert.Equal("Jump", jump.CurrentState.Id);
+			ShowsItsState(jump);
 			Assert.Equal(10, Body(jump).velocity.y);
 			Assert.True(RunUntil(() => !dynamics.isGrounded), Log);
 			Press();
 			Assert.Equal("Hover", jump.CurrentState.Id);
+			ShowsItsState(jump);
 			Assert.Equal(0, Body(jump).velocity.y);
 			Assert.True(RunUntil(() => jump.CurrentState.Id == "Cooldown" && dynamics.isGrounded), Log);
+			ShowsItsState(jump);
 			Assert.True(RunUntil(() => jump.CurrentState.Id == "Ready"), Log);
 		}
 
 		// The heal restores the medkit's damage to each ally in its sphere, the player's mech and
 		// its team's bot, and to the mech itself again every half second, its emitter unfolded
-		// while it lasts; the mech's destruction heals the allies around once more.
+		// (and its control's panel of the heal shown) while it lasts; the mech's destruction heals
+		// the allies around once more.
 		[AppJob]
 		public void TheHealRestoresHealthToTheAlliesInItsSphere()
 		{
@@ -84,6 +94,7 @@ namespace Tests.Battle
 			Press();
 			Assert.Equal(new[] { before[0] + 40, before[1] + 20 }, hurt.Select(damage => damage.hp));
 			Assert.True(emitter.activeSelf);
+			ShowsItsState(heal);
 			// Half a second later it heals itself again (less the points the enemy bot's shots take).
 			Assert.True(RunUntil(() => hurt[0].hp > before[0] + 50), Log);
 			Assert.True(RunUntil(() => heal.CurrentState.Id == "Cooldown"), Log);
@@ -94,7 +105,7 @@ namespace Tests.Battle
 		}
 
 		// The jammer hides the mech under its status effect, its cloak shown to its own team, its
-		// body still shown to its own player; a click ends it.
+		// body still shown to its own player; a click on its control's panel of the stealth ends it.
 		[AppJob]
 		public void TheJammerHidesTheMechUntilAClickEndsIt()
 		{
@@ -107,8 +118,10 @@ namespace Tests.Battle
 			Assert.True(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
 			Assert.True(cloak.activeSelf);
 			Assert.True(jammer.transform.Find("Body").gameObject.activeSelf);
+			ShowsItsState(jammer);
 			Press();
 			Assert.Equal("Cooldown", jammer.CurrentState.Id);
+			ShowsItsState(jammer);
 			Assert.False(actor.stealth);
 			Assert.False(effects.IsActive(Game.StatusEffects.StatusEffectsEnum.Jammer));
 			Assert.False(cloak.activeSelf);
@@ -116,7 +129,8 @@ namespace Tests.Battle
 		}
 
 		// The swap locks the weapon of slot 1 while the one of slot 0 shoots; a click swaps them, the
-		// one that comes up reloading, and a while later they swap back.
+		// one that comes up reloading (its control showing the swapped state), and a while later
+		// they swap back.
 		[AppJob]
 		public void TheSwapSwapsTheWeaponGroupsAndSwapsBackAWhileLater()
 		{
@@ -127,24 +141,30 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => locks(0) == 0 && locks(1) == 1), Log);
 			Press();
 			Assert.True(weapon(1).isReloading);
+			ShowsItsState(swap);
 			Assert.True(RunUntil(() => locks(0) == 1 && locks(1) == 0), Log);
 			Assert.True(RunUntil(() => swap.CurrentState.Id == "Group0" && locks(0) == 0 && locks(1) == 1), Log);
 		}
 
 		// The rush pushes the mech on where it moves, heavier, hitting harder and aiming lower, on
-		// one of its two charges; the charges come back only once both are used.
+		// one of its two charges, which its control counts; the charges come back only once both
+		// are used.
 		[AppJob]
 		public void TheRushPushesTheMechOnWhereItMovesOnItsCharges()
 		{
 			var rush = Customizable("rusher", 5);
 			var mech = (Mech)rush.actor;
 			var motion = Iface.FindIface<Game.Actor.IMotion>(mech);
+			UnityEngine.UI.Text charges = Control().transform.parent.GetComponentInChildren<GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate>().transform.Find("_text").GetComponent<UnityEngine.UI.Text>();
+			Assert.Equal("2", charges.text);
 			Input.HoldAxis("Vertical", 1);
 			try
 			{
 				Assert.True(RunUntil(() => motion.isMoving), Log);
 				Press();
 				Assert.Equal(1, rush.ChargeContainer.Charges);
+				Assert.Equal("1", charges.text);
+				ShowsItsState(rush);
 				Assert.False(rush.ChargeContainer.Regenerating);
 				Assert.True(RunUntil(() => Vector3.Dot(Body(rush).velocity, motion.moveDirection) > 1), Log);
 				Assert.Equal(3, Body(rush).mass);
@@ -159,6 +179,7 @@ namespace Tests.Battle
 			Assert.Equal(1, Body(rush).mass);
 			Press();
 			Assert.Equal(0, rush.ChargeContainer.Charges);
+			Assert.Equal("0", charges.text);
 			Assert.True(rush.ChargeContainer.Regenerating);
 			Assert.True(RunUntil(() => rush.CurrentState.Id == "Ready" && rush.ChargeContainer.Charges == 1), Log);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Game.Abilities;
 using Game.Core;
 using Game.Match;
@@ -20,15 +21,16 @@ namespace Tests.Battle
 	public class AbilityJobTests
 	{
 		// The match jobs' garage with a mech of each ability type in the hangar slots after the
-		// walker's (its id its type), each carrying a gun and a burst gun, and a new player's battle
-		// tutorial still to do.
+		// walker's (its id its type), each carrying a gun (the rhino its rush's shield) and a burst
+		// gun, and a new player's battle tutorial still to do.
 		internal static void GarageReplies()
 		{
 			MatchJobTests.GarageReplies();
 			string mechs = "";
 			for (int i = 0; i < GameHost.AbilityMechs.Length; i++)
 				mechs += "<MechMessage><hangarSlot>" + (i + 1) + "</hangarSlot><id>" + GameHost.AbilityMechs[i] + "</id><itemId>" + GameHost.AbilityMechs[i]
-					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, "gun") + MatchJobTests.Slot(1, "burst") + "</slots></MechMessage>";
+					+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>" + MatchJobTests.Slot(0, GameHost.AbilityMechs[i] == "rhino" ? "shield" : "gun")
+					+ MatchJobTests.Slot(1, "burst") + "</slots></MechMessage>";
 			Garage(garage => garage.Replace("</MechMessage></mechs>", "</MechMessage>" + mechs + "</mechs>")
 				.Replace("<hangarSlotsCount>" + GameHost.HangarSlots + "<", "<hangarSlotsCount>" + (1 + GameHost.AbilityMechs.Length) + "<").Replace("<showTutorial>false<", "<showTutorial>true<"));
 		}
@@ -85,24 +87,39 @@ namespace Tests.Battle
 		[AppJob]
 		public void EachAbilityMechSpawnsWithItsControlInTheHudAndPressingItRunsTheAbility()
 		{
-			// A jump: on for its duration, when the mech jumps.
+			// A jump: on for its duration, when the mech jumps; its control's icon dims until the
+			// ability can act again.
 			var jump = Spawned<JumpAbility>("jumper", 3);
 			List<bool> states = States(jump);
+			UnityEngine.UI.Image icon = Control().transform.parent.Find("_icon").GetComponent<UnityEngine.UI.Image>();
 			Press();
 			Assert.Equal(new[] { true }, states);
 			Assert.True(jump.GetComponent<Animator>().GetBool("jump"));
+			Assert.Equal(Color.gray, icon.color);
 			Assert.True(RunUntil(() => states.Count == 2), Log);
+			Assert.True(RunUntil(() => icon.color == Color.white), Log);
 
-			// The rhino's rush turns it to its turret's direction and keeps it there until pressed again.
+			// The rhino's rush, on the shield of its ability's slot, turns it to its turret's
+			// direction and keeps it there until pressed again, its weapon locked meanwhile: the
+			// weapon's button dims its icon (its number shown in its colour).
 			var rush = Spawned<RhinoRushAbility>("rhino", 2);
 			states = States(rush);
 			var motion = Game.Common.Iface.FindIface<Game.Actor.IMotion>(rush.actor) as Game.AnimActor.AnimMotion;
+			var burst = (Game.Weapon.ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(rush.actor)[1].equipment.components[0];
+			Transform button = UnityEngine.Object.FindObjectsOfType<Game.UI.WeaponButton>().Single(b => b.name.StartsWith("_fireButtons") && b.count == 1 && b[0] == burst).transform;
+			UnityEngine.UI.Image weaponIcon = button.Find("_icon").GetComponent<UnityEngine.UI.Image>();
+			Assert.Equal(Color.white, weaponIcon.color);
+			Assert.Equal(Color.white, button.Find("_statusIndicator/label").GetComponent<UnityEngine.UI.Text>().color);
 			Press();
 			Assert.True(motion.directionLocked);
+			Assert.Equal(1, burst.shootingLockCount);
+			Assert.Equal(Color.gray, weaponIcon.color);
 			Assert.True(RunUntil(() => Control().GetComponent<UnityEngine.UI.Button>().interactable), Log);
 			Press();
 			Assert.Equal(new[] { true, false }, states);
 			Assert.False(motion.directionLocked);
+			Assert.Equal(0, burst.shootingLockCount);
+			Assert.Equal(Color.white, weaponIcon.color);
 
 			// The bastion's siege makes it heavier.
 			var siege = Spawned<BastionSiegeAbility>("bastion", 2);
@@ -147,7 +164,8 @@ namespace Tests.Battle
 			Assert.False(Control().GetComponent<UnityEngine.UI.Button>().interactable);
 
 			// The shield: a click on its control's panel of the ready state turns it on for its
-			// duration, showing its shield and its control's panel of that state, then it cools down.
+			// duration, showing its shield and its control's panel of that state with its time left,
+			// then it cools down.
 			var shield = Spawned<NetworkAbilityCustomizable>("shield", 2);
 			Assert.Equal("Ready", shield.CurrentState.Id);
 			Assert.Equal("Ready", Control().name);
@@ -156,6 +174,9 @@ namespace Tests.Battle
 			Assert.True(shield.transform.Find("Shield").gameObject.activeSelf);
 			Assert.True(Control().transform.parent.Find("Shield").gameObject.activeSelf);
 			Assert.False(Control().transform.parent.Find("Ready").gameObject.activeSelf);
+			var timeLeft = Control().GetComponentInChildren<Game.UI.ImageFloatValueRange>();
+			Assert.Equal(1, timeLeft.fillAmount, 2);
+			Assert.True(RunUntil(() => timeLeft.fillAmount < 0.9f), Log);
 			Assert.True(RunUntil(() => shield.CurrentState.Id == "Cooldown"), Log);
 			Assert.False(shield.transform.Find("Shield").gameObject.activeSelf);
 		}

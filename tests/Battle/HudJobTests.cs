@@ -149,7 +149,9 @@ namespace Tests.Battle
 
 		// Aimed at the bot, the player's mech targets it and, a second later, locks it; the HUD's
 		// target marker, locked marker and lock limits show, with its name, distance and health
-		// bar; the lock button locks the target for the player to cycle on.
+		// bar; the lock button locks the target for the player to cycle on. Once the player turns
+		// the camera away, the target off the screen, the marker's and the crosshair's parts hide,
+		// and once the mech has turned and lost it, the target's health bar.
 		[AppJob]
 		public void AimingAtAnEnemyLocksItAndTheTargetMarkerNameDistanceAndBarShowIt()
 		{
@@ -166,10 +168,19 @@ namespace Tests.Battle
 			Assert.True(UnityEngine.EventSystems.EventSystem.Click(Hud("Target/Lock/_btn").gameObject));
 			Assert.True(((Game.Weapon.LockTargetController)locking).isLocked);
 			Assert.True(Hud("Target/Lock/_doubleMarker").gameObject.activeSelf);
+
+			Assert.True(Hud("Target/Marker/Left").gameObject.activeSelf && Hud("Target/Crosshair/Left").gameObject.activeSelf);
+			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw += 180;
+			Assert.True(RunUntil(() => !Hud("Target/Marker/Left").gameObject.activeSelf), Log);
+			Assert.True(Hud("Target/Marker").gameObject.activeSelf);
+			Assert.False(Hud("Target/Crosshair/Left").gameObject.activeSelf);
+			Assert.True(RunUntil(() => !Hud("Target/Health/_healthBarController/_healthBarView").gameObject.activeSelf), Log);
+			Assert.Null(Game.Common.Iface.FindIface<Game.Weapon.ITargetController>(player).target);
 		}
 
-		// The player's health bar follows its mech's health as the bot's fire takes it, its
-		// shield bar the shield the mech takes on, its speed gauge the mech's speed as it
+		// The player's health bar follows its mech's health as the bot's fire takes it, beside
+		// its heal limit; its shield bar shows only once the mech takes on a shield, then the
+		// shield and its mark of a shield that is up; its speed gauge the mech's speed as it
 		// walks; the match timer counts the match down.
 		[AppJob]
 		public void ThePlayersGaugesFollowItsMechAndTheMatchTimerCountsDown()
@@ -183,8 +194,11 @@ namespace Tests.Battle
 
 			Assert.True(RunUntil(() => Damage(player).hp < Damage(player).maxHP), Log);
 			Assert.Equal(Damage(player).hp / Damage(player).maxHP, Fill(Hud("Health")), 3);
+			Assert.Equal(Damage(player).HealLimit / Damage(player).maxHP, Fill(Hud("Health/_healthBarController/_healthBarView/_healLimitViewDelegates0")), 3);
 
 			// The mech takes on an energy shield, as the source of a shield equipment on it does.
+			Transform shieldBar = Hud("Shield/_energyShieldBarController/_energyShieldBarView");
+			Assert.False(shieldBar.gameObject.activeSelf);
 			Assert.Equal(0, Fill(Hud("Shield")));
 			var source = new GameObject("ShieldSource").AddComponent<Game.Weapon.EnergyShieldSource>();
 			var shield = new GameObject("ShieldSystem").AddComponent<Game.Weapon.EnergyShieldSystem>();
@@ -192,7 +206,9 @@ namespace Tests.Battle
 			GameHost.Set(source, "_maxHP", 50f);
 			GameHost.Set(source, "_shieldSystemPrefab", shield.gameObject);
 			source.actor = player;
+			Assert.True(shieldBar.gameObject.activeSelf);
 			Assert.Equal(1, Fill(Hud("Shield")));
+			Assert.True(shieldBar.Find("_activeDelagates0").gameObject.activeSelf);
 
 			// The mech walks 0.1 m a frame, as its animation's root motion moves it, then stops.
 			Text speed = Hud("Speed").GetComponent<Text>();

@@ -186,13 +186,24 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && !loaded(), 600), Log);
 		}
 
-		// With a second mech in the garage's second slot, a new match shows the spawn panel; the
-		// player picks the second mech, and once it is destroyed the panel shows again for the first.
+		// With a second mech in the garage's second slot, a new match shows the spawn panel, each
+		// slot with its mech's picture, name and level; the player picks the second mech, and once
+		// it is destroyed the panel shows again for the first.
 		[AppJob]
 		public void WithTwoMechsThePlayerPicksOnTheSpawnPanelAndAfterADeathTheOther()
 		{
 			InAMatchWithTheGarage(FirstMech + GarageMech(1, "mech-2", Slot(0, "rocket")), garage => garage, () => Player.Mechs.Count == 2, () =>
 			{
+				Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<SpawnPanel>() != null), Log);
+				SpawnElementView[] slots = ((GameUI.ISpawnPanelForTest)UnityEngine.Object.FindObjectOfType<SpawnPanel>()).SpawnElementsView;
+				Assert.True(RunUntil(() => slots.All(slot => slot.IsRenderFinished)), Log);
+				foreach (SpawnElementView slot in slots)
+				{
+					Assert.Matches("^<color=#[0-9A-F]{6}>" + GameHost.MechType + "</color>$", slot.transform.Find("_mechSlot/_mechInfos/_name").GetComponent<UnityEngine.UI.Text>().text);
+					Assert.Equal("1", slot.transform.Find("_mechSlot/_mechInfos/_level").GetComponent<UnityEngine.UI.Text>().text);
+					var picture = slot.transform.Find("_mechSlot/_renderer").GetComponent<UnityEngine.UI.RawImage>();
+					Assert.True(picture.enabled && picture.texture != null && picture.color == Color.white);
+				}
 				Mech mech = PickedOnTheSpawnPanel(1);
 
 				Assert.Equal("mech-2", mech.inventoryId);
@@ -280,6 +291,8 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => gun.scheduledShotCount == 0), Log);
 		}
 
+		// The zone the player stands in is captured by the player's team: its ray and its area take
+		// the allies' colour.
 		[AppJob]
 		public void ThePlayersTeamCapturesTheZoneThePlayerStandsIn()
 		{
@@ -292,6 +305,8 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => zone.State == ZoneState.Captured), Log);
 			Assert.Equal(match.team.index, zone.GetTeamOwnerId());
 			Assert.Equal(CaptureZone.State.CapturedByFriends, zone.captureZone.state);
+			Assert.Equal(GameHost.FriendColor, zone.captureZone.neutralRay.GetComponent<MeshRenderer>().material.color);
+			Assert.Equal(GameHost.FriendColor, zone.captureZone.neutralZone.GetComponent<Projector>().material.color);
 		}
 
 		// A new match's whole course from the play button on: it ends at its duration, its result

@@ -241,7 +241,8 @@ namespace Tests.Battle
 
 		// The enemy bot's gun destroys the player's wingman, and the player's gun the enemy bot: the
 		// HUD's kill lines name the killer, the gun and the destroyed, the player, the ally and the
-		// enemy each in the colour of its side. Then the player leaves the match, which has no bot left.
+		// enemy each in the colour of its side; the player's mech, destroyed with no weapon behind
+		// it, gets a line of its own. Then the player leaves the match, which has no bot left.
 		[AppJob]
 		public void AKillShowsItsNoticeInTheHudWithEachSidesColour()
 		{
@@ -255,11 +256,13 @@ namespace Tests.Battle
 
 			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(match.team.Members.First(member => member != player)).AffectHp(new Game.Damage.DamageInfo(1000, gun(enemies.Members[0]), 0));
 			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(enemies.Members[0]).AffectHp(new Game.Damage.DamageInfo(1000, gun(player), 0));
+			Game.Common.Iface.FindIface<Game.Damage.IDamageController>(player).AffectHp(new Game.Damage.DamageInfo(1000, null, 0));
 
 			string[] lines = messages.GetComponentsInChildren<GameUI.MatchMessageDestroy>().Select(l => Part<Text>(l, "_text").text).Where(text => text.Length > 0).ToArray();
 			Func<string, string, bool> killed = (killer, destroyed) => lines.Any(line => line.StartsWith(killer + " [") && line.Contains("gun") && line.EndsWith("] " + destroyed));
 			Assert.True(killed(named(GameHost.EnemyColor, GameHost.Bots[1]), named(GameHost.FriendColor, GameHost.Bots[0])), string.Join("\n", lines));
 			Assert.True(killed(named(GameHost.PlayerColor, Player.name), named(GameHost.EnemyColor, GameHost.Bots[1])), string.Join("\n", lines));
+			Assert.Contains(named(GameHost.PlayerColor, Player.name) + " destroyed", lines);
 			match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
 			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
 		}
