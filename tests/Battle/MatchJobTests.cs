@@ -29,15 +29,21 @@ namespace Tests.Battle
 		internal static void GarageReplies()
 		{
 			Garage(FirstMech);
-			// The match's result: its reward and experience, the scores of the player and the bot, and
-			// the battle chests' honor after it (the honor reward the match earned takes it from 20 to 45).
+			ResultReply(0);
+		}
+
+		// The match's result: its reward and experience, the scores of the player (in the team given,
+		// the one the match put it in) and the bot, and the battle chests' honor after it (the honor
+		// reward the match earned takes it from 20 to 45).
+		private static void ResultReply(int playerTeam)
+		{
 			Reply("battle/territorycontrol/submit", new BattleMechs.Client.Message.Battle.BattleResultMessage
 			{
 				complete = true,
 				scores = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.Battle.ScoreLineMessage>
 				{
-					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "standin-player-1", teamId = "0", kills = 1, money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
-					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "bot-Gunner", teamId = "1", money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
+					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "standin-player-1", teamId = playerTeam.ToString(), kills = 1, money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
+					new BattleMechs.Client.Message.Battle.ScoreLineMessage { playerId = "bot-Gunner", teamId = (1 - playerTeam).ToString(), money = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithLong>() },
 				},
 				rewards = new System.Collections.Generic.List<BattleMechs.Client.Message.Battle.Reward>
 				{
@@ -315,6 +321,7 @@ namespace Tests.Battle
 		{
 			KOHBotMatch match = StartedBotMatch(float.MaxValue);
 			SpawnedPlayer();
+			ResultReply(match.team.index);
 			MatchState finished = MatchState.NotStarted;
 			match.MatchFinishedEvent += (state, previous) => finished = state;
 
