@@ -54,6 +54,8 @@ namespace Host
 				SetPath(Loaded<GameUI.BankInfoElement>("UI/InfoElements/" + row), "buyButton", new Handler("OnClicked"));
 			foreach (string bank in new[] { "Bank", "BankClanmate", "BankFestival" })
 				SetPath(Loaded<GameUI.BankLoginRequireController>("UI/Screens/" + bank), "redirectButton", new Handler("Redirect"));
+			BankProducts();
+			LeagueRewards();
 
 			// The mech equip screen's slots, one a mount point of the mech, each opening its slot's
 			// equipment; that screen's list of equipment rows with its focus and fade, its depot and

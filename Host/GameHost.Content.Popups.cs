@@ -141,14 +141,18 @@ namespace Host
 			Popup("UI/Popups/SelectionModePopup", "GameUI.SelectModePopup");
 			Popup("UI/Popups/SpecialOfferPopup", "Game.Offers.UI.OffersPopup");
 			// The upgrade popup changes its buy button's picture by id; its skip is a video of the upgrade's placement.
+			// Its labels: the upgrade time's label and time, the level required and the new level; a
+			// trait's value and its gain, each with its unit.
 			Popup("UI/Popups/Upgrade/UpgradePopup", null, ("_buyButton", new Part("GameUI.ShopActionButtonController", ("", new Part("UnityEngine.UI.Image")))),
-				("_skipButton._placement", VideoAdInGame.UpgradePopupProgress));
+				("_skipButton._placement", VideoAdInGame.UpgradePopupProgress), ("_upgradeTimeLabel._format", "{0} {1}"), ("_requiredLevelLabel._format", "{0}"), ("_levelUpText._format", "{0}"));
+			SetPath(Loaded<MVCS.View.Upgrade.TraitItemWidget>("UI/Popups/Upgrade/UpgradePopup"), "_valueText._format", "{0} {1}");
+			SetPath(Loaded<MVCS.View.Upgrade.TraitItemWidget>("UI/Popups/Upgrade/UpgradePopup"), "_deltaText._format", "+{0} {1}");
 			// The loading splash is no dialog: the core UI shows and hides its picture.
 			Popup("UI/Popups/LoadingPopup", null, ("BaseBehaviourPrefab", null));
 			Popup("UI/Popups/PCVersion/ScreenResolutionListElement", "ResolutionListElement", ("_toggle.onValueChanged", new Handler("OnToogleValueChanged")));
 			Popup("UI/ListElements/ChestDropListElement", "GameUI.FestivalHistoryElement");
 			Popup("UI/Shards/ShardsShopElement", "GameUI.ShardsBankElement");
-			// The offers' view configs (their look-ups in GameHost.Content.Windows.cs); no prices styled.
+			// The offers' view configs (their look-ups in GameHost.Content.Windows.cs).
 			foreach (string config in new[] { "CurrencyOfferItemViewConfig", "PriceViewConfig" })
 				Popup("UI/Offers/" + config, null);
 			foreach (string config in new[] { "FullSizeOfferItemCommonViewConfig", "HalfSizeOfferItemCommonViewConfig", "SimpleOfferItemCommonViewConfig" })

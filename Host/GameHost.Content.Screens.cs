@@ -117,8 +117,10 @@ namespace Host
 				{ Screens.BankFestival, ("GameUI.BankClanmateScreen", new[] { ChildPart("GameUI.BankClanmateFestivalScreenPart") }) },
 				{ Screens.ClanExpansion, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ClanExpansionScreenPart") }) },
 				{ Screens.League, ("GameUI.LeagueScreen", new[] { ChildPart("GameUI.LeagueScreenPart", ("_modeTabController.tabButtons", Tabs(3)),
-					// Each tab's error panel refreshes it.
-					("_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel")), ("_errorPanel", new Handler("OnRefreshButtonClick")))),
+					// Each tab's error panel refreshes it; the player's division header shows its range of
+					// scores and the player's progress to its end.
+					("_myPanel", new Part("GameUI.LeagueMyTab", ("_mainPanel", new Part("GameUI.LeagueMyPanel", ("_myHeader._rangeFormat", "{0} - {1}"), ("_myHeader._progressFormat", "{0}/{1}"))),
+						("_errorPanel", new Handler("OnRefreshButtonClick")))),
 					("_friendsPanel", new Part("LeagueFriendsTab", ("_errorPanel", new Handler("OnRefreshButtonClick")))),
 					("_topPanel", new Part("LeagueTopTab", ("_errorPanel", new Handler("OnRefreshButtonClick"))))) }) },
 				{ Screens.Inbox, ("GameUI.InboxScreen", new[] { ("#inbox", (object)new Part("Game.Inbox.UI.InboxView", ("_newsListView", new Part("Game.Inbox.UI.NewsListViewConfig", ("_prefabPath", NewsSlot), ("", new Part("Game.Inbox.UI.NewsListView")))),

@@ -124,6 +124,17 @@ namespace Host
 			LookUps("UI/Offers/FullSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/HalfSizeOfferItemCommonViewConfig", items);
 			LookUps("UI/Offers/CurrencyOfferItemViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());
+			// A price in gold or silver shows its currency's picture.
+			LookUps("UI/Offers/PriceViewConfig", new[] { "GOLD", "SILVER" }.Select(type => new (string, object)[] { ("CurrencyType", type) }).ToArray());
+			// Each offers popup shows its title and description as texts, its banners as pictures by their ids.
+			foreach (string path in new[] { global::Game.Offers.UI.OffersPopupPresenter.OldOffersPopupPath, global::Game.Offers.UI.OffersPopupPresenter.NewOffersPopupPath })
+			{
+				Component popup = Loaded<global::Game.Offers.UI.OffersPopup>(path);
+				foreach (string field in new[] { "_titleViewDelegates", "_descriptionViewDelegates" })
+					SetPath(popup, field, new[] { new Part("GameUI.Tools.StringViewDelegates.TextStringViewDelegate") });
+				foreach (string field in new[] { "_headerBannerViewDelegates", "_mainBannerViewDelegates" })
+					SetPath(popup, field, new[] { new Part("GameUI.Tools.StringViewDelegates.IdToIconStringViewDelegate") });
+			}
 		}
 
 		// The balloon over the screens (it outlives their changes, hiding on those its list does not

@@ -261,9 +261,11 @@ namespace Host
 
 			// The app's lifecycle parts, kept over loads: back from a long pause the game reloads to
 			// the menu, the battle connection's fallback acknowledgements wait out a pause, and the
-			// object's awake, start and destroy are tracked.
+			// object's awake, start and destroy are tracked. The bank screens, left for the store's
+			// payment, are not reloaded.
 			GameObject lifecycle = Inactive("AppLifecycle");
-			Built(lifecycle, "ReloadGameOnPause", ("dontDestroy", true));
+			Built(lifecycle, "ReloadGameOnPause", ("dontDestroy", true), ("StopList", new[] { GameUI.ScreensManager.Screens.Bank, GameUI.ScreensManager.Screens.BankClanmate,
+				GameUI.ScreensManager.Screens.BankPromo, GameUI.ScreensManager.Screens.BankFestival }));
 			Add(lifecycle, "AndroidACKController");
 			Add(lifecycle, "LifecycleAppMatrTracker");
 

@@ -77,6 +77,9 @@ namespace Tests.Menu
 					new ProductLiteMessage { sku = "premium_month", productType = "PREMIUM", amount = 2, price = 9.99 },
 					new ProductLiteMessage { sku = "starter_pack", productType = "GOLD", amount = 2500, price = 1.99 },
 				};
+				// The snowflake packs a clanmate is given from the festival's bank.
+				foreach (string size in new[] { "small", "medium", "large" })
+					garage.products.productsLite.Add(new ProductLiteMessage { sku = "flakes_for_clanmate_" + size + "_amount.com.solvovel.wwr", productType = "CLANMATE_SNOWFLAKE", amount = 100, price = 0.99 });
 				Reply("garagewithtypes2", garage);
 			});
 			Assert.True(RunUntil(MenuShown), Log);
@@ -569,7 +572,10 @@ namespace Tests.Menu
 			Window gift = Opened("clan gift", () => FestivalMoneyGiftPopup.Create(new Game.Mail.ClanGiftMailMessage(Inbox("CLAN_GIFT", "SENDER_ID", "p7", "SENDER_NAME", "Mate")), null));
 			Click(gift, "SendGift");
 			Assert.True(RunUntil(() => gift == null && Tests.Screens.ScreenJobTests.Showing(ScreensManager.Screens.BankFestival)), Log);
-			Assert.Equal("Mate", Label(MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<BankClanmateFestivalScreenPart>(), "nickname"));
+			var clanmateBank = MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen.GetComponentInChildren<BankClanmateFestivalScreenPart>();
+			Assert.Equal("Mate", Label(clanmateBank, "nickname"));
+			// It lists the snowflake packs for the clanmate.
+			Assert.True(RunUntil(() => clanmateBank.GetComponentsInChildren<BankInfoElement>().Count(row => row.Sku != null && row.Sku.StartsWith("flakes_for_clanmate_")) == 3), Log);
 
 			MechMessage promoted = Outside("m3");
 			promoted.rank = 2;

@@ -74,7 +74,8 @@ namespace Tests.Screens
 			});
 			Reply("quest/clicklink", new BeanWithId());
 			var bronze = new DivisionInfo { League = "BRONZE", Number = 1, ScoresStart = 0, ScoresEnd = 100 };
-			ReplyHangar("leagues/GetDivisions", new List<DivisionInfo> { bronze, new DivisionInfo { League = "SILVER", Number = 1, ScoresStart = 100, ScoresEnd = 200 } });
+			// The next division's rewards: silver, gold and research points.
+			ReplyHangar("leagues/GetDivisions", new List<DivisionInfo> { bronze, new DivisionInfo { League = "SILVER", Number = 1, ScoresStart = 100, ScoresEnd = 200, RewardSoft = 2500, RewardHard = 25, RewardWp = 7 } });
 			ReplyHangar("leagues/GetCurrentDivisionScoreboard", new DivisionScoreboard { Scoreboard = new List<ScoreboardEntry> { Entry(Me, 10, bronze), Entry("p2", 40, bronze) } });
 			ReplyHangar("leagues/GetTopPlayersScoreboard", new DivisionScoreboard { Scoreboard = new List<ScoreboardEntry> { Legend("ace", 9000), Legend("p3", 8000) } });
 			ReplyHangar("referral/list", new ReferralInfoMessage
@@ -137,7 +138,8 @@ namespace Tests.Screens
 			return string.Join("\n", AppJobs.Host.Log.Skip(from).Where(l => l.StartsWith("Exception")));
 		}
 
-		// The league screen lists the player's division, and its top tab the top players.
+		// The league screen lists the player's division, with its range of scores, the player's
+		// progress and the next division's rewards, and its top tab the top players.
 		[AppJob]
 		public void TheLeagueScreenListsTheDivisionAndTheTopPlayers()
 		{
@@ -145,6 +147,12 @@ namespace Tests.Screens
 			LeagueMyPanel my = null;
 			Assert.True(RunUntil(() => (my = Manager.currentScreen.GetComponentInChildren<LeagueMyPanel>()) != null && my.GetComponentsInChildren<LeagueMemberListElement>().Length == 2), Log);
 			Assert.Contains("Pilot p2", Rows<LeagueMemberListElement>(my)[0]);
+			string[] header = my.GetComponentInChildren<LeagueHeaderElement>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text).ToArray();
+			Assert.Contains("0 - 100", header);
+			Assert.Contains("10/100", header);
+			string[] rewards = my.GetComponentInChildren<LeagueChallengeElement>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text).ToArray();
+			foreach (int reward in new[] { 2500, 25, 7 })
+				Assert.Contains(UIUtils.GetFormattedStringForMoney(reward), rewards);
 			// A player's row opens the player's profile.
 			Opened<ClanPlayerBasePopup>(my.GetComponentsInChildren<LeagueMemberListElement>()[0], profile => Assert.Equal("p2", profile.ClanPlayer.Player.Id));
 

@@ -38,6 +38,9 @@ namespace Tests.Screens
 			garage.fullPlayer.mechs = new Collection<MechMessage> { Mech("m1", 0), Mech("m2", 1), Mech("m3", 2), Mech("m4", -1) };
 			garage.fullPlayer.hangarSlotsCount = 3;
 			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 1, rank = 1, fmPrice = new Collection<IdWithLong>(), inShop = true });
+			// The walker's second level, an hour's upgrade away.
+			garage.types.mechTypes.Add(new MechFullTypeMessage { id = global::Host.GameHost.MechType, level = 2, rank = 1, displayLevel = 2, fmPrice = new Collection<IdWithLong>() });
+			garage.fullPlayer.mechs[3].upgradeTime = 3600;
 			// The first mech carries a gun in the first of its two slots; a rocket launcher is free.
 			garage.fullPlayer.mechs[0].slots = new Collection<SlotsKeyValuePair> { new SlotsKeyValuePair { key = 0, value = new IdWithType { id = "gun-1", typeId = "gun", level = 1, rank = 1 } } };
 			garage.fullPlayer.equipment = new Collection<Equipment>
@@ -52,7 +55,7 @@ namespace Tests.Screens
 			garage.customParamsMessage.ServerBalanceDataEnabled = true;
 			Reply("balance/actual/null", new BalanceMessage { Signature = "parts", Data = new BalanceDataMessage
 			{
-				Mechs = new Collection<MechBalance> { new MechBalance { TypeId = global::Host.GameHost.MechType, Level = 1, Rank = 1, HealthPoints = 900, EquipSlotFlags = new Collection<int> { Weapon, Weapon } } },
+				Mechs = new Collection<MechBalance>(new[] { 900, 1000 }.Select((health, level) => new MechBalance { TypeId = global::Host.GameHost.MechType, Level = level + 1, Rank = 1, HealthPoints = health, EquipSlotFlags = new Collection<int> { Weapon, Weapon } })),
 				Equips = new Collection<EquipBalance>(new[] { "gun", "rocket" }.Select(id => new EquipBalance { TypeId = id, Level = 1, Rank = 1, FlagBitmask = Weapon, DamagePerParticle = 12, ParticlesPerShot = 5 })),
 			} });
 			// The equip request's reply holds no data (an empty file).
@@ -179,6 +182,40 @@ namespace Tests.Screens
 			var texts = skin.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text).ToArray();
 			Assert.Contains("700", texts);
 			Assert.Contains(Game.Localization.Localization.GetText("skins/red", true), texts);
+		}
+
+		// The mech switch's upgrade opens the upgrade popup of the mech outside the hangar, showing the
+		// upgrade's time and the traits' values with their gains; its buy starts the upgrade, whose
+		// end shows the new level.
+		[AppJob]
+		public void TheMechSwitchsUpgradeShowsTheUpgradesTimeTraitsAndNewLevel()
+		{
+			Garage();
+			Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_changeMechButton");
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.ChangeMech)), Log);
+			var mechSwitch = Part<MechsSwitchUIScreenPart>();
+			Assert.True(RunUntil(() => MenuContext.CoreGameUI.MechListSelectedMech.Id == "m4" && mechSwitch.upgradeButton.gameObject.activeInHierarchy), Log);
+
+			var popup = (MVCS.View.Upgrade.UpgradePopup)Tests.Menu.PopupJobTests.Opened("upgrade", () => { Tests.Menu.PopupJobTests.Click(mechSwitch, "upgradeButton._baseButton"); return null; });
+
+			System.Func<string, string> label = name => popup.transform.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+			Assert.Equal(Game.Localization.Localization.GetText("hangar/upgrade_time", false) + " " + UIUtils.GetStringForSeconds(3600), label("_upgradeTimeLabel"));
+			System.Func<string[]> traits = () => popup.GetComponentsInChildren<MVCS.View.Upgrade.TraitItemWidget>().SelectMany(trait => trait.GetComponentsInChildren<UnityEngine.UI.Text>()).Select(text => text.text.Trim()).ToArray();
+			Assert.True(RunUntil(() => traits().Contains("900") && traits().Contains("+100")), string.Join(", ", traits()) + "\n" + Log);
+			long now = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			Reply("mech/upgrade2", new UpgradeResponse { itemId = "m4", type = UpgradeType.mech, startTime = now, upgradeTime = 1, skipHardCost = 5 });
+			Reply("mech/info/m4", Mech("m4", -1));
+			Tests.Menu.PopupJobTests.Click(popup, "_buyButton._baseButton");
+			Assert.True(RunUntil(() => popup.State == MVCS.View.Upgrade.UpgradePopupState.InProgress), Log);
+			// The server's mech once the upgrade has ended.
+			MechMessage upgraded = Mech("m4", -1);
+			upgraded.level = 2;
+			Reply("mech/info/m4", upgraded);
+
+			Assert.True(RunUntil(() => label("_levelUpText") == "2" && Player.garage.GetMechInfoById("m4").Level == 2, 1500), Log);
+			Assert.True(RunUntil(() => popup.State == MVCS.View.Upgrade.UpgradePopupState.MaxedOut), Log);
+			Tests.Menu.PopupJobTests.Click(popup, "OnHideButtonClick");
+			Assert.True(RunUntil(() => popup == null), Log);
 		}
 
 		// The garage's promo button, with the birthday offer on, opens the bank of its promo rows.
@@ -345,7 +382,8 @@ namespace Tests.Screens
 		}
 
 		// The app paused in the garage and resumed at once stays as it was; resumed after longer than
-		// its minimal delay (5 s) the game reloads to the menu, which loads the player again.
+		// its minimal delay (5 s) the game reloads to the menu, which loads the player again. On the
+		// bank (left for the store's payment) it stays as it was.
 		[AppJob]
 		public void ResumedAfterALongPauseTheGameReloadsToTheMenu()
 		{
@@ -353,6 +391,13 @@ namespace Tests.Screens
 			EngineLoop.Pause(true);
 			EngineLoop.Pause(false);
 			Assert.True(Player.isLoaded);
+			Tests.Menu.PopupJobTests.Click(Manager.GetComponentInChildren<GoldSubPanel>(), "PlusButton");
+			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Bank)), Log);
+			EngineLoop.Pause(true);
+			System.Threading.Thread.Sleep(6000);
+			EngineLoop.Pause(false);
+			Assert.True(Player.isLoaded && ScreenJobTests.Showing(Screen.Bank));
+			Garage();
 			var menu = Object.FindObjectOfType<CoreGameUIRoot>();
 
 			EngineLoop.Pause(true);

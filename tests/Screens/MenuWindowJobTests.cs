@@ -74,8 +74,8 @@ namespace Tests.Screens
 		// The offers, answered once the player has loaded (asked before, the list waits for the
 		// manager's next try): a mech's item needs the garage's mech types. A global offer of gold
 		// for real money (one full size item), personal ones of premium and shards and of a mech
-		// and a gun for gold (two halves), from the garage's server time on.
-		private static void Offers()
+		// and a gun for gold (two halves), from the garage's server time on; with the popups given.
+		private static void Offers(params BattleMechs.Client.Message.Popup.PopupMessage[] popups)
 		{
 			Reply("offer/list", new OfferListMessage
 			{
@@ -90,7 +90,7 @@ namespace Tests.Screens
 						new OfferItemMessage { mech = new OfferItemMechMessage { typeId = Host.GameHost.MechType, level = 1, rank = 1 } },
 						new OfferItemMessage { equip = new OfferItemEquipMessage { typeId = "gun", level = 1, rank = 1 } }),
 				},
-				popups = new Collection<BattleMechs.Client.Message.Popup.PopupMessage>(),
+				popups = new Collection<BattleMechs.Client.Message.Popup.PopupMessage>(popups),
 			});
 		}
 
@@ -207,6 +207,9 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.Offers) && Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>().Length == 3), Log);
 			var offers = Manager.currentScreen.GetComponentsInChildren<Game.Offers.UI.OfferView>();
 			Assert.Equal(new[] { "1", "2-2", "2-2" }, offers.Select(offer => offer.Offer.Template));
+			// A price in gold shows the gold's picture.
+			var gold = Field<UnityEngine.UI.Image>(Field<Game.Offers.UI.PriceView>(offers[1], "_realPrice"), "_currencyIcon");
+			Assert.True(gold.gameObject.activeSelf && gold.sprite != null);
 			Assert.Contains("1000", Texts(offers[0]));
 			Assert.Contains("3", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.PremiumOfferItemView>()));
 			Assert.Contains("30", Texts(offers[1].GetComponentInChildren<Game.Offers.UI.ShardsOfferItemView>()));
@@ -236,6 +239,21 @@ namespace Tests.Screens
 			Assert.Equal(450, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));
 			Tests.Menu.PopupJobTests.Click(bought, "OnHideButtonClick");
 			Assert.True(RunUntil(() => bought == null), Log);
+
+			// The server's popup of the kit's offer (its notice of new offers has the offers asked
+			// again) shows over the garage with its title and description, the kit at its price in gold.
+			Offers(new BattleMechs.Client.Message.Popup.PopupMessage { id = "kit-popup", title = "Kit", description = "A mech and a gun", Style = BattleMechs.Client.Message.Popup.PopupStyle.BigBanner,
+				sourceIds = new Collection<string> { "kit" } });
+			MenuContext.OfferManager.LoadOffers();
+			Assert.True(RunUntil(() => MenuContext.OfferManager.Popups.Count == 1), Log);
+			var offersPopup = (Game.Offers.UI.OffersPopup)Tests.Menu.PopupJobTests.Opened("offers popup", () => { UIScreen.Show(Screen.Garage); return null; });
+			Assert.Contains("Kit", Texts(offersPopup));
+			Assert.Contains("A mech and a gun", Texts(offersPopup));
+			Assert.True(RunUntil(() => offersPopup.GetComponentInChildren<Game.Offers.UI.OfferView>() != null), Log);
+			gold = Field<UnityEngine.UI.Image>(Field<Game.Offers.UI.PriceView>(offersPopup.GetComponentInChildren<Game.Offers.UI.OfferView>(), "_realPrice"), "_currencyIcon");
+			Assert.True(gold.gameObject.activeSelf && gold.sprite != null);
+			Tests.Menu.PopupJobTests.Click(offersPopup, "OnHideButtonClick");
+			Assert.True(RunUntil(() => offersPopup == null), Log);
 			NoExceptions();
 		}
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BattleMechs.Client.Message;
 using BattleMechs.Client.Message.Offer;
 using BattleMechs.Client.Message.Offer.Price;
@@ -23,7 +24,9 @@ namespace Tests.Social
 	[Collection("Engine")]
 	public class ShopJobTests
 	{
-		private const string Gold = "gold_100";
+		private const string Gold = "gold_100_for_99c.com.solvovel.wwr";
+		private const string MoreGold = "gold_500_for_499c.com.solvovel.wwr";
+		private const string Silver = "silver_500000";
 
 		private static DiContainer BootMenu()
 		{
@@ -35,21 +38,24 @@ namespace Tests.Social
 			});
 		}
 
-		// The player's garage as shipped, with one gold product on sale.
+		// The player's garage as shipped, with two gold products and a silver one on sale, the silver
+		// for 50 gold.
 		private static void BankReplies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
 			string product = "<productsLite><ProductLiteMessage><amount>100</amount><disabledByServer>false</disabledByServer><price>0.99</price><productType>GOLD</productType><sku>" + Gold + "</sku></ProductLiteMessage>"
-				+ "<ProductLiteMessage><amount>500</amount><disabledByServer>false</disabledByServer><price>4.99</price><productType>GOLD</productType><sku>gold_500</sku></ProductLiteMessage></productsLite>";
+				+ "<ProductLiteMessage><amount>500</amount><disabledByServer>false</disabledByServer><price>4.99</price><productType>GOLD</productType><sku>" + MoreGold + "</sku></ProductLiteMessage>"
+				+ "<ProductLiteMessage><amount>500000</amount><disabledByServer>false</disabledByServer><price>0</price><productType>SILVER</productType><sku>" + Silver + "</sku></ProductLiteMessage></productsLite>";
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<productsLite />", product));
 			Reply("product/list", new ProductListMessage
 			{
 				productsLite = new Collection<ProductLiteMessage>
 				{
 					new ProductLiteMessage { sku = Gold, productType = "GOLD", amount = 100 },
-					new ProductLiteMessage { sku = "gold_500", productType = "GOLD", amount = 500, disabledByServer = true },
+					new ProductLiteMessage { sku = MoreGold, productType = "GOLD", amount = 500, disabledByServer = true },
 				},
 			});
+			Reply("player/bank/price/500000", new IntBean { value = 50 });
 		}
 
 		private static void OfferReplies()
@@ -110,6 +116,9 @@ namespace Tests.Social
 			}
 		}
 
+		// The products the server lists (one it then disables) are on sale: the garage's gold plus
+		// opens the bank, whose gold tab lists the gold packs and whose silver tab, tapped, the silver
+		// at its price; a gold pack's buy goes to the store, which leaves it unpaid, crediting nothing.
 		[AppJob]
 		public void TheBankListsItsProductsAndAPurchaseTheStoreLeavesUnpaidCreditsNothing()
 		{
@@ -120,10 +129,23 @@ namespace Tests.Social
 			var purchases = new Purchases();
 
 			bank.UpdateProducts();
-			Assert.True(RunUntil(() => !MoneyController.ProductBySku("gold_500").Available), Log);
+			Assert.True(RunUntil(() => !MoneyController.ProductBySku(MoreGold).Available), Log);
 			Assert.True(MoneyController.ProductBySku(Gold).Available);
 
-			bank.PurchaseProduct(MoneyController.ProductBySku(Gold), new PurchasePayload("", "", "bank"));
+			GameUI.ScreensManager screens = MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Garage)), Log);
+			Tests.Menu.PopupJobTests.Click(screens.GetComponentInChildren<GameUI.GoldSubPanel>(), "PlusButton");
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.Bank)), Log);
+			var part = screens.currentScreen.GetComponentInChildren<GameUI.BankScreenPart>();
+			System.Func<GameUI.BankInfoElement[]> packs = () => part.bankInfoPanel.GetComponentsInChildren<GameUI.BankInfoElement>().Where(row => row.Sku != null).ToArray();
+			Assert.True(RunUntil(() => packs().Select(row => row.Sku).SequenceEqual(new[] { Gold, MoreGold })), Log);
+			Tests.Menu.PopupJobTests.Click(part.bankModeTabController.tabButtons[1], "");
+			Assert.True(RunUntil(() => packs().Length == 1 && packs()[0].Sku == Silver && packs()[0].priceText.text == "50"), Log);
+			Assert.Equal(UIUtils.GetFormatedStringForBigValues(500000), packs()[0].valueText.text);
+			Tests.Menu.PopupJobTests.Click(part.bankModeTabController.tabButtons[0], "");
+			Assert.True(RunUntil(() => packs().Length == 2), Log);
+
+			Tests.Menu.PopupJobTests.Click(packs()[0], "buyButton");
 			Assert.True(RunUntil(() => purchases.Store.Count == 1), Log);
 			Assert.Equal(MoneyController.PurchaseResult.Canceled, purchases.Store[0]);
 			Assert.Equal(hard, MenuContext.Wallet.GetCurrencyCount(Price.CurrencyType.HARD));

@@ -71,6 +71,11 @@ namespace Tests.Social
 		{
 			// The player's garage as shipped, with the duel on.
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
+			// The gold packs and the premium a clanmate is given.
+			string products = string.Concat(new[] { "100_for_99c", "500_for_499c", "1200_for_999c", "2500_for_1999c", "6500_for_4999c", "14000_for_9999c" }
+				.Select(pack => "<ProductLiteMessage><amount>100</amount><disabledByServer>false</disabledByServer><price>0.99</price><productType>CLANMATE_GOLD</productType><sku>clanmate_gold_" + pack + ".com.solvovel.wwr</sku></ProductLiteMessage>"))
+				+ "<ProductLiteMessage><amount>1</amount><disabledByServer>false</disabledByServer><price>4.99</price><productType>CLANMATE_PREMIUM</productType><sku>clanmate_premium_for_499c.com.solvovel.wwr</sku></ProductLiteMessage>";
+			garage = garage.Replace("<productsLite />", "<productsLite>" + products + "</productsLite>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage.Replace("<duelEnabled>false<", "<duelEnabled>true<"));
 			ReplyHangar("v1/clan/settings", new GetClanSettingsResponse
 			{
@@ -238,6 +243,19 @@ namespace Tests.Social
 			Assert.Contains("Pilot p4", Lists.Rows<ClanInviteRequestListElement>(part)[1]);
 			var popup = Click.Opened("player", () => { Click.Click(request, "OnHeaderClick"); return null; });
 			Act(popup, "clan/button_accept_request");
+
+			// A clanmate's row, back on the members' tab, opens the clanmate's popup, whose gift shows the
+			// clanmate's bank listing its gold packs and its premium.
+			Assert.True(RunUntil(() => part.gameObject.activeInHierarchy), Log);
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(part.GetComponentsInChildren<BaseTabButton>().Single(tab => tab.index == (int)ClanScreenPart.ClanScreenState.MyClan).gameObject));
+			ClanMemberListElement mate = null;
+			Assert.True(RunUntil(() => (mate = part.GetComponentsInChildren<ClanMemberListElement>().FirstOrDefault(row => string.Concat(Lists.Rows<UnityEngine.UI.Text>(row)).Contains("Pilot p2"))) != null), Log);
+			var profile = Click.Opened("clanmate", () => { Click.Click(mate, "OnHeaderClick"); return null; });
+			Click.Click(profile.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("clan/button_make_gift"))), "_button");
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.BankClanmate)
+				&& Manager.currentScreen.GetComponentInChildren<BankClanmateScreenPart>().GetComponentsInChildren<BankInfoElement>().Count(row => row.Sku != null) == 7), Log);
+			if (profile != null)
+				profile.Close();
 		}
 
 		// The clan's find player tab searches players by name and lists them; a player's row opens
