@@ -98,17 +98,19 @@ namespace Host
 			SetPath(charges, "_states", new[] { new Part("Game.Abilities.States.Charges.AbilityStateWaitForClickWithCharges", ("_id", "Ready")),
 				new Part("Game.Abilities.States.Charges.AbilityStateWithCooldownAndCharges", ("_id", "Cooldown"), ("_cooldown", 1f)) });
 			Component control = Build("UI/Abilities/" + ChargesMech, "GameUI.Gameplay.Abilities.AbilityCustomizableController");
-			Func<string, string, (string, object)[], GameUI.Gameplay.Abilities.IdAbilityStateControllerPair> pair = (id, kind, values) => Serialized<GameUI.Gameplay.Abilities.IdAbilityStateControllerPair>(
-				("_id", id), ("_abilityStateController", Built(BlankChild(control.gameObject, id), "GameUI.Gameplay.Abilities.States.AbilityUiState" + kind + "Controller",
-				values.Append(("gameObject", new Handler("OnClick"))).ToArray())));
-			SetPath(control, "_idAbilityStateControllerPairs", new[] { pair("Ready", "", new (string, object)[0]),
-				pair("Cooldown", "WithCooldownAndCharges", new (string, object)[] { ("_abilityStateWithDurationView._durationViewDelegates", Bar()) }) });
+			StatePanels(control, ("Ready", ""), ("Cooldown", "WithCooldownAndCharges"));
 			SetPath(control, "_continuousWatchersController._abilityContinouosWatchers", new[]
 			{
-				new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerWatcher", ("_chargeContainerView._regenerationViewDelegates", Bar()),
-					("_chargeContainerView._chargeViewDelegates", new[] { new Part("GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate") })),
+				ChargesWatcher(),
 				new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.WatcherOverStates", ("_stateIds", new[] { "Ready" })),
 			});
+		}
+
+		// A customizable ability's control's watcher of its charges: their count and the time to the next one.
+		private static Part ChargesWatcher()
+		{
+			return new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerWatcher", ("_chargeContainerView._regenerationViewDelegates", Bar()),
+				("_chargeContainerView._chargeViewDelegates", new[] { new Part("GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate") }));
 		}
 
 		// A bar's view of a value: a picture filled as far as the value goes.

@@ -98,8 +98,7 @@ namespace Host
 				State("Charges.AbilityStateWithCooldownAndCharges", "Cooldown", ("_cooldown", 0.5f)) });
 			// Its control watches the charges: their count and the time to the next one.
 			SetPath(Resources.Load<GameObject>("UI/Abilities/rusher").GetComponent<GameUI.Gameplay.Abilities.AbilityCustomizableController>(), "_continuousWatchersController._abilityContinouosWatchers",
-				new[] { new Part("GameUI.Gameplay.Abilities.ContinuousWatchers.ChargeContainerWatcher", ("_chargeContainerView._regenerationViewDelegates", Bar()),
-					("_chargeContainerView._chargeViewDelegates", new[] { new Part("GameUI.Tools.ValueViewDelegates.TextIntValueViewDelegate") })) });
+				new[] { ChargesWatcher() });
 
 			// Each mech type's configurator names the mech's prefab and gives it its hit points and
 			// its speed shown in the menu; each mech clones the common components into itself.
