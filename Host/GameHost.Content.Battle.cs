@@ -146,7 +146,8 @@ namespace Host
 			// the button's delay controller, which the pad reads.
 			GameObject pad = BlankChild((GameObject)ValueAt(ui, "_hud"), "LookPad");
 			Component lookPad = Built(pad, "WeaponLookPad", ("_fireAllBtn._touchPad", pad),
-				("_weaponManager", new Part("WeaponButtonsController", ("_fireButtons", Array.ConvertAll(new Part[4], none => new Part("Game.UI.WeaponButton", WeaponButtonColors))))));
+				("_weaponManager", new Part("WeaponButtonsController", ("_fireButtons", Array.ConvertAll(new Part[4], none => new Part("Game.UI.WeaponButton", WeaponButtonColors))),
+					("_fireAllButton", new Part("Game.UI.WeaponButton", FireAllButtonColors)))));
 			var fireAll = (Component)ValueAt(lookPad, "_fireAllBtn");
 			var events = fireAll.gameObject.AddComponent<EventTrigger>();
 			foreach (var type in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
@@ -325,5 +326,9 @@ namespace Host
 		// (a keyboard's) bright while the button is among those fired together, dim while not.
 		private static readonly (string, object)[] WeaponButtonColors = { ("_disabledIconColor", DisabledIcon),
 			("_statusIndicator.selectedTextColor", Color.white), ("_statusIndicator.deselectedTextColor", Color.gray) };
+
+		// The fire-all button's: its icon dimmed as a weapon button's; it has no number, its key is
+		// the hint of the mouse's button its controller gives it.
+		private static readonly (string, object)[] FireAllButtonColors = { WeaponButtonColors[0], ("_statusIndicator", null) };
 	}
 }

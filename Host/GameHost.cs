@@ -56,12 +56,14 @@ namespace Host
 		/// Prepares a fresh start: resets the engine loop, sets the data folders (dataPath, or a new
 		/// temporary folder), starts the stand-in server answering first from repliesFolder (or the
 		/// shipped replies alone when null), then from the shipped replies, and points the build
-		/// config and the hangar address at it. Nothing of the game runs yet: call Boot.
+		/// config and the hangar address at it; keyboard makes the device one with a keyboard (a touch
+		/// device by default). Nothing of the game runs yet: call Boot.
 		/// </summary>
-		public static GameHost Create(string repliesFolder = null, string dataPath = null)
+		public static GameHost Create(string repliesFolder = null, string dataPath = null, bool keyboard = false)
 		{
 			var host = new GameHost();
 			EngineLoop.Reset();
+			AndroidJavaObject.DeviceHasQwertyKeyboard = keyboard;
 			ProjectSettings.Apply();
 			host.DataPath = Path.GetFullPath(dataPath ?? Path.Combine(Path.GetTempPath(), "mech-client-host", Guid.NewGuid().ToString("N")));
 			Directory.CreateDirectory(host.DataPath);

@@ -13,6 +13,7 @@ namespace Host
 			int frames = DefaultFrames;
 			string replies = null;
 			string data = null;
+			bool keyboard = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--frames" && i + 1 < args.Length && int.TryParse(args[i + 1], out frames) && frames >= 0)
@@ -28,11 +29,16 @@ namespace Host
 						data = args[++i];
 					continue;
 				}
-				Console.Error.WriteLine("usage: Host [--frames N] [--replies FOLDER] [--data FOLDER]");
+				if (args[i] == "--keyboard")
+				{
+					keyboard = true;
+					continue;
+				}
+				Console.Error.WriteLine("usage: Host [--frames N] [--replies FOLDER] [--data FOLDER] [--keyboard]");
 				return 2;
 			}
 
-			using (GameHost host = GameHost.Create(replies, data))
+			using (GameHost host = GameHost.Create(replies, data, keyboard))
 			{
 				Console.WriteLine("Host: persistent data in " + host.DataPath);
 				Console.WriteLine("Host: stand-in server at " + host.Server.ApiUrl);

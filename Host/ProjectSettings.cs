@@ -1,6 +1,8 @@
-// The project's Tags & Layers settings, which the engine reads before any script runs: the user
-// layers and tags the code names (LayerMask.NameToLayer/GetMask, FindGameObject(s)WithTag). The
-// layer numbers are this build's choice (user layers from 8, in the order the code names them).
+// The project's Tags & Layers and Input settings, which the engine reads before any script runs: the
+// user layers and tags the code names (LayerMask.NameToLayer/GetMask, FindGameObject(s)WithTag), and
+// the input manager's named buttons and mouse axes the keyboard controls read (Input.GetButton*,
+// GetAxis). The layer numbers are this build's choice (user layers from 8, in the order the code
+// names them).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,11 +27,24 @@ namespace Host
 
 		public static readonly string[] Tags = { "LockableButton", "SnapshotAgent" };
 
+		/// <summary>The key of each named button the keyboard controls read.</summary>
+		public static readonly IDictionary<string, KeyCode> Buttons = new Dictionary<string, KeyCode>
+		{
+			{ "SelectNextLocked", KeyCode.Tab },
+		};
+
+		/// <summary>The axes that read the mouse's X movement, each with its sensitivity (the input manager's default).</summary>
+		public static readonly IDictionary<string, float> MouseXAxes = new Dictionary<string, float>
+		{
+			{ "Mouse X", 0.1f },
+		};
+
 		/// <summary>Hands the settings to the engine stand-in.</summary>
 		public static void Apply()
 		{
 			LayerMask.SetProjectLayers(Layers);
 			GameObject.SetProjectTags(Tags);
+			Input.SetProjectInput(Buttons, MouseXAxes);
 		}
 	}
 }

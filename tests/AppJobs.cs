@@ -60,24 +60,25 @@ namespace Tests
 
 		/// <summary>
 		/// Boots the app as the host does, to the Menu scene (its SceneContext runs MenuInstaller,
-		/// "MenuContext") and a loaded player, once a process; writeReplies runs before the first boot.
+		/// "MenuContext") and a loaded player, once a process; writeReplies runs before the first boot,
+		/// which keyboard makes a device with a keyboard.
 		/// </summary>
-		public static DiContainer BootMenu(Action writeReplies)
+		public static DiContainer BootMenu(Action writeReplies, bool keyboard = false)
 		{
 			if (_menu != null)
 				return _menu;
-			Boot(writeReplies);
+			Boot(writeReplies, keyboard);
 			Assert.True(Host.RunUntilPlayerLoaded(600), Log);
 			_menu = UnityEngine.Object.FindObjectOfType<SceneContext>().Container;
 			return _menu;
 		}
 
 		/// <summary>Boots the app as the host does (writeReplies runs first) and loads its first scene; nothing runs yet.</summary>
-		public static GameHost Boot(Action writeReplies)
+		public static GameHost Boot(Action writeReplies, bool keyboard = false)
 		{
 			Directory.CreateDirectory(Replies);
 			writeReplies();
-			Host = GameHost.Create(Replies);
+			Host = GameHost.Create(Replies, keyboard: keyboard);
 			Host.Boot();
 			return Host;
 		}

@@ -135,7 +135,7 @@ namespace Game.UI
 				_statusIndicator.gameObject.SetActive(true);
 				_statusIndicator.Enable(Selected);
 				_statusIndicator.SetVisible(PlatformManagement.CurrentDevice.HasQwertyKeyboard);
-				_statusIndicator.SetIndex((int)slot.fireButton);
+				_statusIndicator.SetIndex(i);
 			}
 		}
 

@@ -2,7 +2,8 @@
 // AndroidJavaClass, AndroidJavaProxy, AndroidJNI). There is no Java side here: every call is
 // accepted and answers the default of its return type (null, 0 or false), and no proxy is called
 // back; only the Java part of the project's native services plugin answers as the build ships it
-// (its version in the session info, and a handle to the class asked for by name).
+// (its version in the session info, with the device's keyboard where the host's start makes the
+// device one with a keyboard, and a handle to the class asked for by name).
 using System;
 
 namespace UnityEngine
@@ -14,6 +15,9 @@ namespace UnityEngine
         private const string NativeServicesVersion = "2.4.3";
 
         internal string ClassName;
+
+        /// <summary>The device has a hardware (QWERTY) keyboard: the host's start sets it before the app runs.</summary>
+        public static bool DeviceHasQwertyKeyboard;
 
         public T Call<T>(string methodName, params object[] args)
         {
@@ -39,7 +43,7 @@ namespace UnityEngine
             if (ClassName == NativeServicesUtils)
             {
                 if (methodName == "getSessionInfo" && typeof(T) == typeof(string))
-                    return (T)(object)("{\"libVersion\":\"" + NativeServicesVersion + "\"}");
+                    return (T)(object)("{\"libVersion\":\"" + NativeServicesVersion + "\"" + (DeviceHasQwertyKeyboard ? ",\"hasQwertyKeyboard\":true" : "") + "}");
                 if (methodName == "getJavaClass" && typeof(T) == typeof(AndroidJavaClass))
                     return (T)(object)new AndroidJavaClass((string)args[0]);
             }

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode, Cursor, CursorLockMode
-// and Resolution. There is no device here: no button or touch is ever down, a key only when the
-// host delivers its press (PressKey), and an axis only while the host holds it (HoldAxis).
+// and Resolution. There is no device here: no touch is ever down, a key only when the host delivers
+// its press (PressKey) or holds it (HoldKey), a mouse button only while the host holds it, a named
+// button while the host holds the key the project's input settings give it, an axis only while the
+// host holds it (HoldAxis), and the mouse stays at the screen's centre until the host moves it.
 namespace UnityEngine
 {
     public static class Input
@@ -10,7 +12,15 @@ namespace UnityEngine
         public static bool simulateMouseWithTouches { get; set; }
         public static bool multiTouchEnabled { get; set; }
         public static bool mousePresent { get { return false; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Vector3 mousePosition
+        {
+            get
+            {
+                if (_mouseFrame < 0)
+                    return new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+                return Time.frameCount >= _mouseFrame ? _mouseTo : _mouseFrom;
+            }
+        }
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return NoTouches; } }
 
@@ -30,14 +40,89 @@ namespace UnityEngine
             _pressedFrame = Time.frameCount + 1;
         }
 
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return key == _pressed && Time.frameCount == _pressedFrame; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
+        // A held key or mouse button: down from its first frame, up at the frame it is released.
+        private struct Hold
+        {
+            public int Down;
+            public int Up;
+        }
+
+        static readonly System.Collections.Generic.Dictionary<KeyCode, Hold> _keys = new System.Collections.Generic.Dictionary<KeyCode, Hold>();
+        static readonly System.Collections.Generic.Dictionary<int, Hold> _mouseButtons = new System.Collections.Generic.Dictionary<int, Hold>();
+        static System.Collections.Generic.IDictionary<string, KeyCode> _buttons = new System.Collections.Generic.Dictionary<string, KeyCode>();
+        static System.Collections.Generic.IDictionary<string, float> _mouseAxes = new System.Collections.Generic.Dictionary<string, float>();
+        static Vector3 _mouseFrom;
+        static Vector3 _mouseTo;
+        static int _mouseFrame = -1;
+
+        /// <summary>The project's input settings: the key of each named button, and the sensitivity of each axis that reads the mouse's X movement.</summary>
+        public static void SetProjectInput(System.Collections.Generic.IDictionary<string, KeyCode> buttons, System.Collections.Generic.IDictionary<string, float> mouseXAxes)
+        {
+            _buttons = buttons;
+            _mouseAxes = mouseXAxes;
+        }
+
+        /// <summary>The host's hold of a key: down from the next frame until the host releases it.</summary>
+        public static void HoldKey(KeyCode key) { HoldDown(_keys, key); }
+
+        /// <summary>The host's release of a held key: up in the next frame.</summary>
+        public static void ReleaseKey(KeyCode key) { Release(_keys, key); }
+
+        /// <summary>The host's hold of a mouse button (0 left, 1 right, 2 middle): down from the next frame until released.</summary>
+        public static void HoldMouseButton(int button) { HoldDown(_mouseButtons, button); }
+
+        public static void ReleaseMouseButton(int button) { Release(_mouseButtons, button); }
+
+        /// <summary>The host's move of the mouse: there from the next frame, whose mouse axes read the move.</summary>
+        public static void MoveMouse(Vector2 position)
+        {
+            _mouseFrom = mousePosition;
+            _mouseTo = position;
+            _mouseFrame = Time.frameCount + 1;
+        }
+
+        static void HoldDown<T>(System.Collections.Generic.Dictionary<T, Hold> holds, T what)
+        {
+            holds[what] = new Hold { Down = Time.frameCount + 1, Up = int.MaxValue };
+        }
+
+        static void Release<T>(System.Collections.Generic.Dictionary<T, Hold> holds, T what)
+        {
+            Hold hold;
+            if (holds.TryGetValue(what, out hold) && hold.Up == int.MaxValue)
+                holds[what] = new Hold { Down = hold.Down, Up = System.Math.Max(hold.Down + 1, Time.frameCount + 1) };
+        }
+
+        static bool Held<T>(System.Collections.Generic.Dictionary<T, Hold> holds, T what)
+        {
+            Hold hold;
+            return holds.TryGetValue(what, out hold) && Time.frameCount >= hold.Down && Time.frameCount < hold.Up;
+        }
+
+        static bool Went<T>(System.Collections.Generic.Dictionary<T, Hold> holds, T what, bool down)
+        {
+            Hold hold;
+            return holds.TryGetValue(what, out hold) && Time.frameCount == (down ? hold.Down : hold.Up);
+        }
+
+        public static bool GetKey(KeyCode key) { return Held(_keys, key); }
+        public static bool GetKeyDown(KeyCode key) { return key == _pressed && Time.frameCount == _pressedFrame || Went(_keys, key, true); }
+        public static bool GetKeyUp(KeyCode key) { return Went(_keys, key, false); }
+        public static bool GetMouseButton(int button) { return Held(_mouseButtons, button); }
+        public static bool GetMouseButtonDown(int button) { return Went(_mouseButtons, button, true); }
+        public static bool GetMouseButtonUp(int button) { return Went(_mouseButtons, button, false); }
+
+        public static bool GetButton(string buttonName)
+        {
+            KeyCode key;
+            return _buttons.TryGetValue(buttonName, out key) && GetKey(key);
+        }
+
+        public static bool GetButtonDown(string buttonName)
+        {
+            KeyCode key;
+            return _buttons.TryGetValue(buttonName, out key) && GetKeyDown(key);
+        }
         /// <summary>The host's hold of an axis (as of a keyboard's keys): it reads the value until the host sets another.</summary>
         public static void HoldAxis(string axisName, float value)
         {
@@ -47,7 +132,11 @@ namespace UnityEngine
         public static float GetAxis(string axisName)
         {
             float value;
-            return _axes.TryGetValue(axisName, out value) ? value : 0f;
+            if (_axes.TryGetValue(axisName, out value))
+                return value;
+            if (_mouseAxes.TryGetValue(axisName, out value) && Time.frameCount == _mouseFrame)
+                return (_mouseTo.x - _mouseFrom.x) * value;
+            return 0f;
         }
         public static string[] GetJoystickNames() { return new string[0]; }
     }
@@ -72,6 +161,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
+        Tab = 9,
         Escape = 27,
         Space = 32,
         BackQuote = 96,
