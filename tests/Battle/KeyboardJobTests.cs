@@ -27,6 +27,21 @@ namespace Tests.Battle
 			return player;
 		}
 
+		// The battle camera's turn to the right (its yaw's change, in degrees; left is below 0) in
+		// each of the frames given, as they run.
+		private static float[] Turns(int frames)
+		{
+			var camera = (Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance;
+			var turns = new float[frames];
+			for (int frame = 0; frame < frames; frame++)
+			{
+				float yaw = camera.yaw;
+				AppJobs.Host.Step();
+				turns[frame] = Mathf.DeltaAngle(yaw, camera.yaw);
+			}
+			return turns;
+		}
+
 		// The move stick shows nothing on a keyboard device; W moves the mech ahead, where the
 		// camera looks, and its release stops it.
 		[AppJob]
@@ -45,6 +60,66 @@ namespace Tests.Battle
 			Input.ReleaseKey(KeyCode.W);
 			AppJobs.Host.Step();
 			Assert.Equal(0, motion.speedFactor);
+		}
+
+		// The player holds the right arrow: the camera turns right in every frame it is held, and
+		// stops once it is released; the left arrow turns it left.
+		[AppJob]
+		public void TheArrowKeysTurnTheCameraWhileHeldAndTheirReleaseStopsIt()
+		{
+			Spawned();
+			Input.HoldKey(KeyCode.RightArrow);
+			float[] held = Turns(3);
+			Input.ReleaseKey(KeyCode.RightArrow);
+			float[] released = Turns(2);
+			Input.HoldKey(KeyCode.LeftArrow);
+			float left = Turns(1)[0];
+			Input.ReleaseKey(KeyCode.LeftArrow);
+			AppJobs.Host.Step();
+
+			Assert.All(held, turn => Assert.True(turn > 0, string.Join(" ", held)));
+			Assert.All(released, turn => Assert.Equal(0, turn));
+			Assert.True(left < 0, left.ToString());
+		}
+
+		// The player moves the mouse right, then back left: the camera turns right with the first
+		// move and left with the second.
+		[AppJob]
+		public void TheMousesMoveTurnsTheCameraItsWay()
+		{
+			Spawned();
+			var centre = new Vector2(Screen.width / 2, Screen.height / 2);
+			Input.MoveMouse(centre);
+			AppJobs.Host.Step();
+			Input.MoveMouse(centre + new Vector2(20, 0));
+			float right = Turns(1)[0];
+			Input.MoveMouse(centre);
+			float left = Turns(1)[0];
+
+			Assert.True(right > 0, right.ToString());
+			Assert.True(left < 0, left.ToString());
+		}
+
+		// The player leaves the mouse resting at the screen's centre and the camera holds still; the
+		// mouse resting at the screen's left edge keeps turning it left, at the right edge right.
+		[AppJob]
+		public void TheMouseRestingAtAScreenEdgeTurnsTheCameraAndAtTheCentreNot()
+		{
+			Spawned();
+			var centre = new Vector2(Screen.width / 2, Screen.height / 2);
+			Input.MoveMouse(centre);
+			AppJobs.Host.Step();
+			float[] atCentre = Turns(3);
+			Input.MoveMouse(new Vector2(0, centre.y));
+			float[] atLeft = Turns(3).Skip(1).ToArray();
+			Input.MoveMouse(new Vector2(Screen.width - 1, centre.y));
+			float[] atRight = Turns(3).Skip(1).ToArray();
+			Input.MoveMouse(centre);
+			AppJobs.Host.Step();
+
+			Assert.All(atCentre, turn => Assert.Equal(0, turn));
+			Assert.All(atLeft, turn => Assert.True(turn < 0, string.Join(" ", atLeft)));
+			Assert.All(atRight, turn => Assert.True(turn > 0, string.Join(" ", atRight)));
 		}
 	}
 
