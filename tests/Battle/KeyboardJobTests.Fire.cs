@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using Game.UI;
+using Game.Weapon;
+using UnityEngine;
+using Xunit;
+using static Tests.AppJobs;
+
+namespace Tests.Battle
+{
+	public partial class KeyboardJobTests
+	{
+		// The mech's weapon of the slot (0 the gun, 1 the burst gun).
+		private static ShootingWeapon Weapon(Game.Actor.IActor mech, int slot)
+		{
+			return (ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[slot].equipment.components[0];
+		}
+
+		// Whether the weapon's fire button shows it selected (its number's badge lit).
+		private static bool ShownSelected(ShootingWeapon weapon)
+		{
+			WeaponButton button = UnityEngine.Object.FindObjectsOfType<WeaponButton>().Single(b => b.name.StartsWith("_fireButtons") && b.count == 1 && b[0] == (object)weapon);
+			return button.transform.Find("_statusIndicator/back").GetComponent<UnityEngine.UI.Image>().enabled;
+		}
+
+		private static Action<bool> Key(KeyCode key)
+		{
+			return down => { if (down) Input.HoldKey(key); else Input.ReleaseKey(key); };
+		}
+
+		private static Action<bool> MouseButton(int button)
+		{
+			return down => { if (down) Input.HoldMouseButton(button); else Input.ReleaseMouseButton(button); };
+		}
+
+		// The player holds the key or mouse button for a frame, in which the job runs, and lets it go.
+		private static void WhileHeld(Action<bool> hold, Action job)
+		{
+			hold(true);
+			try
+			{
+				AppJobs.Host.Step();
+				job();
+			}
+			finally
+			{
+				hold(false);
+				AppJobs.Host.Step();
+			}
+		}
+
+		// The player holds the left mouse button, then right Shift: each fires the gun and the burst
+		// gun while held, and its release stops them (the burst gun once its burst is out).
+		[AppJob]
+		public void TheLeftMouseButtonAndRightShiftFireEveryWeaponUntilReleased()
+		{
+			Mech player = Spawned();
+			ShootingWeapon gun = Weapon(player, 0), burst = Weapon(player, 1);
+			foreach (Action<bool> hold in new[] { MouseButton(0), Key(KeyCode.RightShift) })
+			{
+				Assert.True(RunUntil(() => gun.scheduledShotCount == 0 && burst.scheduledShotCount == 0), Log);
+				WhileHeld(hold, () => Assert.True(gun.scheduledShotCount > 0 && burst.scheduledShotCount > 0, gun.scheduledShotCount + " " + burst.scheduledShotCount));
+				Assert.Equal(0, gun.scheduledShotCount);
+				Assert.True(RunUntil(() => burst.scheduledShotCount == 0), Log);
+			}
+		}
+
+		// The player presses 2: once the key is let go the second button's badge dims, and left Shift
+		// or the right mouse button held fires the gun but not the burst gun. Then 1 would leave
+		// nothing selected, so the first stays selected. Pressing 2 again selects the burst gun back.
+		[AppJob]
+		public void KeyTwoDeselectsTheBurstGunSoLeftShiftAndTheRightButtonFireOnlyTheGun()
+		{
+			Mech player = Spawned();
+			ShootingWeapon gun = Weapon(player, 0), burst = Weapon(player, 1);
+			try
+			{
+				WhileHeld(Key(KeyCode.Alpha2), () => Assert.True(ShownSelected(burst)));
+				Assert.False(ShownSelected(burst));
+				Assert.True(ShownSelected(gun));
+				foreach (Action<bool> hold in new[] { Key(KeyCode.LeftShift), MouseButton(1) })
+				{
+					Assert.True(RunUntil(() => gun.scheduledShotCount == 0 && burst.scheduledShotCount == 0), Log);
+					WhileHeld(hold, () => Assert.True(gun.scheduledShotCount > 0 && burst.scheduledShotCount == 0, gun.scheduledShotCount + " " + burst.scheduledShotCount));
+					Assert.Equal(0, gun.scheduledShotCount);
+				}
+
+				WhileHeld(Key(KeyCode.Alpha1), () => { });
+				Assert.True(ShownSelected(gun));
+			}
+			finally
+			{
+				if (!ShownSelected(burst))
+					WhileHeld(Key(KeyCode.Alpha2), () => { });
+			}
+			Assert.True(ShownSelected(burst));
+		}
+	}
+}
