@@ -11,7 +11,7 @@ namespace Tests.Battle
 	public partial class KeyboardJobTests
 	{
 		// The mech's weapon of the slot (0 the gun, 1 the burst gun).
-		private static ShootingWeapon Weapon(Game.Actor.IActor mech, int slot)
+		private static ShootingWeapon SlotWeapon(Game.Actor.IActor mech, int slot)
 		{
 			return (ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[slot].equipment.components[0];
 		}
@@ -23,12 +23,12 @@ namespace Tests.Battle
 			return button.transform.Find("_statusIndicator/back").GetComponent<UnityEngine.UI.Image>().enabled;
 		}
 
-		private static Action<bool> Key(KeyCode key)
+		private static Action<bool> HeldKey(KeyCode key)
 		{
 			return down => { if (down) Input.HoldKey(key); else Input.ReleaseKey(key); };
 		}
 
-		private static Action<bool> MouseButton(int button)
+		private static Action<bool> HeldMouseButton(int button)
 		{
 			return down => { if (down) Input.HoldMouseButton(button); else Input.ReleaseMouseButton(button); };
 		}
@@ -55,8 +55,8 @@ namespace Tests.Battle
 		public void TheLeftMouseButtonAndRightShiftFireEveryWeaponUntilReleased()
 		{
 			Mech player = Spawned();
-			ShootingWeapon gun = Weapon(player, 0), burst = Weapon(player, 1);
-			foreach (Action<bool> hold in new[] { MouseButton(0), Key(KeyCode.RightShift) })
+			ShootingWeapon gun = SlotWeapon(player, 0), burst = SlotWeapon(player, 1);
+			foreach (Action<bool> hold in new[] { HeldMouseButton(0), HeldKey(KeyCode.RightShift) })
 			{
 				Assert.True(RunUntil(() => gun.scheduledShotCount == 0 && burst.scheduledShotCount == 0), Log);
 				WhileHeld(hold, () => Assert.True(gun.scheduledShotCount > 0 && burst.scheduledShotCount > 0, gun.scheduledShotCount + " " + burst.scheduledShotCount));
@@ -72,26 +72,26 @@ namespace Tests.Battle
 		public void KeyTwoDeselectsTheBurstGunSoLeftShiftAndTheRightButtonFireOnlyTheGun()
 		{
 			Mech player = Spawned();
-			ShootingWeapon gun = Weapon(player, 0), burst = Weapon(player, 1);
+			ShootingWeapon gun = SlotWeapon(player, 0), burst = SlotWeapon(player, 1);
 			try
 			{
-				WhileHeld(Key(KeyCode.Alpha2), () => Assert.True(ShownSelected(burst)));
+				WhileHeld(HeldKey(KeyCode.Alpha2), () => Assert.True(ShownSelected(burst)));
 				Assert.False(ShownSelected(burst));
 				Assert.True(ShownSelected(gun));
-				foreach (Action<bool> hold in new[] { Key(KeyCode.LeftShift), MouseButton(1) })
+				foreach (Action<bool> hold in new[] { HeldKey(KeyCode.LeftShift), HeldMouseButton(1) })
 				{
 					Assert.True(RunUntil(() => gun.scheduledShotCount == 0 && burst.scheduledShotCount == 0), Log);
 					WhileHeld(hold, () => Assert.True(gun.scheduledShotCount > 0 && burst.scheduledShotCount == 0, gun.scheduledShotCount + " " + burst.scheduledShotCount));
 					Assert.Equal(0, gun.scheduledShotCount);
 				}
 
-				WhileHeld(Key(KeyCode.Alpha1), () => { });
+				WhileHeld(HeldKey(KeyCode.Alpha1), () => { });
 				Assert.True(ShownSelected(gun));
 			}
 			finally
 			{
 				if (!ShownSelected(burst))
-					WhileHeld(Key(KeyCode.Alpha2), () => { });
+					WhileHeld(HeldKey(KeyCode.Alpha2), () => { });
 			}
 			Assert.True(ShownSelected(burst));
 		}
