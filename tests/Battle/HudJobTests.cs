@@ -35,14 +35,16 @@ namespace Tests.Battle
 			ReplyHangar("room/join", info);
 			MatchJobTests.GarageReplies();
 			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
-				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file)).Replace("<BooleanConfig />",
-					"<BooleanConfig><HUDMessageParamBoolean><Editable>true</Editable><Name>lockOnTarget</Name><Value>true</Value></HUDMessageParamBoolean></BooleanConfig>")
+				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file)).Replace("<BooleanConfig />", LockOnTarget)
 					.Replace("</MechMessage></mechs>", "</MechMessage>" + MatchJobTests.GarageMech(1, GameHost.ChargesMech, MatchJobTests.Slot(0, "gun"), GameHost.ChargesMech)
 						+ MatchJobTests.GarageMech(2, Medic, MatchJobTests.Slot(0, "medkit"), Medic) + "</mechs>")
 					.Replace("<hangarSlotsCount>" + GameHost.HangarSlots + "<", "<hangarSlotsCount>3<"));
 		}
 
 		private const string Medic = "medic";
+
+		// The HUD settings with the player's target lock on.
+		internal const string LockOnTarget = "<BooleanConfig><HUDMessageParamBoolean><Editable>true</Editable><Name>lockOnTarget</Name><Value>true</Value></HUDMessageParamBoolean></BooleanConfig>";
 
 		// Back in the menu, a running bot match left as the player leaves it.
 		private static void LeftBotMatch()

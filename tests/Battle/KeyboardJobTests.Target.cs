@@ -34,37 +34,49 @@ namespace Tests.Battle
 			Assert.Equal(Color.white, icon.color);
 		}
 
-		// Aimed at the bot, the match's only enemy, the player holds Tab: as a click on the HUD's
-		// lock button does, the mech locks its target and the lock view's double marker shows; Tab
-		// again finds no other enemy to move the lock to, and it stays on the bot.
+		// Aimed at the bot, with a second enemy 10 m beyond it, the player holds Tab: as a click on
+		// the HUD's lock button does, the mech locks its target, the bot, and the lock view's double
+		// marker shows; Tab again moves the lock to the next target, the further enemy, and once more
+		// back to the bot, the nearest.
 		[AppJob]
-		public void TheTabKeyLocksTheTargetAndWithNoOtherEnemyKeepsTheLockOnIt()
+		public void TheTabKeyLocksTheTargetAndMovesTheLockToTheNextTarget()
 		{
 			Mech player = Spawned();
 			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - Match.instance.team.index);
 			Assert.True(RunUntil(() => enemies.Members.Count == 1), Log);
 			var bot = (Mech)enemies.Members[0];
 			Vector3 toBot = Vector3.Scale(bot.transform.position - player.transform.position, new Vector3(1, 0, 1));
+			// Set up in the enemy team as a match sets up a mech.
+			var further = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Mechs/" + Host.GameHost.MechType),
+				bot.transform.position + toBot.normalized * 10 + Vector3.Cross(toBot, Vector3.up).normalized * 2, Quaternion.identity).GetComponent<Mech>();
+			enemies.Add(further);
+			further.Start();
 			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw = Mathf.Atan2(toBot.x, toBot.z) * Mathf.Rad2Deg;
 			var targets = (LockTargetController)Game.Common.Iface.FindIface<ITargetController>(player);
 			// Once the mech has turned its aim to the camera's direction, its target is the bot.
 			Assert.True(RunUntil(() => Vector3.Angle(targets.aimingController.currentDirection, toBot) < 1 && targets.target == (object)bot), Log);
-			Transform view = UnityEngine.Object.FindObjectOfType<GameplayUI>().transform.Find("_hud/Target/Lock");
-			Assert.True(view.gameObject.activeSelf, "the lock view shows while the HUD setting lockOnTarget is on");
-			GameObject doubleMarker = view.Find("_doubleMarker").gameObject;
+			GameObject doubleMarker = UnityEngine.Object.FindObjectOfType<GameplayUI>().transform.Find("_hud/Target/Lock/_doubleMarker").gameObject;
 			Assert.False(targets.isLocked || doubleMarker.activeSelf);
 
-			foreach (int press in new[] { 1, 2 })
+			try
 			{
-				Input.HoldKey(KeyCode.Tab);
-				AppJobs.Host.Step();
-				Input.ReleaseKey(KeyCode.Tab);
-				AppJobs.Host.Step();
-				Assert.True(targets.isLocked && doubleMarker.activeSelf, "press " + press);
-				Assert.Same(bot, targets.target);
+				foreach (Mech next in new[] { bot, further, bot })
+				{
+					Input.HoldKey(KeyCode.Tab);
+					AppJobs.Host.Step();
+					Input.ReleaseKey(KeyCode.Tab);
+					AppJobs.Host.Step();
+					Assert.True(targets.isLocked && doubleMarker.activeSelf);
+					Assert.Same(next, targets.target);
+				}
 			}
-			// The lock left off for the class's other jobs.
-			targets.UnlockTarget();
+			finally
+			{
+				// The lock and the second enemy left off for the class's other jobs.
+				targets.UnlockTarget();
+				enemies.Remove(further);
+				UnityEngine.Object.Destroy(further.gameObject);
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Game.Match;
 using Game.UI;
@@ -16,10 +17,18 @@ namespace Tests.Battle
 	[Collection("Engine")]
 	public partial class KeyboardJobTests
 	{
+		// The match jobs' garage, whose HUD settings have the player's target lock on.
+		private static void Replies()
+		{
+			MatchJobTests.GarageReplies();
+			foreach (string file in new[] { "garagewithtypes2.xml", "garage2.xml" })
+				File.WriteAllText(Path.Combine(AppJobs.Replies, file), File.ReadAllText(Path.Combine(AppJobs.Replies, file)).Replace("<BooleanConfig />", HudJobTests.LockOnTarget));
+		}
+
 		// The player's mech in a running bot match with at least the seconds given to run.
 		private static Mech Spawned(float seconds = 5)
 		{
-			AppJobs.BootMenu(MatchJobTests.GarageReplies, keyboard: true);
+			AppJobs.BootMenu(Replies, keyboard: true);
 			KOHBotMatch match = MatchJobTests.StartedBotMatch(seconds);
 			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress), Log);
 			Mech player = MatchJobTests.SpawnedPlayer();
