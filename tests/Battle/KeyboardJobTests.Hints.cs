@@ -1,0 +1,108 @@
+using System.Linq;
+using Game.Core;
+using Game.Equipment;
+using Game.Match;
+using Game.UI;
+using Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.AppJobs;
+
+namespace Tests.Battle
+{
+	public partial class KeyboardJobTests
+	{
+		// The key hint under a HUD control, shown (its text and picture on): what it reads.
+		private static string KeyHint(Transform control)
+		{
+			Component hint = control.GetComponentsInChildren<Component>(true).Single(c => c.GetType().Name == "KeyboardLabel");
+			Assert.True(hint.gameObject.activeInHierarchy && hint.GetComponent<Image>().enabled);
+			Text text = hint.GetComponentInChildren<Text>();
+			Assert.True(text.enabled);
+			return text.text;
+		}
+
+		// The weapon button of the slot's weapon.
+		private static WeaponButton WeaponButtonOf(IEquipmentSlot slot)
+		{
+			return UnityEngine.Object.FindObjectsOfType<WeaponButton>().Single(b => b.name.StartsWith("_fireButtons") && b.count == 1 && b[0] == slot.equipment.components[0]);
+		}
+
+		// A weapon button's number as it shows: its text, its colour and whether its picture is on.
+		private static (string, Color, bool) ShownNumber(WeaponButton button)
+		{
+			Text label = button.transform.Find("_statusIndicator/label").GetComponent<Text>();
+			Assert.True(label.gameObject.activeInHierarchy && label.enabled);
+			return (label.text, label.color, button.transform.Find("_statusIndicator/back").GetComponent<Image>().enabled);
+		}
+
+		// A key pressed and let go.
+		private static void TapKey(KeyCode key)
+		{
+			Input.HoldKey(key);
+			AppJobs.Host.Step();
+			Input.ReleaseKey(key);
+			AppJobs.Host.Step();
+		}
+
+		// The HUD shows the keys: ESC by the menu button, LMB by the fire-all button, and the
+		// weapons' buttons their numbers 1 and 2, bright while selected. The player presses 2: the
+		// second weapon's number dims, the first's stays; pressing 2 again brightens it.
+		[AppJob]
+		public void TheHudShowsItsKeysAndKey2TogglesTheSecondWeaponsNumber()
+		{
+			var slots = Game.Common.Iface.FindIface<IEquipmentSlotCollection>(Spawned());
+			Transform ui = UnityEngine.Object.FindObjectOfType<GameplayUI>().transform;
+			Assert.Equal("ESC", KeyHint(ui.Find("_menuButton")));
+			Assert.Equal("LMB", KeyHint(ui.Find("_hud/LookPad/_weaponManager/_fireAllButton")));
+			WeaponButton first = WeaponButtonOf(slots[0]), second = WeaponButtonOf(slots[1]);
+			Assert.Equal(("1", Color.white, true), ShownNumber(first));
+			Assert.Equal(("2", Color.white, true), ShownNumber(second));
+			try
+			{
+				TapKey(KeyCode.Alpha2);
+				Assert.Equal(("2", Color.gray, false), ShownNumber(second));
+				Assert.Equal(("1", Color.white, true), ShownNumber(first));
+				TapKey(KeyCode.Alpha2);
+				Assert.Equal(("2", Color.white, true), ShownNumber(second));
+			}
+			finally
+			{
+				Input.ReleaseKey(KeyCode.Alpha2);
+				second.SetSelected(true);
+			}
+		}
+
+		// A new player on this device (the battle tutorial not played through on it, which a
+		// keyboard device keeps count of itself) starts a match: it shows the battle tutorial's
+		// keyboard variant, not the touch one, at its first step.
+		[AppJob]
+		public void ANewPlayersMatchShowsTheKeyboardVariantOfTheBattleTutorial()
+		{
+			AppJobs.BootMenu(MatchJobTests.GarageReplies, keyboard: true);
+			const string played = "BattleTutorialCountKey";
+			int count = PlayerPrefs.GetInt(played, 1);
+			PlayerPrefs.DeleteKey(played);
+			try
+			{
+				var running = Match.instance as Match;
+				if (running != null)
+				{
+					running.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+					Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
+				}
+				Spawned();
+
+				var tutorial = UnityEngine.Object.FindObjectOfType<TutorialControllerGameroom>();
+				Assert.NotNull(tutorial);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<TutorialController>());
+				Assert.True(RunUntil(() => tutorial.transform.Find("_descriptionBoard").gameObject.activeSelf && tutorial.transform.Find("HintMOVE").gameObject.activeSelf), Log);
+			}
+			finally
+			{
+				PlayerPrefs.SetInt(played, count);
+			}
+		}
+	}
+}
