@@ -138,8 +138,9 @@ namespace Host
 
 			// The battle UI the location's gameplay controller loads: the HUD, the spawn panel,
 			// whose presenter hands the match's garage on to the spawn service, and the provider of
-			// the keyboard hints its controls ask for (a hint a text on a picture).
-			Component ui = Build("UI/GameplayUI", "GameplayUI", ("", new Part("KeyboardLabelProvider", ("labelPrefab#Label", new Part("UnityEngine.UI.Text")))));
+			// the keyboard hints its controls ask for (a hint a text on a picture, a prefab of its own).
+			Component label = Built(BlankChild(_prefabs, "KeyboardLabel"), "KeyboardLabel", ("#Label", new Part("UnityEngine.UI.Text")));
+			Component ui = Build("UI/GameplayUI", "GameplayUI", ("", new Part("KeyboardLabelProvider", ("labelPrefab", label))));
 			// The HUD's look pad turns the camera and fires the player's weapons through its weapon
 			// buttons, one for each of the four fire buttons the slots name. Its fire-all button
 			// sits on the pad: the editor's event trigger passes the button's press and release to

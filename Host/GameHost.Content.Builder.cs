@@ -192,6 +192,7 @@ namespace Host
 		// types at the depth given, with the children it looks up by name.
 		private static Component Held(GameObject go, Type type, int depth, List<Type> outer)
 		{
+			Component[] before = go.GetComponents<Component>();
 			Component component = go.GetComponent(type) ?? go.AddComponent(type);
 			if (component == null)
 				return null;
@@ -205,9 +206,10 @@ namespace Host
 					go.AddComponent<UnityEngine.UI.Image>();
 			}
 			Reset(go);
-			// With the components the class requires, which the engine added with it.
+			// With the components the class requires, which the engine added with it; those already
+			// there keep their values.
 			foreach (Component held in go.GetComponents<Component>())
-				if (held.GetType().Assembly == Game)
+				if (held.GetType().Assembly == Game && (held == component || Array.IndexOf(before, held) < 0))
 					Fill(held, depth, outer);
 			Linked(type, go, outer);
 			return component;

@@ -16,11 +16,12 @@ namespace Tests.Battle
 			return (ShootingWeapon)Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(mech)[slot].equipment.components[0];
 		}
 
-		// Whether the weapon's fire button shows it selected (its number's badge lit).
+		// Whether the weapon's fire button shows it selected: its number bright, its badge lit.
 		private static bool ShownSelected(ShootingWeapon weapon)
 		{
-			WeaponButton button = UnityEngine.Object.FindObjectsOfType<WeaponButton>().Single(b => b.name.StartsWith("_fireButtons") && b.count == 1 && b[0] == (object)weapon);
-			return button.transform.Find("_statusIndicator/back").GetComponent<UnityEngine.UI.Image>().enabled;
+			var (number, color, lit) = ShownNumber(WeaponButtonOf(weapon));
+			Assert.Equal(lit ? Color.white : Color.gray, color);
+			return lit;
 		}
 
 		private static Action<bool> HeldKey(KeyCode key)
@@ -65,7 +66,7 @@ namespace Tests.Battle
 			}
 		}
 
-		// The player presses 2: once the key is let go the second button's badge dims, and left Shift
+		// The player presses 2: once the key is let go the second button's number and badge dim, and left Shift
 		// or the right mouse button held fires the gun but not the burst gun. Then 1 would leave
 		// nothing selected, so the first stays selected. Pressing 2 again selects the burst gun back.
 		[AppJob]

@@ -23,10 +23,10 @@ namespace Tests.Battle
 			return text.text;
 		}
 
-		// The weapon button of the slot's weapon.
-		private static WeaponButton WeaponButtonOf(IEquipmentSlot slot)
+		// The weapon button of the weapon.
+		private static WeaponButton WeaponButtonOf(object weapon)
 		{
-			return UnityEngine.Object.FindObjectsOfType<WeaponButton>().Single(b => b.name.StartsWith("_fireButtons") && b.count == 1 && b[0] == slot.equipment.components[0]);
+			return UnityEngine.Object.FindObjectsOfType<WeaponButton>().Single(b => b.name.StartsWith("_fireButtons") && b.count == 1 && b[0] == weapon);
 		}
 
 		// A weapon button's number as it shows: its text, its colour and whether its picture is on.
@@ -37,41 +37,21 @@ namespace Tests.Battle
 			return (label.text, label.color, button.transform.Find("_statusIndicator/back").GetComponent<Image>().enabled);
 		}
 
-		// A key pressed and let go.
-		private static void TapKey(KeyCode key)
-		{
-			Input.HoldKey(key);
-			AppJobs.Host.Step();
-			Input.ReleaseKey(key);
-			AppJobs.Host.Step();
-		}
-
-		// The HUD shows the keys: ESC by the menu button, LMB by the fire-all button, and the
-		// weapons' buttons their numbers 1 and 2, bright while selected. The player presses 2: the
-		// second weapon's number dims, the first's stays; pressing 2 again brightens it.
+		// The HUD shows the keys: ESC by the menu button, LMB by the fire-all button, Tab by the
+		// lock button, and the weapons' buttons their numbers 1 and 2, bright while selected.
 		[AppJob]
-		public void TheHudShowsItsKeysAndKey2TogglesTheSecondWeaponsNumber()
+		public void TheHudShowsItsKeysAndEachWeaponButtonsNumber()
 		{
-			var slots = Game.Common.Iface.FindIface<IEquipmentSlotCollection>(Spawned());
+			Mech player = Spawned();
 			Transform ui = UnityEngine.Object.FindObjectOfType<GameplayUI>().transform;
 			Assert.Equal("ESC", KeyHint(ui.Find("_menuButton")));
 			Assert.Equal("LMB", KeyHint(ui.Find("_hud/LookPad/_weaponManager/_fireAllButton")));
-			WeaponButton first = WeaponButtonOf(slots[0]), second = WeaponButtonOf(slots[1]);
-			Assert.Equal(("1", Color.white, true), ShownNumber(first));
-			Assert.Equal(("2", Color.white, true), ShownNumber(second));
-			try
-			{
-				TapKey(KeyCode.Alpha2);
-				Assert.Equal(("2", Color.gray, false), ShownNumber(second));
-				Assert.Equal(("1", Color.white, true), ShownNumber(first));
-				TapKey(KeyCode.Alpha2);
-				Assert.Equal(("2", Color.white, true), ShownNumber(second));
-			}
-			finally
-			{
-				Input.ReleaseKey(KeyCode.Alpha2);
-				second.SetSelected(true);
-			}
+			Assert.Equal("TAB", KeyHint(ui.Find("_hud/Target/Lock/_btn")));
+			// No other hint shows, and only the two weapons' buttons show a number.
+			Assert.Equal(3, ui.GetComponentsInChildren<Component>().Count(c => c.GetType().Name == "KeyboardLabel"));
+			Assert.Equal(new[] { "1", "2" }, ui.GetComponentsInChildren<WeaponStatusIndicator>().Where(n => n.GetComponentInChildren<Text>() != null).Select(n => n.GetComponentInChildren<Text>().text).OrderBy(t => t));
+			Assert.Equal(("1", Color.white, true), ShownNumber(WeaponButtonOf(SlotWeapon(player, 0))));
+			Assert.Equal(("2", Color.white, true), ShownNumber(WeaponButtonOf(SlotWeapon(player, 1))));
 		}
 
 		// A new player on this device (the battle tutorial not played through on it, which a
@@ -80,7 +60,7 @@ namespace Tests.Battle
 		[AppJob]
 		public void ANewPlayersMatchShowsTheKeyboardVariantOfTheBattleTutorial()
 		{
-			AppJobs.BootMenu(MatchJobTests.GarageReplies, keyboard: true);
+			AppJobs.BootMenu(Replies, keyboard: true);
 			const string played = "BattleTutorialCountKey";
 			int count = PlayerPrefs.GetInt(played, 1);
 			PlayerPrefs.DeleteKey(played);

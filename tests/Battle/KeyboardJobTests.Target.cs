@@ -14,8 +14,8 @@ namespace Tests.Battle
 		[AppJob]
 		public void TheRKeyReloadsTheEmptiedWeaponsAndTheFireAllIconDimsMeanwhile()
 		{
-			var slots = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(Spawned());
-			ShootingWeapon[] weapons = { (ShootingWeapon)slots[0].equipment.components[0], (ShootingWeapon)slots[1].equipment.components[0] };
+			Mech player = Spawned();
+			ShootingWeapon[] weapons = { SlotWeapon(player, 0), SlotWeapon(player, 1) };
 			UnityEngine.UI.Image icon = UnityEngine.Object.FindObjectsOfType<Game.UI.WeaponButton>().Single(b => b.name == "_fireAllButton").transform.Find("_icon").GetComponent<UnityEngine.UI.Image>();
 			Assert.True(RunUntil(() => weapons.All(w => !w.isReloading)), Log);
 			foreach (ShootingWeapon weapon in weapons)
@@ -62,10 +62,7 @@ namespace Tests.Battle
 			{
 				foreach (Mech next in new[] { bot, further, bot })
 				{
-					Input.HoldKey(KeyCode.Tab);
-					AppJobs.Host.Step();
-					Input.ReleaseKey(KeyCode.Tab);
-					AppJobs.Host.Step();
+					WhileHeld(HeldKey(KeyCode.Tab), () => { });
 					Assert.True(targets.isLocked && doubleMarker.activeSelf);
 					Assert.Same(next, targets.target);
 				}

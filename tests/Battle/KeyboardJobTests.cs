@@ -91,34 +91,21 @@ namespace Tests.Battle
 			Assert.True(left < 0, left.ToString());
 		}
 
-		// The player moves the mouse right, then back left: the camera turns right with the first
-		// move and left with the second.
+		// The player leaves the mouse resting at the screen's centre and the camera holds still;
+		// moving it right turns the camera right with the move, and back left; the mouse resting at
+		// the screen's left edge keeps turning it left, at the right edge right.
 		[AppJob]
-		public void TheMousesMoveTurnsTheCameraItsWay()
-		{
-			Spawned();
-			var centre = new Vector2(Screen.width / 2, Screen.height / 2);
-			Input.MoveMouse(centre);
-			AppJobs.Host.Step();
-			Input.MoveMouse(centre + new Vector2(20, 0));
-			float right = Turns(1)[0];
-			Input.MoveMouse(centre);
-			float left = Turns(1)[0];
-
-			Assert.True(right > 0, right.ToString());
-			Assert.True(left < 0, left.ToString());
-		}
-
-		// The player leaves the mouse resting at the screen's centre and the camera holds still; the
-		// mouse resting at the screen's left edge keeps turning it left, at the right edge right.
-		[AppJob]
-		public void TheMouseRestingAtAScreenEdgeTurnsTheCameraAndAtTheCentreNot()
+		public void TheMousesMoveAndItsRestAtAScreenEdgeTurnTheCameraAndItsRestAtTheCentreNot()
 		{
 			Spawned();
 			var centre = new Vector2(Screen.width / 2, Screen.height / 2);
 			Input.MoveMouse(centre);
 			AppJobs.Host.Step();
 			float[] atCentre = Turns(3);
+			Input.MoveMouse(centre + new Vector2(20, 0));
+			float right = Turns(1)[0];
+			Input.MoveMouse(centre);
+			float left = Turns(1)[0];
 			Input.MoveMouse(new Vector2(0, centre.y));
 			float[] atLeft = Turns(3).Skip(1).ToArray();
 			Input.MoveMouse(new Vector2(Screen.width - 1, centre.y));
@@ -127,6 +114,8 @@ namespace Tests.Battle
 			AppJobs.Host.Step();
 
 			Assert.All(atCentre, turn => Assert.Equal(0, turn));
+			Assert.True(right > 0, right.ToString());
+			Assert.True(left < 0, left.ToString());
 			Assert.All(atLeft, turn => Assert.True(turn < 0, string.Join(" ", atLeft)));
 			Assert.All(atRight, turn => Assert.True(turn > 0, string.Join(" ", atRight)));
 		}
