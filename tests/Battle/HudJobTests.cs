@@ -47,7 +47,7 @@ namespace Tests.Battle
 		internal const string LockOnTarget = "<BooleanConfig><HUDMessageParamBoolean><Editable>true</Editable><Name>lockOnTarget</Name><Value>true</Value></HUDMessageParamBoolean></BooleanConfig>";
 
 		// Back in the menu, a running bot match left as the player leaves it.
-		private static void LeftBotMatch()
+		internal static void LeftBotMatch()
 		{
 			AppJobs.BootMenu(Replies);
 			if (Match.instance is KOHBotMatch)

@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using Game.UI;
 using Game.Weapon;
 using UnityEngine;
 using Xunit;
@@ -19,7 +17,7 @@ namespace Tests.Battle
 		// Whether the weapon's fire button shows it selected: its number bright, its badge lit.
 		private static bool ShownSelected(ShootingWeapon weapon)
 		{
-			var (number, color, lit) = ShownNumber(WeaponButtonOf(weapon));
+			var (_, color, lit) = ShownNumber(WeaponButtonOf(weapon));
 			Assert.Equal(lit ? Color.white : Color.gray, color);
 			return lit;
 		}

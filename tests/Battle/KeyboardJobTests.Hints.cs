@@ -1,9 +1,5 @@
 using System.Linq;
-using Game.Core;
-using Game.Equipment;
-using Game.Match;
 using Game.UI;
-using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -66,12 +62,7 @@ namespace Tests.Battle
 			PlayerPrefs.DeleteKey(played);
 			try
 			{
-				var running = Match.instance as Match;
-				if (running != null)
-				{
-					running.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
-					Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
-				}
+				HudJobTests.LeftBotMatch();
 				Spawned();
 
 				var tutorial = UnityEngine.Object.FindObjectOfType<TutorialControllerGameroom>();

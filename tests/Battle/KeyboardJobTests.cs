@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Game.Match;
 using Game.UI;
-using Host;
 using UnityEngine;
 using Xunit;
 using static Tests.AppJobs;
