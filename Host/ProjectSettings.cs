@@ -31,6 +31,7 @@ namespace Host
 		public static readonly IDictionary<string, KeyCode> Buttons = new Dictionary<string, KeyCode>
 		{
 			{ "SelectNextLocked", KeyCode.Tab },
+			{ "Menu", KeyCode.Escape },
 		};
 
 		/// <summary>The axes that read the mouse's X movement, each with its sensitivity (the input manager's default).</summary>
