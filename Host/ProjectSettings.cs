@@ -1,6 +1,6 @@
 // The project's Tags & Layers and Input settings, which the engine reads before any script runs: the
 // user layers and tags the code names (LayerMask.NameToLayer/GetMask, FindGameObject(s)WithTag), and
-// the input manager's named buttons and mouse axes the keyboard controls read (Input.GetButton*,
+// the input manager's named buttons, key axes and mouse axes the keyboard controls read (Input.GetButton*,
 // GetAxis). The layer numbers are this build's choice (user layers from 8, in the order the code
 // names them).
 using System.Collections.Generic;
@@ -33,6 +33,12 @@ namespace Host
 			{ "SelectNextLocked", KeyCode.Tab },
 		};
 
+		/// <summary>The key of each axis read from a key (1 while it is held).</summary>
+		public static readonly IDictionary<string, KeyCode> KeyAxes = new Dictionary<string, KeyCode>
+		{
+			{ "Ability", KeyCode.Space },
+		};
+
 		/// <summary>The axes that read the mouse's X movement, each with its sensitivity (the input manager's default).</summary>
 		public static readonly IDictionary<string, float> MouseXAxes = new Dictionary<string, float>
 		{
@@ -44,7 +50,7 @@ namespace Host
 		{
 			LayerMask.SetProjectLayers(Layers);
 			GameObject.SetProjectTags(Tags);
-			Input.SetProjectInput(Buttons, MouseXAxes);
+			Input.SetProjectInput(Buttons, KeyAxes, MouseXAxes);
 		}
 	}
 }

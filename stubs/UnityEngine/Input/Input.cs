@@ -1,8 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): Input, Touch, TouchPhase, KeyCode, Cursor, CursorLockMode
 // and Resolution. There is no device here: no touch is ever down, a key only when the host delivers
 // its press (PressKey) or holds it (HoldKey), a mouse button only while the host holds it, a named
-// button while the host holds the key the project's input settings give it, an axis only while the
-// host holds it (HoldAxis), and the mouse stays at the screen's centre until the host moves it.
+// button while the host holds the key the project's input settings give it, an axis while the host
+// holds it (HoldAxis) or, one given a key in those settings, reading 1 while the key is held, and the
+// mouse stays at the screen's centre until the host moves it.
 namespace UnityEngine
 {
     public static class Input
@@ -50,15 +51,17 @@ namespace UnityEngine
         static readonly System.Collections.Generic.Dictionary<KeyCode, Hold> _keys = new System.Collections.Generic.Dictionary<KeyCode, Hold>();
         static readonly System.Collections.Generic.Dictionary<int, Hold> _mouseButtons = new System.Collections.Generic.Dictionary<int, Hold>();
         static System.Collections.Generic.IDictionary<string, KeyCode> _buttons = new System.Collections.Generic.Dictionary<string, KeyCode>();
+        static System.Collections.Generic.IDictionary<string, KeyCode> _keyAxes = new System.Collections.Generic.Dictionary<string, KeyCode>();
         static System.Collections.Generic.IDictionary<string, float> _mouseAxes = new System.Collections.Generic.Dictionary<string, float>();
         static Vector3 _mouseFrom;
         static Vector3 _mouseTo;
         static int _mouseFrame = -1;
 
-        /// <summary>The project's input settings: the key of each named button, and the sensitivity of each axis that reads the mouse's X movement.</summary>
-        public static void SetProjectInput(System.Collections.Generic.IDictionary<string, KeyCode> buttons, System.Collections.Generic.IDictionary<string, float> mouseXAxes)
+        /// <summary>The project's input settings: the key of each named button, the key of each axis read from a key, and the sensitivity of each axis that reads the mouse's X movement.</summary>
+        public static void SetProjectInput(System.Collections.Generic.IDictionary<string, KeyCode> buttons, System.Collections.Generic.IDictionary<string, KeyCode> keyAxes, System.Collections.Generic.IDictionary<string, float> mouseXAxes)
         {
             _buttons = buttons;
+            _keyAxes = keyAxes;
             _mouseAxes = mouseXAxes;
         }
 
@@ -134,6 +137,9 @@ namespace UnityEngine
             float value;
             if (_axes.TryGetValue(axisName, out value))
                 return value;
+            KeyCode key;
+            if (_keyAxes.TryGetValue(axisName, out key))
+                return GetKey(key) ? 1f : 0f;
             if (_mouseAxes.TryGetValue(axisName, out value) && Time.frameCount == _mouseFrame)
                 return (_mouseTo.x - _mouseFrom.x) * value;
             return 0f;
