@@ -3,7 +3,8 @@
 // accepted and answers the default of its return type (null, 0 or false), and no proxy is called
 // back; only the Java part of the project's native services plugin answers as the build ships it
 // (its version in the session info, with the device's keyboard where the host's start makes the
-// device one with a keyboard, and a handle to the class asked for by name).
+// device one with a keyboard, a handle to the class asked for by name, and the pointer icon taken
+// as a device takes it).
 using System;
 
 namespace UnityEngine
@@ -46,6 +47,8 @@ namespace UnityEngine
                     return (T)(object)("{\"libVersion\":\"" + NativeServicesVersion + "\"" + (DeviceHasQwertyKeyboard ? ",\"hasQwertyKeyboard\":true" : "") + "}");
                 if (methodName == "getJavaClass" && typeof(T) == typeof(AndroidJavaClass))
                     return (T)(object)new AndroidJavaClass((string)args[0]);
+                if (methodName == "setPointerIcon" && typeof(T) == typeof(bool))
+                    return (T)(object)true;
             }
             return default(T);
         }
