@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using BattleMechs.Client.Api.V1;
 using BattleMechs.Client.Api.V1.Matchmaking2;
 using ExitGames.Client.Photon;
@@ -27,7 +28,8 @@ namespace Tests.Battle
 		internal static void Replies()
 		{
 			string garage = File.ReadAllText(Path.Combine(GameServer.StandInServer.ShippedReplies, "garagewithtypes2.xml"));
-			garage = garage.Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
+			// The server's custom params have a new player's wait for a match show the preloader tutorial.
+			garage = garage.Replace("<ShowPreloaderTutorial>false<", "<ShowPreloaderTutorial>true<").Replace("<mechs />", "<mechs><MechMessage><hangarSlot>0</hangarSlot><id>mech-1</id><itemId>" + GameHost.MechType
 				+ "</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots /></MechMessage></mechs>");
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garagewithtypes2.xml"), garage);
 			File.WriteAllText(Path.Combine(AppJobs.Replies, "garage2.xml"), garage);
@@ -68,15 +70,16 @@ namespace Tests.Battle
 		// button starts (a running match of another kind ends first, at the server's finish). The
 		// play button shows the matchmaking screen, whose view starts the matchmaking; where the
 		// screen is a blank one, the test starts it as the view does.
-		internal static T ConnectedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
+		internal static T ConnectedMatch<T>(GameMode mode = GameMode.KOTH, System.Action waiting = null) where T : NetworkMatch
 		{
-			T match = StartedMatch<T>(mode);
+			T match = StartedMatch<T>(mode, waiting);
 			Assert.True(RunUntil(() => match.isConnected), Log);
 			return match;
 		}
 
-		// The online match of the mode, the running one or a new one that the play button starts.
-		internal static T StartedMatch<T>(GameMode mode = GameMode.KOTH) where T : NetworkMatch
+		// The online match of the mode, the running one or a new one that the play button starts
+		// (the job given runs in the new one's wait).
+		internal static T StartedMatch<T>(GameMode mode = GameMode.KOTH, System.Action waiting = null) where T : NetworkMatch
 		{
 			AppJobs.BootMenu(Replies);
 			if (Match.instance != null && !(Match.instance is T))
@@ -89,11 +92,19 @@ namespace Tests.Battle
 				RoomCreatedOnJoin(mode);
 				_matchmaking.GameType = GameType.Regular;
 				Tests.Screens.ScreenJobTests.PressPlay();
+				waiting?.Invoke();
 				if (!RunUntil(() => _matchmaking.State != MatchmakerState.Idle, 60))
 					_matchmaking.StartMatchmaking();
 			}
 			Assert.True(RunUntil(() => Match.instance is T), Log);
 			return (T)Match.instance;
+		}
+
+		// The hints the matchmaking screen's view shows in the wait: the objects it made from a prefab, shown.
+		internal static string[] ShownHints()
+		{
+			var view = Object.FindObjectOfType<BaseMatchmakingUI>();
+			return view == null ? new string[0] : view.transform.Cast<Transform>().Where(c => c.gameObject.activeInHierarchy && c.name.EndsWith("(Clone)")).Select(c => c.name).ToArray();
 		}
 
 		private static KOHMatch ConnectedMatch()
@@ -197,6 +208,16 @@ namespace Tests.Battle
 			Assert.Equal(Game.Actor.ActorState.Active, mech.actorState);
 			Finish();
 			Assert.Equal(type, ApplicationContext.MatchStorage.LastMatchInfo.MatchType);
+		}
+
+		// The server's custom params say a new player's wait shows the preloader tutorial: the wait the
+		// play button starts shows its touch hint.
+		[AppJob]
+		public void ANewPlayersWaitForAMatchShowsTheTouchHintWhereTheServerSaysSo()
+		{
+			if (Match.instance != null)
+				Finish();
+			ConnectedMatch<KOHMatch>(waiting: () => Assert.True(RunUntil(() => ShownHints().SequenceEqual(new[] { "TutorialHintMobile(Clone)" })), Log));
 		}
 
 		[AppJob]
