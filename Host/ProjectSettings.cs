@@ -1,8 +1,8 @@
 // The project's Tags & Layers and Input settings, which the engine reads before any script runs: the
 // user layers and tags the code names (LayerMask.NameToLayer/GetMask, FindGameObject(s)WithTag), and
-// the input manager's named buttons, key axes and mouse axes the keyboard controls read (Input.GetButton*,
-// GetAxis). The layer numbers are this build's choice (user layers from 8, in the order the code
-// names them).
+// the input manager's named buttons, key axes and mouse axes the keyboard controls read
+// (Input.GetButton*, GetAxis). The layer numbers are this build's choice (user layers from 8, in the
+// order the code names them).
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Game.Abilities;
 using Game.Core;
-using Game.Match;
 using UnityEngine;
 using Xunit;
 using static Tests.AppJobs;
@@ -16,8 +15,9 @@ namespace Tests.Battle
 		private static void InTheMenuWithTheGarage(Action write, int mechs)
 		{
 			write();
-			MatchJobTests.StartedBotMatch().LeaveMatch(Host.GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
-			Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null && Player.Mechs.Count == mechs, 600), Log);
+			MatchJobTests.StartedBotMatch();
+			HudJobTests.LeftBotMatch();
+			Assert.True(RunUntil(() => Player.Mechs.Count == mechs, 600), Log);
 		}
 
 		// With the ability jobs' garage, the player's jumper holds Space: its jump starts. The menu
