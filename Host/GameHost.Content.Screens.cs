@@ -70,10 +70,11 @@ namespace Host
 
 			// The tutorial hints a new player's wait shows, on a keyboard device and on a touch one (each a
 			// blank object of its own, which the matchmaking view puts under itself), and the view's
-			// background picture, which it blurs under a hint.
+			// background picture, which it blurs under a hint; its cancel label's button leaves the wait.
 			Prefab(TutorialHintPc);
 			Prefab(TutorialHintMobile);
-			var hints = new (string, object)[] { ("_tutorialHintPc", TutorialHintPc), ("_tutorialHintMobile", TutorialHintMobile), ("_background.texture", new Texture2D(16, 9)) };
+			var matchmaking = new (string, object)[] { ("_tutorialHintPc", TutorialHintPc), ("_tutorialHintMobile", TutorialHintMobile), ("_background.texture", new Texture2D(16, 9)),
+				("_cancelText", new Handler("OnClickCancel")) };
 
 			var screens = new Dictionary<Screens, (string Class, (string Field, object Value)[] Values)>
 			{
@@ -126,12 +127,12 @@ namespace Host
 					// Its skip, share, back and video buttons (the video doubling the match's reward).
 					("SkipAnimationButton", new Handler("OnSkipAnimationButtonClicked")), ("ShareButton", new Handler("OnShareButtonClick")), ("BackButton._button", new Handler("OnBackButtonClicked")),
 					("BottomWidget._videoAdButton._button", new Handler("OnVideoAdButtonClick")), ("BottomWidget._videoAdButton._placement", VideoAdInGame.PostcombatDoubleReward)) }) },
-				{ Screens.Matchmaking, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingUI", hints)) }) },
+				{ Screens.Matchmaking, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingUI", matchmaking)) }) },
 				{ Screens.Profile, ("GameUI.ProfileScreen", new[] { ChildPart("GameUI.ProfileScreenPart", ("_btnShare", new Handler("OnShareButtonClick")), ("_id", new Handler("CopyPlayerIDToClipboard")),
 					// The mech list's arrows move it back and forward.
 					("_leftArrow", new Handler("Move", false)), ("_rightArrow", new Handler("Move", true))) }) },
 				{ Screens.BankPromo, ("GameUI.BankScreen", new[] { ChildPart("GameUI.BankPromoPart"), resources }) },
-				{ Screens.MatchmakingSquad, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingSquadUI", hints)) }) },
+				{ Screens.MatchmakingSquad, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingSquadUI", matchmaking)) }) },
 				{ Screens.PermanentGacha, ("GameUI.PermanentGachaScreen", new[] { ChildPart("GameUI.FestivalScreenPart", ("_inventoryButton", new Handler("OnInventoryButtonClick")), ("_socialButton", new Handler("OnInfoButtonClick")),
 					// Its roll's buttons: one more chest, all the currency buys, buying the currency, the
 					// super game's chests (its progress shows the super game) and a chest by a video (the
@@ -165,7 +166,7 @@ namespace Host
 				{ Screens.InfluenceShop, ("GameUI.UIScreen", new[] { ChildPart("GameUI.InfluenceShopScreenPart") }) },
 				{ Screens.Offers, ("Game.Offers.UI.OffersScreen", new (string, object)[0]) },
 				{ Screens.Duel, ("GameUI.DuelScreen", new[] { ChildPart("GameUI.DuelScreenPart") }) },
-				{ Screens.MatchmakingDuel, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingDuelUI", hints)) }) },
+				{ Screens.MatchmakingDuel, ("GameUI.MatchmakingScreen", new[] { ("_matchmakingUI", (object)new Part("MatchmakingDuelUI", matchmaking)) }) },
 				{ Screens.Inventory, ("GameUI.UIScreen", new[] { ChildPart("GameUI.ShardsInventoryUIScreenPart", ("_chestButton", new Handler("OpenChestClicked"))), ChildPart("GameUI.ShardsInventoryListUIScreenPart") }) },
 				{ Screens.CardsLottery, ("MVCS.View.Gacha.LuckyGachaScreen", new[] { ChildPart("MVCS.View.Gacha.Lottery.CardsLotteryView", Cards()), generic }) },
 				{ Screens.LotteryList, ("GameUI.UIScreen", new[] { ChildPart("MVCS.View.Gacha.List.LotteryListView") }) },

@@ -73,21 +73,21 @@ namespace Host
 			// The squad screen: a slot for each member in its places (the leader's slot changes the
 			// leader, a member's kick button kicks, a click on a slot shows its player or invites), the
 			// list of players to invite under its accordion (a row's button invites, a click on the row
-			// shows the player), its go to battle button and its change leadership button.
+			// shows the player), its go to battle, change leadership and leave buttons.
 			Component squad = ScreenPrefab("Squad").GetComponentInChildren<SquadUI>(true);
 			Component slot = Clicks(Row("GameUI.SquadInfoElement", false, ("_changeLeaderButton", new Handler("ShowChangeLeadershipDialog")), ("_kickButton", new Handler("OnKickButtonClick"))), "OnPanelClick");
 			Component squadRow = Clicks(Row("SquadListElement", false, ("_addPlayerIcon", new Handler("OnAddPlayerClick"))), "OnRowClicked");
 			Clicks(Built(squad.gameObject, "SquadUI", Accordion(squadRow, ("_teamInfoElementPrefab", slot),
 				("_emptyPlacesForTeamInfoElements", Enumerable.Range(0, 3).Select(i => BlankChild(squad.gameObject, "place" + i)).ToArray()),
-				("_gotoBattleButton._gotoBattleButton", new Handler("StartMatchmaking")))), "OnChangeLeadershipButtonClick");
+				("_gotoBattleButton._gotoBattleButton", new Handler("StartMatchmaking")))), "OnChangeLeadershipButtonClick", "OnLeaveSquadButtonClick");
 			// The duel screen: its list (a row's buttons invite the player as a mate or as the opponents'
-			// leader, a click on the row shows the player), its go to battle, change map and change
-			// leader buttons; its team blocks (GameHost.Content.Lists.cs): a block's toggle selects its
-			// team and its button invites a player by id.
+			// leader, a click on the row shows the player), its go to battle, change map, change leader
+			// and leave buttons; its team blocks (GameHost.Content.Lists.cs): a block's toggle selects
+			// its team and its button invites a player by id.
 			Component duelRow = Clicks(Row("DuelListElement", false, ("_addMate", new Handler("OnAddMateClick")), ("_addOpponent", new Handler("OnAddOpponentLeaderClick"))), "OnRowClicked");
-			Component duel = Built(ScreenPrefab("Duel").GetComponentInChildren<GameUI.DuelScreenPart>(true).gameObject, "GameUI.DuelScreenPart", Accordion(duelRow,
+			Component duel = Clicks(Built(ScreenPrefab("Duel").GetComponentInChildren<GameUI.DuelScreenPart>(true).gameObject, "GameUI.DuelScreenPart", Accordion(duelRow,
 				("_gotoBattleButton._gotoBattleButton", new Handler("OnGoToBattleClick")), ("_changeMap", new Handler("OnChangeMapButtonClick")),
-				("_changeMapTouchZone", new Handler("OnChangeMapButtonClick")), ("_changeLeader", new Handler("OnChangeTeamLeaderClick"))));
+				("_changeMapTouchZone", new Handler("OnChangeMapButtonClick")), ("_changeLeader", new Handler("OnChangeTeamLeaderClick")))), "OnLeaveDuelButtonClick");
 			foreach (DuelTeamBlock block in duel.GetComponentsInChildren<DuelTeamBlock>(true))
 			{
 				SetPath(block, "_toggle.onValueChanged", new Handler("OnToggleValueChanged"));

@@ -386,7 +386,7 @@ namespace Tests.Social
 		// The duel the garage's squad button's mode popup makes lists the player's clanmates to
 		// invite, a clanmate's row showing the player; its master's change map button changes the
 		// map and its change leader button the team's leader, and its go to battle button sets the
-		// team ready, each sent, and goes to the duel's matchmaking.
+		// team ready, each sent, and goes to the duel's matchmaking, whose cancel button leaves.
 		[AppJob]
 		public void TheDuelListsItsRowsAndSendsItsMapItsLeaderAndItsBattle()
 		{
@@ -424,7 +424,7 @@ namespace Tests.Social
 			var matchmaking = Manager.currentScreen.GetComponentInChildren<MatchmakingDuelUI>();
 			Assert.True(RunUntil(() => new[] { "_firstTeam", "_secondTeam" }.Select(team => matchmaking.transform.Find(team + "/_header").GetComponent<UnityEngine.UI.Image>().color)
 				.SequenceEqual(new[] { Color.blue, Color.red })), Log);
-			matchmaking.OnClickCancel();
+			Tap(matchmaking, "_cancelText");
 			Left();
 		}
 
@@ -456,7 +456,8 @@ namespace Tests.Social
 
 		// The squad's and the duel's chats, each opened by its chat button, send a message that comes
 		// back on their channel; once the squad's leader hands the lead on through the screen's change
-		// leadership button, the chat opens by itself for the member the player has become.
+		// leadership button, the chat opens by itself for the member the player has become; each
+		// screen's leave button leaves.
 		[AppJob]
 		public void TheSquadAndDuelChatsSendAMessageThatComesBackOnTheirChannel()
 		{
@@ -469,13 +470,13 @@ namespace Tests.Social
 			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("squad/squadwindow_button_changeleader", true))), "_button");
 			Assert.True(RunUntil(() => chat.isOpen && Lists.Rows<ChatMessageElement>(chat).Any(row => row.Contains("Squad up"))), Log);
 			chat.Hide();
-			squad.OnLeaveSquadButtonClick();
+			Tap(squad, "OnLeaveSquadButtonClick");
 			Left();
 
 			DuelReply(TeamOf(Me), new Duels.DuelTeam());
 			var duel = Lobby(Screen.Duel, "OnCreateDuelClick").GetComponentInChildren<DuelScreenPart>();
 			LobbyChat<DuelChatUI>(duel, new DuelChannel("duel-1"), "Ready?");
-			duel.OnLeaveDuelButtonClick();
+			Tap(duel, "OnLeaveDuelButtonClick");
 			Left();
 		}
 
