@@ -360,6 +360,25 @@ namespace Tests.Social
 			Assert.True(RunUntil(() => popup == null), Log);
 		}
 
+		// The leader's go to battle button shows the squad's wait, whose cancel button leaves the
+		// matchmaking and goes back to the squad; the leave button, with a clanmate in the squad,
+		// first asks to pass the lead, and the player leaves once it has passed.
+		[AppJob]
+		public void TheSquadsWaitCancelsBackToTheSquadAndItsLeaderPassesTheLeadToLeave()
+		{
+			var squad = Squad();
+			foreach (string route in new[] { "join-matchmaking", "leave-matchmaking", "leave" })
+				ReplyHangar("squads-v2/" + route, "");
+			Tap(squad.GetComponentInChildren<SquadUI>(), "_gotoBattleButton/_gotoBattleButton");
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.MatchmakingSquad)), Log);
+			Tap(Manager.currentScreen.GetComponentInChildren<MatchmakingSquadUI>(), "_cancelText");
+			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Squad)), Log);
+
+			var popup = Click.Opened("squad leadership", () => { Tap(Manager.currentScreen.GetComponentInChildren<SquadUI>(), "OnLeaveSquadButtonClick"); return null; });
+			Act(popup, "squad/squadwindow_button_leave");
+			Left();
+		}
+
 		// A duel team led by its first player.
 		private static Duels.DuelTeam TeamOf(params string[] players)
 		{
