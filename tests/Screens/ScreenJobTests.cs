@@ -114,7 +114,7 @@ namespace Tests.Screens
 		// The player's garage as shipped, with a mech in each of two hangar slots, a lottery and the
 		// permanent gacha running, and the chests on; the lottery's three kinds of containers and
 		// the permanent gacha's one; a quest of each kind and an active buff; a squad and a duel the
-		// player creates and leaves.
+		// player creates and leaves; the matchmaking queue, which the player joins and leaves.
 		private static void Replies()
 		{
 			var garage = Tests.Menu.ShopJobTests.ShippedGarage();
@@ -196,6 +196,8 @@ namespace Tests.Screens
 			});
 			ReplyHangar("v1/duels/leave", "");
 			ReplyHangar("v1/duels/unready", "");
+			ReplyHangar("matchmaking/join", new BattleMechs.Client.Api.V1.Matchmaking2.JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
+			ReplyHangar("matchmaking/leave", "");
 		}
 
 		// The quests the server gives, by the label of their kind (none: a common one; TUTORIAL: one
@@ -274,6 +276,21 @@ namespace Tests.Screens
 					Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(true), text => text.text == "Quest " + kind.Row);
 				}
 			});
+		}
+
+		// The wait for players, as the garage's play button starts it, once the queue has joined: its
+		// Cancel goes back to the garage, and the matchmaking stops.
+		[AppJob]
+		public void TheWaitsCancelGoesBackToTheGarageAndStopsTheMatchmaking()
+		{
+			Menu = BootMenu(Replies);
+			PressPlay();
+			MatchMakingController matchmaking = MenuContext.MatchmakingController;
+			Assert.True(RunUntil(() => Showing(Screen.Matchmaking) && matchmaking.State == MatchmakerState.Joined), Log);
+
+			Tests.Menu.PopupJobTests.Click(Manager.currentScreen.GetComponentInChildren<MatchmakingUI>(), "_cancelText");
+
+			Assert.True(RunUntil(() => Showing(Screen.Garage) && matchmaking.State == MatchmakerState.Idle), Log);
 		}
 
 		// Boots to the garage and runs the job there; no exception is logged meanwhile, and back
