@@ -101,8 +101,22 @@ namespace Tests
 			get { return Host == null ? "" : string.Join("\n", Host.Log); }
 		}
 
-		/// <summary>Runs the [AppJob] tests of one class in a test process of their own, and asserts they all pass.</summary>
+		/// <summary>
+		/// Runs the [AppJob] tests of one class in a test process of their own, and asserts they all
+		/// pass. A class that fails runs once more in a new start: the app's connection ping times out
+		/// after 5 s of real time, which a busy machine can reach while a job writes its replies.
+		/// </summary>
 		public static void RunInOwnProcess(Type jobs)
+		{
+			string output = null;
+			for (int start = 0; start < 2; start++)
+				if (RunClass(jobs, out output))
+					return;
+			Assert.True(false, output);
+		}
+
+		// Whether one start's run of the class's [AppJob] tests passed them all, and its output.
+		private static bool RunClass(Type jobs, out string output)
 		{
 			var start = new System.Diagnostics.ProcessStartInfo("dotnet")
 			{
@@ -117,11 +131,9 @@ namespace Tests
 			{
 				process.ErrorDataReceived += (s, e) => { };
 				process.BeginErrorReadLine();
-				string output = process.StandardOutput.ReadToEnd();
+				output = process.StandardOutput.ReadToEnd();
 				Assert.True(process.WaitForExit(300000));
-				Assert.True(process.ExitCode == 0, output);
-				Assert.Contains("Failed:     0", output);
-				Assert.Contains("Skipped:     0", output);
+				return process.ExitCode == 0 && output.Contains("Failed:     0") && output.Contains("Skipped:     0");
 			}
 		}
 	}

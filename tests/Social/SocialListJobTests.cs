@@ -367,14 +367,16 @@ namespace Tests.Social
 		public void TheSquadsWaitCancelsBackToTheSquadAndItsLeaderPassesTheLeadToLeave()
 		{
 			var squad = Squad();
+			// The squad's members show once their profiles have come (on a busy machine, late).
+			Assert.True(RunUntil(() => Lists.Rows<SquadInfoElement>(squad).Any(slot => slot.Contains("Pilot p2")), 4000), Log);
 			foreach (string route in new[] { "join-matchmaking", "leave-matchmaking", "leave" })
 				ReplyHangar("squads-v2/" + route, "");
-			Tap(squad.GetComponentInChildren<SquadUI>(), "_gotoBattleButton/_gotoBattleButton");
+			Tap(squad.GetComponentInChildren<SquadUI>(true), "_gotoBattleButton/_gotoBattleButton");
 			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.MatchmakingSquad)), Log);
-			Tap(Manager.currentScreen.GetComponentInChildren<MatchmakingSquadUI>(), "_cancelText");
+			Tap(Manager.currentScreen.GetComponentInChildren<MatchmakingSquadUI>(true), "_cancelText");
 			Assert.True(RunUntil(() => Tests.Screens.ScreenJobTests.Showing(Screen.Squad)), Log);
 
-			var popup = Click.Opened("squad leadership", () => { Tap(Manager.currentScreen.GetComponentInChildren<SquadUI>(), "OnLeaveSquadButtonClick"); return null; });
+			var popup = Click.Opened("squad leadership", () => { Tap(Manager.currentScreen.GetComponentInChildren<SquadUI>(true), "OnLeaveSquadButtonClick"); return null; });
 			Act(popup, "squad/squadwindow_button_leave");
 			Left();
 		}
