@@ -99,7 +99,8 @@ namespace Host
 				("_toggleGroup", new Part("UnityEngine.UI.ToggleGroup")), ("_slotPrefab", Row("ChangeSquadLeadershipListElement", false)));
 
 			// The chats: the clan chat, and the squad's and the duel's, which their screens' chat
-			// buttons open in the screens' chat window; a message's sender and text are its buttons.
+			// buttons open in the screens' chat window, each closed by its close button; a message's
+			// sender and text are its buttons.
 			Component message = Row("ChatMessageElement", false, ("", new Part("UnityEngine.UI.LayoutElement")), ("_senderNameLabel", new Handler("OnHeaderClick")),
 				("_messageText", new Handler("OnMessageClick")));
 			// A player's message's text and sender, a system message's and an admin's, each its colour.
@@ -186,11 +187,11 @@ namespace Host
 			("UI/Screens/PostCombat", typeof(MVCS.View.PostCombat.PostCombatView), null, "OnChatBackgroundClick"),
 		};
 
-		// A chat panel of the class: its messages' list and its send button. It holds no Animation
-		// (whose clips' events would end its showing and hiding), so it shows and hides at once.
+		// A chat panel of the class: its messages' list, its send button and its close button. It holds
+		// no Animation (whose clips' events would end its showing and hiding), so it shows and hides at once.
 		private static GameObject Chat(string className, Component message)
 		{
-			GameObject chat = Row(className, false, ("_messageList", Listing(message)), ("_sendButton", new Handler("SendMessage"))).gameObject;
+			GameObject chat = Clicks(Row(className, false, ("_messageList", Listing(message)), ("_sendButton", new Handler("SendMessage"))), "Hide").gameObject;
 			UnityEngine.Object.DestroyImmediate(chat.GetComponent<Animation>());
 			return chat;
 		}

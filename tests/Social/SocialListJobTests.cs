@@ -471,8 +471,15 @@ namespace Tests.Social
 			Tap(chat, "_sendButton");
 			Assert.True(RunUntil(() => Lists.Rows<ChatMessageElement>(chat).Any(row => row.Contains(text))), Log);
 			Assert.Equal("", chat.transform.Find("_inputField").GetComponent<UnityEngine.UI.InputField>().text);
-			chat.Hide();
+			Close(chat);
 			return chat;
+		}
+
+		// The chat's close button closes it, and the screen under it shows again.
+		private static void Close(ChatUI chat)
+		{
+			Tap(chat, "Hide");
+			Assert.True(RunUntil(() => !chat.isOpen && Manager.currentScreen.gameObject.activeSelf), Log);
 		}
 
 		// The squad's and the duel's chats, each opened by its chat button, send a message that comes
@@ -490,9 +497,11 @@ namespace Tests.Social
 			var popup = Click.Opened("squad leadership", () => { Tap(squad, "OnChangeLeadershipButtonClick"); return null; });
 			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("squad/squadwindow_button_changeleader", true))), "_button");
 			Assert.True(RunUntil(() => chat.isOpen && Lists.Rows<ChatMessageElement>(chat).Any(row => row.Contains("Squad up"))), Log);
-			chat.Hide();
+			Close(chat);
+			AppJobs.Host.Server.Received.TryRemove(GameServer.StandInServer.HangarPrefix + "squads-v2/leave", out _);
 			Tap(squad, "OnLeaveSquadButtonClick");
 			Left();
+			Assert.True(AppJobs.Host.Server.Received.ContainsKey(GameServer.StandInServer.HangarPrefix + "squads-v2/leave"));
 
 			DuelReply(TeamOf(Me), new Duels.DuelTeam());
 			var duel = Lobby(Screen.Duel, "OnCreateDuelClick").GetComponentInChildren<DuelScreenPart>();
@@ -527,8 +536,7 @@ namespace Tests.Social
 
 			Assert.True(RunUntil(() => Lists.Rows<ChatMessageElement>(chat).Length == 2), Log);
 			Assert.Contains("Hello", Lists.Rows<ChatMessageElement>(chat)[0]);
-			chat.Hide();
-			Assert.True(RunUntil(() => !chat.isOpen && Manager.currentScreen.gameObject.activeSelf), Log);
+			Close(chat);
 		}
 
 		// The dream squad quest's call button fills the dream squad with the quest's mechs and, with
