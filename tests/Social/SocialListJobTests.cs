@@ -498,10 +498,11 @@ namespace Tests.Social
 			Click.Click(popup.GetComponentsInChildren<ButtonForPopup>().Single(b => b.name.EndsWith(Game.Localization.Localization.GetText("squad/squadwindow_button_changeleader", true))), "_button");
 			Assert.True(RunUntil(() => chat.isOpen && Lists.Rows<ChatMessageElement>(chat).Any(row => row.Contains("Squad up"))), Log);
 			Close(chat);
-			AppJobs.Host.Server.Received.TryRemove(GameServer.StandInServer.HangarPrefix + "squads-v2/leave", out _);
+			string leave = GameServer.StandInServer.HangarPrefix + "squads-v2/leave";
+			AppJobs.Host.Server.Received.TryRemove(leave, out _);
 			Tap(squad, "OnLeaveSquadButtonClick");
 			Left();
-			Assert.True(AppJobs.Host.Server.Received.ContainsKey(GameServer.StandInServer.HangarPrefix + "squads-v2/leave"));
+			Assert.True(AppJobs.Host.Server.Received.ContainsKey(leave), Log);
 
 			DuelReply(TeamOf(Me), new Duels.DuelTeam());
 			var duel = Lobby(Screen.Duel, "OnCreateDuelClick").GetComponentInChildren<DuelScreenPart>();
