@@ -175,9 +175,9 @@ public class BaseBotBehaviour
         for (int i = 0; i < beacons.Length; i++)
         {
             var beacon = beacons[i];
-            // Beacons owned by the local player's team are skipped. If all are owned, Vector3.zero
+            // Beacons owned by the bot's own team are skipped. If all are owned, Vector3.zero
             // is returned.
-            if (Game.Match.Match.instance.team != null && Game.Match.Match.instance.team.index == beacon.GetTeamOwnerId())
+            if (_botController.mech.Team != null && _botController.mech.Team.index == beacon.GetTeamOwnerId())
             {
                 continue;
             }
