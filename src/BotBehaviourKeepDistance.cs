@@ -53,9 +53,10 @@ public class BotBehaviourKeepDistance : BaseBotBehaviour
     {
         yield return new WaitForSeconds(_movementPreparationTime);
 
-        // Breaking here leaves the behaviour active and onEnded is never called.
+        // If the bot or the target is gone, end the behaviour here.
         if (_botController == null || !_botController.isBotActive || _target == null)
         {
+            StopBehaviour();
             yield break;
         }
 
