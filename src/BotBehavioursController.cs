@@ -263,9 +263,20 @@ public class BotBehavioursController : MonoBehaviour,
 
     private void OnDestructed() {
         _lastEventName = "OnDestructed ";
-        // Stops the watcher coroutines and any pending delayed start, so _isNewBehaviourSheduled
-        // may stay true and later requests will not schedule a start.
+        // Stops the watcher coroutines, any pending delayed start and the running behaviour, and
+        // clears the flags so ReactToStartMatch can start everything again on reactivation.
         StopAllCoroutines();
+        if (_isNewBehaviourSheduled) {
+            _currentBehaviour = null;
+            _isNewBehaviourSheduled = false;
+        }
+        if (_currentBehaviour != null) {
+            _currentBehaviour.StopBehaviour();
+            _currentBehaviour = null;
+        }
+        _botController.StopAllActions();
+        _prevBehaviourTime = -1f;
+        _isMatchStarted = false;
         StartNewBehaviour(BotBehaviours.DoNothing);
     }
 
