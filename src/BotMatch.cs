@@ -61,8 +61,9 @@ public abstract class BotMatch : Match, IMatch, IBotMatch, IMatchWithMapZones
             
             base.StartMatch();
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogException(e);
         }
     }
 
