@@ -18,8 +18,13 @@ public class BotMatchStarter : IServerMatchmaker {
     public event System.Action<MatchmakerState> MatchmakerStateChangedEvent;
 
     public void StartMatchmaking(GameMode gameMode, System.Action onFailed) {
-        // onFailed is never called; when bot matches are unavailable the coroutine just ends and
-        // the state is never changed.
+        // onFailed is called when bot matches are unavailable; the state is never changed.
+        if (!Player.IsBotMatchAvailable) {
+            if (onFailed != null) {
+                onFailed();
+            }
+            return;
+        }
         _startMatchDelayRoutine = ApplicationContext.CoroutineRunner.Start(BotMatchStartDelayCoroutine(gameMode));
     }
 
