@@ -152,6 +152,7 @@ public class BotMechController : BehaviourActorComponent, IBot, IBotResource
 	public override void OnActorDeactivate()
 	{
 		UnSubscribeFromEvents();
+		_isBotActive = false;
 	}
 
 	public override void OnActorDestroy()
@@ -566,6 +567,10 @@ public class BotMechController : BehaviourActorComponent, IBot, IBotResource
 
 	public Coroutine FollowTarget(BaseBotBehaviour.Target target)
 	{
+		if (_currentFollowCoroutine != null)
+		{
+			StopCoroutine(_currentFollowCoroutine);
+		}
 		_currentFollowCoroutine = FollowTargetCoroutine(target);
 		return StartCoroutine(_currentFollowCoroutine);
 	}
