@@ -189,6 +189,8 @@ public class CaptureZone : Actor
     {
         base.Awake();
 
+		// Starts from a different state so the setter applies the initial colours and visibility.
+		_state = _disabledByDefault ? State.Neutral : State.Disabled;
 		state = _disabledByDefault ? State.Disabled : State.Neutral;
         // Keeps the cached flag in step with the collider so the state setter's comparison starts
         // right.
