@@ -94,6 +94,10 @@ public class ClanController : PausableController, IMailSubscriber<ClanNotificati
                     // member, the clan's list of invites and requests is refreshed instead.
                     MyClanInstance.UpdateClanInvitesAndRequestsUnified();
                 }
+                else
+                {
+                    UpdateMyInvitesAndRequestsUnified();
+                }
                 break;
             case NotificationType.ClanParticipantRegistered:
                 UpdateMyClanDetails();
