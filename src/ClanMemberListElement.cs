@@ -35,8 +35,15 @@ public class ClanMemberListElement : ClanListElementBase
         LeftSideIconGreenPoint,
         LeftSideIconRedPoint;
 
+    private System.Action unsubscribeStatusChanged;
+
     protected override void RefreshField()
     {
+        if (unsubscribeStatusChanged != null)
+        {
+            unsubscribeStatusChanged();
+            unsubscribeStatusChanged = null;
+        }
         // Every type-specific icon is reset first because reused rows keep state from their
         // previous data.
         RowTitle.gameObject.SetActive(false);
@@ -128,9 +135,10 @@ public class ClanMemberListElement : ClanListElementBase
                 break;
         }
 
-        // Adds the handler on every refresh without removing it, so refreshing the same wrapper
-        // again adds another handler.
-        ClanPlayerProfileWrapperData.OnStatusChanged += toggleOnlineStatus;
+        // Subscribes to the current wrapper; the handler is removed again on the next refresh.
+        var statusSource = ClanPlayerProfileWrapperData;
+        statusSource.OnStatusChanged += toggleOnlineStatus;
+        unsubscribeStatusChanged = () => statusSource.OnStatusChanged -= toggleOnlineStatus;
         toggleOnlineStatus(ClanPlayerProfileWrapperData.Player.PlayerOnlineState); // to be sure the status is changed on initialize
     }
 
