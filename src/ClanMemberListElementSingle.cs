@@ -73,6 +73,7 @@ public class ClanMemberListElementSingle : ClanListElementBase
         ScoreLabel.text = UIUtils.GetStringForScores(score);
         BattleTag.text = ClanPlayerProfileWrapperData.Player.Tag;
 
+        LeaguePanel.SetActive(false);
         if (MenuContext.LeagueManager.IsLeagueAvailable())
         {
             ShowLeagueData(ClanPlayerProfileWrapperData.Player.League);
@@ -81,7 +82,7 @@ public class ClanMemberListElementSingle : ClanListElementBase
     }
     /// <summary>
     /// Nothing is shown when the player has no league or division; the panel is only switched on
-    /// here, never off.
+    /// here, and is hidden by the caller beforehand.
     /// </summary>
     void ShowLeagueData(PlayerLeague playerLeague)
     {
