@@ -126,6 +126,7 @@ public class ClanPropertiesInputField : SingleLineInputField
     /// </summary>
     private void ValidateValue()
     {
+        Holder.SafeRelease(ref _validationHolder);
         if (string.IsNullOrEmpty(GetValue())) {
             ShowError(Localization.GetFormattedText((_type == ClanPropertyType.Abbr) ? _emptyTagTag : _nameTooShortTag));
             return;
