@@ -122,6 +122,7 @@ public class ClanViewPanelClanList : ClanViewPanelElementListBase, IDataProvider
 
                 // The callback checks the captured name, not the current input, so text typed
                 // while the request is pending does not change how the reply is handled.
+                Holder.SafeRelease(ref _holder);
                 _holder = MenuContext.ClanController.GetClanList(0, MaxAmount, clanNamePart, _selectCountry.SelectedCountryName, success =>
                 {
                     if (clanNamePart.Length > 0)
