@@ -149,6 +149,9 @@ public class ClanViewPanelPlayerList : ClanViewPanelElementListBase, IDataProvid
 
     public override void DoRefresh()
     {
+        Holder.SafeRelease(ref _findPlayersByNameHolder);
+        Holder.SafeRelease(ref _getPlayersFromLastGamesHolder);
+        Holder.SafeRelease(ref _getFriendsHolder);
         ResetPanels();
         _clanData.Clear();
         _searchResult.Clear();
