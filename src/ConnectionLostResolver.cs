@@ -152,12 +152,12 @@ public class DuelConnectionLostResolver : ConnectionLostResolver
 
     protected override void OnReconnectClick()
     {
-        // With no valid duel this leaves the duel, but execution still falls through to the
-        // refresh below.
+        // With no valid duel this leaves the duel and skips the refresh below.
         if(!DuelManager.HasValidDuel)
         {
             CloseReconnectionPopup();
             OnCancelClick();
+            return;
         }
 
         if (_reconnectionPopup != null)
