@@ -39,6 +39,7 @@ public class DebugCanvas : MonoBehaviour
 
 	private IEnumerator UpdateVisibilityCoroutine()
 	{
+		yield return null;
 		while (true)
 		{
 			// Every second the debug canvas is moved to the last sibling, so it draws above the
