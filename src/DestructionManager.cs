@@ -77,6 +77,7 @@ public class DestructionManager : MonoBehaviour, IMailSubscriber<QualityChangedM
 
     private void SubscribeEvents()
     {
+        MailMessenger.Unsubscribe<QualityChangedMail>(this);
         MailMessenger.Subscribe<QualityChangedMail>(this);
     }
 
@@ -95,6 +96,7 @@ public class DestructionManager : MonoBehaviour, IMailSubscriber<QualityChangedM
                     return;
             }
             _instance = this;
+            SubscribeEvents();
             _corpses = new GameObject[_corpsesMaxCount];
 
             // Apply the current quality level at start, because mail only reports later changes.
