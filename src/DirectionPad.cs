@@ -143,7 +143,7 @@ public class DirectionPad : MonoBehaviour
         Vector3 pos = _referenceTransform.position;
         Ray ray = CameraController.instance.camera.ScreenPointToRay(screenPos);
         // A ray with zero Y direction divides by zero here.
-        float distance = (pos.y + ray.origin.y)/ray.direction.y;
+        float distance = (ray.origin.y - pos.y)/ray.direction.y;
         _vector.x = ray.origin.x - ray.direction.x*distance - pos.x;
         _vector.y = ray.origin.z - ray.direction.z*distance - pos.z;
         _vector.Normalize();
