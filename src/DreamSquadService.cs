@@ -187,6 +187,10 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
         }
         GetFacebookId(candidate.FacebookInfo.InviteToken,
             (id) => {
+                if (string.IsNullOrEmpty(id)) {
+                    onFinish.SafeInvoke(false);
+                    return;
+                }
                 candidate.FacebookInfo.Id = id;
                 FetchUserIds(onFinish);
             },
@@ -218,8 +222,8 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
         var ids = new List<string>{inviteToken};
         GetFacebookIds(ids, 
             (list) => {
-                // An empty or null reply becomes an empty id instead of failing; the next
-                // FetchUserIds pass then decides what to do with it.
+                // An empty or null reply becomes an empty id instead of failing; the caller then
+                // decides what to do with it.
                 var id = (list != null && list.Count > 0) ? list[0] : string.Empty;
                 onSuccess.SafeInvoke(id);
             },
@@ -232,7 +236,10 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
         // Waiting to the end of the frame lets messages arriving in the same frame join the list
         // before the popup is built.
         yield return new WaitForEndOfFrame();
-        GameUI.ReferralBonusPopup.Create(_messages);
+        var messages = new List<InviterRewardMailMessage>(_messages);
+        _messages.Clear();
+        _waitForRewardMesssagesCoroutine = null;
+        GameUI.ReferralBonusPopup.Create(messages);
     }
 
     public Holder GetReferralList(Action<ReferralInfoMessage> onSuccess, ErrorCallback onError) {
