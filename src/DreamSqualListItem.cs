@@ -61,10 +61,16 @@ public class DreamSqualListItem : MonoBehaviour
 
     private void Refresh()
     {
+        if (_avatarCoroutine != null)
+        {
+            ApplicationContext.CoroutineRunner.Stop(_avatarCoroutine);
+            _avatarCoroutine = null;
+        }
+
         if (_member.FacebookInfo != null && !string.IsNullOrEmpty(_member.FacebookInfo.AvatarUrl))
         {
-            // Each refresh starts a new download, and only the latest coroutine handle is kept and
-            // stopped on destroy.
+            // Each refresh stops the previous download and starts a new one, and the latest
+            // coroutine handle is kept and stopped on destroy.
             _avatarCoroutine = ApplicationContext.CoroutineRunner.Start(UIUtils.DownloadImageCoroutine(_member.FacebookInfo.AvatarUrl, UpdateAvatar));
         }
         else
