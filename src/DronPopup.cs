@@ -111,6 +111,12 @@ public sealed class DronPopup : Window, IMailSubscriber<DronMailMessage>
 
     private void SetPopupParams()
     {
+        if (_timerCoroutine != null)
+        {
+            Game.Core.ApplicationContext.CoroutineRunner.Stop(_timerCoroutine);
+            _timerCoroutine = null;
+        }
+
         // All panels are hidden first so that exactly one matches the current state.
         _searchPanel.SetActive(false);
         _waitingPanel.SetActive(false);
@@ -198,7 +204,7 @@ public sealed class DronPopup : Window, IMailSubscriber<DronMailMessage>
     public void MailReceived(DronMailMessage mailMessage)
     {
         // Mail for other drones is ignored.
-        if (mailMessage.dron.Info.id.Equals(_dron.Info.id))
+        if (mailMessage.dron != null && mailMessage.dron.Info.id.Equals(_dron.Info.id))
         {
             _state = mailMessage.dron.State;
             SetPopupParams();
