@@ -135,27 +135,29 @@ public class DuelInvitationController : BaseInvitationController, IMailSubscribe
 
   /// <summary>
   /// Flushes invitations that were deferred because no screen was shown. Each pending field is
-  /// cleared after replay, so an invite that defers again is stored anew rather than lost.
+  /// cleared around replay, so an invite that defers again is stored anew rather than lost.
   /// </summary>
   public override void MailReceived(ScreenChangedMessage message)
   {
     if (_pendingInvitation != null)
     {
-      ProccessInvitation(_pendingInvitation);
+      var pendingInvitation = _pendingInvitation;
       _pendingInvitation = null;
+      ProccessInvitation(pendingInvitation);
     }
 
     if (_pendingInviteMailMessage != null)
     {
-      if (_pendingInviteMailMessage is DuelInviteOpponentMailMessage)
-      {
-        MailReceived(_pendingInviteMailMessage as DuelInviteOpponentMailMessage);
-      }
-      else if (_pendingInviteMailMessage is DuelInviteMateMailMessage)
-      {
-        MailReceived(_pendingInviteMailMessage as DuelInviteMateMailMessage);
-      }
+      var pendingInviteMailMessage = _pendingInviteMailMessage;
       _pendingInviteMailMessage = null;
+      if (pendingInviteMailMessage is DuelInviteOpponentMailMessage)
+      {
+        MailReceived(pendingInviteMailMessage as DuelInviteOpponentMailMessage);
+      }
+      else if (pendingInviteMailMessage is DuelInviteMateMailMessage)
+      {
+        MailReceived(pendingInviteMailMessage as DuelInviteMateMailMessage);
+      }
     }
   }
 
@@ -406,7 +408,7 @@ public class DuelInvitationController : BaseInvitationController, IMailSubscribe
   {
     // With no core UI or no current screen the popup has nowhere to appear, so the invitation
     // waits for the next screen change.
-    if (!MenuContext.CoreGameUI.IsPresent || MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen == null)
+    if (MenuContext.CoreGameUI == null || !MenuContext.CoreGameUI.IsPresent || MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen == null)
     {
       _pendingInvitation = invitation;
       return;
