@@ -360,7 +360,7 @@ public class DuelTeamBlock : MonoBehaviour, IMailSubscriber<DuelChangedLocalMess
         _inviteByIdPanel.SetActive((_team.Slots == null || _team.Slots.Count <= 0) &&
                                   !_team.Ready);
 
-        ChangeWaitIdState(false);
+        ChangeWaitIdState(Holder.SafeCheck(_inviteByIdHolder));
     }
 
     private void OnIdSelect(string id)
