@@ -140,10 +140,10 @@ public class DuelTeamListElement : MonoBehaviour
         }
 
         _mySlotFrame.SetActive(_slot.PlayerId == Player.id);
+        _profileInfo.SetActive(_slot.Profile != null);
 
         if (_slot.Profile != null)
         {
-            _profileInfo.SetActive(true);
             _name.text = _slot.Profile.Player.Name;
             _level.text = _slot.Profile.Player.Level.ToString();
         }
