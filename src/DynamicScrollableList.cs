@@ -231,7 +231,12 @@ public class DynamicScrollableList : ScrollRect, IDragHandler, IEndDragHandler, 
 
     public void AttachDataProvider(IDataProvider dataProvider) {
         _dataProvider = dataProvider;
-        _dataProvider.RegisterDataUpdatedCallback( OnDataUpdated );
+        IDataProvider provider = dataProvider;
+        _dataProvider.RegisterDataUpdatedCallback( () => {
+            if ( _dataProvider == provider ) {
+                OnDataUpdated();
+            }
+        } );
     }
 
     private void UpdateHasElements() {
