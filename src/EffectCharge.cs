@@ -111,8 +111,8 @@ public class EffectCharge : MonoBehaviour
 
 	void UpdateTargetChargeValue()
 	{
-		// _startCoolingTime is set from realtimeSinceStartup but compared with Time.time here.
-		if (Time.time > _startCoolingTime)
+		// _startCoolingTime is set from realtimeSinceStartup and compared with it here.
+		if (Time.realtimeSinceStartup > _startCoolingTime)
 		{
 			_targetCharge = _minCharge;
 			// Lerp by speed times frame delta approaches the target exponentially and never
