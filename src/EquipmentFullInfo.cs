@@ -346,14 +346,16 @@ public class EquipmentFullInfo : AbstractFullInfo, IUpgradableItem, ISellableIte
 
     public IUpgradableItem Clone(int level, int rank)
     {
-        // The clone starts from this item's server instance, and the object initializer then
-        // replaces the level and rank that the constructor used, so UpdateInternalFields has to
-        // run again.
-        var item = new EquipmentFullInfo(_serverEquipmentInfo)
+        // The clone starts from this item's server instance when there is one (otherwise from
+        // TypeId), and the object initializer then replaces the level and rank that the
+        // constructor used, so UpdateInternalFields has to run again.
+        var item = _serverEquipmentInfo != null
+            ? new EquipmentFullInfo(_serverEquipmentInfo)
         {
             Level = level, 
             Rank = rank
-        };
+        }
+            : new EquipmentFullInfo(TypeId, level, rank);
         item.UpdateInternalFields();
         // This refreshes the current item, not the clone, from the player's equipment list by Id.
         this._serverEquipmentInfo = Player.equipment.GetServerEquipment(this.Id); // update item state
