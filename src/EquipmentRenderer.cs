@@ -7,6 +7,7 @@ using UnityEngine.UI;
 public class EquipmentRenderer : EquipmentRendererBase
 {
     private RawImage _image;
+    private Texture _texture;
 
     public RawImage Image
     {
@@ -27,7 +28,7 @@ public class EquipmentRenderer : EquipmentRendererBase
             _image = value;
 
             if (_image != null && Complete)
-                OnRenderComplete(_rt);
+                OnRenderComplete(_texture);
         }
     }
 
@@ -48,6 +49,7 @@ public class EquipmentRenderer : EquipmentRendererBase
 
     protected override void OnRenderComplete(Texture data)
     {
+        _texture = data;
         if (_image != null)
         {
             // Toggling the object off and on, then marking it dirty, makes the UI redraw with the
