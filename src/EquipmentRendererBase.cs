@@ -39,13 +39,13 @@ public abstract class EquipmentRendererBase : MonoBehaviour
 
         Game.Core.Balance.ServerBalanceService.ParseComplexId(id, out string typeId, out int level, out int rank);
 
-        if (!skinPrefix.StartsWith(typeId))
+        if (!skinPrefix.StartsWith(typeId) || skinPrefix.Length <= typeId.Length)
         {
             return string.Empty;
         }
 
-        // Assumes at least one character follows the type id; a skin id equal to the type id would
-        // make Substring throw.
+        // At least one character follows the type id here, since a skin id no longer than the type
+        // id was rejected above.
         return skinPrefix.Substring(typeId.Length + 1);
     }
 
@@ -305,9 +305,9 @@ public abstract class EquipmentRendererBase : MonoBehaviour
     /// </summary>
     public bool TryToGetCacheOrRender()
     {
-        // The previous supplied texture is destroyed but the field is not cleared; it is
-        // overwritten by OnRenderComplete on both paths below.
-        if (_suppliedTexture != null)
+        // The previous supplied texture is destroyed, unless it is the own render target, but the
+        // field is not cleared; it is overwritten by OnRenderComplete on both paths below.
+        if (_suppliedTexture != null && _suppliedTexture != _rt)
         {
             Destroy(_suppliedTexture);
         }
