@@ -29,7 +29,10 @@ public class EquipmentRendererMultiple : EquipmentRendererBase
         {
             for (int i = 0, j = _images.Count; i < j; i++)
             {
-                _images[i].texture = null;
+                if (_images[i] != null)
+                {
+                    _images[i].texture = null;
+                }
             }
         }
 
