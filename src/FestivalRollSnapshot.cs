@@ -56,6 +56,14 @@ public class FestivalRollSnapshot : MonoBehaviour, IMailSubscriber<SnapshotSetti
 		// Both values are cast to Single so the division is not integer division; 3 of 4 gives
 		// 0.75, not 0.
 		_superGameProgress.value = (Single) settings.BonusInfo.ProgressCurrent/(Single) settings.BonusInfo.ProgressLimit;
+        for (Int32 c = _content.childCount - 1; c >= 0; c--)
+        {
+            Transform oldCell = _content.GetChild(c);
+            if (oldCell.GetComponent<FestivalRollElement>() != null)
+            {
+                Destroy(oldCell.gameObject);
+            }
+        }
         for (Int32 i = 0; i < RollElementsCount; i++)
         {
             int itemsCount = _chestSettings.Items.Count;
