@@ -53,6 +53,7 @@ public class FrameCapturer : MonoBehaviour
 
       cam.targetTexture = newRT;
       CameraClearFlags prevFlags = cam.clearFlags;
+      Color prevColor = cam.backgroundColor;
 
       // Only the first camera clears, to clearColor with zero alpha, so the background stays
       // transparent and the other cameras layer on top.
@@ -68,6 +69,7 @@ public class FrameCapturer : MonoBehaviour
       if (i == 0)
       {
         cam.clearFlags = prevFlags;
+        cam.backgroundColor = prevColor;
       }
     }
   }
