@@ -29,6 +29,7 @@ public class FriendsManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.
 
     private bool _inSync = false;
     private int _requestsInProgress = 0;
+    private bool _waitingForPlayer = false;
 
     /// <summary>
     /// Keyed by the callback's hash, so the same delegate requested twice while a refresh runs is
@@ -144,7 +145,12 @@ public class FriendsManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.
         {
             if(onSuccess != null)
             {
-                _onGotFriends[onSuccess.GetHashCode()] = new HolderToCallback() {Callback = onSuccess, Holder = holder};
+                int key = onSuccess.GetHashCode();
+                while (_onGotFriends.ContainsKey(key) && _onGotFriends[key].Callback != onSuccess)
+                {
+                    ++key;
+                }
+                _onGotFriends[key] = new HolderToCallback() {Callback = onSuccess, Holder = holder};
             }
 
             // If a sync is already running this returns at once, and the queued callback is
@@ -224,6 +230,7 @@ public class FriendsManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.
         // resumes it from ResolveSocialIdentifiers.
         if(Player.isLoaded == false)
         {
+            _waitingForPlayer = true;
             return;
         }
 
@@ -424,8 +431,9 @@ public class FriendsManager : Game.Core.Service, Game.Mail.IMailSubscriber<Game.
     public void MailReceived(Game.Mail.PlayerGarageMessageUpdated message)
     {
         // Resumes a sync that stopped because the player was not yet loaded.
-        if(_inSync == true)
+        if(_inSync == true && _waitingForPlayer == true)
         {
+            _waitingForPlayer = false;
             ResolveSocialIdentifiers();
         }
     }
