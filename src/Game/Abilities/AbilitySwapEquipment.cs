@@ -142,6 +142,7 @@ namespace Game.Abilities
 
         private YieldInstruction _activateYield;
         private YieldInstruction _deactivateYield;
+        private Coroutine _swapCoroutine;
     
         [SerializeField]
         private SwapAnimationInfo[] _animatedElements;
@@ -231,8 +232,10 @@ namespace Game.Abilities
         {
             base.UpdateState();
 
-            // Each state change starts a new coroutine, and earlier ones are not stopped.
-            StartCoroutine(AnimationCoroutine(active));
+            // Each state change stops the previous swap coroutine and starts a new one.
+            if (_swapCoroutine != null)
+                StopCoroutine(_swapCoroutine);
+            _swapCoroutine = StartCoroutine(AnimationCoroutine(active));
         }
 
         /// <summary>
