@@ -44,6 +44,7 @@ namespace Game.Abilities.ListeningComponents
             if (_shieldSystem != null)
             {
                 _shieldSystem.ShieldStateChanged -= OnShieldStateChanged;
+                _shieldSystem = null;
             }
         }
 
