@@ -54,7 +54,7 @@ namespace Game.ActorTools
                 // Each re-enable moves one stage on, so the thresholds advance without any damage.
                 NextDeformationStage();
 
-                if (_deformationController.sectionCount < _deformationSectionCount)
+                if (_deformationController != null && _deformationController.sectionCount < _deformationSectionCount)
                     _deformationSectionCount = _deformationController.sectionCount;
 
                 if (_damageControllerComponent != null)
