@@ -82,7 +82,7 @@ namespace Game.AnimActor
 
             // Rotation weight is 1. Position weight is 0 on X and Z, so the position-matching
             // branch of the physics path never runs for these requests.
-            _matchTargetWeightMask = new MatchTargetWeightMask(new Vector3(0f, _enableRotateBody? 1f : 0f, 0f), 1f);
+            _matchTargetWeightMask = new MatchTargetWeightMask(Vector3.zero, 1f);
 
 			_matchRootTargetDuration = duration;
 
@@ -247,6 +247,7 @@ namespace Game.AnimActor
 			{
 				int stateTag = _baseLayerNextAnimatorStateInfo.tagHash;
 				_baseLayerNextAnimatorStateInfo = animator.GetCurrentAnimatorStateInfo(0);
+				_baseLayerAnimatorTransitionInfo = default(AnimatorTransitionInfo);
 
 				if (stateTag != _baseLayerNextAnimatorStateInfo.tagHash && BaseLayerStateTagChangeEvent != null)
 					BaseLayerStateTagChangeEvent(_baseLayerNextAnimatorStateInfo.tagHash, stateTag);
@@ -284,6 +285,7 @@ namespace Game.AnimActor
 				{
 					int stateTag = _secondLayerNextAnimatorStateInfo.tagHash;
 					_secondLayerNextAnimatorStateInfo = animator.GetCurrentAnimatorStateInfo(1);
+					_secondLayerAnimatorTransitionInfo = default(AnimatorTransitionInfo);
 
 					if (stateTag != _secondLayerNextAnimatorStateInfo.tagHash && SecondLayeStateChangeTagEvent != null)
 						SecondLayeStateChangeTagEvent(_secondLayerNextAnimatorStateInfo.tagHash, stateTag);
