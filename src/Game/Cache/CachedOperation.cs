@@ -232,9 +232,12 @@ namespace Game.Cache
         {
             _requestActive = false;
 
-            // An error also overwrites the cache with null and refreshes the timestamp, so the
-            // failure is served as a valid null cache until it expires.
-            UpdateCache(result);
+            // An error leaves the cache as it is, and replaying the still-valid cache does not
+            // refresh the timestamp.
+            if (error == null && !(ReferenceEquals(result, _cached) && HasValidCache()))
+            {
+                UpdateCache(result);
+            }
 
             // Callbacks whose holder fails SafeCheck are dropped without being called; the list is
             // copied first so callbacks can call Retain again while the dictionary is being
@@ -248,7 +251,7 @@ namespace Game.Cache
 
             foreach (var callback in callbacksCopy)
             {
-                callback.SafeInvoke(_cached, error);
+                callback.SafeInvoke(error == null ? _cached : null, error);
             }
         }
 
