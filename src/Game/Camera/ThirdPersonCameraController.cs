@@ -616,14 +616,14 @@ namespace Game.Camera
 			if(updateValue < 1f)
 			{
 				// Progress closes part of the remaining gap each frame, while the rate is
-				// multiplied by _mirrorCameraLerpFactor2 (0.95 by default), so the turn slows
-				// down. It ends when less than 1% remains.
+				// divided by _mirrorCameraLerpFactor2 (0.95 by default), so the turn speeds
+				// up. It ends when less than 1% remains.
 				_updateCameraRotationProgress		+= (1f - _updateCameraRotationProgress) * updateValue;
 				cameraTransform.localRotation		= Quaternion.Lerp(_updateCameraFromRotation, _updateCameraToRotation, _updateCameraRotationProgress);
 				float remainingProgress				= 1f - _updateCameraRotationProgress;
 				if(0.01f < remainingProgress)
 				{
-					_updateCameraRotationLerpFactor	*= _mirrorCameraLerpFactor2;
+					_updateCameraRotationLerpFactor	/= _mirrorCameraLerpFactor2;
 					return;
 				}
 			}
