@@ -222,9 +222,13 @@ namespace Game.Common
 
                 next = updatable.next;
 
-                // Already in the requested place, so nothing changes.
+                // Already in the requested place, so only the head may need to change.
                 if(next == beforeUpdatable)
                 {
+                    if (head == beforeUpdatable)
+                    {
+                        queue.head = updatable;
+                    }
                     return;
                 }
 
@@ -525,6 +529,10 @@ namespace Game.Common
 
                 if (next == beforeUpdatable)
                 {
+                    if (head == beforeUpdatable)
+                    {
+                        queue.head = updatable;
+                    }
                     return;
                 }
 
@@ -810,6 +818,10 @@ namespace Game.Common
 
                 if (next == beforeUpdatable)
                 {
+                    if (head == beforeUpdatable)
+                    {
+                        queue.head = updatable;
+                    }
                     return;
                 }
 
