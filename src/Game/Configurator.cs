@@ -74,7 +74,7 @@ namespace Game {
 
             foreach (var com in gameObject.GetComponents<MonoBehaviour>()) {
                 if (!CheckTypeBeforeCopy(com)) {
-                    return;
+                    continue;
                 }
                 if (com is MechBinds.IMechBindsDependant) {
                     ((MechBinds.IMechBindsDependant)com).UpdateBinds(mechBinds);
