@@ -184,9 +184,9 @@ namespace Game.Core {
       var buff = _active.OrderBy(x => x.ActiveTill).FirstOrDefault();
       if (buff == null) yield break;
 
-      // Times are in milliseconds, and the integer division drops the remainder: 2500 ms left
-      // waits 2 s. An expiry already past gives a negative wait.
-      yield return new WaitForSeconds((float) ((buff.ActiveTill - ServerTimeUtils.currentServerTime) / 1000L));
+      // Times are in milliseconds: 2500 ms left waits 2.5 s. An expiry already past still waits
+      // one second before polling again.
+      yield return new WaitForSeconds(Mathf.Max((buff.ActiveTill - ServerTimeUtils.currentServerTime) / 1000f, 1f));
 
       Status();
     }
