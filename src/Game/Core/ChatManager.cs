@@ -498,9 +498,9 @@ namespace Game.Core
 
 		void OnNetworkReachabilityChanged(bool reachable)
 		{
-			// History is reloaded when the network becomes unreachable. Becoming reachable
+			// History is reloaded when the network becomes reachable. Becoming unreachable
 			// triggers nothing here.
-			if (!reachable)
+			if (reachable)
 			{
 				LoadChatHistories();
 			}
