@@ -215,12 +215,14 @@ namespace Game.Core
 				}
 
 				List<IEquipment> equipList = new List<IEquipment>();
+				int queued = 0;
+				bool allQueued = false;
 				System.Action<IEquipment> onEquipLoaded = (IEquipment eq) =>
 				{
 					equipList.Add(eq);
-					// Completion compares against slots.Count, but skipped slots never call back,
-					// so OnAllFinished fires only when every slot is valid and loads.
-					if (equipList.Count == slots.Count)
+					// Completion compares against the number of loads queued, once the loop has
+					// queued them all.
+					if (allQueued && equipList.Count == queued)
 					{
 						mechHolder.OnAllFinished();
 					}
@@ -240,11 +242,17 @@ namespace Game.Core
 						continue;
 					}
 
+					queued++;
 					MakeEquipmentAsync(complexId, mechHolder, equip =>
 					{
 						MountEquipment(slotCollection[slotIdx], equip);
 						onEquipLoaded(equip);
 					});
+				}
+				allQueued = true;
+				if (equipList.Count == queued)
+				{
+					mechHolder.OnAllFinished();
 				}
 			}
 		}
@@ -275,20 +283,13 @@ namespace Game.Core
 			}
 			else
 			{
+				int finishedCount = 0;
 				System.Action<IEquipment, int> onLoaded = (equipment, pos) =>
 				{
 					loadedEquipment[pos] = equipment;
-					int loadedCount = 0;
-					loadedEquipment.ForEach(load =>
-					{
-						if (load != null)
-						{
-							loadedCount++;
-						}
-					});
-					// Recounts non-null entries on each load; a load that yields null stops the
-					// count from ever reaching the total, and onFinished is then never called.
-					if (loadedCount == _ids.Count)
+					finishedCount++;
+					// Completion counts finished loads, so a load that yields null still counts.
+					if (finishedCount == _ids.Count)
 					{
 						onFinished.SafeInvoke(loadedEquipment);
 					}
@@ -303,6 +304,16 @@ namespace Game.Core
 					MakeEquipmentAsync(itemType, mechHolder, equip =>
 					{
 						onLoaded(equip, index);
+					});
+				}
+				if (_ids.Count == 0)
+				{
+					ApplicationContext.CoroutineRunner.ExecuteAtNextFrame(() =>
+					{
+						if (mechHolder.SafeCheck())
+						{
+							onFinished.SafeInvoke(loadedEquipment);
+						}
 					});
 				}
 			}
@@ -323,8 +334,8 @@ namespace Game.Core
 		  if (slotCollection != null)
 		  {
 			  List<string> itemTypes = new List<string>();
-			  // If the holder is already released, nothing is queued, and with an empty id list
-			  // the async path never calls back.
+			  List<int> itemSlots = new List<int>();
+			  // If the holder is already released, nothing is queued and no callback follows.
 			  if (mechHolder.SafeCheck())
 			  {
 				  for (int i = 0; i < slots.Count; i++)
@@ -336,20 +347,20 @@ namespace Game.Core
 						  if (!string.IsNullOrEmpty(equipId))
 						  {
 							  itemTypes.Add(equipId);
+							  itemSlots.Add(idx);
 						  }
 					  }
 				  }
 			  }
 			  MakeEquipmentsAsync(mechHolder, itemTypes, (List<IEquipment> equipInstancesList) =>
 			  {
-				  for (var i = 0; i < slots.Count; i++)
+				  for (var i = 0; i < itemSlots.Count; i++)
 				  {
-					  var idx = slots[i].key;
+					  var idx = itemSlots[i];
 					  if (idx >= 0 && idx < slotCollection.count)
 					  {
-						  // Results are indexed by slot position i, while invalid slots and empty
-						  // ids were left out when building the list; the two only line up when no
-						  // slot was skipped.
+						  // Results are in the order the ids were queued, and itemSlots holds the
+						  // slot for each of them.
 						  MountEquipment(slotCollection[idx], equipInstancesList[i]);
 					  }
 				  }
