@@ -19,7 +19,7 @@ namespace Game.Core {
             // Doubles and retries until some hits fit, so the ref buffer stays large for later
             // calls. Example: 4 slots all filled becomes 8 and the cast repeats. A zero-length
             // buffer returns 0 with any hit count, so it never grows.
-            if(increaseBufferInCaseOfConflict && num == raycastHitBuffer.Length) {
+            if(increaseBufferInCaseOfConflict && num > 0 && num == raycastHitBuffer.Length) {
                 Array.Resize(ref raycastHitBuffer, num * 2);
                 // The retry uses the default flag, so it keeps doubling until the count is below
                 // the length.
