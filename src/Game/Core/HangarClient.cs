@@ -485,9 +485,11 @@ namespace Game.Core
 						errorMessage = (ErrorMessage) Deserialize(typeof(ErrorMessage), (byte[]) opResponse[ResponseDataKey]);
 						if(!string.IsNullOrEmpty(errorMessage.code))
 						{
-							// Enum.Parse throws if the server sends a code that ResponseError does
-							// not define.
-							error = (ResponseError) Enum.Parse(typeof(ResponseError), errorMessage.code);
+							// Codes that ResponseError does not define leave the error as UNKNOWN.
+							if(Enum.IsDefined(typeof(ResponseError), errorMessage.code))
+							{
+								error = (ResponseError) Enum.Parse(typeof(ResponseError), errorMessage.code);
+							}
 						}
 					}
 
@@ -547,7 +549,10 @@ namespace Game.Core
 
 				AnalyticsUtils.PhotonServerRequestError(request.requestId, (int)ResponseCode.TIME_OUT, _peer.ServerAddress);
 
-				request.failCallback ((int) ResponseCode.TIME_OUT, ResponseError.UNKNOWN, null);
+				if(request.failCallback != null)
+				{
+					request.failCallback ((int) ResponseCode.TIME_OUT, ResponseError.UNKNOWN, null);
+				}
 			}
 		}
 
