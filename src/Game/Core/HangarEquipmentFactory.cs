@@ -107,8 +107,9 @@ namespace Game.Core
 			}
 			
 			// complexIds holds only the slots that passed the range and empty-id checks, so it can
-			// be shorter than slots.
+			// be shorter than slots; slotIds keeps the matching slot for each collected id.
 			var complexIds = new List<string>();
+			var slotIds = new List<int>();
 			
 			// When the holder fails SafeCheck, no ids are collected and MakeEquipmentsAsync gets
 			// an empty list.
@@ -128,23 +129,19 @@ namespace Game.Core
 					if (!string.IsNullOrEmpty(complexId))
 					{
 						complexIds.Add(complexId);
+						slotIds.Add(slotId);
 					}
 				}
 			}
 			
 			MakeEquipmentsAsync(hangarMechHolder, complexIds, equipInstancesList =>
 			{
-				for (var i = 0; i < slots.Count; i++)
+				for (var i = 0; i < slotIds.Count && i < equipInstancesList.Count; i++)
 				{
-					var slotId = slots[i].key;
-					if (slotId < 0 || slotId >= slotCollection.count)
-					{
-						continue;
-					}
+					var slotId = slotIds[i];
 					
-					// The slots index i also indexes equipInstancesList, and that list was built
-					// from the filtered ids, so the two line up only when no slot was skipped
-					// above.
+					// slotIds and equipInstancesList were both built from the filtered ids, so
+					// index i refers to the same item in each.
 					MountEquipment(slotCollection[slotId], equipInstancesList[i]);
 				}
 
@@ -158,20 +155,14 @@ namespace Game.Core
 			// Pre-sized with nulls so each load can write to its own position whatever order loads
 			// finish in.
 			var loadedEquipment = new List<IEquipment>(new IEquipment[ids.Count]);
+			var loadedCount = 0;
 			System.Action<IEquipment, int> onLoaded = (equipment, pos) =>
 			{
 				loadedEquipment[pos] = equipment;
 
-				// Completion is detected by counting non-null entries on every load. An item that
-				// loads as null is never counted, so onFinished does not fire in that case.
-				var loadedCount = 0;
-				loadedEquipment.ForEach(load =>
-				{
-					if (load != null)
-					{
-						loadedCount++;
-					}
-				});
+				// Completion is detected by counting finished loads, including items that load
+				// as null.
+				loadedCount++;
 				
 				// Each id is loaded once, so this count reaches ids.Count at most once.
 				if (loadedCount == ids.Count)
@@ -187,6 +178,12 @@ namespace Game.Core
 				// variable.
 				var index = i;
 				MakeEquipmentAsync(id, mechHolder, equip => { onLoaded.Invoke(equip, index); });
+			}
+
+			// With no ids nothing loads, so the empty list is reported at once.
+			if (ids.Count == 0 && mechHolder.SafeCheck())
+			{
+				onFinished.SafeInvoke(loadedEquipment);
 			}
 		}
 
