@@ -303,7 +303,7 @@ namespace Game.Core
             _getMasterServers.Start();
             // A request that closes during Start has already called back, so the field is cleared
             // to allow another launch.
-            if (_getMasterServers.IsClosed())
+            if (_getMasterServers != null && _getMasterServers.IsClosed())
                 _getMasterServers = null;
         }
 
