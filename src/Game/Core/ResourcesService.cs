@@ -13,6 +13,7 @@ namespace Game.Core
     {
         private AsyncOperation _req;
         private bool _isLoaded;
+        private int? _pendingPriority;
 
         public event Action OnResourceLoaded;
 
@@ -28,16 +29,27 @@ namespace Game.Core
             // controls when loading counts as done.
             loaded = LoadedCallback;
             _req = req;
+            if (_pendingPriority.HasValue && _req != null)
+            {
+                _req.priority = _pendingPriority.Value;
+            }
         }
 
         public bool IsLoaded { get { return _isLoaded; } }
 
-        public float Progress { get { return _req.progress; } }
+        public float Progress { get { return _req != null ? _req.progress : 0f; } }
 
         public int Priority
         {
-            get { return _req.priority; }
-            set { _req.priority = value; }
+            get { return _req != null ? _req.priority : (_pendingPriority ?? 0); }
+            set
+            {
+                _pendingPriority = value;
+                if (_req != null)
+                {
+                    _req.priority = value;
+                }
+            }
         }
 
         public UnityEngine.Object Resource
