@@ -130,8 +130,15 @@ namespace Game.Core
                 message.Attachments.Add(CreateFileAttachment(zipFilePath));
             }
 
-            LoginToSmtpServer();
-            _smtpServer.Send(message);
+            try
+            {
+                LoginToSmtpServer();
+                _smtpServer.Send(message);
+            }
+            finally
+            {
+                message.Dispose();
+            }
         }
 
         private Attachment CreateFileAttachment(string fileName)
