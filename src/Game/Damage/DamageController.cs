@@ -245,13 +245,13 @@ namespace Game.Damage
                 return;
             }
 
-            // Rescales the current maxHP by the ratio of the new to the old multiplier. Example:
+            // Recovers the unmodified maxHP and sets it again, scaled by the new multiplier. Example:
             // multiplier 1 to 1.5 with maxHP 100 gives 150.
-            var diff = newMultiplier / _hpMultiplier;
-            // The setter multiplies again by the old _hpMultiplier, so the new multiplier is
-            // stored only after this call.
-            maxHP = maxHP * diff;
+            var diff = 1f / _hpMultiplier;
+            // The setter multiplies by _hpMultiplier, so the new multiplier is
+            // stored before this call.
             _hpMultiplier = newMultiplier;
+            maxHP = maxHP * diff;
         }
 
         private void SetMaxHP(float value)
