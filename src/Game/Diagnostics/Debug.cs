@@ -1,9 +1,9 @@
 using System.Diagnostics;
 using UnityEngine;
 #if ALLOW_DUMMIES
-	using Debug = Game.Diagnostics.Utils.UnityDebugDummyLogger;
+	using UnityDebug = Game.Diagnostics.Utils.UnityDebugDummyLogger;
 #else
-	using Debug = UnityEngine.Debug;
+	using UnityDebug = UnityEngine.Debug;
 #endif
 
 namespace Game.Diagnostics
@@ -25,7 +25,7 @@ namespace Game.Diagnostics
 		{
 			if (!condition)
 			{
-				Debug.LogError(message);
+				UnityDebug.LogError(message);
 			}
 		}
 		
@@ -45,63 +45,63 @@ namespace Game.Diagnostics
 			switch(logLevel)
 			{
 				case LogLevel.Error:
-					Debug.LogErrorFormat(message, args);
+					UnityDebug.LogErrorFormat(message, args);
 					break;
 				
 				case LogLevel.Assert:
 					break;
 				
 				case LogLevel.Warning:
-					Debug.LogWarningFormat(message, args);
+					UnityDebug.LogWarningFormat(message, args);
 					break;
 				
 				case LogLevel.Log:
-					Debug.LogFormat(message, args);
+					UnityDebug.LogFormat(message, args);
 					break;
 			}
 		}
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void Log(string message) { Debug.Log(message); }
+		public static void Log(string message) { UnityDebug.Log(message); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void Log(object message) { Debug.Log(message); }
+		public static void Log(object message) { UnityDebug.Log(message); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void Log(string message, object obj) { Debug.Log(string.Format("{0}: {1}", message, obj)); }
+		public static void Log(string message, object obj) { UnityDebug.Log(string.Format("{0}: {1}", message, obj)); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogFormat(string message, params object[] args) { Debug.LogFormat(message, args); }
+		public static void LogFormat(string message, params object[] args) { UnityDebug.LogFormat(message, args); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogWarning(string message) { Debug.LogWarning(message); }
+		public static void LogWarning(string message) { UnityDebug.LogWarning(message); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogWarning(object message) { Debug.LogWarning(message); }
+		public static void LogWarning(object message) { UnityDebug.LogWarning(message); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogWarning(string message, object obj) { Debug.LogWarning(string.Format("{0}: {1}", message, obj)); }
+		public static void LogWarning(string message, object obj) { UnityDebug.LogWarning(string.Format("{0}: {1}", message, obj)); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogWarningFormat(string message, params object[] args) { Debug.LogWarningFormat(message, args); }
+		public static void LogWarningFormat(string message, params object[] args) { UnityDebug.LogWarningFormat(message, args); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogError(string message) { Debug.LogError(message); }
+		public static void LogError(string message) { UnityDebug.LogError(message); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogError(object message) { Debug.LogError(message); }
+		public static void LogError(object message) { UnityDebug.LogError(message); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogError(string message, object obj) { Debug.LogError(string.Format("{0}: {1}", message, obj)); }
+		public static void LogError(string message, object obj) { UnityDebug.LogError(string.Format("{0}: {1}", message, obj)); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogErrorFormat(string message, params object[] args) { Debug.LogErrorFormat(message, args); }
+		public static void LogErrorFormat(string message, params object[] args) { UnityDebug.LogErrorFormat(message, args); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogException(string message, System.Exception e) { Debug.LogError(string.Format("{0}: {1}", message, e)); }
+		public static void LogException(string message, System.Exception e) { UnityDebug.LogError(string.Format("{0}: {1}", message, e)); }
 		
 		[Conditional("UNITY_EDITOR"), Conditional("DEVELOPMENT_BUILD")]
-		public static void LogException(System.Exception e) { Debug.LogError(string.Format("{0}", e)); }
+		public static void LogException(System.Exception e) { UnityDebug.LogError(string.Format("{0}", e)); }
 
 		#endregion
 	}
