@@ -29,6 +29,9 @@ namespace Game.Inbox
             if (ServerTimeUtils.currentServerTime >= HideAt)
                 return true;
 
+            if (ServerTimeUtils.currentServerTime < ShowAt)
+                return false;
+
             return !CanShow();
         }
 
