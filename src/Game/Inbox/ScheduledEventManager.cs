@@ -22,7 +22,11 @@ namespace Game.Inbox
 
         protected override void Finish()
         {
-            _trackedEvents = null;
+            foreach (Coroutine coro in _trackedEvents.Values)
+            {
+                Game.Core.ApplicationContext.CoroutineRunner.Stop(coro);
+            }
+            _trackedEvents.Clear();
             base.Finish();
         }
 
