@@ -429,8 +429,8 @@ namespace Game.LOD
             if (texture == null || texture == Texture2D.whiteTexture)
                 return;
 
-            // The placeholder always goes into "_NormalsMap", whatever key was checked.
-            renderer.sharedMaterial.SetTexture("_NormalsMap", Texture2D.whiteTexture);
+            // The placeholder goes into the same slot that was checked.
+            renderer.sharedMaterial.SetTexture(key, Texture2D.whiteTexture);
             Resources.UnloadAsset(texture);
         }
     }
