@@ -29,9 +29,14 @@ namespace Game.LOD
             {
 				if( value != null ) 
 				{
+					if( _lodController != null && _lodController != value )
+					{
+						_lodController.LODChangedEvent -= OnLODChanged;
+					}
+
 					// Subscribes only when Start has already run and the component is enabled.
 					// Otherwise Start or OnEnable does the wiring.
-					if( _isStarted && enabled && _lodController == null && _lodGroup != null ) 
+					if( _isStarted && enabled && _lodController != value && _lodGroup != null ) 
 					{
 						value.LODChangedEvent += OnLODChanged;
 						SetupLOD( value.lod );
@@ -104,6 +109,10 @@ namespace Game.LOD
 				_lodController = GetComponent< LODController >();
 				if( _lodController == null )
                 {
+					if( _lodGroup != null )
+					{
+						_lodGroupLodCount = _lodGroup.lodCount;
+					}
 					return;
 				}
 			}
