@@ -49,13 +49,13 @@ namespace Game.LOD {
 			_lodController.LODChangedEvent += OnLODChanged;
 			_currentLOD = _lodController.lod;
 
-			GameObject prevLODRootObject = null;
+			GameObject prevLODRootObject = _currentLOD < _lodRootObjects.Length ? _lodRootObjects[ _currentLOD ] : null;
 			for( int lod = 0; lod < _lodRootObjects.Length; ++lod ) {
 				GameObject lodRootObject = _lodRootObjects[ lod ];
 
 				if( lod != _currentLOD ) {
-					// A root shared with the active level stays on. This check only covers a
-					// shared root that comes after the active level in the array.
+					// A root shared with the active level stays on, wherever it appears in
+					// the array.
 					if( !object.ReferenceEquals( lodRootObject, prevLODRootObject ) ) {
 						lodRootObject.SetActive( false );
 					}
@@ -90,13 +90,13 @@ namespace Game.LOD {
 							GameObject currentLODRootObject = _lodRootObjects[ _currentLOD ];
 							// If both levels use the same object, nothing is toggled.
 							if( !object.ReferenceEquals( currentLODRootObject, newLODRootObject ) ) {
-								newLODRootObject.SetActive( true );
-								currentLODRootObject.SetActive( false );
+								if( newLODRootObject != null ) newLODRootObject.SetActive( true );
+								if( currentLODRootObject != null ) currentLODRootObject.SetActive( false );
 							}
-						} else {
+						} else if( newLODRootObject != null ) {
 							newLODRootObject.SetActive( true );
 						}
-					} else if( _currentLOD < lodCount ) {
+					} else if( _currentLOD < lodCount && _lodRootObjects[ _currentLOD ] != null ) {
 						_lodRootObjects[ _currentLOD ].SetActive( false );
 					}
 
