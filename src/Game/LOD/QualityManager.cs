@@ -164,13 +164,13 @@ namespace Game.LOD
                 settings = _sources.Data.Qualities[0].Name;
             }
             
-            // Find returns null when no preset has this name, and later code dereferences the
-            // result.
-            CurrentMasterQuality = _sources.Data.Qualities.Find(qual => qual.Name == settings);
+            // Find returns null when no preset has this name; the first preset is used then.
+            CurrentMasterQuality = _sources.Data.Qualities.Find(qual => qual.Name == settings) ?? _sources.Data.Qualities[0];
         }
 
         private void ApplyMasterQuality()
         {
+            if (CurrentMasterQuality == null) return;
             //  Общие настройки применяются первыми
             int commonSettings = CurrentMasterQuality.Settings.FindIndex(a =>
                 a.EffectQualityTypeName == typeof(CommonQuality).ToString());
