@@ -88,12 +88,13 @@ namespace Game.LOD
             }
 
     		var filename = GetCacheFileName(key, render.width, render.height);
+    		Texture2D texture = null;
     	    
             try
             {
                 //  https://answers.unity3d.com/questions/22954/how-to-save-a-picture-take-screenshot-from-a-camer.html
                 RenderTexture.active = render;
-                var texture = new Texture2D(render.width, render.height, TextureFormat.ARGB32, false);
+                texture = new Texture2D(render.width, render.height, TextureFormat.ARGB32, false);
                 texture.ReadPixels(new Rect(0, 0, render.width, render.height), 0, 0);
                 // The active target is cleared again before encoding.
                 RenderTexture.active = null;
@@ -114,6 +115,13 @@ namespace Game.LOD
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (texture != null)
+                {
+                    UnityEngine.Object.Destroy(texture);
+                }
             }
             
     		try
