@@ -217,7 +217,12 @@ namespace Game.Localization
                     languageTag = "pt-br";
                     break;
                 case "zh":
-                    languageTag = "zh-cn";
+                    languageTag = culture.Name.ToUpperInvariant().Contains("HANT")
+                        || culture.Name.ToUpperInvariant().EndsWith("-TW")
+                        || culture.Name.ToUpperInvariant().EndsWith("-HK")
+                        || culture.Name.ToUpperInvariant().EndsWith("-MO")
+                        ? "zh-tw"
+                        : "zh-cn";
                     break;
                 case "ar":
                     languageTag = DefaultLanguage;
