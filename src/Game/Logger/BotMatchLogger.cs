@@ -257,6 +257,10 @@ namespace Game.Logger
             BattleResultInfo resultInfo = new BattleResultInfo();
 			resultInfo.rewards = new List<RewardInfo>();
 			resultInfo.Result = _matchResult;
+			if (battleResult == null)
+			{
+				return resultInfo;
+			}
 			foreach (Reward reward in battleResult.rewards)
 			{
 				resultInfo.rewards.Add(UpdateRewardActionsCount(new RewardInfo { serverRewardInfo = reward }));
@@ -734,9 +738,9 @@ namespace Game.Logger
         protected RewardInfo UpdateRewardKillsCount(RewardInfo reward)
         {
             var destroyedEvents = GetEvents<MechDestroyedEvent>();
-        	// Counts destroyed events whose victim id is the player's. That count becomes
-        	// actionsAmount of the MECH_DESTROYED reward.
-        	var offenseByPlayer = destroyedEvents.FindAll(mde => mde.playerId == _playerActorId).Count;
+        	// Counts destroyed events whose destructor id is the player's and whose victim is
+        	// another actor. That count becomes actionsAmount of the MECH_DESTROYED reward.
+        	var offenseByPlayer = destroyedEvents.FindAll(mde => mde.destructorPlayerId == _playerActorId && mde.playerId != _playerActorId).Count;
 
             reward.actionsAmount = offenseByPlayer;
 
