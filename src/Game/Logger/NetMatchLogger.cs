@@ -313,6 +313,10 @@ namespace Game.Logger
 			// Result comes from the locally decided outcome stored when the match finished, not
 			// from the server message.
 			resultInfo.Result = this._matchResult;
+			if(battleResult == null)
+			{
+				return resultInfo;
+			}
 			foreach(var serverReward in battleResult.rewards)
 			{
 				resultInfo.rewards.Add(UpdateRewardActionsCount(new RewardInfo{serverRewardInfo = serverReward}));
@@ -941,9 +945,9 @@ namespace Game.Logger
 		protected RewardInfo UpdateRewardKillsCount(RewardInfo reward)
 		{
 			List<MechDestroyedEvent> mechDestroyed = GetEvents<MechDestroyedEvent>();
-			// The kill count counts destroyed events whose victim is the local player, so it
-			// follows playerId as recorded and not destructorPlayerId.
-			int count =  mechDestroyed.FindAll(mde => (mde.playerId == _playerActorId)).Count;
+			// The kill count counts destroyed events whose destructor is the local player and whose
+			// victim is someone else, so it follows destructorPlayerId as recorded.
+			int count =  mechDestroyed.FindAll(mde => (mde.destructorPlayerId == _playerActorId && mde.playerId != _playerActorId)).Count;
 			reward.actionsAmount = count;
 			return reward;
 		}
