@@ -18,6 +18,7 @@ namespace Game.Match
                 if (Match.instance.matchState == MatchState.InProgress)
                 {
                     RestartTimeout();
+                    Match.instance.MatchStartTimeChangedEvent += OnMatchStartTimeChanged;
                 }
                 else if (Match.instance.matchState == MatchState.PreStart)
                 {
