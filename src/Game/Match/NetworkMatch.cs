@@ -625,8 +625,7 @@ namespace Game.Match
 
         public override bool RequestSpawnPlayerActor(int slotIndex, string pointName, byte[] pointsByDistance = null)
         {
-            RequestSpawnPlayerActor(Match.instance.GetMechBySlotIndex(slotIndex), pointName, pointsByDistance);
-            return true;
+            return RequestSpawnPlayerActor(Match.instance.GetMechBySlotIndex(slotIndex), pointName, pointsByDistance);
         }
         public override bool RequestSpawnPlayerActor(Actor.IActor actor, string pointName, byte[] pointsByDistance = null)
         {
@@ -1193,7 +1192,7 @@ namespace Game.Match
         [RPC]
         protected virtual void SpawnPointResponseV2(string spawnType, int pointIndex)
         {
-            SpawnPlayerActor("base", pointIndex);
+            SpawnPlayerActor(spawnType, pointIndex);
         }
 
         [RPC]
