@@ -38,7 +38,7 @@ namespace Game.Match
 
         public SpawnPointSet[] SpawnPointSetsForTeam(int team)
         {
-            if (!_spawnPointSetByTeamId.ContainsKey(team))
+            if (_spawnPointSetByTeamId == null || !_spawnPointSetByTeamId.ContainsKey(team))
             {
                 return null;
             }
