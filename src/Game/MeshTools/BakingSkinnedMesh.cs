@@ -50,14 +50,13 @@ namespace Game.MeshTools
                     {
                         if(srcBoneName == "Tower")
                         {
-                            // Each pass moves the first child of the source tower onto the
-                            // skeleton's Tower bone, then removes every component of the source
-                            // tower's hierarchy except transforms, renderers, mesh filters and
-                            // particle systems. What moves across keeps only its visuals.
+                            // Each pass removes every component of the source tower's hierarchy
+                            // except transforms, renderers, mesh filters and particle systems, then
+                            // moves the first child of the source tower onto the skeleton's Tower
+                            // bone. What moves across keeps only its visuals.
                             while(srcBone.GetChildCount() > 0)
                             {
                                 var child = srcBone.GetChild(0);
-                                child.SetParent(dstBone, false);
                                 var components = new List<Component>();
                                 srcBone.GetComponentsInChildren(true, components);
                                 for(var i = 0; i < components.Count; ++i)
@@ -72,6 +71,7 @@ namespace Game.MeshTools
                                     }
                                     Destroy(components[i]);
                                 }
+                                child.SetParent(dstBone, false);
 
                             }
                         }
@@ -208,6 +208,7 @@ namespace Game.MeshTools
                 }
                 _skinnedMeshRenderer.sharedMesh = meshToBake;
                 _skinnedMeshRenderer.bones = bonesToBake;
+                _skinnedMeshRenderer.sharedMaterials = materialsToBake;
             }
 
             // Without a target object nothing is baked. Owned meshes are freed, the renderer is
