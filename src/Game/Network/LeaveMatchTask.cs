@@ -21,9 +21,8 @@ namespace Game.Network
 
         public override long TimeoutTime()
         {
-            // Timeouts are compared with ElapsedTime in milliseconds, so this value is 5 ms, not 5
-            // s.
-            return 5;
+            // Timeouts are compared with ElapsedTime in milliseconds, so this value is 5 s.
+            return 5000;
         }
 
         public override void StartOperation()
