@@ -18,7 +18,11 @@ namespace Game.ObjectCache
             _pool = new List<CachedObject>();
 
             for (int i = 0; i != poolSize; ++i)
-                _pool.Add(InstantiateCachedObject());
+            {
+                var cachedObject = InstantiateCachedObject();
+                cachedObject.ParentCache = this;
+                _pool.Add(cachedObject);
+            }
         }
 
         public override void Deactivated(CachedObject obj)
@@ -48,6 +52,7 @@ namespace Game.ObjectCache
                 if (_autoExpand)
                 {
                     obj = InstantiateCachedObject();
+                    obj.ParentCache = this;
                     Debug.Log("Expanding cache [" + Prefab.GetInstanceID() + "]");
                     _pool.Add(obj);
                 }
