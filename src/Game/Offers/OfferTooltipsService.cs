@@ -92,8 +92,9 @@ namespace Game.Offers
         {
             if (_waitingForOffersMessage != null)
             {
-                TryShowMessage(_waitingForOffersMessage);
+                var waiting = _waitingForOffersMessage;
                 _waitingForOffersMessage = null;
+                TryShowMessage(waiting);
             }
         }
 
