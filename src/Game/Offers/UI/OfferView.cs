@@ -220,7 +220,7 @@ namespace Game.Offers.UI
 
                 for (var index = 0; index < _views.Count; index++)
                 {
-                    _views[index].SetModel(items != null ? items[index] : null);
+                    _views[index].SetModel(items != null && index < items.Count ? items[index] : null);
                 }
             }
 
