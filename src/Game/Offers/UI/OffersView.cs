@@ -124,6 +124,7 @@ namespace Game.Offers.UI
                     Destroy(_placeholders[i].gameObject);
                 }
                 _placeholders.Clear();
+                _offerToShowIndex = 0;
 
                 if (_model != null)
                 {
@@ -161,9 +162,8 @@ namespace Game.Offers.UI
                         
                         if (offer.Id == _offerToShowOnStart)
                         {
-                            // Stores the model index, but ScrollToOffer uses it as a placeholder
-                            // index; the two match only while no offer is skipped.
-                            _offerToShowIndex = i;
+                            // Stores the placeholder index, which ScrollToOffer uses.
+                            _offerToShowIndex = _placeholders.Count - 1;
                         }
                     }
                                 
