@@ -143,6 +143,13 @@ namespace Game.ParticleEffects
             [SerializeField]
             private DirectionParticles[] _directionParticles;
 
+            [NonSerialized]
+            private bool _baseCountsStored;
+            [NonSerialized]
+            private int _baseRandomCountMin;
+            [NonSerialized]
+            private int _baseRandomCountRange;
+
             public bool Init()
             {
                 // Unity's null check also treats a destroyed system as missing, so it is fetched
@@ -256,16 +263,19 @@ namespace Game.ParticleEffects
                                   + normal * directionalParticles.direction.z;
                     // This direction is not normalised, so its length also scales offset and
                     // speed.
-                    Emit(ref pos, ref dir, directionalParticles.particles);
+                    Emit(ref pos, ref dir, directionalParticles.particles, qualityLevel);
                 }
             }
 
-            private void Emit(ref Vector3 pos, ref Vector3 dir, Particle[] particles)
+            private void Emit(ref Vector3 pos, ref Vector3 dir, Particle[] particles, int qualityLevel)
             {
                 for (int i = 0; i < particles.Length; ++i )
                 {
-                    SetupParticle(ref pos, ref dir, particles[i]);
-                    _emitter.Emit(emitterParticle);
+                    if (qualityLevel <= particles[i].maxQualityLevel)
+                    {
+                        SetupParticle(ref pos, ref dir, particles[i]);
+                        _emitter.Emit(emitterParticle);
+                    }
                 }
             }
 
@@ -282,8 +292,14 @@ namespace Game.ParticleEffects
                 if (0 <= newLevel)
                     factor = _qualityRandomCountFactors[newLevel];
                 // Counts truncate toward zero, so a factor of 0.5 turns a minimum of 3 into 1.
-                _randomCountMin = (int)(_randomCountMin * factor);
-                _randomCountRange = (int)(_randomCountRange * factor);
+                if (!_baseCountsStored)
+                {
+                    _baseCountsStored = true;
+                    _baseRandomCountMin = _randomCountMin;
+                    _baseRandomCountRange = _randomCountRange;
+                }
+                _randomCountMin = (int)(_baseRandomCountMin * factor);
+                _randomCountRange = (int)(_baseRandomCountRange * factor);
             }
         }
 
