@@ -191,6 +191,9 @@ namespace Game.PostEffects
 					
 					_passTextures.Add(tex);
 				}
+			}
+			if (_props.blurEnabled || _props.enabled)
+			{
 				
 				// The shadow map uses the width and height passed in, while pass textures use the
 				// rendered size.
