@@ -63,6 +63,7 @@ namespace Game.Snapshot
 			// cleared afterwards.
 			RenderTexture.active = surface;
 			texture.ReadPixels(new Rect(0, 0, sizeW, sizeH), 0, 0);
+			texture.Apply();
 			RenderTexture.active = null;
 
 			this._cameras.ForEach(camera => camera.targetTexture = null);
