@@ -104,6 +104,16 @@ namespace Game.UI
                         _currentWorldOffset.y += _worldOffset.y;
                     }
 
+                    if (_actorStatusEffectManager != null)
+                        OnActorStatusEffectsChanged();
+                    else
+                    {
+                        _isBombActive = false;
+                        _isArmorLowered = false;
+                        HasMultiKillStatus = false;
+                        _crown.gameObject.SetActive(false);
+                    }
+
                     // Listeners such as the name label re-read the actor even when the state stays
                     // the same.
                     StateChangedEvent.SafeInvoke();
