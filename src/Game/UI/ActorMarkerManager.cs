@@ -63,6 +63,9 @@ namespace Game.UI
             var cacheManager = ObjectCacheManager.instance;
             _markerCache = cacheManager.GetCache(_markerPrefab);
 
+            _rectTransform = transform as RectTransform;
+            UpdateCanvasMetrics();
+
             Camera.CameraController.InstanceChangedEvent += OnCameraControllerChanged;
             OnCameraControllerChanged(Camera.CameraController.instance);
 
@@ -75,9 +78,6 @@ namespace Game.UI
                 else
                     matchManager.TeamAssignedEvent += OnTeamAssigned;
             }
-
-            _rectTransform = transform as RectTransform;
-            UpdateCanvasMetrics();
         }
 
         void OnDestroy()
@@ -156,7 +156,8 @@ namespace Game.UI
                 marker.SetType(MarkerTypes.Friend);
 
             // Positions the new marker at once instead of waiting for the next update pass.
-            UpdateVisibleMarker(marker, team == _allyTeam);
+            if (_worldCamera != null)
+                UpdateVisibleMarker(marker, team == _allyTeam);
         }
 
         void OnTeamMemberRemoved(ITeamMember member, int index, Team.Team team, Damage.DamageInfo damageInfo)
