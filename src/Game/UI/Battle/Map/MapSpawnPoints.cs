@@ -50,6 +50,11 @@ namespace Game.UI.Battle.Map
                 return;
             }
             
+            if (matchDesc.team == null)
+            {
+                return;
+            }
+            
             var spawnPointSets = matchDesc.SpawnPointSetsForTeam(matchDesc.team.index);
             
 			if (spawnPointSets == null)
