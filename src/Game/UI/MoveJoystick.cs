@@ -96,9 +96,10 @@ namespace Game.UI
 			// Rotates the stick vector into the camera's ground-plane frame.
 			Vector2 dir = Math.Rotate(cameraForward, Vector);
 			// Divides out both lengths so moveDirection has roughly unit length. A zero stick
-			// gives an infinite k, so the direction is not meaningful while idle.
+			// gives an infinite k, so the last direction is kept while idle.
 			var k = 1.0f / (VectorLength * cameraForward.magnitude);
-			_motion.moveDirection = new Vector3(dir.x * k, 0, dir.y * k);
+			if (!float.IsInfinity(k))
+				_motion.moveDirection = new Vector3(dir.x * k, 0, dir.y * k);
 			base.OnVectorChanged();
 		}
 
