@@ -40,7 +40,7 @@ namespace Game.UI
 		{
 			UnsubscribeTargetLocking();
 
-			// Assumes a non-null actor; a null player actor would throw here.
+			// FindIface gives null for a null player actor, so the marker is disabled.
 			TargetLocking = actor.FindIface<ITargetLocking>();
 			if (TargetLocking != null)
 			{
