@@ -40,7 +40,7 @@ namespace Game.UI
 		{
 			UnsubscribeFromLocking();
 
-			// Assumes a non-null actor.
+			// FindIface gives null for a null actor, so the marker is deactivated.
 			_targetLocking = actor.FindIface<ITargetLocking>();
 			if (_targetLocking != null)
 			{
