@@ -18,6 +18,16 @@ namespace Game.UI
 			OnPlayerActorChanged(PlayerActor.instance);
 		}
 
+		void OnDestroy()
+		{
+			PlayerActor.InstanceChangedEvent -= OnPlayerActorChanged;
+			if (_targetController != null)
+			{
+				_targetController.TargetChangedEvent -= OnTargetChanged;
+				_targetController = null;
+			}
+		}
+
 		void OnPlayerActorChanged(IActor actor)
 		{
 			if (_targetController != null)
