@@ -5,7 +5,7 @@ namespace Game.Utils
 {
     /// <summary>
     /// After _interval seconds, activates every listed object. Disabling deactivates them all
-    /// again, and Unity stops the pending coroutine at the same time.
+    /// again, and the pending coroutine is stopped at the same time.
     /// </summary>
     public class ActivateGameObjectAfterInterval : MonoBehaviour
     {
@@ -20,6 +20,7 @@ namespace Game.Utils
 
         private void OnDisable()
         {
+            StopAllCoroutines();
             for (int i = 0; i < _gameObjects.Length; i++)
             {
                 if (_gameObjects [i] != null)
