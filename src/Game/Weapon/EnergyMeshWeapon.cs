@@ -188,6 +188,7 @@ namespace Game.Weapon
 			var pos = lastShotPosition;
 			damageInfo.serverShotTime = ServerShotTime();
 			var maxRange = this.maxRange;
+			var travelled = 0f;
 			while (true)
 			{
 				if (Physics.Raycast(pos, lastShotDirection, out hit, maxRange, (int)CollisionLayerMask))
@@ -197,18 +198,20 @@ namespace Game.Weapon
 					// and casting again with the range reduced.
 					if (iface == null || !ReferenceEquals(iface.owner, actor))
 					{
+						hit.distance += travelled;
 						UpdateEnergyMesh(hit.distance, _energyMesh);
 						ProcessHit(iface, ref hit);
 					}
 					else
 					{
 						pos = hit.point + lastShotDirection * RaycastItarationOffset;
-						maxRange -= RaycastItarationOffset;
+						travelled += hit.distance + RaycastItarationOffset;
+						maxRange -= hit.distance + RaycastItarationOffset;
 						continue;
 					}
 				}
 				else
-					UpdateEnergyMesh(maxRange, _energyMesh);
+					UpdateEnergyMesh(this.maxRange, _energyMesh);
 				break;
 			}
 
