@@ -269,9 +269,9 @@ namespace Game.Weapon
 		{
 			this._maxHP -= src.MaxHp*this._hpMultiplier;
 			this._invMaxHp = ( 0.000001f < this._maxHP ) ? (1.0f / this._maxHP) : 1000000.0f;
-			// Unlike EnableSource, activate HP is subtracted here without the multiplier, so the
-			// sums stay equal only while the multiplier is 1.
-			this._activateHp -= src.ActivateHp;
+			// As in EnableSource, activate HP is subtracted here with the multiplier, so the
+			// sums stay equal for any multiplier.
+			this._activateHp -= src.ActivateHp*this._hpMultiplier;
 			this._restorePerInterval -= src.RestoreRate*this._updateInterval*this._hpMultiplier;
 			if(this._restorePerInterval < 0.0001f)
 			{
@@ -337,7 +337,7 @@ namespace Game.Weapon
 		/// </summary>
 		private void Clear()
 		{
-			var myActor = this._transform.root.gameObject.FindIface<ITeamMember>();
+			var myActor = (this._transform != null) ? this._transform.root.gameObject.FindIface<ITeamMember>() : null;
 			if(myActor != null)
 			{
 				myActor.TeamChangedEvent -= this.TeamChanged;
@@ -345,6 +345,7 @@ namespace Game.Weapon
 
 			this._disableDamage = false;
 			this._srcCount = 0;
+			this._shieldBlocksCount = 0;
 			if(this._damageController != null)
 			{
 				this._damageController.WillHPChangeEvent -= OnWillDamage;
@@ -679,9 +680,8 @@ namespace Game.Weapon
 			{
 				return;
 			}
-			// Compares HP only, so a message with the same HP but a different active flag is
-			// ignored.
-			if(this._hp != hp)
+			// Applies a message whose HP or active flag differs from the current state.
+			if(this._hp != hp || this.IsShieldActive != isShieldActive)
 			{
 				this._hp = hp;
 				this.IsShieldActive = isShieldActive;
@@ -774,6 +774,7 @@ namespace Game.Weapon
 			}
 			var multiplierRatio = newMultiplier/this._hpMultiplier;
 			this._maxHP *= multiplierRatio;
+			this._invMaxHp = ( 0.000001f < this._maxHP ) ? (1.0f / this._maxHP) : 1000000.0f;
 			this._hp *= multiplierRatio;
 			this._restorePerInterval *= multiplierRatio;
 			this._activateHp *= multiplierRatio;
