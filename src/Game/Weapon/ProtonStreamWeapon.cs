@@ -124,10 +124,10 @@ namespace Game.Weapon
 				_hitParticle.remainingLifetime = sscalar;
 				_hitParticle.startLifetime = sscalar;
 				sscalar = (_hitParticleSizeMin + _hitParticleSizeRange * value);
-				_hitParticle.remainingLifetime = sscalar;
+				_hitParticle.remainingLifetime = _hitParticle.startLifetime;
 				_hitParticle.startSize = sscalar;
 				sscalar = (_hitParticleRotationMin + _hitParticleRotationRange * value);
-				_hitParticle.remainingLifetime = sscalar;
+				_hitParticle.remainingLifetime = _hitParticle.startLifetime;
 				_hitParticle.rotation = sscalar;
 				_hitParticleSystem.Emit(_hitParticle);
 			}
