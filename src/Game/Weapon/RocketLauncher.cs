@@ -869,6 +869,7 @@ namespace Game.Weapon
 							// The extra second matches the one added to the start lifetime; the
 							// final second is the dead zone where the rocket detonates.
 							rocketParticle.remainingLifetime = remainingLifetime = _selfDestructionDelay + 1f;
+							rocket.lifetime = remainingLifetime;
 						}
 
 					}
