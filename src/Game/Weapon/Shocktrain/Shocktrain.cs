@@ -299,7 +299,7 @@ namespace Game.Weapon.Shocktrain
                         for (int i = 1; i < length; ++i)
                         {
                             RaycastHit currentHit = _raycastHitsBuffer[i];
-                            if (nearestHit.distance <= currentHit.distance)
+                            if (currentHit.distance < nearestHit.distance)
                                 nearestHit = _raycastHitsBuffer[i];
                         }
 
