@@ -141,7 +141,7 @@ namespace Game.Weapon.Shocktrain
         {
             CalculateRange(currentActor.aimPoint, traceConfig);
 
-            foreach (var enemy in traceConfig.EnemyTeam)
+            foreach (var enemy in traceConfig.EnemyTeam.ToList())
             {
                 if (!enemy.InRange)
                     continue;
@@ -205,9 +205,10 @@ namespace Game.Weapon.Shocktrain
                     if (object.ReferenceEquals(hitable.owner, toActor.Actor))
                     {
                         AddHitableToTrace(hitable, toActor, traceConfig, traceConfig.IgnoreOwnerAfterShield);
+                        return true;
                     }
 
-                    return true;
+                    return false;
                 }
             }
 
@@ -236,7 +237,7 @@ namespace Game.Weapon.Shocktrain
             {
                 traceConfig.EnemyTeam.Remove(enemy);
             }
-            else
+            else if (enemy != null)
             {
                 enemy.HitCount++;
             }
