@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 using Game.Common;
@@ -401,6 +402,7 @@ namespace Game.Weapon
 		private float _maxWeaponDistance;
 
 		private int _isWeaponShooting;
+		private readonly Dictionary<int, List<IShootingWeapon>> _slotWeapons = new Dictionary<int, List<IShootingWeapon>>();
 
 		private void AimTargetDestructed(IDamageController damageController, DamageInfo damageInfo)
 		{
@@ -552,6 +554,18 @@ namespace Game.Weapon
 			// The slot's bit is cleared before resubscribing, so stale state from removed
 			// equipment cannot keep the current target.
 			_isWeaponShooting &= ~(1 << slot.slotIndex);
+			List<IShootingWeapon> slotWeapons;
+			if (!_slotWeapons.TryGetValue(slot.slotIndex, out slotWeapons))
+			{
+				slotWeapons = new List<IShootingWeapon>();
+				_slotWeapons[slot.slotIndex] = slotWeapons;
+			}
+			for (int k = 0; k < slotWeapons.Count; ++k)
+			{
+				slotWeapons[k].ShootingStateChangedEvent -= OnShootingStateChanged;
+				slotWeapons[k].ReloadingEvent -= OnReloading;
+			}
+			slotWeapons.Clear();
 			if (slot.equipment == null)
 			{
 				return;
@@ -565,6 +579,7 @@ namespace Game.Weapon
 				{
 					weapon.ShootingStateChangedEvent += OnShootingStateChanged;
 					weapon.ReloadingEvent += OnReloading;
+					slotWeapons.Add(weapon);
 				}
 			}
 		}
