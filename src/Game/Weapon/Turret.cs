@@ -224,9 +224,8 @@ namespace Game.Weapon
 			// The serialized threshold is an angle-like margin; it is turned into a dot-product
 			// limit, e.g. 0.05 becomes 0.95.
 			horizAutoAimingTreshold = 1f - horizAutoAimingTreshold;
-			// A serialized speed of 0 gives infinity here; the projectileSpeed setter maps it to 0
-			// instead.
-			_invProjectileSpeed = 1f / _projectileSpeed;
+			// A serialized speed of 0 is mapped to 0 by the projectileSpeed setter.
+			projectileSpeed = _projectileSpeed;
 			_horizRotationSpeed *= Mathf.Deg2Rad;
 			_vertRotationSpeed *= Mathf.Deg2Rad;
 		}
@@ -275,9 +274,12 @@ namespace Game.Weapon
 			}
 			// The detection origin's offset in turret space, scaled by centeringFactor, later
 			// shifts the aim in proportion to 1/distance to correct parallax.
-			Vector3 v = Quaternion.Inverse(_transform.rotation * _orientation) * (targetController.originPosition - _transform.position);
-			_horizCentering = v.x * centeringFactor;
-			_vertCentering = v.y * centeringFactor;
+			if (targetController != null)
+			{
+				Vector3 v = Quaternion.Inverse(_transform.rotation * _orientation) * (targetController.originPosition - _transform.position);
+				_horizCentering = v.x * centeringFactor;
+				_vertCentering = v.y * centeringFactor;
+			}
 		}
 
 		public override void OnActorActivate()
