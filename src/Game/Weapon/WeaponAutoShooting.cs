@@ -28,6 +28,12 @@ namespace Game.Weapon
             {
                 _weaponComponent.ActorChangedEvent -= OnWeaponActorChanged;
             }
+
+            if (_actorNetwork != null)
+            {
+                _actorNetwork.NetRoleChangedEvent -= OnNetRoleChanged;
+                _actorNetwork = null;
+            }
         }
 
         private void OnEnable()
@@ -57,6 +63,12 @@ namespace Game.Weapon
 
         private void OnWeaponActorChanged(Game.Actor.IActor newActor, Game.Actor.IActor oldActor, IWeapon weapon)
         {
+            if (_actorNetwork != null)
+            {
+                _actorNetwork.NetRoleChangedEvent -= OnNetRoleChanged;
+                _actorNetwork = null;
+            }
+
             if (newActor != null)
             {
                 _actorNetwork = Game.Common.Iface.FindIface<IActorNetwork>(newActor);
