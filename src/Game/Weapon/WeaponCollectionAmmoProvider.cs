@@ -77,10 +77,9 @@ namespace Game.Weapon
         void WeaponRemoved(IShootingWeapon weapon)
         {
             UnsubscribeEvents(weapon);
-            // Totals are reset to zero, not reduced by the removed weapon, so remaining weapons
-            // are not counted again until re-added.
-            _totalAmmo = 0;
-            _totalAmmoCapacity = 0;
+            // Totals are reduced by the removed weapon, so remaining weapons stay counted.
+            _totalAmmo -= weapon.ammo;
+            _totalAmmoCapacity -= weapon.ammoCapacity;
             for (int i = 0; i < _valueDependentComponents.Length; i++)
             {
                 var rangeDependent = _valueDependentComponents[i] as IRangeDependent;
