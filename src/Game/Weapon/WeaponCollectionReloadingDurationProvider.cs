@@ -50,11 +50,11 @@ public class WeaponCollectionReloadingDurationProvider : MonoBehaviour
     void WeaponAdded(IShootingWeapon weapon)
     {
         weapon.ReloadingEvent  += OnReloading;
-        // A weapon that is not in a shooting-locking reload resets the display to zero, even if
-        // another weapon is still reloading.
+        // A weapon that is not in a shooting-locking reload leaves the display to the reloads of
+        // the other weapons.
         if (!weapon.isReloading || !weapon.isShootingLockedByReload)
         {
-            UpdateValue(0);
+            CheckValue();
         }
         else
         {
@@ -80,7 +80,7 @@ public class WeaponCollectionReloadingDurationProvider : MonoBehaviour
             }
             else if (wasReloading)
             {
-                UpdateValue(0);
+                CheckValue();
             }
         }
     }
