@@ -25,18 +25,25 @@ namespace GameUI
         }
 
         /// <summary>
-        /// The template is cloned once per buff and then hidden. The clones are never cleared here,
-        /// so each call adds another set of rows.
+        /// The template is cloned once per buff and then hidden. Rows from an earlier call are
+        /// removed first, so each call shows only the current set of rows.
         /// </summary>
         public void FillList(ClientBuffInfo[] buffs)
         {
             if(buffs == null)
                 return;
 
+            for (var c = _scrollContent.childCount - 1; c >= 0; c--)
+            {
+                var child = _scrollContent.GetChild(c).gameObject;
+                if (child != _initial) Destroy(child);
+            }
+
             for (var i = 0; i < buffs.Length; i++)
             {
                 var obj = Instantiate(_initial, _scrollContent, false) as GameObject;
                 obj.name = "item-" + i;
+                obj.SetActive(true);
                 var comp = obj.GetComponent<ActiveBuffsListElement>();
                 if (comp != null)
                 {
