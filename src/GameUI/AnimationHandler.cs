@@ -120,6 +120,7 @@ public class ClickDisabler : MonoBehaviour
 	{
 		dataReceived = true;
 		taps = 0;
+		priorityLock = false;
 		
 		Lock(false);
 	}
