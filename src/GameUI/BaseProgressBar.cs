@@ -85,7 +85,11 @@ namespace GameUI
                 dstValue =  1f / srcValue;
             }
 
-            // Setters called before Start leave these transforms null.
+            // Setters may run before Start, so the transforms are cached here as well.
+            if (_maskImageTransform == null)
+                _maskImageTransform = maskImage.rectTransform;
+            if (_fillImageTransform == null)
+                _fillImageTransform = fillImage.rectTransform;
             _maskImageTransform.localScale = new Vector3(srcValue, 1, 1);
             _fillImageTransform.localScale = new Vector3(dstValue, 1, 1);
         }
