@@ -207,7 +207,7 @@ namespace GameUI
       /// <param name="index">Индекс выключенного таба.</param>
       public virtual void DisableTab( int index )
       {
-         if ( index < 0 || !TabExists( index ) )
+         if ( index < 0 || index >= tabButtons.Length )
          {
             return;
          }
