@@ -42,6 +42,13 @@ namespace GameUI
             _presenter.Init();
         }
 
+        private void OnEnable()
+        {
+            // A view in the background is deactivated, which stops the polling; it goes on once
+            // the view is back in front.
+            if (_checkSpawnAvailableRoutine != null) StartCoroutine(_checkSpawnAvailableRoutine);
+        }
+
         #region IBattleView
 
         public override void Show()
