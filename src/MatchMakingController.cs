@@ -44,6 +44,8 @@ public class MatchMakingController : Service, IMailSubscriber<HangarClientConnec
 
     public override void End()
     {
+        StopRetryCoroutine();
+
         if (_matchmaker != null)
         {
             _matchmaker.MatchmakerStateChangedEvent -= MatchmakerStateChanged;
