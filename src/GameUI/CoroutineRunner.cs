@@ -134,11 +134,12 @@ namespace GameUI
 			{
 				return coroutine.MoveNext ();   
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
-				// An exception counts as "keep going", so the wrapper yields the last Current
-				// again and calls MoveNext on the next step.
-				return true;
+				// An exception is logged and ends the routine, so the wrapper stops and removes
+				// its entry.
+				Debug.LogException (e);
+				return false;
 			}
 		}
 
