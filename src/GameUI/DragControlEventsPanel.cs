@@ -70,6 +70,7 @@ namespace GameUI
       private float _doubleTapTime = 0.3f;
       private float _prevTapTime = 0;
       private int _tapCount = 0;
+      private int _rotateFrame = -1;
 
       private bool _dragging;
 
@@ -153,6 +154,12 @@ namespace GameUI
             // is cumulative. For example, a 100 px spread on a 1000 px wide resolution gives 0.1.
             float zoomValue = (curDistance - _prevPointersDistance)/Screen.currentResolution.width;
             OnZoom(zoomValue);
+            // Rotation uses per-frame deltas, so it is evaluated once per frame.
+            if (_rotateFrame != Time.frameCount)
+            {
+               _rotateFrame = Time.frameCount;
+               HandleTwoFingerRotate(data as PointerEventData);
+            }
          }
          else
          {
@@ -256,9 +263,9 @@ namespace GameUI
             Touch firstTuch = Input.touches[0];
             Touch secondTuch = Input.touches[1];
 
-            // Rotation is evaluated only on a press, in the frame where a touch begins.
-            if (firstTuch.phase == TouchPhase.Began ||
-                secondTuch.phase == TouchPhase.Began)
+            // Rotation is evaluated in frames where a touch moves.
+            if (firstTuch.phase == TouchPhase.Moved ||
+                secondTuch.phase == TouchPhase.Moved)
             {
                currentAngle = Angle(firstTuch.position, secondTuch.position);
                float prevAngle = Angle(firstTuch.position - firstTuch.deltaPosition,
