@@ -113,6 +113,7 @@ namespace GameUI
         
         private void OnSnapshotFailure(SnapshotRequest sender)
         {
+            MenuContext.CoreGameUI.HideLoadingSplash();
             OnSnapshotFinished();
         }
         
