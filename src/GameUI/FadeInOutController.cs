@@ -180,7 +180,7 @@ namespace GameUI
 			}
 			// Cancels any running fade so two coroutines never drive alpha at once.
 			StopAllCoroutines();
-			StartCoroutine(CrossFadeCoroutine());
+			StartCoroutine(CrossFadeCoroutine(fadeoutTime, fadeinTime));
 		}
 
 		public void StartCrossFade(Action onMiddle)
@@ -268,20 +268,25 @@ namespace GameUI
 
 		private IEnumerator CrossFadeCoroutine()
 		{
+			return CrossFadeCoroutine(fadeOutTime, fadeInTime);
+		}
+
+		private IEnumerator CrossFadeCoroutine(float fadeoutTime, float fadeinTime)
+		{
 
 			canvasGroup.gameObject.SetActive(true);
 			canvasGroup.gameObject.transform.SetAsLastSibling();
 
 			// Covers the screen fully before onFXMiddle runs, so the swap it makes is hidden. The
 			// reveal then starts from alpha 1.
-			yield return StartCoroutine(FadeOutCoroutine(canvasGroup.alpha, null));
+			yield return StartCoroutine(FadeOutCoroutine(canvasGroup.alpha, null, fadeoutTime));
 
 			if (onFXMiddle != null)
 			{
 				onFXMiddle();
 			}
 
-			yield return StartCoroutine(FadeInCoroutine(1f, null));
+			yield return StartCoroutine(FadeInCoroutine(1f, null, fadeinTime));
 
 			if (onFXEnded != null)
 			{
@@ -293,11 +298,16 @@ namespace GameUI
 
 		private IEnumerator FadeOutCoroutine(float alpha, Action finished)
 		{
+			return FadeOutCoroutine(alpha, finished, fadeOutTime);
+		}
+
+		private IEnumerator FadeOutCoroutine(float alpha, Action finished, float duration)
+		{
 			float currentAlpha = alpha;
 			// Adds one step every fadeStepTime. For example, 0.2/0.03 gives ≈6.67 steps of 0.15
 			// each, and 7 iterations overshoot to about 1.05; the canvas clamps alpha.
-			float alphaStep = 1.0f / (fadeOutTime / fadeStepTime);
-			float remainTime = fadeOutTime;
+			float alphaStep = 1.0f / (duration / fadeStepTime);
+			float remainTime = duration;
 			YieldInstruction period = new WaitForSeconds(fadeStepTime);
 
 			while (remainTime > 0)
@@ -325,9 +335,14 @@ namespace GameUI
 
 		private IEnumerator FadeInCoroutine(float alpha, Action finished)
 		{
+			return FadeInCoroutine(alpha, finished, fadeInTime);
+		}
+
+		private IEnumerator FadeInCoroutine(float alpha, Action finished, float duration)
+		{
 			float currentAlpha = alpha;
-			float alphaStep = 1.0f / (fadeInTime / fadeStepTime);
-			float remainTime = fadeInTime;
+			float alphaStep = 1.0f / (duration / fadeStepTime);
+			float remainTime = duration;
 			YieldInstruction period = new WaitForSeconds(fadeStepTime);
 
 			while (remainTime > 0)
