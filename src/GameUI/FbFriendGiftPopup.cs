@@ -58,6 +58,12 @@ namespace GameUI
             if (_message != null){
                 MailMessenger.MarkMessageIsProcessed(_message, false);
             }
+            if (_renderTexture != null){
+                _mechImage.texture = null;
+                _renderTexture.Release();
+                Destroy(_renderTexture);
+                _renderTexture = null;
+            }
             base.OnDestroy();
         }
 
