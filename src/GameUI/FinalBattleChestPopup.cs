@@ -124,15 +124,15 @@ namespace GameUI
 
         private void UpdateReward()
         {
-            // Every SHARD entry collapses into one aggregated item whose value is the count of
-            // shard entries, not their sum; e.g. 3 shards plus 2 others give 3 items.
+            // Every SHARD entry collapses into one aggregated item whose value is the sum of
+            // the shard amounts; e.g. 3 shards plus 2 others give 3 items.
             List<ContentItemInfo> rewardsWithShards = new List<ContentItemInfo>();
             int shardCount = 0;
             foreach (ContentItemInfo item in _rewards)
             {
                 if (item.Type == "SHARD")
                 {
-                    shardCount++;
+                    shardCount += (int) item.Value;
                 }
                 else
                 {
