@@ -92,6 +92,8 @@ namespace GameUI
 			var screenPoint = RectTransformUtility.WorldToScreenPoint(_targetCamera, _targetPoint);
 			RectTransformUtility.ScreenPointToWorldPointInRectangle(_canvasTransform, screenPoint, _rootCanvas.worldCamera, out _worldPoint);
 
+			if (_transform == null)
+				Awake();
 			if (movementRestrictionRect != null && (restrictX || restrictY))
 			{
 				// Corner offsets relative to the pivot are measured once and cached, so later
