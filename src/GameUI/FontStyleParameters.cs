@@ -50,7 +50,7 @@ namespace GameUI
                 {
                     if (languageSizes != null && languageSizes.Length > 0)
                     {
-                        if (_fontSize == null)
+                        if (_fontSize == null || ReferenceEquals(_fontSize, fontSize))
                         {
                             _fontSize = new SizeIntUse(true, fontSize.size);
                         }
