@@ -382,6 +382,7 @@ namespace GameUI
 
 			r.material.SetColor(FadeColorID, _fadeColor);
 			r.material.SetFloat(FadeParamID, 0.0f);
+			_renderers.Add(r);
 		}
 
 		private void UpdateShade()
