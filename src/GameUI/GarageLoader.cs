@@ -187,6 +187,9 @@ namespace GameUI
 		private void OnLoadingFail(PlayerRequestFailInfo failedInfo)
 		{
 			MenuContext.CoreGameUI.HideLoadingSplash();
+			_playerLoadInProgress = false;
+
+			MailMessenger.Unsubscribe(this);
 
 			switch (failedInfo.reason)
 			{
