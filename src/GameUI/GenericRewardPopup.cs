@@ -127,15 +127,15 @@ namespace GameUI {
 
         public void Show() {
             _anim.SetTrigger("Show");
-            // Show expects the reward type to have an effect entry; _particle is only created when
+            // A reward type without an effect entry has no particle; _particle is only created when
             // one matched.
-            _particle.transform.SetParent(_particleRoot, false);
+            if (_particle != null) _particle.transform.SetParent(_particleRoot, false);
             UISoundsController.instance.PlaySound(_sound);
         }
 
         public void ShowAndHide() {
             _anim.SetTrigger("ShowHide");
-            _particle.transform.SetParent(_particleRoot, false);
+            if (_particle != null) _particle.transform.SetParent(_particleRoot, false);
         }
         
         /// <summary>
