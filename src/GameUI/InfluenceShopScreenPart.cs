@@ -15,6 +15,11 @@ namespace GameUI
         {
             base.OnShowActions();
 
+            for (var i = 0; i < _elements.Count; i++)
+            {
+                UnityEngine.Object.Destroy(_elements[i].gameObject);
+            }
+            _elements.Clear();
             // Products are sorted by ascending Amount so the list shows the smallest pack first;
             // Create is called in that order.
             _products = MoneyController.ProductsByType("INFLUENCE");
