@@ -183,6 +183,11 @@ namespace GameUI
         {
             base.OnShow();
             Title.text = _settings.Title;
+            if (_settings.LeagueData == null)
+            {
+                ShowLeagueRewards(null);
+                return;
+            }
             // The third argument is the division number when ShowDivision is true, and 0
             // otherwise.
             LeagueDescriptionWidget.SetLeague(_settings.LeagueData.League, _settings.LeagueData.Number, _settings.ShowDivision ? _settings.LeagueData.Number : 0);
