@@ -53,11 +53,15 @@ namespace GameUI
 			_level.text = _score.Player.Level.ToString();
 			_name.text = _score.Player.Name;
 			_legendaryPoints.text = _score.LegendaryTrophies.ToString();
-			// The legendary badge is hidden when there are no trophies; nothing here shows it
-			// again.
+			// The legendary badge is hidden when there are no trophies and shown
+			// otherwise.
 			if (_score.LegendaryTrophies <= 0)
 			{
 				_legendaryPoints.gameObject.transform.parent.gameObject.SetActive(false);
+			}
+			else
+			{
+				_legendaryPoints.gameObject.transform.parent.gameObject.SetActive(true);
 			}
 			_points.text = _score.Scores.ToString();
 			_icon.SetDivision(_score.Division);
