@@ -367,6 +367,7 @@ namespace GameUI {
         }
 
         public override void OnEndDrag(PointerEventData eventData) {
+            base.OnEndDrag(eventData);
             _touchCount--;
             // Only the last lifted touch ends scrolling, which then triggers snapping in
             // OnScrollFinished.
