@@ -116,6 +116,8 @@ namespace GameUI
 		{
 			UnsubscribeFromComponets();
 
+			if (_cameraMoved) SetCameraPosition();
+
 			if (_mech3DView != null)
 			{
 				// Clearing the slot's robot on hide leaves no robot in the shared 3D scene.
