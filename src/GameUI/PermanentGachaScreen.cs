@@ -29,8 +29,7 @@ namespace GameUI
         public override void Show(Action onFinallyShowed)
         {
             PermanentHappening.LoadGachaContainers()
-                .Catch(e=>LoadGachaContainersErrorHandler())
-                .Done(()=>base.Show(onFinallyShowed));
+                .Done(()=>base.Show(onFinallyShowed), e=>LoadGachaContainersErrorHandler());
         }
         
         private void LoadGachaContainersErrorHandler()
