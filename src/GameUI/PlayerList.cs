@@ -45,6 +45,7 @@ namespace GameUI
                 || friends == null
                 || friends.Count == 0)
             {
+                _list.Clear();
                 _list.HandleEmptyListSituation();
             }
             else
@@ -54,7 +55,7 @@ namespace GameUI
                 List<SocialFriendInfo> sortedFriends
                     = friends.Values.OrderByDescending(x => x.Player.PlayerOnlineState).ThenBy(x => x.Player.Name).ToList();
 
-                // Cleared only on the non-empty path; on the empty path earlier contents stay.
+                // Earlier contents are cleared on both paths before new rows are added.
                 _list.Clear();
 
                 for (int i = 0; i < sortedFriends.Count; i++)
@@ -213,6 +214,7 @@ namespace GameUI
                 // _list can still be null if the response arrives before any Fill call set it.
                 if (_list != null)
                 {
+                    _list.Clear();
                     _list.HandleEmptyListSituation();
                     _list.FinishFillingList(PlayerList.FillingStrategy.History);
                 }
