@@ -252,6 +252,7 @@ namespace GameUI
 			if (_mechsPanel.rect.width > _scrollRect.GetComponent<RectTransform>().rect.width)
 			{
 				_withArrows = true;
+				_scrollRect.enabled = true;
 				_leftArrow.SetActive(true);
 				_rightArrow.SetActive(true);
 
@@ -259,9 +260,12 @@ namespace GameUI
 			}
 			else
 			{
-				// With everything visible, scrolling is switched off and _withArrows stays false,
+				// With everything visible, scrolling is switched off and _withArrows is cleared,
 				// so OnScrollPositionChanged leaves the arrows hidden.
 				_scrollRect.enabled = false;
+				_withArrows = false;
+				_leftArrow.SetActive(false);
+				_rightArrow.SetActive(false);
 			}
 			MenuContext.CoreGameUI.HideLoadingSplash();
 			// The clan request field is cleared by both clan callbacks, so the throbber stays on
