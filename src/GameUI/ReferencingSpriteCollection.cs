@@ -41,7 +41,7 @@ namespace GameUI
                 // The first icon that matches wins; the rule is called with id first.
                 if (comparingRule.Equals(id, icon.Id))
                 {
-                    result = icon.Sprite;
+                    result = icon.Sprite != null ? icon.Sprite : _defaultSprite;
                     break;
                 }
             }
