@@ -108,9 +108,9 @@ namespace GameUI
 
         private void _updateDepotButtonTab()
         {
-            // The last tab button is the depot tab; it is only clickable while at least one
+            // The first tab button is the depot tab; it is only clickable while at least one
             // vehicle is outside every preset.
-            var btn = shopDepotTab.tabButtons[shopDepotTab.tabButtons.Length - 1];
+            var btn = shopDepotTab.tabButtons[(int)Mode.Depot];
             btn.SetButtonInteractable(MenuContext.GaragePresetsService.GetPresetFreeMechs().Count > 0);
             
             // Mode values double as tab indices, so Depot selects tab 0 and Shop selects tab 1;
@@ -331,9 +331,12 @@ namespace GameUI
             setAndUpgradeButtonsGroup.SetActive(newMode == ButtonsMode.SetAndUpgrade || newMode == ButtonsMode.SetAndPromote);
             setButtonsGroup.SetActive(newMode == ButtonsMode.SingleSetup);
 
-            // _selectedMech must be non-null here, even for ButtonsMode.None.
-            setAndUpgradeMechButton.SetPreset(Player.garage.GetPresetIndex(_selectedMech.Id));
-            setMechButton.SetPreset(Player.garage.GetPresetIndex(_selectedMech.Id));
+            // _selectedMech may be null here, e.g. for ButtonsMode.None.
+            if (_selectedMech != null)
+            {
+                setAndUpgradeMechButton.SetPreset(Player.garage.GetPresetIndex(_selectedMech.Id));
+                setMechButton.SetPreset(Player.garage.GetPresetIndex(_selectedMech.Id));
+            }
 
             buyButtonsGroup.SetActive(newMode == ButtonsMode.SingleBuy);
             upgradeButtonsGroup.SetActive(newMode == ButtonsMode.SetAndUpgrade);
@@ -811,7 +814,7 @@ namespace GameUI
 
             // More than one acquired skin means something besides the default, so the skin button
             // replaces the view button.
-            bool hasSkin = hasInshopSkin || mech.AcquiredSkins.Count > 1;
+            bool hasSkin = hasInshopSkin || (mech.AcquiredSkins != null && mech.AcquiredSkins.Count > 1);
             skinButton.gameObject.SetActive(hasSkin);
             viewButton.gameObject.SetActive(!hasSkin);
 
