@@ -159,9 +159,9 @@ namespace GameUI
                 }
             };
 
-            // This call runs at once, so with no parts the screen completes showing immediately.
-            // It also counts toward waitingCount.
-            if (count == 0)
+            // This call runs at once only when there are no parts, so the screen completes showing
+            // immediately.
+            if (waitingCount == 0)
             {
                 onShow();
             }
@@ -174,8 +174,7 @@ namespace GameUI
         {
 
             Action onHide = null;
-            // onHide runs only from part callbacks, so with no parts onScreenHided is never
-            // called.
+            // onHide runs from part callbacks, or at once when there are no parts.
             int waitingCount = _submissiveParts.Count + _childParts.Count;
             int? count = 0;
 
@@ -194,6 +193,11 @@ namespace GameUI
                     }
                 }
             };
+
+            if (waitingCount == 0)
+            {
+                onHide();
+            }
 
             _submissiveParts.ForEach(part => { part.Hide(onHide, deactivateOnAnimationFinish); });
             _childParts.ForEach(part => { part.Hide(onHide, deactivateOnAnimationFinish); });

@@ -66,11 +66,7 @@ namespace Tests.Menu
 					Id = "permanent", GachaPresetType = "PERMANENT_GACHA", EntryPoint = global::Host.GameHost.FestivalEntryPoint,
 					DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
 				});
-				Reply("gacha/container/list/PERMANENT_GACHA", new BattleMechs.Client.Message.Gacha.GachaClientSettings
-				{
-					Gachas = new Collection<BattleMechs.Client.Message.Gacha.GachaContainerSettings>(),
-					PermaGachaBonusSettings = new BattleMechs.Client.Message.Gacha.PermaGachaBonusSettings(),
-				});
+				Reply("gacha/container/list/PERMANENT_GACHA", ShopJobTests.FestivalChests());
 				garage.products.productsLite = new Collection<ProductLiteMessage>
 				{
 					new ProductLiteMessage { sku = "premium_week", productType = "PREMIUM", amount = 1, price = 4.99 },

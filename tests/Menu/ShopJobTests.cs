@@ -67,12 +67,7 @@ namespace Tests.Menu
 			{
 				Id = "permanent", GachaPresetType = "PERMANENT_GACHA", DateRangeWithId = new DateRangeWithId { id = "permanent", fromTime = 0, toTime = long.MaxValue / 2 },
 			});
-			Reply("gacha/container/list/PERMANENT_GACHA", new GachaClientSettings
-			{
-				Gachas = new Collection<GachaContainerSettings> { new GachaContainerSettings
-					{ Id = "BRONZE", ChestType = "BRONZE", OpenPrice = new IdWithLong { id = Host.GameHost.FestivalCurrency, value = 10 }, Items = new List<RewardItemMessage>() } },
-				PermaGachaBonusSettings = new PermaGachaBonusSettings(),
-			});
+			Reply("gacha/container/list/PERMANENT_GACHA", FestivalChests());
 			// The birthday offer, whose promo rows the bank shows.
 			var offer = new ProposalMessage { id = "birthday", ppId = "birthday", type = "WR_BIRTHDAY_OFFER", isPromo = true, playerEndShow = 86400000, showFirstPromo = true, showSecondPromo = true };
 			garage.proposals = new Collection<ProposalMessage> { offer };
@@ -82,6 +77,14 @@ namespace Tests.Menu
 			Reply("player/prices/influence", new PricesResponseMessage { prices = new Collection<IntPair> { new IntPair { key = 100, value = 20 } } });
 			Reply("player/convert/influence/100", new VerifyPurchaseResponse { hardCount = 280, softCount = 5000, influenceCount = 100 });
 		}
+
+		// The permanent festival's chests: the three its screen shows, each priced in its currency.
+		public static GachaClientSettings FestivalChests() => new GachaClientSettings
+		{
+			Gachas = new Collection<GachaContainerSettings>(new[] { "BRONZE", "SILVER", "GOLDEN" }.Select(chest => new GachaContainerSettings
+				{ Id = chest, ChestType = chest, OpenPrice = new IdWithLong { id = Host.GameHost.FestivalCurrency, value = 10 }, Items = new List<RewardItemMessage>() })),
+			PermaGachaBonusSettings = new PermaGachaBonusSettings(),
+		};
 
 		public static MechMessage Mech(string id, int level)
 		{
