@@ -92,7 +92,7 @@ namespace GameUI
 
 		public bool IsPressed()
 		{
-			return _state == State.Press;
+			return _state == State.Press || _state == State.Wait;
 		}
 
 		private IEnumerator Delay()
