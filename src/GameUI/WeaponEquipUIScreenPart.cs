@@ -78,9 +78,9 @@ namespace GameUI
 		private const string _lockedByLeagueScore = "league/lock_shop";
 		/// <summary>
 		/// Static, so the payload and the list position and mode written on hide survive between
-		/// openings of this screen. It is null until SetPayload receives a non-null payload.
+		/// openings of this screen. It starts empty until SetPayload receives a non-null payload.
 		/// </summary>
-		private static Dictionary<string, string> _lastPayload;
+		private static Dictionary<string, string> _lastPayload = new Dictionary<string, string>();
 
 		public virtual void AttachMechList(Garage3DMechList list)
 		{
@@ -155,6 +155,10 @@ namespace GameUI
 					_currentMode = Mode.Undefined;
 				}
 			}
+			else
+			{
+				weaponListTabs.EnableTab(0);
+			}
 			if (_currentMode == Mode.Undefined)
 			{
 				if (flag)
@@ -189,9 +193,9 @@ namespace GameUI
 			base.OnShowActions();
 			// If buttons were locked when the screen was last shown, lock them again so the state
 			// starts out consistent.
-			if (_buttonsToLock != null && _buttonsToLock.Count > 0)
+			if (_uiLocked)
 			{
-				LockUi();
+				lockUnlockButtons(true);
 			}
 			SubscribeToEvents();
 			Refresh3DBackground();
