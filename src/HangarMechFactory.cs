@@ -25,10 +25,16 @@ public static class HangarMechFactory
 		var mechFullTypeId = mechInfo.FullTypeId;
 
 		var mechActor = SpawnMech(mechFullTypeId, slots);
+		if (mechActor == null)
+		{
+			return null;
+		}
 		var skinnable = mechActor.FindIface<ISkinnable>();
-		// FindIface may return null here; unlike the async path, this call has no null check
-		// before SkinId is set.
-		skinnable.SkinId = mechInfo.SkinId;
+		// FindIface may return null here; as on the async path, SkinId is set only when it is found.
+		if (skinnable != null)
+		{
+			skinnable.SkinId = mechInfo.SkinId;
+		}
 
 		return mechActor;
 	}
