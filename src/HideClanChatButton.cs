@@ -43,9 +43,9 @@ public class HideClanChatButton : MonoBehaviour
         }
         else
         {
-            // Mirrors the condition in Awake. If the level threshold or player level changed
-            // between the two calls, the subscription made in Awake might not be the one removed
-            // here.
+            // Mirrors the condition in Awake; a level-up removes the subscription in activate. If
+            // the level threshold changed between the two calls, the subscription made in Awake
+            // might not be the one removed here.
             if (Player.level < ClanController.ClanSettings.MinClanParticipantLevel)
             {
                 Player.playerLevelUpEvent -= activate;
@@ -55,6 +55,7 @@ public class HideClanChatButton : MonoBehaviour
 
     void activate()
     {
+        Player.playerLevelUpEvent -= activate;
         toggleButton(true);
     }
 
