@@ -25,8 +25,8 @@ public class KillByWeaponsAchievement : BaseGameAchievement
 		int count = 0;
 		if (_weaponTypeIds != null && _weaponTypeIds.Length > 0)
 		{
-			// Takes the first Equipment found under the weapon's root object.
-			Game.Equipment.Equipment equipment = killedByPlayerWeapon.gameObject.transform.root.GetComponentInChildren<Game.Equipment.Equipment>();
+			// Takes the nearest Equipment on the weapon's own object or its parents.
+			Game.Equipment.Equipment equipment = killedByPlayerWeapon.gameObject.GetComponentInParent<Game.Equipment.Equipment>();
 			if (equipment != null)
 			{
 				foreach (var id in _weaponTypeIds)
