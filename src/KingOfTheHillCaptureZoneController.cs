@@ -132,6 +132,7 @@ public class KingOfTheHillCaptureZoneController : ICaptureZoneController
         if (Mathf.Abs(PoolState) <= Mathf.Epsilon)
         {
             SetState(ZoneState.Disabled, 0);
+            _captureZone.state = CaptureZone.State.Disabled;
             return;
         }
 
