@@ -28,6 +28,11 @@ public class KothTeamScoreHUD : MonoBehaviour
 
     public void MailReceived(KingOfTheHillMatchConnectedMessage message)
     {
+        if (_match.KingOfTheHillModel != null)
+        {
+            _match.KingOfTheHillModel.TeamScoreChangedEvent -= TeamScoreChanged;
+            _match.KingOfTheHillModel.TeamScoreChangedEvent += TeamScoreChanged;
+        }
         SetProgressBarMax();
     }
 
@@ -38,8 +43,8 @@ public class KothTeamScoreHUD : MonoBehaviour
         _match = (Game.Match.Match.instance as KingOfTheHillMatch);
         if(_match == null)
         {
-            // Without a king-of-the-hill match there is no subscription, and OnDestroy would then
-            // dereference a null _match.
+            // Without a king-of-the-hill match there is no subscription, and OnDestroy then
+            // skips unsubscribing.
             return;
         }
 
@@ -71,8 +76,8 @@ public class KothTeamScoreHUD : MonoBehaviour
     {
         if(_match.KingOfTheHillModel != null)
         {
-            // Only subscribed if the model exists at Start. A model created later is not hooked
-            // up.
+            // Only subscribed if the model exists at Start. A model created later is hooked
+            // up when the match-connected message arrives.
             _match.KingOfTheHillModel.TeamScoreChangedEvent += TeamScoreChanged;        
         }
         MailMessenger.Subscribe<KingOfTheHillMatchConnectedMessage>(this);
@@ -80,6 +85,10 @@ public class KothTeamScoreHUD : MonoBehaviour
 
     private void UnsubscribeFromEvents()
     {
+        if(_match == null)
+        {
+            return;
+        }
         if(_match.KingOfTheHillModel != null)
         {
             _match.KingOfTheHillModel.TeamScoreChangedEvent -= TeamScoreChanged;
