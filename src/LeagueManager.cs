@@ -62,7 +62,9 @@ public class LeagueManager : Service
     {
         get
         {
-            if (_leagueResultMessage == null)
+            if (_leagueResultMessage == null
+                || _leagueResultMessage.Transition == null
+                || _leagueResultMessage.Transition.To == null)
             {
                 return Player.serverPlayerData.leagueSeasonQualified;
             }
@@ -77,7 +79,9 @@ public class LeagueManager : Service
     {
         get
         {
-            if (_leagueResultMessage == null)
+            if (_leagueResultMessage == null
+                || _leagueResultMessage.Transition == null
+                || _leagueResultMessage.Transition.To == null)
             {
                 return Player.leagueScore;
             }
