@@ -147,14 +147,14 @@ public class LocalCaptureZoneController : ICaptureZoneController
 		{
 			return false;
 		}
-		// The last member leaving empties the list and resets blocking before the stop messages go
-		// out, so those messages loop over an empty list.
+		// The last member leaving gets its stop message, then the list is emptied and blocking is
+		// reset.
 		if (this._actors.Count == 1)
 		{
+			this.OnZoneStopCapturing();
 			this._isBlocked = false;
 			this._actors.Clear();
 			this.UpdateCapturingSpeed();
-			this.OnZoneStopCapturing();
 			return true;
 		}
 		this._actors.Remove(teamActor);
@@ -312,9 +312,8 @@ public class LocalCaptureZoneController : ICaptureZoneController
 	{
 		if (this.IsCaptured)
 		{
-			// Reads _actors[0] while captured; every caller of this branch reaches it with at
-			// least one member present.
-			int teamId = this._actors[0].Team.index;
+			// Reports the first member's team, or -1 when nobody is inside.
+			int teamId = (this._actors.Count <= 0) ? -1 : this._actors[0].Team.index;
 			// Goes through Stolen and then Neutral so listeners see both transitions before
 			// capturing restarts from 0.
 			this.SetState(ZoneState.Stolen, teamId);
