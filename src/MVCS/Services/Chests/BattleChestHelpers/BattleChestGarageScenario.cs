@@ -10,9 +10,9 @@ namespace MVCS.Services.Chests.BattleChestHelpers {
         public override BattleChestHonorWrapper ConvertChestHonorToAdditions(BattleChestStatusMessage status) {
             ChestStatus = status;
             var honor = ChestStatus.CurrentHonor;
-            // Honor at or over the cap wraps: 130 with a cap of 100 shows 30. A cap of 0 with
-            // honor 0 or more would divide by zero.
-            if (honor >= MaxHonor) honor %= MaxHonor;
+            // Honor at or over the cap wraps: 130 with a cap of 100 shows 30. A cap of 0
+            // leaves honor unwrapped.
+            if (MaxHonor > 0 && honor >= MaxHonor) honor %= MaxHonor;
 
             HonorAdditions = new List<HonorAddition> {
                 new HonorAddition(honor, honor, honor, null, null)
