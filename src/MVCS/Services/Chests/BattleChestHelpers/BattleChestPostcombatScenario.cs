@@ -90,8 +90,9 @@ namespace MVCS.Services.Chests.BattleChestHelpers {
             while (true) {
                 var last = h;
                 h = GetHonorRequredForNextChest(h);
+                if (h < 0) { h = 0; break; }
                 // The absolute next threshold becomes a step size. A result of -1 when no
-                // threshold is found is left unchanged.
+                // threshold is found ends the loop, leaving the whole remainder last.
                 if (h > last) h -= last;
                 honor -= h;
                 if (honor < 0) break;
