@@ -75,7 +75,7 @@ namespace MVCS.Services.Chests {
             var postCombatStatus = _scenario is BattleChestPostcombatScenario;
             // After a battle the stored honor may exceed the cap, so it is wrapped before
             // comparing with the player data.
-            int actualHonor = postCombatStatus ? _chestStatus.CurrentHonor % _scenario.MaxHonor : _chestStatus.CurrentHonor;
+            int actualHonor = postCombatStatus && _scenario.MaxHonor > 0 ? _chestStatus.CurrentHonor % _scenario.MaxHonor : _chestStatus.CurrentHonor;
             //refresh status according to CurrentHonor that we know from any message containing FullPlayerData
             if (_playerService != null && _playerService.FullPlayerData.BattleChestInfoLite != null &&
                 _playerService.FullPlayerData.BattleChestInfoLite.CurrentHonor != actualHonor) {
@@ -111,11 +111,15 @@ namespace MVCS.Services.Chests {
         public IPromise<BattleChestInfoMessage> GetRewardForChestType(string league) {
             if (_chestStatus == null) {
                 return new Promise<BattleChestInfoMessage>((resolve, reject) => {
-                    // If the server request fails, this promise is never settled.
+                    // If the server request fails, this promise is rejected.
                     RequestStatusFromServer().Then(chestStatus => {
+                        if (chestStatus == null) {
+                            reject(new Exception("Battle chest status is unavailable"));
+                            return;
+                        }
                         var rewardInfo = chestStatus.BattleChestInfoMessages.Find(r => r.LeagueType == league);
                         resolve.Invoke(rewardInfo);
-                    });
+                    }).Catch(ex => reject(ex));
                 });
             }
             return new Promise<BattleChestInfoMessage>((resolve, reject) => {
@@ -129,7 +133,11 @@ namespace MVCS.Services.Chests {
                 _chestStatus = status;
                 _scenario = new BattleChestGarageScenario();
                 Honor = _scenario.ConvertChestHonorToAdditions(_chestStatus);
-            }).Catch(HandleError);
+            }).Catch(e => {
+                HandleError(e);
+                var resourceException = e as ResourceException;
+                if (resourceException == null || resourceException.Code != ResponseError.CLOSED_FOR_PLAYER) throw e;
+            });
         }
 
         private void HandleError(Exception e) {
