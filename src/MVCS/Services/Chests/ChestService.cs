@@ -183,14 +183,15 @@ namespace MVCS.Services.Chests
 		private void HandleError(Exception e)
 		{
 			var resourceException = e as ResourceException;
-			// Only CHESTS_DISABLED clears state; other errors are swallowed and keep the cached
-			// status.
+			// Only CHESTS_DISABLED clears state; other errors keep the cached status. Every error
+			// is passed on so the returned promise rejects.
 			if (resourceException != null && resourceException.Code == ResponseError.CHESTS_DISABLED)
 			{
 				RegularChestsEnabled = false;
 				_chestStatus = null;
 				_chestStatusChanged.Dispatch();
 			}
+			throw e;
 		}
 	}
 }
