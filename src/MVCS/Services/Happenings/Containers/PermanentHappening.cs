@@ -36,7 +36,7 @@ namespace MVCS.Services.Happenings.Containers
         /// invalidates this event and asks for a refetch.
         /// </summary>
         public IPromise LoadGachaContainers() => _api.GetGachas(_gachaEventSettings.GachaPresetType)
-                                                     .Catch(RequestErrorHandler)
+                                                     .Catch(HandleRequestErrorAndRethrow)
                                                      .Then(x => ContainersLoaded(x));
         protected virtual IPromise ContainersLoaded(GachaClientSettings clientSettings) {
             BonusSettings = clientSettings.PermaGachaBonusSettings;
@@ -57,7 +57,7 @@ namespace MVCS.Services.Happenings.Containers
                 ContainerId = container.Id, 
                 VideoAd = videoAd
             })
-             .Catch(RequestErrorHandler)
+             .Catch(HandleRequestErrorAndRethrow)
              .Then(x => ApplyContainer(x.OverrideContainer))
              .Then(x => MenuContext.VideoAdStateService.Apply(x.OverrideContainer))
              .Then(x => MenuContext.Wallet.Apply(x))
@@ -69,6 +69,10 @@ namespace MVCS.Services.Happenings.Containers
         /// </summary>
         protected void RequestErrorHandler(Exception e) {
             InvalidateAndUpdateHappenings();
+        }
+        private void HandleRequestErrorAndRethrow(Exception e) {
+            RequestErrorHandler(e);
+            throw e;
         }
         private void InvalidateAndUpdateHappenings() {
             Invalidate();
