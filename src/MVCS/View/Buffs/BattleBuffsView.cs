@@ -40,7 +40,7 @@ namespace MVCS.View.Buffs
             if (small)
             {
                 // Runs after instantiation, so OnEnable may already have refreshed using the
-                // default limit of 3 before it drops to 2.
+                // default limit of 3; it refreshes again once the limit drops to 2.
                 view.SetupSmallVariant();
             }
         }
@@ -120,6 +120,7 @@ namespace MVCS.View.Buffs
             _maxActiveBuffsCount = 2;
             _labelActive.TrySetActive(false);
             _labelInactive.TrySetActive(false);
+            Refresh();
         }
     }
 }
