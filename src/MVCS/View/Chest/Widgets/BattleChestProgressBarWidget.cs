@@ -126,11 +126,12 @@ namespace MVCS.View.Chest.Widgets
 
         private void SetupProgressBar(Slider slider, float currentHonor)
         {
-            // Zero when the requirement equals the cell minimum, making the first half NaN.
+            // Zero when the requirement equals the cell minimum; the first half is then full once
+            // the requirement is reached.
             // Example: minimum 150, required 200, honor 175 gives 25/50*0.5 = 0.25.
             int total = (_data.ChestInfo.RequiredHonor - _cellMinHonor);
             float current = currentHonor < _cellMinHonor ? 0.0f : (currentHonor - _cellMinHonor);
-            float normalized = (current / total) * 0.5f;
+            float normalized = total > 0 ? (current / total) * 0.5f : (currentHonor >= _data.ChestInfo.RequiredHonor ? 0.5f : 0.0f);
             int chestFilled = _cellMaxHonor - _data.ChestInfo.RequiredHonor;
             float chestCurrent = currentHonor < _data.ChestInfo.RequiredHonor ? 0.0f : (currentHonor - _data.ChestInfo.RequiredHonor);
             // A non-positive upper span leaves the second half empty instead of dividing by zero.
