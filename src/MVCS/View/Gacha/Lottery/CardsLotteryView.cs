@@ -246,7 +246,8 @@ namespace MVCS.View.Gacha.Lottery
                     break;
             }
 
-            ShardProgress.ActivateState(viewModel.MainShardRewardInfo);
+            if (ShardProgress != null)
+                ShardProgress.ActivateState(viewModel.MainShardRewardInfo);
         }
 
         /// <summary>
@@ -315,7 +316,8 @@ namespace MVCS.View.Gacha.Lottery
 
         public void UpdateShardProgress(ShardRewardInfo shardInfo)
         {
-            ShardProgress.ActivateState(shardInfo);
+            if (ShardProgress != null)
+                ShardProgress.ActivateState(shardInfo);
         }
 
         public void UpdateReward(LuckyGachaRewardData item)
@@ -357,7 +359,8 @@ namespace MVCS.View.Gacha.Lottery
 
         public virtual void SetRemaining(List<LuckyGachaRewardData> remainingItems, int itemsCount)
         {
-            RemainingRewards.SetRewards(remainingItems, itemsCount);
+            if (RemainingRewards != null)
+                RemainingRewards.SetRewards(remainingItems, itemsCount);
         }
 
         /// <summary>
