@@ -193,6 +193,7 @@ namespace MVCS.View.Gacha.Lottery
             // Read before the request, because UpdateContainerInfo rebuilds Rewards from the
             // server data. Afterwards the count of available rewards no longer reflects this open.
             _isLastReward = _viewModel.IsLastReward;
+            _isAnimated = true;
             _view.SetInteractionLock(true);
             // The price is withdrawn locally when the open is requested, without waiting for the
             // server reply.
@@ -209,8 +210,9 @@ namespace MVCS.View.Gacha.Lottery
                     // the current one here.
                     UpdateContainerInfo(_receivedReward.OverrideContainer);
                 })
+                .Then(() => { ShowReceivedReward(); })
                 .Catch(RequestFail)
-                .Done(ShowReceivedReward);
+                .Done();
         }
 
         /// <summary>
@@ -386,6 +388,7 @@ namespace MVCS.View.Gacha.Lottery
         /// </summary>
         private void RunResetAnimation()
         {
+            _isAnimated = true;
             _view.SetInteractionLock(true);
             DisposeSyntax.CancelWith(CoroutineUtils.AsPromise(_view.DoStartResetAnimation()), _view)
                 .Then(() => { _view.SetContext(_viewModel); })
@@ -402,6 +405,7 @@ namespace MVCS.View.Gacha.Lottery
         {
             _view.StopBlinking();
             _viewModel.StartGacha();
+            _isAnimated = true;
             DisposeSyntax.CancelWith(CoroutineUtils.AsPromise(_view.PlayShuffleAnimation()), _view)
                 .Then(() => { _view.SetContext(_viewModel); })
                 .Then(() => DisposeSyntax.CancelWith(CoroutineUtils.AsPromise(_view.SwapBackAnimation()), _view))
@@ -471,6 +475,8 @@ namespace MVCS.View.Gacha.Lottery
         private void RequestFail(Exception exception)
         {
             UniversalPopup.CreateSimple(Localization.GetText("Loading error", false), null);
+            _view.SetInteractionLock(false);
+            FinishAnimations();
         }
     }
 }
