@@ -39,9 +39,10 @@ public class BotBehaviourMoveRandomDirection : BaseBotBehaviour
     {
         yield return new WaitForSeconds(_movementPreparationTime);
 
-        // Breaking here leaves the behaviour active and onEnded is never called.
+        // If the bot is gone, end the behaviour here.
         if (_botController == null || !_botController.isBotActive)
         {
+            StopBehaviour();
             yield break;
         }
 
