@@ -59,13 +59,12 @@ public class FreeForAllMatch : TeamMatch
 
   /// <summary>
   /// Ignores the incoming point order and sends the points sorted from farthest to nearest enemy
-  /// instead; always reports success.
+  /// instead; reports whether the request was sent.
   /// </summary>
   public override bool RequestSpawnPlayerActor(int slotIndex, string pointName, byte[] pointsByDistance = null)
   {
     byte[] spawnPoints = _respawnComponent.GetPreferedSpawnPoints(this);
-    RequestSpawnPlayerActor(Match.instance.GetMechBySlotIndex(slotIndex), pointName, spawnPoints);
-    return true;
+    return RequestSpawnPlayerActor(Match.instance.GetMechBySlotIndex(slotIndex), pointName, spawnPoints);
   }
 
   protected override void Awake()
