@@ -39,6 +39,11 @@ public class KothDebugInfo : MonoBehaviour, Game.Mail.IMailSubscriber<Game.Mail.
         // The target score is read only when the connected message arrives; until then the overlay
         // shows zero as the maximum.
         _maxScore = _match.KingOfTheHillTargetScores;
+        if (_match.KingOfTheHillModel != null)
+        {
+            _match.KingOfTheHillModel.TeamScoreChangedEvent -= new System.Action<int, int>(TeamScoreChanged);
+            _match.KingOfTheHillModel.TeamScoreChangedEvent += new System.Action<int, int>(TeamScoreChanged);
+        }
     }
 
     public void ShowHideStats()
@@ -59,8 +64,8 @@ public class KothDebugInfo : MonoBehaviour, Game.Mail.IMailSubscriber<Game.Mail.
         MailMessenger.Subscribe<KingOfTheHillMatchConnectedMessage>(this);
         if (_match.KingOfTheHillModel != null)
         {
-            // Scores only update if the model exists at Start; a model created later is never
-            // hooked.
+            // Scores update if the model exists at Start; a model created later is hooked when the
+            // match-connected message arrives.
             _match.KingOfTheHillModel.TeamScoreChangedEvent += new System.Action<int, int>(TeamScoreChanged);
         }
         _friendlyTeamId = ((Game.Match.ITeamMatch)_match).team.index;
