@@ -70,8 +70,7 @@ public abstract class BotMatch : Match, IMatch, IBotMatch, IMatchWithMapZones
 
     public override bool RequestSpawnPlayerActor(int slotIndex, string pointName, byte[] pointsByDistance = null)
     {
-        RequestSpawnPlayerActor(Match.instance.GetMechBySlotIndex(slotIndex), pointName, pointsByDistance);
-        return true;
+        return RequestSpawnPlayerActor(Match.instance.GetMechBySlotIndex(slotIndex), pointName, pointsByDistance);
     }
 
     /// <summary>
