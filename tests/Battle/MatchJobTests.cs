@@ -407,6 +407,37 @@ namespace Tests.Battle
 			}
 		}
 
+		// The player's gun destroys the enemy bot and the player leaves: the match's result, whose
+		// server reward for destroyed mechs the logger fills in, counts the player's one kill.
+		[AppJob]
+		public void TheResultsRewardForDestroyedMechsCountsThePlayersKill()
+		{
+			KOHBotMatch match = StartedBotMatch(5);
+			Mech player = SpawnedPlayer();
+			Game.Team.Team enemies = Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index);
+			Assert.True(RunUntil(() => match.matchState == MatchState.InProgress && enemies.Members.Count == 1), Log);
+			var gun = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(player)[0].equipment.components[0];
+			ResultReply(match.team.index);
+			var result = (BattleMechs.Client.Message.Battle.BattleResultMessage)new System.Xml.Serialization.XmlSerializer(typeof(BattleMechs.Client.Message.Battle.BattleResultMessage))
+				.Deserialize(new StringReader(File.ReadAllText(Path.Combine(AppJobs.Replies, "battle", "territorycontrol", "submit.xml"))));
+			result.rewards.Add(new BattleMechs.Client.Message.Battle.Reward { rewardType = "MECH_DESTROYED", softAmount = 10 });
+			Reply("battle/territorycontrol/submit", result);
+			try
+			{
+				Damage((Mech)enemies.Members[0]).AffectHp(new Game.Damage.DamageInfo(1000, gun, 0));
+				match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
+
+				var info = ApplicationContext.MatchStorage.LastMatchInfo;
+				Assert.True(RunUntil(() => info.battleResult != null && info.battleResult.rewards.Count == 2), Log);
+				Assert.Equal(1, info.battleResult.rewards.Single(reward => reward.serverRewardInfo.rewardType == "MECH_DESTROYED").actionsAmount);
+			}
+			finally
+			{
+				ResultReply(0);
+			}
+		}
+
 		[AppJob]
 		public void ABotJoinsTheEnemyTeamAndFiresAtThePlayerOnceTheMatchStarts()
 		{
