@@ -140,6 +140,25 @@ namespace Tests.Battle
 			Assert.Equal(("I", GameHost.WinnerPlaceColor), (leader.text, leader.color));
 		}
 
+		// The server's sync empties the pool of the King of the Hill zone that is on: the zone closes
+		// and its ray no longer shows.
+		[AppJob]
+		public void AKingOfTheHillZoneWhosePoolEmptiesClosesAndHidesItsRay()
+		{
+			KingOfTheHillMatch match = Online<KingOfTheHillMatch>(GameMode.KingOfTheHill);
+			KingOfTheHillCaptureZoneController zone = match.KingOfTheHillModel.CaptureZoneControllers[0];
+			// Zone 0 on, its handle at 7/15 on the player's side, its pool at 31/63.
+			Rpc("KothSyncStateRpc", new[] { 0x1000 | 31 << 6 | 7 }, 0L);
+			Assert.True(RunUntil(() => zone.captureZone.state == CaptureZone.State.Neutral && zone.captureZone.neutralRay.activeSelf, 60), Log);
+
+			// Still on, its handle at 8/15, its pool empty.
+			Rpc("KothSyncStateRpc", new[] { 0x1000 | 8 }, 0L);
+			Assert.True(RunUntil(() => zone.State == ZoneState.Disabled, 60), Log);
+
+			Assert.Equal(CaptureZone.State.Disabled, zone.captureZone.state);
+			Assert.False(zone.captureZone.neutralRay.activeSelf);
+		}
+
 		// The server's finish after the player's three kills: the free-for-all shows the first
 		// place, the team deathmatch the lost match, each with its own message, then the menu.
 		[AppJob]
