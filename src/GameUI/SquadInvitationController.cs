@@ -51,14 +51,16 @@ namespace GameUI
         {
             if (_pendingInvitation != null)
             {
-                ProccessInvitation(_pendingInvitation);
+                var pendingInvitation = _pendingInvitation;
                 _pendingInvitation = null;
+                ProccessInvitation(pendingInvitation);
             }
 
             if (_pendingInviteMailMessage != null)
             {
-                MailReceived(_pendingInviteMailMessage as SquadInviteMailMessage);
+                var pendingInviteMailMessage = _pendingInviteMailMessage;
                 _pendingInviteMailMessage = null;
+                MailReceived(pendingInviteMailMessage as SquadInviteMailMessage);
             }
         }
 
@@ -139,7 +141,7 @@ namespace GameUI
         {
             // With no UI or no current screen, only the latest invitation is kept for the next
             // screen change.
-            if (!MenuContext.CoreGameUI.IsPresent || MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen == null)
+            if (MenuContext.CoreGameUI == null || !MenuContext.CoreGameUI.IsPresent || MenuContext.CoreGameUI.UIRoot.ScreensManager.currentScreen == null)
             {
                 _pendingInvitation = invitation;
             }
