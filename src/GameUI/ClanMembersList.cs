@@ -44,6 +44,7 @@ namespace GameUI
             // produce an empty list.
             if(ClanController.ClanSettings == null || Player.level < ClanController.ClanSettings.MinClanParticipantLevel || !MenuContext.ClanController.IsClanMember)
             {
+                _list.Clear();
                 _list.HandleEmptyListSituation();
                 _list.FinishFillingList(PlayerList.FillingStrategy.ClanMembers);
                 return;
