@@ -317,6 +317,41 @@ namespace Tests.Social
 			chat.MarkAllAsRead();
 			Assert.Equal(0, chat.UnreadMessageCount);
 		}
+
+		// The network drops (the no connection popup tells so) and comes back: the clan chat loads what
+		// its history gained meanwhile.
+		[AppJob]
+		public void AClanChatLoadsItsHistoryAgainOnceTheNetworkIsBack()
+		{
+			BootMenu();
+			NoClan();
+			Refreshed();
+			ChannelMessageEnvelop first = ClanMessage(17, "p2", "Hi all", 1);
+			ReplyHangar("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { first });
+			ReplyHangar("v1/clan/details", new GetClanDetailsResponse { Clan = Clan(17, "", "clan.participant", "p2") });
+			Refreshed();
+			ChatManager chats = MenuContext.ChatManager;
+			Assert.True(RunUntil(() => chats.ClanChat != null && chats.ClanChat.Messages.Count == 1), Log);
+
+			try
+			{
+				var lost = Click.Opened("no connection", () => { UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.NotReachable; return null; });
+				// A load the drop may start has its answer before the history grows.
+				RunUntil(() => false, 30);
+				ReplyHangar("v1/get_persistent_messages", new List<ChannelMessageEnvelop> { first, ClanMessage(17, "p2", "Still here?", 2) });
+				UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
+				Assert.True(RunUntil(() => lost == null), Log);
+			}
+			finally
+			{
+				UnityEngine.Application.internetReachability = UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+
+			Assert.True(RunUntil(() => chats.ClanChat.Messages.Count == 2), Log);
+			Assert.Equal("Still here?", chats.ClanChat.Messages[0].Text);
+			NoClan();
+			Refreshed();
+		}
 	}
 
 	[Collection("Engine")]
