@@ -555,6 +555,23 @@ namespace Tests.Social
 			Assert.Contains(popup.GetComponentsInChildren<ButtonForPopup>(), button => button.name.StartsWith("FacebookButton"));
 			popup.Close();
 		}
+
+		// Each referral reward the server mails shows the referral bonus popup listing it, also one
+		// that comes after the first popup has closed.
+		[AppJob]
+		public void EachReferralRewardMailedShowsItsBonusPopup()
+		{
+			BootMenu(Replies);
+			foreach (string id in new[] { "reward-1", "reward-2" })
+			{
+				var reward = new InboxMessage { id = id, type = "INVITEE_REWARD", parameters = new Collection<StringToString> { new StringToString { key = "name", value = "Pilot " + id } } };
+				var popup = Click.Opened("referral bonus", () => { Game.Mail.MailMessenger.AddMessageToInbox(new Game.Mail.InviterRewardMailMessage(reward)); return null; });
+				Assert.IsType<ReferralBonusPopup>(popup);
+				Assert.Single(popup.GetComponentsInChildren<ReferralListItem>());
+				popup.Close();
+				Assert.True(RunUntil(() => popup == null), Log);
+			}
+		}
 	}
 
 	[Collection("Engine")]
