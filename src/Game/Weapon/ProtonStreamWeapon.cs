@@ -76,6 +76,7 @@ namespace Game.Weapon
 			RaycastHit hit;
 			damageInfo.serverShotTime = ServerShotTime();
 			float range = maxRange;
+			float travelled = 0f;
 			while (true)
 			{
 				if (!Physics.Raycast(lastPos, lastShotDirection, out hit, range, (int)CollisionLayerMask))
@@ -91,11 +92,13 @@ namespace Game.Weapon
 				{
 					const float RaycastItarationOffset = 0.1f;
 					lastPos = hit.point + lastShotDirection * RaycastItarationOffset;
-					range -= RaycastItarationOffset;
+					travelled += hit.distance + RaycastItarationOffset;
+					range -= hit.distance + RaycastItarationOffset;
 					continue;
 				}
 
 				_stream.SetTarget(hit.point);
+				hit.distance += travelled;
 				ProcessHit(hitable, ref hit);
 				break;
 			}
