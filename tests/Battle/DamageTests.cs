@@ -77,6 +77,21 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void AMechsMaxHpFollowsItsStatsFromTheServerEachTimeTheyChange()
+        {
+            BeginBattle();
+            BeginUpdateQueue();
+            var mech = MakeFullMech("mech", Vector3.zero);
+            var body = mech.GetComponent<DamageController>();
+
+            mech.UpdateMechStats(new BattleMechs.Client.Message.Battle.Stats.MechStats { AbilityCooldown = 1f, HpMech = 1.5f, HpShields = 1f, Speed = 1f });
+            Assert.Equal(1500f, body.maxHP, 3);
+
+            mech.UpdateMechStats(BattleMechs.Client.Message.Battle.Stats.MechStats.NotModified);
+            Assert.Equal(1000f, body.maxHP, 3);
+        }
+
+        [Fact]
         public void AMechShotDownStopsLeavesItsTeamAndARespawnFromItsPrefabStartsWhole()
         {
             BeginBattle();
