@@ -238,5 +238,29 @@ namespace Tests.Battle
             EngineLoop.RunFrames(90);
             Assert.Equal(0f, heat.accumulatedValue);
         }
+
+        [Fact]
+        public void ALaserBeamPastAPartOfItsOwnMechEndsAtItsRange()
+        {
+            var (mech, foe) = FaceOff();
+            // A part of the mech's own, two metres ahead of its weapon.
+            var arm = new GameObject("arm");
+            arm.layer = mech.gameObject.layer;
+            arm.transform.SetParent(mech.transform, false);
+            arm.transform.localPosition = new Vector3(0f, 1f, 2.5f);
+            arm.AddComponent<SphereCollider>();
+            arm.AddComponent<Hitable>().owner = mech;
+            // Its range stops a metre and a half short of the foe.
+            var laser = Equip<Laser>(mech, "laser",
+                ("_shotInterval", 0.1f), ("_ammoConsumptionPerShot", 1f), ("_ammoCapacity", 100f), ("_maxRange", 18f),
+                ("_energyMaxRange", 50f), ("_accumulationRate", 1f), ("_damage", 100f));
+            EngineLoop.RunFrames(1);
+
+            laser.scheduledShotCount = 4;
+            EngineLoop.RunFrames(12);
+
+            Assert.Equal(4, laser.shotCounter);
+            Assert.Equal(1000f, foe.GetComponent<DamageController>().hp, 3);
+        }
     }
 }
