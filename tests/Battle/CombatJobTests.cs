@@ -326,6 +326,19 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void AShocktrainThatPassesOverHiddenMechsStillTracesAHiddenOneItHits()
+        {
+            var (mech, foe) = FaceOff();
+            foe.stealth = true;
+            var hitable = foe.GetComponent<Hitable>();
+
+            var trace = Game.Weapon.Shocktrain.ShocktrainTraceCalculator.CalculateTrace(mech.gameObject.layer, ~0, hitable, 3, 30f,
+                false, false, false, false, 1f, true);
+
+            Assert.Same(hitable, Assert.Single(trace));
+        }
+
+        [Fact]
         public void AnAbilityWithChargesRunsForItsDurationAndWaitsForACharge()
         {
             BeginBattle();
