@@ -356,6 +356,49 @@ namespace Tests.Battle
 			});
 		}
 
+		// The pause menu's change of mech, held back by the spawn's cooldown, becomes available when
+		// the cooldown ends, also after the leave it asked about was declined.
+		[AppJob]
+		public void ThePauseMenusChangeMechBecomesAvailableAfterTheCooldownPastADeclinedLeave()
+		{
+			Online(() =>
+			{
+				string join = System.IO.Path.Combine(AppJobs.Replies, "room", "join.bin");
+				byte[] kept = System.IO.File.ReadAllBytes(join);
+				BattleMechs.Client.Game.PlayerGameInfo info;
+				using (var stream = new System.IO.MemoryStream(kept))
+					info = ProtoBuf.Serializer.Deserialize<BattleMechs.Client.Game.PlayerGameInfo>(stream);
+				// The game server's cooldown of two seconds after a spawn.
+				info.SpawnCooldownConfig = new BattleMechs.Client.Game.SpawnCooldownConfig { CooldownBySpawnNumber = new[] { TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(2) } };
+				ReplyHangar("room/join", info);
+				try
+				{
+					var match = OnlineMatchJobTests.ConnectedMatch<KOHMatch>(GameMode.KOTH);
+					var slot = ((ISpawnPanelForTest)View<SpawnPanel>()).SpawnElementsView[0];
+					Assert.True(RunUntil(() => match.matchState == MatchState.InProgress && View<SpawnPanel>().gameObject.activeSelf && slot.IsRenderFinished), Log);
+					Click(slot, "_mechSlot");
+					Assert.True(RunUntil(() => PlayerActor.instance != null), Log);
+					var menu = View<BattleMenuView>();
+					var change = menu.transform.Find("_changeMechButton").GetComponent<UnityEngine.UI.Button>();
+					var ui = UnityEngine.Object.FindObjectOfType<GameplayUI>();
+					Assert.True(RunUntil(() => ui.transform.Find("_menuButton").gameObject.activeInHierarchy), Log);
+					Click(ui, "_menuButton");
+					Assert.True(RunUntil(() => !change.interactable), Log);
+
+					Click(menu, "OnLeaveButtonClick");
+					Click(View<BattleLeaveConfirmView>(), "OnCancelButtonClick");
+
+					Assert.True(RunUntil(() => change.interactable, 1000), Log);
+					Click(menu, "OnCloseButtonClick");
+				}
+				finally
+				{
+					OnlineMatchJobTests.Finish();
+					System.IO.File.WriteAllBytes(join, kept);
+				}
+			});
+		}
+
 		// The game server refuses the room's join as busy (its return code 30001): the aborted match
 		// shows the busy view, whose OK leaves it back to the menu.
 		[AppJob]
