@@ -50,8 +50,8 @@ namespace Game.UI.Battle.Map
             // requires that it also implements ITeamMatch.
             var matchDescription = Match.Match.instance as Match.Match;
             
-            // If match description is valid
-            if (matchDescription != null)
+            // If match description is valid and the player's team is assigned
+            if (matchDescription != null && ((ITeamMatch)matchDescription).team != null)
             {
                 // Setting up friendly spawn point.
                 int friendlyTeamId = ((ITeamMatch)matchDescription).team.index;
