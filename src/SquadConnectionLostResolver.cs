@@ -31,8 +31,9 @@ public class SquadConnectionLostResolver : ConnectionLostResolver
 		//Тогда был неявный выход из конекшена, который произошел быстрее чем произошел реконект. Такое бывает где-то по 4-8 секунд после выхода.
 		if (SquadManager.HasActiveSquad == false)
 		{
-			// Execution continues after cancelling, so a refresh is still attempted afterwards.
+			// The squad is left and the refresh below is skipped.
 			OnCancelClick ();
+			return;
 		}
 
 		ButtonForPopup button;
