@@ -138,7 +138,10 @@ namespace Tasks
 		    else
 		    {
 			    var error = (BattleMechs.Client.Message.ErrorMessage)Deserialize<BattleMechs.Client.Message.ErrorMessage>(Www.text);
-			    var enumType = (BattleMechs.Client.Message.ResponseError)Enum.Parse(typeof(BattleMechs.Client.Message.ResponseError), error.code);
+			    // A code that ResponseError does not define keeps the default value.
+			    var enumType = default(BattleMechs.Client.Message.ResponseError);
+			    if (Enum.IsDefined(typeof(BattleMechs.Client.Message.ResponseError), error.code))
+				    enumType = (BattleMechs.Client.Message.ResponseError)Enum.Parse(typeof(BattleMechs.Client.Message.ResponseError), error.code);
 
                 CallOnError(200, enumType, error);
 		    }
