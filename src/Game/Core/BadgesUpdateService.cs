@@ -202,7 +202,7 @@ namespace Game.Core {
 
             // A request that closes inside Start is not kept, so the next call can start a new
             // one.
-            if (_badgeRequest.IsClosed()) {
+            if (_badgeRequest != null && _badgeRequest.IsClosed()) {
                 _badgeRequest = null;
             }
         }
