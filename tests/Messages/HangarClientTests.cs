@@ -32,6 +32,8 @@ namespace Tests.Messages
 			{
 				Clan = new ClanWithParticipants { Id = 77, Name = "Iron Wolves", Abbreviation = "IW" }
 			});
+			// A code a newer server sends that this client's ResponseError does not name.
+			RestServer.ReplyHangar("v1/clan/leave", new ErrorMessage { code = "CLAN_LEAVE_COOLDOWN", message = "later" }, 409);
 			var hangar = new HangarClient();
 			ApplicationContext.HangarClient = hangar;
 			hangar.Begin();
@@ -50,6 +52,14 @@ namespace Tests.Messages
 				Assert.Null(failed);
 				Assert.Equal(77, created.Clan.Id);
 				Assert.Equal("IW", created.Clan.Abbreviation);
+
+				// An error whose code the client does not know still reaches the fail callback.
+				bool left = false;
+				ErrorMessage error = null;
+				RestApiClient.ClanResource.LeaveClan(() => left = true, (status, code, message) => { failed = code; error = message; });
+				Assert.True(RestServer.RunUntil(() => left || failed != null), "no hangar reply");
+				Assert.Equal(ResponseError.UNKNOWN, failed);
+				Assert.Equal("CLAN_LEAVE_COOLDOWN", error.code);
 			}
 			finally
 			{

@@ -56,10 +56,10 @@ namespace Tests.Messages
 			get { return _server.Port; }
 		}
 
-		/// <summary>Writes the hangar reply of a route as protobuf (return code 0).</summary>
-		public static void ReplyHangar<T>(string route, T message)
+		/// <summary>Writes the hangar reply of a route as protobuf, with its return code (0: done).</summary>
+		public static void ReplyHangar<T>(string route, T message, int code = 0)
 		{
-			string file = Path.Combine(_folder, route.Replace('/', Path.DirectorySeparatorChar)) + ".bin";
+			string file = Path.Combine(_folder, route.Replace('/', Path.DirectorySeparatorChar)) + (code == 0 ? ".bin" : "." + code + ".bin");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			using (var stream = File.Create(file))
 				ProtoBuf.Serializer.Serialize(stream, message);
