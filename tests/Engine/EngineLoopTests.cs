@@ -39,6 +39,13 @@ namespace Tests.Engine
             holder.SetActive(false);
             EngineLoop.RunFrames(20, 0.04f);
             Assert.False(target.activeSelf);
+
+            // Only the component is disabled before the interval ends, its object stays active.
+            holder.SetActive(true);
+            EngineLoop.RunFrames(5, 0.04f);
+            activator.enabled = false;
+            EngineLoop.RunFrames(20, 0.04f);
+            Assert.False(target.activeSelf);
         }
 
         [Fact]
