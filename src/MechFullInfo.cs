@@ -498,7 +498,7 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 	/// </summary>
 	public IUpgradableItem Clone(int level, int rank)
 	{
-		MechFullInfo mechFullInfo = new MechFullInfo(_serverMechInfo);
+		MechFullInfo mechFullInfo = (_serverMechInfo != null) ? new MechFullInfo(_serverMechInfo) : new MechFullInfo(TypeId, level, rank, SkinId);
 		mechFullInfo.Level = level;
 		mechFullInfo.Rank = rank;
 		mechFullInfo.UpdateInternalFields();
