@@ -44,11 +44,12 @@ namespace GameUI
                 IconInfo icon = _icons[i];
                 if (comparingRule.Equals(id, icon.Id))
                 {
-                    result = icon.ViewId;
+                    result = !string.IsNullOrEmpty(icon.ViewId) ? icon.ViewId : _defaultViewId;
                     break;
                 }
             }
-            // An empty view id, matched or default, counts as not found.
+            // A matched entry without a view id falls back to the default; an empty default counts
+            // as not found.
             return !string.IsNullOrEmpty(result);
         }
 
