@@ -582,6 +582,23 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => promotion == null && Player.garage.GetMechInfoById("m3").Rank == 2), Log);
 			Garage();
 		}
+
+		// The promotion's picture of its mech, drawn again as its dialog shows it again (as the dialogs
+		// hide and show a popup over a new screen), still shows the mech.
+		[AppJob]
+		public void ThePromotionsPictureStillShowsWhenItsDialogShowsItAgain()
+		{
+			BootMenu();
+			Window promotion = Opened("promotion", () => PromotionPopup.CreatePromotionPopup(Player.garage.GetMechInfoById(Player.Mechs[0].id), "menu"));
+			var picture = promotion.GetComponentInChildren<EquipmentRenderer>(true).GetComponent<UnityEngine.UI.RawImage>();
+			Assert.True(RunUntil(() => picture.texture != null), Log);
+			promotion.DialogBehaviourInstance.Hide();
+			promotion.DialogBehaviourInstance.Show();
+			RunUntil(() => false, 3);
+			Assert.True(picture.texture != null, Log);
+			promotion.Close();
+			Assert.True(RunUntil(() => promotion == null), Log);
+		}
 	}
 
 	[Collection("Engine")]
