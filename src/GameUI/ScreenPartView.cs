@@ -94,7 +94,10 @@ namespace GameUI
             SearchForContext();
          }
          // Still null if no Context binds IMediationBinder.
-         _mediationBinder.OnAdded(this);
+         if (_mediationBinder != null)
+         {
+            _mediationBinder.OnAdded(this);
+         }
       }
 
       private void SearchForContext()
