@@ -26,11 +26,11 @@ namespace MVCS.Services.Happenings
 		
 		public IPromise<PlayerRewardMessage> ResetContainer(string containerId)
 		{
-			// The error handler runs before the Then steps, so those steps depend on what it
-			// yields.
+			// The error handler runs before the Then steps and passes the error on, so those
+			// steps are skipped.
 			return _api
 				.ResetGachaContainer(_gachaEventSettings.GachaPresetType, containerId)
-				.Catch(RequestErrorHandler)
+				.Catch(e => { RequestErrorHandler(e); throw e; })
 				.Then(x => ApplyContainer(x.OverrideContainer))
 				.Then(x => MenuContext.Wallet.Apply(x))
 				.Then(x => _gachaResetSignal.Dispatch(x.OverrideContainer));
@@ -51,7 +51,7 @@ namespace MVCS.Services.Happenings
 					ExcludedItemIds = excludedItems,
 					SelectedIndex = index,
 				})
-				.Catch(RequestErrorHandler)
+				.Catch(e => { RequestErrorHandler(e); throw e; })
 				.Then(x => ApplyContainer(x.OverrideContainer));
 		}
 
