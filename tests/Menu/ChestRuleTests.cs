@@ -60,6 +60,19 @@ namespace Tests.Menu
 		}
 
 		[Fact]
+		public void GarageHonorWithEveryChestBlockedIsShownUnwrapped()
+		{
+			BattleChestStatusMessage status = Status(40);
+			status.BattleChestInfoMessages.ForEach(info => info.Status = "BLOCKED");
+
+			BattleChestHonorWrapper wrapper = new BattleChestGarageScenario().ConvertChestHonorToAdditions(status);
+
+			Assert.Equal(0, wrapper.MaxAvailableHonor);
+			HonorAddition only = Assert.Single(Steps(wrapper));
+			Assert.Equal(40, only.ToHonor);
+		}
+
+		[Fact]
 		public void PostCombatReplayStartsBeforeTheBattleAndOpensAChestAtTheCap()
 		{
 			var won = new BattleHonorRewardInfo { Acquired = true, Honor = 30 };
