@@ -402,6 +402,27 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => popup == null && closed), Log);
 		}
 
+		// The final battle chest's shards, of two kinds, show as one item: every shard won.
+		[AppJob]
+		public void TheFinalBattleChestShowsItsShardsAsOneItemOfAllTheShardsWon()
+		{
+			BootMenu();
+			var rewards = new Collection<BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo>
+			{
+				new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "SHARD", Id = Shard, Value = 5 },
+				new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "SHARD", Id = "gun_shard", Value = 10 },
+				new BattleMechs.Client.Message.Gacha.Reward.ContentItemInfo { Type = "CURRENCY", Id = "SOFT", Value = 100 },
+			};
+
+			Window popup = Opened("final battle chest", () => FinalBattleChestPopup.Create(rewards, null));
+
+			Assert.Equal("100", Label(popup, "#chestRewardDataGroup/#content/item-0/#value"));
+			Assert.Equal("15", Label(popup, "#chestRewardDataGroup/#content/item-1/#value"));
+			Assert.Null(popup.transform.Find("#chestRewardDataGroup/#content/item-2"));
+			popup.Close();
+			Assert.True(RunUntil(() => popup == null), Log);
+		}
+
 		// A shard reward the player holds enough of collects its mech: the server sells the mech, its
 		// popup shows, and closing it completes the collecting, which closes the reward popup.
 		[AppJob]
