@@ -137,8 +137,7 @@ namespace MVCS.View.Chest {
 
 		void RefreshChestStatus() {
 			_chestService.CachedStatus().CancelWith(_view)
-				.Catch(OnGetChestStatusError)
-					.Done(SetChestStatus);
+				.Done(SetChestStatus, OnGetChestStatusError);
 		}
 
 		void OpenChestRewardDetails(ChestRewardMessageWrapper chestReward) {
