@@ -266,11 +266,6 @@ namespace GameUI
 
 		#region private methods
 
-		private IEnumerator CrossFadeCoroutine()
-		{
-			return CrossFadeCoroutine(fadeOutTime, fadeInTime);
-		}
-
 		private IEnumerator CrossFadeCoroutine(float fadeoutTime, float fadeinTime)
 		{
 
