@@ -152,6 +152,10 @@ namespace MVCS.View.Gacha.Lottery.Widgets
 		{
 			if (_animationState != DiceAnimationState.Idle)
 			{
+				while (!_isReleased)
+				{
+					yield return null;
+				}
 				FinishAnimation();
 				while(_animationState != DiceAnimationState.Idle)
 				{
