@@ -49,6 +49,9 @@ namespace MVCS.View.Gacha.Popup.Reset
 				.Done(x =>
 				{
 					_view.Close();
+				}, ex =>
+				{
+					_view.Close();
 				});
 		}
 
