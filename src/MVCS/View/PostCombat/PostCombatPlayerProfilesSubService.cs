@@ -59,14 +59,14 @@ namespace MVCS.View.PostCombat
 				return;
 			}
 
+			// A fresh request resets any pending retry and its backoff.
+			StopRetryCoroutine(true);
+
 			var participantList = MatchUIUtils.GetLastBattlePlayerIds(ApplicationContext.MatchStorage.LastMatchInfo);
 			if (participantList.Count > 0)
 			{
 				LoadProfiles(participantList, _context.View.gameObject, PlayerProfilesLoaded);
 			}
-
-			// A fresh request resets any pending retry and its backoff.
-			StopRetryCoroutine(true);
 		}
 
 		private void PlayerProfilesLoaded()
@@ -213,6 +213,7 @@ namespace MVCS.View.PostCombat
 			{
 				ApplicationContext.CoroutineRunner.Stop(_retryCoroutine);
 				_retryCoroutine = null;
+				_isRunning = false;
 
 				if (resetPlayerListRepeater)
 				{
