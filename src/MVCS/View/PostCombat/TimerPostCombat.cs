@@ -35,8 +35,8 @@ namespace MVCS.View.PostCombat
 			if ( _text == null ){
 				_text = GetComponent< Text >();
 			}
-			// A single enumerator is created once in Awake. After a finished run, a later OnEnable
-			// resumes that exhausted enumerator, so the countdown does not restart.
+			// The first enumerator is created in Awake. A finished run replaces it with a fresh one,
+			// so a later OnEnable restarts the countdown.
 			_coroutine = TickCoroutine(); 
 		}
 
@@ -66,6 +66,7 @@ namespace MVCS.View.PostCombat
 				yield return new WaitForSeconds( 1f );
 			}
 			_text.text =  Localization.GetText( _expiredText, _uppercase );
+			_coroutine = TickCoroutine();
 			TimerPostCombatExpiredEvent?.Invoke();
 		}
 
