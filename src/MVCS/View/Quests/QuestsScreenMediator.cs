@@ -62,16 +62,21 @@ namespace MVCS.View.Quests
         private void ScreenShownHandler()
         {
             // The listener is removed on the first show, so the initial fetch and the jump to the
-            // first tab happen once; later data arrives through mail messages.
+            // first tab happen once unless no tabs arrive; later data arrives through mail messages.
             _view.OnShown.RemoveListener(ScreenShownHandler);
             MenuContext.CoreGameUI.ShowLoadingSplash(true);
             Fetch()
                 .Then(() => {
                     // TabInfo[0] is always BONUS because Update creates it first. This assumes
                     // Fetch succeeded; after a failed fetch TabInfo can be empty.
+                    if (!_model.TabInfo.Any())
+                    {
+                        _view.OnShown.AddListener(ScreenShownHandler);
+                        return;
+                    }
                     _model.Select(_model.TabInfo[0].TabId);
-                })
-                .Then(FullUpdate);
+                    FullUpdate();
+                });
         }
 
         private void MarkAsViewed()
