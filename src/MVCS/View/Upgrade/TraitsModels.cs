@@ -81,9 +81,9 @@ namespace MVCS.View.Upgrade
 				return;
 
 			var startMech = ShopMechsService.GetStartMech(mech.TypeId, mech.Rank, mech.SkinId);
-			// The top mech is looked up by the next level's type and rank, but with the current
+			// The top mech is looked up by the current type, rank and
 			// skin.
-			var topMech = ShopMechsService.GetTopMech(nextMech.TypeId, nextMech.Rank, mech.SkinId);
+			var topMech = ShopMechsService.GetTopMech(mech.TypeId, mech.Rank, mech.SkinId);
 
 			PushTrait(MechHealthTraitType, mech, nextMech, startMech, topMech, m => m.HealthPoints);
 			PushTrait(MechSpeedTraitType, mech, nextMech, startMech, topMech, m => m.Speed);
