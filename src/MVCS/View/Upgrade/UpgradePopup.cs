@@ -258,7 +258,7 @@ namespace MVCS.View.Upgrade
                 _popup.Source = _source;
                 // Sets the field, not State, so UpdateState does not run before the view is shown.
                 // OnShow applies it later.
-                _popup._state = _itemUpgraded ? UpgradePopupState.Ready : UpgradePopupState.Undefined;
+                _popup._state = _itemUpgraded ? UpgradePopupState.LevelUp : UpgradePopupState.Undefined;
                 // After an upgrade the dialog opens locked until the server confirms.
                 _popup.WaitingForServer = _itemUpgraded;
                 _popup.Closed += OnPopupClosed;
