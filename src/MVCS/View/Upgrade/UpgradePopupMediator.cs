@@ -193,6 +193,10 @@ namespace MVCS.View.Upgrade
                         {
                             _view.Source = "pop-up/upgrade";
                         }
+                        else
+                        {
+                            _view.WaitingForServer = false;
+                        }
                     });
                     break;
                 case UpgradePopupState.EnhanceRequired:
