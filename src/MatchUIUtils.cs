@@ -163,6 +163,9 @@ public static class MatchUIUtils {
     public static List<ScoreLineMessage> CombineFFATeams(IMatchInfo match) {
         Dictionary<string, List<ScoreLineMessage>> dic = MatchUIUtils.GetTeamMemberScoreLines(match);
         var combinedList = new List<ScoreLineMessage>();
+        if (dic == null) {
+            return combinedList;
+        }
         foreach (var key in dic.Keys) {
             combinedList.AddRange(dic[key]);
         }
