@@ -50,6 +50,8 @@ public class MechEnergyController : ActorEnergyController
         _limitSpeedScaleRate = (speedScaleMax - speedScaleMin) / limitEnergyMax;
 
         // reset speedScale to defaults
+        if (_motion != null && _speedScale != 1.0f)
+            _motion.speedScale /= _speedScale;
         _speedScale = 1.0f;
     }
 
