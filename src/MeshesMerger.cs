@@ -27,8 +27,8 @@ public class MeshesMerger : MonoBehaviour
 
     /// <summary>
     /// Splits the list into groups that stay within 65535 vertices, the 16-bit index limit.
-    /// fromIndex and toIndex count only renderers with a mesh, yet CombineMeshesList uses them as
-    /// list positions, so renderers without a mesh shift the ranges.
+    /// fromIndex and toIndex are list positions, as CombineMeshesList uses them, so renderers
+    /// without a mesh fall inside the ranges.
     /// </summary>
     public static List<MeshAndMats> CombineMeshes(List<MeshRenderer> meshRenderers)
     {
@@ -58,9 +58,10 @@ public class MeshesMerger : MonoBehaviour
                     fromIndex = toIndex;
                 }
 
-                toIndex++;
                 vertexCount += meshFilter.sharedMesh.vertexCount;
             }
+
+            toIndex++;
         }
 
         if (fromIndex != toIndex)
@@ -254,7 +255,8 @@ public class MeshesMerger : MonoBehaviour
 		{
 			for (int i = 0; i < toMergeTangents.Length; i++)
 			{
-				toMergeTangents[i] = rotation * toMergeTangents[i];
+				Vector3 rotated = rotation * (Vector3) toMergeTangents[i];
+				toMergeTangents[i] = new Vector4(rotated.x, rotated.y, rotated.z, toMergeTangents[i].w);
 			}
 			tangents.AddRange(toMergeTangents);
 		}
