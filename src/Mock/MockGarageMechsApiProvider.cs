@@ -59,7 +59,7 @@ namespace Mock
 		}
 
 		/// <summary>
-		/// onSuccess is never invoked here, so callers waiting on it get no callback.
+		/// onSuccess is invoked with the updated mech on the next frame.
 		/// </summary>
 		public void UpdateMechInfo(string mechId, Action<MechMessage> onSuccess, ErrorCallback onFail)
 		{
@@ -67,6 +67,7 @@ namespace Mock
 			{
 				var mech = Player.Mechs.FirstOrDefault(x => x.id == mechId);
 				UpdateMech(mech);
+				onSuccess.SafeInvoke(mech);
 			});
 		}
 	}
