@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Background music that persists across scenes listed in scenesForThisMusic; only the first
-/// instance survives.
+/// instance survives while the new scene is in its list.
 /// </summary>
 [RequireComponent(typeof(AudioSource))]
 public class MusicController : MonoBehaviour
@@ -30,8 +30,12 @@ public class MusicController : MonoBehaviour
     {
         if (_instance != null)
         {
-            Destroy(gameObject);
-            return;
+            if (System.Array.IndexOf(_instance.scenesForThisMusic, gameObject.scene.name) >= 0)
+            {
+                Destroy(gameObject);
+                return;
+            }
+            Destroy(_instance.gameObject);
         }
 
         _instance = this;
