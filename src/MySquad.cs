@@ -213,6 +213,7 @@ public class MySquad : ISquad, Game.Mail.IMailSubscriber<SquadNotificationReceiv
         // Callers get their own holder so that releasing it stops their callbacks without
         // cancelling the server request itself.
         var outerHolder = new Game.Core.SimpleHolder();
+        Game.Core.Holder requestHolder = null;
 
         Action<GetSquadResponse> onSuccess = (responce) =>
         {
@@ -222,7 +223,8 @@ public class MySquad : ISquad, Game.Mail.IMailSubscriber<SquadNotificationReceiv
 
             // Released only after delivery so the callback runs before the request handle is
             // dropped.
-            _refreshHolder.SafeRelease();
+            if (_refreshHolder == requestHolder)
+                _refreshHolder.SafeRelease();
 
         };
 
@@ -230,9 +232,11 @@ public class MySquad : ISquad, Game.Mail.IMailSubscriber<SquadNotificationReceiv
         {
             outerHolder.SafeDeliver(() => onSquadGetFailed.SafeInvoke(status, code, message));
 
-            _refreshHolder.SafeRelease();
+            if (_refreshHolder == requestHolder)
+                _refreshHolder.SafeRelease();
         };
-        _refreshHolder = _squadAPI.Get(SquadID, onSuccess, onFail);
+        requestHolder = _squadAPI.Get(SquadID, onSuccess, onFail);
+        _refreshHolder = requestHolder;
 
         return outerHolder;
     }
