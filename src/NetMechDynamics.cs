@@ -228,8 +228,12 @@ public class NetMechDynamics : ActorComponent, INetObserver, ILateUpdatable
 								team.Remove(teamMember);
 						}
 				}
-				// Throws if no handler is subscribed.
-				ActorResponsiveStateChange(actor, _isResponsive);
+				// Raised only when a handler is subscribed.
+				var handler = ActorResponsiveStateChange;
+				if (handler != null)
+				{
+						handler(actor, _isResponsive);
+				}
 		}
 
   		private bool isResponsive
