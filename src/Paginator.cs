@@ -38,9 +38,10 @@ public class Paginator<T> where T : Object {
             _paginatorDictionary = new Dictionary<int, List<T>>();
         }
 
-        int pageCount = (newList.Count + _paginatorDictionary.Count - 1) / _sizeOfPage;
-        for (int i = _paginatorDictionary.Count; i < pageCount; i++) {
-            _paginatorDictionary.Add(i, newList.Count > _sizeOfPage ? newList.GetRange(i * _sizeOfPage, _sizeOfPage) : newList);
+        int startPage = _paginatorDictionary.Count;
+        int pageCount = (newList.Count + _sizeOfPage - 1) / _sizeOfPage;
+        for (int i = 0; i < pageCount; i++) {
+            _paginatorDictionary.Add(startPage + i, newList.GetRange(i * _sizeOfPage, Mathf.Min(_sizeOfPage, newList.Count - i * _sizeOfPage)));
         }
     }
 
@@ -65,7 +66,7 @@ public class Paginator<T> where T : Object {
 
         if (elementShown) {
             _currentPage = lastIndex;
-            _currentElementOnPage = _paginatorDictionary[lastIndex].Count;
+            _currentElementOnPage = _paginatorDictionary[lastIndex].Count - 1;
         }
     }
 
@@ -192,6 +193,7 @@ public class Paginator<T> where T : Object {
     public void Clear() {
         _paginatorDictionary = new Dictionary<int, List<T>>();
         _currentPage = 0;
+        _currentElementOnPage = -1;
     }
 
     /// <summary>
@@ -199,7 +201,7 @@ public class Paginator<T> where T : Object {
     /// with size 3 give pages of 3, 3 and 1.
     /// </summary>
     private void rebuildDictionary(int oldPageSize, int newPageSize) {
-        if (oldPageSize == newPageSize) {
+        if (oldPageSize == newPageSize || _paginatorDictionary == null) {
             return;
         }
 
