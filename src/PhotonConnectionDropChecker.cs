@@ -56,6 +56,7 @@ public class PhotonConnectionDropChecker : IPhotonConnectionDropDetection
 
 			if(_peer.PeerState != ExitGames.Client.Photon.PeerStateValue.Connected)
 			{
+				_checkPhotonDropRoutine = null;
 				OnConnectionDropDetected();
 				yield break;
 			}
@@ -71,6 +72,7 @@ public class PhotonConnectionDropChecker : IPhotonConnectionDropDetection
 				// second each), or at once when the device reports no network.
 				if(noChangeTries > _maxNoChangeRoundtripTries || Application.internetReachability == NetworkReachability.NotReachable)
 				{
+					_checkPhotonDropRoutine = null;
 					OnConnectionDropDetected();
 					yield break;
 				}
