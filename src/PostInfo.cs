@@ -19,7 +19,7 @@ public class PostInfo {
 	const string FestivalRollTitleTag = "fb/ny_event_header";
 	const string FestivalRollDescTag = "fb/ny_event_text_{0}";
 
-	const string DreamSquadTitleTag = "\u200Bfb/friends_squad_post_header";
+	const string DreamSquadTitleTag = "fb/friends_squad_post_header";
 	const string DreamSquadDescTag = "fb/friends_squad_post_text_{0}";
 
 	const string PostCombatDuelTitleTag = "fb/postcombat_duel_wall_header";
