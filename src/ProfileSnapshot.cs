@@ -92,10 +92,11 @@ public class ProfileSnapshot : MonoBehaviour, IMailSubscriber<SnapshotSettingsCh
 		FillProfileData(settings.ProfileData);
 		FillClanData(settings.ClanData);
         // Only mechs from the chosen preset are listed.
-        FillMechList(settings.ProfileData.mechs.Filter(x=>x.PresetIndex == settings.PresetNumber).ToList());
+        if (settings.ProfileData != null)
+            FillMechList(settings.ProfileData.mechs.Filter(x=>x.PresetIndex == settings.PresetNumber).ToList());
         // The league block is filled only when leagues are available; otherwise the panel keeps
         // its prefab state.
-        if (MenuContext.LeagueManager.IsLeagueAvailable())
+        if (MenuContext.LeagueManager.IsLeagueAvailable() && settings.ClanData != null)
         {
             FillLeagueData(settings.ClanData.Player.League);
         }
@@ -148,6 +149,11 @@ public class ProfileSnapshot : MonoBehaviour, IMailSubscriber<SnapshotSettingsCh
 
 	private void FillMechList(List<MechViewMessage> mechs)
 	{
+        foreach (ProfileSnapshotMech oldItem in _mechsPanel.GetComponentsInChildren<ProfileSnapshotMech>(true))
+        {
+            oldItem.transform.SetParent(null, false);
+            Destroy(oldItem.gameObject);
+        }
         foreach (MechViewMessage snapMech in mechs)
         {
             ProfileSnapshotMech item = UIUtils.InstantinateElement("UI/Snapshot/ProfileSnapshotMech").GetComponent<ProfileSnapshotMech>();
@@ -177,6 +183,7 @@ public class ProfileSnapshot : MonoBehaviour, IMailSubscriber<SnapshotSettingsCh
 	        {
 	            _leaguePanel.SetActive(true);
 	            _legendaryPoints.text = leagueData.LegendaryTrophies.ToString();
+	            _legendaryPoints.gameObject.transform.parent.gameObject.SetActive(true);
                 _leagueArt.SetDivisionNumber(-1);
 	            _points.gameObject.transform.parent.gameObject.SetActive(false);
 	            _divider.SetActive(false);
@@ -191,6 +198,9 @@ public class ProfileSnapshot : MonoBehaviour, IMailSubscriber<SnapshotSettingsCh
 		_legendaryPoints.text = leagueData.LegendaryTrophies.ToString();
 		// Zero or fewer legendary trophies hides their block and the divider; regular points are
 		// always set when a division exists.
+		_points.gameObject.transform.parent.gameObject.SetActive(true);
+		_legendaryPoints.gameObject.transform.parent.gameObject.SetActive(true);
+		_divider.SetActive(true);
 		if (leagueData.LegendaryTrophies <= 0)
 		{
             _legendaryPoints.gameObject.transform.parent.gameObject.SetActive(false);
