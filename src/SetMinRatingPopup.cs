@@ -36,16 +36,18 @@ public class SetMinRatingPopup : GameUI.Window
 
 	public void OnEndEdit()
 	{
-		// Unparsable input leaves the field text unchanged, while TryParse sets _newMinRating to
-		// 0. Negative values are clamped to 0, so "-50" becomes "0".
-		if (int.TryParse(_ratingInput.text, out _newMinRating))
+		// Unparsable input keeps the previous value and restores the field text to it.
+		// Negative values are clamped to 0, so "-50" becomes "0".
+		int parsedRating;
+		if (int.TryParse(_ratingInput.text, out parsedRating))
 		{
+			_newMinRating = parsedRating;
 			if (_newMinRating < 0)
 			{
 				_newMinRating = 0;
 			}
-			_ratingInput.text = _newMinRating.ToString();
 		}
+		_ratingInput.text = _newMinRating.ToString();
 	}
 
 	public override void OnOKButtonClick()
