@@ -74,8 +74,8 @@ public class ShadowLayers : MonoBehaviour
         var farShadowsCount = 0;
 
 
-		// This ORs layer indices together rather than building a mask from them.
-		var shadowLayers = ShadowLayer.FarShadows | ShadowLayer.DetailedShadows | ShadowLayer.MiddleShadows | ShadowLayer.NearShadows;
+		// This builds a layer mask from the shadow layer indices.
+		var shadowLayers = (1 << ShadowLayer.FarShadows) | (1 << ShadowLayer.DetailedShadows) | (1 << ShadowLayer.MiddleShadows) | (1 << ShadowLayer.NearShadows);
 		var meshRenderers = FindObjectsOfType<MeshRenderer>();
 		for (var i = 0; i < meshRenderers.Length; i++)
 		{
@@ -95,7 +95,7 @@ public class ShadowLayers : MonoBehaviour
 				continue;
 			}
 
-			if ((meshFilter.gameObject.layer & shadowLayers) == 0)
+			if (((1 << meshFilter.gameObject.layer) & shadowLayers) == 0)
 			{
 				continue;
 			}
