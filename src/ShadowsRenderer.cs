@@ -171,6 +171,11 @@ public class ShadowsRenderer : MonoBehaviour,IMailSubscriber<QualityChangedMail>
 	public void SetExpDepth(bool enabled)
 	{
 		_forceExpDepth = enabled;
+		if (_RenderTextures != null)
+		{
+			_RenderTextures.ForEach(rt => Destroy(rt));
+			_RenderTextures.Clear();
+		}
 		Apply(_props);
 	}
     /// <summary>
