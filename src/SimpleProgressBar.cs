@@ -51,9 +51,9 @@ public class SimpleProgressBar : MonoBehaviour, IFloatValueDependent
         set
         {
             _current = value * _max;
-            // Only recomputes the factor; the line is not redrawn until current is set or
-            // UpdateProgressBar runs.
+            // Recomputes the factor and redraws the line.
             UpdateLengthFactor();
+            UpdateProgressBar();
         }
     }
 
