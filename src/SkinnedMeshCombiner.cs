@@ -57,7 +57,7 @@ public class SkinnedMeshCombiner : MonoBehaviour
             Destroy(smr.gameObject);
         }
 
-        int subSkinMeshIndexs = totalSubmeshCount;
+        int subSkinMeshIndexs = skinnedMeshRenderers.Length;
 
         // Plain meshes are collected from the root's parent, so sibling objects are merged too.
         var parent = (root.transform.parent != null? root.transform.parent.gameObject : root);
