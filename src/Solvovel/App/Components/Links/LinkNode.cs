@@ -139,7 +139,7 @@ namespace Solvovel.App.Components.Links
 				return null;
 			}
 			T val = value.GetComponent<T>();
-			if ((object)val == null)
+			if (val == null)
 			{
 				val = value.gameObject.AddComponent<T>();
 			}
