@@ -54,12 +54,11 @@ namespace Solvovel.App.Utils
         }
 
         /// <summary>
-        /// Waits only for the Resolved state; a rejected promise keeps this coroutine polling every
-        /// frame.
+        /// Waits while the promise is pending; the coroutine ends once it is resolved or rejected.
         /// </summary>
         private static IEnumerator WaitForPormise(IPromise promise)
         {
-            while (promise.CurState != PromiseState.Resolved)
+            while (promise.CurState == PromiseState.Pending)
                 yield return null;
         }
     }
