@@ -63,9 +63,9 @@ namespace Solvovel.App.Utils.Extensions
             where TComponent : Component
         {
             var component = go.GetComponent<TComponent>();
-            // ?? bypasses Unity's overloaded null check, so a destroyed component still counts as
-            // present and is returned.
-            return component ?? go.AddComponent<TComponent>();
+            // Unity's overloaded null check treats a destroyed or missing component as absent,
+            // so a new one is added.
+            return component != null ? component : go.AddComponent<TComponent>();
         }
 
         public static void TryEnable(this MonoBehaviour component, bool isEnabled)
