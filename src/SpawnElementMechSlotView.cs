@@ -149,6 +149,7 @@ public class SpawnElementMechSlotView : MonoBehaviour {
 			return;
 		}
 
+		IsRenderFinished = false;
 		_renderer.RenderMech(data);
 
 		// A renderer that finishes at once skips the loading animation and the wait coroutine.
