@@ -348,8 +348,8 @@ public class SpawnPanel : BattleView, ISpawnPanel, ISpawnPanelForTest, IMailSubs
 
 	private IEnumerator SetupSpawnElements(List<MechDataWrapper> actors, Action onFinished = null)
 	{
-		// The render wait starts before the slots are set up, so a slot that finishes at once is
-		// seen on its first check.
+		// The render wait starts before the slots are set up; its first check comes at the end of
+		// the frame, after them.
 		_waitForRenderingCoroutine = ApplicationContext.CoroutineRunner.Start(WaitForFinishingRender(onFinished));
 
 		int presetIndex = MatchContext.MatchPresetsService.ActivePreset;
@@ -357,6 +357,18 @@ public class SpawnPanel : BattleView, ISpawnPanel, ISpawnPanelForTest, IMailSubs
 		// Shows as many slots as the garage or the preset needs, whichever is larger; e.g. 4
 		// garage slots and a 5-mech preset give 5, the last one shown as NoSlot.
 		int minSlotsToShow = Mathf.Max(Player.garage.MechSlotsCount, mechsInPresetCount);
+
+		if (_spawnElementModels != null)
+		{
+			for (int j = 0; j < _spawnElementModels.Length; j++)
+			{
+				if (_spawnElementModels[j] != null)
+				{
+					_spawnElementModels[j].RobotSelectedEvent -= OnSlotSelected;
+					_spawnElementModels[j].Dispose();
+				}
+			}
+		}
 
 		// Assumes SpawnElementsView has at least this many entries.
 		_spawnElementModels = new SpawnElementModel[minSlotsToShow];
@@ -399,12 +411,12 @@ public class SpawnPanel : BattleView, ISpawnPanel, ISpawnPanelForTest, IMailSubs
 		
 		do
 		{
+			// Checks once a frame until all previews report done.
+			yield return new WaitForEndOfFrame();
+
 			allRendersFinished = true;
 			// Checks every view, including unused ones beyond the shown slot count.
 			SpawnElementsView.Foreach(view => allRendersFinished &= view.IsRenderFinished);
-			
-			// Checks once a frame until all previews report done.
-			yield return new WaitForEndOfFrame();
 		} while (!allRendersFinished);
 
 		_waitForRenderingCoroutine = null;
