@@ -39,6 +39,11 @@ public class SpawnPointHUD : MonoBehaviour, IMailSubscriber<ZoneStateChanged>
 
     protected void OnEnable()
     {
+        if (_kohInstance == null)
+        {
+            return;
+        }
+
         SubscribeToEvents();
         // Resync on each enable, since zone messages received while disabled are missed.
         ForceUpdate();
