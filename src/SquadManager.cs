@@ -441,6 +441,7 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
     {
         // The id is read before DeletePlayerPrefs clears it; every outcome clears the saved prefs.
         string savedSquadId = PlayerPrefs.GetString(_lastSquadIdKey);
+        string savedGameId = PlayerPrefs.HasKey(_lastGameIdKey + savedSquadId) ? PlayerPrefs.GetString(_lastGameIdKey + savedSquadId) : null;
         DeletePlayerPrefs();
 
         // A null state means the player is no longer in the squad, which is reported as Kicked.
@@ -456,9 +457,13 @@ public class SquadManager : Service, ISquadManager, ISquadEventsListener
             return;
         }
 
-        // Joining saves the squad id again, so LastGameId below can find the game id saved under
-        // it.
+        // Joining saves the squad id again, and the game id read above is saved under it, so
+        // LastGameId below can find it.
         JoinSquadSuccess(response.State, savedSquadId);
+        if (savedGameId != null)
+        {
+            LastGameId = savedGameId;
+        }
 
         if (LastGameId != null)
         {
