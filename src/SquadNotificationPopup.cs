@@ -52,9 +52,9 @@ public class SquadNotificationPopup : UniversalPopup
         text = Game.Localization.Localization.GetText(localization[stateEvent]);
         if (additionalData != null)
         {
-            // The list is passed as one format argument, so placeholders in the text receive the
-            // list object, not its items.
-            text = string.Format(text, additionalData);
+            // The list items are passed as the format arguments, so placeholders in the text receive
+            // the items in order.
+            text = string.Format(text, (object[])additionalData.ToArray());
         }
         var param = new UniversalPopupParameters
         {
