@@ -272,6 +272,10 @@ public class SquadUI : BaseUIScreenPart, IMailSubscriber<SquadInstanceChangedMes
     {
         // One element per placeholder, so the number of placeholders is the most members shown.
         // Any slots past that are not displayed.
+        if (_squadMembers.Count > 0)
+        {
+            return;
+        }
         for (var i = 0; i < _emptyPlacesForTeamInfoElements.Length; ++i)
         {
             var go = Instantiate(_teamInfoElementPrefab);
@@ -488,12 +492,13 @@ public class SquadUI : BaseUIScreenPart, IMailSubscriber<SquadInstanceChangedMes
 
     private void RefreshSquadInCaseOfDisconnect()
     {
-        // Without a squad there is nothing to rejoin, so the player leaves. The refresh below
-        // still runs afterwards.
+        // Without a squad there is nothing to rejoin, so the player leaves and no refresh is
+        // started.
         if (!SquadManager.HasActiveSquad)
         {
             CloseReconnectionPopup();
             LeaveSquad();
+            return;
         }
         //Start loading
         ButtonForPopup button;
