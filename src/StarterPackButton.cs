@@ -50,6 +50,9 @@ public class StarterPackButton : MonoBehaviour
 
 	IEnumerator StartCount()
 	{
+	    if (timer == null)
+	        timer = GetComponent<Text>();
+	    _noTimer = timer == null;
 	    while (!_noTimer && _promo != null)
 	    {
             timer.text = (_promo.GetCountdown() >= 0)
