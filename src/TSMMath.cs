@@ -386,9 +386,8 @@ public class TSMMath
             }
             else
             {
-                // The affine matrix is returned transposed, unlike the perspective one, so callers
-                // receive different layouts depending on parallelCase.
-                return b.transpose;
+                // The affine matrix is returned in the same layout as the perspective one.
+                return b;
             }
     }
 }
