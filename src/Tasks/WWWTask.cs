@@ -31,9 +31,12 @@ namespace Tasks
 
 			if ("NO" == mark)
 			{
-				// Unlike the base class, this callback is invoked directly, not through the
-				// holder.
-				_onSuccessWithData(default(T));
+				// Unlike the base class, this callback is invoked directly, guarded by the
+				// holder check.
+				if (_holder.SafeCheck())
+				{
+					_onSuccessWithData(default(T));
+				}
 			}
 			else
 			{
