@@ -92,6 +92,7 @@ public class TouchesDebugger : MonoBehaviour
 				// the position seen in the latest Update.
 				dCatcher.fingerId = pe.pointerId;
 				dCatcher.originalPos = pe.position;
+				dCatcher.OnDragCalled -= OnDragHappened;
 				dCatcher.OnDragCalled += OnDragHappened;
 			}
 		}
