@@ -38,7 +38,10 @@ public class TowerCritEvent : AbstractCritWithEffect, ICritEvent
 			damageController.RemoveCritEvent(this);
 		}
 		  
-		turret.horizRotationSpeed *= speedMultipliers[index];
+		if (null != turret)
+		{
+			turret.horizRotationSpeed *= speedMultipliers[index];
+		}
 
 		if (damageEffect != null) {
 			var aimTarget = damageController.actor as IAimTarget;
