@@ -185,6 +185,13 @@ public class TutorialController : MonoBehaviour
 
         Game.Actor.PlayerActor.InstanceChangedEvent -= ChangeActor;
 
+        Game.Camera.CameraController.InstanceChangedEvent -= ChangeCamera;
+
+        if (LookCamera != null)
+        {
+            LookCamera.TransformChangeEvent -= RotateComplete;
+        }
+
         if (Game.Match.Match.instance != null)
         {
             Game.Match.Match.instance.MatchFinishedEvent -= GameOver;
