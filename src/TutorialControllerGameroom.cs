@@ -162,6 +162,13 @@ public class TutorialControllerGameroom : MonoBehaviour
 
         Game.Actor.PlayerActor.InstanceChangedEvent -= ChangeActor;
 
+        Game.Camera.CameraController.InstanceChangedEvent -= ChangeCamera;
+
+        if (LookCamera != null)
+        {
+            LookCamera.TransformChangeEvent -= RotateComplete;
+        }
+
         if (Game.Match.Match.instance != null)
         {
             Game.Match.Match.instance.MatchFinishedEvent -= GameOver;
