@@ -174,6 +174,7 @@ public class TutorialQuests : Service,
 		else
 		{
 			// The cache is rebuilt from the new list, so quests missing from it disappear.
+			bool hadCached = _cached.Count > 0;
 			_cached.Clear();
 			int questCount = 0;
 			foreach (var quest in quests)
@@ -197,6 +198,10 @@ public class TutorialQuests : Service,
 				// Triggers are removed when no quest has a tutorial; nothing here subscribes them
 				// again except Begin.
 				UnSubscribeFromTriggers();
+				if (hadCached && OnTutorialChanged != null)
+				{
+					OnTutorialChanged();
+				}
 			}
 		}
 	}
