@@ -54,7 +54,7 @@ namespace UI
 
         /// <summary>
         /// If stopped on the way back, the swapped endpoints are swapped again so that the restore
-        /// goes to the original position. The callback is then fired and cleared.
+        /// goes to the original position. The callback is then cleared and fired.
         /// </summary>
         public void Reset()
         {
@@ -65,8 +65,9 @@ namespace UI
 
             State = BaloonTweenStates.NotStarted;
             transform.position = _startTransformPosition;
-            OnFinished.SafeInvoke();
+            var onFinished = OnFinished;
             OnFinished = null;
+            onFinished.SafeInvoke();
         }
 
         public void Hide()
