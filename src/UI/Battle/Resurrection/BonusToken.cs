@@ -59,6 +59,7 @@ namespace UI.Battle.Resurrection
 
             MatchContext.MultiKillService.OnMultiKillHappened += OnKillStreak;
             PlayerActor.InstanceChangedEvent += OnActorChanged;
+            SubscribeToActor(PlayerActor.instance);
             gameObject.SetActive(true);
         }
 
