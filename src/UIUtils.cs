@@ -56,7 +56,7 @@ public static class UIUtils
     /// Matches only simple tags such as &lt;b&gt;, &lt;/i&gt;, &lt;color=#...&gt; or
     /// &lt;size=20&gt;; other angle-bracket text is left as is.
     /// </summary>
-    private const string RichTextRegexTemplate = @"<(\/|color|size|=\d+|=\w+|=#\d+|b|i)*>";
+    private const string RichTextRegexTemplate = @"<(\/|color|size|=\d+|=\w+|=#[0-9a-fA-F]+|b|i)*>";
     private const int _divisorSymbols = 3;
     private const int _withoutDivisionLimit = 10000;
 
