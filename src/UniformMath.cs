@@ -81,11 +81,11 @@ public class UniformMath
     {
         for (int i = 0; i < 3; ++i)
         {
-            // The else-if assumes min is no greater than max, which holds when both start at the
+            // Each bound is checked on its own, so the hull is correct whether both start at the
             // same point or at the float extremes.
             if (v[i] < min[i])
                 min[i] = v[i];
-            else if (v[i] > max[i])
+            if (v[i] > max[i])
             {
                 max[i] = v[i];
             }
@@ -145,7 +145,7 @@ public class UniformMath
         //计算新的方向,n_new计算最近矩形边，也就是位于左下角的可以放在场景下方
         UniformMath.calcUniformShadowMtx(B, out lightProj, out lightView, eyePos, lightDir, viewDir);
         lightProj = mR * lightProj;
-        Vector3 dirToLight = getLSProjViewDir(lightProj * lightView, worldCameraView, B, eyePos);
+        Vector3 dirToLight = getLSProjViewDir(lightProj * lightView, worldCameraView, B, viewDir);
         lightProj = UniformMath.look(Vector3.zero, dirToLight, Vector3.up) * lightProj; //就是转光源方向让，光更好对焦相机
         // Refits to the unit cube after the rotation, because the rotation changes the extent of
         // the bounds.
@@ -179,7 +179,7 @@ public class UniformMath
     public static Vector3 getLSProjViewDir(Matrix4x4 lightSpace, Matrix4x4 viewMatrix, List<Vector3> bodyLVS, Vector3 eyePos)
     {
         Vector3 nearP_ws = getNearCameraPoint_ws(viewMatrix, bodyLVS);
-        // The offset is the eye position taken as a vector; the difference below depends only on
+        // The offset is the view direction passed in as eyePos; the difference below depends only on
         // how lightSpace maps it.
         Vector3 next_nearP_ws = nearP_ws + eyePos;  // to world space
 
