@@ -31,6 +31,7 @@ namespace UnityEngine.UI
 			var verts = new System.Collections.Generic.List<UIVertex>();
 
 			vh.GetUIVertexStream(verts);
+			end = verts.Count;
 
 			// Each pass copies the vertices added so far and offsets the copies toward one corner.
 			ApplyShadow(verts, effectColor, start,  verts.Count, effectDistance.x * bestScale, effectDistance.y * bestScale);
@@ -46,6 +47,8 @@ namespace UnityEngine.UI
 			end		 = verts.Count;
 
 			ApplyShadow(verts, effectColor, start, verts.Count, -effectDistance.x * bestScale, -effectDistance.y * bestScale);
+			vh.Clear();
+			vh.AddUIVertexTriangleStream(verts);
 		}
 	}
 }
