@@ -104,7 +104,10 @@ namespace UnityEngine.UI
             yield return new WaitForEndOfFrame();
 
             float truncatingWidth = this.GetPixelAdjustedRect().width;
-            string textToWrite = text;
+            if (_originalText == null)
+                _originalText = text;
+            string textToWrite = _originalText;
+            base.text = textToWrite;
             float textwidth = preferredWidth;
             int roundedTruncatingWidth = Mathf.RoundToInt(truncatingWidth);
             if (Mathf.RoundToInt(textwidth) > roundedTruncatingWidth)
