@@ -183,9 +183,10 @@ public class UpgradeController : PausableController
 	/// </summary>
 	public bool IsUpgrading(IUpgradableItem efi)
 	{
-		if (_current == null) { return false; }
+		IUpgradableItem current = CurrentUpgrade;
+		if (current == null) { return false; }
 
-		return CurrentUpgrade.Id.Equals(efi.Id) && CurrentUpgrade.Level.Equals(efi.Level);
+		return current.Id.Equals(efi.Id) && current.Level.Equals(efi.Level);
 	}
 
 	/// <summary>
