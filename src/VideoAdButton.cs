@@ -71,7 +71,7 @@ public class VideoAdButton : MonoBehaviour, IMailSubscriber<VideoAdSettingsChang
 
 	private void Start()
 	{
-		// The label is set only here, so the minute values inside it do not follow later settings
+		// The label is also rebuilt in Refresh, so the minute values inside it follow later settings
 		// changes.
 		_availableText.text = GetLocalization();
 		Refresh();
@@ -89,6 +89,7 @@ public class VideoAdButton : MonoBehaviour, IMailSubscriber<VideoAdSettingsChang
 		// Read before the active check, so the cached settings stay current while the object is
 		// hidden.
 		_settings = MenuContext.VideoAdStateService.VideoAdSetting;
+		_availableText.text = GetLocalization();
 		
 		if (!gameObject.IsActive())
 		{
