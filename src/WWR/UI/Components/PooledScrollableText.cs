@@ -32,6 +32,17 @@ namespace WWR.UI.Components
 		{
 			var pararaphs = text.Split(new[]{'\n'});
 
+			if (_texts != null)
+			{
+				for (int i = 0; i < _texts.Length; i++)
+				{
+					if (_texts[i].Text != null)
+					{
+						ReleaseText(_texts[i].Text);
+					}
+				}
+			}
+
 			_texts = new TextItem[pararaphs.Length];
 			var offset = 0f;
 
@@ -60,8 +71,8 @@ namespace WWR.UI.Components
 			// full text even though few instances exist.
 			_contentsRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, offset);
 
-			// Only the top region is shown at first. Calling SetText again replaces _texts without
-			// releasing the old instances.
+			// Only the top region is shown at first. Calling SetText again releases the old
+			// instances before replacing _texts.
 			UpdateTextsVisibility(0);
 		}
 
