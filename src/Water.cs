@@ -193,6 +193,7 @@ public class Water : MonoBehaviour
 	MeshRenderer _meshRenderer;
 	Material _material;
 	Transform _transform;
+	bool _qualityAdjusted;
 
 	/// <summary>
 	/// Spans the altitude range the first three wave amplitudes can reach around the transform
@@ -276,9 +277,10 @@ public class Water : MonoBehaviour
 		_transform = base.transform;
 
 		//adjust quality to low-end devices
-		if( Application.isPlaying)
+		if( Application.isPlaying && !_qualityAdjusted)
 		{
-			switch (Shader.globalMaximumLOD)
+			_qualityAdjusted = true;
+			switch (Mathf.Min(Shader.globalMaximumLOD, 400))
 			{
 			case 400:
 				WaveCount = 4;
@@ -291,7 +293,7 @@ public class Water : MonoBehaviour
 				WaveCount = 3;
 				break;
                 
-			// Any LOD other than 400 or 300, including higher ones, falls to the lowest detail.
+			// Any LOD below 400 other than 300 falls to the lowest detail.
 			default:
 				MeshWidth = 10;
 				MeshHeight = 10;
@@ -300,11 +302,14 @@ public class Water : MonoBehaviour
 			}
 		}
 
-		// Update reads four waves every frame, so shorter arrays are padded; a padded slot only
-		// gets a wave when the array was exactly 3 long, so slots left empty would still be null.
+		// Update reads four waves every frame, so shorter arrays are padded; missing slots below
+		// index 3 get a flat wave, so no slot is left null.
 		if (VertexWaves.Length < 4)
 		{
+			int waveCount = VertexWaves.Length;
 			System.Array.Resize(ref VertexWaves, 4);
+			for (int i = waveCount; i < 3; i++)
+				VertexWaves[i] = new GerstnerWave(0f, 0f, 0f, 1f, 0f);
 			VertexWaves[3] = new GerstnerWave(40f, 0.3f, 0.25f, 1f, 0.25f);
 		}
 		
@@ -341,10 +346,12 @@ public class Water : MonoBehaviour
 	{
 		// Release mesh
 		_meshFilter.sharedMesh = null;
+		if (Application.isPlaying) Destroy(_mesh); else DestroyImmediate(_mesh);
 		_mesh = null;
 
 		// Release material
 		_meshRenderer.sharedMaterial = null;
+		if (Application.isPlaying) Destroy(_material); else DestroyImmediate(_material);
 		_material = null;
 	}
 
