@@ -132,6 +132,7 @@ public class WeaponLookPad : TouchPad, IWeaponControl, IDraggable, IMailSubscrib
         }
         else
         {
+            DragEvent -= OnDrag;
             DragEvent += OnDrag;
         }
 
