@@ -42,7 +42,7 @@ namespace ZENRIVAN.Auth
       Name = (string)data["name"] ?? Name;
       Email = (string)data["email"] ?? Email;
       // Throws UriFormatException if the photo value is not a valid absolute URI.
-      if (data["photo"] != null) PhotoUri = new Uri(data["photo"].ToString());
+      if (data["photo"] != null && data["photo"].Type != JTokenType.Null) PhotoUri = new Uri(data["photo"].ToString());
       // Only an object-valued credentials field replaces GpgsCredentials; GcCredentials is never
       // set here.
       var credentials = data["credentials"] as JObject;
