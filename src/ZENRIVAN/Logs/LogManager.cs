@@ -386,9 +386,10 @@ namespace ZENRIVAN.Logs
             {
                 if (Logger == null) return;
 
-                // Logger is not set to null here, so a later Initialize reuses the disposed
-                // instance instead of creating a new one.
+                // Logger is set to null here, so a later Initialize creates a new instance and
+                // re-attaches the exception hook.
                 Logger.Dispose();
+                Logger = null;
             }
         }
 
