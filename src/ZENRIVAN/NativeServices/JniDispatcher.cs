@@ -59,14 +59,23 @@ namespace ZENRIVAN.NativeServices
                         try
                         {
                             // The whole batch runs inside one attach/detach pair; actions enqueued
-                            // while it runs are drained in the same pass because Enqueue needs the
-                            // lock held here.
+                            // while it runs are drained in the same pass because the queue is
+                            // checked again under the lock after each action.
                             if (JniActionQueue.Count > 0)
                             {
                                 AndroidJNI.AttachCurrentThread();
                                 while (JniActionQueue.Count > 0)
                                 {
-                                    JniActionQueue.Dequeue()?.Invoke();
+                                    var next = JniActionQueue.Dequeue();
+                                    Monitor.Exit(JniDispatchMutex);
+                                    try
+                                    {
+                                        next?.Invoke();
+                                    }
+                                    finally
+                                    {
+                                        Monitor.Enter(JniDispatchMutex);
+                                    }
                                 }
 
                                 AndroidJNI.DetachCurrentThread();
