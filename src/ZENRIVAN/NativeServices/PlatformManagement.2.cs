@@ -145,7 +145,10 @@ namespace ZENRIVAN.NativeServices
 
                 for (var i = 0; i < intent.Length; i++)
                 {
-                    intent[i]?.Dispose();
+                    if (!launchOptions.ContainsValue(intent[i]))
+                    {
+                        intent[i]?.Dispose();
+                    }
                 }
 
                 if (launchOptions.ContainsKey("action"))
