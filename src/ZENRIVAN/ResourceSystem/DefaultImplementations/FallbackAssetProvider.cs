@@ -43,13 +43,20 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
             Common.LoadMode loadMode = Common.LoadMode.Default)
         {
             LoadAssetRequestWrapper<TAssetType> requestWrapper = null;
+            int attempt = 0;
             Action<AssetsProviderWithMemoryCache, OnResponse<TAssetType>> processRequest =
                 delegate(AssetsProviderWithMemoryCache provider, OnResponse<TAssetType> onLoadResponse)
                 {
                     try
                     {
+                        var currentAttempt = ++attempt;
                         var request = provider.LoadAsset(assetKey, referrer,
                             onLoadResponse, onProgress, priority, forceReferenceInfo, loadMode);
+                        // A retry started inside this call has already set the wrapper.
+                        if (currentAttempt != attempt)
+                        {
+                            return;
+                        }
                         // The first request creates the wrapper; a fallback retry swaps its inner
                         // request so the caller's returned object follows the new load.
                         if (requestWrapper == null)
@@ -94,6 +101,7 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
             ReferenceInfo forceReferenceInfo = null, Common.LoadMode loadMode = Common.LoadMode.Default)
         {
             var resultRequests = new List<LoadAssetRequest<TAssetType>>(assetKeys.Count);
+            int attempt = 0;
 
             Action<AssetsProviderWithMemoryCache, OnResponse> processRequest =
                 delegate(AssetsProviderWithMemoryCache provider, OnResponse onLoadResponse)
@@ -102,10 +110,15 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
                     {
                         // Cleared so a fallback retry replaces, not appends to, the main
                         // provider's requests in the list the caller holds.
+                        var currentAttempt = ++attempt;
                         resultRequests.Clear();
                         var requests = provider.LoadAssets<TAssetType>(assetKeys, referrer,
                             onLoadResponse, onProgress, priority, forceReferenceInfo, loadMode);
-                        resultRequests.AddRange(requests);
+                        // A retry started inside this call has already filled the list.
+                        if (currentAttempt == attempt)
+                        {
+                            resultRequests.AddRange(requests);
+                        }
                     }
                     catch (Exception e)
                     {
