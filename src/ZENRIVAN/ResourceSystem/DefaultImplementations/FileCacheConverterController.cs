@@ -145,8 +145,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		{
 			fieConverter = null;
 			string text = fileInfo.Path.ToLower();
-			// Patterns are sorted by ascending length, so the shortest matching prefix wins: with
-			// "ui" and "ui/icons", "ui/icons/x" uses the "ui" converter.
+			// Patterns are sorted by descending length, so the longest matching prefix wins: with
+			// "ui" and "ui/icons", "ui/icons/x" uses the "ui/icons" converter.
 			foreach (string current in this._sortedPathPatterns)
 			{
 				if (text.StartsWith(current))
@@ -160,7 +160,7 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		private void SortPathPatterns()
 		{
 			this._sortedPathPatterns.ListModifiedEventEnabled = false;
-			this._sortedPathPatterns.Sort((string val1, string val2) => val1.Length.CompareTo(val2.Length));
+			this._sortedPathPatterns.Sort((string val1, string val2) => val2.Length.CompareTo(val1.Length));
 			this._sortedPathPatterns.ListModifiedEventEnabled = true;
 		}
 	}
