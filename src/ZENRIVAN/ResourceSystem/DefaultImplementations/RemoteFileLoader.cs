@@ -139,8 +139,11 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
                     return;
             }
             // With 300 of 1200 bytes received this reports 0.25.
-            request.Progress.Invoke(e.BytesReceived*1f/e.TotalBytesToReceive);
-            request.BytesLeft = (e.TotalBytesToReceive - e.BytesReceived);
+            if (e.TotalBytesToReceive >= 0)
+            {
+                request.Progress.Invoke(e.BytesReceived*1f/e.TotalBytesToReceive);
+            }
+            request.BytesLeft = e.TotalBytesToReceive < 0 ? 0 : (e.TotalBytesToReceive - e.BytesReceived);
         }
 
         private void OnDownloadFileComplete(object sender, AsyncCompletedEventArgs eventArgs)
@@ -178,10 +181,22 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
                 }
             }
 
-            // Retries reuse the same WebClient and its dictionary entry.
+            // Retries after a failed download reuse the same WebClient and its dictionary entry;
+            // after a failed move the request, already removed, is queued again.
             if (request.AttemptsLeft > 0)
             {
-                DownloadFile(request);
+                if (ok)
+                {
+                    lock (_lock)
+                    {
+                        _queue.Enqueue(request);
+                    }
+                    LoadNextRequest();
+                }
+                else
+                {
+                    DownloadFile(request);
+                }
             }
             else
             {
