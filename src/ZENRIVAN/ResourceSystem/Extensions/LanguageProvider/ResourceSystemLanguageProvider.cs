@@ -243,7 +243,7 @@ namespace ZENRIVAN.ResourceSystem.Extensions.LanguageProvider
                 try
                 {
                     var uri = new Uri(host);
-                    hostBuilder = new UriBuilder(uri.Scheme, uri.Host);
+                    hostBuilder = new UriBuilder(uri.Scheme, uri.Host, uri.IsDefaultPort ? -1 : uri.Port);
                 }
                 catch (Exception e)
                 {
@@ -258,7 +258,10 @@ namespace ZENRIVAN.ResourceSystem.Extensions.LanguageProvider
                     try
                     {
                         var uri = new Uri(language.DownloadUrl, UriKind.RelativeOrAbsolute);
-                        hostBuilder.Path = uri.IsAbsoluteUri ? uri.PathAndQuery : uri.OriginalString;
+                        var pathAndQuery = uri.IsAbsoluteUri ? uri.PathAndQuery : uri.OriginalString;
+                        var queryIndex = pathAndQuery.IndexOf('?');
+                        hostBuilder.Path = queryIndex < 0 ? pathAndQuery : pathAndQuery.Substring(0, queryIndex);
+                        hostBuilder.Query = queryIndex < 0 ? string.Empty : pathAndQuery.Substring(queryIndex + 1);
                         language.DownloadUrl = hostBuilder.ToString();
                     }
                     catch (Exception e)
