@@ -17,12 +17,32 @@ namespace ZENRIVAN.ResourceSystem.Implementation
 
         public static bool IsInitialized { get; private set; }
 
+        private static readonly object InitLock = new object();
+        private static bool _isInitializing;
+        private static System.Action _pendingCallbacks;
+
         /// <summary>
-        /// Unless forced, a second call completes immediately without rebuilding anything.
+        /// Unless forced, a call after initialization completes immediately without rebuilding anything;
+        /// calls made while initialization runs complete when it finishes.
         /// </summary>
         public static void InitResourceSystem(System.Action onComplete, bool forceReinitialize = false)
         {
-            if (IsInitialized && !forceReinitialize)
+            bool startInit;
+            lock (InitLock)
+            {
+                if (_isInitializing)
+                {
+                    _pendingCallbacks += onComplete;
+                    return;
+                }
+                startInit = !IsInitialized || forceReinitialize;
+                if (startInit)
+                {
+                    _isInitializing = true;
+                    IsInitialized = false;
+                }
+            }
+            if (!startInit)
             {
                 onComplete.Invoke();
                 return;
@@ -59,9 +79,20 @@ namespace ZENRIVAN.ResourceSystem.Implementation
             {
                 FileCache.Initialize(true);
 
-                IsInitialized = true;
+                System.Action pending;
+                lock (InitLock)
+                {
+                    IsInitialized = true;
+                    _isInitializing = false;
+                    pending = _pendingCallbacks;
+                    _pendingCallbacks = null;
+                }
 
                 onComplete.Invoke();
+                if (pending != null)
+                {
+                    pending.Invoke();
+                }
             }).Start();            
         }
 
