@@ -28,18 +28,21 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
         public LoadAssetRequest<TResourceType> InnerRequest { get; private set; }
         #region events
 
+        private Action _completed;
+
         /// <summary>
-        /// Handlers go on the inner request only, so they are lost if the inner request is replaced
-        /// after subscribing.
+        /// Handlers go on the inner request and are moved along when the inner request is replaced.
         /// </summary>
         public override event Action Completed
         {
             add
             {
+                _completed += value;
                 InnerRequest.Completed += value;
             }
             remove
             {
+                _completed -= value;
                 InnerRequest.Completed -= value;
             }
         }
@@ -118,10 +121,15 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
         }
 
         /// <summary>
-        /// Existing event subscribers are not moved to the new request.
+        /// Existing Completed subscribers are moved to the new request; other event subscribers are not.
         /// </summary>
         public void SetInnerRequest(LoadAssetRequest<TResourceType> loadAssetRequest)
         {
+            if (_completed != null)
+            {
+                InnerRequest.Completed -= _completed;
+                loadAssetRequest.Completed += _completed;
+            }
             InnerRequest = loadAssetRequest;
         }
         #endregion
