@@ -138,9 +138,9 @@ namespace Tasks
 		    else
 		    {
 			    var error = (BattleMechs.Client.Message.ErrorMessage)Deserialize<BattleMechs.Client.Message.ErrorMessage>(Www.text);
-			    // A code that ResponseError does not define keeps the default value.
+			    // An unreadable body, or a code that ResponseError does not define, keeps the default value.
 			    var enumType = default(BattleMechs.Client.Message.ResponseError);
-			    if (Enum.IsDefined(typeof(BattleMechs.Client.Message.ResponseError), error.code))
+			    if (error != null && error.code != null && Enum.IsDefined(typeof(BattleMechs.Client.Message.ResponseError), error.code))
 				    enumType = (BattleMechs.Client.Message.ResponseError)Enum.Parse(typeof(BattleMechs.Client.Message.ResponseError), error.code);
 
                 CallOnError(200, enumType, error);
