@@ -126,6 +126,18 @@ namespace Tests.Messages
 		}
 
 		[Fact]
+		public void OkReplyToARequestWithoutDataWhoseBodyIsNoErrorMessageReachesTheErrorPath()
+		{
+			RestServer.Reply("offer/mark-as-read", new BattleMechs.Client.Message.Offer.OfferListMessage());
+
+			ResponseError? failed = null;
+			new OfferResource().MarkAsRead(null, null, _ => { }, (status, code, message) => failed = code);
+
+			Assert.True(RestServer.RunUntil(() => failed != null), "no answer from the server");
+			Assert.Equal(ResponseError.DEFAULT, failed);
+		}
+
+		[Fact]
 		public void ReplyNotSignedWithTheBuildKeyIsRejected()
 		{
 			RestServer.Reply("gacha/container/list/forged-fest", new GachaClientSettings());
