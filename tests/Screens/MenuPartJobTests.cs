@@ -221,6 +221,14 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => popup.State == MVCS.View.Upgrade.UpgradePopupState.MaxedOut), Log);
 			Tests.Menu.PopupJobTests.Click(popup, "OnHideButtonClick");
 			Assert.True(RunUntil(() => popup == null), Log);
+
+			// Asked for with the level before, as the quick panel does once it skipped an upgrade: the
+			// popup plays the level up to the new level.
+			popup = (MVCS.View.Upgrade.UpgradePopup)Tests.Menu.PopupJobTests.Opened("upgrade", () => { MenuContext.UpgradeController.Upgrade(Player.garage.GetMechInfoById("m4").ClonePrevLevel(), "Hangar/quick_panel", true); return null; });
+			Assert.Equal(MVCS.View.Upgrade.UpgradePopupState.LevelUp, popup.State);
+			Assert.True(RunUntil(() => popup.State == MVCS.View.Upgrade.UpgradePopupState.MaxedOut && popup.Item.Level == 2 && label("_levelUpText") == "2", 1500), Log);
+			Tests.Menu.PopupJobTests.Click(popup, "OnHideButtonClick");
+			Assert.True(RunUntil(() => popup == null), Log);
 		}
 
 		// The garage's promo button, with the birthday offer on, opens the bank of its promo rows.
