@@ -356,6 +356,10 @@ namespace Tests.Screens
 			Tests.Menu.PopupJobTests.Click(reward, "#confirmButton");
 			Assert.True(RunUntil(() => reward == null && named(view, "#roll-button").Length == 1), Log);
 			Assert.Equal("", Exceptions(from));
+			// Its reset's popup, whose reset request fails, closes.
+			var reset = Tests.Menu.PopupJobTests.Opened("reset", () => { Assert.True(EventSystem.Click(named(view, "#resetMainAvailableButton")[0].gameObject)); return null; });
+			Assert.True(EventSystem.Click(named(reset, "#refreshButton")[0].gameObject));
+			Assert.True(RunUntil(() => reset == null), Log);
 			Input.PressKey(KeyCode.Escape);
 			Assert.True(RunUntil(() => Showing(Screen.LotteryList)), Log);
 			Input.PressKey(KeyCode.Escape);
