@@ -55,5 +55,19 @@ namespace Tests.Battle
             var candidates = new List<Vector2> { new Vector2(1f, 1f), new Vector2(5f, -5f), new Vector2(0f, 2f) };
             Assert.Equal(new Vector2(5f, -5f), diagonal.maxPointToLine(candidates));
         }
+
+        // Points whose coordinates keep falling still span the fit: the first lands on the cube's
+        // upper faces, the last on its lower ones (z is flipped by the fit).
+        [Fact]
+        public void TheShadowFitMapsFallingPointsOntoTheUnitCube()
+        {
+            var points = new List<Vector3> { new Vector3(4f, 3f, 2f), new Vector3(2f, 1f, 0f), new Vector3(0f, -1f, -2f) };
+            Matrix4x4 fit = UniformMath.transformToUnitCube(Matrix4x4.identity, ref points);
+
+            Vector3 first = UniformMath.mulHomogenPoint(fit, points[0]);
+            Vector3 last = UniformMath.mulHomogenPoint(fit, points[2]);
+            Assert.Equal(new[] { 1f, 1f, -1f }, new[] { first.x, first.y, first.z });
+            Assert.Equal(new[] { -1f, -1f, 1f }, new[] { last.x, last.y, last.z });
+        }
     }
 }
