@@ -8,6 +8,9 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
 	/// </summary>
 	public class LoadSceneRequestWrapper : LoadSceneRequest
 	{
+		private Action completed;
+		private Action canceled;
+		private Action<RequestPriority> priorityChanged;
 		public LoadSceneRequest InnerRequest
 		{
 			get;
@@ -17,10 +20,12 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
 		{
 			add
 			{
+				this.completed += value;
 				this.InnerRequest.Completed += value;
 			}
 			remove
 			{
+				this.completed -= value;
 				this.InnerRequest.Completed -= value;
 			}
 		}
@@ -28,10 +33,12 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
 		{
 			add
 			{
+				this.canceled += value;
 				this.InnerRequest.Canceled += value;
 			}
 			remove
 			{
+				this.canceled -= value;
 				this.InnerRequest.Canceled -= value;
 			}
 		}
@@ -39,10 +46,12 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
 		{
 			add
 			{
+				this.priorityChanged += value;
 				this.InnerRequest.PriorityChanged += value;
 			}
 			remove
 			{
+				this.priorityChanged -= value;
 				this.InnerRequest.PriorityChanged -= value;
 			}
 		}
@@ -135,10 +144,35 @@ namespace ZENRIVAN.ResourceSystem.ResourceProviders.AssetsProvider
 			this.InnerRequest.Cancel();
 		}
 		/// <summary>
-		/// Handlers added earlier stay on the old inner request; they are not moved to the new one.
+		/// Event handlers subscribed through this wrapper are moved to the new inner request.
 		/// </summary>
 		public void SetInnerRequest(LoadSceneRequest loadSceneRequest)
 		{
+			LoadSceneRequest previous = this.InnerRequest;
+			if (this.completed != null)
+			{
+				foreach (Delegate handler in this.completed.GetInvocationList())
+				{
+					previous.Completed -= (Action)handler;
+					loadSceneRequest.Completed += (Action)handler;
+				}
+			}
+			if (this.canceled != null)
+			{
+				foreach (Delegate handler in this.canceled.GetInvocationList())
+				{
+					previous.Canceled -= (Action)handler;
+					loadSceneRequest.Canceled += (Action)handler;
+				}
+			}
+			if (this.priorityChanged != null)
+			{
+				foreach (Delegate handler in this.priorityChanged.GetInvocationList())
+				{
+					previous.PriorityChanged -= (Action<RequestPriority>)handler;
+					loadSceneRequest.PriorityChanged += (Action<RequestPriority>)handler;
+				}
+			}
 			this.InnerRequest = loadSceneRequest;
 		}
 	}
