@@ -203,18 +203,27 @@ namespace Tests.Start
 			var provider = NewProvider(resourceSystem);
 			CustomLoadableContent content;
 			ObjectResponse<Note> downloaded = null;
+			SimpleResponse refused = null;
 			using (var server = GameServer.StandInServer.Start(replies, "key"))
 			{
 				content = new CustomLoadableContent("greeting", server.ApiUrl + "/texts/greeting", "v1");
 				Assert.False(provider.IsInCache(content));
 				resourceSystem.LoadExternal<Note>(content, r => downloaded = r);
 				RunUntil(() => downloaded != null);
+				// A download whose place is taken by a folder cannot land: after its attempts it
+				// still answers, with the error.
+				string taken = Path.Combine(_folder, "taken");
+				Directory.CreateDirectory(taken);
+				new RemoteFileLoader().LoadFile(server.ApiUrl + "/texts/greeting", taken, progress => { }, r => refused = r);
+				RunUntil(() => refused != null);
 			}
 
 			Assert.NotNull(downloaded);
 			Assert.True(downloaded.Success, downloaded.Error == null ? null : downloaded.Error.ToString());
 			Assert.Equal("hello over the wire", downloaded.Object.Text);
 			Assert.True(provider.IsInCache(content));
+			Assert.NotNull(refused);
+			Assert.True(refused.HasErrors);
 		}
 
 		// Progress events arrive on pool threads in any order: one may come after its download's
