@@ -131,19 +131,27 @@ namespace Tests.Start
 			return content;
 		}
 
+		// A resource system that downloads into a cache kept in the folder given.
+		private static ZENRIVAN.ResourceSystem.ResourceSystem Downloading(string cacheFolder, out ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache cache)
+		{
+			cache = new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache(cacheFolder, UnityEngine.ThreadPriority.Normal,
+				ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache.FileCacheMode.ReadWrite);
+			cache.Initialize(false);
+			var resourceSystem = new ZENRIVAN.ResourceSystem.ResourceSystem(4);
+			resourceSystem.Bind(new ZENRIVAN.ResourceSystem.ResourceProviders.ExternalResourceProvider.ExternalResourceProvider(
+				new ZENRIVAN.ResourceSystem.DefaultImplementations.RemoteFileLoader(), cache,
+				new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCacheFileInfoProvider()));
+			return resourceSystem;
+		}
+
 		[Fact]
 		public void ALanguageIsFoundWhateverItsCaseAndTheDefaultProviderServesWhatTheMainCannot()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "start-loc-" + Guid.NewGuid().ToString("N"));
 			try
 			{
-				var cache = new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache(folder, UnityEngine.ThreadPriority.Normal,
-					ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache.FileCacheMode.ReadWrite);
-				cache.Initialize(false);
-				var resourceSystem = new ZENRIVAN.ResourceSystem.ResourceSystem(4);
-				resourceSystem.Bind(new ZENRIVAN.ResourceSystem.ResourceProviders.ExternalResourceProvider.ExternalResourceProvider(
-					new ZENRIVAN.ResourceSystem.DefaultImplementations.RemoteFileLoader(), cache,
-					new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCacheFileInfoProvider()));
+				ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache cache;
+				var resourceSystem = Downloading(folder, out cache);
 				var languages = new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.FallbackResourceSystemLanguageProvider(resourceSystem,
 					new ZENRIVAN.ResourceSystem.JSONResourceCreator<ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.LocalizationManifest>(new Newtonsoft.Json.JsonSerializerSettings()),
 					new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.Implementations.POEditorLocalizationCreator());
@@ -179,6 +187,47 @@ namespace Tests.Start
 				Assert.True(table.Success, table.Error == null ? null : table.Error.ToString());
 				Assert.Equal("Hallo", table.Object["greeting"]);
 				Assert.Equal("De", failedLanguage);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ALanguagesTableIsDownloadedFromTheManifestsHostKeepingItsPortAndItsOwnQuery()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "start-loc-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				ZENRIVAN.ResourceSystem.DefaultImplementations.FileCache cache;
+				var resourceSystem = Downloading(Path.Combine(folder, "cache"), out cache);
+				var languages = new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.ResourceSystemLanguageProvider(resourceSystem,
+					new ZENRIVAN.ResourceSystem.JSONResourceCreator<ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.LocalizationManifest>(new Newtonsoft.Json.JsonSerializerSettings()),
+					new ZENRIVAN.ResourceSystem.Extensions.LanguageProvider.Implementations.POEditorLocalizationCreator());
+				// The manifest's own host serves the tables it lists (on the server's port); German's
+				// path carries its version as a query.
+				string replies = Path.Combine(folder, "replies");
+				Directory.CreateDirectory(Path.Combine(replies, "texts"));
+				File.WriteAllText(Path.Combine(replies, "texts", "de.xml"), "msgid \"greeting\"\nmsgstr \"Hallo\"\n");
+				ObjectResponse<LocalizationTable> table = null;
+				using (var server = GameServer.StandInServer.Start(replies, "key"))
+				{
+					var manifest = new CustomLoadableContent("serverManifest", server.ApiUrl + "/loc/manifest?hashCode=m1", "m1");
+					string file = Path.Combine(folder, Guid.NewGuid().ToString("N"));
+					File.WriteAllText(file, "{\"de\":{\"language\":\"de\",\"downloadUrl\":\"/texts/de?v=2\",\"versionCode\":\"d2\"}}");
+					cache.Add(file, new ZENRIVAN.ResourceSystem.DefaultImplementations.FileCacheFileInfoProvider().GetFileInfo(manifest));
+					SimpleResponse initialized = null;
+					languages.Initialize(manifest, r => initialized = r);
+					ResourceSystemTests.RunUntil(() => initialized != null);
+					Assert.True(initialized.Success, initialized.Error == null ? null : initialized.Error.ToString());
+
+					languages.LoadLocalization("de", r => table = r);
+					ResourceSystemTests.RunUntil(() => table != null);
+				}
+
+				Assert.True(table.Success, table.Error == null ? null : table.Error.ToString());
+				Assert.Equal("Hallo", table.Object["greeting"]);
 			}
 			finally
 			{
