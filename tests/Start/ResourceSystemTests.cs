@@ -101,6 +101,22 @@ namespace Tests.Start
 			Assert.True(provider.IsInCache(content));
 		}
 
+		// Two parts of the start ask for the resource system at once: the second waits for the
+		// first's to be ready and gets the same one.
+		[Fact]
+		public void AStartAskedForAgainWhileItRunsCompletesWithTheSameResourceSystemOnceReady()
+		{
+			bool first = false, second = false, firstReadyBeforeSecond = false;
+			RSHelper.InitResourceSystem(() => first = true, true);
+			RS resourceSystem = RSHelper.ResourceSystem;
+			RSHelper.InitResourceSystem(() => { firstReadyBeforeSecond = first; second = true; });
+			RunUntil(() => first && second);
+
+			Assert.True(first && second);
+			Assert.True(firstReadyBeforeSecond);
+			Assert.Same(resourceSystem, RSHelper.ResourceSystem);
+		}
+
 		private ExternalResourceProvider NewProvider(RS resourceSystem)
 		{
 			var cache = new FileCache(_folder, UnityEngine.ThreadPriority.Normal, FileCache.FileCacheMode.ReadWrite);
