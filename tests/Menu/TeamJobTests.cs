@@ -88,7 +88,8 @@ namespace Tests.Menu
 		}
 
 		// Over the hangar server: a squad and a duel, each still in the game that just ended; the
-		// squad's rejoin and leave go through, the duel's rejoin is refused.
+		// squad's rejoin and leave go through, the duel's rejoin is refused. The squad's get gives
+		// a squad no longer in a game, the player's slot still in one.
 		private static void SquadAndDuelReplies()
 		{
 			var inGame = new BattleMechs.Client.Api.V1.Matchmaking2.GameRoomInfo { GameId = "game-1" };
@@ -103,6 +104,13 @@ namespace Tests.Menu
 			});
 			ReplyHangar("squads-v2/rejoin-after-battle", "");
 			ReplyHangar("squads-v2/leave", "");
+			ReplyHangar("squads-v2/get", new Squads.GetSquadResponse
+			{
+				State = new Squads.Squad
+				{
+					Slots = new System.Collections.Generic.List<Squads.Squad.Slot> { new Squads.Squad.OnlineMember { PlayerId = "standin-player-1", InGame = true } },
+				},
+			});
 			ReplyHangar("v1/duels/create", new Duels.CreateDuelResponse
 			{
 				DuelId = "duel-1",
@@ -154,6 +162,34 @@ namespace Tests.Menu
 
 			squads.Leave();
 			Assert.False(squads.HasActive);
+		}
+
+		// A squad saved before a restart, with the game the player was in, is joined again: its
+		// rejoin after that battle sends the saved game, and its screen shows, whose leave button
+		// leaves it (the hangar connection is made again).
+		[AppJob]
+		public void ASquadSavedBeforeARestartIsJoinedAgainAndRejoinsItsSavedGame()
+		{
+			BootMenu();
+			var screens = MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			string route = GameServer.StandInServer.HangarPrefix + "squads-v2/rejoin-after-battle";
+			AppJobs.Host.Server.Received.TryRemove(route, out _);
+			UnityEngine.PlayerPrefs.SetString(SquadManager._lastSquadIdKey, "squad-2");
+			UnityEngine.PlayerPrefs.SetString(SquadManager._lastGameIdKey + "squad-2", "game-2");
+			RejoinResult? result = null;
+
+			PlayerContext.SquadManager.RejoinAfterReboot(x => result = x);
+
+			Assert.True(RunUntil(() => result != null), Log);
+			Assert.Equal(RejoinResult.Success, result);
+			byte[] sent = null;
+			Assert.True(RunUntil(() => AppJobs.Host.Server.Received.TryGetValue(route, out sent)), Log);
+			Assert.Equal("game-2", ProtoBuf.Serializer.Deserialize<Squads.RejoinSquadAfterBattleRequest>(new MemoryStream(sent)).GameId);
+
+			Assert.True(RunUntil(() => !screens.InTransition && screens.GetCurrentScreenType() == GameUI.ScreensManager.Screens.Squad), Log);
+			screens.currentScreen.GetComponentInChildren<SquadUI>().OnLeaveSquadButtonClick();
+			Assert.False(SquadManager.HasActiveSquad);
+			Assert.True(RunUntil(() => !ApplicationContext.HangarClient.Connected) && RunUntil(() => ApplicationContext.HangarClient.Connected), Log);
 		}
 
 		[AppJob]
