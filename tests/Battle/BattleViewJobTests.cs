@@ -267,26 +267,55 @@ namespace Tests.Battle
 			}
 		}
 
-		// A new player's match teaches moving, turning and shooting, showing each step's hint, and
-		// its board goes once the player has done the last.
-		[AppJob]
-		public void TheTutorialShowsEachStepsHintAndHidesAfterTheLast()
+		// A new player's match with the player's mech spawned, its tutorial moved on from the moving
+		// step to the turning one.
+		private TutorialController TutorialAtItsTurningStep(out UnityEngine.UI.Text hint)
 		{
 			NewMatch();
 			MatchContext.SpawnService.SlotSelected(0);
 			Assert.True(RunUntil(() => PlayerActor.instance is Mech), Log);
 			var tutorial = UnityEngine.Object.FindObjectOfType<TutorialController>();
-			var hint = tutorial.transform.Find("_hint").GetComponent<UnityEngine.UI.Text>();
-			Assert.True(RunUntil(() => hint.text == "COMBAT/TUTOR_MOVE"), Log);
-
+			var text = tutorial.transform.Find("_hint").GetComponent<UnityEngine.UI.Text>();
+			Assert.True(RunUntil(() => text.text == "COMBAT/TUTOR_MOVE"), Log);
 			((Mech)PlayerActor.instance).transform.position += new Vector3(0, 0, 6);
-			Assert.True(RunUntil(() => hint.text == "COMBAT/TUTOR_ROTATE"), Log);
+			Assert.True(RunUntil(() => text.text == "COMBAT/TUTOR_ROTATE"), Log);
+			hint = text;
+			return tutorial;
+		}
+
+		// A new player's match teaches moving, turning and shooting, showing each step's hint, and
+		// its board goes once the player has done the last.
+		[AppJob]
+		public void TheTutorialShowsEachStepsHintAndHidesAfterTheLast()
+		{
+			UnityEngine.UI.Text hint;
+			var tutorial = TutorialAtItsTurningStep(out hint);
 			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw += 90;
 			Assert.True(RunUntil(() => hint.text == "COMBAT/TUTOR_SHOOT"), Log);
 			GameObject fire = UnityEngine.Object.FindObjectOfType<WeaponLookPad>().transform.Find("_fireAllBtn").gameObject;
 			var press = EventSystem.PointerDown(fire);
 			Assert.True(RunUntil(() => tutorial == null), Log);
 			EventSystem.PointerUp(press, fire);
+		}
+
+		// A new player's mech destroyed at the tutorial's turning step ends the tutorial, whose board
+		// goes; the camera turned afterwards reaches no step of it.
+		[AppJob]
+		public void AMechDestroyedAtTheTutorialsTurningStepEndsItAndTheCamerasTurnReachesNoStep()
+		{
+			UnityEngine.UI.Text hint;
+			var tutorial = TutorialAtItsTurningStep(out hint);
+			// The step's first frames pass.
+			for (int frame = 0; frame < 5; frame++)
+				EngineLoop.Step();
+			int from = AppJobs.Host.Log.Count;
+
+			Kill(PlayerActor.instance);
+			Assert.True(RunUntil(() => tutorial == null), Log);
+			((Game.Camera.ThirdPersonCameraController)Game.Camera.CameraController.instance).yaw += 90;
+			EngineLoop.Step();
+
+			Assert.DoesNotContain(AppJobs.Host.Log.Skip(from), line => line.StartsWith("Exception"));
 		}
 
 		// What the shadow renderer does with the cameras the mails give it: whether a picture's
