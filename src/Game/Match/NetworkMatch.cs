@@ -195,7 +195,8 @@ namespace Game.Match
         {
             // Reuses an existing PhotonView if there is one. A fixed id at the top of the range
             // keeps the match view at the same id on every client, so RPCs on it line up.
-            PhotonView = gameObject.GetComponent<PhotonView>() ?? gameObject.AddComponent<PhotonView>();
+            PhotonView view = gameObject.GetComponent<PhotonView>();
+            PhotonView = view != null ? view : gameObject.AddComponent<PhotonView>();
 
             PhotonView.VersioningSupported = false;
 
