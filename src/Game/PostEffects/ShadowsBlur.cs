@@ -56,7 +56,9 @@ namespace Game.PostEffects
 				return;
 
 			// Reuses an existing callback component so handlers are not duplicated across calls.
-			CameraPostRenderCallback pc = ScreenShadowsCamera.GetComponent<CameraPostRenderCallback>() ?? ScreenShadowsCamera.gameObject.AddComponent<CameraPostRenderCallback>();
+			CameraPostRenderCallback pc = ScreenShadowsCamera.GetComponent<CameraPostRenderCallback>();
+			if (pc == null)
+				pc = ScreenShadowsCamera.gameObject.AddComponent<CameraPostRenderCallback>();
 			ScreenShadowsCamera.gameObject.SetActive(real);
 			if (_isRealtime)
 				pc.OnCameraPostRender = OnScreenShadowsCameraPostRender;
