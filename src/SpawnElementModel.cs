@@ -18,6 +18,7 @@ public class SpawnElementModel : ISpawnElementModel, IDisposable
 
 	private readonly SpawnElementView _spawnElementView;
 	private readonly int _slot;
+	private readonly IDisposable _currencyListener;
 
 	private MechDataWrapper _wrapper;
 	private SpawnElementType _type;
@@ -31,8 +32,8 @@ public class SpawnElementModel : ISpawnElementModel, IDisposable
 		_spawnElementView.ClickEvent += MarkSlotAsSelected;
 
 		PlayerActor.InstanceChangedEvent += PlayerActorOnInstanceChangedEvent;
-		// The subscription is disposed together with the view, not in Dispose.
-		MatchContext.ResurrectionService.OnResurrectionCurrencyCountChanged.MapListener(OnResurrectionCurrencyCountChanged)
+		// The subscription is disposed in Dispose, or together with the view.
+		_currencyListener = MatchContext.ResurrectionService.OnResurrectionCurrencyCountChanged.MapListener(OnResurrectionCurrencyCountChanged)
 			.DisposeWith(spawnElementView);
 	}
 
@@ -53,6 +54,7 @@ public class SpawnElementModel : ISpawnElementModel, IDisposable
 	{
 		_spawnElementView.ClickEvent -= MarkSlotAsSelected;
 		PlayerActor.InstanceChangedEvent -= PlayerActorOnInstanceChangedEvent;
+		_currencyListener.Dispose();
 	}
 
 	private void SetState(SpawnElementState newState)
