@@ -253,9 +253,11 @@ namespace Tests.Social
 
 		// The clan settings the left panel's button opens to the player of the role in a clan; its edit
 		// widgets and the left panel's show as the role may edit or not.
-		private static GameUI.Window Settings(string role, bool editable)
+		private static GameUI.Window Settings(string role, bool editable, int minRating = 0)
 		{
-			var screen = SocialListJobTests.ClanScreen(new GetClanDetailsResponse { Clan = Clan(14, "", role, "p1") });
+			ClanWithParticipants clan = Clan(14, "", role, "p1");
+			clan.CandidateMinimalRating = minRating;
+			var screen = SocialListJobTests.ClanScreen(new GetClanDetailsResponse { Clan = clan });
 			MyClanLeftPanel panel = null;
 			Assert.True(RunUntil(() => (panel = screen.GetComponentInChildren<MyClanLeftPanel>()) != null), Log);
 			GameUI.Window settings = Click.Opened("clan settings", () => { Click.Click(panel, "_button._button"); return null; });
@@ -265,13 +267,14 @@ namespace Tests.Social
 		}
 
 		// The clan's edit widgets, on the left panel and in the settings, show for its owner; the owner's
-		// motto, typed in its popup, is checked as the typing ends.
+		// motto, typed in its popup, is checked as the typing ends, and a minimum rating typed as no
+		// number keeps the clan's, which the popup's OK leaves unchanged.
 		[AppJob]
 		public void TheClansEditWidgetsShowForItsOwnerAndTheMottoIsCheckedAsItsTypingEnds()
 		{
 			BootMenu();
 			ReplyHangar("v1/clan/validate_properties", new ValidateClanPropertiesResponse { SloganValidationResult = ClanValidationResult.OFFENSIVE });
-			var settings = Settings("clan.owner", true);
+			var settings = Settings("clan.owner", true, 1200);
 
 			var motto = Click.Opened("motto", () => { Click.Click(settings, "_editMotto.EditButton"); return null; });
 			var field = motto.GetComponentInChildren<UnityEngine.UI.InputField>();
@@ -280,6 +283,15 @@ namespace Tests.Social
 			field.DeactivateInputField();
 			Assert.True(RunUntil(() => motto.transform.Find("_inputText/ErrorText").GetComponent<UnityEngine.UI.Text>().text == Game.Localization.Localization.GetText("clan/error_motto_forbidden", false)), Log);
 			motto.Close();
+
+			var rating = Click.Opened("minimum rating", () => { Click.Click(settings, "_editMinRating.EditButton"); return null; });
+			var ratingField = rating.GetComponentInChildren<UnityEngine.UI.InputField>();
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(ratingField.gameObject));
+			ratingField.text = "abc";
+			ratingField.DeactivateInputField();
+			Assert.Equal("1200", ratingField.text);
+			Click.Click(rating, "OnOKButtonClick");
+			Assert.True(RunUntil(() => rating == null), Log);
 			settings.Close();
 		}
 
