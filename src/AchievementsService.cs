@@ -363,7 +363,10 @@ public class AchievementsService : Service, IMailSubscriber<ZoneCaptured>, IMail
 		if (matchStorageService.LastMatchInfo.matchResult != null)
 		{
 			var teamLines = MatchUIUtils.GetTeamMemberScoreLines(matchStorageService.LastMatchInfo);
-			teamLines.TryGetValue(matchStorageService.LastMatchInfo.playerTeamId, out scoreLines);
+			if (teamLines != null)
+			{
+				teamLines.TryGetValue(matchStorageService.LastMatchInfo.playerTeamId, out scoreLines);
+			}
 		}
 
 		if (scoreLines != null)
