@@ -197,8 +197,10 @@ namespace Game.Snapshot {
             _FFAEnemyNumberCell.TrySetActive(MatchUIUtils.FFAShowEnemyNumbers());
 
             List<ScoreLineMessage> allScoreLines = new List<ScoreLineMessage>();
-            foreach (string teamId in MatchUIUtils.GetTeamMemberScoreLines(_matchInfo).Keys) {
-                allScoreLines.AddRange(MatchUIUtils.GetTeamMemberScoreLines(_matchInfo)[teamId]);
+            if (_matchInfo.matchResult.scores != null) {
+                foreach (string teamId in MatchUIUtils.GetTeamMemberScoreLines(_matchInfo).Keys) {
+                    allScoreLines.AddRange(MatchUIUtils.GetTeamMemberScoreLines(_matchInfo)[teamId]);
+                }
             }
             
             allScoreLines.Sort(MatchUIUtils.BattleResultSortRules);
