@@ -391,6 +391,7 @@ namespace GameUI
                 {
                     _leaguePanel.SetActive(true);
                     _legendaryPoints.text = leagueData.LegendaryTrophies.ToString();
+                    _legendaryPoints.gameObject.transform.parent.gameObject.SetActive(true);
                     _leagueArt.SetDivisionNumber(-1);
                     _points.gameObject.transform.parent.gameObject.SetActive(false);
                     _divider.SetActive(false);
@@ -403,6 +404,9 @@ namespace GameUI
             _leagueArt.SetDivision(leagueData.Division);
             _legendaryPoints.text = leagueData.LegendaryTrophies.ToString();
 
+            _points.gameObject.transform.parent.gameObject.SetActive(true);
+            _legendaryPoints.gameObject.transform.parent.gameObject.SetActive(true);
+            _divider.SetActive(true);
             // With no legendary trophies the legendary row and its divider are hidden, leaving
             // only the division points.
             if (leagueData.LegendaryTrophies <= 0)
