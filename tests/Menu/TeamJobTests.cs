@@ -157,6 +157,13 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => created), Log);
 			Assert.True(squads.HasActive);
 
+			// A second refresh started before the first returns, as two squad-changed notices start
+			// them: its answer is taken too.
+			bool refreshed = false;
+			PlayerContext.SquadManager.Squad.Refresh();
+			PlayerContext.SquadManager.Squad.Refresh(() => refreshed = true);
+			Assert.True(RunUntil(() => refreshed), Log);
+
 			squads.Rejoin(() => rejoined = true, (status, error, message) => Assert.Fail("rejoin refused: " + status));
 			Assert.True(RunUntil(() => rejoined), Log);
 
