@@ -1,9 +1,0 @@
-namespace Game.Core
-{
-	public enum HangarClientState
-	{
-		CREATED,
-		CONNECTING,
-		READY
-	}
-}

@@ -1,8 +1,0 @@
-namespace Game.Team
-{
-	public interface ISquadMember
-	{
-		string SquadId { get; set; }
-		bool IsInMySquad { get; set; }
-	}
-}
