@@ -75,9 +75,9 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 					{
 						this._cacheDirectory.Create();
 					}
-					string text = Path.Combine(this.CacheFolder, "tst.txt");
-					File.Create(text).Close();
-					File.Delete(text);
+					string testFilePath = Path.Combine(this.CacheFolder, "tst.txt");
+					File.Create(testFilePath).Close();
+					File.Delete(testFilePath);
 					this.CacheMode = FileCache.FileCacheMode.ReadWrite;
 				}
 				catch
@@ -110,13 +110,13 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		}
 		public virtual bool Contains(FileInfo fileInfo)
 		{
-			FileInfo fileInfo2;
-			if (!this._cachedFiles.TryGetValue(fileInfo.Path, out fileInfo2))
+			FileInfo cachedFileInfo;
+			if (!this._cachedFiles.TryGetValue(fileInfo.Path, out cachedFileInfo))
 			{
 				return false;
 			}
 			// An empty requested hash matches any cached version of the path.
-			return string.IsNullOrEmpty(fileInfo.HashCode) || fileInfo2.HashCode == fileInfo.HashCode;
+			return string.IsNullOrEmpty(fileInfo.HashCode) || cachedFileInfo.HashCode == fileInfo.HashCode;
 		}
 		public virtual void Add(string sourcePath, FileInfo fileInfo)
 		{
@@ -132,27 +132,27 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 			// each path keeps at most one cached file.
 			if (this._cachedFiles.ContainsKey(fileInfo.Path))
 			{
-				FileInfo fileInfo2 = this._cachedFiles[fileInfo.Path];
-				string cachePath = this.GetCachePath(fileInfo2);
-				File.Delete(cachePath);
+				FileInfo cachedFileInfo = this._cachedFiles[fileInfo.Path];
+				string oldCachePath = this.GetCachePath(cachedFileInfo);
+				File.Delete(oldCachePath);
 			}
-			string cachePath2 = this.GetCachePath(fileInfo);
+			string newCachePath = this.GetCachePath(fileInfo);
 			// When the source already sits at its cache path, nothing is moved and the index is
 			// not updated here.
-			if (sourcePath != cachePath2)
+			if (sourcePath != newCachePath)
 			{
-				string directoryName = Path.GetDirectoryName(cachePath2);
+				string directoryName = Path.GetDirectoryName(newCachePath);
 				if (!Directory.Exists(directoryName))
 				{
 					Directory.CreateDirectory(directoryName);
 				}
-				File.Delete(cachePath2);
-				File.Move(sourcePath, cachePath2);
+				File.Delete(newCachePath);
+				File.Move(sourcePath, newCachePath);
 				this._cachedFiles[fileInfo.Path] = fileInfo;
 			}
 			// Conversion runs even when no move happened; it returns false when no converter is
 			// bound to the path's folder.
-			this.ConverterController.ConvertFile(fileInfo, cachePath2);
+			this.ConverterController.ConvertFile(fileInfo, newCachePath);
 		}
 		public virtual void LoadData(FileInfo fileInfo, OnProgress onProgress, OnResponse<byte[]> onResponse)
 		{
@@ -163,8 +163,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 					onResponse.Call(response.Error);
 					return;
 				}
-				WWW @object = response.Object;
-				onResponse.Call(@object.bytes);
+				WWW www = response.Object;
+				onResponse.Call(www.bytes);
 			});
 		}
 		public virtual void LoadBundle(FileInfo fileInfo, OnProgress onProgress, OnResponse<AssetBundle> onResponse)
@@ -176,8 +176,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 					onResponse.Call(response.Error);
 					return;
 				}
-				WWW @object = response.Object;
-				onResponse.Call(@object.assetBundle);
+				WWW www = response.Object;
+				onResponse.Call(www.assetBundle);
 			});
 		}
 		public virtual FileInfo GetCachedVersion(FileInfo fileInfo)
@@ -210,20 +210,20 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 			{
 				// Scans the APK's zip directory for entries under the cache folder, since the file
 				// system cannot list files inside the APK.
-				string text = this.CacheFolder.Replace(this._streamingAssetsPath + Path.DirectorySeparatorChar, string.Empty);
-				string text2 = this._streamingAssetsPath.Substring(this._streamingAssetsPath.LastIndexOf("/") + 1);
-				if (!text2.EndsWith(Path.DirectorySeparatorChar.ToString()))
+				string relativeCacheFolder = this.CacheFolder.Replace(this._streamingAssetsPath + Path.DirectorySeparatorChar, string.Empty);
+				string streamingAssetsFolderName = this._streamingAssetsPath.Substring(this._streamingAssetsPath.LastIndexOf("/") + 1);
+				if (!streamingAssetsFolderName.EndsWith(Path.DirectorySeparatorChar.ToString()))
 				{
-					text2 += Path.DirectorySeparatorChar;
+					streamingAssetsFolderName += Path.DirectorySeparatorChar;
 				}
-				string text3 = this._streamingAssetsPath.Substring(0, this._streamingAssetsPath.LastIndexOf("/") - 1);
-				text3 = text3.Replace("jar:file:/", string.Empty);
-				string text4 = Path.Combine(text2, text);
-				if (!text4.EndsWith(Path.DirectorySeparatorChar.ToString()))
+				string apkPath = this._streamingAssetsPath.Substring(0, this._streamingAssetsPath.LastIndexOf("/") - 1);
+				apkPath = apkPath.Replace("jar:file:/", string.Empty);
+				string entryPrefix = Path.Combine(streamingAssetsFolderName, relativeCacheFolder);
+				if (!entryPrefix.EndsWith(Path.DirectorySeparatorChar.ToString()))
 				{
-					text4 += Path.DirectorySeparatorChar;
+					entryPrefix += Path.DirectorySeparatorChar;
 				}
-				ZipHeaderReader zipHeaderReader = new ZipHeaderReader(text3);
+				ZipHeaderReader zipHeaderReader = new ZipHeaderReader(apkPath);
 				List<ZipEntry> entries = zipHeaderReader.Entries;
 				for (int i = entries.Count, j = 0; j < i; j++)
 				{
@@ -231,9 +231,9 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 					if (zipEntry.IsFile)
 					{
 						string name = zipEntry.Name;
-						if (name.StartsWith(text4))
+						if (name.StartsWith(entryPrefix))
 						{
-							string filePath = Path.Combine(this.CacheFolder, name.Replace(text4, string.Empty));
+							string filePath = Path.Combine(this.CacheFolder, name.Replace(entryPrefix, string.Empty));
 							this.AddFileToCacheIndex(filePath, false);
 						}
 					}
@@ -275,8 +275,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 			{
 				// The indexer throws KeyNotFoundException for unknown paths; that exception is
 				// passed to onResponse and then rethrown.
-				FileInfo fileInfo2 = this._cachedFiles[fileInfo.Path];
-				string cachePath = this.GetCachePath(fileInfo2);
+				FileInfo cachedFileInfo = this._cachedFiles[fileInfo.Path];
+				string cachePath = this.GetCachePath(cachedFileInfo);
 				if (!this.Contains(fileInfo))
 				{
 					string message = string.Format("File cache doesn't contains file '{0}' with version code '{1}'", fileInfo.Path, fileInfo.HashCode);
@@ -341,26 +341,26 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		}
 		private FileInfo GetFileInfo(string path)
 		{
-			int num = path.IndexOf(FileCache.HashCodeDelimiter);
-			if (num == -1)
+			int delimiterIndex = path.IndexOf(FileCache.HashCodeDelimiter);
+			if (delimiterIndex == -1)
 			{
 				return null;
 			}
-			string text = path.Substring(0, num);
+			string filePath = path.Substring(0, delimiterIndex);
 			// Removes the CacheFolder prefix, so the index key is the path relative to the cache.
-			text = text.Replace(this.CacheFolder, string.Empty);
-			string hashCode = path.Substring(num + FileCache.HashCodeDelimiter.Length);
-			return new FileInfo(text, hashCode, string.Empty);
+			filePath = filePath.Replace(this.CacheFolder, string.Empty);
+			string hashCode = path.Substring(delimiterIndex + FileCache.HashCodeDelimiter.Length);
+			return new FileInfo(filePath, hashCode, string.Empty);
 		}
 		private string GetCachePathForWWW(string cachePath)
 		{
-			string text = cachePath.Replace('/', Path.DirectorySeparatorChar);
-			text = text.Replace('\\', Path.DirectorySeparatorChar);
-			if (!text.Contains("file://"))
+			string url = cachePath.Replace('/', Path.DirectorySeparatorChar);
+			url = url.Replace('\\', Path.DirectorySeparatorChar);
+			if (!url.Contains("file://"))
 			{
-				text = string.Format("file://{0}", cachePath);
+				url = string.Format("file://{0}", cachePath);
 			}
-			return text;
+			return url;
 		}
 		/// <summary>
 		/// The hash is taken over the decoded content, so the file is restored temporarily and put
@@ -377,8 +377,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 				}
 				else
 				{
-					string text = MD5.CalculateFileMD5(filePath);
-					result = fileInfo.HashCode.Equals(text);
+					string fileMD5 = MD5.CalculateFileMD5(filePath);
+					result = fileInfo.HashCode.Equals(fileMD5);
 				}
 			}
 			return result;
