@@ -13,20 +13,20 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		/// </summary>
 		public void ConvertFile(string filePath)
 		{
-			string text = filePath + ".enc";
-			using (FileStream fileStream = File.Open(text, FileMode.Create))
+			string tempFilePath = filePath + ".enc";
+			using (FileStream fileStream = File.Open(tempFilePath, FileMode.Create))
 			{
 				using (CryptoStream cryptoStream = new CryptoStream(fileStream, new ToBase64Transform(), CryptoStreamMode.Write))
 				{
-					using (FileStream fileStream2 = File.Open(filePath, FileMode.Open))
+					using (FileStream sourceFileStream = File.Open(filePath, FileMode.Open))
 					{
-						Base64FileConverter.CopyStream(fileStream2, cryptoStream, 81920);
+						Base64FileConverter.CopyStream(sourceFileStream, cryptoStream, 81920);
 					}
 				}
 			}
 			// File.Move fails if the target exists, so the original must be deleted first.
 			File.Delete(filePath);
-			File.Move(text, filePath);
+			File.Move(tempFilePath, filePath);
 		}
 		/// <summary>
 		/// Decodes in place through a temporary ".dec" file; input that is not valid base64 throws
@@ -34,19 +34,19 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		/// </summary>
 		public void RestoreFile(string filePath)
 		{
-			string text = filePath + ".dec";
+			string tempFilePath = filePath + ".dec";
 			using (FileStream fileStream = File.Open(filePath, FileMode.Open))
 			{
 				using (CryptoStream cryptoStream = new CryptoStream(fileStream, new FromBase64Transform(), CryptoStreamMode.Read))
 				{
-					using (FileStream fileStream2 = File.Open(text, FileMode.Create))
+					using (FileStream tempFileStream = File.Open(tempFilePath, FileMode.Create))
 					{
-						Base64FileConverter.CopyStream(cryptoStream, fileStream2, 81920);
+						Base64FileConverter.CopyStream(cryptoStream, tempFileStream, 81920);
 					}
 				}
 			}
 			File.Delete(filePath);
-			File.Move(text, filePath);
+			File.Move(tempFilePath, filePath);
 		}
 		/// <summary>
 		/// Copies until Read returns 0, so partial reads are handled.

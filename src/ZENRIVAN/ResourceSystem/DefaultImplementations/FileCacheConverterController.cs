@@ -144,14 +144,14 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		private bool TryGetConverterForFile(FileInfo fileInfo, out IFileConverter fieConverter)
 		{
 			fieConverter = null;
-			string text = fileInfo.Path.ToLower();
+			string path = fileInfo.Path.ToLower();
 			// Patterns are sorted by descending length, so the longest matching prefix wins: with
 			// "ui" and "ui/icons", "ui/icons/x" uses the "ui/icons" converter.
-			foreach (string current in this._sortedPathPatterns)
+			foreach (string pathPattern in this._sortedPathPatterns)
 			{
-				if (text.StartsWith(current))
+				if (path.StartsWith(pathPattern))
 				{
-					fieConverter = this._converterBindings[current];
+					fieConverter = this._converterBindings[pathPattern];
 					return true;
 				}
 			}

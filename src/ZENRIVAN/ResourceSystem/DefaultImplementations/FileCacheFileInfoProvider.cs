@@ -17,17 +17,17 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 		{
 			// Builds the folder from the type name: "TextureData" becomes "texture", then
 			// "textures", giving "textures/<key>".
-			string text = content.GetType().Name.ToLower();
+			string folderName = content.GetType().Name.ToLower();
 			string[] serviceWords = FileCacheFileInfoProvider.ServiceWords;
 			for (int i = serviceWords.Length, j = 0; j < i; j++)
 			{
-				string oldValue = serviceWords[j];
+				string serviceWord = serviceWords[j];
 				// Every occurrence of these words is removed, including inside other words, e.g.
 				// "modeldata" becomes "".
-				text = text.Replace(oldValue, string.Empty);
+				folderName = folderName.Replace(serviceWord, string.Empty);
 			}
-			text += "s";
-			string path = Path.Combine(text, content.GetKey());
+			folderName += "s";
+			string path = Path.Combine(folderName, content.GetKey());
 			return new FileInfo(path, content.HashCode, content.MD5);
 		}
 	}
