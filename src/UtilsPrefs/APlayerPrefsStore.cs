@@ -15,9 +15,9 @@ namespace UtilsPrefs {
             Key = key;
         }
 
-        public abstract TType Parse(string getString);
+        public abstract TType Parse(string stored);
 
-        public abstract string Encode(TType type);
+        public abstract string Encode(TType value);
 
         public TType Value {
             get {

@@ -34,14 +34,14 @@ namespace UtilsPrefs {
             return default(TType);
         }
 
-        public override string Encode(TType type) {
+        public override string Encode(TType value) {
             // Null or default values are stored as an empty string, which Parse reads back as
             // default. Any other text must be XML this XmlSerializer accepts.
-            if (type == null || type.Equals(default(TType))) {
+            if (value == null || value.Equals(default(TType))) {
                 return string.Empty;
             }
   
-            return AbstractResource.Serialize(type);
+            return AbstractResource.Serialize(value);
         }
     }
 }
