@@ -42,8 +42,7 @@ namespace UtilsPrefs {
             // Writes only after a setter call, and _dirty is never cleared, so every later Save
             // rewrites the value. SetString alone does not flush PlayerPrefs to disk.
             if (_dirty) {
-                var tmp = Encode(_cached);
-                PlayerPrefs.SetString(Key, tmp);
+                PlayerPrefs.SetString(Key, Encode(_cached));
             }
         }
     }
