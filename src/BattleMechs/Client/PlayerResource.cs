@@ -53,24 +53,23 @@ namespace BattleMechs.Client
 
 		public Holder FullInfo(Action<FullPlayer> action, ErrorCallback onError)
 		{
-			// The null cast picks the DoGet overload that takes a parameter string; this form
-			// fetches the current player.
-			return DoGet("fullinfo", (string)null, action, onError);
+			// This form fetches the current player.
+			return DoGet("fullinfo", null, action, onError);
 		}
 
 		public Holder FullInfo(string playerId, Action<FullPlayer> action, ErrorCallback onError)
 		{
-			return DoGet("fullinfo/" + playerId, (string)null, action, onError);
+			return DoGet("fullinfo/" + playerId, null, action, onError);
 		}
 
 		public Holder LightInfo(Action<FullPlayer> action, ErrorCallback onError)
 		{
-			return DoGet("lightinfo", (string)null, action, onError);
+			return DoGet("lightinfo", null, action, onError);
 		}
 
 		public Holder LightInfo(string playerId, Action<FullPlayer> action, ErrorCallback onError)
 		{
-			return DoGet("lightinfo/" + playerId, (string)null, action, onError);
+			return DoGet("lightinfo/" + playerId, null, action, onError);
 		}
 
 		public Holder AddSystemSlot(Action<int> action, ErrorCallback onError)
