@@ -1058,7 +1058,7 @@ namespace ContextActions
 
         private ButtonForPopupParameters _buttonParametrs;
         private const string _clanIsFullTag = "clan/button_clan_full";
-        private const string ClanIsFullButtonPrefab = "UI/Popups/LoadingButtonForPopup";
+        private const string LoadingButtonPrefab = "UI/Popups/LoadingButtonForPopup";
 
         #endregion
 
@@ -1066,7 +1066,7 @@ namespace ContextActions
         {
             _buttonParametrs = new ButtonForPopupParameters()
             {
-                PrefabPath = ClanIsFullButtonPrefab
+                PrefabPath = LoadingButtonPrefab
             };
         }
 
