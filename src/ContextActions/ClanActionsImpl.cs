@@ -96,14 +96,14 @@ namespace ContextActions
 				return false;
 			}
 
-			ClanInviteRequestUnified requestFromTarget =
-				MenuContext.ClanController.MyClanInstance.RequestsAndInvites.Get(target.Player.Id, InviteRequestType.Invite);
 			ClanInviteRequestUnified inviteFromTarget =
+				MenuContext.ClanController.MyClanInstance.RequestsAndInvites.Get(target.Player.Id, InviteRequestType.Invite);
+			ClanInviteRequestUnified requestFromTarget =
 				MenuContext.ClanController.MyClanInstance.RequestsAndInvites.Get(target.Player.Id, InviteRequestType.Request);
 			// Blocks the invite when a live invite or request with this player already exists. A
 			// canceled request does not block it, and the target must not be in any clan.
-			return requestFromTarget == null
-				&& (inviteFromTarget == null || inviteFromTarget.Status == ClanMembershipStatus.Canceled)
+			return inviteFromTarget == null
+				&& (requestFromTarget == null || requestFromTarget.Status == ClanMembershipStatus.Canceled)
 				&& target.Role == ClanRole.None;
 		}
 
