@@ -25,7 +25,7 @@ namespace BattleMechs.Client
 		{
 			// Only the millisecond field is passed to the caller; the callback is invoked without
 			// a null check on the action.
-			return DoGet("time", (TimeMessage obj) => action.Invoke(obj.millis), onError);
+			return DoGet("time", (TimeMessage timeMessage) => action.Invoke(timeMessage.millis), onError);
 		}
 
 		public Holder PromoCode(string code, Action<VerifyPurchaseResponse> action, ErrorCallback onError)
