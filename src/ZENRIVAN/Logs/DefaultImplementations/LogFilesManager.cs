@@ -46,12 +46,12 @@ namespace ZENRIVAN.Logs.DefaultImplementations
       var filesCount = files.Length;
       // With 5 files and 2 kept, indexes 0 to 2 are deleted. With fewer files than the number
       // kept, nothing is deleted.
-      var skipCountTest = Math.Max(filesCount - skipLastSessionsCount, 0);
+      var deleteCount = Math.Max(filesCount - skipLastSessionsCount, 0);
 
       for (var i = 0; i < filesCount; i++)
       {
         var fileName = files[i];
-        if (i < skipCountTest)
+        if (i < deleteCount)
         {
           File.Delete(fileName);
         }
