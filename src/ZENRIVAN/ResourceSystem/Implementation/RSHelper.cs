@@ -106,14 +106,14 @@ namespace ZENRIVAN.ResourceSystem.Implementation
             // Empty-argument contents are used only to obtain the cache paths of each resource
             // type, so the converter covers every file of that type.
             var languageFileInfo = fileInfoProvider.GetFileInfo(new LanguageInfo(string.Empty, string.Empty, string.Empty));
-            var localizationManifest =
+            var localizationManifestFileInfo =
                 fileInfoProvider.GetFileInfo(LocalizationManifest.GetLocalizationManifestContent(string.Empty));
 
             var manifestFileInfo = fileInfoProvider.GetFileInfo(new ResourceSystemManifestContent(string.Empty, string.Empty));
 
             var fileConvertor = new ZENRIVAN.ResourceSystem.DefaultImplementations.Base64FileConverter();
             fileCache.ConverterController.SetConvertor(languageFileInfo.Path, fileConvertor);
-            fileCache.ConverterController.SetConvertor(localizationManifest.Path, fileConvertor);
+            fileCache.ConverterController.SetConvertor(localizationManifestFileInfo.Path, fileConvertor);
             fileCache.ConverterController.SetConvertor(manifestFileInfo.Path, fileConvertor);
         }
     }
