@@ -41,10 +41,10 @@ namespace GameUI
 
             for (var i = 0; i < buffs.Length; i++)
             {
-                var obj = Instantiate(_initial, _scrollContent, false) as GameObject;
-                obj.name = "item-" + i;
-                obj.SetActive(true);
-                var comp = obj.GetComponent<ActiveBuffsListElement>();
+                var item = Instantiate(_initial, _scrollContent, false) as GameObject;
+                item.name = "item-" + i;
+                item.SetActive(true);
+                var comp = item.GetComponent<ActiveBuffsListElement>();
                 if (comp != null)
                 {
                     comp.Setup(buffs[i]);
@@ -52,7 +52,7 @@ namespace GameUI
                 else
                 {
                     // A clone without the list element component is destroyed.
-                    Destroy(obj);
+                    Destroy(item);
                 }
             }
             _initial.SetActive(false);

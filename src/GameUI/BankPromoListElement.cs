@@ -131,10 +131,10 @@ namespace GameUI
 			{
 				return;
 			}
-			int num = this._elementInfo.id;
-			if (num != 1)
+			int promoId = this._elementInfo.id;
+			if (promoId != 1)
 			{
-				switch (num)
+				switch (promoId)
 				{
 					case 2:
 						{
@@ -213,13 +213,13 @@ namespace GameUI
 				return;
 			}
 			ProposalMessage info = MenuContext.PromoController.CurrentPromo.Info;
-			bool flag = false;
+			bool hasActiveMechPromoCampaign = false;
 			if (info.type == "WR_BIRTHDAY_OFFER")
 			{
-				flag = true;
+				hasActiveMechPromoCampaign = true;
 				this.ForceAvailability(info);
 			}
-			if (!flag)
+			if (!hasActiveMechPromoCampaign)
 			{
 				this.Available = false;
 			}

@@ -14,8 +14,8 @@ namespace GameUI
 		{
 			// Hidden when the money controller is unsupported or the scratch-card service turns
 			// the notice off; this is checked once, on Awake.
-			bool flag = !ApplicationContext.MoneyController.IsSupported();
-			base.gameObject.SetActive(!flag && MenuContext.ScratchCardsService.ShowScratchCardsInfo);
+			bool moneyUnsupported = !ApplicationContext.MoneyController.IsSupported();
+			base.gameObject.SetActive(!moneyUnsupported && MenuContext.ScratchCardsService.ShowScratchCardsInfo);
 		}
 	}
 }

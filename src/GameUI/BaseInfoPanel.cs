@@ -29,18 +29,18 @@ namespace GameUI
         {
             // Includes inactive elements so those hidden by HideAll are destroyed too.
             var existElements = layoutPanel.GetComponentsInChildren<BaseInfoPanelElement>(true);
-            foreach (var obj in existElements)
+            foreach (var element in existElements)
             {
-                Destroy(obj.gameObject);
+                Destroy(element.gameObject);
             }
         }
 
         public void HideAll()
         {
             var existElements = layoutPanel.GetComponentsInChildren<BaseInfoPanelElement>(true);
-            foreach (var obj in existElements)
+            foreach (var element in existElements)
             {
-                obj.gameObject.SetActive(false);
+                element.gameObject.SetActive(false);
             }
         }
 

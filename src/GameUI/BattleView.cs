@@ -182,7 +182,7 @@ namespace GameUI
             }
         }
 
-        private void OnMatchFinished(MatchState arg1, MatchState arg2)
+        private void OnMatchFinished(MatchState newMatchState, MatchState prevMatchState)
         {
             HideAll();
         }

@@ -38,13 +38,13 @@ namespace GameUI
 
         public static DuelChangePreferencesPopup Create()
         {
-            var obj = UIUtils.InstantinateElement("UI/Popups/DuelChangePreferencesPopup").GetComponent<DuelChangePreferencesPopup>();
+            var popup = UIUtils.InstantinateElement("UI/Popups/DuelChangePreferencesPopup").GetComponent<DuelChangePreferencesPopup>();
             // The current preferences are copied before the lists are built, so the matching
             // toggles start on.
-            obj._selectedMap = PlayerContext.DuelManager.Duel.State.DuelPreferences.Location;
-            obj._selectedGameMode = PlayerContext.DuelManager.Duel.State.DuelPreferences.GameMode;
-            obj.RefreshLists();
-            return obj;
+            popup._selectedMap = PlayerContext.DuelManager.Duel.State.DuelPreferences.Location;
+            popup._selectedGameMode = PlayerContext.DuelManager.Duel.State.DuelPreferences.GameMode;
+            popup.RefreshLists();
+            return popup;
         }
 
         public override void OnShow()

@@ -675,10 +675,10 @@ namespace GameUI
 
 			// The landed element is copied onto this screen so the prize can animate on its own
 			// while the carousel keeps being reused.
-			var obj = ( BaseListElement )Instantiate( element );
-			if ( obj != null )
+			var elementCopy = ( BaseListElement )Instantiate( element );
+			if ( elementCopy != null )
 			{
-				var rObj = obj.GetComponent<RectTransform>();
+				var rObj = elementCopy.GetComponent<RectTransform>();
 				rObj.SetParent( transform, false );
 				rObj.position = element.GetComponent<RectTransform>().position;
 				rObj.sizeDelta = element.GetComponent<RectTransform>().sizeDelta;
@@ -686,9 +686,9 @@ namespace GameUI
 
 			if ( _leftRewards.Count > 0 )
 			{
-				if ( obj != null )
+				if ( elementCopy != null )
 				{
-					var prize = obj.GetComponent<FestivalRollElement>();
+					var prize = elementCopy.GetComponent<FestivalRollElement>();
 					if ( prize != null )
 					{
 						// An intermediate prize animates and destroys itself. Only the final one
@@ -697,7 +697,7 @@ namespace GameUI
 					}
 					else
 					{
-						Destroy( obj.gameObject );
+						Destroy( elementCopy.gameObject );
 					}
 				}
 
@@ -714,9 +714,9 @@ namespace GameUI
 
 				_isRolling = false;
 
-				if ( obj != null )
+				if ( elementCopy != null )
 				{
-					_prize = obj.GetComponent<FestivalRollElement>();
+					_prize = elementCopy.GetComponent<FestivalRollElement>();
 					if ( _prize != null )
 					{
 						_prize.PlayShowAnimation( false, () =>
@@ -730,7 +730,7 @@ namespace GameUI
 					}
 					else
 					{
-						Destroy( obj.gameObject );
+						Destroy( elementCopy.gameObject );
 					}
 				}
 

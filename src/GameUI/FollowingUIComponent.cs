@@ -56,16 +56,16 @@ namespace GameUI
 		{
 			if(!targetTransform && !string.IsNullOrEmpty(_targetTransformPath))
 			{
-				var obj = GameObject.Find(_targetTransformPath);
-				if (obj)
-					targetTransform = obj.transform;
+				var targetObject = GameObject.Find(_targetTransformPath);
+				if (targetObject)
+					targetTransform = targetObject.transform;
 			}
 
 			if(!_targetCamera && !string.IsNullOrEmpty(_targetCameraPath))
 			{
-				var obj = GameObject.Find(_targetCameraPath);
-				if (obj)
-					_targetCamera = obj.GetComponent<Camera>();
+				var cameraObject = GameObject.Find(_targetCameraPath);
+				if (cameraObject)
+					_targetCamera = cameraObject.GetComponent<Camera>();
 			}
 		}
 

@@ -266,15 +266,15 @@ namespace GameUI
 		{
 			if (_mechsList3D != null)
 			{
-				int num = (int)(_mechsList3D.scrollValue + (float)switchStep + 0.5f);
+				int targetSlot = (int)(_mechsList3D.scrollValue + (float)switchStep + 0.5f);
 				if (instant)
 				{
-					_mechsList3D.scrollValue = num;
+					_mechsList3D.scrollValue = targetSlot;
 					SelectMech(_mechsList3D.snappedIndex);
 				}
 				else
 				{
-					_mechsList3D.MakeSlotVisible(num, false);
+					_mechsList3D.MakeSlotVisible(targetSlot, false);
 				}
 			}
 		}
@@ -307,8 +307,8 @@ namespace GameUI
 		{
 			if (_mechsList3D != null)
 			{
-				int val = Mathf.Max(0, _selectedMechIndex);
-				_mechsList3D.MakeSlotVisible(val, instant);
+				int slot = Mathf.Max(0, _selectedMechIndex);
+				_mechsList3D.MakeSlotVisible(slot, instant);
 			}
 		}
 

@@ -56,7 +56,7 @@ namespace GameUI
 			PlayerActor.InstanceChangedEvent -= PlayerActorChanged;
 		}
 
-		private void PlayerActorChanged(IActor obj)
+		private void PlayerActorChanged(IActor actor)
 		{
 			// A new player actor cancels any pending delay and drops the press state.
 			StopAllCoroutines();

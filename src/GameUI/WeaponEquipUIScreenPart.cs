@@ -115,25 +115,25 @@ namespace GameUI
 		/// </summary>
 		private void ParsePayload()
 		{
-			string value;
-			if (_lastPayload.TryGetValue("Mode", out value))
+			string modeText;
+			if (_lastPayload.TryGetValue("Mode", out modeText))
 			{
 				Mode result;
-				if (EnumExtensions.TryParseSafe(value, out result))
+				if (EnumExtensions.TryParseSafe(modeText, out result))
 				{
 					_currentMode = result;
 				}
 			}
-			string value2;
-			if (_lastPayload.TryGetValue("Slot", out value2))
+			string slotText;
+			if (_lastPayload.TryGetValue("Slot", out slotText))
 			{
-				_selectedEquipmentSlot = int.Parse(value2);
+				_selectedEquipmentSlot = int.Parse(slotText);
 			}
-			string value3;
-			if (_lastPayload.TryGetValue("Position", out value3))
+			string positionText;
+			if (_lastPayload.TryGetValue("Position", out positionText))
 			{
 				// Parsed with the current culture, which matches how OnHideActions writes it.
-				_parsedNormalizedPosition = float.Parse(value3);
+				_parsedNormalizedPosition = float.Parse(positionText);
 			}
 		}
 
@@ -146,8 +146,8 @@ namespace GameUI
 			MechFullInfo garageSelectedMech = MenuContext.CoreGameUI.GarageSelectedMech;
 			int slotFlags = (int)garageSelectedMech.GetSlotFlags(_selectedEquipmentSlot);
 			List<EquipmentFullInfo> freeEquipment = Player.equipment.GetFreeEquipment(garageSelectedMech.Id, _selectedEquipmentSlot, slotFlags);
-			bool flag = freeEquipment.Count > 0;
-			if (!flag)
+			bool hasFreeEquipment = freeEquipment.Count > 0;
+			if (!hasFreeEquipment)
 			{
 				weaponListTabs.DisableTab(0);
 				if (_currentMode == Mode.Depot)
@@ -161,7 +161,7 @@ namespace GameUI
 			}
 			if (_currentMode == Mode.Undefined)
 			{
-				if (flag)
+				if (hasFreeEquipment)
 				{
 					weaponListTabs.EnableTab(0);
 					SwitchMode(Mode.Depot, true);
@@ -330,11 +330,11 @@ namespace GameUI
 			UpdateEquipmentList();
 			// Keeps the old index, clamped to the new end of the list. For example, index 4 in a
 			// list that shrank to 3 items becomes 2. An empty list gives -1.
-			int num = (!keepItemIndex) ? 0 : Mathf.Min(equipmentsListView.SelectedItemIndex, _equipments.Count - 1);
+			int selectedIndex = (!keepItemIndex) ? 0 : Mathf.Min(equipmentsListView.SelectedItemIndex, _equipments.Count - 1);
 			// The sound stays muted while the list is repopulated, so the programmatic reselection
 			// makes no sound.
 			_muteItemSelectedEventSound = true;
-			equipmentsListView.UpdateItems(_equipments, num);
+			equipmentsListView.UpdateItems(_equipments, selectedIndex);
 			_muteItemSelectedEventSound = false;
 		}
 
@@ -422,12 +422,12 @@ namespace GameUI
 		{
 			_buttonsToLock = new List<ShopActionButtonController>();
 			GameObject[] array = GameObject.FindGameObjectsWithTag(_lockableButtonTag);
-			foreach (GameObject gameObject in array)
+			foreach (GameObject taggedObject in array)
 			{
-				ShopActionButtonController component = gameObject.GetComponent<ShopActionButtonController>();
-				if (component != null)
+				ShopActionButtonController button = taggedObject.GetComponent<ShopActionButtonController>();
+				if (button != null)
 				{
-					_buttonsToLock.Add(component);
+					_buttonsToLock.Add(button);
 				}
 			}
 			foreach (ShopActionButtonController item in _buttonsToLock)
