@@ -382,8 +382,7 @@ namespace GameUI
 
 		private void SetEquipButtonToUnequip(bool setUnequip)
 		{
-			ShopActionButtonController[] array = toggleEquipmentButtons;
-			foreach (ShopActionButtonController shopActionButtonController in array)
+			foreach (ShopActionButtonController shopActionButtonController in toggleEquipmentButtons)
 			{
 				shopActionButtonController.SetToSimpleState(Localization.GetText((!setUnequip) ? "Equip" : "Unequip"));
 				shopActionButtonController.SetBaseIcon((!setUnequip) ? equipSprite : unequipSprite);
@@ -421,8 +420,7 @@ namespace GameUI
 		private void lockUnlockButtons(bool lockButtons)
 		{
 			_buttonsToLock = new List<ShopActionButtonController>();
-			GameObject[] array = GameObject.FindGameObjectsWithTag(_lockableButtonTag);
-			foreach (GameObject taggedObject in array)
+			foreach (GameObject taggedObject in GameObject.FindGameObjectsWithTag(_lockableButtonTag))
 			{
 				ShopActionButtonController button = taggedObject.GetComponent<ShopActionButtonController>();
 				if (button != null)
