@@ -41,7 +41,7 @@ namespace GameUI
 
             for (var i = 0; i < buffs.Length; i++)
             {
-                var item = Instantiate(_initial, _scrollContent, false) as GameObject;
+                var item = Instantiate(_initial, _scrollContent, false);
                 item.name = "item-" + i;
                 item.SetActive(true);
                 var comp = item.GetComponent<ActiveBuffsListElement>();

@@ -102,7 +102,7 @@ namespace GameUI
 			this._titleLabel.text = Localization.GetText(this._elementInfo.name, true);
 			this._discountValueLabel.text = string.Concat(this._elementInfo.discount, "%");
 			// Example: requiredLevel 10 gives "10 " followed by the localized level text.
-			this._requiredLevelLabel.text = string.Concat((object)this._elementInfo.requiredLevel, (object)" ", (object)Localization.GetText("profile/player_level", false));
+			this._requiredLevelLabel.text = string.Concat(this._elementInfo.requiredLevel, " ", Localization.GetText("profile/player_level", false));
 			this.UpdatePrice();
 			this.UpdateIcon(this._elementInfo.typeId);
 			this.Available = Player.level >= this._elementInfo.requiredLevel;

@@ -104,7 +104,7 @@ namespace GameUI
             Text[] textArray = this._prices;
             // Every price label shows only the first price entry; Prices must hold at least one
             // element.
-            for (int i = 0; i < (int)textArray.Length; i++)
+            for (int i = 0; i < textArray.Length; i++)
             {
                 textArray[i].TrySetText(this._buff.Prices[0].value.ToString());
             }

@@ -120,7 +120,7 @@ namespace GameUI
         {
             // Each view gets its own material copy, so setting _FadeParam on one item does not
             // fade every item sharing the asset.
-            _material = (Material)Instantiate(_equipmentIconMaterial);
+            _material = Instantiate(_equipmentIconMaterial);
             _equipmentIconImage.material = _material;
         }
 

@@ -675,7 +675,7 @@ namespace GameUI
 
 			// The landed element is copied onto this screen so the prize can animate on its own
 			// while the carousel keeps being reused.
-			var elementCopy = ( BaseListElement )Instantiate( element );
+			var elementCopy = Instantiate( element );
 			if ( elementCopy != null )
 			{
 				var rObj = elementCopy.GetComponent<RectTransform>();

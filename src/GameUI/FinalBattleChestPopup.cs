@@ -94,7 +94,7 @@ namespace GameUI
             SetRoot();
             // A fresh background instance is made on each show and reparented under _bgRoot by
             // PlayShowAnimation.
-            _bg = (GameObject) Instantiate(_animatedPrefab);
+            _bg = Instantiate(_animatedPrefab);
             PlayShowAnimation();
 
             Title.TrySetText(Localization.GetText(FinishMessageKey));

@@ -131,7 +131,7 @@ namespace GameUI
 
 			if (selectionMarkPrefab != null)
 			{
-				GameObject markInstance = GameObject.Instantiate(selectionMarkPrefab) as GameObject;
+				GameObject markInstance = GameObject.Instantiate(selectionMarkPrefab);
 				_selectionMarkTransform = markInstance.transform;
 				_selectionMarkTransform.parent = bgRootTransform;
 				markInstance.SetActive(false);

@@ -645,7 +645,7 @@ namespace GameUI
 			MechSlotFollowingControl.Positions position, List<MechSlotFollowingControl> controlsList)
 		{
 			// Spawned at the origin; the follow control is repositioned after parenting.
-			var btn = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+			var btn = Instantiate(prefab, Vector3.zero, Quaternion.identity);
 			var slotControl = btn.GetComponent<MechSlotFollowingControl>();
 			slotControl.mech3DList = _mechsList3D;
 			slotControl.slotNumber = slotIdx;

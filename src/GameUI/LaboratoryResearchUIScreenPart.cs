@@ -446,10 +446,10 @@ namespace GameUI
 
         public void DrawProgressBar(int current, int next, int max, bool isFly, bool isLvlUp)
         {
-            float currentPerc = (float)current;
+            float currentPerc = current;
             // A max of 0 is treated as 1 to avoid dividing by zero.
             currentPerc /= (max == 0 ? 1 : max);
-            float nextPerc = (float)next;
+            float nextPerc = next;
             nextPerc /= (max == 0 ? 1 : max);
             StartCoroutine(FillProgressBar(currentPerc, nextPerc, next - current, progressFillSpeed, isFly, isLvlUp));
         }
@@ -541,10 +541,10 @@ namespace GameUI
         public void DrawProgressBarPrize(int f0, int f1, int f2, int f3)
         {
             // Expects four barElements, one per mark.
-            barElements[0].Draw((int)(f0), MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 0 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[0].rpReward : 0, true);
-            barElements[1].Draw((int)(f1), MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 1 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[1].rpReward : 0, true);
-            barElements[2].Draw((int)(f2), MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 2 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[2].rpReward : 0, true);
-            barElements[3].Draw((int)(f3), MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 3 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[3].rpReward : 0, true);
+            barElements[0].Draw(f0, MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 0 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[0].rpReward : 0, true);
+            barElements[1].Draw(f1, MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 1 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[1].rpReward : 0, true);
+            barElements[2].Draw(f2, MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 2 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[2].rpReward : 0, true);
+            barElements[3].Draw(f3, MenuContext.LaboratoryService.laboratoryState.checkpoints.Count > 3 ? MenuContext.LaboratoryService.laboratoryState.checkpoints[3].rpReward : 0, true);
         }
 
         protected override void OnDestroy()

@@ -266,7 +266,7 @@ namespace GameUI
 		{
 			if (_mechsList3D != null)
 			{
-				int targetSlot = (int)(_mechsList3D.scrollValue + (float)switchStep + 0.5f);
+				int targetSlot = (int)(_mechsList3D.scrollValue + switchStep + 0.5f);
 				if (instant)
 				{
 					_mechsList3D.scrollValue = targetSlot;

@@ -43,8 +43,8 @@ namespace GameUI
 		{
 			UISoundsController.instance.PlaySound(UISounds.RewardGacha);
 
-			_bg = GameObject.Instantiate(AnimatedBGPrefab) as GameObject;
-			_shine = GameObject.Instantiate(ShinePrefab) as GameObject;
+			_bg = GameObject.Instantiate(AnimatedBGPrefab);
+			_shine = GameObject.Instantiate(ShinePrefab);
 
 			// They stay hidden until the show clip calls ShowBg and ShowShineEffect.
 			_bg.SetActive(false);
