@@ -87,9 +87,8 @@ namespace GameUI
 		private void BuyMech()
 		{
 			MenuContext.CoreGameUI.ShowLoadingSplash(true);
-			// The -1 slot id matches the unused _garageSlotId constant; "promo" tags the source of
-			// the add.
-			Player.garage.Add(MenuContext.GaragePresetsService.ActivePreset, -1, _elementInfo.typeId, "promo", (MechMessage message) => {
+			// The slot id is _garageSlotId (-1); "promo" tags the source of the add.
+			Player.garage.Add(MenuContext.GaragePresetsService.ActivePreset, _garageSlotId, _elementInfo.typeId, "promo", (MechMessage message) => {
 				// After a mech is added, light info and equipment are reloaded, and the splash
 				// stays up until the equipment load finishes.
 				Player.LoadLightInfo(null, null);

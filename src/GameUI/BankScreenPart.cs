@@ -222,8 +222,8 @@ namespace GameUI
 							// currency; both the tab and the list are updated explicitly.
 							if (playerRequestFailInfo != null && playerRequestFailInfo.reason == PlayerRequestFailReason.Money)
 							{
-								bankModeTabController.SelectTab(0);
-								OnTabChanged(0);
+								bankModeTabController.SelectTab((int)BankUIState.HC);
+								OnTabChanged((int)BankUIState.HC);
 							}
 							else
 							{

@@ -364,9 +364,9 @@ namespace GameUI
             }
             int researchCount = MenuContext.LaboratoryService.laboratoryState.researches.Count;
             // Clamped to the six UI slots so slot loops never index past commonElements.
-            if (MenuContext.LaboratoryService.laboratoryState.slotsCount > 6)
+            if (MenuContext.LaboratoryService.laboratoryState.slotsCount > maxResearches)
             {
-                MenuContext.LaboratoryService.laboratoryState.slotsCount = 6;
+                MenuContext.LaboratoryService.laboratoryState.slotsCount = maxResearches;
             }
             if (MenuContext.LaboratoryService.laboratoryState.slotsCount < MenuContext.LaboratoryService.laboratoryState.researches.Count)
             {

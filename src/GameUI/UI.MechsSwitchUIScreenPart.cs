@@ -257,11 +257,11 @@ namespace GameUI
             if (!CanGoToDepot())
             {
                 // Tab 0 is the depot tab; it is disabled when no vehicle could be picked from it.
-                shopDepotTab.DisableTab(0);
+                shopDepotTab.DisableTab((int)Mode.Depot);
             }
             else
             {
-                shopDepotTab.EnableTab(0);
+                shopDepotTab.EnableTab((int)Mode.Depot);
             }
         }
 

@@ -149,7 +149,7 @@ namespace GameUI
 			bool hasFreeEquipment = freeEquipment.Count > 0;
 			if (!hasFreeEquipment)
 			{
-				weaponListTabs.DisableTab(0);
+				weaponListTabs.DisableTab((int)Mode.Depot);
 				if (_currentMode == Mode.Depot)
 				{
 					_currentMode = Mode.Undefined;
@@ -157,20 +157,20 @@ namespace GameUI
 			}
 			else
 			{
-				weaponListTabs.EnableTab(0);
+				weaponListTabs.EnableTab((int)Mode.Depot);
 			}
 			if (_currentMode == Mode.Undefined)
 			{
 				if (hasFreeEquipment)
 				{
-					weaponListTabs.EnableTab(0);
+					weaponListTabs.EnableTab((int)Mode.Depot);
 					SwitchMode(Mode.Depot, true);
-					weaponListTabs.SelectTab(0);
+					weaponListTabs.SelectTab((int)Mode.Depot);
 				}
 				else
 				{
 					SwitchMode(Mode.Shop, true);
-					weaponListTabs.SelectTab(1);
+					weaponListTabs.SelectTab((int)Mode.Shop);
 				}
 			}
 			else
