@@ -115,9 +115,9 @@ namespace GameUI
 		private void UpdatePrice()
 		{
 			MoneyController.Product product = MoneyController.ProductBySku(this._elementInfo.sku);
-			MoneyController.Product product1 = MoneyController.ProductBySku(this._elementInfo.fakeSku);
+			MoneyController.Product normalPriceProduct = MoneyController.ProductBySku(this._elementInfo.fakeSku);
 			this._priceLabel.text = (product != null ? product.LocalizedPrice : "???");
-			string localizedPrice = (product1 != null ? product1.LocalizedPrice : "???");
+			string localizedPrice = (normalPriceProduct != null ? normalPriceProduct.LocalizedPrice : "???");
 			this._normalPriceLabel.text = string.Concat(Localization.GetText("special/lunar_original_price_text", false), " ", localizedPrice);
 		}
 

@@ -490,8 +490,8 @@ namespace GameUI
 
                     // The crit text and effect are placed at the bar's start fill point, i.e. v0
                     // times the bar width from its left edge.
-                    float temp = progressBarImage.rectTransform.offsetMax.x - progressBarImage.rectTransform.offsetMin.x;
-                    float value = v0 * temp;
+                    float barWidth = progressBarImage.rectTransform.offsetMax.x - progressBarImage.rectTransform.offsetMin.x;
+                    float value = v0 * barWidth;
                     effects.CreateFly(progressBarImage.transform, progressBarImage.transform.position, new Vector3(progressBarImage.rectTransform.offsetMin.x + value, critTextOffset, 0.0f), "x" + isCrit.ToString(), critFontSize);
                     GameObject crit = Instantiate(critEffect);
                     crit.transform.SetParent(progressBarImage.transform);
