@@ -106,7 +106,7 @@ namespace GameUI
             {
                 // If the prefab lacks a T component, the instance created here stays in the scene
                 // while false is returned and the reference is untouched.
-                UnityEngine.GameObject instance = GameObject.Instantiate (prefab) as UnityEngine.GameObject;
+                UnityEngine.GameObject instance = GameObject.Instantiate (prefab);
                 T newScreenPart                 = instance.GetComponent<T> ();
 
                 if (newScreenPart != null)
@@ -145,7 +145,7 @@ namespace GameUI
 
             if (prefab != null)
             {
-                UnityEngine.GameObject instance = GameObject.Instantiate (prefab) as UnityEngine.GameObject;
+                UnityEngine.GameObject instance = GameObject.Instantiate (prefab);
                 T newScreenPart                 = instance.GetComponent<T> ();
 
                 if (newScreenPart != null)
