@@ -47,7 +47,7 @@ namespace GameUI
         /// Crit multiplier for the current fill; -1 means no crit, and only values above zero show
         /// the crit text and effect.
         /// </summary>
-        private double isCrit = -1.0;
+        private double critMultiplier = -1.0;
 
         [Header("Animation Params")]
         public float minScale = 0.2f;
@@ -324,7 +324,7 @@ namespace GameUI
                 }
             }
             // A critMultiplier of 0 is stored as -1 so FillProgressBar shows no crit.
-            isCrit = MenuContext.LaboratoryService.laboratoryState.critMultiplier == 0.0 ? -1.0 : MenuContext.LaboratoryService.laboratoryState.critMultiplier;
+            critMultiplier = MenuContext.LaboratoryService.laboratoryState.critMultiplier == 0.0 ? -1.0 : MenuContext.LaboratoryService.laboratoryState.critMultiplier;
             // At max level (on first load or reached earlier) the bar is drawn full with every
             // prize taken, with no animation.
             if (MenuContext.LaboratoryService.prevLaboratoryState.level == 0 && MenuContext.LaboratoryService.laboratoryState.level >= MenuContext.LaboratoryService.laboratoryState.maxLabLevel ||
@@ -343,7 +343,7 @@ namespace GameUI
                 // the bar without animation and no crit.
                 MenuContext.LaboratoryService.prevLaboratoryState = MenuContext.LaboratoryService.laboratoryState;
                 ReceiveExp(0);
-                isCrit = -1.0;
+                critMultiplier = -1.0;
             }
             else if (MenuContext.LaboratoryService.prevLaboratoryState.level != MenuContext.LaboratoryService.laboratoryState.level)
             {
@@ -485,14 +485,14 @@ namespace GameUI
 
             if (v1 > v0)
             {
-                if (!isFly && isCrit > 0.0)
+                if (!isFly && critMultiplier > 0.0)
                 {
 
                     // The crit text and effect are placed at the bar's start fill point, i.e. v0
                     // times the bar width from its left edge.
                     float barWidth = progressBarImage.rectTransform.offsetMax.x - progressBarImage.rectTransform.offsetMin.x;
                     float value = v0 * barWidth;
-                    effects.CreateFly(progressBarImage.transform, progressBarImage.transform.position, new Vector3(progressBarImage.rectTransform.offsetMin.x + value, critTextOffset, 0.0f), "x" + isCrit.ToString(), critFontSize);
+                    effects.CreateFly(progressBarImage.transform, progressBarImage.transform.position, new Vector3(progressBarImage.rectTransform.offsetMin.x + value, critTextOffset, 0.0f), "x" + critMultiplier.ToString(), critFontSize);
                     GameObject crit = Instantiate(critEffect);
                     crit.transform.SetParent(progressBarImage.transform);
                     crit.transform.position = progressBarImage.transform.position;
