@@ -305,7 +305,7 @@ namespace GameUI
 
 		private void Refresh3DBackground()
 		{
-			if ((bool)_mechsList3D)
+			if (_mechsList3D)
 			{
 				_mechsList3D.mechs = MenuContext.GaragePresetsService.GetPresetMechs(false);
 				_mechsList3D.SelectMechAndSnap(MenuContext.CoreGameUI.GarageSelectedMech.Id);
