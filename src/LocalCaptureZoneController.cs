@@ -250,9 +250,9 @@ public class LocalCaptureZoneController : ICaptureZoneController
 	{
 		Game.Actor.IActor actor = Game.Common.Iface.FindIface<Game.Actor.IActor>(teamMemberActor);
 		// Entering a zone held by the other team counts as stealing, not capturing.
-		bool flag = this.IsCaptured && this.GetTeamOwnerId() != teamMemberActor.Team.index;
+		bool isStealing = this.IsCaptured && this.GetTeamOwnerId() != teamMemberActor.Team.index;
 		MailMessage message = null;
-		if (flag)
+		if (isStealing)
 		{
 			message = new ActorStartStealingZoneMessage(actor, this);
 		}
@@ -266,9 +266,9 @@ public class LocalCaptureZoneController : ICaptureZoneController
 	private void OnActorStopCapturing(Game.Team.ITeamMember teamMemberActor, Game.Team.Team team)
 	{
 		Game.Actor.IActor actor = Game.Common.Iface.FindIface<Game.Actor.IActor>(teamMemberActor);
-		bool flag = this.IsCaptured && this.GetTeamOwnerId() != team.index;
+		bool isStealing = this.IsCaptured && this.GetTeamOwnerId() != team.index;
 		MailMessage message = null;
-		if (flag)
+		if (isStealing)
 		{
 			message = new ActorStopStealingZoneMessage(actor, this);
 		}
@@ -298,8 +298,8 @@ public class LocalCaptureZoneController : ICaptureZoneController
 
 	private void OnZoneStartCapturing()
 	{
-		bool flag = this.IsCaptured && this._actors.Count > 0 && this.GetTeamOwnerId() != this._actors[0].Team.index;
-		ZoneState state = (!flag) ? ZoneState.DuringCapture : ZoneState.DuringSteal;
+		bool isStealing = this.IsCaptured && this._actors.Count > 0 && this.GetTeamOwnerId() != this._actors[0].Team.index;
+		ZoneState state = (!isStealing) ? ZoneState.DuringCapture : ZoneState.DuringSteal;
 		int teamId = this._actors[0].Team.index;
 		this.SetState(state, teamId);
 		foreach (Game.Team.ITeamMember teamMemberActor in this._actors)
@@ -339,39 +339,39 @@ public class LocalCaptureZoneController : ICaptureZoneController
 		this.SetState(ZoneState.Captured, teamId);
 	}
 
-	private void SetCaptureValue(float val)
+	private void SetCaptureValue(float newValue)
 	{
-		if (this._captureValue == val)
+		if (this._captureValue == newValue)
 		{
 			return;
 		}
 		// Values already past ±1 that stay past it on the same side are ignored, so a held zone
 		// posts nothing each tick.
-		if (this._captureValue >= 1f && val >= 1f)
+		if (this._captureValue >= 1f && newValue >= 1f)
 		{
 			return;
 		}
-		if (this._captureValue <= -1f && val <= -1f)
+		if (this._captureValue <= -1f && newValue <= -1f)
 		{
 			return;
 		}
-		bool flag = this._captureValue == 0f;
+		bool wasNeutral = this._captureValue == 0f;
 		// Crossing or landing on 0 first passes through neutral. If nobody is inside, the value is
 		// pinned at 0 instead of overshooting.
-		if (!flag && (Mathf.Sign(this._captureValue) != Mathf.Sign(val) || val == 0f))
+		if (!wasNeutral && (Mathf.Sign(this._captureValue) != Mathf.Sign(newValue) || newValue == 0f))
 		{
 			this._captureValue = 0f;
 			this.OnZoneBecameNeutral();
 			if (this._actors.Count <= 0)
 			{
 				this._capturingSpeed = 0f;
-				val = 0f;
+				newValue = 0f;
 			}
 		}
-		if (Mathf.Abs(val) >= 1f)
+		if (Mathf.Abs(newValue) >= 1f)
 		{
-			val = Mathf.Clamp(val, -1f, 1f);
-			this._captureValue = val;
+			newValue = Mathf.Clamp(newValue, -1f, 1f);
+			this._captureValue = newValue;
 			// Reaching ±1 with a non-owning team present is a capture; otherwise the owner has
 			// just restored its own zone.
 			if (this._actors.Count > 0 && !this.IsCapturedByPlayerTeam(this._actors[0]))
@@ -383,15 +383,15 @@ public class LocalCaptureZoneController : ICaptureZoneController
 				this.OnZoneRestored();
 			}
 		}
-		this._captureValue = val;
+		this._captureValue = newValue;
 		MailMessenger.AddMessageToInbox(new ZoneCapturingValueChangedMessage(this));
 	}
 
 	public void Update(float dt)
 	{
 		// 0.2 per second at speed 1 takes 5 s from 0 to full, matching _capturingTime.
-		float val = this._captureValue + this._capturingSpeed * LocalCaptureZoneController._capturingAbsoluteSpeed * dt;
-		this.SetCaptureValue(val);
+		float newValue = this._captureValue + this._capturingSpeed * LocalCaptureZoneController._capturingAbsoluteSpeed * dt;
+		this.SetCaptureValue(newValue);
 	}
 
 	/// <summary>

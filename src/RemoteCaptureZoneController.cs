@@ -77,17 +77,17 @@ public class RemoteCaptureZoneController : ICaptureZoneController
 	{
 	}
 
-	public void SetState(float val, bool captured)
+	public void SetState(float captureVal, bool captured)
 	{
-		if (this.CaptureValue != val)
+		if (this.CaptureValue != captureVal)
 		{
-			if (!(this.CaptureValue >= 1f) || !(val >= 1f))
+			if (!(this.CaptureValue >= 1f) || !(captureVal >= 1f))
 			{
-				if (!(this.CaptureValue <= -1f) || !(val <= -1f))
+				if (!(this.CaptureValue <= -1f) || !(captureVal <= -1f))
 				{
 					float captureValue = this.CaptureValue;
-					this.CaptureValue = Mathf.Clamp(val, -1f, 1f);
-					if (val == 0f)
+					this.CaptureValue = Mathf.Clamp(captureVal, -1f, 1f);
+					if (captureVal == 0f)
 					{
 						if (this.State == ZoneState.DuringSteal)
 						{
@@ -98,13 +98,13 @@ public class RemoteCaptureZoneController : ICaptureZoneController
 						this.SetState(ZoneState.Neutral, -1);
 						this._captureZone.state = CaptureZone.State.Neutral;
 					}
-					else if (Mathf.Abs(val) >= 1f)
+					else if (Mathf.Abs(captureVal) >= 1f)
 					{
 						int ownerId = this.GetTeamOwnerId();
 						this.SetState(ZoneState.Captured, ownerId);
 						this._captureZone.state = ((ownerId != this._ownerTeamIndex) ? CaptureZone.State.CapturedByEnemies : CaptureZone.State.CapturedByFriends);
 					}
-					else if (Mathf.Abs(val) < 1f)
+					else if (Mathf.Abs(captureVal) < 1f)
 					{
 						if (this.State == ZoneState.Captured)
 						{

@@ -270,17 +270,17 @@ public class TutorialKOHMatch : SingleplayerMatch, ICaptureZonesDependent
 			}
 		}
 
-		private void SetCaptureValue(float val)
+		private void SetCaptureValue(float newValue)
 		{
-			if (this._captureValue != val)
+			if (this._captureValue != newValue)
 			{
-				if (!(this._captureValue >= 1f) || !(val >= 1f))
+				if (!(this._captureValue >= 1f) || !(newValue >= 1f))
 				{
-					if (!(this._captureValue <= -1f) || !(val <= -1f))
+					if (!(this._captureValue <= -1f) || !(newValue <= -1f))
 					{
-						if (Mathf.Abs(val) >= 1f)
+						if (Mathf.Abs(newValue) >= 1f)
 						{
-							val = Mathf.Clamp(val, -1f, 1f);
+							newValue = Mathf.Clamp(newValue, -1f, 1f);
 							// Reaching full without the player present does not count as a
 							// capture.
 							if (this._playerPresent)
@@ -288,7 +288,7 @@ public class TutorialKOHMatch : SingleplayerMatch, ICaptureZonesDependent
 								this.OnZoneCaptured();
 							}
 						}
-						this._captureValue = val;
+						this._captureValue = newValue;
 						if (this._owner.onZoneCapturingValueChanged != null)
 						{
 							this._owner.onZoneCapturingValueChanged(this);
@@ -300,8 +300,8 @@ public class TutorialKOHMatch : SingleplayerMatch, ICaptureZonesDependent
 
 		public void Update(float dt)
 		{
-			float val = this._captureValue + this._capturingSpeed * TutorialKOHMatch.CaptureZoneController._capturingAbsoluteSpeed * dt;
-			this.SetCaptureValue(val);
+			float newValue = this._captureValue + this._capturingSpeed * TutorialKOHMatch.CaptureZoneController._capturingAbsoluteSpeed * dt;
+			this.SetCaptureValue(newValue);
 		}
 
 		private const float _capturingTime = 5f;
