@@ -242,7 +242,7 @@ public class TutorialController : MonoBehaviour
         }
     }
 
-    private void ChangeActor(IActor obj)
+    private void ChangeActor(IActor newActor)
     {
         if (UserActor != null)
         {
@@ -254,9 +254,9 @@ public class TutorialController : MonoBehaviour
         }
     }
 
-    private void GameOver(IActor obj)
+    private void GameOver(IActor newActor)
     {
-        if (obj == null)
+        if (newActor == null)
         {
             Unsubscribe();
 
@@ -392,7 +392,7 @@ public class TutorialController : MonoBehaviour
         }
     } 
 
-    private void ChangeCamera(Game.Camera.ICameraController obj)
+    private void ChangeCamera(Game.Camera.ICameraController cameraController)
     {
         if (LookCamera != null)
         {
@@ -402,12 +402,12 @@ public class TutorialController : MonoBehaviour
         }
     }
 
-    private void RotateComplete(int arg1, Game.Camera.ICameraController arg2)
+    private void RotateComplete(int changeMask, Game.Camera.ICameraController cameraController)
     {
         if (_timer > _steps[_currentStep].minShowTime)
         {
             // Yaw difference on the XZ plane, in radians, from the heading at step start.
-            var f = (float)(System.Math.Atan2(arg2.cameraForward.z, arg2.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
+            var f = (float)(System.Math.Atan2(cameraController.cameraForward.z, cameraController.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
 
             // Wraps into 0 to 2π so a turn either way maps into one range: -10 degrees becomes
             // 350.
@@ -417,7 +417,7 @@ public class TutorialController : MonoBehaviour
 
             if (angle > _rotateAngle && angle < 360f - _rotateAngle)
             {
-                arg2.TransformChangeEvent -= RotateComplete;
+                cameraController.TransformChangeEvent -= RotateComplete;
 
                 NextStep();
             }
@@ -456,7 +456,7 @@ public class TutorialController : MonoBehaviour
     /// <summary>
     /// One shot from any weapon is enough; the handler then unsubscribes from all of them.
     /// </summary>
-    private void ShootComplete(Game.Weapon.IShootingWeapon obj)
+    private void ShootComplete(Game.Weapon.IShootingWeapon weapon)
     {
         _shotHappened = true;
 

@@ -217,7 +217,7 @@ public class TutorialControllerGameroom : MonoBehaviour
         }
     }
 
-    private void ChangeActor(IActor obj)
+    private void ChangeActor(IActor newActor)
     {
         if (UserActor != null)
         {
@@ -229,9 +229,9 @@ public class TutorialControllerGameroom : MonoBehaviour
         }
     }
 
-    private void GameOver(IActor obj)
+    private void GameOver(IActor newActor)
     {
-        if (obj == null)
+        if (newActor == null)
         {
             Unsubscribe();
 
@@ -355,7 +355,7 @@ public class TutorialControllerGameroom : MonoBehaviour
         }
     } 
 
-    private void ChangeCamera(Game.Camera.ICameraController obj)
+    private void ChangeCamera(Game.Camera.ICameraController cameraController)
     {
         if (LookCamera != null)
         {
@@ -365,13 +365,13 @@ public class TutorialControllerGameroom : MonoBehaviour
         }
     }
 
-    private void RotateComplete(int arg1, Game.Camera.ICameraController arg2)
+    private void RotateComplete(int changeMask, Game.Camera.ICameraController cameraController)
     {
         if (_timer > _steps[_currentStep].minShowTime)
         {
             // Yaw difference on the XZ plane from the heading at step start, wrapped to 0 to 2π
             // below.
-            var f = (float)(System.Math.Atan2(arg2.cameraForward.z, arg2.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
+            var f = (float)(System.Math.Atan2(cameraController.cameraForward.z, cameraController.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
 
             if (f<0) { f += Mathf.PI*2; }
 
@@ -380,7 +380,7 @@ public class TutorialControllerGameroom : MonoBehaviour
             // With 30 configured, accepted angles lie strictly between 30 and 330 degrees.
             if (angle > _rotateAngle && angle < 360f - _rotateAngle)
             {
-                arg2.TransformChangeEvent -= RotateComplete;
+                cameraController.TransformChangeEvent -= RotateComplete;
 
                 NextStep();
             }
@@ -416,7 +416,7 @@ public class TutorialControllerGameroom : MonoBehaviour
         }
     }
 
-    private void ShootComplete(Game.Weapon.IShootingWeapon obj)
+    private void ShootComplete(Game.Weapon.IShootingWeapon weapon)
     {
         _shotHappened = true;
 
