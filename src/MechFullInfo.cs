@@ -539,44 +539,44 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 			-1
 		};
 		// Marks which slots take weapons; ability-only slots are excluded from placement.
-		BitArray bitArray = new BitArray(_localMechInfo.GetSlotsCount(), true);
+		BitArray freeWeaponSlots = new BitArray(_localMechInfo.GetSlotsCount(), true);
 		for (int i = 0; i < _localMechInfo.GetSlotsCount(); i++)
 		{
 			EquipmentFlags slotFlags = GetSlotFlags(i);
-			bitArray[i] = (slotFlags & (EquipmentFlags.SlotRegular | EquipmentFlags.SlotHeavy | EquipmentFlags.SlotMid)) != (EquipmentFlags)0;
+			freeWeaponSlots[i] = (slotFlags & (EquipmentFlags.SlotRegular | EquipmentFlags.SlotHeavy | EquipmentFlags.SlotMid)) != (EquipmentFlags)0;
 		}
-		List<int> slotsByPos = _localMechInfo.GetSlotsByPos(EquipmentPositionsMap.Left, bitArray);
-		if (slotsByPos.Count >= 1)
+		List<int> leftSlots = _localMechInfo.GetSlotsByPos(EquipmentPositionsMap.Left, freeWeaponSlots);
+		if (leftSlots.Count >= 1)
 		{
-			_equipmentSlotPositionsMap[0] = slotsByPos[0];
-			bitArray[slotsByPos[0]] = false;
+			_equipmentSlotPositionsMap[0] = leftSlots[0];
+			freeWeaponSlots[leftSlots[0]] = false;
 		}
-		if (slotsByPos.Count >= 2)
+		if (leftSlots.Count >= 2)
 		{
-			_equipmentSlotPositionsMap[3] = slotsByPos[1];
-			bitArray[slotsByPos[1]] = false;
+			_equipmentSlotPositionsMap[3] = leftSlots[1];
+			freeWeaponSlots[leftSlots[1]] = false;
 		}
-		List<int> slotsByPos2 = _localMechInfo.GetSlotsByPos(EquipmentPositionsMap.Right, bitArray);
-		if (slotsByPos2.Count >= 1)
+		List<int> rightSlots = _localMechInfo.GetSlotsByPos(EquipmentPositionsMap.Right, freeWeaponSlots);
+		if (rightSlots.Count >= 1)
 		{
-			_equipmentSlotPositionsMap[1] = slotsByPos2[0];
-			bitArray[slotsByPos2[0]] = false;
+			_equipmentSlotPositionsMap[1] = rightSlots[0];
+			freeWeaponSlots[rightSlots[0]] = false;
 		}
-		if (slotsByPos2.Count >= 2)
+		if (rightSlots.Count >= 2)
 		{
-			_equipmentSlotPositionsMap[4] = slotsByPos2[1];
-			bitArray[slotsByPos2[1]] = false;
+			_equipmentSlotPositionsMap[4] = rightSlots[1];
+			freeWeaponSlots[rightSlots[1]] = false;
 		}
-		int num = -1;
-		for (int j = 0; j < bitArray.Count; j++)
+		int topSlot = -1;
+		for (int j = 0; j < freeWeaponSlots.Count; j++)
 		{
-			if (bitArray[j])
+			if (freeWeaponSlots[j])
 			{
-				num = j;
+				topSlot = j;
 				break;
 			}
 		}
-		_equipmentSlotPositionsMap[2] = num;
+		_equipmentSlotPositionsMap[2] = topSlot;
 	}
 
 	public int GetSlotIndex(EquipmentSlotPosition slotPosition)
