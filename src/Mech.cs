@@ -193,12 +193,12 @@ public class Mech : BaseCombatActor,
 		if (string.IsNullOrEmpty(skinId))
 			return null;
 		var mat = null as Material;
-		var obj = ResourceProvider<ISkin>.instance.GetPrefabObject(skinId);
-		if (obj == null) {
-        } else if (obj is Material) {
-            mat = obj as Material;
+		var prefab = ResourceProvider<ISkin>.instance.GetPrefabObject(skinId);
+		if (prefab == null) {
+        } else if (prefab is Material) {
+            mat = prefab as Material;
         } else {
-			var skin = Iface.FindIface<ISkin>(obj as GameObject);
+			var skin = Iface.FindIface<ISkin>(prefab as GameObject);
 			if (skin != null)
 				mat = skin.material;
 		}

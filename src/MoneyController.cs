@@ -368,13 +368,13 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 
 		// Every known sku is queried, not only the account products, so prices and availability
 		// are filled in for all of them.
-		var array = new string[AllProducts.Count];
+		var skus = new string[AllProducts.Count];
 		for (int i = 0; i < AllProducts.Count; ++i)
 		{
-			array[i] = AllProducts[i].Sku;
+			skus[i] = AllProducts[i].Sku;
 		}
 
-		OpenIAB.queryInventory(array);
+		OpenIAB.queryInventory(skus);
 	}
 
 	private void OnBillingNotSupported(string msg)
@@ -639,7 +639,7 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 		MailMessenger.AddMessageToInbox(new InAppPurchaseFinished(product, null, failReason));
 	}
 
-    protected void OnConsumePurchaseSucceeded(Purchase obj)
+    protected void OnConsumePurchaseSucceeded(Purchase purchase)
 	{
 	}
 

@@ -435,7 +435,7 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
         immediatelyFetch();
     }
 
-    private void OnLoggerChanged(IMatchInfo obj)
+    private void OnLoggerChanged(IMatchInfo matchInfo)
     {
         // Unsubscribe first so switching loggers never leaves the handler attached twice.
         UnSubscribeFromLogger();
@@ -632,28 +632,28 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
         _cachedQuests.Add(newQuest);
     }
     
-    private void applyNewSkipPrice(int val)
+    private void applyNewSkipPrice(int newSkipPrice)
     {
         // The stored price is updated in both branches. The event fires only on a real change with
         // a subscriber attached.
-        if (_cachedSkipPrice != val && OnSkipPriceChanged != null)
+        if (_cachedSkipPrice != newSkipPrice && OnSkipPriceChanged != null)
         {
-            _cachedSkipPrice = val;
+            _cachedSkipPrice = newSkipPrice;
             OnSkipPriceChanged();
         } else
-            _cachedSkipPrice = val;
+            _cachedSkipPrice = newSkipPrice;
     }
 
-    private void applyNewFreeSkips(int val)
+    private void applyNewFreeSkips(int newFreeSkips)
     {
         // Fires only on the move from some free skips to none. Starting from -1 (unknown) or 0
         // never fires it.
-        if (_cachedFreeSkips > 0 && val <= 0 && OnUsedLastFreeSkip != null)
+        if (_cachedFreeSkips > 0 && newFreeSkips <= 0 && OnUsedLastFreeSkip != null)
         {
-            _cachedFreeSkips = val;
+            _cachedFreeSkips = newFreeSkips;
             OnUsedLastFreeSkip();
         } else
-            _cachedFreeSkips = val;
+            _cachedFreeSkips = newFreeSkips;
     }
     
     private void checkCompletedQuests(AbstractMessage response)
