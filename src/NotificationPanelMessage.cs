@@ -2,10 +2,10 @@ using Game.Mail;
 
 public class NotificationPanelMessage : MailMessage
 {
-    public NotificationPanelMessage(string str)
+    public NotificationPanelMessage(string text)
         : base(StorageType.IMMEDIATE_NOTIFICATION, null)
     {
-        Text = str;
+        Text = text;
     }
 
     public string Text { get; protected set; }

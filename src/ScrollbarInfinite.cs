@@ -55,11 +55,11 @@ public class ScrollbarInfinite : Scrollbar, IEndDragHandler, IDragHandler
     /// <summary>
     /// Forwards only while active.
     /// </summary>
-    public void OnValueChanged(float val)
+    public void OnValueChanged(float value)
     {
         if (IsActive())
         {
-            _list.OnScrollValueChanged(val);
+            _list.OnScrollValueChanged(value);
         }
     }
 }

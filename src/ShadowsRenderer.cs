@@ -133,15 +133,15 @@ public class ShadowsRenderer : MonoBehaviour,IMailSubscriber<QualityChangedMail>
     /// <summary>
     /// Sets the PCF level.
     /// </summary>
-    /// <param name="val">Value.</param>
-    public void SetPCFValue(float val)
+    /// <param name="pcfValue">Value.</param>
+    public void SetPCFValue(float pcfValue)
 	{
         // Reads the first shadow texture, so this must only run after SetTexQuality has created at
         // least one.
-        Shader.SetGlobalFloat("_ShadowTextureTexelSize", val / (float)_RenderTextures[0].width);
+        Shader.SetGlobalFloat("_ShadowTextureTexelSize", pcfValue / (float)_RenderTextures[0].width);
         // Values below 0.01 turn filtering off entirely, rather than sampling with a near-zero
         // offset.
-        if (val < 0.01)
+        if (pcfValue < 0.01)
         {
             SetPCF(false);
         }

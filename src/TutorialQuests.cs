@@ -224,7 +224,7 @@ public class TutorialQuests : Service,
 		Game.Core.MenuContext.QuestsManager.immediatelyFetch();
 	}
 
-	private void OnMechBought(MechFullInfo obj)
+	private void OnMechBought(MechFullInfo mech)
 	{
 		Game.Core.MenuContext.QuestsManager.immediatelyFetch();
 	}

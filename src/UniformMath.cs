@@ -160,16 +160,16 @@ public class UniformMath
     {
         if (BInWs.Count == 0)
             return new Vector3(0, 0, 0);
-        Vector3 tmp_old, wsPoint = BInWs[0];
-        tmp_old = viewMatrix * wsPoint; // ws to cam
+        Vector3 nearestCamPoint, wsPoint = BInWs[0];
+        nearestCamPoint = viewMatrix * wsPoint; // ws to cam
         for (int i = 1; i < BInWs.Count; ++i)
         {
             var p = BInWs[i];
-            Vector3 tmp = viewMatrix * p; // ws to cam
+            Vector3 camPoint = viewMatrix * p; // ws to cam
             //最近相机点
-            if (tmp.z > tmp_old.z)
+            if (camPoint.z > nearestCamPoint.z)
             {
-                tmp_old = tmp;
+                nearestCamPoint = camPoint;
                 wsPoint = p;
             }
         }
