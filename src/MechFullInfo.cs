@@ -548,23 +548,23 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 		List<int> leftSlots = _localMechInfo.GetSlotsByPos(EquipmentPositionsMap.Left, freeWeaponSlots);
 		if (leftSlots.Count >= 1)
 		{
-			_equipmentSlotPositionsMap[0] = leftSlots[0];
+			_equipmentSlotPositionsMap[(int)EquipmentSlotPosition.LeftTop] = leftSlots[0];
 			freeWeaponSlots[leftSlots[0]] = false;
 		}
 		if (leftSlots.Count >= 2)
 		{
-			_equipmentSlotPositionsMap[3] = leftSlots[1];
+			_equipmentSlotPositionsMap[(int)EquipmentSlotPosition.LeftBottom] = leftSlots[1];
 			freeWeaponSlots[leftSlots[1]] = false;
 		}
 		List<int> rightSlots = _localMechInfo.GetSlotsByPos(EquipmentPositionsMap.Right, freeWeaponSlots);
 		if (rightSlots.Count >= 1)
 		{
-			_equipmentSlotPositionsMap[1] = rightSlots[0];
+			_equipmentSlotPositionsMap[(int)EquipmentSlotPosition.RightTop] = rightSlots[0];
 			freeWeaponSlots[rightSlots[0]] = false;
 		}
 		if (rightSlots.Count >= 2)
 		{
-			_equipmentSlotPositionsMap[4] = rightSlots[1];
+			_equipmentSlotPositionsMap[(int)EquipmentSlotPosition.RightBottom] = rightSlots[1];
 			freeWeaponSlots[rightSlots[1]] = false;
 		}
 		int topSlot = -1;
@@ -576,7 +576,7 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 				break;
 			}
 		}
-		_equipmentSlotPositionsMap[2] = topSlot;
+		_equipmentSlotPositionsMap[(int)EquipmentSlotPosition.Top] = topSlot;
 	}
 
 	public int GetSlotIndex(EquipmentSlotPosition slotPosition)

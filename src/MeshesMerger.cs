@@ -50,7 +50,7 @@ public class MeshesMerger : MonoBehaviour
 
                 // A single mesh over the limit still forms its own group. When the first mesh is
                 // that large, an empty range is combined first.
-                if ((int) (vertexCount + meshFilter.sharedMesh.vertexCount) > 65535)
+                if ((vertexCount + meshFilter.sharedMesh.vertexCount) > 65535)
                 {
                     toReturn.Add(CombineMeshesList(meshRenderers, fromIndex, toIndex));
 

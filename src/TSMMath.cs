@@ -238,7 +238,7 @@ public class TSMMath
         Vector2 gotoPoint2 = t3 - t2;
         // The negative scale moves needPoint2 d2_desired away from t2, on the side opposite t3,
         // along the eye line.
-        float normal = (float)-d2_desired / (gotoPoint2.magnitude);
+        float normal = -d2_desired / (gotoPoint2.magnitude);
         Vector2 needPoint2 = t2 + gotoPoint2 * normal;
 
         //射线方向
