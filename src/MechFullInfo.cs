@@ -158,7 +158,7 @@ public class MechFullInfo : global::Game.Resource.AbstractFullInfo, IUpgradableI
 		{
 			if (_serverBalance != null)
 			{
-				return (float)_serverBalance.MoveSpeed;
+				return _serverBalance.MoveSpeed;
 			}
 			return (_localMechInfo == null) ? 0f : _localMechInfo.GetAverageSpeed();
 		}
