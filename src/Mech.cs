@@ -284,8 +284,7 @@ public class Mech : BaseCombatActor,
 			return;
 		try
 		{
-			var temp = SerializationUtils.ByteArrayToObject(data);
-			var mechData = (MechData)temp;
+			var mechData = (MechData)SerializationUtils.ByteArrayToObject(data);
 			inventoryId = mechData._inventoryId;
 			SkinId = mechData._skinId;
 		}
