@@ -78,8 +78,8 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 
 	private struct SavedProduct
 	{
-		public Product p;
-		public VerifyPurchaseResponse vr;
+		public Product product;
+		public VerifyPurchaseResponse response;
 	}
 
 	protected static string GooglePubKey = "YOUR_GOOGLE_PLAY_PUBLIC_KEY";
@@ -115,20 +115,20 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 	/// </summary>
 	public static List<Product> GetProductsBySku(List<string> skuList)
 	{
-		var s = new List<Product>();
+		var products = new List<Product>();
 
 		for (int i = 0; i < skuList.Count; i++)
 		{
-			var ss = skuList[i];
+			var sku = skuList[i];
 
-			var p = ProductBySku(ss);
+			var p = ProductBySku(sku);
 			if (p != null)
 			{
-				s.Add(p);
+				products.Add(p);
 			}
 		}
 
-		return s;
+		return products;
 	}
 
 	/// <summary>
@@ -136,15 +136,15 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 	/// </summary>
 	public static List<Product> ProductsByType(string type)
 	{
-		var a = new List<Product>(AccountProducts.Count);
+		var products = new List<Product>(AccountProducts.Count);
 		foreach (var p in AccountProducts)
 		{
 			if (p.Type == type)
 			{
-				a.Add(p);
+				products.Add(p);
 			}
 		}
-		return a;
+		return products;
 	}
 
 	/// <summary>
@@ -514,8 +514,8 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 		}
 		else
 		{
-			var sp = new SavedProduct { p = p, vr = vpr };
-			_savedProducts.Enqueue(sp);
+			var savedProduct = new SavedProduct { product = p, response = vpr };
+			_savedProducts.Enqueue(savedProduct);
 			// This subscription is added only while popups are pending.
 			// MailReceived(ScreenChangedMessage) removes it after draining the queue.
 			MailMessenger.Subscribe<ScreenChangedMessage>(this);
@@ -855,8 +855,8 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 		{
 			while (_savedProducts.Count > 0)
 			{
-				var v = _savedProducts.Dequeue();
-				ShowPurchasedPopup(v.p, v.vr);
+				var savedProduct = _savedProducts.Dequeue();
+				ShowPurchasedPopup(savedProduct.product, savedProduct.response);
 			}
 
 			MailMessenger.Unsubscribe<ScreenChangedMessage>(this);
@@ -907,17 +907,17 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 		initialization = true;
 		FillAllProducts();
 
-		var o = new Options
+		var options = new Options
 		{
 			checkInventory = false,
 			storeSearchStrategy = SearchStrategy.INSTALLER_THEN_BEST_FIT,
 			verifyMode = OptionsVerifyMode.VERIFY_SKIP
 		};
 
-		o.storeKeys.Add(OpenIAB_Android.STORE_GOOGLE, GooglePubKey);
-		o.availableStoreNames = new[] { OpenIAB_Android.STORE_GOOGLE };
+		options.storeKeys.Add(OpenIAB_Android.STORE_GOOGLE, GooglePubKey);
+		options.availableStoreNames = new[] { OpenIAB_Android.STORE_GOOGLE };
 		OpenIAB.enableDebugLogging(false);
-		OpenIAB.init(o);
+		OpenIAB.init(options);
 	}
 
     public override void End()
@@ -1070,12 +1070,12 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 		{
 			var okAction = cahcedAction;
 			// The amount is copied into a local so each lambda captures its own value.
-			var g = scAmounts[i].Amount;
+			var amount = scAmounts[i].Amount;
 			cahcedAction = () =>
 			{
-				MenuContext.Wallet.GetBankSoftConversionCost(g, (hcCost) => 
+				MenuContext.Wallet.GetBankSoftConversionCost(amount, (hcCost) => 
 				    { 
-                        scConversionDict[g] = hcCost;
+                        scConversionDict[amount] = hcCost;
                         okAction();
 				    }
 				    ,null);
