@@ -168,10 +168,10 @@ public class MechDynamics : Game.Actor.ActorComponent, Game.Common.IUpdatable
 						_vertStabilityCounter = VertStabilityDetectionCount;
 
 						// Делаем raycast, чтобы выяснить сколько метров до земли
-						var tr = _actorRoot.localPosition;
+						var rootPosition = _actorRoot.localPosition;
 						// Uses the root's local position, so the ray origin matches world space
 						// only while the root has no parent transform.
-						var originPos = tr + _groundTestOriginOffset;
+						var originPos = rootPosition + _groundTestOriginOffset;
 
 						RaycastHit hit;
 						var raycastHasHit = Physics.Raycast(originPos, Vector3.down, out hit, _groundTestDistance,

@@ -1154,11 +1154,11 @@ public static class Player
 	/// <summary>
 	/// A missing key or a value that is not a number both give 0.
 	/// </summary>
-	private static int CountOfType(List<StringToString> param, string id) {
-		var pp = param.Find(x => x.key.CompareTo(id) == 0);
+	private static int CountOfType(List<StringToString> pairs, string id) {
+		var pair = pairs.Find(x => x.key.CompareTo(id) == 0);
 		int count = 0;
-		if (pp != null) {
-			int.TryParse(pp.value, out count);
+		if (pair != null) {
+			int.TryParse(pair.value, out count);
 		}
 		return count;
 	}

@@ -76,26 +76,26 @@ public class SquadNotificationPopup : UniversalPopup
     {
         Action method = onClick;
         // Error codes not listed below fall back to the Unknown message.
-        SquadStateEvent event2 = SquadStateEvent.Unknown;
+        SquadStateEvent squadEvent = SquadStateEvent.Unknown;
         switch (code)
         {
             case (ResponseError)GeneralSquadErrorCodes.Unavailable:
-                event2 = SquadStateEvent.NoInvite;
+                squadEvent = SquadStateEvent.NoInvite;
                 break;
             case (ResponseError)GeneralSquadErrorCodes.InBattle:
-                event2 = SquadStateEvent.SquadInBattle;
+                squadEvent = SquadStateEvent.SquadInBattle;
                 break;
             case ((ResponseError)GeneralSquadErrorCodes.SquadNotFound):
             case (ResponseError)GeneralSquadErrorCodes.BadRequest:
-                event2 = SquadStateEvent.Squaddead;
+                squadEvent = SquadStateEvent.Squaddead;
                 break;
             case ((ResponseError)GeneralSquadErrorCodes.NotEnoughMembers):
-                event2 = SquadStateEvent.NotenoughMember;
+                squadEvent = SquadStateEvent.NotenoughMember;
                 break;
             case (ResponseError)GeneralSquadErrorCodes.DuplicateAccount:
                 // The duplicate-account case uses a separate error popup, not a squad notice.
                 return ErrorPopup.Create(Game.Localization.Localization.GetText("Account is used on another device"), method);
         }
-        return Create(event2, method);
+        return Create(squadEvent, method);
     }
 }

@@ -231,12 +231,12 @@ public class WeaponLookPad : TouchPad, IWeaponControl, IDraggable, IMailSubscrib
         // Bit 2 of the mask is the change that updates aim direction; other changes are ignored.
         if ((changeMask & 2) != 0)
         {
-            Vector3 vec3 = cameraController.cameraForward;
+            Vector3 cameraForward = cameraController.cameraForward;
 
 
 
-            _direction.x = vec3.x;
-            _direction.y = vec3.z;
+            _direction.x = cameraForward.x;
+            _direction.y = cameraForward.z;
             // Projects the camera's forward onto the ground plane so aiming ignores camera pitch.
             _direction.Normalize();
 
