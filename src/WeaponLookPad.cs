@@ -229,7 +229,7 @@ public class WeaponLookPad : TouchPad, IWeaponControl, IDraggable, IMailSubscrib
     private void CameraChanged(int changeMask, ICameraController cameraController)
     {
         // Bit 2 of the mask is the change that updates aim direction; other changes are ignored.
-        if ((changeMask & 2) != 0)
+        if ((changeMask & UpdateReason.Rotation) != 0)
         {
             Vector3 cameraForward = cameraController.cameraForward;
 
