@@ -1,1 +1,11 @@
-using UnityEngine;using System;namespace Game.Weapon{public class WeaponTypeAttribute:PropertyAttribute{public WeaponTypeAttribute(){}}}
+using UnityEngine;
+using System;
+namespace Game.Weapon
+{
+	public class WeaponTypeAttribute : PropertyAttribute
+	{
+		public WeaponTypeAttribute()
+		{
+		}
+	}
+}
