@@ -369,11 +369,11 @@ public class Mech : BaseCombatActor,
 
 	public IAbility GetAbility()
 	{
-		foreach (var chdAb in GetComponents<IAbility>())
+		foreach (var ability in GetComponents<IAbility>())
 		{
-			if (chdAb != null && (chdAb as MonoBehaviour).enabled)
+			if (ability != null && (ability as MonoBehaviour).enabled)
 			{
-				return chdAb;
+				return ability;
 			}
 		}
 		return null;

@@ -287,12 +287,12 @@ public class MeshesMerger : MonoBehaviour
 						if (!subMeshes.ContainsKey(ms[i]))
 							subMeshes.Add(ms[i], new List<int>());
 
-						var submeshes2 = subMeshes[ms[i]];
+						var subMeshTriangles = subMeshes[ms[i]];
 						for (int j = 0; j < triangles.Length; j++)
 						{
 							triangles[j] += vertexOffset;
 						}
-						submeshes2.AddRange(triangles);
+						subMeshTriangles.AddRange(triangles);
 					}
 				}
 			}

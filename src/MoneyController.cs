@@ -391,9 +391,9 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
         // calls that change state.
         var purchases = inventory.GetAllPurchases();
         var skus = inventory.GetAllAvailableSkus();
-	    foreach (var sd in skus)
+	    foreach (var skuDetails in skus)
 	    {
-		    var product = ProductBySku(sd.Sku);
+		    var product = ProductBySku(skuDetails.Sku);
             
             if (product == null)
             {
@@ -401,12 +401,12 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
             }
 
 	        product.AvailableFromStore = true;
-            product.LocalizedPrice = sd.Price;
-			product.CountryCode = sd.CountryCode;
-			product.CurrencyCode = sd.CurrencyCode;
+            product.LocalizedPrice = skuDetails.Price;
+			product.CountryCode = skuDetails.CountryCode;
+			product.CurrencyCode = skuDetails.CurrencyCode;
             // If PriceValue does not parse, TryParse sets Price to 0 and the product keeps its
             // other store data.
-            float.TryParse(sd.PriceValue, out product.Price);
+            float.TryParse(skuDetails.PriceValue, out product.Price);
 	    }
 
         // Account products are rebuilt after the store data is merged, so listeners see updated

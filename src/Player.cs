@@ -1007,9 +1007,9 @@ public static class Player
 				}
 			}
 		}
-		var ht = new Hashtable();
-		ht.Add(PhotonPlayerIdKey, id);
-		PhotonNetwork.SetPlayerCustomProperties(ht);
+		var properties = new Hashtable();
+		properties.Add(PhotonPlayerIdKey, id);
+		PhotonNetwork.SetPlayerCustomProperties(properties);
 	}
 
 	/// <summary>
@@ -1036,9 +1036,9 @@ public static class Player
 					iMaxLevel = mech.matchmakingLevel;
 				}
 			}
-			var ht = new Hashtable();
-			ht.Add("level", iMaxLevel);
-            PhotonNetwork.SetPlayerCustomProperties(ht);
+			var properties = new Hashtable();
+			properties.Add("level", iMaxLevel);
+            PhotonNetwork.SetPlayerCustomProperties(properties);
 		}
 		return iMaxLevel;
 	}
@@ -1102,9 +1102,9 @@ public static class Player
 			_justCreated = false;
 
 			_products.Clear ();
-			var pl = fullGarageInfo.products.productsLite;
-			if (pl != null && pl.Count > 0) {
-				_products.AddRange (pl);
+			var productsLite = fullGarageInfo.products.productsLite;
+			if (productsLite != null && productsLite.Count > 0) {
+				_products.AddRange (productsLite);
 			}
 			UpdatePlayerMatchmakingLevel ();
 			if (onSuccess != null) {

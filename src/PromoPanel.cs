@@ -41,23 +41,23 @@ public class PromoPanel : MonoBehaviour
 			if (_promo == null)
 				return;
 			
-			var act = _promo.State == PromoController.PromoState.ACTIVE;
+			var isActive = _promo.State == PromoController.PromoState.ACTIVE;
 			switch (_promo.Info.type)
 			{
 				case PromoController.SP_MECH_TYPE:
-					_spMech.gameObject.SetActive(act);
+					_spMech.gameObject.SetActive(isActive);
 					_spMech.SetPromo(_promo);
 					break;
 				case PromoController.SP_DRON_TYPE:
-					_spDron.gameObject.SetActive(act);
+					_spDron.gameObject.SetActive(isActive);
 					_spDron.SetPromo(_promo);
 					break;
 				case PromoController.SP_NO_CONTENT_TYPE:
-					_spNoContent.gameObject.SetActive(act);
+					_spNoContent.gameObject.SetActive(isActive);
 					_spNoContent.SetPromo(_promo);
 					break;
 				case PromoController.BIRTHDAY_OFFER_2017:
-					_promoMech.gameObject.SetActive(act);
+					_promoMech.gameObject.SetActive(isActive);
 					_promoMech.SetPromo(_promo);
 					break;
 				default:

@@ -190,8 +190,8 @@ public class TSMMath
             var tsmedP = new List<Vector2>();
             for (int i = 0; i < projP2.Count; i++)
             {
-                var ssssss = trapeztoaidMat * new Vector3(projP2[i][0], projP2[i][1], 1);
-                tsmedP.Add(new Vector2(ssssss[0] / ssssss[2], ssssss[1] / ssssss[2]));
+                var transformedPoint = trapeztoaidMat * new Vector3(projP2[i][0], projP2[i][1], 1);
+                tsmedP.Add(new Vector2(transformedPoint[0] / transformedPoint[2], transformedPoint[1] / transformedPoint[2]));
             }
             //计算凸包最小面积
             float newArea = Convexhull2D.area(tsmedP);

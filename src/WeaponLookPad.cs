@@ -138,9 +138,9 @@ public class WeaponLookPad : TouchPad, IWeaponControl, IDraggable, IMailSubscrib
 
         Input.simulateMouseWithTouches = !PlatformManagement.CurrentDevice.HasQwertyKeyboard;
 
-        foreach (var monobehaviour in FindObjectsOfType<WeaponStatusIndicator>())
+        foreach (var indicator in FindObjectsOfType<WeaponStatusIndicator>())
         {
-            monobehaviour.SetVisible(deviceInfo.HasQwertyKeyboard);
+            indicator.SetVisible(deviceInfo.HasQwertyKeyboard);
         }
     }
 
