@@ -49,11 +49,11 @@ public class ProfileService : Service
         var request = new GetPlayersInfoRequest(new List<string> { profileId },
             (response) =>
             {
-                var q = response.Response;
+                var playersResponse = response.Response;
                 // Only the first player is used. An empty or null response calls neither onSuccess
                 // nor onError.
-                if (q != null && q.Players.Count > 0)
-                    onSuccess.SafeInvoke(q.Players[0]);
+                if (playersResponse != null && playersResponse.Players.Count > 0)
+                    onSuccess.SafeInvoke(playersResponse.Players[0]);
             }, response =>
             {
                 onError.SafeInvoke();

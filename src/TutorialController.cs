@@ -407,13 +407,13 @@ public class TutorialController : MonoBehaviour
         if (_timer > _steps[_currentStep].minShowTime)
         {
             // Yaw difference on the XZ plane, in radians, from the heading at step start.
-            var f = (float)(System.Math.Atan2(cameraController.cameraForward.z, cameraController.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
+            var yawDifference = (float)(System.Math.Atan2(cameraController.cameraForward.z, cameraController.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
 
             // Wraps into 0 to 2π so a turn either way maps into one range: -10 degrees becomes
             // 350.
-            if (f<0) { f += Mathf.PI*2; }
+            if (yawDifference<0) { yawDifference += Mathf.PI*2; }
 
-            float angle = f * Mathf.Rad2Deg;
+            float angle = yawDifference * Mathf.Rad2Deg;
 
             if (angle > _rotateAngle && angle < 360f - _rotateAngle)
             {

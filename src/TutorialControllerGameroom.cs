@@ -371,11 +371,11 @@ public class TutorialControllerGameroom : MonoBehaviour
         {
             // Yaw difference on the XZ plane from the heading at step start, wrapped to 0 to 2π
             // below.
-            var f = (float)(System.Math.Atan2(cameraController.cameraForward.z, cameraController.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
+            var yawDifference = (float)(System.Math.Atan2(cameraController.cameraForward.z, cameraController.cameraForward.x) - System.Math.Atan2(_initialAngle.z, _initialAngle.x));
 
-            if (f<0) { f += Mathf.PI*2; }
+            if (yawDifference<0) { yawDifference += Mathf.PI*2; }
 
-            float angle = f * Mathf.Rad2Deg;
+            float angle = yawDifference * Mathf.Rad2Deg;
 
             // With 30 configured, accepted angles lie strictly between 30 and 330 degrees.
             if (angle > _rotateAngle && angle < 360f - _rotateAngle)

@@ -181,12 +181,12 @@ public class UpgradeController : PausableController
 	/// True only when both the id and the level match the current upgrade, so the same item at a
 	/// different level does not count.
 	/// </summary>
-	public bool IsUpgrading(IUpgradableItem efi)
+	public bool IsUpgrading(IUpgradableItem item)
 	{
 		IUpgradableItem current = CurrentUpgrade;
 		if (current == null) { return false; }
 
-		return current.Id.Equals(efi.Id) && current.Level.Equals(efi.Level);
+		return current.Id.Equals(item.Id) && current.Level.Equals(item.Level);
 	}
 
 	/// <summary>
