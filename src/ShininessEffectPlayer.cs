@@ -11,14 +11,14 @@ public class ShininessEffectPlayer : MonoBehaviour
     /// y.
     /// </summary>
     private Vector2 EffectEdges = new Vector2(2f, -2f);
-    private float t;
+    private float _shineLinePos;
 
     [SerializeField]
     private bool _isRunning = true;
 
     public void PlayEffect()
     {
-        t = EffectEdges.x;
+        _shineLinePos = EffectEdges.x;
         _isRunning = true;
     }
 
@@ -29,12 +29,12 @@ public class ShininessEffectPlayer : MonoBehaviour
 
     private void Start()
     {
-        t = EffectEdges.x;
+        _shineLinePos = EffectEdges.x;
         img.texture = Texture2D.whiteTexture;
         // A fresh material per image keeps _ShineLinePos from being shared between instances using
         // mat.
         img.material = new Material(mat.shader);
-        img.materialForRendering.SetFloat("_ShineLinePos", t);
+        img.materialForRendering.SetFloat("_ShineLinePos", _shineLinePos);
     }
 
     private void Update()
@@ -42,8 +42,8 @@ public class ShininessEffectPlayer : MonoBehaviour
         if (!_isRunning)
             return;
 
-        t -= Time.deltaTime * EffectSpeed;
-        img.materialForRendering.SetFloat("_ShineLinePos", t);
+        _shineLinePos -= Time.deltaTime * EffectSpeed;
+        img.materialForRendering.SetFloat("_ShineLinePos", _shineLinePos);
     }
 
 }
