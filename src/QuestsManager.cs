@@ -111,7 +111,7 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
 
     public void MarkAsViewed(IList<QuestInfo> viewedQuests, IList<QuestInfo> allQuests)
     {
-        var viewedQuestsDictionary = new List<IdWithLong>();
+        var viewedMarks = new List<IdWithLong>();
         foreach (QuestInfo quest in allQuests)
         {
             // Quests in viewedQuests take their current modification time. The others keep their
@@ -121,13 +121,13 @@ public class QuestsManager : Service, IMailSubscriber<FacebookLinkChangedMailMes
                 ? quest.modificationMillis
                 : LastModificationViewed.Find(x => x.id == quest.id).May(x => x.value);
 
-            viewedQuestsDictionary.Add(new IdWithLong
+            viewedMarks.Add(new IdWithLong
             {
                 id = quest.id,
                 value = lastModification
             });
         }
-        _viewedQuests.Value = viewedQuestsDictionary;
+        _viewedQuests.Value = viewedMarks;
         _viewedQuests.Save();
     }
 
