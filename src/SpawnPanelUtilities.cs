@@ -51,7 +51,7 @@ public static class SpawnPanelUtilities
 		}
 		else if (Match.instance.team == null)
 		{
-			Match.instance.TeamAssignedEvent += obj => { SpawnFirstMechInAnyPreset(); };
+			Match.instance.TeamAssignedEvent += team => { SpawnFirstMechInAnyPreset(); };
 		}
 		else
 		{
