@@ -26,30 +26,30 @@ public class LaboratoryService : Service
     {
         // The wallet is updated before the state, so the onSuccess handler sees both already
         // applied.
-        return RestApiClient.LabResource.AddPremium(price, source, delegate(LaboratoryMessage list)
+        return RestApiClient.LabResource.AddPremium(price, source, delegate(LaboratoryMessage laboratoryMessage)
         {
-            MenuContext.Wallet.Apply(list);
-            Apply(list);
+            MenuContext.Wallet.Apply(laboratoryMessage);
+            Apply(laboratoryMessage);
             onSuccess.Invoke(laboratoryState);
         }, onError);
     }
 
     public Holder AddBoost(long researchId, Action<LaboratoryMessage> onSuccess, ErrorCallback onError, string source)
     {
-        return RestApiClient.LabResource.Boost(researchId, source, delegate(LaboratoryMessage list)
+        return RestApiClient.LabResource.Boost(researchId, source, delegate(LaboratoryMessage laboratoryMessage)
         {
-            MenuContext.Wallet.Apply(list);
-            Apply(list);
+            MenuContext.Wallet.Apply(laboratoryMessage);
+            Apply(laboratoryMessage);
             onSuccess.Invoke(laboratoryState);
         }, onError);
     }
 
     public Holder AbsorbResearch(long researchId, Action<LaboratoryMessage> onSuccess, ErrorCallback onError)
     {
-        return RestApiClient.LabResource.Absorb(researchId, delegate(LaboratoryMessage list)
+        return RestApiClient.LabResource.Absorb(researchId, delegate(LaboratoryMessage laboratoryMessage)
         {
-            MenuContext.Wallet.Apply(list);
-            Apply(list);
+            MenuContext.Wallet.Apply(laboratoryMessage);
+            Apply(laboratoryMessage);
             onSuccess.Invoke(laboratoryState);
         }, onError);
     }
@@ -63,34 +63,34 @@ public class LaboratoryService : Service
 
     public Holder List(Action<LaboratoryMessage> onSuccess, ErrorCallback onError)
     {
-        return RestApiClient.LabResource.GetLab(delegate(LaboratoryMessage list)
+        return RestApiClient.LabResource.GetLab(delegate(LaboratoryMessage laboratoryMessage)
         {
-            this.Apply(list);
+            this.Apply(laboratoryMessage);
             // Badge timers are rebuilt only after GetLab and AddSimple; boost, premium and absorb
             // keep the existing points.
-            RestartBadgeSheduledUpdates(list);
+            RestartBadgeSheduledUpdates(laboratoryMessage);
             onSuccess.Invoke(laboratoryState);
         }, onError);
     }
 
     public Holder AddSimple(int price, Action<LaboratoryMessage> onSuccess, ErrorCallback onError, string source)
     {
-        return RestApiClient.LabResource.AddSimple(price, source, delegate(LaboratoryMessage list)
+        return RestApiClient.LabResource.AddSimple(price, source, delegate(LaboratoryMessage laboratoryMessage)
         {
-            MenuContext.Wallet.Apply(list);
-            Apply(list);
-            RestartBadgeSheduledUpdates(list);
+            MenuContext.Wallet.Apply(laboratoryMessage);
+            Apply(laboratoryMessage);
+            RestartBadgeSheduledUpdates(laboratoryMessage);
             onSuccess.Invoke(laboratoryState);
         }, onError);
 
     }
 
-    private void RestartBadgeSheduledUpdates(LaboratoryMessage list)
+    private void RestartBadgeSheduledUpdates(LaboratoryMessage laboratoryMessage)
     {
         // Old points are removed first so that timers from finished or changed research do not
         // pile up.
         MenuContext.BadgesUpdateService.RemoveUpdatePoints("Laboratory");
-        var researchInfos = new List<ResearchInfo>(list.researches);
+        var researchInfos = new List<ResearchInfo>(laboratoryMessage.researches);
         for (int i = 0; i < researchInfos.Count; i++)
         {
             // remainingTime is in milliseconds, for example 90000 gives a badge update in 90
