@@ -161,13 +161,13 @@ public static class MatchUIUtils {
 
     //combine all teams in one list, sorted by frags
     public static List<ScoreLineMessage> CombineFFATeams(IMatchInfo match) {
-        Dictionary<string, List<ScoreLineMessage>> dic = MatchUIUtils.GetTeamMemberScoreLines(match);
+        Dictionary<string, List<ScoreLineMessage>> scoreLinesByTeam = MatchUIUtils.GetTeamMemberScoreLines(match);
         var combinedList = new List<ScoreLineMessage>();
-        if (dic == null) {
+        if (scoreLinesByTeam == null) {
             return combinedList;
         }
-        foreach (var key in dic.Keys) {
-            combinedList.AddRange(dic[key]);
+        foreach (var key in scoreLinesByTeam.Keys) {
+            combinedList.AddRange(scoreLinesByTeam[key]);
         }
         // Frags lead the order only when the stored last match is FreeForAll.
         combinedList.Sort(BattleResultSortRules);

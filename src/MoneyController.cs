@@ -100,11 +100,11 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 	/// </summary>
 	public static Product ProductBySku(string sku)
 	{
-		foreach (var a in AllProducts)
+		foreach (var product in AllProducts)
 		{
-			if (a.Sku == sku)
+			if (product.Sku == sku)
 			{
-				return a;
+				return product;
 			}
 		}
 		return null;
@@ -305,11 +305,11 @@ public class MoneyController : PausableController, IMailSubscriber<PromoFinished
 	private void FillAccountProducts(string @group = ReferenceGroup)
 	{
 		AccountProducts.Clear();
-		foreach (var a in AllProducts)
+		foreach (var product in AllProducts)
 		{
-			if (a.Group.Equals(group) || a.Group.Equals(AnyGroup))
+			if (product.Group.Equals(group) || product.Group.Equals(AnyGroup))
 			{
-				AccountProducts.Add(a);
+				AccountProducts.Add(product);
 			}
 		}
 		MailMessenger.AddMessageToInbox(new ProductsUpdatedMailMessage());

@@ -116,10 +116,10 @@ public class ShadowsRenderer : MonoBehaviour,IMailSubscriber<QualityChangedMail>
 
     public void MailReceived(QualityChangedMail mail)
     {
-           ShadowsProperties msht =  mail.props as ShadowsProperties;
-        if (msht != null)
+           ShadowsProperties shadowsProperties =  mail.props as ShadowsProperties;
+        if (shadowsProperties != null)
         {
-            _newProps = msht;
+            _newProps = shadowsProperties;
             Apply(_newProps);
         }
     }
