@@ -985,8 +985,8 @@ public class AnalyticsUtils : PausableController
             {
                 Display candidate = Display.displays[i];
                 // The int products can overflow only at resolutions far beyond real screens.
-                int candidateResolution = (int)candidate.systemHeight * (int)candidate.systemHeight + (int)candidate.systemWidth * (int)candidate.systemWidth;
-                int displayResolution = (int)display.systemHeight * (int)display.systemHeight + (int)display.systemWidth * (int)display.systemWidth;
+                int candidateResolution = candidate.systemHeight * candidate.systemHeight + candidate.systemWidth * candidate.systemWidth;
+                int displayResolution = display.systemHeight * display.systemHeight + display.systemWidth * display.systemWidth;
 
                 if (candidateResolution <= displayResolution)
                     continue;

@@ -37,7 +37,7 @@ public class BotSpawnerOnEvent : BotSpawnerWhenDestroyed
 			{
 				// Destruct alone removes the bot; this subclass's override never spawns a
 				// replacement.
-				var damageCont = Game.Common.Iface.FindIface<IDamageController>(_bots[0]) as IDamageController;
+				var damageCont = Game.Common.Iface.FindIface<IDamageController>(_bots[0]);
 				_bots.RemoveAt(0);
 				damageCont.Destruct(new DamageInfo());
 			}
@@ -50,6 +50,6 @@ public class BotSpawnerOnEvent : BotSpawnerWhenDestroyed
 	protected override void BotDestructed(IDamageController arg1, DamageInfo arg2)
 	{
 		arg1.DestructedEvent -= BotDestructed;
-		_bots.RemoveAll(b => Game.Common.Iface.FindIface<IDamageController>(b) as IDamageController == arg1);
+		_bots.RemoveAll(b => Game.Common.Iface.FindIface<IDamageController>(b) == arg1);
 	}
 }

@@ -57,19 +57,19 @@ public class BotSpawnerWhenDestroyed : MonoBehaviour
 	protected void SpawnNewBot()
 	{
 		_bot = SpawnBotGO();
-		var damageController = Game.Common.Iface.FindIface<IDamageController>(_bot) as IDamageController;
+		var damageController = Game.Common.Iface.FindIface<IDamageController>(_bot);
 		// Subscribed before Activate so that a destruction right after spawning still triggers a
 		// respawn.
 		damageController.DestructedEvent += BotDestructed;
 
-		var activeActor = Game.Common.Iface.FindIface<IActor>(_bot) as IActor;
+		var activeActor = Game.Common.Iface.FindIface<IActor>(_bot);
 		activeActor.name = _bot.name;
 		(activeActor as Mech).inventoryId = _bot.mechId;
 		activeActor.root.position = transform.position;
 		activeActor.root.rotation = transform.rotation;
 		
 // BotSpawnerWhenDestroyed :: назначаем каждому боту уникальный viewID
-		var network = Game.Common.Iface.FindIface<Game.ActorNetwork.IActorNetwork>(_bot) as Game.ActorNetwork.IActorNetwork;
+		var network = Game.Common.Iface.FindIface<Game.ActorNetwork.IActorNetwork>(_bot);
 		if (network != null)
 		{
 			var pView = network.photonView;
@@ -96,6 +96,6 @@ public class BotSpawnerWhenDestroyed : MonoBehaviour
 	{
 // BotSpawnerWhenDestroyed :: если ботов несколько выбираем рандомную модель
 		var go = Instantiate(botPrefab[Random.Range(0, botPrefab.Length)]);
-		return Game.Common.Iface.FindIface<IBot>(go) as IBot;
+		return Game.Common.Iface.FindIface<IBot>(go);
 	}
 }

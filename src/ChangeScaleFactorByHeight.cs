@@ -65,7 +65,7 @@ public class ChangeScaleFactorByHeight : MonoBehaviour
 
 	public void SetScaleFactor(int index)
 	{
-		this._scaler.scaleFactor = (float)this.scaleFactors[index].scaleFactor;
+		this._scaler.scaleFactor = this.scaleFactors[index].scaleFactor;
 		this._selectedScaleIndex = index;
 	}
 

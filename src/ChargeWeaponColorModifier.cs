@@ -186,7 +186,7 @@ public class ChargeWeaponColorModifier : Game.Actor.BehaviourActorComponent, Gam
     private void SetMaterialChargeValue(float chargeValue)
     {
         // Scales the tint color's RGB by charge; alpha is kept at 1.
-        float val = (float)chargeValue * _chargeColorMultiplier;
+        float val = chargeValue * _chargeColorMultiplier;
         _material.SetVector(_colorModifierID, new Vector4(val * _color.r, val * _color.g, val * _color.b, 1));
     }
 }

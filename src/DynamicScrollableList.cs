@@ -396,7 +396,7 @@ public class DynamicScrollableList : ScrollRect, IDragHandler, IEndDragHandler, 
                 // Reuses pooled objects first and instantiates only when the pool is empty. The
                 // click button is added only to newly created objects, since pooled ones already
                 // have one.
-                newElement = Instantiate(_dynListData.ElementPrefab) as BaseListElement;
+                newElement = Instantiate(_dynListData.ElementPrefab);
                 if (_dynListData.UseStepsSelection) {
                     var btn = newElement.gameObject.AddComponent<Button>();
                     btn.onClick.AddListener(OnItemCliked);

@@ -43,7 +43,7 @@ public class EffectCharge : MonoBehaviour
 		for (int i = 0; i < _renderers.Length; i++)
 		{
 			var renderer = _renderers[i];
-			if ((UnityEngine.Object)renderer != (UnityEngine.Object)null)
+			if (renderer != null)
 			{
 				_colorModifierID = Shader.PropertyToID(_colorModifierShaderPropertyName);
 				_material = renderer.material;
@@ -55,7 +55,7 @@ public class EffectCharge : MonoBehaviour
 				for (; i < _renderers.Length; i++)
 				{
 					renderer = _renderers[i];
-					if ((UnityEngine.Object)renderer != (UnityEngine.Object)null)
+					if (renderer != null)
 						renderer.sharedMaterial = _material;
 				}
 

@@ -305,7 +305,7 @@ public class FacebookViralService : Service, IMailSubscriber<FacebookPermissions
 			}
 			else
 			{
-				var dataDic = (Dictionary<string, object>)(IDictionary<string, object>)result.ResultDictionary;
+				var dataDic = (Dictionary<string, object>)result.ResultDictionary;
 				var name = (string)dataDic["name"];
 				var picture = (Dictionary<string, object>)dataDic["picture"];
 				var pictureData = (Dictionary<string, object>)picture["data"];

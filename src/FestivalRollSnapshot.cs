@@ -72,7 +72,7 @@ public class FestivalRollSnapshot : MonoBehaviour, IMailSubscriber<SnapshotSetti
             // puts the prize in the middle.
             int itemIndex = ((settings.PrizeIndex - 2 + i) % itemsCount + itemsCount) % itemsCount;
 
-            FestivalRollElement item = (FestivalRollElement) Instantiate(_rollItemPrefab);
+            FestivalRollElement item = Instantiate(_rollItemPrefab);
             if (item != null)
             {
                 RectTransform cellTransform = item.GetComponent<RectTransform>();

@@ -35,7 +35,7 @@ public class HorizontalScrollrectPageIndicator : HorizontalScrollrectPageWidget
             var pinsToAdd = pageCount - _pins.Count;
             for (int i = 0; i < pinsToAdd; i++)
             {
-                var item = (Toggle)Object.Instantiate(ProtoPin, ProtoPin.transform.parent);
+                var item = Object.Instantiate(ProtoPin, ProtoPin.transform.parent);
                 item.gameObject.SetActive(true);
                 _pins.Add(item);
             }
