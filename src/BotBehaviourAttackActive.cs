@@ -51,7 +51,7 @@ public class BotBehaviourAttackActive :  BaseBotBehaviour
     }
 
 
-    private void OnTargetDestructedEvent(IDamageController arg1, DamageInfo arg2)
+    private void OnTargetDestructedEvent(IDamageController damageController, DamageInfo damageInfo)
      {
         StopBehaviour();
     }

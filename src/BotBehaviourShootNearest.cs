@@ -47,7 +47,7 @@ public class BotBehaviourShootNearest :  BaseBotBehaviour
     }
 
 
-    private void OnTargetDestructedEvent(IDamageController arg1, DamageInfo arg2)
+    private void OnTargetDestructedEvent(IDamageController damageController, DamageInfo damageInfo)
      {
         StopBehaviour();
     }

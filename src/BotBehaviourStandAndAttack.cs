@@ -56,7 +56,7 @@ public class BotBehaviourStandAndAttack : BaseBotBehaviour
     }
 
 
-    private void OnTargetDestructedEvent(IDamageController arg1, DamageInfo arg2)
+    private void OnTargetDestructedEvent(IDamageController damageController, DamageInfo damageInfo)
     {
         StopBehaviour();
     }

@@ -200,14 +200,14 @@ public class BotMechController : BehaviourActorComponent, IBot, IBotResource
         _damageController.DestructedEvent -= OnDestructedEvent;
     }
 
-	private void OnDamagedEvent(IDamageController arg1, DamageInfo arg2)
+	private void OnDamagedEvent(IDamageController damageController, DamageInfo damageInfo)
 	{
 		// onHealthChanged is invoked without a null check, so a listener must be assigned before
 		// the mech takes damage after activation.
 		onHealthChanged.Invoke(_damageController.health);
 	}
 
-	private void OnDestructedEvent(IDamageController arg1, DamageInfo arg2)
+	private void OnDestructedEvent(IDamageController damageController, DamageInfo damageInfo)
 	{
 		_isBotActive = false;
 		if (onDestructed != null)
@@ -276,7 +276,7 @@ public class BotMechController : BehaviourActorComponent, IBot, IBotResource
 		onCanShoot.SafeInvoke(_lockedWeaponCount < _shootingWeaponCollection.Count);
 	}
 
-	private void OnEquipmentChangedEvent(CollectionChangeInfo<IEquipment> equipment, IEquipmentSlot arg2)
+	private void OnEquipmentChangedEvent(CollectionChangeInfo<IEquipment> equipment, IEquipmentSlot slot)
 	{
 		var equip = equipment.removedItem;
 		if (equip != null)

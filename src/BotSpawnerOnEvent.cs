@@ -47,9 +47,9 @@ public class BotSpawnerOnEvent : BotSpawnerWhenDestroyed
 	/// <summary>
 	/// Overrides the base behaviour so that destroyed bots are not respawned here.
 	/// </summary>
-	protected override void BotDestructed(IDamageController arg1, DamageInfo arg2)
+	protected override void BotDestructed(IDamageController damageController, DamageInfo damageInfo)
 	{
-		arg1.DestructedEvent -= BotDestructed;
-		_bots.RemoveAll(b => Game.Common.Iface.FindIface<IDamageController>(b) == arg1);
+		damageController.DestructedEvent -= BotDestructed;
+		_bots.RemoveAll(b => Game.Common.Iface.FindIface<IDamageController>(b) == damageController);
 	}
 }

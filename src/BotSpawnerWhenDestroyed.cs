@@ -83,9 +83,9 @@ public class BotSpawnerWhenDestroyed : MonoBehaviour
 		_bot.Activate();
 	}
 
-	protected virtual void BotDestructed(IDamageController arg1, DamageInfo arg2)
+	protected virtual void BotDestructed(IDamageController damageController, DamageInfo damageInfo)
 	{
-		arg1.DestructedEvent -= BotDestructed;
+		damageController.DestructedEvent -= BotDestructed;
         // Skips respawning while play mode is stopping, since spawning objects during teardown
         // would leave them behind.
         if (Application.isPlaying)

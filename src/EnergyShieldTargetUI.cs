@@ -114,7 +114,7 @@ public class EnergyShieldTargetUI : MonoBehaviour
 		ChangeEquipment(null, null);
 	}
 
-	private void ChangeEquipment(CollectionChangeInfo<IEquipment> arg1, IEquipmentSlot arg2)
+	private void ChangeEquipment(CollectionChangeInfo<IEquipment> changeInfo, IEquipmentSlot slot)
 	{
 		if (_shieldSystem != null) {
 			_shieldSystem.ShieldStateChanged -= OnShieldStateChanged;

@@ -108,7 +108,7 @@ public class GameplayUI : MonoBehaviour
         MatchContext.SpawnService.ShowSpawnIfPossible();
     }
 
-    private void OnMatchFinished(MatchState arg1, MatchState arg2)
+    private void OnMatchFinished(MatchState newMatchState, MatchState prevMatchState)
     {
         // Once the match ends, the HUD and menu go away and the cursor returns for the result
         // screens.
