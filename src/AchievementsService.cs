@@ -162,7 +162,7 @@ public class AchievementsService : Service, IMailSubscriber<ZoneCaptured>, IMail
 		while (team != firstTeam);
 	}
 
-	private void OnLoggerChanged(IMatchInfo obj)
+	private void OnLoggerChanged(IMatchInfo matchInfo)
 	{
 		// Detaching first keeps the battle result handler from being attached twice to the same
 		// logger.

@@ -689,11 +689,11 @@ public class ClanController : PausableController, IMailSubscriber<ClanNotificati
         Player.UpdateNetworkName();
         if (myClanNew != null)
         {
-            long num = 0L;
+            long storedClanId = 0L;
             // A stored id that differs from the current clan means a different clan than last
             // time, so unseen-change tracking restarts from now.
-            long.TryParse(PlayerPrefs.GetString("clans_id", "0"), out num);
-            if (num != myClanNew.Id)
+            long.TryParse(PlayerPrefs.GetString("clans_id", "0"), out storedClanId);
+            if (storedClanId != myClanNew.Id)
             {
                 PlayerPrefs.SetString("clans_id", myClanNew.Id.ToString());
                 MarkAsViewed();
@@ -758,15 +758,15 @@ public class ClanController : PausableController, IMailSubscriber<ClanNotificati
 
     public int GetActiveRequestsCount()
     {
-        int num = 0;
+        int count = 0;
         foreach (ClanInviteRequestUnified i in RequestsAndInvites.list)
         {
             if (i.Type == InviteRequestType.Request && i.Status != ClanMembershipStatus.REJECTED)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public RequestsAndInvitesList RequestsAndInvites { get; private set; }

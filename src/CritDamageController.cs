@@ -387,9 +387,9 @@ public class CritDamageController : BehaviourActorComponent {
             return;
         }
 
-        var obj = _critEvents[index];
-        if (obj != null) {
-            ExecuteCritEvent(index, obj, attackerActorNr);
+        var critEvent = _critEvents[index];
+        if (critEvent != null) {
+            ExecuteCritEvent(index, critEvent, attackerActorNr);
         }
     }
     

@@ -48,9 +48,9 @@ public class DestructionManager : MonoBehaviour, IMailSubscriber<QualityChangedM
                     UnityEngine.Object prefab = Resources.Load("MechDestruction/DestructionManager");
                     if (prefab != null)
                     {
-                        UnityEngine.Object obj = UnityEngine.Object.Instantiate(prefab);
-                        _instance = ((obj as GameObject).GetComponent<DestructionManager>());
-                        _instance._globalDestructionConfigs = (obj as GameObject).GetComponent<GlobalDestructionConfigs>();
+                        UnityEngine.Object managerObject = UnityEngine.Object.Instantiate(prefab);
+                        _instance = ((managerObject as GameObject).GetComponent<DestructionManager>());
+                        _instance._globalDestructionConfigs = (managerObject as GameObject).GetComponent<GlobalDestructionConfigs>();
                     }
                 }
 

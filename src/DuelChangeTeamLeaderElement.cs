@@ -23,9 +23,9 @@ public class DuelChangeTeamLeaderElement : MonoBehaviour {
 
     public static DuelChangeTeamLeaderElement Create(ToggleGroup group)
     {
-        var obj = UIUtils.InstantinateElement("UI/ListElements/ChangeDuelTeamLeaderListElement").GetComponent<DuelChangeTeamLeaderElement>();
-        obj._toggle.group = group;
-        return obj;
+        var element = UIUtils.InstantinateElement("UI/ListElements/ChangeDuelTeamLeaderListElement").GetComponent<DuelChangeTeamLeaderElement>();
+        element._toggle.group = group;
+        return element;
     }
 
     public void SetDuelSlot(DuelSlot duelSlot, int index, Action<string> onSelect)

@@ -77,7 +77,7 @@ public class EnergyShieldUI : MonoBehaviour
 		PlayerActor.InstanceChangedEvent -= ChangeActor;
 	}
 
-	private void ChangeActor(IActor obj)
+	private void ChangeActor(IActor actor)
 	{
 		// Unsubscribe from the previous system first, so a player swap never leaves two systems
 		// pushing values into this UI.
@@ -88,11 +88,11 @@ public class EnergyShieldUI : MonoBehaviour
 			StopUpdateShieldCoroutines();
 		}
 
-		if (obj != null)
+		if (actor != null)
 		{
 			// Assumes every actor exposes IEnergyShieldOwner; the result is used without a null
 			// check.
-			var shieldSystemsHolder = Iface.FindIface<Game.Weapon.IEnergyShieldOwner>(obj);
+			var shieldSystemsHolder = Iface.FindIface<Game.Weapon.IEnergyShieldOwner>(actor);
 			_shieldSystem = shieldSystemsHolder.GetShieldSystem(EnergyShieldTag);
 
 			if (_shieldSystem != null)

@@ -529,18 +529,18 @@ public class FacebookService : Service
 
 		var createdTime = string.Empty;
 
-		object title;
+		object data;
 
-		if (result.ResultDictionary.TryGetValue("data",out title))
+		if (result.ResultDictionary.TryGetValue("data",out data))
 		{
-			var list = (List<object>)title;
+			var list = (List<object>)data;
 			if (list.Count > 0)
 			{
 				var dict = (Dictionary<string, object>)list[0];
-				object val;
-				if (dict.TryGetValue("created_time", out val))
+				object value;
+				if (dict.TryGetValue("created_time", out value))
 				{
-					createdTime = val.ToString();
+					createdTime = value.ToString();
 				}
 			}
 		}

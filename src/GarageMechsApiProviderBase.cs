@@ -18,11 +18,11 @@ public abstract class GarageMechsApiProviderBase
 	{
 		// Replaces the stored entry at its old position to keep list order; unknown mechs are
 		// appended.
-		int num = Player.ServerPlayerData.mechs.FindIndex((MechMessage m) => m.id == mech.id);
-		if (num != -1)
+		int index = Player.ServerPlayerData.mechs.FindIndex((MechMessage m) => m.id == mech.id);
+		if (index != -1)
 		{
 			Player.ServerPlayerData.mechs.RemoveAll((MechMessage m) => m.id == mech.id);
-			Player.ServerPlayerData.mechs.Insert(num, mech);
+			Player.ServerPlayerData.mechs.Insert(index, mech);
 		}
 		else
 		{

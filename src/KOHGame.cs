@@ -151,14 +151,14 @@ public class KOHGame
     /// </summary>
     long GetStatePackedZoneValue(ICaptureZoneController cz)
     {
-        var val = (uint) (Mathf.Abs(cz.CaptureValue) * 15);
+        var magnitude = (uint) (Mathf.Abs(cz.CaptureValue) * 15);
         var side = (uint) (cz.CaptureValue < 0 ? 1 : 0);
         var captured = (uint) (cz.IsCaptured ? 1 : 0);
 
         long state = 0;
         state |= captured << 5;
         state |= side << 4;
-        state |= val;
+        state |= magnitude;
 
         return state;
     }
@@ -168,9 +168,9 @@ public class KOHGame
         var side = (packedState & 0x10) != 0 ? -1 : 1;
         var captured = (packedState & 0x20) != 0;
         // Magnitude comes back in steps of 1/15, so 7 gives about 0.467, not the sent 0.5.
-        var val = (float) (packedState & 0xF) / 15;
+        var magnitude = (float) (packedState & 0xF) / 15;
 
-        cz.SetState(val*side, captured);
+        cz.SetState(magnitude*side, captured);
     }
 
     public long GetPackedZoneStates()

@@ -86,7 +86,7 @@ public class KingOfTheHillCaptureZoneController : ICaptureZoneController
         _captureZone.state = CaptureZone.State.Disabled;
     }
 
-    public void SetState(float val, bool captured, bool activated, float poolState)
+    public void SetState(float captureVal, bool captured, bool activated, float poolState)
     {
         // A changed pool state is announced before activation is handled, so it is sent even for
         // zones that are not active.
@@ -107,23 +107,23 @@ public class KingOfTheHillCaptureZoneController : ICaptureZoneController
         // without going through capture transitions.
         if (_state == ZoneState.Next || _state == ZoneState.Disabled)
         {
-            CaptureValue = val;
+            CaptureValue = captureVal;
             MailMessenger.AddMessageToInbox(new ZoneCapturingValueChangedMessage(this));
 
             SetState(ZoneState.Neutral, -1);
             _captureZone.state = CaptureZone.State.Neutral;
         }
         else
-            SetState(val, captured);
+            SetState(captureVal, captured);
     }
 
-    public void SetState(float val, bool captured)
+    public void SetState(float captureVal, bool captured)
     {
-        if (Mathf.Abs(val - CaptureValue) <= Mathf.Epsilon)
+        if (Mathf.Abs(captureVal - CaptureValue) <= Mathf.Epsilon)
             return;
 
         // Values past the same end of the range change nothing: 1.2 after 1 is ignored.
-        if ((CaptureValue >= 1 && val >= 1) || (CaptureValue <= -1 && val <= -1))
+        if ((CaptureValue >= 1 && captureVal >= 1) || (CaptureValue <= -1 && captureVal <= -1))
         {
             return;
         }
@@ -137,7 +137,7 @@ public class KingOfTheHillCaptureZoneController : ICaptureZoneController
         }
 
         float prevVal = CaptureValue;
-        CaptureValue = Mathf.Clamp(val, -1, 1);
+        CaptureValue = Mathf.Clamp(captureVal, -1, 1);
         // The product is negative only when the sign flipped, such as 0.4 becoming -0.2, so the
         // zone passes through Neutral before the new side starts capturing.
         if (prevVal*CaptureValue < 0)
@@ -146,7 +146,7 @@ public class KingOfTheHillCaptureZoneController : ICaptureZoneController
             _captureZone.state = CaptureZone.State.Neutral;
         }
 
-        if (Mathf.Abs(val) <= Mathf.Epsilon)
+        if (Mathf.Abs(captureVal) <= Mathf.Epsilon)
         {
             // A steal that drops the value to zero reports Stolen for the team that held the zone
             // before reaching Neutral.
@@ -156,13 +156,13 @@ public class KingOfTheHillCaptureZoneController : ICaptureZoneController
             SetState(ZoneState.Neutral, -1);
             _captureZone.state = CaptureZone.State.Neutral;
         }
-        else if (Mathf.Abs(val) >= 1)
+        else if (Mathf.Abs(captureVal) >= 1)
         {
             var teamId = GetTeamOwnerId();
             SetState(ZoneState.Captured, teamId);
             _captureZone.state = teamId == _ownerTeamIndex ? CaptureZone.State.CapturedByFriends : CaptureZone.State.CapturedByEnemies;
         }
-        else if (Mathf.Abs(val) < 1)
+        else if (Mathf.Abs(captureVal) < 1)
         {
             if (State == ZoneState.Captured)
             {
