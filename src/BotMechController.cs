@@ -551,10 +551,10 @@ public class BotMechController : BehaviourActorComponent, IBot, IBotResource
 			for (var i = 0; i < corners.Length; i++)
 			{
 
-				var target2 = corners[i];
+				var corner = corners[i];
 				// Each corner is walked in sequence, waiting for arrival within
 				// movementTargetRadius before the next one.
-				yield return MoveToPoint(target2);
+				yield return MoveToPoint(corner);
 			}
 		}
 

@@ -98,21 +98,21 @@ public class ClanMemberListElement : ClanListElementBase
         OfficerIcon.gameObject.SetActive(false);
 
         LevelLabel.text = ClanPlayerProfileWrapperData.Player.Level.ToString();
-        string a = string.Empty;
+        string clanPrefix = string.Empty;
         // The player's own clan abbreviation wins; the row's clan is used only when the player has
         // no clan, and a missing abbreviation leaves no prefix.
         if (ClanPlayerProfileWrapperData.Clan != null)
         {
             if (ClanPlayerProfileWrapperData.Clan.Details.Abbreviation != null)
             {
-                a = string.Format("[{0}] ", ClanPlayerProfileWrapperData.Clan.Details.Abbreviation);
+                clanPrefix = string.Format("[{0}] ", ClanPlayerProfileWrapperData.Clan.Details.Abbreviation);
             }
         }
         else if (ClanData != null && ClanData.Abbreviation != null)
         {
-            a = string.Format("[{0}] ", ClanData.Abbreviation);
+            clanPrefix = string.Format("[{0}] ", ClanData.Abbreviation);
         }
-        NameLabel.text = a + ClanPlayerProfileWrapperData.Player.Name;
+        NameLabel.text = clanPrefix + ClanPlayerProfileWrapperData.Player.Name;
 
         // Unknown roles show the member icon.
         switch (ClanPlayerProfileWrapperData.Role)

@@ -446,7 +446,7 @@ public class FacebookService : Service
 
 	public PermissionStatus GetPermissionStatus(string key)
 	{
-		string a = string.Empty;
+		string status = string.Empty;
 		if (UserPermissions != null)
 		{
 			// With permissions loaded, a key the server did not list counts as declined.
@@ -454,9 +454,9 @@ public class FacebookService : Service
 			{
 				return PermissionStatus.False;
 			}
-			UserPermissions.TryGetValue(key, out a);
+			UserPermissions.TryGetValue(key, out status);
 		}
-		switch (a)
+		switch (status)
 		{
 		case PV_DP:
 			return PermissionStatus.False;

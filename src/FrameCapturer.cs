@@ -79,9 +79,9 @@ public class FrameCapturer : MonoBehaviour
     if (!this.preview)
     {
       Graphics.Blit(newRT, null);
-      var s = Screen.width;
-      var s2 = Screen.height;
-      Texture2D image = new Texture2D(s, s2, TextureFormat.ARGB32, false);
+      var width = Screen.width;
+      var height = Screen.height;
+      Texture2D image = new Texture2D(width, height, TextureFormat.ARGB32, false);
       image.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
       if (!Directory.Exists(Application.persistentDataPath + "/UICaptures")) Directory.CreateDirectory(Application.persistentDataPath + "/UICaptures");
       // The 12-hour clock with an AM/PM tag keeps morning and evening captures apart; two captures
