@@ -157,11 +157,11 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
             ids.Add(member.FacebookInfo.InviteToken);
         }
         GetFacebookIds(ids,
-            (list) => {
+            (facebookIds) => {
                 for (var i = 0; i < Squad.Members.Length; ++i) {
                     // Assumes the reply holds at least one id per member in the same order; a
                     // shorter list throws here.
-                    Squad.Members[i].FacebookInfo.Id = list[i];
+                    Squad.Members[i].FacebookInfo.Id = facebookIds[i];
                 }
                 onFinish.SafeInvoke(true);
             },
@@ -199,8 +199,8 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
         );
     }
     
-    private void GetFacebookIds(List<string> list, Action<List<string>> onSuccess, Action onFail, Action onCancel) {
-        _appRequestHolder = MenuContext.FacebookViralService.SendAppRequest(list, Localization.GetText(AppRequestDesc, false), Localization.GetText(AppRequestTitle, false),
+    private void GetFacebookIds(List<string> tokens, Action<List<string>> onSuccess, Action onFail, Action onCancel) {
+        _appRequestHolder = MenuContext.FacebookViralService.SendAppRequest(tokens, Localization.GetText(AppRequestDesc, false), Localization.GetText(AppRequestTitle, false),
             (ids) => {
                 // Each outcome releases the holder before calling back, so a callback that starts
                 // the next request can store a new holder without it being released.
@@ -221,10 +221,10 @@ public class DreamSquadService: Service, IMailSubscriber<FacebookInvitableFriend
     private void GetFacebookId(string inviteToken, Action<string> onSuccess, Action onFail, Action onCancel) {
         var ids = new List<string>{inviteToken};
         GetFacebookIds(ids, 
-            (list) => {
+            (facebookIds) => {
                 // An empty or null reply becomes an empty id instead of failing; the caller then
                 // decides what to do with it.
-                var id = (list != null && list.Count > 0) ? list[0] : string.Empty;
+                var id = (facebookIds != null && facebookIds.Count > 0) ? facebookIds[0] : string.Empty;
                 onSuccess.SafeInvoke(id);
             },
             onFail,

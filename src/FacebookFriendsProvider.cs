@@ -85,8 +85,8 @@ public class FacebookFriendsProvider : IFriendsProvider
                     {
                         for (int i = 0; i < friends.Count; i++)
                         {
-                            Dictionary<string, object> dictionary = (Dictionary<string, object>)friends[i];
-                            fetchedFriends.Add(new Identity(IdentityType, (string)dictionary["id"]));
+                            Dictionary<string, object> friend = (Dictionary<string, object>)friends[i];
+                            fetchedFriends.Add(new Identity(IdentityType, (string)friend["id"]));
                         }
                     }
                 }
