@@ -28,8 +28,7 @@ public class BotSensor : MonoBehaviour
 
 	public static bool IsNearCollisionDirection(Vector3 start, Vector3 direction, float distance, LayerMask mask)
 	{
-		float checkDistance = distance;
-		if(Physics.Raycast(new Ray(start, direction), checkDistance, mask))
+		if(Physics.Raycast(new Ray(start, direction), distance, mask))
 		{
 			Debug.DrawRay(start, direction, Color.red);
 			return true;		

@@ -161,8 +161,7 @@ public class EquipmentAdapter
 	public Equipment GetServerEquipmentInSlot(string mechId, int slotIdx)
 	{
 		// A slot index of -1 matches items that are not mounted on any mech.
-		int serverSlotIdx = slotIdx;
-		return _serverEquipment.Find(se => se.slotNumber == serverSlotIdx && se.mechId == mechId);
+		return _serverEquipment.Find(se => se.slotNumber == slotIdx && se.mechId == mechId);
 	}
 
 	public Equipment GetServerEquipment(string equipmentId)

@@ -232,9 +232,8 @@ public class FacebookViralService : Service, IMailSubscriber<FacebookPermissions
 		Action OnCancel)
 	{
 		var holder = new SimpleHolder();
-		var tokens = tokensList;
 		FB.AppRequest(message: message,
-			to: tokens,
+			to: tokensList,
 			filters: null,
 			excludeIds: null,
 			maxRecipients: null,
