@@ -103,7 +103,7 @@ public static class AmazonS3Upload
         signature = ComputeKeyedHash(signature, RegionEndpoint);
         signature = ComputeKeyedHash(signature, "s3");
         signature = ComputeKeyedHash(signature, "aws4_request");
-        var signedString = DataToBase64(ComputeKeyedHash(signature, stringToSign));
+        var signedString = DataToHex(ComputeKeyedHash(signature, stringToSign));
         
         var auth = string.Format("AWS4-HMAC-SHA256 Credential={0}/{1:yyyyMMdd}/{2}/s3/aws4_request," +
                                  "SignedHeaders=host;x-amz-acl;x-amz-content-sha256;x-amz-date;x-amz-security-token," +
@@ -237,12 +237,12 @@ public static class AmazonS3Upload
     private static string ComputeHash (string data) 
     {
         var hash = new SHA256Managed();
-        return DataToBase64(hash.ComputeHash(Encoding.UTF8.GetBytes(data)));
+        return DataToHex(hash.ComputeHash(Encoding.UTF8.GetBytes(data)));
     }
     
-    private static string DataToBase64(IEnumerable<byte> data) 
+    private static string DataToHex(IEnumerable<byte> data) 
     {
-        // Despite the name this gives lowercase hex, two characters per byte, which SigV4
+        // Gives lowercase hex, two characters per byte, which SigV4
         // requires; for example bytes 0x0A 0xFF become "0aff".
         return data.Aggregate(string.Empty, (current, theByte) => current + theByte.ToString("x2"));
     }
