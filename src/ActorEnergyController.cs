@@ -94,12 +94,12 @@ public class ActorEnergyController : ActorComponent, IActorEnergy, IUpdatable
 
     public virtual void DoUpdate()
     {
-        // Holds the cap, not the previous energy, so any value above maxEnergy is clamped.
-        var oldEnergy = maxEnergy;
+        // Any value above the cap, maxEnergy, is clamped.
+        var energyCap = maxEnergy;
         // Example: regenRate 5 over a 0.2 s frame adds 1 energy.
         energy += regenRate * Time.deltaTime;
 
-        if (oldEnergy < energy)
+        if (energyCap < energy)
         {
             energy = maxEnergy;
         }
