@@ -230,7 +230,7 @@ namespace Game.Abilities
             }
         }
 
-        private void OnDestructedEvent(IDamageController arg1, DamageInfo arg2)
+        private void OnDestructedEvent(IDamageController damageController, DamageInfo damageInfo)
         {
             if (_equipment != null)
             {

@@ -91,7 +91,7 @@ namespace Game.Core
                 StartSpawnCoroutine();
         }
 
-        private void OnMatchFinished(MatchState state1, MatchState state2)
+        private void OnMatchFinished(MatchState finishState, MatchState previousMatchState)
         {
             StopSpawnCoroutine();
         }

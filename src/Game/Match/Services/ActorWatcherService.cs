@@ -75,9 +75,9 @@ namespace Game.Match.Services
         /// </summary>
         private void OnTeamMemberRemoved(
             Team.ITeamMember teamMember, 
-            int arg1, 
+            int index, 
             Team.Team team, 
-            Damage.DamageInfo arg2)
+            Damage.DamageInfo damageInfo)
         {
             var actor = teamMember as Actor.Actor;
             if (actor == null)
