@@ -15,17 +15,17 @@ namespace Game.Core {
             var delta = toPosition - fromPosition;
             // A hit count equal to the buffer length may mean hits were dropped, because Unity
             // fills at most Length entries.
-            var num = Physics.RaycastNonAlloc(fromPosition, delta.normalized, raycastHitBuffer, delta.magnitude, layerMask);
+            var hitCount = Physics.RaycastNonAlloc(fromPosition, delta.normalized, raycastHitBuffer, delta.magnitude, layerMask);
             // Doubles and retries until some hits fit, so the ref buffer stays large for later
             // calls. Example: 4 slots all filled becomes 8 and the cast repeats. A zero-length
             // buffer returns 0 with any hit count, so it never grows.
-            if(increaseBufferInCaseOfConflict && num > 0 && num == raycastHitBuffer.Length) {
-                Array.Resize(ref raycastHitBuffer, num * 2);
+            if(increaseBufferInCaseOfConflict && hitCount > 0 && hitCount == raycastHitBuffer.Length) {
+                Array.Resize(ref raycastHitBuffer, hitCount * 2);
                 // The retry uses the default flag, so it keeps doubling until the count is below
                 // the length.
                 return RaycastNonAlloc(fromPosition, toPosition, ref raycastHitBuffer, layerMask);
             }
-            return num;
+            return hitCount;
         }
 
         /// <summary>

@@ -552,7 +552,7 @@ namespace Game.Weapon
 			// own number from the seed, so the rockets of a spread get consecutive distinct seeds.
 			int shotRandomSeedBase = _randomSeedBase + (shotCounter & 0x007f) * (1 << 16) + _numRocketsPerShot;
 
-			int num = _numRocketsPerShot;
+			int rocketsLeft = _numRocketsPerShot;
 			int serverShotTime = ServerShotTime();
 			// The base shot is called before the rockets are emitted, and the server time is read
 			// before it.
@@ -562,7 +562,7 @@ namespace Game.Weapon
 			do
 			{
 				int index;
-				Rocket rocket = ActivateRocket((uint)(shotRandomSeedBase - num), out index);
+				Rocket rocket = ActivateRocket((uint)(shotRandomSeedBase - rocketsLeft), out index);
 				rocket.lifetime = _rocketStartLifetime;
 				rocket.targetDistance = float.MaxValue;
 				rocket.cruiseHeight = cruiseHeight;
@@ -638,7 +638,7 @@ namespace Game.Weapon
 				//emit particle
 				EmitParticle(ref _rocketParticles[index], lastShotDirection * startSpeed);
 			}
-			while (0 < --num);
+			while (0 < --rocketsLeft);
 		}
 
 		void EmitParticle(ref UnityEngine.ParticleSystem.Particle rocketParticle, Vector3 velocity)
