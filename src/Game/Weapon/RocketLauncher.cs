@@ -541,7 +541,6 @@ namespace Game.Weapon
 
 		void DischargeRocket(Game.Damage.IDamageController targetDamageController, IAimTarget target, Vector3 targetPosition, Vector3 maxRangePos, Vector2 horizShotDirection, float cruiseHeight, float distance)
 		{
-			//GT-6579
 			//calculate a final target area diameter depending on the actual distance to target
 			float targetAreaDiameter = _minTargetAreaDiameter + distance * _targetAreaDistanceFactor;
 
@@ -577,12 +576,12 @@ namespace Game.Weapon
 
 				Rand rand = rocket.random;
 				//init horizontal target position
-				float spreadCoef1 = rand.floatValue; //GT-6579
-				float targetAreaOffsetFactorZ = spreadCoef1 - 0.5f; //GT-6579
-				float spreadCoef2 = rand.floatValue; //GT-6579
+				float spreadCoef1 = rand.floatValue;
+				float targetAreaOffsetFactorZ = spreadCoef1 - 0.5f;
+				float spreadCoef2 = rand.floatValue;
 				// Lateral offset across the shot direction, in [-d/2, d/2]. Example: d = 10 gives
 				// -5 to 5 m.
-				float targetAreaOffsetFactorX = targetAreaDiameter * (spreadCoef2 - 0.5f); //GT-6579
+				float targetAreaOffsetFactorX = targetAreaDiameter * (spreadCoef2 - 0.5f);
 				float targetAreaOffsetZ = targetAreaStretch * targetAreaOffsetFactorZ;
 
 				// The longitudinal offset lies along horizShotDirection and the lateral offset
