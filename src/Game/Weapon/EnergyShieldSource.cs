@@ -105,12 +105,12 @@ namespace Game.Weapon
 
 			var customProperties = new Dictionary<byte, object>
 			{
-				{1, this._maxHP},
-				{2, this._restoreRate},
-				{3, this._activateHP},
-				{4, SaveHp},
-				{5, isManagingShields},
-				{6, true}
+				{CustomParametersKeys.ShieldHP, this._maxHP},
+				{CustomParametersKeys.RechargeRate, this._restoreRate},
+				{CustomParametersKeys.ActivateHP, this._activateHP},
+				{CustomParametersKeys.SaveHP, SaveHp},
+				{CustomParametersKeys.ManagedByAbility, isManagingShields},
+				{CustomParametersKeys.IsEnergyShield, true}
 			};
 			// Keys 1 to 6 are max HP, restore rate, activate HP, save flag, animated shield
 			// management, and a constant true flag.
