@@ -35,7 +35,7 @@ namespace Game.LOD
         if (asset != null)
         {
           using (MemoryStream memoryStream = new MemoryStream(asset.bytes))
-            listTypes = SerializationUtils<List<System.Type>>.Deserialize((Stream) memoryStream);
+            listTypes = SerializationUtils<List<System.Type>>.Deserialize(memoryStream);
         }
         else
           return null;
@@ -45,7 +45,7 @@ namespace Game.LOD
         if (listTypes.Count > 0 && File.Exists(CachePath))
         {
           using (FileStream fileStream = new FileStream(CachePath, FileMode.Open))
-            qualitiesData = SerializationUtils<QualitiesData>.DeserializeXml((Stream) fileStream, listTypes.ToArray());
+            qualitiesData = SerializationUtils<QualitiesData>.DeserializeXml(fileStream, listTypes.ToArray());
         }
         else
           return null;

@@ -59,8 +59,8 @@ namespace Game.LOD
       {
         List<Type> usedTypes;
         using (MemoryStream memoryStream = new MemoryStream(textInfo.bytes))
-          usedTypes = SerializationUtils<List<Type>>.Deserialize((Stream) memoryStream);
-        Resources.UnloadAsset((UnityEngine.Object) textInfo);
+          usedTypes = SerializationUtils<List<Type>>.Deserialize(memoryStream);
+        Resources.UnloadAsset(textInfo);
         return usedTypes;
       }
       return null;

@@ -826,7 +826,7 @@ namespace Game.Match
                 }
 
                 var customPropUserID = currentPhotonPlayer.customProperties.ContainsKey("playerId")
-                    ? (object)currentPhotonPlayer.customProperties["playerId"]
+                    ? currentPhotonPlayer.customProperties["playerId"]
                     : string.Empty;
             }
         }
