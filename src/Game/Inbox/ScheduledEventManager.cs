@@ -30,69 +30,69 @@ namespace Game.Inbox
             base.Finish();
         }
 
-        protected override void AttachObject(T obj)
+        protected override void AttachObject(T scheduledEvent)
         {
-            base.AttachObject(obj);
+            base.AttachObject(scheduledEvent);
             // The status is set before subscribing, so attaching raises no handler call.
-            obj.UpdateStatus(ServerTimeUtils.currentServerTime);
-            obj.OnStatusUpdated += OnScheduledEventStatusUpdated;
+            scheduledEvent.UpdateStatus(ServerTimeUtils.currentServerTime);
+            scheduledEvent.OnStatusUpdated += OnScheduledEventStatusUpdated;
 
-            ScheduleStatusUpdating(obj);
+            ScheduleStatusUpdating(scheduledEvent);
         }
 
-        protected override void DetachObject(T obj)
+        protected override void DetachObject(T scheduledEvent)
         {
-            obj.OnStatusUpdated -= OnScheduledEventStatusUpdated;
-            StopStatusTracking(obj);
-            base.DetachObject(obj);
+            scheduledEvent.OnStatusUpdated -= OnScheduledEventStatusUpdated;
+            StopStatusTracking(scheduledEvent);
+            base.DetachObject(scheduledEvent);
         }
 
-        private void ScheduleStatusUpdating(T obj)
+        private void ScheduleStatusUpdating(T scheduledEvent)
         {
-            ScheduledEventStatus status = obj.Status;
+            ScheduledEventStatus status = scheduledEvent.Status;
             // Closed events are no longer tracked; otherwise wait for the next boundary.
             if (status != ScheduledEventStatus.CLOSED)
             {
                 // Schedule updating at the right time point
-                long timePoint = status == ScheduledEventStatus.NOT_STARTED ? obj.ShowAt : obj.HideAt;
+                long timePoint = status == ScheduledEventStatus.NOT_STARTED ? scheduledEvent.ShowAt : scheduledEvent.HideAt;
                 // Times are in milliseconds: 5000 ms ahead waits 5.1 s, and a point already past
                 // waits 0.1 s.
                 Coroutine coro = Game.Core.ApplicationContext.CoroutineRunner.Start(
                     StatusUpdateWaiting(
-                        obj,
+                        scheduledEvent,
                         Mathf.Max(((timePoint - ServerTimeUtils.currentServerTime) / 1000.0f) + Epsilon, Epsilon)));
 
                 // Add throws if this object already has a pending coroutine.
-                _trackedEvents.Add(obj, coro);
+                _trackedEvents.Add(scheduledEvent, coro);
             }
         }
 
-        private void StopStatusTracking(T obj)
+        private void StopStatusTracking(T scheduledEvent)
         {
             Coroutine coro;
-            if (_trackedEvents.TryGetValue(obj, out coro))
+            if (_trackedEvents.TryGetValue(scheduledEvent, out coro))
             {
-                _trackedEvents.Remove(obj);
+                _trackedEvents.Remove(scheduledEvent);
                 Game.Core.ApplicationContext.CoroutineRunner.Stop(coro);
             }
         }
 
-        private void OnScheduledEventStatusUpdated(ScheduledEvent obj)
+        private void OnScheduledEventStatusUpdated(ScheduledEvent scheduledEvent)
         {
-            OnScheduledEventStatusUpdated((T)obj);
+            OnScheduledEventStatusUpdated((T)scheduledEvent);
         }
 
-        private IEnumerator StatusUpdateWaiting(T obj, float time)
+        private IEnumerator StatusUpdateWaiting(T scheduledEvent, float time)
         {
             yield return new WaitForSeconds(time);
 
             // Removed before rescheduling so the Add in ScheduleStatusUpdating can reuse the key.
-            _trackedEvents.Remove(obj);
-            obj.UpdateStatus(ServerTimeUtils.currentServerTime);
+            _trackedEvents.Remove(scheduledEvent);
+            scheduledEvent.UpdateStatus(ServerTimeUtils.currentServerTime);
 
-            ScheduleStatusUpdating(obj);
+            ScheduleStatusUpdating(scheduledEvent);
         }
 
-        protected abstract void OnScheduledEventStatusUpdated(T obj);
+        protected abstract void OnScheduledEventStatusUpdated(T scheduledEvent);
     }
 }

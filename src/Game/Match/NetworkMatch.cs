@@ -975,16 +975,16 @@ namespace Game.Match
         if (_playerGameInfo == null)
             return base.GetPresetsList();
 
-        var list = new List<int>();
-        foreach (var val in allPresetMechs)
+        var presetIndexes = new List<int>();
+        foreach (var presetMech in allPresetMechs)
         {
             // Mechs without a preset index are counted as preset 0 here, but SelectMechsPreset
             // skips them.
-            var presetIndex = val.PresetIndex ?? 0;
-            if (!list.Contains(presetIndex))
-                list.Add(presetIndex);
+            var presetIndex = presetMech.PresetIndex ?? 0;
+            if (!presetIndexes.Contains(presetIndex))
+                presetIndexes.Add(presetIndex);
         }
-        return new PresetsList(list.ToArray());
+        return new PresetsList(presetIndexes.ToArray());
     }
 
     public override MechDataWrapper GetMechDataBySlotAndPresetForSelection(int slotIndex, int presetIndex)
