@@ -139,9 +139,9 @@ namespace Game.LOD
         screenH = QualityManager.height;
       }
 
-      ChangeScaleFactorByHeight[] array = Object.FindObjectsOfType<ChangeScaleFactorByHeight>();
-      for (int i = 0; i < array.Length; i++)
-        array[i].UpdateScale(Math.Min(screenW, screenH));
+      ChangeScaleFactorByHeight[] scaleFactorChangers = Object.FindObjectsOfType<ChangeScaleFactorByHeight>();
+      for (int i = 0; i < scaleFactorChangers.Length; i++)
+        scaleFactorChangers[i].UpdateScale(Math.Min(screenW, screenH));
 
       currentScreenHeight = screenH;
       currentScreenWidth = screenW;
