@@ -62,7 +62,7 @@ namespace Game.Mail
                     _subscribersCopy.Add(_subscribers[i]);
                 }
 
-                T temp = message as T;
+                T typedMessage = message as T;
                 for (int i = 0; i < _subscribersCopy.Count; ++i)
                 {
                     // Skips subscribers removed by an earlier callback in the same delivery.
@@ -72,7 +72,7 @@ namespace Game.Mail
                         // dropped.
                         try
                         {
-                            _subscribersCopy[i].MailReceived(temp);
+                            _subscribersCopy[i].MailReceived(typedMessage);
                         }
                         catch (Exception)
                         {
@@ -212,10 +212,10 @@ namespace Game.Mail
             string res = string.Empty;
             foreach (IMailListener listener in _listeners.Values)
             {
-                string temp = listener.GetDebugSubscribers();
-                if (!string.IsNullOrEmpty(temp))
+                string subscribersInfo = listener.GetDebugSubscribers();
+                if (!string.IsNullOrEmpty(subscribersInfo))
                 {
-                    res +=  string.Format("{0} \n", temp);
+                    res +=  string.Format("{0} \n", subscribersInfo);
                 }
             }
             return res;

@@ -126,11 +126,11 @@ namespace Game.Weapon
         {
             if (_needUpdate)
             {
-                float temp = _totalAmmo;
+                float previousTotalAmmo = _totalAmmo;
                 // The charge is truncated to whole units, so the display changes only when the
                 // integer part changes, e.g. 2.7 shows as 2.
                 _totalAmmo = (int)_chargeWeapon.chargeValue;
-                if (_totalAmmo != temp)
+                if (_totalAmmo != previousTotalAmmo)
                 {
                     UpdateValueDependentComponents();
                 }
