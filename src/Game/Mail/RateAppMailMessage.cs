@@ -15,10 +15,10 @@ namespace Game.Mail
             var withCheckboxes = msg.parameters.Find(x => String.Compare(x.key, _withCheckboxesTag, StringComparison.OrdinalIgnoreCase) == 0);
             if (withCheckboxes != null)
             {
-                bool boo;
-                if (Boolean.TryParse(withCheckboxes.value, out boo))
+                bool parsedWithCheckboxes;
+                if (Boolean.TryParse(withCheckboxes.value, out parsedWithCheckboxes))
                 {
-                    WithCheckboxes = boo;
+                    WithCheckboxes = parsedWithCheckboxes;
                 }
             }
 
