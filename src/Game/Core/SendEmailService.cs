@@ -158,7 +158,7 @@ namespace Game.Core
         {
             _smtpServer = new SmtpClient(SmtpServerAddress);
             _smtpServer.Port = SmtpPort;
-            _smtpServer.Credentials = new NetworkCredential(SenderEMail, SenderEMailPassword) as ICredentialsByHost;
+            _smtpServer.Credentials = new NetworkCredential(SenderEMail, SenderEMailPassword);
 
             if (UseSsl)
             {
