@@ -293,10 +293,10 @@ namespace Game.Weapon
 				ReadOnlyCollection<ITeamMember> members = t.Members;
 				for (int i = 0; i < members.Count; ++i)
 				{
-					var t2 = members[i] as IAimTarget;
-					if (t2 != nextTarget && t2 != null && TestTarget(t2, nextTarget, ref valueToCompare, ref distanceToCompare))
+					var candidate = members[i] as IAimTarget;
+					if (candidate != nextTarget && candidate != null && TestTarget(candidate, nextTarget, ref valueToCompare, ref distanceToCompare))
 					{
-						nextTarget = t2;
+						nextTarget = candidate;
 					}
 				}
 			}
