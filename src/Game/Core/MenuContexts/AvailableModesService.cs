@@ -121,8 +121,7 @@ namespace Game.Core.MenuContexts
                 {
                     if (currentTime < _skirmishModeParams.modeFinish)
                     {
-                        var time = (_skirmishModeParams.modeFinish - currentTime) / 1000 + 1;
-                        shouldWait = time;
+                        shouldWait = (_skirmishModeParams.modeFinish - currentTime) / 1000 + 1;
                     }
                 }
 

@@ -298,8 +298,7 @@ namespace Game.Offers.UI
         {
             // Guarded so repeated OnShow calls do not start a second timer loop.
             if (_timersUpdatingCoroutine != null) return;
-            var coroutine = StartCoroutine(TimersUpdating(1f));
-            _timersUpdatingCoroutine = coroutine;
+            _timersUpdatingCoroutine = StartCoroutine(TimersUpdating(1f));
         }
 
         private void FinishTimerUpdating()
