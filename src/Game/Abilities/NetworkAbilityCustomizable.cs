@@ -107,7 +107,7 @@ namespace Game.Abilities
         public void GotoState(int nextState)
         {
             int diff = (nextState > _currentStateIndex) ? (nextState - _currentStateIndex) : (nextState - _currentStateIndex + _states.Length);
-            _stateChangePhotonTime = GetPhotonTimeMilliSeconds();
+            _stateChangePhotonTime = GetPhotonTimeSeconds();
             SetVersion(_version + diff);
         }
 
@@ -274,9 +274,9 @@ namespace Game.Abilities
                 PhotonTargets target = GetRemoteExecuteActorEventTarget();
 
                 // Stamps the send time so receivers can measure lag against PhotonNetwork.time.
-                _stateChangePhotonTime = GetPhotonTimeMilliSeconds();
+                _stateChangePhotonTime = GetPhotonTimeSeconds();
 
-                // Despite its name, this value holds seconds from PhotonNetwork.time, and the int
+                // This value holds seconds from PhotonNetwork.time, and the int
                 // cast drops the fraction.
                 _actorNetwork.photonView.RPC(
                     "RemoteExecuteActorEvent",
@@ -290,7 +290,7 @@ namespace Game.Abilities
         }
 
         [RPC]
-        protected void RemoteExecuteActorEvent(int index, byte[] args, int version, int activateTimeMilliSeconds)
+        protected void RemoteExecuteActorEvent(int index, byte[] args, int version, int activateTimeSeconds)
         {
 
             // Only versions newer than the local one are applied, so duplicates and buffered
@@ -298,7 +298,7 @@ namespace Game.Abilities
             if (version > _version)
             {
 
-                _stateChangePhotonTime = activateTimeMilliSeconds;
+                _stateChangePhotonTime = activateTimeSeconds;
                 SetVersion(version);
             }
             else
@@ -321,7 +321,7 @@ namespace Game.Abilities
             return forward ? PhotonTargets.AllViaServer : PhotonTargets.AllBufferedViaServer;
         }
 
-        protected float GetPhotonTimeMilliSeconds()
+        protected float GetPhotonTimeSeconds()
         {
             return (float)PhotonNetwork.time;
         }
