@@ -1162,10 +1162,10 @@ namespace Game.Match
             // RoundTripTime is in milliseconds; half of it estimates one-way lag. The division is
             // integer division before the float conversion, so an odd RTT drops half a
             // millisecond.
-            float lagSec = PhotonNetwork.networkingPeer.RoundTripTime / 2;
+            float lagMs = PhotonNetwork.networkingPeer.RoundTripTime / 2;
             // Seconds until start as seen locally, e.g. matchStartAt 50000, server time 47000, RTT
             // 200 gives (50000 - 47000 - 100) / 1000 = 2.9 s.
-            float startTimeSec = (matchStartAt - currentServerTime - lagSec) / 1000f;
+            float startTimeSec = (matchStartAt - currentServerTime - lagMs) / 1000f;
             SetMatchStartTime(Time.realtimeSinceStartup + startTimeSec, startTimeSec);
         }
         [RPC]
