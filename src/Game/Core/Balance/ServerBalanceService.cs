@@ -277,9 +277,9 @@ namespace Game.Core.Balance
         /// Listeners are notified on failure too, so anything waiting on the mail is not left
         /// hanging.
         /// </summary>
-        private void OnErrorMessage(int errCode, ResponseError ex, ErrorMessage emsg)
+        private void OnErrorMessage(int errCode, ResponseError error, ErrorMessage emsg)
         {
-            AnalyticsUtils.TrackBalanceLoadFailed(ex.ToString());
+            AnalyticsUtils.TrackBalanceLoadFailed(error.ToString());
             Game.Mail.MailMessenger.AddMessageToInbox(new ServerBalanceChangedMail());
         }
 
