@@ -15,13 +15,13 @@ namespace Solvovel.App.Components
 			{
 				return false;
 			}
-			bool flag = data != null;
-			item.SetVisible(flag);
-			if (flag)
+			bool isVisible = data != null;
+			item.SetVisible(isVisible);
+			if (isVisible)
 			{
 				item.SetData(data);
 			}
-			return flag;
+			return isVisible;
 		}
 
 		public static bool ActivateState<TItemRenderer, TData>(this TItemRenderer item, bool isActive, TData data) where TItemRenderer : IItemRenderer<TData>, IChangeVisible
@@ -31,13 +31,13 @@ namespace Solvovel.App.Components
 				return false;
 			}
 			// Both the flag and non-null data are required; otherwise the item is hidden.
-			bool flag = isActive && data != null;
-			item.SetVisible(flag);
-			if (flag)
+			bool isVisible = isActive && data != null;
+			item.SetVisible(isVisible);
+			if (isVisible)
 			{
 				item.SetData(data);
 			}
-			return flag;
+			return isVisible;
 		}
 
 		/// <summary>
@@ -50,13 +50,13 @@ namespace Solvovel.App.Components
 			{
 				return false;
 			}
-			bool flag = isActive && data != null;
-			item.SetVisible(flag);
-			if (flag)
+			bool isVisible = isActive && data != null;
+			item.SetVisible(isVisible);
+			if (isVisible)
 			{
 				activator(data);
 			}
-			return flag;
+			return isVisible;
 		}
 	}
 }

@@ -28,9 +28,9 @@ namespace Solvovel.App.Components
 		/// </summary>
 		public void Select(T selectable)
 		{
-			bool flag = !_registered.Contains(selectable);
-			flag |= selectable.Equals(_current);
-			if (!flag)
+			bool isIgnored = !_registered.Contains(selectable);
+			isIgnored |= selectable.Equals(_current);
+			if (!isIgnored)
 			{
 				// The previous item is deselected before the new one is selected.
 				if (_current != null)

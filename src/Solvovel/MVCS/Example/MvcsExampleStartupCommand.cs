@@ -14,8 +14,8 @@ namespace Solvovel.MVCS.Example
 
 		public void Execute()
 		{
-			GameObject gameObject = Object.Instantiate(_dialogPrefab);
-			gameObject.transform.SetParent(_uiRoot, worldPositionStays: false);
+			GameObject dialog = Object.Instantiate(_dialogPrefab);
+			dialog.transform.SetParent(_uiRoot, worldPositionStays: false);
 		}
 	}
 }

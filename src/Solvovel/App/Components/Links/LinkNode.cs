@@ -61,21 +61,21 @@ namespace Solvovel.App.Components.Links
 		/// <summary>
 		/// Unnamed intermediate nodes are skipped in the path: root/a/#b/c/#d gives key "#b#d".
 		/// </summary>
-		private void Traverse(Transform go, string node)
+		private void Traverse(Transform parent, string path)
 		{
-			for (int i = 0; i < go.transform.childCount; i++)
+			for (int i = 0; i < parent.transform.childCount; i++)
 			{
-				Transform child = go.transform.GetChild(i);
+				Transform child = parent.transform.GetChild(i);
 				if (child.name.StartsWith("#"))
 				{
-					string text = node + child.name;
+					string childPath = path + child.name;
 					// Two marked siblings with the same path throw on Add.
-					_childNodes.Add(text, child);
-					Traverse(child, text);
+					_childNodes.Add(childPath, child);
+					Traverse(child, childPath);
 				}
 				else
 				{
-					Traverse(child, node);
+					Traverse(child, path);
 				}
 			}
 		}
@@ -138,22 +138,22 @@ namespace Solvovel.App.Components.Links
 			{
 				return null;
 			}
-			T val = value.GetComponent<T>();
-			if (val == null)
+			T component = value.GetComponent<T>();
+			if (component == null)
 			{
-				val = value.gameObject.AddComponent<T>();
+				component = value.gameObject.AddComponent<T>();
 			}
-			return val;
+			return component;
 		}
 
 		public T RequireLinks<T>(params string[] references) where T : LinkNode, new()
 		{
 			foreach (string reference in references)
 			{
-				T val = RequireLinks<T>(reference);
-				if (val != null)
+				T links = RequireLinks<T>(reference);
+				if (links != null)
 				{
-					return val;
+					return links;
 				}
 			}
 			return null;
@@ -181,7 +181,7 @@ namespace Solvovel.App.Components.Links
 		private T CreateNestedNodeLinks<T>(string reference, Transform nestedRoot) where T : LinkNode, new()
 		{
 			T result = new T();
-			Dictionary<string, Transform> dictionary = new Dictionary<string, Transform>();
+			Dictionary<string, Transform> links = new Dictionary<string, Transform>();
 			foreach (KeyValuePair<string, Transform> childNode in _childNodes)
 			{
 				string key = childNode.Key;
@@ -190,10 +190,10 @@ namespace Solvovel.App.Components.Links
 				if (key.StartsWith(reference))
 				{
 					string newReference = GetNewReference(key, reference);
-					dictionary.Add(newReference, childNode.Value);
+					links.Add(newReference, childNode.Value);
 				}
 			}
-			result.SetCachedRefs(nestedRoot, dictionary);
+			result.SetCachedRefs(nestedRoot, links);
 			return result;
 		}
 

@@ -57,7 +57,7 @@ namespace Solvovel.App.MVCS.Commands
         /// Binds the dispatched arguments for injection, executes every command bound to the
         /// signal, then removes those argument bindings.
         /// </summary>
-        private void ReactTo(IBaseSignal signal, object[] arg2)
+        private void ReactTo(IBaseSignal signal, object[] args)
         {
             var signalTypes = _bindings[signal];
             var argTypes = signal.GetTypes();
@@ -65,7 +65,7 @@ namespace Solvovel.App.MVCS.Commands
             {
                 // Argument bindings are prepared per command type because each binding is limited
                 // by WhenInjectedInto to that one command.
-                PrepareCommandInjections(signalType, arg2, argTypes);
+                PrepareCommandInjections(signalType, args, argTypes);
             }
 
             var commands = _subContainer.ResolveIdAll<ICommand>(signal);

@@ -102,9 +102,9 @@ namespace Solvovel.App.Utils.DisposableManagement
         /// <param name="master">Игровой объект, ресурсы которого требуется освободить.</param>
         public static void DisposeBy(this MonoBehaviour master)
         {
-            IDisposeProvider key = master.gameObject.GetComponent<ComponentDisposeProvider>();
+            IDisposeProvider provider = master.gameObject.GetComponent<ComponentDisposeProvider>();
             // Does nothing when the object never had a provider attached.
-            key.May(DisposeBy);
+            provider.May(DisposeBy);
         }
 
         /// <summary>
@@ -115,8 +115,8 @@ namespace Solvovel.App.Utils.DisposableManagement
         /// <param name="master">Модель игрового объекта, ресурсы которого требуется освободить.</param>
         public static void DisposeBy(this LinkNode master)
         {
-            IDisposeProvider key = master.Root.gameObject.GetComponent<ComponentDisposeProvider>();
-            key.May(DisposeBy);
+            IDisposeProvider provider = master.Root.gameObject.GetComponent<ComponentDisposeProvider>();
+            provider.May(DisposeBy);
         }
 
         /// <summary>

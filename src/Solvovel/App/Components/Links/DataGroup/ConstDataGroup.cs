@@ -34,9 +34,9 @@ namespace Solvovel.App.Components.Links.DataGroup
 
 		private TItem LazyInitItem(int itemIndex)
 		{
-			Transform transform = _placeHolders[itemIndex];
-			transform.TrySetActive(true);
-			SetupItemInternal(transform);
+			Transform placeholder = _placeHolders[itemIndex];
+			placeholder.TrySetActive(true);
+			SetupItemInternal(placeholder);
 			return Items[itemIndex];
 		}
 	}

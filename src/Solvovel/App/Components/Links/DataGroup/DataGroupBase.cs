@@ -45,27 +45,27 @@ namespace Solvovel.App.Components.Links.DataGroup
 		protected virtual TItem RequireItem(int itemIndex)
 		{
 			// worldPositionStays false keeps the template's local layout under the content root.
-			GameObject gameObject = UnityEngine.Object.Instantiate(_initialView, ContentRoot.transform, worldPositionStays: false);
-			gameObject.name = "item-" + itemIndex;
-			return SetupItemInternal(gameObject.transform);
+			GameObject itemView = UnityEngine.Object.Instantiate(_initialView, ContentRoot.transform, worldPositionStays: false);
+			itemView.name = "item-" + itemIndex;
+			return SetupItemInternal(itemView.transform);
 		}
 
 		protected virtual TItem SetupItemInternal(Transform transform)
 		{
 			// Setup actions run before SetRoot, so they can configure the item before its
 			// OnInitialize.
-			TItem tItem = new TItem();
+			TItem item = new TItem();
 			_setupers.Foreach(delegate(Action<TItem> setup)
 			{
-				setup(tItem);
+				setup(item);
 			});
-			if ((object)tItem is LinkNode)
+			if ((object)item is LinkNode)
 			{
-				(tItem as LinkNode).SetRoot(transform);
+				(item as LinkNode).SetRoot(transform);
 			}
 			// Items are appended, so list order is creation order.
-			Items.Add(tItem);
-			return tItem;
+			Items.Add(item);
+			return item;
 		}
 
 		public abstract void SetData(IList<TData> data);

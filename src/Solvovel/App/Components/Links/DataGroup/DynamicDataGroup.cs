@@ -24,9 +24,9 @@ namespace Solvovel.App.Components.Links.DataGroup
 			base.OnInitialize();
 			// Adds a ScrollRect to the root if it has none.
 			_scrollRect = this.RequireComponent<ScrollRect>(string.Empty);
-			DynamicScrollParams component = GetComponent<DynamicScrollParams>(string.Empty);
+			DynamicScrollParams scrollParams = GetComponent<DynamicScrollParams>(string.Empty);
 			_scrollAdapter = DynamicScrollFactory.CreateScrollProvider(_scrollRect.gameObject);
-			_scrollAdapter.Setup(component, this);
+			_scrollAdapter.Setup(scrollParams, this);
 		}
 
 		public override void SetData(IList<TData> data)
@@ -47,18 +47,18 @@ namespace Solvovel.App.Components.Links.DataGroup
 		/// </summary>
 		public GameObject Create(int i)
 		{
-			TItem val = RequireItem(Items.Count);
-			val.SetData(_data[i]);
-			return val.Root.gameObject;
+			TItem renderer = RequireItem(Items.Count);
+			renderer.SetData(_data[i]);
+			return renderer.Root.gameObject;
 		}
 
 		public void Update(GameObject item, int i)
 		{
 			// Finds the renderer owning the recycled view; unknown views are ignored.
-			TItem val = Items.Find((TItem x) => x.Root == item.transform);
-			if (val != null)
+			TItem renderer = Items.Find((TItem x) => x.Root == item.transform);
+			if (renderer != null)
 			{
-				val.SetData(_data[i]);
+				renderer.SetData(_data[i]);
 			}
 		}
 
