@@ -117,15 +117,15 @@ namespace Mock
         }
 
 
-        public virtual void OnBattleResultRecievedEvent(BattleResultInfo obj)
+        public virtual void OnBattleResultRecievedEvent(BattleResultInfo resultInfo)
         {
-            Scripts.Utils.Extensions.SafeInvoke(battleResultRecievedEvent, obj);
+            Scripts.Utils.Extensions.SafeInvoke(battleResultRecievedEvent, resultInfo);
         }
 
 
-        public virtual void OnBattleIntermediateResultEvent(BattleResultInfo obj)
+        public virtual void OnBattleIntermediateResultEvent(BattleResultInfo resultInfo)
         {
-            Scripts.Utils.Extensions.SafeInvoke(intermediateBattleResultRecievedEvent, obj);
+            Scripts.Utils.Extensions.SafeInvoke(intermediateBattleResultRecievedEvent, resultInfo);
         }
 
 

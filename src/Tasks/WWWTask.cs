@@ -51,12 +51,12 @@ namespace Tasks
 					txt = Decompress(Www.bytes);
 				}
 
-				object val = Deserialize<T>(txt);
-				if (val != null)
+				object data = Deserialize<T>(txt);
+				if (data != null)
 				{
 					if (_holder.SafeCheck())
 					{
-						_onSuccessWithData((T)val);
+						_onSuccessWithData((T)data);
 					}
 				}
 				else

@@ -10,10 +10,10 @@ namespace Scripts.Utils
         /// </summary>
         public static Transform CreateTransform(string name, Transform parent = null)
         {
-            var obj = new GameObject(name);
-            obj.transform.parent = parent;
-            obj.transform.ResetLocal();
-            return obj.transform;
+            var gameObject = new GameObject(name);
+            gameObject.transform.parent = parent;
+            gameObject.transform.ResetLocal();
+            return gameObject.transform;
         }
     }
 }

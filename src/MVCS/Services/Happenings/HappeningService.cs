@@ -86,17 +86,17 @@ namespace MVCS.Services.Happenings
         /// </summary>
         public HashSet<HappeningPreset.Type> GetActiveTypes()
         {
-            var dictionary = new HashSet<HappeningPreset.Type>();
+            var activeTypes = new HashSet<HappeningPreset.Type>();
             foreach (var happening in _happenings)
             {
                 var eventType = happening.Settings.PresetType;
-                if (!happening.IsActive() || dictionary.Contains(eventType))
+                if (!happening.IsActive() || activeTypes.Contains(eventType))
                 {
                     continue;
                 }
-                dictionary.Add(eventType);
+                activeTypes.Add(eventType);
             }
-            return dictionary;
+            return activeTypes;
         }
         private T GetHappeningByPreset<T>(IList<IHappening> happenings, HappeningPreset.Type type) where T : class, IHappening {
             foreach (var eventInfo in happenings) {
@@ -122,16 +122,16 @@ namespace MVCS.Services.Happenings
         private void FestivalInfosUpdatedHandler(List<FestivalInfoMessage> festivalInfos)
         {
             _player.FestivalInfos = festivalInfos;
-            List<FestivalInfo> list = new List<FestivalInfo>();
+            List<FestivalInfo> newFestivalInfos = new List<FestivalInfo>();
             foreach (FestivalInfoMessage serverMessage in festivalInfos)
             {
                 FestivalInfo festivalInfo = new FestivalInfo();
                 festivalInfo.Apply(serverMessage);
-                list.Add(festivalInfo);
+                newFestivalInfos.Add(festivalInfo);
             }
             _festivalInfos.ForEach(f => f.Dispose());
             _festivalInfos.Clear();
-            _festivalInfos.AddRange(list);
+            _festivalInfos.AddRange(newFestivalInfos);
             _notifications.TryShowPopups();
         }
         private void HappeningsUpdatedHandler(GarageBadgesSettings happeningViewSettings)
@@ -147,9 +147,9 @@ namespace MVCS.Services.Happenings
         private void UpdateHappenings()
         {
             GarageBadgesSettings garageBadgesSettings = _player.CustomParams.GarageBadgesSettings;
-            List<IHappening> list = new List<IHappening>();
-            List<GarageBadgeMessage> list2 = garageBadgesSettings.May(x => x.GarageBadgeMessages) ?? new Collection<GarageBadgeMessage>();
-            foreach (GarageBadgeMessage eventInfo in list2)
+            List<IHappening> newHappenings = new List<IHappening>();
+            List<GarageBadgeMessage> badgeMessages = garageBadgesSettings.May(x => x.GarageBadgeMessages) ?? new Collection<GarageBadgeMessage>();
+            foreach (GarageBadgeMessage eventInfo in badgeMessages)
             {
                 IHappening iHappening = RequireHappening(eventInfo);
                 if (iHappening != null)
@@ -158,12 +158,12 @@ namespace MVCS.Services.Happenings
                     // Removing a reused event from the old list before the dispose pass stops it
                     // from being disposed while it is still live.
                     _happenings.Remove(iHappening);
-                    list.Add(iHappening);
+                    newHappenings.Add(iHappening);
                 }
             }
             _happenings.Foreach(x => x.Dispose());
             _happenings.Clear();
-            _happenings.AddRange(list);
+            _happenings.AddRange(newHappenings);
             // Tells mail subscribers that the event list was rebuilt.
             MailMessenger.AddMessageToInbox(new HappeningsUpdatedMessage());
         }

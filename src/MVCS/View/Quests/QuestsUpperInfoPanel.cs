@@ -80,9 +80,9 @@ namespace MVCS.View.Quests
                 // For example, 90500 ms gives 90.
                 long timeLasts = (_nextUpdateTime - ServerTimeUtils.currentServerTime)/1000;
                 // When the time is up the label keeps its last text and the coroutine ends.
-                bool b = timeLasts > 0;
-                b.May(() => UpdateTimer.Value.TrySetText(UIUtils.GetFullStringForSeconds(timeLasts)));
-                return b;
+                bool hasTimeLeft = timeLasts > 0;
+                hasTimeLeft.May(() => UpdateTimer.Value.TrySetText(UIUtils.GetFullStringForSeconds(timeLasts)));
+                return hasTimeLeft;
             }
 
             /// <summary>

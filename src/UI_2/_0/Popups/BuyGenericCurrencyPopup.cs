@@ -27,8 +27,8 @@ namespace UI_2._0.Popups
 
 		public static void Create(string titleKey)
 		{
-			var x = UIUtils.InstantinateElement(PrefabPath).GetComponent<BuyGenericCurrencyPopup>();
-			x.SetTitle(titleKey);
+			var popup = UIUtils.InstantinateElement(PrefabPath).GetComponent<BuyGenericCurrencyPopup>();
+			popup.SetTitle(titleKey);
 		}
 
 		private void SetTitle(string titleKey)

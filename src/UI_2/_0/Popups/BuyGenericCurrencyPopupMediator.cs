@@ -54,13 +54,13 @@ namespace UI_2._0.Popups
 			// One tile per configured IAP, in config order; an empty list gives an empty popup.
 			foreach (var iap in _data.IapConfig.Iaps)
 			{
-				var obj = new BuyCurrencyData
+				var buyData = new BuyCurrencyData
 				{
 					Currency = currency,
 					IapIcon = BankDefinition.Instance.GetIconFor(iap.Sku, currency),
 					Product = MoneyController.ProductBySku(iap.Sku)
 				};
-				result.Add(obj);
+				result.Add(buyData);
 			}
 			return result;
 		}

@@ -46,10 +46,10 @@ namespace WWR.UI.Components
 			_texts = new TextItem[pararaphs.Length];
 			var offset = 0f;
 
-			var landGenerationSettings = _paragraphProto.GetGenerationSettings(_paragraphProto.rectTransform.rect.size);
+			var generationSettings = _paragraphProto.GetGenerationSettings(_paragraphProto.rectTransform.rect.size);
 			// A scale factor of 1 keeps the measured heights in layout units rather than
 			// canvas-scaled pixels, so they match the RectTransform sizes set later.
-			landGenerationSettings.scaleFactor = 1;
+			generationSettings.scaleFactor = 1;
 
 			// The prototype's parent is the scroll content, and it becomes the parent of every
 			// instance.
@@ -59,7 +59,7 @@ namespace WWR.UI.Components
 
 			for (int i = 0, iMax = pararaphs.Length; i < iMax; i++)
 			{
-				var height = textGenerator.GetPreferredHeight(pararaphs[i], landGenerationSettings);
+				var height = textGenerator.GetPreferredHeight(pararaphs[i], generationSettings);
 
 				_texts[i].Value = pararaphs[i];
 				_texts[i].Height = height;

@@ -63,7 +63,7 @@ namespace MVCS.View.Chest.Battle
             _view.OnUpgradeRewardResult(true);
         }
 
-        private void OnUpgradeRewardFail(System.Exception obj)
+        private void OnUpgradeRewardFail(System.Exception exception)
         {
             MenuContext.CoreGameUI.HideLoadingSplash();
             GameUI.UniversalPopup.CreateSimple(Localization.GetText(UpgradeByAdErrorTag, true), null);

@@ -120,15 +120,15 @@ namespace UI_2._0.Specials.Clan
                 _view.SelectedCountry = _view.Flags.GetIconInfo(null).Name;
             }
             _flagListToRender = _view.Flags.GetIconList;
-            int isSelected = SetCountrySelected();
+            int selectedIndex = SetCountrySelected();
             var flagListToRender = _flagListToRender.ToList();
             // Moves the selected flag to the top. For example, with selection at index 3 it is
             // inserted at 0, the old copy shifts to index 4, and that copy is removed. Index 0 or
             // not found (-1) leaves the order unchanged.
-            if (isSelected > 0)
+            if (selectedIndex > 0)
             {
-                flagListToRender.Insert(0,_flagListToRender[isSelected]);
-                flagListToRender.RemoveAt(isSelected + 1);
+                flagListToRender.Insert(0,_flagListToRender[selectedIndex]);
+                flagListToRender.RemoveAt(selectedIndex + 1);
             }
             _flagListToRender = flagListToRender.ToArray();
             _view.ListContainerDataGroup.SetData(_flagListToRender);
