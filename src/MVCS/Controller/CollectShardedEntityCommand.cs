@@ -59,7 +59,7 @@ namespace MVCS.Controller {
 			// them. Example: a shard needing 50 withdraws 50 of the generic currency keyed by
 			// ShardId.
 			var currencyType = Price.CurrencyType.Generic(_shard.ShardId);
-			var requiredCount = (long)_shard.GetRequiredCount(_shard.FirstEntityClassId);
+			var requiredCount = _shard.GetRequiredCount(_shard.FirstEntityClassId);
 			var currencyCount = new CurrencyCount(currencyType, requiredCount);
 			_wallet.Withdraw(currencyCount);
 			

@@ -48,7 +48,7 @@ namespace MVCS.View.PostCombat
 				rewardWrapper.Percents = r.softMultiplier - 1;
 				rewardWrapper.Percents *= 100;
 				// Rounds to the nearest ten percent, e.g. softMultiplier 1.23 gives 23, then 20.
-				rewardWrapper.Percents = System.Math.Round( (double)rewardWrapper.Percents / 10 ) * 10;
+				rewardWrapper.Percents = System.Math.Round( rewardWrapper.Percents / 10 ) * 10;
 
 				bool containsMoney = r.money != null && r.money.Count > 0;
 				// With excludePremium set, the PREMIUM reward is subtracted rather than skipped,

@@ -271,7 +271,7 @@ namespace MVCS.View.Gacha.List.Widgets
         {
             // Whole seconds left, truncated toward zero: a ToTime 1500 ms past now gives 1 and
             // stays available, but 999 ms left gives 0 and flips to sold out early.
-            var isAvailable = (((Int64)_settings.ToTime - ServerTimeUtils.currentServerTime) / 1000) > 0;
+            var isAvailable = ((_settings.ToTime - ServerTimeUtils.currentServerTime) / 1000) > 0;
 
             Button.TrySetActive(isAvailable);
             Sold.TrySetActive(!isAvailable);

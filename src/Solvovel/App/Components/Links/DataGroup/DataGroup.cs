@@ -36,7 +36,7 @@ namespace Solvovel.App.Components.Links.DataGroup
 				}
 			}
 			// Null when no item matches.
-			return (TItem)null;
+			return null;
 		}
 
 		protected override TItem RequireItem(int itemIndex)

@@ -59,7 +59,7 @@ namespace Solvovel.App.Components.Links.DataGroup
 			{
 				setup(item);
 			});
-			if ((object)item is LinkNode)
+			if (item is LinkNode)
 			{
 				(item as LinkNode).SetRoot(transform);
 			}

@@ -70,7 +70,7 @@ namespace Solvovel.App.Components.Links.DataGroup
 				// Avoids division by zero; e.g. index 2 of 5 entries gives 0.5.
 				if (_data.Count > 1)
 				{
-					ScrollValueChanged((float)index / (float)(_data.Count - 1));
+					ScrollValueChanged((float)index / (_data.Count - 1));
 				}
 			}
 		}
