@@ -125,8 +125,7 @@ namespace Solvovel.App.Components.Links
 			{
 				return null;
 			}
-			T component = value.GetComponent<T>();
-			return component;
+			return value.GetComponent<T>();
 		}
 
 		/// <summary>
