@@ -151,14 +151,14 @@ namespace MVCS.Services.Happenings
             List<GarageBadgeMessage> badgeMessages = garageBadgesSettings.May(x => x.GarageBadgeMessages) ?? new Collection<GarageBadgeMessage>();
             foreach (GarageBadgeMessage eventInfo in badgeMessages)
             {
-                IHappening iHappening = RequireHappening(eventInfo);
-                if (iHappening != null)
+                IHappening happening = RequireHappening(eventInfo);
+                if (happening != null)
                 {
-                    iHappening.Apply(eventInfo);
+                    happening.Apply(eventInfo);
                     // Removing a reused event from the old list before the dispose pass stops it
                     // from being disposed while it is still live.
-                    _happenings.Remove(iHappening);
-                    newHappenings.Add(iHappening);
+                    _happenings.Remove(happening);
+                    newHappenings.Add(happening);
                 }
             }
             _happenings.Foreach(x => x.Dispose());
@@ -169,8 +169,8 @@ namespace MVCS.Services.Happenings
         }
         private IHappening RequireHappening(GarageBadgeMessage eventInfo)
         {
-            IHappening iHappening = _happenings.Find(x => x.Settings.Id == eventInfo.Id);
-            return iHappening ?? CreateHappening(eventInfo);
+            IHappening happening = _happenings.Find(x => x.Settings.Id == eventInfo.Id);
+            return happening ?? CreateHappening(eventInfo);
         }
         /// <summary>
         /// Presets unknown to the factory may give null; such badges are skipped by

@@ -79,11 +79,11 @@ namespace MVCS.Services.Happenings
 
 		private void ApplyContainer(GachaContainerSettings overrideContainer)
 		{
-			var currentLottery = GachaContainers.FindIndex(x => x.Id == overrideContainer.Id);
+			var containerIndex = GachaContainers.FindIndex(x => x.Id == overrideContainer.Id);
 			// The old binding must be removed first, since binding the same id twice would clash.
 			_container.UnbindId<GachaContainerSettings>(LuckyHappeningKeys.LuckyContainer);
 			_container.Bind<GachaContainerSettings>().WithId(LuckyHappeningKeys.LuckyContainer).FromInstance(overrideContainer);
-			GachaContainers[currentLottery] = overrideContainer;
+			GachaContainers[containerIndex] = overrideContainer;
 		}
 	}
 }

@@ -148,9 +148,9 @@ namespace MVCS.Services.Happenings
         /// Drops entries whose preset no longer has an active event.
         /// </summary>
         private void ValidateItems() {
-            var users = MenuContext.Happenings.GetActiveTypes();
-            _toShow.RemoveAll(x => !users.Contains(x.Preset));
-            _store.RemoveAll(x => !users.Contains(x.Preset));
+            var activeTypes = MenuContext.Happenings.GetActiveTypes();
+            _toShow.RemoveAll(x => !activeTypes.Contains(x.Preset));
+            _store.RemoveAll(x => !activeTypes.Contains(x.Preset));
         }
         private void ShowOnlyUnique() {
             int index = _toShow.Count - 1;

@@ -198,12 +198,12 @@ namespace MVCS.View.Chest
         {
             foreach (var item in items)
             {
-                var it = UIUtils.InstantinateElement(ListElementPrefabPath);
+                var instance = UIUtils.InstantinateElement(ListElementPrefabPath);
                 
-                var element = it.GetComponent<GameUI.FestivalHistoryElement>();
+                var element = instance.GetComponent<GameUI.FestivalHistoryElement>();
                 if (element == null)
                 {
-                    Destroy(it);
+                    Destroy(instance);
                     continue;
                 }
                 element.transform.SetParent(_grid);

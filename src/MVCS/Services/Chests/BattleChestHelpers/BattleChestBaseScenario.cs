@@ -40,12 +40,12 @@ namespace MVCS.Services.Chests.BattleChestHelpers {
 
             // Finds the first chest threshold crossed by this step, meaning above fromHonor and at
             // or below toHonor.
-            var info = ChestStatus.BattleChestInfoMessages.FindIndex(x => {
+            var chestIndex = ChestStatus.BattleChestInfoMessages.FindIndex(x => {
                 return fromHonor < x.RequiredHonor && toHonor >= x.RequiredHonor;
             });
 
-            if (info >= 0) {
-                var intermediateHonor = ChestStatus.BattleChestInfoMessages[info].RequiredHonor;
+            if (chestIndex >= 0) {
+                var intermediateHonor = ChestStatus.BattleChestInfoMessages[chestIndex].RequiredHonor;
                 // Each crossed threshold takes the next server reward in order, so rewards must be
                 // listed in threshold order.
                 if (RewardEnumerator != null && RewardEnumerator.MoveNext()) {

@@ -161,9 +161,9 @@ namespace MVCS.View.Chest.Battle
       if(division != null)
       {
         // The division value is cast to int and passed as both league arguments.
-        int league = (int)division.value;
+        int divisionId = (int)division.value;
         LeagueInfo.gameObject.SetActive(true);
-        LeagueInfo.SetLeague(division.id, league, league, _colors.GetColor(division.id));
+        LeagueInfo.SetLeague(division.id, divisionId, divisionId, _colors.GetColor(division.id));
         LeagueInfo.SetHeader(Localization.Localize(YourLeagueKey, false));
       }
       else
