@@ -92,14 +92,14 @@ namespace MVCS.View.Quests
             {
                 _nextUpdateTime = data.ClanNextUpdateDate;
 
-                var survive = data.IsClanMember;
-                ClanAvailable.TrySetActive(survive);
-                NoClan.TrySetVisible(!survive);
-                UpdateTimer.TrySetVisible(survive);
+                var isClanMember = data.IsClanMember;
+                ClanAvailable.TrySetActive(isClanMember);
+                NoClan.TrySetVisible(!isClanMember);
+                UpdateTimer.TrySetVisible(isClanMember);
 
                 // Limits are filled in only for clan members; for others they stay under the
                 // hidden clan-available object.
-                survive.May(() => UpdateLimits(data));
+                isClanMember.May(() => UpdateLimits(data));
 
                 // The previous timer is disposed before a new one starts, which avoids two
                 // coroutines writing the same label.
