@@ -67,7 +67,7 @@ namespace MVCS.View.Upgrade
 
             SetValue(data.Value, unit);
 
-            switch ((TraitCommand) data.Command)
+            switch (data.Command)
             {
                 case TraitCommand.Init:
                     SetBars(current, next);
