@@ -180,13 +180,13 @@ namespace Mock
 
 		static GachaRewardMessage CreateReward(string itemId, string type, long value)
 		{
-			var container = new GachaRewardMessage
+			var reward = new GachaRewardMessage
 			{
 				Status = "AVAILABLE",
 				ContentItemInfo = new ContentItemInfo {Type = type, Id = itemId, Value = value},
 				Rarity =  _rarityStrings.GetRandomWithSeed(),
 			};
-			return container;
+			return reward;
 		}
 
 		static int _numReceived = 0;
