@@ -242,7 +242,7 @@ namespace Game.Match
 		{
 			// When the server controls this flag, the server decides the result and the local
 			// wipe-out is ignored.
-			if (Features.IsServerControls(4L))
+			if (Features.IsServerControls(ServerFeatures.WinCondition))
 				return;
 
 			if (matchState == MatchState.InProgress)
