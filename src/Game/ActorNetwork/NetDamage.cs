@@ -79,8 +79,8 @@ namespace Game.ActorNetwork
         return;
       // Milliseconds since startup, so the interval taken from UpdateHPTimeoutMillis is also in
       // milliseconds. The field's default of 1 would mean roughly one send per frame.
-      int num = (int) ((double) Time.realtimeSinceStartup * 1000.0);
-      if ((double) num <= (double) this._nextSendDamageTickCount)
+      int nowMillis = (int) ((double) Time.realtimeSinceStartup * 1000.0);
+      if ((double) nowMillis <= (double) this._nextSendDamageTickCount)
         return;
       if (this._isSerializeDamage && this._isHpChanged)
         this.SerializeDamage();
@@ -91,7 +91,7 @@ namespace Game.ActorNetwork
         else
           this.SerializeWillHpChangeDamage();
       }
-      this._nextSendDamageTickCount = (float) num + this._damageSerializationInterval;
+      this._nextSendDamageTickCount = (float) nowMillis + this._damageSerializationInterval;
     }
 
     protected virtual void Awake() => this.actor = this.gameObject.FindIface<IActor>();
@@ -336,23 +336,23 @@ namespace Game.ActorNetwork
     {
       // Hits whose causer is not equipment owned by a networked actor cannot be keyed, so they are
       // dropped.
-      IEquipment equipment1 = (damageInfo.causer as IEquipmentComponent)?.Equipment;
-      if (equipment1 == null)
+      IEquipment equipment = (damageInfo.causer as IEquipmentComponent)?.Equipment;
+      if (equipment == null)
         return;
-      INetActor actor = equipment1.actor as INetActor;
+      INetActor actor = equipment.actor as INetActor;
       if (actor == null)
         return;
       // For example, actor 3 slot 2 gives key 26. An out-of-range id or slot is ignored rather
       // than overflowing the array.
-      int index = actor.id * 8 + equipment1.slotIndex;
+      int index = actor.id * 8 + equipment.slotIndex;
       if (index < 0 || index >= damageAccumulator.Length)
         return;
-      float num = damageAccumulator[index];
+      float previousDamage = damageAccumulator[index];
       // Counts a key only the first time it gets damage since the last flush, which sizes the next
       // packet.
-      if (num < 0.001f)
+      if (previousDamage < 0.001f)
         ++accumulationCounter;
-      damageAccumulator[index] = num + damageInfo.damage;
+      damageAccumulator[index] = previousDamage + damageInfo.damage;
       damageTimeAccumulator[index] = Math.Min((float) damageInfo.serverShotTime, damageTimeAccumulator[index]);
       // Despite the array's name, this stores the latest hit's distance truncated to whole units,
       // not a sum. The V2 packer takes its square root.
@@ -407,8 +407,8 @@ namespace Game.ActorNetwork
       this._willHpChange = false;
       int accumulatedDamageCount = this._willHpChangeAccumulatedDamageCount;
       int[] data = new int[accumulatedDamageCount];
-      int[] array = new int[accumulatedDamageCount];
-      float num = 0.0f;
+      int[] shotTimes = new int[accumulatedDamageCount];
+      float totalDamage = 0.0f;
       if (0 < accumulatedDamageCount)
       {
         int index1 = 0;
@@ -417,9 +417,9 @@ namespace Game.ActorNetwork
           float damageAccumulator = this._willHpChangeDamageAccumulators[(int) index2];
           if (0.001f < damageAccumulator)
           {
-            num += damageAccumulator;
+            totalDamage += damageAccumulator;
             this._willHpChangeDamageAccumulators[(int) index2] = 0.0f;
-            array[index1] = (int) this._willHpChangeDamageTimeAccumulators[(int) index2];
+            shotTimes[index1] = (int) this._willHpChangeDamageTimeAccumulators[(int) index2];
             data[index1] = (int) index2 | (int) BitConverter32.ToUint(damageAccumulator) & -512;
             this._willHpChangeDamageTimeAccumulators[(int) index2] = 2.14748365E+09f;
             ++index1;
@@ -430,7 +430,7 @@ namespace Game.ActorNetwork
         this._willHpChangeAccumulatedDamageCount = 0;
       }
       // Sends only real damage and only when this actor has a valid network id.
-      if ((double) num > 0.0 && this.netActor.id >= 0)
+      if ((double) totalDamage > 0.0 && this.netActor.id >= 0)
       {
         if (!this._rpcHitsNewLogic)
         {
@@ -447,16 +447,16 @@ namespace Game.ActorNetwork
         {
           // Per-hit mode sends one Hit per attacker key, each with that key's own earliest shot
           // time instead of the pack minimum.
-          int[] numArray = new int[1];
+          int[] singleHitData = new int[1];
           for (int index = 0; index < data.Length; ++index)
           {
-            numArray[0] = data[index];
+            singleHitData[0] = data[index];
             this.actorNetwork.photonView.RPC("Hit", PhotonTargets.AllViaServer, new object[5]
             {
               (object) this.netActor.id,
               (object) this.targetId,
-              (object) array[index],
-              (object) numArray,
+              (object) shotTimes[index],
+              (object) singleHitData,
               (object) this._netViewId
             });
           }
@@ -486,11 +486,11 @@ namespace Game.ActorNetwork
           int owner = index2 / 8;
           int weaponIndex = index2 - owner * 8;
           // Rounded up so partial damage is never reported as less than was dealt.
-          float num = Mathf.Ceil(this._willHpChangeDamageAccumulators[index2]);
+          float roundedDamage = Mathf.Ceil(this._willHpChangeDamageAccumulators[index2]);
           // Only the low 12 bits of the shot time fit in the packed value (0..4095).
           int timeStamp = (int) this._willHpChangeDamageTimeAccumulators[index2] % 4096;
           int distanceAccumulator = Mathf.RoundToInt(Mathf.Sqrt(this._willHpChangeDistanceSqr[index2]));
-          long damage = DamageSerializationV3.Serialize(num, timeStamp, (short) distanceAccumulator, this._willHpChangeHitsCount[index2], (byte) 0, owner, weaponIndex);
+          long damage = DamageSerializationV3.Serialize(roundedDamage, timeStamp, (short) distanceAccumulator, this._willHpChangeHitsCount[index2], (byte) 0, owner, weaponIndex);
           data[index1] = damage;
           ++index1;
           --packetSize;
@@ -548,9 +548,9 @@ namespace Game.ActorNetwork
         {
           uint inDamageInfo = (uint) damageData[index1];
           float damage = BitConverter32.ToFloat(inDamageInfo & 4294966784U);
-          float num = this.damageController.hp - hp;
-          if ((double) num < (double) damage)
-            damage = num - 0.001f;
+          float hpGap = this.damageController.hp - hp;
+          if ((double) hpGap < (double) damage)
+            damage = hpGap - 0.001f;
           this._damageInfo.damage = damage;
           this.FindCauser(inDamageInfo);
           this.damageController.InflictServerHpAffect(this._damageInfo);

@@ -86,9 +86,9 @@ namespace Game.DebugUI
 		/// </summary>
 		private void CheckForEnabled()
 		{
-			bool flag = (this._targetController == null ? false : this._camera != null);
-			this._image.enabled = flag;
-			base.enabled = flag;
+			bool hasTargetAndCamera = (this._targetController == null ? false : this._camera != null);
+			this._image.enabled = hasTargetAndCamera;
+			base.enabled = hasTargetAndCamera;
 		}
 	}
 }

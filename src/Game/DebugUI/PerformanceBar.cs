@@ -50,10 +50,10 @@ namespace Game.DebugUI
 				_timeLeftToUpdate = _updatePeriod;
 				// Frames per second from the smoothed frame time; zero avoids dividing by zero on
 				// the first frames.
-				float num = ((0f < Time.smoothDeltaTime) ? (1f / Time.smoothDeltaTime) : 0f);
+				float fps = ((0f < Time.smoothDeltaTime) ? (1f / Time.smoothDeltaTime) : 0f);
 				// Pattern arguments: quality name, shadow level, fps, used memory and free memory,
 				// both divided by 1024.
-				string text = string.Format(_formattingPattern, (ApplicationContext.QualityService != null) ? ApplicationContext.QualityService.GetCurrentMasterQuality().Name : "Unavailable", (ApplicationContext.QualityService != null) ? (object)ApplicationContext.QualityService.GetQualityProperties<ShadowsProperties>().Level : "Unavailable", num, NativeUtils.GetUsedMemory() / 1024, NativeUtils.GetFreeMemory() / 1024);
+				string text = string.Format(_formattingPattern, (ApplicationContext.QualityService != null) ? ApplicationContext.QualityService.GetCurrentMasterQuality().Name : "Unavailable", (ApplicationContext.QualityService != null) ? (object)ApplicationContext.QualityService.GetQualityProperties<ShadowsProperties>().Level : "Unavailable", fps, NativeUtils.GetUsedMemory() / 1024, NativeUtils.GetFreeMemory() / 1024);
 				if (_withEOL)
 				{
 					// Lets the pattern mark line breaks with a percent sign, so it cannot show a

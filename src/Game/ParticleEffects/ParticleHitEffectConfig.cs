@@ -226,8 +226,8 @@ namespace Game.ParticleEffects
 
             private void EmitForward(ref Vector3 pos, ref Vector3 normal, int qualityLevel)
             {
-                int num = _particles.Length;
-                if (0 < num)
+                int particleCount = _particles.Length;
+                if (0 < particleCount)
                 {
                     float pDispHalf = _particlesDispersion * 0.5f;
                     Game.Utils.Rand rand = Game.Utils.Rand.instance;
@@ -247,7 +247,7 @@ namespace Game.ParticleEffects
                             _emitter.Emit(emitterParticle);
                         }
                     }
-                    while (++index != num);
+                    while (++index != particleCount);
                 }
             }
 

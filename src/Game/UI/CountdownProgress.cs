@@ -81,11 +81,11 @@ namespace Game.UI
 				if (rangeRelated != null)
 				{
 					float min = rangeRelated.min;
-					float num = rangeRelated.max - min;
+					float range = rangeRelated.max - min;
 					// Example: range 0..1, offset 0, scale 1, value 10 gives offset 0 and factor
 					// 0.1, so the fill is 1 at start and 0.5 after five seconds.
-					_currentProgressOffset = _progressOffset * num + min;
-					_currentRangeFactor = num * _progressScale / _floatValue;
+					_currentProgressOffset = _progressOffset * range + min;
+					_currentRangeFactor = range * _progressScale / _floatValue;
 				}
 				else
 				{

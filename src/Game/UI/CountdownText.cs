@@ -112,14 +112,14 @@ namespace Game.UI
 		private void Update()
 		{
 			_floatValue -= Time.deltaTime;
-			int num = (int)_floatValue;
-			if (num <= 0)
+			int count = (int)_floatValue;
+			if (count <= 0)
 			{
 				Done();
 			}
-			else if (_intValue != num)
+			else if (_intValue != count)
 			{
-				_intValue = num;
+				_intValue = count;
 				UpdateText(_intValue);
 			}
 		}

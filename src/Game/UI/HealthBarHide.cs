@@ -21,9 +21,9 @@ namespace Game.UI
             PlayerActor.InstanceChangedEvent -= ChangeActor;
         }
 
-        private void ChangeActor(IActor obj)
+        private void ChangeActor(IActor actor)
         {
-            SetVisible(obj != null);
+            SetVisible(actor != null);
         }
 
         private void SetVisible(bool value)

@@ -56,9 +56,9 @@ namespace Game.UI
 		private void UpdatePosition(int screenWidth, int screenHeight)
 		{
 			// Aspect ratio; y and z of the local position are left untouched.
-			float num = (float)screenWidth / (float)screenHeight;
+			float aspectRatio = (float)screenWidth / (float)screenHeight;
 			Vector3 localPosition = base.transform.localPosition;
-			localPosition.x = _relativeX * num + _offsetX;
+			localPosition.x = _relativeX * aspectRatio + _offsetX;
 			base.transform.localPosition = localPosition;
 		}
 	}

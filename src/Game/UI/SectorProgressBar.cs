@@ -172,72 +172,72 @@ namespace Game.UI
 		private void MakeMesh()
 		{
 			// Two vertices (inner and outer radius) per segment edge, so segmentCount+1 edges.
-			int num = _segmentCount * 2 + 2;
-			Vector3[] array = new Vector3[num];
-			Vector2[] array2 = new Vector2[num];
-			_colors = new Color32[num];
+			int vertexCount = _segmentCount * 2 + 2;
+			Vector3[] vertices = new Vector3[vertexCount];
+			Vector2[] uvs = new Vector2[vertexCount];
+			_colors = new Color32[vertexCount];
 			if (0 < _segmentCount)
 			{
-				float num2 = 1f / (float)_segmentCount;
+				float segmentFraction = 1f / (float)_segmentCount;
 				Vector2 startLowUV = _startLowUV;
 				Vector2 startHiUV = _startHiUV;
-				Vector2 vector = _endLowUV - _startLowUV;
-				Vector2 vector2 = _endHiUV - _startHiUV;
-				float num3;
+				Vector2 lowUVStep = _endLowUV - _startLowUV;
+				Vector2 hiUVStep = _endHiUV - _startHiUV;
+				float uvStepSign;
 				if (_tileBySegment)
 				{
 					// Tiling mode steps the UV delta forward then flips its sign each edge, so UVs
 					// alternate start, end, start and every segment maps the whole texture span.
-					num3 = -1f;
+					uvStepSign = -1f;
 				}
 				else
 				{
-					vector *= num2;
-					vector2 *= num2;
-					num3 = 1f;
+					lowUVStep *= segmentFraction;
+					hiUVStep *= segmentFraction;
+					uvStepSign = 1f;
 				}
 				if (_isArcUV)
 				{
 					// In arc mode the UV x is an angle in degrees and y a radius around centerUV.
 					startLowUV.x *= (float)Math.PI / 180f;
 					startHiUV.x *= (float)Math.PI / 180f;
-					vector.x *= (float)Math.PI / 180f;
-					vector2.x *= (float)Math.PI / 180f;
+					lowUVStep.x *= (float)Math.PI / 180f;
+					hiUVStep.x *= (float)Math.PI / 180f;
 				}
-				float num4 = _minAngle * ((float)Math.PI / 180f);
-				float num5 = (_maxAngle - _minAngle) * num2 * ((float)Math.PI / 180f);
-				int num6 = 0;
-				int num7 = 0;
+				float angle = _minAngle * ((float)Math.PI / 180f);
+				float angleStep = (_maxAngle - _minAngle) * segmentFraction * ((float)Math.PI / 180f);
+				int edgeCount = 0;
+				int innerIndex = 0;
 				while (true)
 				{
-					float num8 = Mathf.Cos(num4);
-					float num9 = Mathf.Sin(num4);
-					array[num7] = new Vector3(num8 * _minRadius, num9 * _minRadius, 0f);
-					_colors[num7] = _color;
-					int num10 = num7 + 1;
-					array[num10] = new Vector3(num8 * _maxRadius, num9 * _maxRadius, 0f);
-					_colors[num10] = _color;
+					float cos = Mathf.Cos(angle);
+					float sin = Mathf.Sin(angle);
+					vertices[innerIndex] = new Vector3(cos * _minRadius, sin * _minRadius, 0f);
+					_colors[innerIndex] = _color;
+					int outerIndex = innerIndex + 1;
+					vertices[outerIndex] = new Vector3(cos * _maxRadius, sin * _maxRadius, 0f);
+					_colors[outerIndex] = _color;
 					if (_isArcUV)
 					{
-						array2[num7] = new Vector2(_centerUV.x + Mathf.Cos(startLowUV.x) * startLowUV.y, _centerUV.y + Mathf.Sin(startLowUV.x) * startLowUV.y);
-						array2[num10] = new Vector2(_centerUV.x + Mathf.Cos(startHiUV.x) * startHiUV.y, _centerUV.y + Mathf.Sin(startHiUV.x) * startHiUV.y);
+						uvs[innerIndex] = new Vector2(_centerUV.x + Mathf.Cos(startLowUV.x) * startLowUV.y, _centerUV.y + Mathf.Sin(startLowUV.x) * startLowUV.y);
+						uvs[outerIndex] = new Vector2(_centerUV.x + Mathf.Cos(startHiUV.x) * startHiUV.y, _centerUV.y + Mathf.Sin(startHiUV.x) * startHiUV.y);
 					}
 					else
 					{
-						array2[num7] = startLowUV;
-						array2[num10] = startHiUV;
+						uvs[innerIndex] = startLowUV;
+						uvs[outerIndex] = startHiUV;
 					}
 					// Runs segmentCount+1 times so the closing edge is emitted before leaving.
-					if (_segmentCount < ++num6)
+					if (_segmentCount < ++edgeCount)
 					{
 						break;
 					}
-					num7 = num10 + 1;
-					num4 += num5;
-					startLowUV += vector;
-					vector *= num3;
-					startHiUV += vector2;
-					vector2 *= num3;
+					innerIndex = outerIndex + 1;
+					angle += angleStep;
+					startLowUV += lowUVStep;
+					lowUVStep *= uvStepSign;
+					startHiUV += hiUVStep;
+					hiUVStep *= uvStepSign;
 				}
 			}
 			mesh = new Mesh
@@ -248,8 +248,8 @@ namespace Game.UI
 			// Flagged dynamic because triangles are rewritten whenever the shown segment count
 			// changes.
 			mesh.MarkDynamic();
-			mesh.vertices = array;
-			mesh.uv = array2;
+			mesh.vertices = vertices;
+			mesh.uv = uvs;
 			mesh.colors32 = _colors;
 			MeshFilter meshFilter = GetComponent<MeshFilter>();
 			if (meshFilter == null)
@@ -262,36 +262,36 @@ namespace Game.UI
 		{
 			// Rounded and clamped to 0..segmentCount; the mesh is only rebuilt when that count
 			// changes, and the return says whether it did.
-			int num = Mathf.RoundToInt((_floatValue - _min) * _rangeSegmentCountFactor);
-			if (_segmentCount < num)
+			int shownSegments = Mathf.RoundToInt((_floatValue - _min) * _rangeSegmentCountFactor);
+			if (_segmentCount < shownSegments)
 			{
-				num = _segmentCount;
+				shownSegments = _segmentCount;
 			}
-			else if (num < 0)
+			else if (shownSegments < 0)
 			{
-				num = 0;
+				shownSegments = 0;
 			}
-			if (num != _currentLastSegment)
+			if (shownSegments != _currentLastSegment)
 			{
-				_currentLastSegment = num;
+				_currentLastSegment = shownSegments;
 				int[] triangles;
-				if (0 < num)
+				if (0 < shownSegments)
 				{
-					triangles = new int[num * 2 * 3];
-					int num2 = 0;
-					int num3 = 0;
-					int num4 = num * 2;
-					while (num3 < num4)
+					triangles = new int[shownSegments * 2 * 3];
+					int triangleIndex = 0;
+					int vertexIndex = 0;
+					int vertexEnd = shownSegments * 2;
+					while (vertexIndex < vertexEnd)
 					{
-						// Each quad joins the current edge pair (num3, num3+1) to the next
-						// (num3+2, num3+3) as two triangles.
-						triangles[num2++] = num3 + 1;
-						triangles[num2++] = num3;
-						triangles[num2++] = num3 + 3;
-						triangles[num2++] = num3 + 3;
-						triangles[num2++] = num3;
-						triangles[num2++] = num3 + 2;
-						num3 += 2;
+						// Each quad joins the current edge pair (vertexIndex, vertexIndex+1) to the next
+						// (vertexIndex+2, vertexIndex+3) as two triangles.
+						triangles[triangleIndex++] = vertexIndex + 1;
+						triangles[triangleIndex++] = vertexIndex;
+						triangles[triangleIndex++] = vertexIndex + 3;
+						triangles[triangleIndex++] = vertexIndex + 3;
+						triangles[triangleIndex++] = vertexIndex;
+						triangles[triangleIndex++] = vertexIndex + 2;
+						vertexIndex += 2;
 					}
 				}
 				else

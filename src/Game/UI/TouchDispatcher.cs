@@ -133,10 +133,10 @@ namespace Game.UI
 			int width = Screen.width;
 			// Packs both sizes into one int to spot a change cheaply; widths of 65536 or more
 			// would collide with the height bits.
-			int num = height << 16 | width;
-			if (this._screenSize != num)
+			int screenSize = height << 16 | width;
+			if (this._screenSize != screenSize)
 			{
-				this._screenSize = num;
+				this._screenSize = screenSize;
 				if (this.screenSizeChangedEvent != null)
 				{
 					this.screenSizeChangedEvent(width, height);
@@ -146,10 +146,10 @@ namespace Game.UI
 			int touchCount = Input.touchCount;
 			if (0 < touchCount)
 			{
-				int num2 = 0;
+				int touchIndex = 0;
 				while (true)
 				{
-					global::UnityEngine.Touch touch = Input.GetTouch(num2);
+					global::UnityEngine.Touch touch = Input.GetTouch(touchIndex);
 					TouchPhase phase = touch.phase;
 					if (phase != TouchPhase.Began)
 					{
@@ -180,7 +180,7 @@ namespace Game.UI
 						this.Began(touch.fingerId, touch.position);
 					}
 					int num3;
-					num2 = (num3 = num2 + 1);
+					touchIndex = (num3 = touchIndex + 1);
 					if (num3 >= touchCount)
 					{
 						return;

@@ -162,7 +162,7 @@ namespace Game.UI
 			this.OnVectorChanged();
 		}
 
-		private void OnMatchFinished(MatchState arg1, MatchState arg2)
+		private void OnMatchFinished(MatchState newMatchState, MatchState prevMatchState)
 		{
 			this.ResetVector();
 		}
