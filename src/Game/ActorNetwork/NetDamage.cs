@@ -114,7 +114,7 @@ namespace Game.ActorNetwork
         this._damageSerializationInterval = instance.UpdateHPTimeoutMillis;
         this._rpcHitsNewLogic = instance.SendRapidHits;
         this._damageInfo = new DamageInfo();
-        this.netActor = (object) this.actor as INetActor;
+        this.netActor = this.actor as INetActor;
         this.actorNetwork = this.actor.FindIface<IActorNetwork>();
         if (this.actorNetwork != null)
         {
@@ -143,7 +143,7 @@ namespace Game.ActorNetwork
       UpdateQueue.AddToUpdateQueue((IUpdatable) this);
       // Drops a causer left over from an earlier life, so a reused DamageInfo never carries an old
       // attacker.
-      this._damageInfo.causer = (object) null;
+      this._damageInfo.causer = null;
       if (!this._damageCalculatedOnServer)
         return;
       this.StartWillHpChangeSerialization();
@@ -184,10 +184,10 @@ namespace Game.ActorNetwork
       if (this.actorNetwork != null)
       {
         this.actorNetwork.NetRoleChangedEvent -= new System.Action<NetRole, NetRole, IActorNetwork>(this.OnNetRoleChanged);
-        this.actorNetwork = (IActorNetwork) null;
+        this.actorNetwork = null;
       }
-      this.damageController = (IDamageController) null;
-      this._damageInfo = (DamageInfo) null;
+      this.damageController = null;
+      this._damageInfo = null;
       base.RemoveComponent();
     }
 
@@ -232,7 +232,7 @@ namespace Game.ActorNetwork
           PhotonView photonView = inActorNetwork.photonView;
           photonView.RPC("RemoteSyncRequest", photonView.owner, new object[]
           {
-            (object) this.targetId
+            this.targetId
           });
         }
       }
@@ -257,10 +257,10 @@ namespace Game.ActorNetwork
 
     private void StopWillHpChangeSerialization()
     {
-      this._willHpChangeDamageAccumulators = (float[]) null;
-      this._willHpChangeDamageTimeAccumulators = (float[]) null;
-      this._willHpChangeDistanceSqr = (float[]) null;
-      this._willHpChangeHitsCount = (byte[]) null;
+      this._willHpChangeDamageAccumulators = null;
+      this._willHpChangeDamageTimeAccumulators = null;
+      this._willHpChangeDistanceSqr = null;
+      this._willHpChangeHitsCount = null;
       this.damageController.WillHPChangeEvent -= new System.Action<IDamageController, DamageInfo>(this.OnWillHpChange);
       this._isWillHpSerializeDamage = false;
     }
@@ -279,10 +279,10 @@ namespace Game.ActorNetwork
     private void StopDamageSerialization()
     {
       this._isHpChanged = this._isSerializeDamage = false;
-      this._damageAccumulators = (float[]) null;
-      this._damageTimeAccumulators = (float[]) null;
-      this._damageDistance = (float[]) null;
-      this._damageHitsCount = (byte[]) null;
+      this._damageAccumulators = null;
+      this._damageTimeAccumulators = null;
+      this._damageDistance = null;
+      this._damageHitsCount = null;
       this.damageController.DestructedEvent -= new System.Action<IDamageController, DamageInfo>(this.OnDestructed);
       this.damageController.HPChangedEvent -= new System.Action<IDamageController, DamageInfo>(this.OnDamage);
     }
@@ -317,7 +317,7 @@ namespace Game.ActorNetwork
       // Flushes the killing blow at once rather than waiting for the timer.
       this.SerializeDamage();
       // With the accumulator gone, no further hit can be added after destruction.
-      this._damageAccumulators = (float[]) null;
+      this._damageAccumulators = null;
       if (this._isWillHpSerializeDamage)
         this.StopWillHpChangeSerialization();
       if (inDamageController.owner != this.actor)
@@ -389,16 +389,16 @@ namespace Game.ActorNetwork
       // empty data array means "HP only, unknown causer".
       this.actorNetwork.photonView.RPC("RemoteUpdateHP", PhotonTargets.Others, new object[3]
       {
-        (object) this.targetId,
-        (object) this.damageController.hp,
-        (object) data
+        this.targetId,
+        this.damageController.hp,
+        data
       });
       this.actorNetwork.photonView.RPC("RemoteUpdateHpV2", PhotonTargets.Others, new object[4]
       {
-        (object) this.targetId,
-        (object) this.damageController.hp,
-        (object) this.damageController.HealLimit,
-        (object) data
+        this.targetId,
+        this.damageController.hp,
+        this.damageController.HealLimit,
+        data
       });
     }
 
@@ -436,11 +436,11 @@ namespace Game.ActorNetwork
         {
           this.actorNetwork.photonView.RPC("Hit", PhotonTargets.AllViaServer, new object[5]
           {
-            (object) this.netActor.id,
-            (object) this.targetId,
-            (object) this._minServerShotTimeForSerializationPack,
-            (object) data,
-            (object) this._netViewId
+            this.netActor.id,
+            this.targetId,
+            this._minServerShotTimeForSerializationPack,
+            data,
+            this._netViewId
           });
         }
         else
@@ -453,11 +453,11 @@ namespace Game.ActorNetwork
             singleHitData[0] = data[index];
             this.actorNetwork.photonView.RPC("Hit", PhotonTargets.AllViaServer, new object[5]
             {
-              (object) this.netActor.id,
-              (object) this.targetId,
-              (object) shotTimes[index],
-              (object) singleHitData,
-              (object) this._netViewId
+              this.netActor.id,
+              this.targetId,
+              shotTimes[index],
+              singleHitData,
+              this._netViewId
             });
           }
         }
@@ -504,10 +504,10 @@ namespace Game.ActorNetwork
         return;
       this.actorNetwork.photonView.RPC("HitV2", PhotonTargets.AllViaServer, new object[4]
       {
-        (object) this.netActor.id,
-        (object) this.targetId,
-        (object) data,
-        (object) this._netViewId
+        this.netActor.id,
+        this.targetId,
+        data,
+        this._netViewId
       });
     }
 
@@ -570,7 +570,7 @@ namespace Game.ActorNetwork
       else
       {
         this._damageInfo.damage = this.damageController.hp - hp;
-        this._damageInfo.causer = (object) null;
+        this._damageInfo.causer = null;
         if ((double) this._damageInfo.damage >= 0.0)
           this.damageController.InflictServerDamage(this._damageInfo);
         else
@@ -583,7 +583,7 @@ namespace Game.ActorNetwork
 
     private void FindCauser(uint damageInfo)
     {
-      IWeapon iweapon = (IWeapon) null;
+      IWeapon iweapon = null;
       // Takes bits 3..8 as the actor id (0..63) and bits 0..2 as the slot, matching the key packed
       // by AccumulateDamage.
       INetActor actor = ActorNetwork.Find((int) (damageInfo >> 3) & 63);
@@ -608,7 +608,7 @@ namespace Game.ActorNetwork
           }
         }
       }
-      this._damageInfo.causer = (object) iweapon;
+      this._damageInfo.causer = iweapon;
     }
 
     [RPC]

@@ -30,12 +30,12 @@ namespace Game.ActorNetwork
       if (this._slotCollection != null)
       {
         this._slotCollection.EquipmentChangedEvent -= new System.Action<CollectionChangeInfo<IEquipment>, IEquipmentSlot>(this.OnEquipmentChanged);
-        this._slotCollection = (IEquipmentSlotCollection) null;
+        this._slotCollection = null;
       }
       if (this.actorNetwork != null)
       {
         this.actorNetwork.NetRoleChangedEvent -= new System.Action<NetRole, NetRole, IActorNetwork>(this.OnNetRoleChanged);
-        this.actorNetwork = (IActorNetwork) null;
+        this.actorNetwork = null;
       }
       base.RemoveComponent();
     }
@@ -102,9 +102,9 @@ namespace Game.ActorNetwork
 
     private void SerializeEquipment(IEquipment newEquipmentInfo, int slotIndex) => this.actorNetwork.photonView.RPC("RemoteEquip", PhotonTargets.OthersBuffered, new object[3]
     {
-      (object) newEquipmentInfo.id,
-      (object) slotIndex,
-      (object) newEquipmentInfo.customProperties
+      newEquipmentInfo.id,
+      slotIndex,
+      newEquipmentInfo.customProperties
     });
 
     [RPC]

@@ -31,27 +31,27 @@ namespace Game.ActorNetwork
       {
         {
           (byte) 1,
-          (object) this.damageController.maxHP
+          this.damageController.maxHP
         },
         {
           (byte) 2,
-          (object) 0
+          0
         },
         {
           (byte) 3,
-          (object) 0
+          0
         },
         {
           (byte) 4,
-          (object) true
+          true
         },
         {
           (byte) 5,
-          (object) isManagingShields
+          isManagingShields
         },
         {
           (byte) 6,
-          (object) false
+          false
         }
       };
       // Stores the item's initial HP and shield settings under key 0, so they travel with the

@@ -7,7 +7,7 @@ namespace Game.UI
 	{
 		protected override void UpdateText(int value)
 		{
-			UpdateText((object)UIUtils.GetStringForSeconds(value, false));
+			UpdateText(UIUtils.GetStringForSeconds(value, false));
 		}
 	}
 }
