@@ -179,9 +179,8 @@ namespace Game.UI
 					{
 						this.Began(touch.fingerId, touch.position);
 					}
-					int num3;
-					touchIndex = (num3 = touchIndex + 1);
-					if (num3 >= touchCount)
+					touchIndex++;
+					if (touchIndex >= touchCount)
 					{
 						return;
 					}
