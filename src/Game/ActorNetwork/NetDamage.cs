@@ -246,12 +246,12 @@ namespace Game.ActorNetwork
     {
       this.damageController.WillHPChangeEvent += new System.Action<IDamageController, DamageInfo>(this.OnWillHpChange);
       this._minServerShotTimeForSerializationPack = int.MaxValue;
-      this._willHpChangeDamageAccumulators = new float[512];
-      this._willHpChangeDamageTimeAccumulators = new float[512];
-      this._willHpChangeDistanceSqr = new float[512];
-      this._willHpChangeHitsCount = new byte[512];
+      this._willHpChangeDamageAccumulators = new float[NetDamageMaxAlloc];
+      this._willHpChangeDamageTimeAccumulators = new float[NetDamageMaxAlloc];
+      this._willHpChangeDistanceSqr = new float[NetDamageMaxAlloc];
+      this._willHpChangeHitsCount = new byte[NetDamageMaxAlloc];
       for (int index = 0; index < this._willHpChangeDamageTimeAccumulators.Length; ++index)
-        this._willHpChangeDamageTimeAccumulators[index] = 2.14748365E+09f;
+        this._willHpChangeDamageTimeAccumulators[index] = int.MaxValue;
       this._isWillHpSerializeDamage = true;
     }
 
@@ -269,10 +269,10 @@ namespace Game.ActorNetwork
     {
       this.damageController.DestructedEvent += new System.Action<IDamageController, DamageInfo>(this.OnDestructed);
       this.damageController.HPChangedEvent += new System.Action<IDamageController, DamageInfo>(this.OnDamage);
-      this._damageAccumulators = new float[512];
-      this._damageTimeAccumulators = new float[512];
-      this._damageDistance = new float[512];
-      this._damageHitsCount = new byte[512];
+      this._damageAccumulators = new float[NetDamageMaxAlloc];
+      this._damageTimeAccumulators = new float[NetDamageMaxAlloc];
+      this._damageDistance = new float[NetDamageMaxAlloc];
+      this._damageHitsCount = new byte[NetDamageMaxAlloc];
       this._isSerializeDamage = true;
     }
 
@@ -421,7 +421,7 @@ namespace Game.ActorNetwork
             this._willHpChangeDamageAccumulators[(int) index2] = 0.0f;
             shotTimes[index1] = (int) this._willHpChangeDamageTimeAccumulators[(int) index2];
             data[index1] = (int) index2 | (int) BitConverter32.ToUint(damageAccumulator) & -512;
-            this._willHpChangeDamageTimeAccumulators[(int) index2] = 2.14748365E+09f;
+            this._willHpChangeDamageTimeAccumulators[(int) index2] = int.MaxValue;
             ++index1;
             if (--accumulatedDamageCount == 0)
               break;
@@ -495,7 +495,7 @@ namespace Game.ActorNetwork
           ++index1;
           --packetSize;
           this._willHpChangeDamageAccumulators[index2] = 0.0f;
-          this._willHpChangeDamageTimeAccumulators[index2] = 2.14748365E+09f;
+          this._willHpChangeDamageTimeAccumulators[index2] = int.MaxValue;
           this._willHpChangeDistanceSqr[index2] = 0.0f;
           this._willHpChangeHitsCount[index2] = (byte) 0;
         }
@@ -547,7 +547,7 @@ namespace Game.ActorNetwork
         for (int index1 = 0; index1 < index; ++index1)
         {
           uint inDamageInfo = (uint) damageData[index1];
-          float damage = BitConverter32.ToFloat(inDamageInfo & 4294966784U);
+          float damage = BitConverter32.ToFloat(inDamageInfo & NetDamageMask);
           float hpGap = this.damageController.hp - hp;
           if ((double) hpGap < (double) damage)
             damage = hpGap - 0.001f;

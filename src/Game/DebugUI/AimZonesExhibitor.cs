@@ -50,11 +50,11 @@ namespace Game.DebugUI
 					return;
 				}
 			}
-			// The detection cone cosine becomes degrees (0.017453292 is pi/180), and halving gives
+			// The detection cone cosine becomes degrees, and halving gives
 			// the angle on each side. Example: cos 0.5 gives 60 degrees, so 30.
 			this._material.SetFloat(this._rightWidthHash, (float)(this._targetController.greenZoneThreshold / this._camera.fieldOfView));
 			float single = Mathf.Acos(this._targetController.cosTargetDetectionHorizontalAngle);
-			single = single / 0.017453292f / 2f;
+			single = single / Mathf.Deg2Rad / 2f;
 			this._material.SetFloat(this._middleWidthHash, (float)(single / this._camera.fieldOfView));
 		}
 

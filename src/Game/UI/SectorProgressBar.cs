@@ -199,13 +199,13 @@ namespace Game.UI
 				if (_isArcUV)
 				{
 					// In arc mode the UV x is an angle in degrees and y a radius around centerUV.
-					startLowUV.x *= (float)Math.PI / 180f;
-					startHiUV.x *= (float)Math.PI / 180f;
-					lowUVStep.x *= (float)Math.PI / 180f;
-					hiUVStep.x *= (float)Math.PI / 180f;
+					startLowUV.x *= Mathf.Deg2Rad;
+					startHiUV.x *= Mathf.Deg2Rad;
+					lowUVStep.x *= Mathf.Deg2Rad;
+					hiUVStep.x *= Mathf.Deg2Rad;
 				}
-				float angle = _minAngle * ((float)Math.PI / 180f);
-				float angleStep = (_maxAngle - _minAngle) * segmentFraction * ((float)Math.PI / 180f);
+				float angle = _minAngle * Mathf.Deg2Rad;
+				float angleStep = (_maxAngle - _minAngle) * segmentFraction * Mathf.Deg2Rad;
 				int edgeCount = 0;
 				int innerIndex = 0;
 				while (true)

@@ -37,7 +37,7 @@ namespace Game.UI
 		protected virtual void OnEnable()
 		{
 			// int.MaxValue marks no active pointer.
-			this._pointerId = 2147483647;
+			this._pointerId = int.MaxValue;
 			UpdateQueue.AddToUpdateQueue(this);
 		}
 
@@ -91,7 +91,7 @@ namespace Game.UI
 			{
 				return;
 			}
-			this._pointerId = 2147483647;
+			this._pointerId = int.MaxValue;
 			// Coasting is off when both deceleration rates are zero.
 			if (0f < this._kineticDecelerationRate.x + this._kineticDecelerationRate.y)
 			{
@@ -143,7 +143,7 @@ namespace Game.UI
 			{
 				yield return null;
 				// A new drag stops the coasting.
-				if (this._pointerId != 2147483647)
+				if (this._pointerId != int.MaxValue)
 				{
 					break;
 				}
