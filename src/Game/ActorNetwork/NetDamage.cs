@@ -104,7 +104,7 @@ namespace Game.ActorNetwork
       if (instance == null || (instance.matchType & (MatchType.Single | MatchType.BotKOH)) != 0 || !PhotonNetwork.connected)
       {
         this.RemoveComponent();
-        GameObject.Destroy((UnityEngine.Object) this);
+        GameObject.Destroy(this);
       }
       else
       {
@@ -140,7 +140,7 @@ namespace Game.ActorNetwork
 
     public override void OnActorActivate()
     {
-      UpdateQueue.AddToUpdateQueue((IUpdatable) this);
+      UpdateQueue.AddToUpdateQueue(this);
       // Drops a causer left over from an earlier life, so a reused DamageInfo never carries an old
       // attacker.
       this._damageInfo.causer = null;
@@ -151,7 +151,7 @@ namespace Game.ActorNetwork
 
     public override void OnActorDeactivate()
     {
-      UpdateQueue.RemoveFromUpdateQueue((IUpdatable) this);
+      UpdateQueue.RemoveFromUpdateQueue(this);
       // StopDamageSerialization does not reset the scales, so that reset happens only in the other
       // branch.
       if (this._isSerializeDamage)

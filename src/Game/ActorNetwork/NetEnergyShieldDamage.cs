@@ -16,7 +16,7 @@ namespace Game.ActorNetwork
       this._damageCalculatedOnServer = Game.Match.Match.instance != null && Game.Match.Match.instance.DamageCalculatedOnServer;
       if (!this._damageCalculatedOnServer)
       {
-        GameObject.Destroy((UnityEngine.Object) this);
+        GameObject.Destroy(this);
       }
       else
       {

@@ -52,10 +52,10 @@ namespace Game.DebugUI
 			}
 			// The detection cone cosine becomes degrees, and halving gives
 			// the angle on each side. Example: cos 0.5 gives 60 degrees, so 30.
-			this._material.SetFloat(this._rightWidthHash, (float)(this._targetController.greenZoneThreshold / this._camera.fieldOfView));
+			this._material.SetFloat(this._rightWidthHash, this._targetController.greenZoneThreshold / this._camera.fieldOfView);
 			float angle = Mathf.Acos(this._targetController.cosTargetDetectionHorizontalAngle);
 			angle = angle / Mathf.Deg2Rad / 2f;
-			this._material.SetFloat(this._middleWidthHash, (float)(angle / this._camera.fieldOfView));
+			this._material.SetFloat(this._middleWidthHash, angle / this._camera.fieldOfView);
 		}
 
 		private void OnDestroy()

@@ -449,7 +449,7 @@ namespace Game.Logger
 
 		protected long GetTime()
 		{
-			return (long)ServerTimeUtils.currentServerTime;
+			return ServerTimeUtils.currentServerTime;
 		}
 
 		protected List<List<string>> GetTeamsPlayersIds()
