@@ -22,16 +22,16 @@ namespace Game
 
 						for (var i = 0; i < scriptsNames.Length; i++)
 						{
-								var s = scriptsNames[i];
+								var scriptName = scriptsNames[i];
 								// Names must be resolvable by Type.GetType; unknown names are
 								// skipped silently, and existing components are not duplicated.
-								var type = Type.GetType(s);
+								var type = Type.GetType(scriptName);
 								if (type != null)
 								{
-										var obj = gameObject.GetComponent(type);
-										if (obj == null)
+										var component = gameObject.GetComponent(type);
+										if (component == null)
 										{
-												obj = gameObject.AddComponent(type);
+												component = gameObject.AddComponent(type);
 										}
 								}
 						}

@@ -112,12 +112,12 @@ namespace Game
 
 		public static T DeserializeXmlWithTypes(string fileName)
 		{
-			var obj = default(T);
+			var res = default(T);
 			if (File.Exists(fileName))
 			{
 			}
 
-			return obj;
+			return res;
 		}
 
 		public static void SerializeJson(T toSerialize, string fileName)
@@ -138,19 +138,19 @@ namespace Game
 
 		public static T DeserializeJson(string fileName)
 		{
-			var obj = default(T);
+			var res = default(T);
 			if (File.Exists(fileName))
 			{
 				JsonFx.Json.JsonReaderSettings jsonSettings = new JsonReaderSettings();
 				jsonSettings.TypeHintName = "__type";
 				var reader = new StreamReader(new FileStream(fileName, FileMode.Open));
 				JsonReader jsonReader = new JsonReader(reader, jsonSettings);
-				obj = jsonReader.Deserialize<T>();
+				res = jsonReader.Deserialize<T>();
 
 				reader.Close();
 			}
 
-			return obj;
+			return res;
 		}
     }
 }
