@@ -70,8 +70,7 @@ namespace Game.AnimActor
 
 		public Material[] GetMaterial (CombinedMeshController combined)
 		{
-			Material[] encounter = combined.skinnedMeshRenderer.materials;
-			return encounter;
+			return combined.skinnedMeshRenderer.materials;
 		}
 
 		public GameObject CreateRagdoll()

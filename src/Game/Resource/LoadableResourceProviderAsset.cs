@@ -108,8 +108,7 @@ namespace Game.Resource
 				return null;
 			}
 
-			UnityEngine.Object obj = ApplicationContext.ResourcesService.Load(_resources[index].path);
-			return obj;
+			return ApplicationContext.ResourcesService.Load(_resources[index].path);
 		}
 		
 		/// <summary>
