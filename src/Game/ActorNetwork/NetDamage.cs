@@ -555,10 +555,10 @@ namespace Game.ActorNetwork
           this.FindCauser(inDamageInfo);
           this.damageController.InflictServerHpAffect(this._damageInfo);
         }
-        uint inDamageInfo1 = (uint) damageData[index];
+        uint lastDamageInfo = (uint) damageData[index];
         // Snaps local HP to the sent value. A negative difference means the sender healed.
         this._damageInfo.damage = this.damageController.hp - hp;
-        this.FindCauser(inDamageInfo1);
+        this.FindCauser(lastDamageInfo);
         if ((double) this._damageInfo.damage >= 0.0)
           this.damageController.InflictServerDamage(this._damageInfo);
         else
@@ -583,17 +583,17 @@ namespace Game.ActorNetwork
 
     private void FindCauser(uint damageInfo)
     {
-      IWeapon iweapon = null;
+      IWeapon weapon = null;
       // Takes bits 3..8 as the actor id (0..63) and bits 0..2 as the slot, matching the key packed
       // by AccumulateDamage.
       INetActor actor = ActorNetwork.Find((int) (damageInfo >> 3) & 63);
       if (actor != null)
       {
         int index = (int) damageInfo & 7;
-        IEquipmentSlotCollection iface = actor.FindIface<IEquipmentSlotCollection>();
-        if (iface != null && 0 <= index && index < iface.count)
+        IEquipmentSlotCollection slots = actor.FindIface<IEquipmentSlotCollection>();
+        if (slots != null && 0 <= index && index < slots.count)
         {
-          IEquipment equipment = iface[index].equipment;
+          IEquipment equipment = slots[index].equipment;
           if (equipment != null)
           {
             ReadOnlyArray<object> components = equipment.components;
@@ -601,14 +601,14 @@ namespace Game.ActorNetwork
             {
               // The causer becomes the first weapon component of that slot's equipment, or null if
               // there is none.
-              iweapon = components[index1] as IWeapon;
-              if (iweapon != null)
+              weapon = components[index1] as IWeapon;
+              if (weapon != null)
                 break;
             }
           }
         }
       }
-      this._damageInfo.causer = iweapon;
+      this._damageInfo.causer = weapon;
     }
 
     [RPC]

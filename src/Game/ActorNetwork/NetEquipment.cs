@@ -113,13 +113,13 @@ namespace Game.ActorNetwork
       int slotIndex,
       Dictionary<byte, object> customParams)
     {
-      IEquipmentSlotCollection iface = this.actor.FindIface<IEquipmentSlotCollection>();
+      IEquipmentSlotCollection slotCollection = this.actor.FindIface<IEquipmentSlotCollection>();
       // Ignores slot indexes outside the local collection, since the slot counts on the two sides
       // may differ.
-      if (iface == null || slotIndex < 0 || slotIndex >= iface.count)
+      if (slotCollection == null || slotIndex < 0 || slotIndex >= slotCollection.count)
         return;
       IEquipment mechComponentSource = Game.Core.EquipmentFactory.MakeEquipment(equipmentId);
-      Game.Core.EquipmentFactory.MountEquipment(iface[slotIndex], mechComponentSource);
+      Game.Core.EquipmentFactory.MountEquipment(slotCollection[slotIndex], mechComponentSource);
     }
   }
 }

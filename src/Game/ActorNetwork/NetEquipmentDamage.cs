@@ -15,13 +15,13 @@ namespace Game.ActorNetwork
 
     public override void OnActorStart()
     {
-      IEquipment iface = this._equipmentComponent as IEquipment ?? this.gameObject.FindIface<IEquipment>();
+      IEquipment equipment = this._equipmentComponent as IEquipment ?? this.gameObject.FindIface<IEquipment>();
       // Target id is the slot index plus 2, which keeps values 0 and 1 free. Without equipment it
       // falls back to 1.
-      this.targetId = iface != null ? iface.slotIndex + 2 : 1;
+      this.targetId = equipment != null ? equipment.slotIndex + 2 : 1;
       // The base sets _damageCalculatedOnServer and damageController, which the code below reads.
       base.OnActorStart();
-      if (iface == null || !this._damageCalculatedOnServer)
+      if (equipment == null || !this._damageCalculatedOnServer)
         return;
       bool isManagingShields = false;
       AnimatedEquipment animatedEquipment = this.gameObject.FindIface<AnimatedEquipment>();
@@ -56,7 +56,7 @@ namespace Game.ActorNetwork
       };
       // Stores the item's initial HP and shield settings under key 0, so they travel with the
       // item's custom properties.
-      iface.SetCustomProperty((byte) 0, dictionary);
+      equipment.SetCustomProperty((byte) 0, dictionary);
     }
   }
 }
