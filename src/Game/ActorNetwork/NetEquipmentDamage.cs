@@ -56,7 +56,7 @@ namespace Game.ActorNetwork
       };
       // Stores the item's initial HP and shield settings under key 0, so they travel with the
       // item's custom properties.
-      equipment.SetCustomProperty((byte) 0, dictionary);
+      equipment.SetCustomProperty(shieldParamsKey, dictionary);
     }
   }
 }
