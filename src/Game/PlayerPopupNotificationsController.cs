@@ -120,7 +120,7 @@ namespace Game
             }
             else
             {
-                Game.Mail.MailMessenger.MarkMessageAsRead((MailMessage)mailMessage);
+                Game.Mail.MailMessenger.MarkMessageAsRead(mailMessage);
             }
         }
 
@@ -130,7 +130,7 @@ namespace Game
             // Messages without a feedback URL are left untouched and stay unread.
             if (!string.IsNullOrEmpty(internalMessage.FeedbackUrl))
             {
-                Game.Mail.MailMessenger.MarkMessageAsRead((MailMessage)mailMessage);
+                Game.Mail.MailMessenger.MarkMessageAsRead(mailMessage);
                 FeedbackTestPopup.Create(internalMessage.FeedbackUrl);
             }
         }
