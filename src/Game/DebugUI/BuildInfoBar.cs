@@ -49,8 +49,8 @@ namespace Game.DebugUI
 				return string.Empty;
 			}
 			Match.IMatch instance = Match.Match.instance;
-			string str = (!this._withEOL ? "\nDamage:[{0}] DisableUpdateHP:[{1}] HpMS:[{2}]" : "\nDamage:[{0}]\nDisableUpdateHP:[{1}]\nHpMS:[{2}]");
-			return string.Format(str, instance.DamageCalculatedOnServer, instance.DisableClientUpdateHP, instance.UpdateHPTimeoutMillis);
+			string format = (!this._withEOL ? "\nDamage:[{0}] DisableUpdateHP:[{1}] HpMS:[{2}]" : "\nDamage:[{0}]\nDisableUpdateHP:[{1}]\nHpMS:[{2}]");
+			return string.Format(format, instance.DamageCalculatedOnServer, instance.DisableClientUpdateHP, instance.UpdateHPTimeoutMillis);
 		}
 
 		public void SetCanvas(Canvas canvas)
@@ -79,39 +79,39 @@ namespace Game.DebugUI
 			{
 				this._timePassed += this._updatePeriod;
 			}
-			string str = string.Format(this._formattingPattern, new object[] { this._buildId, DateTimeConverter.CulturalStyle(ServerTimeUtils.LocalTimeFromServerTime(), "g"), BuildSettings.BuildInfo.CurrentConfigName, ApplicationContext.ServerBalanceService.ShortVersion, this.MatchConfig() });
+			string infoText = string.Format(this._formattingPattern, new object[] { this._buildId, DateTimeConverter.CulturalStyle(ServerTimeUtils.LocalTimeFromServerTime(), "g"), BuildSettings.BuildInfo.CurrentConfigName, ApplicationContext.ServerBalanceService.ShortVersion, this.MatchConfig() });
 			if (this._withEOL)
 			{
 				// With _withEOL set, every "%" in the line becomes a newline.
-				str = str.Replace("%", "\n");
+				infoText = infoText.Replace("%", "\n");
 			}
-			this._text.text = str;
+			this._text.text = infoText;
 			if (this._connectionStateImage != null)
 			{
 				// Gray means no client or a state outside the three listed.
-				Color gray = Color.gray;
+				Color stateColor = Color.gray;
 				if (ApplicationContext.HangarClient != null)
 				{
 					switch(ApplicationContext.HangarClient.State)
 					{
 						case HangarClientState.CREATED:
 							{
-								gray = Color.red;
+								stateColor = Color.red;
 								break;
 							}
 						case HangarClientState.CONNECTING:
 							{
-								gray = Color.yellow;
+								stateColor = Color.yellow;
 								break;
 							}
 						case HangarClientState.READY:
 							{
-								gray = Color.green;
+								stateColor = Color.green;
 								break;
 							}
 					}
 				}
-				this._connectionStateImage.color = gray;
+				this._connectionStateImage.color = stateColor;
 			}
 		}
 	}

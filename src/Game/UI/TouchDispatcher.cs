@@ -225,11 +225,11 @@ namespace Game.UI
 				touch.collider = raycastHit.collider;
 				touch.gameObject = raycastHit.collider.gameObject;
 				// z carries the hit depth so handlers can tell how far the object lies.
-				Vector3 vector = new Vector3(screenPos.x, screenPos.y, raycastHit.point.z);
+				Vector3 screenPosWithDepth = new Vector3(screenPos.x, screenPos.y, raycastHit.point.z);
 				if (touchBeganEvent != null)
 				{
 					bool captured = false;
-					this.touchBeganEvent.Invoke(vector, touch, ref captured);
+					this.touchBeganEvent.Invoke(screenPosWithDepth, touch, ref captured);
 					if (captured)
 					{
 						return;
@@ -260,7 +260,7 @@ namespace Game.UI
 						return;
 					}
 					bool captured2 = false;
-					subscription.beganDelegate(vector, touch, ref captured2);
+					subscription.beganDelegate(screenPosWithDepth, touch, ref captured2);
 					if (captured2)
 					{
 						return;
@@ -272,7 +272,7 @@ namespace Game.UI
 					{
 						break;
 					}
-					vector.z = raycastHit.point.z;
+					screenPosWithDepth.z = raycastHit.point.z;
 					touch.collider = raycastHit.collider;
 					touch.gameObject = raycastHit.collider.gameObject;
 				}

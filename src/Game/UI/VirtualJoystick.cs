@@ -77,10 +77,10 @@ namespace Game.UI
 		private void UpdateScreenSpaceMetrics()
 		{
 			this.ScreenSpaceOrigin = base.transform.position;
-			Vector3 vector = base.transform.TransformPoint(new Vector3(this._maxRadius, 0f, 0f));
+			Vector3 radiusPoint = base.transform.TransformPoint(new Vector3(this._maxRadius, 0f, 0f));
 			// Radius in screen space taken along the x axis only, so it assumes uniform scale
 			// without rotation.
-			this._maxScreenSpaceLength = vector.x - this.ScreenSpaceOrigin.x;
+			this._maxScreenSpaceLength = radiusPoint.x - this.ScreenSpaceOrigin.x;
 			this._invMaxScreenSpaceLength = 1f / this._maxScreenSpaceLength;
 		}
 
@@ -126,8 +126,8 @@ namespace Game.UI
 
 		private void UpdateVector(Vector2 position)
 		{
-			Vector2 vector = position - this.ScreenSpaceOrigin;
-			float magnitude = vector.magnitude;
+			Vector2 offset = position - this.ScreenSpaceOrigin;
+			float magnitude = offset.magnitude;
 			Vector2 vectorTouch;
 			float vectorLength;
 			// Inside the radius the vector scales linearly; outside it becomes a unit direction.
@@ -135,12 +135,12 @@ namespace Game.UI
 			if (magnitude < this._maxScreenSpaceLength)
 			{
 				vectorLength = magnitude * this._invMaxScreenSpaceLength;
-				vectorTouch = vector * this._invMaxScreenSpaceLength;
+				vectorTouch = offset * this._invMaxScreenSpaceLength;
 			}
 			else
 			{
 				vectorLength = 1f;
-				vectorTouch = vector / magnitude;
+				vectorTouch = offset / magnitude;
 			}
 			// Only a single active touch moves the stick; extra fingers are counted but ignored.
 			if (this._touchesCount == 1)
