@@ -66,7 +66,7 @@ namespace Game.ActorTools
                     }
 
                     var destructed = destructedEquipmentPrefab != null
-                        ? ((UnityEngine.Object.Instantiate(destructedEquipmentPrefab) as MonoBehaviour)).gameObject
+                        ? UnityEngine.Object.Instantiate(destructedEquipmentPrefab).gameObject
                         : null;
                     var destructedEquipment = destructed != null ? destructed.GetComponent<Equipment.Equipment>() : null;
                     // Mounting the wreckage (or null) gives back the previous equipment, whose

@@ -78,7 +78,7 @@ namespace Game.AnimActor
 			if(_ragdollPrefab == null)
 				return null;
 
-			GameObject gameObj = Instantiate(_ragdollPrefab) as GameObject;
+			GameObject gameObj = Instantiate(_ragdollPrefab);
 			// The ragdoll is returned inactive. The caller positions it and enables it. It returns
 			// null when no prefab is set.
 			gameObj.SetActive(false);

@@ -40,13 +40,13 @@ namespace Game.DebugUI
 		/// </summary>
 		private void OnEnable()
 		{
-			MailMessenger.Subscribe(this as IMailSubscriber<CoroutineCollectionUpdated>);
+			MailMessenger.Subscribe(this);
 			UpdateContent();
 		}
 
 		private void OnDisable()
 		{
-			MailMessenger.Unsubscribe(this as IMailSubscriber<CoroutineCollectionUpdated>);
+			MailMessenger.Unsubscribe(this);
 		}
 
 		private void OnDestroy()

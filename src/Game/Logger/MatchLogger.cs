@@ -28,7 +28,7 @@ namespace Game.Logger
                 // previous last match info.
                 if (value != null)
                 {
-                    ApplicationContext.MatchStorage.SetLastMatchInfo(value as IMatchInfo);
+                    ApplicationContext.MatchStorage.SetLastMatchInfo(value);
                 }
 
                 // Listeners hear about removal before the old record's game object is destroyed,

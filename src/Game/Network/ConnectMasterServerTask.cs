@@ -25,7 +25,7 @@ namespace Game.Network
 
 		protected override void OnOperationSuccess(OperationResponse operationResponse)
 		{
-			if (operationResponse.OperationCode == (byte)OperationCode.Authenticate)
+			if (operationResponse.OperationCode == OperationCode.Authenticate)
 			{
 				base.OnOperationSuccess(operationResponse);
 			}
