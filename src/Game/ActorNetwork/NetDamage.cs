@@ -368,16 +368,16 @@ namespace Game.ActorNetwork
       int[] data = new int[accumulatedDamageCount];
       if (0 < accumulatedDamageCount)
       {
-        int index1 = 0;
-        for (uint index2 = 0; (long) index2 < (long) this._damageAccumulators.Length; ++index2)
+        int dataIndex = 0;
+        for (uint key = 0; (long) key < (long) this._damageAccumulators.Length; ++key)
         {
-          float damageAccumulator = this._damageAccumulators[(int) index2];
+          float damageAccumulator = this._damageAccumulators[(int) key];
           if (0.001f < damageAccumulator)
           {
-            this._damageAccumulators[(int) index2] = 0.0f;
+            this._damageAccumulators[(int) key] = 0.0f;
             // Packs the key into the low 9 bits and the float's upper bits above it. For example,
             // key 26 sends damage with its lowest mantissa bits dropped.
-            data[index1++] = (int) index2 | (int) BitConverter32.ToUint(damageAccumulator) & -512;
+            data[dataIndex++] = (int) key | (int) BitConverter32.ToUint(damageAccumulator) & -512;
             // Stops scanning once every counted key has been flushed.
             if (--accumulatedDamageCount == 0)
               break;
@@ -411,18 +411,18 @@ namespace Game.ActorNetwork
       float totalDamage = 0.0f;
       if (0 < accumulatedDamageCount)
       {
-        int index1 = 0;
-        for (uint index2 = 0; (long) index2 < (long) this._willHpChangeDamageAccumulators.Length; ++index2)
+        int dataIndex = 0;
+        for (uint key = 0; (long) key < (long) this._willHpChangeDamageAccumulators.Length; ++key)
         {
-          float damageAccumulator = this._willHpChangeDamageAccumulators[(int) index2];
+          float damageAccumulator = this._willHpChangeDamageAccumulators[(int) key];
           if (0.001f < damageAccumulator)
           {
             totalDamage += damageAccumulator;
-            this._willHpChangeDamageAccumulators[(int) index2] = 0.0f;
-            shotTimes[index1] = (int) this._willHpChangeDamageTimeAccumulators[(int) index2];
-            data[index1] = (int) index2 | (int) BitConverter32.ToUint(damageAccumulator) & -512;
-            this._willHpChangeDamageTimeAccumulators[(int) index2] = int.MaxValue;
-            ++index1;
+            this._willHpChangeDamageAccumulators[(int) key] = 0.0f;
+            shotTimes[dataIndex] = (int) this._willHpChangeDamageTimeAccumulators[(int) key];
+            data[dataIndex] = (int) key | (int) BitConverter32.ToUint(damageAccumulator) & -512;
+            this._willHpChangeDamageTimeAccumulators[(int) key] = int.MaxValue;
+            ++dataIndex;
             if (--accumulatedDamageCount == 0)
               break;
           }
@@ -476,31 +476,31 @@ namespace Game.ActorNetwork
       if (packetSize <= 0)
         return;
       long[] data = new long[packetSize];
-      int index1 = 0;
-      for (int index2 = 0; index2 < this._willHpChangeDamageAccumulators.Length && packetSize >= 0; ++index2)
+      int dataIndex = 0;
+      for (int key = 0; key < this._willHpChangeDamageAccumulators.Length && packetSize >= 0; ++key)
       {
-        float damageAccumulator = this._willHpChangeDamageAccumulators[index2];
+        float damageAccumulator = this._willHpChangeDamageAccumulators[key];
         if (damageAccumulator >= 0.001f)
         {
           // Reverses the key: for example, key 26 gives owner 3 and weapon 2.
-          int owner = index2 / 8;
-          int weaponIndex = index2 - owner * 8;
+          int owner = key / 8;
+          int weaponIndex = key - owner * 8;
           // Rounded up so partial damage is never reported as less than was dealt.
-          float roundedDamage = Mathf.Ceil(this._willHpChangeDamageAccumulators[index2]);
+          float roundedDamage = Mathf.Ceil(this._willHpChangeDamageAccumulators[key]);
           // Only the low 12 bits of the shot time fit in the packed value (0..4095).
-          int timeStamp = (int) this._willHpChangeDamageTimeAccumulators[index2] % 4096;
-          int distanceAccumulator = Mathf.RoundToInt(Mathf.Sqrt(this._willHpChangeDistanceSqr[index2]));
-          long damage = DamageSerializationV3.Serialize(roundedDamage, timeStamp, (short) distanceAccumulator, this._willHpChangeHitsCount[index2], (byte) 0, owner, weaponIndex);
-          data[index1] = damage;
-          ++index1;
+          int timeStamp = (int) this._willHpChangeDamageTimeAccumulators[key] % 4096;
+          int distanceAccumulator = Mathf.RoundToInt(Mathf.Sqrt(this._willHpChangeDistanceSqr[key]));
+          long damage = DamageSerializationV3.Serialize(roundedDamage, timeStamp, (short) distanceAccumulator, this._willHpChangeHitsCount[key], (byte) 0, owner, weaponIndex);
+          data[dataIndex] = damage;
+          ++dataIndex;
           --packetSize;
-          this._willHpChangeDamageAccumulators[index2] = 0.0f;
-          this._willHpChangeDamageTimeAccumulators[index2] = int.MaxValue;
-          this._willHpChangeDistanceSqr[index2] = 0.0f;
-          this._willHpChangeHitsCount[index2] = (byte) 0;
+          this._willHpChangeDamageAccumulators[key] = 0.0f;
+          this._willHpChangeDamageTimeAccumulators[key] = int.MaxValue;
+          this._willHpChangeDistanceSqr[key] = 0.0f;
+          this._willHpChangeHitsCount[key] = (byte) 0;
         }
       }
-      if (index1 <= 0)
+      if (dataIndex <= 0)
         return;
       this.actorNetwork.photonView.RPC("HitV2", PhotonTargets.AllViaServer, new object[4]
       {
@@ -541,12 +541,12 @@ namespace Game.ActorNetwork
       this.damageController.HealLimit = healLimit;
       // The last entry takes whatever HP difference is left. The earlier entries are applied as
       // separate affects, each capped below the remaining gap so none overshoots the target HP.
-      int index = damageData.Length - 1;
-      if (0 <= index)
+      int lastIndex = damageData.Length - 1;
+      if (0 <= lastIndex)
       {
-        for (int index1 = 0; index1 < index; ++index1)
+        for (int entryIndex = 0; entryIndex < lastIndex; ++entryIndex)
         {
-          uint inDamageInfo = (uint) damageData[index1];
+          uint inDamageInfo = (uint) damageData[entryIndex];
           float damage = BitConverter32.ToFloat(inDamageInfo & NetDamageMask);
           float hpGap = this.damageController.hp - hp;
           if ((double) hpGap < (double) damage)
@@ -555,7 +555,7 @@ namespace Game.ActorNetwork
           this.FindCauser(inDamageInfo);
           this.damageController.InflictServerHpAffect(this._damageInfo);
         }
-        uint lastDamageInfo = (uint) damageData[index];
+        uint lastDamageInfo = (uint) damageData[lastIndex];
         // Snaps local HP to the sent value. A negative difference means the sender healed.
         this._damageInfo.damage = this.damageController.hp - hp;
         this.FindCauser(lastDamageInfo);
@@ -597,11 +597,11 @@ namespace Game.ActorNetwork
           if (equipment != null)
           {
             ReadOnlyArray<object> components = equipment.components;
-            for (int index1 = 0; index1 < components.count; ++index1)
+            for (int componentIndex = 0; componentIndex < components.count; ++componentIndex)
             {
               // The causer becomes the first weapon component of that slot's equipment, or null if
               // there is none.
-              weapon = components[index1] as IWeapon;
+              weapon = components[componentIndex] as IWeapon;
               if (weapon != null)
                 break;
             }

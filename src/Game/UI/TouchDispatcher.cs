@@ -259,9 +259,9 @@ namespace Game.UI
 						// it on.
 						return;
 					}
-					bool captured2 = false;
-					subscription.beganDelegate(screenPosWithDepth, touch, ref captured2);
-					if (captured2)
+					bool captured = false;
+					subscription.beganDelegate(screenPosWithDepth, touch, ref captured);
+					if (captured)
 					{
 						return;
 					}
@@ -286,10 +286,10 @@ namespace Game.UI
 			{
 				if (touchBeganEvent != null)
 				{
-					bool captured3 = false;
+					bool captured = false;
 					// Global listeners still see a touch on empty space, but capturing it has no
 					// effect here.
-					this.touchBeganEvent.Invoke(screenPos, touch, ref captured3);
+					this.touchBeganEvent.Invoke(screenPos, touch, ref captured);
 				}
 			}
 		}
