@@ -206,7 +206,7 @@ namespace Game.ActorNetwork
             stream.SendNext(FloatConvert.ToUint(direction.x, -2.0f, 0.25f, 16), 16);
             stream.SendNext(FloatConvert.ToUint(direction.y, -2.0f, 0.25f, 12), 12);
             stream.SendNext(FloatConvert.ToUint(direction.z, -2.0f, 0.25f, 16), 16);
-            stream.SendNext(target & 0x3F, 6);
+            stream.SendNext(target & ActorNetwork.NetActorIdMask, ActorNetwork.NetActorIdBitsCount);
 
             stream.SendNext((uint)_maxWeaponCount, _maxWeaponNumBitsCount);
             // Reads _weapons by index up to _maxWeaponCount, so the slot count must be at least
@@ -234,7 +234,7 @@ namespace Game.ActorNetwork
             IAimTarget target = null;
             // This must read back exactly what NetworkSerialize wrote, in the same order and
             // widths.
-            int targetId = (int)stream.RecieveNext(6);
+            int targetId = (int)stream.RecieveNext(ActorNetwork.NetActorIdBitsCount);
             if (targetId != 0x3F)
             {
                 INetActor targetNetActor = ActorNetwork.Find(targetId);
