@@ -20,7 +20,7 @@ namespace Game.ActorNetwork
       }
       else
       {
-        this.targetId = 25;
+        this.targetId = PredefinedTargetID.EnergyShield;
         if (this.actor != null)
           return;
         // The shield can sit below the actor in the hierarchy, so the actor is looked up in the

@@ -18,7 +18,7 @@ namespace Game.ActorNetwork
       IEquipment equipment = this._equipmentComponent as IEquipment ?? this.gameObject.FindIface<IEquipment>();
       // Target id is the slot index plus 2, which keeps values 0 and 1 free. Without equipment it
       // falls back to 1.
-      this.targetId = equipment != null ? equipment.slotIndex + 2 : 1;
+      this.targetId = equipment != null ? equipment.slotIndex + 2 : PredefinedTargetID.EquipWithoutSlot;
       // The base sets _damageCalculatedOnServer and damageController, which the code below reads.
       base.OnActorStart();
       if (equipment == null || !this._damageCalculatedOnServer)
