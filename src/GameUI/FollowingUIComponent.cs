@@ -118,7 +118,7 @@ namespace GameUI
 					_worldPoint.y = Mathf.Clamp(_worldPoint.y, bottomLeftPoint.y, topRightPoint.y);
 			}
 			if (_transform == null)
-				Awake();//warning UNITY-4480. Transform is null and even can't checked in UpdatePosition before some time after calling configPanel.transform.SetParent. 
+				Awake();//warning: Transform is null and even can't checked in UpdatePosition before some time after calling configPanel.transform.SetParent. 
 			_transform.position = _worldPoint;
 		}
 
