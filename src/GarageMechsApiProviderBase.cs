@@ -35,11 +35,11 @@ public abstract class GarageMechsApiProviderBase
 		MechMessage mechMessage = Player.ServerPlayerData.mechs.Find((MechMessage m) => m.id == mechId);
 		// Any other mech already in the target preset slot swaps into the moved mech's previous
 		// slot and preset.
-		MechMessage mechMessage2 = Player.ServerPlayerData.mechs.Find((MechMessage m) => m.presetIndex == presetIndex && m.hangarSlot == newSlot && m.id != mechId);
-		if (mechMessage2 != null)
+		MechMessage occupyingMech = Player.ServerPlayerData.mechs.Find((MechMessage m) => m.presetIndex == presetIndex && m.hangarSlot == newSlot && m.id != mechId);
+		if (occupyingMech != null)
 		{
-			mechMessage2.hangarSlot = mechMessage.hangarSlot;
-			mechMessage2.presetIndex = mechMessage.presetIndex;
+			occupyingMech.hangarSlot = mechMessage.hangarSlot;
+			occupyingMech.presetIndex = mechMessage.presetIndex;
 		}
 		mechMessage.hangarSlot = newSlot;
 		mechMessage.presetIndex = presetIndex;
