@@ -391,11 +391,13 @@ namespace GameUI
 
                 loadedScreen = FindScreen(targetScreenName);
 
-                CreateResourcePanel(loadedScreen);
-
                 Load3DScreen(loadedScreen);
                 yield return new WaitForEndOfFrame();
             }
+
+            // The panel of the screen left was destroyed, so a screen reused from the cache gets
+            // its panel again too.
+            CreateResourcePanel(loadedScreen);
 
             _currentScreen = loadedScreen;
             // Deactivated before Show so the show always starts from a hidden state.

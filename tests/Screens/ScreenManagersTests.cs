@@ -221,8 +221,8 @@ namespace Tests.Screens
 			Assert.Equal("Garage", _screens.GetPrevScreenName());
 		}
 
-		[Fact]
-		public void AScreenWithPanelSettingsGetsItsResourcePanelUntilTheNextScreen()
+		/// <summary>The bank's screen prefab with a resource panel in its settings, and the garage's without.</summary>
+		private void BankWithPanelAndGarage()
 		{
 			GameObject panelPrefab = Prefab("UI/ResourcePanel");
 			panelPrefab.AddComponent<RectTransform>();
@@ -233,6 +233,12 @@ namespace Tests.Screens
 			settings.SubPanels = new SubPanelSettings[] { null };
 			Host.GameHost.Set(bank, "_resourcePanelSettings", settings);
 			ScreenPrefab(ScreensManager.Screens.Garage);
+		}
+
+		[Fact]
+		public void AScreenWithPanelSettingsGetsItsResourcePanelUntilTheNextScreen()
+		{
+			BankWithPanelAndGarage();
 
 			Show(ScreensManager.Screens.Bank);
 			ResourcePanel panel = _panelRoot.GetComponentInChildren<ResourcePanel>();
@@ -243,6 +249,26 @@ namespace Tests.Screens
 			EngineLoop.Step();
 			Assert.True(panel == null);
 			Assert.Null(_panelRoot.GetComponentInChildren<ResourcePanel>());
+		}
+
+		[Fact]
+		public void ACachedScreenShownAgainGetsItsResourcePanelAgain()
+		{
+			BankWithPanelAndGarage();
+			// The bank is kept loaded when left, only hidden, and is shown again from the cache.
+			Host.GameHost.Set(_screens, "_alwaysCached", new List<ScreensManager.Screens> { ScreensManager.Screens.Bank });
+
+			Show(ScreensManager.Screens.Bank);
+			UIScreen bank = _screens.currentScreen;
+			Show(ScreensManager.Screens.Garage);
+			EngineLoop.Step();
+			Assert.Null(_panelRoot.GetComponentInChildren<ResourcePanel>());
+			Show(ScreensManager.Screens.Bank);
+
+			Assert.Same(bank, _screens.currentScreen);
+			ResourcePanel panel = _panelRoot.GetComponentInChildren<ResourcePanel>();
+			Assert.NotNull(panel);
+			Assert.Same(_panelRoot, panel.transform.parent);
 		}
 			private static InfoPopup Popup(string name, bool canShowInIdle, params ScreensManager.Screens[] mask)
 		{
