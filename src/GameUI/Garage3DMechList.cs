@@ -108,12 +108,12 @@ namespace GameUI
 
 		private void Awake()
 		{
-			CreateSlots();
-
 			if (bgRootTransform == null)
 			{
 				bgRootTransform = transform;
 			}
+
+			CreateSlots();
 
 			// With fewer than two slots the step stays zero and the camera never moves while
 			// scrolling.

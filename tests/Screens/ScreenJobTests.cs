@@ -377,6 +377,31 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => shown().Length == 2), shown().Length + "\n" + Log);
 		}
 
+		// A garage mech list with no background root set keeps its slots under itself.
+		[AppJob]
+		public void AGarageMechListWithoutABackgroundRootKeepsItsSlotsUnderItself()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Garage3DMechList prefab = ((GameObject)Resources.Load("UI/Screens/Garage3D")).GetComponent<GarageUI3DScreen>().MechList;
+			Transform root = prefab.bgRootTransform;
+			prefab.bgRootTransform = null;
+			Garage3DMechList list;
+			try
+			{
+				list = UnityEngine.Object.Instantiate(prefab);
+			}
+			finally
+			{
+				prefab.bgRootTransform = root;
+			}
+
+			Assert.Same(list.transform, list.bgRootTransform);
+			Assert.Equal(15, list.GetComponentsInChildren<Garage3DSlot>(true).Length);
+			UnityEngine.Object.Destroy(list.gameObject);
+			EngineLoop.Step();
+		}
+
 		// The garage's resource panel shows the player's level, research points and influence; the
 		// research points' plus opens the laboratory. The bank, as the plus of the gold row opens it,
 		// shows its resource panel: a row for each of its currencies with the wallet's count, in place
