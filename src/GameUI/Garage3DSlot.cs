@@ -356,9 +356,9 @@ namespace GameUI
 				bounds.Encapsulate(renderers[i].bounds);
 			}
 
-			// The scale is computed from the bounds' half-height; bounds are in world space, so
-			// any scale already applied is included.
-			float scale = targetHeight / bounds.extents.y;
+			// The scale is computed from the bounds' height; bounds are in world space, so any
+			// scale already applied is included.
+			float scale = targetHeight / bounds.size.y;
 			mechInstance.root.localScale = new Vector3(scale, scale, scale);
 		}
 

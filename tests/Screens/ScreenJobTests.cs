@@ -377,6 +377,32 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => shown().Length == 2), shown().Length + "\n" + Log);
 		}
 
+		// A garage slot given a target size scales the mech it loads to that height: a model 1 m
+		// high, in a slot of 2 m, is 2 m high once the list puts its mechs in again.
+		[AppJob]
+		public void AGarageSlotScalesItsMechToItsTargetHeight()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Garage3DSlot slot = null;
+			Assert.True(RunUntil(() => (slot = UnityEngine.Object.FindObjectsOfType<Garage3DSlot>().FirstOrDefault(s => s.mechInstance != null)) != null), Log);
+			var body = new GameObject("body");
+			body.transform.SetParent(slot.mechInstance.root, false);
+			var model = body.AddComponent<SkinnedMeshRenderer>();
+			model.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
+			model.sharedMaterial = new Material(Shader.Find("Standard"));
+			global::Host.GameHost.Set(slot, "_targetMechSize", 2f);
+
+			var list = UnityEngine.Object.FindObjectOfType<Garage3DMechList>();
+			list.mechs = list.mechs;
+
+			Assert.True(RunUntil(() => slot.mechInstance != null), Log);
+			Assert.Same(body.transform.parent, slot.mechInstance.root);
+			Assert.Equal(2f, model.bounds.size.y, 3);
+			global::Host.GameHost.Set(slot, "_targetMechSize", 0f);
+			list.mechs = list.mechs;
+		}
+
 		// A garage mech list with no background root set keeps its slots under itself.
 		[AppJob]
 		public void AGarageMechListWithoutABackgroundRootKeepsItsSlotsUnderItself()
