@@ -115,8 +115,8 @@ public class SkinListElement : MonoBehaviour
 			_mech = mechInfo;
 		if (originMech != null)
 			_originMech = originMech;
-		// _originMech is dereferenced here before the later null check, so it must not be null.
-		if (_originMech.SkinId.Equals(AbstractFullInfo.FullSkinId(_mech.TypeId, Skin.id)))
+		// A null _originMech (a mech neither owned nor on sale) leaves the skin on sale.
+		if (_originMech != null && _originMech.SkinId.Equals(AbstractFullInfo.FullSkinId(_mech.TypeId, Skin.id)))
 		{
 			_equipedPanel.SetActive(true);
 			State = SkinState.EQUIPED;

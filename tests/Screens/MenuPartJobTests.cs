@@ -189,6 +189,26 @@ namespace Tests.Screens
 			Assert.Contains(Game.Localization.Localization.GetText("skins/red", true), texts);
 		}
 
+		// A skin's tile for a mech with no origin mech (neither in the garage nor on sale) shows the
+		// skin on sale.
+		[AppJob]
+		public void ASkinOfAMechWithNoOriginMechShowsOnSale()
+		{
+			Garage();
+			var red = new SkinTypeMessage { id = "red", itemId = global::Host.GameHost.MechType, inShop = true, softPrice = 700 };
+
+			var skin = SkinListElement.Create(Player.garage.GetMechInfoById("m4"), null, red, (RectTransform)Manager.currentScreen.transform);
+			try
+			{
+				Assert.Equal(SkinListElement.SkinState.SALE, skin.State);
+				Assert.Contains("700", skin.GetComponentsInChildren<UnityEngine.UI.Text>().Select(text => text.text));
+			}
+			finally
+			{
+				Object.Destroy(skin.gameObject);
+			}
+		}
+
 		// The mech switch's upgrade opens the upgrade popup of the mech outside the hangar, showing the
 		// upgrade's time and the traits' values with their gains; its buy starts the upgrade, whose
 		// end shows the new level.
