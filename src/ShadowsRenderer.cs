@@ -42,14 +42,15 @@ public class ShadowsRenderer : MonoBehaviour,IMailSubscriber<QualityChangedMail>
     private CascadeSelector _cascadeSelector;
     private readonly List<CascadeSettings> _cascadeSettings = new List<CascadeSettings>();
     /// <summary>
-    /// Viewport rectangles per cascade count as (width, height, x, y) in atlas UV space. Only
-    /// counts 1 to 3 exist, so an atlas with four cascades has no entry.
+    /// Viewport rectangles per cascade count as (width, height, x, y) in atlas UV space; four
+    /// cascades take a quarter each.
     /// </summary>
     private Dictionary<int, List<Vector4>> cascadesAtlasSettings = new Dictionary<int, List<Vector4>>
     {
         {1,new List<Vector4>{new Vector4(1, 1, 0, 0)}},
         {2,new List<Vector4>{new Vector4(0.5f, 1, 0, 0f), new Vector4(.5f, 1, 0.5f, 0)}},
-        {3,new List<Vector4>{new Vector4(.5f, 1, 0, 0), new Vector4(.5f, .5f, .5f, 0), new Vector4(.5f, .5f, .5f, .5f)}}
+        {3,new List<Vector4>{new Vector4(.5f, 1, 0, 0), new Vector4(.5f, .5f, .5f, 0), new Vector4(.5f, .5f, .5f, .5f)}},
+        {4,new List<Vector4>{new Vector4(.5f, .5f, 0, 0), new Vector4(.5f, .5f, 0, .5f), new Vector4(.5f, .5f, .5f, 0), new Vector4(.5f, .5f, .5f, .5f)}}
     };
 
     protected void Awake()

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Tests.Battle
 {
+    [Collection("Engine")]
     public class ShadowMathTests
     {
         [Fact]
@@ -68,6 +69,43 @@ namespace Tests.Battle
             Vector3 last = UniformMath.mulHomogenPoint(fit, points[2]);
             Assert.Equal(new[] { 1f, 1f, -1f }, new[] { first.x, first.y, first.z });
             Assert.Equal(new[] { -1f, -1f, 1f }, new[] { last.x, last.y, last.z });
+        }
+
+        // A shadow renderer as its prefab holds it, with a camera, a shader, a bias and a split per
+        // cascade for up to four.
+        private static ShadowsRenderer Shadows(bool useAtlas, List<Camera> cameras)
+        {
+            EngineLoop.Reset();
+            var holder = new GameObject("shadows");
+            holder.SetActive(false);
+            var renderer = holder.AddComponent<ShadowsRenderer>();
+            renderer.useAtlas = useAtlas;
+            for (int i = 0; i < 4; i++)
+            {
+                cameras.Add(new GameObject("cascade" + (i + 1)).AddComponent<Camera>());
+                renderer.Shaders.Add(null);
+                renderer.shadowBias.Add(Vector4.zero);
+                renderer.splitPercentage.Add(Vector4.zero);
+            }
+            Host.GameHost.Set(renderer, "_Cameras", cameras);
+            return renderer;
+        }
+
+        private static Game.LOD.QualityChangedMail Cascades(int count)
+        {
+            return new Game.LOD.QualityChangedMail(new Game.LOD.ShadowsProperties { enabled = true, cascadesCount = count, ShadowTexturesSize = new List<int> { 0, 0, 0, 0 } });
+        }
+
+        // Four cascades in the atlas each draw to a quarter of it.
+        [Fact]
+        public void FourCascadesInTheAtlasEachTakeAQuarterOfIt()
+        {
+            var cameras = new List<Camera>();
+            Shadows(true, cameras).MailReceived(Cascades(4));
+
+            var quarters = cameras.ConvertAll(camera => camera.rect);
+            Assert.True(quarters.TrueForAll(rect => rect.width == 0.5f && rect.height == 0.5f), string.Join(", ", quarters));
+            Assert.Equal(4, new HashSet<Rect>(quarters).Count);
         }
     }
 }
