@@ -125,11 +125,7 @@ public class MeshesMerger : MonoBehaviour
             {
                 MergeMeshInto(meshFilter.sharedMesh, meshRenderer.sharedMaterials, meshFilter.transform.localToWorldMatrix,
                     vertices, normals, tangents, colors, uv1s, uv2s, subMeshes);
-
-                UnityEngine.Object.DestroyImmediate(meshFilter);
             }
-
-            UnityEngine.Object.DestroyImmediate(meshRenderer);
         }
 
         mesh.vertices = vertices.ToArray();
@@ -141,8 +137,9 @@ public class MeshesMerger : MonoBehaviour
         {
             if (normals.Count != vertices.Count)
             {
-                List<MeshRenderer> meshesWithoutNormals = meshRenderers.FindAll(mr =>
-                    (mr.GetComponent<MeshFilter>().sharedMesh.normals.Length == 0));
+                List<MeshRenderer> meshesWithoutNormals = meshRenderers.GetRange(startPos, endPos - startPos).FindAll(mr =>
+                    (mr.GetComponent<MeshFilter>() != null && mr.GetComponent<MeshFilter>().sharedMesh != null &&
+                     mr.GetComponent<MeshFilter>().sharedMesh.normals.Length == 0));
                 foreach (MeshRenderer meshRenderer in meshesWithoutNormals)
                 {
                     Debug.LogError("Mesh cant merge because of no normals:" + meshRenderer.name);
@@ -156,8 +153,9 @@ public class MeshesMerger : MonoBehaviour
         {
             if (tangents.Count != vertices.Count)
             {
-                List<MeshRenderer> meshesWithoutTangents = meshRenderers.FindAll(mr =>
-                    (mr.GetComponent<MeshFilter>().sharedMesh.tangents.Length == 0));
+                List<MeshRenderer> meshesWithoutTangents = meshRenderers.GetRange(startPos, endPos - startPos).FindAll(mr =>
+                    (mr.GetComponent<MeshFilter>() != null && mr.GetComponent<MeshFilter>().sharedMesh != null &&
+                     mr.GetComponent<MeshFilter>().sharedMesh.tangents.Length == 0));
                 foreach (MeshRenderer meshRenderer in meshesWithoutTangents)
                 {
                     Debug.LogError("Mesh cant merge because of no tangents:" + meshRenderer.name);
@@ -171,8 +169,9 @@ public class MeshesMerger : MonoBehaviour
         {
             if (uv1s.Count != vertices.Count)
             {
-                List<MeshRenderer> meshesWithoutUvs = meshRenderers.FindAll(mr =>
-                    (mr.GetComponent<MeshFilter>().sharedMesh.uv.Length == 0));
+                List<MeshRenderer> meshesWithoutUvs = meshRenderers.GetRange(startPos, endPos - startPos).FindAll(mr =>
+                    (mr.GetComponent<MeshFilter>() != null && mr.GetComponent<MeshFilter>().sharedMesh != null &&
+                     mr.GetComponent<MeshFilter>().sharedMesh.uv.Length == 0));
                 foreach (MeshRenderer meshRenderer in meshesWithoutUvs)
                 {
                     Debug.LogError("Mesh cant merge because of no uv:" + meshRenderer.name);
@@ -186,8 +185,9 @@ public class MeshesMerger : MonoBehaviour
         {
             if (uv2s.Count != vertices.Count)
             {
-                List<MeshRenderer> meshesWithoutUvs = meshRenderers.FindAll(mr =>
-                    (mr.GetComponent<MeshFilter>().sharedMesh.uv2.Length == 0));
+                List<MeshRenderer> meshesWithoutUvs = meshRenderers.GetRange(startPos, endPos - startPos).FindAll(mr =>
+                    (mr.GetComponent<MeshFilter>() != null && mr.GetComponent<MeshFilter>().sharedMesh != null &&
+                     mr.GetComponent<MeshFilter>().sharedMesh.uv2.Length == 0));
                 foreach (MeshRenderer meshRenderer in meshesWithoutUvs)
                 {
                     Debug.LogError("Mesh cant merge because of no uv2:" + meshRenderer.name);
@@ -195,6 +195,16 @@ public class MeshesMerger : MonoBehaviour
             }
 
             mesh.uv2 = uv2s.ToArray();
+        }
+
+        // The sources are destroyed only once the channel checks above have named them.
+        for (int j = startPos; j < endPos; j++)
+        {
+            MeshFilter meshFilter = meshRenderers[j].gameObject.GetComponent<MeshFilter>();
+            if (meshFilter != null && meshFilter.sharedMesh != null)
+                UnityEngine.Object.DestroyImmediate(meshFilter);
+
+            UnityEngine.Object.DestroyImmediate(meshRenderers[j]);
         }
 
         if (colors.Count > 0)

@@ -262,5 +262,43 @@ namespace Tests.Battle
             Assert.Equal(4, laser.shotCounter);
             Assert.Equal(1000f, foe.GetComponent<DamageController>().hp, 3);
         }
+
+        // A shot-down mech's parts merge into its corpse's mesh: a part lacking normals is named in the
+        // log, and the merge still takes every part and removes their renderers.
+        [Fact]
+        public void APartWithoutNormalsStillMergesIntoTheCorpsesMesh()
+        {
+            EngineLoop.Reset();
+            var material = new Material((Shader)null);
+            var parts = new List<MeshRenderer>();
+            foreach (string name in new[] { "hull", "plate" })
+            {
+                var mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up } };
+                if (name == "hull")
+                    mesh.normals = new[] { Vector3.back, Vector3.back, Vector3.back };
+                mesh.SetTriangles(new[] { 0, 1, 2 }, 0);
+                var part = new GameObject(name);
+                part.AddComponent<MeshFilter>().sharedMesh = mesh;
+                parts.Add(part.AddComponent<MeshRenderer>());
+                parts[parts.Count - 1].sharedMaterials = new[] { material };
+            }
+            var logged = new List<string>();
+            Application.LogCallback log = (text, trace, type) => logged.Add(text);
+            Application.logMessageReceived += log;
+            MeshesMerger.MeshAndMats merged;
+            try
+            {
+                merged = MeshesMerger.CombineMeshesList(parts, 0, parts.Count);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+
+            Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, merged.mesh.GetTriangles(0));
+            Assert.Equal(new[] { material }, merged.materials);
+            Assert.Contains("Mesh cant merge because of no normals:plate", logged);
+            Assert.True(parts.TrueForAll(part => part == null));
+        }
     }
 }
