@@ -357,11 +357,10 @@ public class ShadowsRenderer : MonoBehaviour,IMailSubscriber<QualityChangedMail>
             enabled = true;
 			Shader.EnableKeyword("CUSTOM_SHADOWS_SCREEN");
 			Shader.DisableKeyword("NO_CUSTOM_SHADOWS");
-			// FOUR_CASCADE is never disabled here, so it stays on after a switch from four
-			// cascades to fewer.
 			Shader.DisableKeyword("ONE_CASCADE");
 			Shader.DisableKeyword("TWO_CASCADE");
 			Shader.DisableKeyword("THREE_CASCADE");
+			Shader.DisableKeyword("FOUR_CASCADE");
 			if (shProps.cascadesCount == 1)
 				Shader.EnableKeyword("ONE_CASCADE");
 			else if (shProps.cascadesCount == 2)

@@ -107,5 +107,19 @@ namespace Tests.Battle
             Assert.True(quarters.TrueForAll(rect => rect.width == 0.5f && rect.height == 0.5f), string.Join(", ", quarters));
             Assert.Equal(4, new HashSet<Rect>(quarters).Count);
         }
+
+        // Going down from four cascades to three leaves only the three cascades' shaders on.
+        [Fact]
+        public void FewerCascadesAfterFourTurnTheFourCascadesShadersOff()
+        {
+            var shadows = Shadows(false, new List<Camera>());
+            shadows.MailReceived(Cascades(4));
+            Assert.True(Shader.IsKeywordEnabled("FOUR_CASCADE"));
+
+            shadows.MailReceived(Cascades(3));
+
+            Assert.True(Shader.IsKeywordEnabled("THREE_CASCADE"));
+            Assert.False(Shader.IsKeywordEnabled("FOUR_CASCADE"));
+        }
     }
 }
