@@ -277,6 +277,12 @@ public class MeshesMerger : MonoBehaviour
 			uv1s.AddRange(toMergeUv1);
 		}
 
+		Vector2[] toMergeUv2 = meshToMerge.uv2;
+		if (toMergeUv2 != null && toMergeUv2.Length > 0)
+		{
+			uv2s.AddRange(toMergeUv2);
+		}
+
 		Color[] toMergeColors = meshToMerge.colors;
 		if (toMergeColors != null && toMergeColors.Length > 0)
 		{

@@ -300,5 +300,22 @@ namespace Tests.Battle
             Assert.Contains("Mesh cant merge because of no normals:plate", logged);
             Assert.True(parts.TrueForAll(part => part == null));
         }
+
+        // A corpse's merged mesh keeps its parts' second uv set.
+        [Fact]
+        public void TheCorpsesMergedMeshKeepsThePartsSecondUvs()
+        {
+            EngineLoop.Reset();
+            var mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, uv2 = new[] { Vector2.zero, Vector2.right, Vector2.up } };
+            mesh.SetTriangles(new[] { 0, 1, 2 }, 0);
+            var part = new GameObject("hull");
+            part.AddComponent<MeshFilter>().sharedMesh = mesh;
+            var renderer = part.AddComponent<MeshRenderer>();
+            renderer.sharedMaterials = new[] { new Material((Shader)null) };
+
+            var merged = MeshesMerger.CombineMeshesList(new List<MeshRenderer> { renderer }, 0, 1);
+
+            Assert.Equal(mesh.uv2, merged.mesh.uv2);
+        }
     }
 }
