@@ -220,6 +220,25 @@ namespace Tests.Battle
 			ConnectedMatch<KOHMatch>(waiting: () => Assert.True(RunUntil(() => ShownHints().SequenceEqual(new[] { "TutorialHintMobile(Clone)" })), Log));
 		}
 
+		// A shocktrain's trace that another client sent names the player's mech, which has a part
+		// with no damage of its own: the trace is read back all the same.
+		[AppJob]
+		public void AShocktrainTraceNamingTheMechIsReadBackPastAPartWithoutDamage()
+		{
+			ConnectedMatch();
+			Mech mech = SpawnedPlayer();
+			var hitable = mech.GetComponent<Game.Damage.Hitable>();
+			var cover = new GameObject("cover");
+			cover.transform.SetParent(mech.transform, false);
+			cover.AddComponent<Game.Damage.Hitable>().owner = mech;
+			var sent = Game.Weapon.Shocktrain.BounceWeaponTraceSerializer.Serialize(new System.Collections.Generic.Queue<Game.Damage.IHitable>(new[] { hitable }));
+
+			var trace = Game.Weapon.Shocktrain.BounceWeaponTraceSerializer.Deserialize(sent);
+
+			Assert.Contains(hitable, trace);
+			Object.Destroy(cover);
+		}
+
 		[AppJob]
 		public void TheServersHpUpdateIsExecutedOnThePlayersMechView()
 		{

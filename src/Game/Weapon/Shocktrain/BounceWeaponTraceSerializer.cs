@@ -31,10 +31,11 @@ namespace Game.Weapon.Shocktrain
 
                 foreach (var iface in ifaces)
                 {
-                    var netDamage = (iface.damageController as DamageController).gameObject.FindIface<NetDamage>() ??
+                    var damageController = iface.damageController as DamageController;
+                    var netDamage = (damageController != null ? damageController.gameObject.FindIface<NetDamage>() : null) ??
                         iface.owner.FindIface<NetDamage>();
 
-                    if (netDamage.targetId == networkTrace[i + 1])
+                    if (netDamage != null && netDamage.targetId == networkTrace[i + 1])
                         trace.Enqueue(iface);
                 }
             }
