@@ -5,6 +5,7 @@ using BattleMechs.Client.Api.V1.Matchmaking2;
 using ExitGames.Client.Photon;
 using Game.Core;
 using Game.Match;
+using Game.Network;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -237,6 +238,22 @@ namespace Tests.Battle
 
 			Assert.Contains(hitable, trace);
 			Object.Destroy(cover);
+		}
+
+		// The game server's address given to a join cannot be connected at once: the join tries it
+		// again a few times, then says it failed.
+		[AppJob]
+		public void AJoinWhoseServerCannotBeReachedAtOnceFailsAfterItsRetries()
+		{
+			AppJobs.BootMenu(Replies);
+			if (Match.instance != null)
+				Finish();
+			NetworkManager.Result? result = null;
+
+			NetworkManager.instance.JoinRoomOnGameServer("", RoomId, -1, (finished, response) => result = finished);
+
+			Assert.True(RunUntil(() => result != null, 600), Log);
+			Assert.Equal(NetworkManager.Result.Fail, result);
 		}
 
 		[AppJob]

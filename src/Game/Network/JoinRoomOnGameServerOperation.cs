@@ -127,8 +127,8 @@ namespace Game.Network
 		private IEnumerator RetryFromTheBegining()
 		{
 			yield return new WaitForSeconds(_retryRepeater.NextTimeout());
-			StartOperation();
 			_retryRoutine = null;
+			StartOperation();
 		}
 
 		/// <summary>
