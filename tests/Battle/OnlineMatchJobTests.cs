@@ -221,6 +221,27 @@ namespace Tests.Battle
 			ConnectedMatch<KOHMatch>(waiting: () => Assert.True(RunUntil(() => ShownHints().SequenceEqual(new[] { "TutorialHintMobile(Clone)" })), Log));
 		}
 
+		// Another player's mech equips its shield generator: the copy here rebuilds it in that slot
+		// with the shield parameters the owner's item carries.
+		[AppJob]
+		public void AnotherPlayersEquipmentIsRebuiltWithTheParametersItsOwnerSent()
+		{
+			KOHMatch match = ConnectedMatch();
+			SpawnedPlayer();
+			var enemy = Object.Instantiate(Resources.Load<GameObject>("Mechs/" + GameHost.MechType), new Vector3(0, 0, 20), Quaternion.identity).GetComponent<Mech>();
+			enemy.GetComponent<PhotonView>().viewID = 2 * PhotonNetwork.MAX_VIEW_IDS + 2;
+			Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index).Add(enemy);
+			enemy.Start();
+			var shield = new System.Collections.Generic.Dictionary<byte, object> { { Game.Weapon.CustomParametersKeys.ShieldHP, 50f }, { Game.Weapon.CustomParametersKeys.IsEnergyShield, true } };
+
+			enemy.GetComponent<PhotonView>().RPC("RemoteEquip", PhotonTargets.All, "shield", 1, new System.Collections.Generic.Dictionary<byte, object> { { 0, shield } });
+
+			var equipment = Game.Common.Iface.FindIface<Game.Equipment.IEquipmentSlotCollection>(enemy)[1].equipment;
+			Assert.IsType<Game.Weapon.EnergyShieldSource>(equipment.components[0]);
+			Assert.Same(shield, equipment.customProperties?[0]);
+			Finish();
+		}
+
 		// A shocktrain's trace that another client sent names the player's mech, which has a part
 		// with no damage of its own: the trace is read back all the same.
 		[AppJob]

@@ -119,6 +119,9 @@ namespace Game.ActorNetwork
       if (slotCollection == null || slotIndex < 0 || slotIndex >= slotCollection.count)
         return;
       IEquipment mechComponentSource = Game.Core.EquipmentFactory.MakeEquipment(equipmentId);
+      if (mechComponentSource != null && customParams != null)
+        foreach (KeyValuePair<byte, object> customParam in customParams)
+          mechComponentSource.SetCustomProperty(customParam.Key, customParam.Value);
       Game.Core.EquipmentFactory.MountEquipment(slotCollection[slotIndex], mechComponentSource);
     }
   }
