@@ -202,9 +202,7 @@ public class BotMechController : BehaviourActorComponent, IBot, IBotResource
 
 	private void OnDamagedEvent(IDamageController damageController, DamageInfo damageInfo)
 	{
-		// onHealthChanged is invoked without a null check, so a listener must be assigned before
-		// the mech takes damage after activation.
-		onHealthChanged.Invoke(_damageController.health);
+		onHealthChanged.SafeInvoke(_damageController.health);
 	}
 
 	private void OnDestructedEvent(IDamageController damageController, DamageInfo damageInfo)

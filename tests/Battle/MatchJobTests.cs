@@ -457,6 +457,28 @@ namespace Tests.Battle
 			Assert.True(RunUntil(() => Damage(player).hp < Damage(player).maxHP), Log);
 		}
 
+		// A bot driven by its controller alone, with no behaviours listening for its health, takes
+		// the player's damage.
+		[AppJob]
+		public void ABotWithNoHealthListenerTakesDamage()
+		{
+			KOHBotMatch match = StartedBotMatch(5);
+			BotMechController bot = null;
+			Assert.True(RunUntil(() => (bot = UnityEngine.Object.FindObjectOfType<BotMechController>()) != null && bot.isBotActive), Log);
+			UnityEngine.Object.DestroyImmediate(bot.GetComponent<BotBehavioursController>());
+			try
+			{
+				float hp = Damage(bot.mech).hp;
+				Damage(bot.mech).AffectHp(new Game.Damage.DamageInfo(10, null, 0));
+				Assert.True(Damage(bot.mech).hp < hp);
+			}
+			finally
+			{
+				match.LeaveMatch(GameHost.MenuScene, -1, LeaveMatchReason.leave_gameplayui);
+				Assert.True(RunUntil(() => Match.instance == null && MenuContext.MatchmakingController != null, 600), Log);
+			}
+		}
+
 		[AppJob]
 		public void AfterThePlayersMechIsDestroyedTheCameraSpectatesALivingTeammateUntilThePlayerLeaves()
 		{
