@@ -51,10 +51,8 @@ namespace Game {
         private void RemoveFutureDublicates(ref GameObject target) {
             var futurecoms = gameObject.GetComponents<MonoBehaviour>();
             foreach (var fc in futurecoms) {
-                // Returns rather than continues, so every component after the first excluded type
-                // is skipped too; component order matters.
                 if (!CheckTypeBeforeCopy(fc))
-                    return;
+                    continue;
 
                 var coms = target.GetComponents(fc.GetType());
                 foreach (var c in coms) {

@@ -55,6 +55,27 @@ namespace Tests.Battle
 			Assert.Equal(5, mech.averageSpeed);
 		}
 
+		// A part the configurator and the mech's prefab both hold.
+		private class Part : MonoBehaviour
+		{
+		}
+
+		// The configurator's own parts replace the prefab's of their types, also those after a
+		// type it leaves on the prefab (a shield source).
+		[AppJob]
+		public void TheConfiguratorsPartsReplaceThePrefabsPastAShieldSource()
+		{
+			BootMenu(Replies);
+			GameObject config = Resources.Load<GameObject>("Mechs/Configs/" + GameHost.MechType);
+			config.AddComponent<Game.Weapon.EnergyShieldSource>();
+			config.AddComponent<Part>();
+			Resources.Load<GameObject>("Mechs/" + GameHost.MechType).AddComponent<Part>();
+			Mech mech = Spawned(0, 1);
+			AppJobs.Host.Step();
+			Assert.Null(mech.GetComponent<Part>());
+			Assert.NotNull(mech.GetComponentInChildren<Game.MechConfigurator>().GetComponent<Part>());
+		}
+
 		// The jump's force pushes the mech up and off the ground; a click in the air stops its rise,
 		// and once it lands and its cooldown ends it is ready again; its control shows each state.
 		[AppJob]
