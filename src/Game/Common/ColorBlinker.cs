@@ -111,16 +111,6 @@ namespace Game.Common
 
 		public void SetHighlightModificator(Color highlightMultiplier, Color highlightAddidtion)
 		{
-			// Uses the old highlight inverse while it is still current, before
-			// UpdateBlinkModificators replaces it.
-			_dimColorMultiplier.x /= _highlightToOriginMultiplier.r;
-			_dimColorMultiplier.y /= _highlightToOriginMultiplier.g;
-			_dimColorMultiplier.z /= _highlightToOriginMultiplier.b;
-			_dimColorMultiplier.w /= _highlightToOriginMultiplier.a;
-			_dimColorAddition.x -= _highlightToOriginAddition.r * _dimColorMultiplier.x;
-			_dimColorAddition.y -= _highlightToOriginAddition.g * _dimColorMultiplier.y;
-			_dimColorAddition.z -= _highlightToOriginAddition.b * _dimColorMultiplier.z;
-			_dimColorAddition.w -= _highlightToOriginAddition.a * _dimColorMultiplier.w;
 			_highlightColorMultiplier = highlightMultiplier;
 			_highlightColorAddition = highlightAddidtion;
 			UpdateBlinkModificators();
