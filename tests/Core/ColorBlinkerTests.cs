@@ -40,5 +40,15 @@ namespace Tests.Core
             EngineLoop.RunFrames(18);
             Assert.Equal(0.5f, picture.color.r, 3);
         }
+
+        [Fact]
+        public void TheDimAfterAHighlightHalvesTheOriginalColourAgain()
+        {
+            var picture = Blinking();
+            EngineLoop.RunFrames(33);
+            Assert.Equal(2f, picture.color.r, 3);
+            EngineLoop.RunFrames(15);
+            Assert.Equal(0.5f, picture.color.r, 3);
+        }
     }
 }

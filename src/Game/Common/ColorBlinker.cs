@@ -260,7 +260,7 @@ namespace Game.Common
 							else
 								_timeToColorModification = _timeToStopBlinking;
 						}
-						_colorModificator.ModColor(_dimColorMultiplier, _dimColorAddition);
+						_colorModificator.ModColor(_highlightToDimMultiplier, _highlightToDimAddition);
 						blinkingState = BlinkingState.BlinkingDimmed;
 						break;
 				}
