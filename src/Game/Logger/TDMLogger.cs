@@ -84,8 +84,8 @@ namespace Game.Logger
 		{
 			base.SendMatchLog();
 
-			// Runs after the base send, so the interrupted flag is set only once the base log has
-			// gone out.
+			// The base call only unsubscribes and keeps the last mech damage; it sends nothing, so
+			// the abort event and the interrupted flag are set before any request goes out.
 			if (!CheckMatchFinishedEvent())
 			{
 				this._matchInterupted = true;
