@@ -117,12 +117,13 @@ namespace GameUI
             this._duration.TrySetText(UIUtils.GetPromoStringForSeconds((long)(this._buff.Duration / (long)1000)));
             this._bg.SetTint(this._buff.Type, null);
             ChangeIconById.Change(this._buff.GetIconId(), this._icon);
-            // Only one countdown runs at a time; if a coroutine is already running, it picks up
-            // the new _buff on its next tick.
-            if (this._timerCoroutine == null)
+            // Only one countdown runs at a time; an earlier one, running or ended, is replaced by
+            // one for the new _buff.
+            if (this._timerCoroutine != null)
             {
-                this._timerCoroutine = base.StartCoroutine(this.TimerCoroutine());
+                base.StopCoroutine(this._timerCoroutine);
             }
+            this._timerCoroutine = base.StartCoroutine(this.TimerCoroutine());
         }
 
         /// <summary>

@@ -224,25 +224,9 @@ namespace Tests.Menu
 		public void TheBuffShopListsItsBuffsAndAConflictingActivationReplacesTheActiveBuffFromItsPopup()
 		{
 			DiContainer container = BootMenu();
-			var shop = container.Resolve<Game.Core.IBuffShopService>();
-			int updated = 0;
-			// Told once the catalogue is in (also by a request the menu made before, in the same frame).
-			shop.OnStatusUpdated += () => updated++;
-			Assert.True(RunUntil(() => updated > 0), Log);
+			var shop = LoadedBuffShop(container);
 			Assert.NotNull(shop.Find(x => x.Id == "speed"));
-			// The buff shop's battle buffs, from its mode button (the shop shown again while a screen
-			// another job opened, such as the lottery list, comes after it).
-			var screens = Game.Core.MenuContext.CoreGameUI.UIRoot.ScreensManager;
-			Assert.True(RunUntil(() =>
-			{
-				if (!screens.InTransition && screens.GetCurrentScreenType() != GameUI.ScreensManager.Screens.BuffShop)
-					GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.BuffShop);
-				return Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.BuffShop);
-			}), Log);
-			var battle = UnityEngine.Object.FindObjectsOfType<MVCS.View.Gacha.Buffs.Widgets.BuffShopModeButton>().Single(mode => mode.Mode == BuffShopMode.Battle);
-			Assert.True(UnityEngine.EventSystems.EventSystem.Click(battle.GetComponentInChildren<UnityEngine.UI.Button>().gameObject));
-			GameUI.BuffListElement[] rows = null;
-			Assert.True(RunUntil(() => (rows = UnityEngine.Object.FindObjectsOfType<GameUI.BuffListElement>()).Length == 2), Log);
+			GameUI.BuffListElement[] rows = BattleBuffRows();
 			Assert.All(rows, row => Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "50"));
 			Assert.All(rows, row => Assert.Equal(global::Host.GameHost.BuffColor(BuffShopMode.Battle), row.transform.Find("_bg").GetComponent<UnityEngine.UI.Image>().color));
 			Func<string> count = () => UnityEngine.Object.FindObjectOfType<MVCS.View.Buffs.BuffShopView>().transform.Find("_activeBuffsCount0").GetComponent<UnityEngine.UI.Text>().text;
@@ -267,6 +251,62 @@ namespace Tests.Menu
 			Assert.True(RunUntil(() => popup == null && shop.Active.Count == 1), Log);
 			Assert.Equal("armor", shop.Active[0].id);
 			Assert.Equal("1", count());
+		}
+
+		// A buff bought for an hour: its row, on the buff shop's battle list, counts its time left down.
+		[AppJob]
+		public void ABoughtBuffsRowCountsItsTimeLeftDown()
+		{
+			var shop = LoadedBuffShop(BootMenu());
+			GameUI.BuffListElement[] rows = BattleBuffRows();
+			// This job's answers; the shop's are given back, and the buff disabled, after it.
+			var bought = new BattleMechs.Client.Message.Buff.ActiveBuff { id = "armor", Classifier = "armor", ActiveTill = ServerTimeUtils.currentServerTime + 3600000 };
+			Reply("buff/activate", new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage { ActiveBuffs = new Collection<BattleMechs.Client.Message.Buff.ActiveBuff> { bought }, StoredBuffs = new Collection<BattleMechs.Client.Message.Buff.StoredBuff>() });
+			Reply("buff/disable/all", new BattleMechs.Client.Message.Buff.PlayerBuffInfoMessage { ActiveBuffs = new Collection<BattleMechs.Client.Message.Buff.ActiveBuff>(), StoredBuffs = new Collection<BattleMechs.Client.Message.Buff.StoredBuff>() });
+			try
+			{
+				var buy = rows[0].GetComponentsInChildren<UnityEngine.UI.Button>().Single(button => button.name == "_buyInactiveButton");
+				Assert.True(UnityEngine.EventSystems.EventSystem.Click(buy.gameObject));
+
+				Func<UnityEngine.UI.Text> timer = () => UnityEngine.Object.FindObjectsOfType<GameUI.BuffListElement>()
+					.Single(row => row.GetComponentsInChildren<UnityEngine.UI.Text>().Any(text => text.text == "20%")).transform.Find("_timer").GetComponent<UnityEngine.UI.Text>();
+				Assert.True(RunUntil(() => shop.Active.Count == 1 && timer().text == UIUtils.GetStringForSeconds(shop.Find(x => x.Id == "armor").GetElapsedTimeInSeconds())), Log);
+			}
+			finally
+			{
+				BuffReplies();
+				shop.DisableAll();
+				Assert.True(RunUntil(() => shop.Active.Count == 0), Log);
+			}
+		}
+
+		// The buff shop service, once its catalogue is in.
+		private static Game.Core.IBuffShopService LoadedBuffShop(DiContainer container)
+		{
+			var shop = container.Resolve<Game.Core.IBuffShopService>();
+			int updated = 0;
+			// Told once the catalogue is in (also by a request the menu made before, in the same frame).
+			shop.OnStatusUpdated += () => updated++;
+			Assert.True(RunUntil(() => updated > 0), Log);
+			return shop;
+		}
+
+		// The buff shop's battle buffs, from its mode button (the shop shown again while a screen
+		// another job opened, such as the lottery list, comes after it).
+		private static GameUI.BuffListElement[] BattleBuffRows()
+		{
+			var screens = Game.Core.MenuContext.CoreGameUI.UIRoot.ScreensManager;
+			Assert.True(RunUntil(() =>
+			{
+				if (!screens.InTransition && screens.GetCurrentScreenType() != GameUI.ScreensManager.Screens.BuffShop)
+					GameUI.UIScreen.Show(GameUI.ScreensManager.Screens.BuffShop);
+				return Tests.Screens.ScreenJobTests.Showing(GameUI.ScreensManager.Screens.BuffShop);
+			}), Log);
+			var battle = UnityEngine.Object.FindObjectsOfType<MVCS.View.Gacha.Buffs.Widgets.BuffShopModeButton>().Single(mode => mode.Mode == BuffShopMode.Battle);
+			Assert.True(UnityEngine.EventSystems.EventSystem.Click(battle.GetComponentInChildren<UnityEngine.UI.Button>().gameObject));
+			GameUI.BuffListElement[] rows = null;
+			Assert.True(RunUntil(() => (rows = UnityEngine.Object.FindObjectsOfType<GameUI.BuffListElement>()).Length == 2), Log);
+			return rows;
 		}
 	}
 
