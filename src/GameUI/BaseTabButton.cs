@@ -128,7 +128,7 @@ namespace GameUI
       {
          get
          {
-            return Button.image.sprite == unSelectedSprite;
+            return Button.image.sprite == selectedSprite;
          }
       }
 

@@ -304,6 +304,25 @@ namespace Tests.Screens
 			Assert.Equal("rocket-1", Player.equipment.GetEquipmentInSlot("m1", 1).Id);
 		}
 
+		// The equip screen's shop tab, clicked from the depot tab, is the selected one, and the depot
+		// tab no longer is.
+		[AppJob]
+		public void TheEquipScreensClickedTabIsTheSelectedOne()
+		{
+			var tabs = Depot().weaponListTabs.tabButtons;
+			var texture = new Texture2D(1, 1);
+			foreach (BaseTabButton tab in tabs)
+			{
+				tab.selectedSprite = Sprite.Create(texture, new Rect(0, 0, 1, 1), Vector2.zero);
+				tab.unSelectedSprite = Sprite.Create(texture, new Rect(0, 0, 1, 1), Vector2.zero);
+			}
+
+			MenuWindowJobTests.Click(tabs[1]);
+
+			Assert.True(tabs[1].isSelected);
+			Assert.False(tabs[0].isSelected);
+		}
+
 		// The equip screen's shop tab for the garage's mech's empty slot, once its fade ends: the two
 		// weapons on sale.
 		private static WeaponEquipUIScreenPart Shop()
