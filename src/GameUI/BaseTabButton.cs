@@ -200,6 +200,7 @@ namespace GameUI
          {
             if ( !enabled )
             {
+               SetLocalizedTextForState( disabledTextKey );
                Button.image.sprite = disabledSprite;
                if ( _buttonText != null )
                {
@@ -208,7 +209,7 @@ namespace GameUI
             }
             else
             {
-               SetLocalizedTextForState( disabledTextKey );
+               SetLocalizedTextForState( unselectedTextKey );
                Button.image.sprite = unSelectedSprite;
                if ( _buttonText != null )
                {

@@ -323,6 +323,24 @@ namespace Tests.Screens
 			Assert.False(tabs[0].isSelected);
 		}
 
+		// The equip screen's depot tab, given a text for each state, shows its disabled text once
+		// disabled, and its unselected text once enabled again.
+		[AppJob]
+		public void TheEquipScreensTabShowsTheTextOfItsState()
+		{
+			var part = Shop();
+			BaseTabButton depot = part.weaponListTabs.tabButtons[0];
+			depot.useDifferentText = true;
+			depot.selectedTextKey = "hangar/upgrade_time";
+			depot.unselectedTextKey = "clan/button_make_gift";
+			depot.disabledTextKey = "squad/squadwindow_button_changeleader";
+
+			part.weaponListTabs.DisableTab(0);
+			Assert.Equal(Game.Localization.Localization.GetText(depot.disabledTextKey, true), depot.tabText.text);
+			depot.Enable(true);
+			Assert.Equal(Game.Localization.Localization.GetText(depot.unselectedTextKey, true), depot.tabText.text);
+		}
+
 		// The equip screen's shop tab for the garage's mech's empty slot, once its fade ends: the two
 		// weapons on sale.
 		private static WeaponEquipUIScreenPart Shop()
