@@ -49,14 +49,14 @@ namespace GameUI
         {
             base.OnShowActions();
             AnalyticsUtils.TrackStarterPackClick("promo");
-            // Rows are built only after sync. Showing the screen again adds another set of rows,
-            // because old ones are never cleared.
+            // Rows are built only after sync, in place of those of an earlier show.
             MenuContext.PromoController.Sync(OnSyncFinished, null);
         }
 
         void OnSyncFinished()
         {
             var info = MenuContext.PromoController.CurrentPromo.Info;
+            _content.DestroyAllChilds();
 
             foreach (var elem in _elements)
             {

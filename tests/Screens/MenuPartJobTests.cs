@@ -264,6 +264,33 @@ namespace Tests.Screens
 			Assert.Contains(rows[1].GetComponentsInChildren<UnityEngine.UI.Text>(), text => text.text == "30%");
 		}
 
+		// The promo screen, kept when left as the screens manager keeps a cached screen, lists its
+		// promo rows once when shown again: the new sync's rows in place of the last show's.
+		[AppJob]
+		public void ThePromoScreenShownAgainListsItsRowsOnce()
+		{
+			Garage();
+			var cached = (List<Screen>)typeof(ScreensManager).GetField("_alwaysCached", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Manager);
+			cached.Add(Screen.BankPromo);
+			try
+			{
+				BankPromoListElement[] first = new BankPromoListElement[0];
+				for (int show = 0; show < 2; show++)
+				{
+					Garage();
+					Tests.Menu.PopupJobTests.Click(Part<HangarViewUIScreenPart>(), "_promoPanel._promoMech");
+					Assert.True(RunUntil(() => ScreenJobTests.Showing(Screen.BankPromo) && Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Except(first).Count() == 2), Log);
+					if (show == 0)
+						first = Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>();
+				}
+				Assert.Equal(2, Part<BankPromoPart>().GetComponentsInChildren<BankPromoListElement>().Length);
+			}
+			finally
+			{
+				cached.Remove(Screen.BankPromo);
+			}
+		}
+
 		// A done quest's reward button, on the quests screen, finishes it and shows its reward.
 		[AppJob]
 		public void ADoneQuestsRewardButtonShowsItsReward()
