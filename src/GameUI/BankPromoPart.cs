@@ -45,9 +45,12 @@ namespace GameUI
 
         private Coroutine _timeCoroutine;
 
+        private bool _shown;
+
         protected override void OnShowActions()
         {
             base.OnShowActions();
+            _shown = true;
             AnalyticsUtils.TrackStarterPackClick("promo");
             // Rows are built only after sync, in place of those of an earlier show.
             MenuContext.PromoController.Sync(OnSyncFinished, null);
@@ -88,13 +91,16 @@ namespace GameUI
                 }
             }
 
-            _timeCoroutine = ApplicationContext.CoroutineRunner.Start(TimerCoroutine());
+            // A sync that ends after the hide starts no timer, as nothing would stop it.
+            if (_shown)
+                _timeCoroutine = ApplicationContext.CoroutineRunner.Start(TimerCoroutine());
         }
 
         protected override void OnHideActions()
         {
             // The timer must stop on hide, or it could send the player to the garage from another
             // screen.
+            _shown = false;
             if(_timeCoroutine != null)
                 ApplicationContext.CoroutineRunner.Stop(_timeCoroutine);
 
