@@ -264,6 +264,28 @@ namespace Tests.Battle
         }
 
         [Fact]
+        public void ALockGunFinishesTheBurstWhoseLockIsLostAndThenWaitsForANewLock()
+        {
+            var (mech, foe) = FaceOff();
+            // Bursts of three a second apart, shooting only while its mech holds a target lock.
+            var gun = Equip<ParticleGun>(mech, "lock", Gun(30f, 10f));
+            var locking = Iface.FindIface<ITargetLocking>(mech);
+            Iface.FindIface<IAimingController>(mech).isAiming = true;
+
+            // Held down: the first shot leaves once the foe is locked.
+            gun.scheduledShotCount = int.MaxValue;
+            Assert.True(EngineLoop.RunUntil(() => gun.shotCounter == 1, 120));
+            Assert.Equal(TargetLockState.Locked, locking.targetLockState);
+
+            // The foe destroyed mid-burst: the lock is lost, the burst still ends, then the gun waits.
+            foe.GetComponent<DamageController>().AffectHp(new DamageInfo(5000f, null, 0f));
+            Assert.Equal(TargetLockState.Unlocked, locking.targetLockState);
+            EngineLoop.RunFrames(90);
+            Assert.Equal(3, gun.shotCounter);
+            Assert.True(gun.shootingLockCount > 0);
+        }
+
+        [Fact]
         public void AChargeGunChargesWhileReleasedAndFiresItsChargeOnPress()
         {
             var (mech, foe) = FaceOff();

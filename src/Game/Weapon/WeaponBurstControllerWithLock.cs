@@ -21,12 +21,14 @@ public class WeaponBurstControllerWithLock : WeaponBurstController
     {
         base.SubscribeToWeaponEvents();
         _weapon.ReloadingEvent     += OnReloading;
+        _weapon.DidShotEvent       += OnDidShot;
     }
 
     protected override void UnsubscribeToWeaponEvents()
     {
         base.UnsubscribeToWeaponEvents();
         _weapon.ReloadingEvent     -= OnReloading;
+        _weapon.DidShotEvent       -= OnDidShot;
     }
 
     protected override void OnWeaponActorChanged(IActor newActor, IActor oldActor, IWeapon weapon)
@@ -74,6 +76,16 @@ public class WeaponBurstControllerWithLock : WeaponBurstController
     {
         // Reloading ends any burst override so the weapon goes back to its locked state.
         LockShootingIfWasUnlocked();
+    }
+
+    private void OnDidShot(IShootingWeapon weapon)
+    {
+        // Subscribed after the base class's shot count, so a count of zero means the burst has
+        // just ended and the weapon goes back to its locked state.
+        if (_burstShotCount == 0)
+        {
+            LockShootingIfWasUnlocked();
+        }
     }
 
     private void OnTargetLockStateChanged(TargetLockState newState, TargetLockState oldState, ITargetLocking targetLocking)
