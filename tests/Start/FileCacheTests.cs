@@ -118,5 +118,23 @@ namespace Tests.Start
 			Assert.False(File.Exists(download));
 			Assert.Equal("hi again", Encoding.UTF8.GetString(Load(cache, info).Object));
 		}
+
+		[Fact]
+		public void AddOfANewVersionAlreadyAtItsCachePathIndexesItInPlaceOfTheOlder()
+		{
+			string old = Put("texts/greeting", "v1", "hello");
+			var cache = new FileCache(_folder, UnityEngine.ThreadPriority.Normal, FileCache.FileCacheMode.ReadWrite);
+			cache.Initialize(false);
+			string placed = Put("texts/greeting", "v2", "hi again");
+
+			var info = new FileInfo("texts/greeting", "v2", string.Empty);
+			cache.Add(placed, info);
+
+			Assert.False(File.Exists(old));
+			Assert.True(cache.Contains(info));
+			var response = Load(cache, info);
+			Assert.False(response.HasErrors, response.Error == null ? null : response.Error.ToString());
+			Assert.Equal("hi again", Encoding.UTF8.GetString(response.Object));
+		}
 	}
 }

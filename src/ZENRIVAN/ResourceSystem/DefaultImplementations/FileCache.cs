@@ -137,8 +137,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 				File.Delete(oldCachePath);
 			}
 			string newCachePath = this.GetCachePath(fileInfo);
-			// When the source already sits at its cache path, nothing is moved and the index is
-			// not updated here.
+			// When the source already sits at its cache path, nothing is moved; it is indexed all
+			// the same.
 			if (sourcePath != newCachePath)
 			{
 				string directoryName = Path.GetDirectoryName(newCachePath);
@@ -148,8 +148,8 @@ namespace ZENRIVAN.ResourceSystem.DefaultImplementations
 				}
 				File.Delete(newCachePath);
 				File.Move(sourcePath, newCachePath);
-				this._cachedFiles[fileInfo.Path] = fileInfo;
 			}
+			this._cachedFiles[fileInfo.Path] = fileInfo;
 			// Conversion runs even when no move happened; it returns false when no converter is
 			// bound to the path's folder.
 			this.ConverterController.ConvertFile(fileInfo, newCachePath);
