@@ -275,5 +275,24 @@ namespace Tests.Start
 			assets.UnloadUnused();
 			Assert.False(assets.IsInMemory("Tests/registered-text"));
 		}
+
+		// A retry swaps the request under the handle the caller holds: what the caller subscribed
+		// follows the new load.
+		[Fact]
+		public void ASceneLoadsCompletionReachesTheHandlerSubscribedBeforeItsRequestWasSwapped()
+		{
+			var assets = new AssetsProviderWithMemoryCache();
+			UnityEngine.SceneManagement.SceneManager.RegisterBuilder("Tests/wrapped-scene", () => { });
+			// The first load fails at once: the build lacks its scene.
+			var wrapper = new LoadSceneRequestWrapper(assets.LoadScene("Tests/absent-scene", null, r => { }, null, UnityEngine.SceneManagement.LoadSceneMode.Additive));
+			int completed = 0;
+			wrapper.Completed += () => completed++;
+
+			wrapper.SetInnerRequest(assets.LoadScene("Tests/wrapped-scene", null, r => { }, null, UnityEngine.SceneManagement.LoadSceneMode.Additive));
+			RunUntil(() => wrapper.IsFinished);
+
+			Assert.Equal(1, completed);
+			Assert.True(wrapper.Success);
+		}
 	}
 }

@@ -9,13 +9,14 @@ namespace ZENRIVAN.ResourceSystem.Infrastructure
 	/// </summary>
 	public abstract class ResourceSystemRequest
 	{
+		private OnProgress _onProgress;
 		private RequestPriority _priority;
 		private Exception _error;
 		private bool _isCanceled;
 
 		protected ResourceSystemRequest(OnProgress onProgress, RequestPriority priority, LoadMode loadMode)
 		{
-			OnProgress = onProgress;
+			_onProgress = onProgress;
 			_priority = priority;
 			LoadMode = loadMode;
 		}
@@ -26,7 +27,11 @@ namespace ZENRIVAN.ResourceSystem.Infrastructure
 
 		public virtual event Action<RequestPriority> PriorityChanged;
 
-		public virtual OnProgress OnProgress { get; set; }
+		public virtual OnProgress OnProgress
+		{
+			get { return _onProgress; }
+			set { _onProgress = value; }
+		}
 
 		public virtual Exception Error
 		{
