@@ -2,6 +2,7 @@ using System.Linq;
 using Game.Abilities;
 using Game.Common;
 using Game.Damage;
+using Game.Match;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -21,6 +22,24 @@ namespace Tests.Battle
 			GarageReplies();
 			string medic = "<itemId>medic</itemId><level>1</level><rank>1</rank><presetIndex>0</presetIndex><slots>";
 			Garage(garage => garage.Replace(medic + MatchJobTests.Slot(0, "gun"), medic + MatchJobTests.Slot(0, "medkit")));
+			// The online match jobs' hangar (OnlineMatchJobTests), whose game server gives the player
+			// the shield's mech.
+			ReplyHangar("matchmaking/join", new BattleMechs.Client.Api.V1.Matchmaking2.JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
+			ReplyHangar("matchmaking/leave", "");
+			ReplyHangar("room/join", new BattleMechs.Client.Game.PlayerGameInfo
+			{
+				MechsPresets = new System.Collections.Generic.List<BattleMechs.Client.Message.Preset>
+				{
+					new BattleMechs.Client.Message.Preset
+					{
+						Mechs = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.PresetMech>
+						{
+							new BattleMechs.Client.Message.PresetMech { Id = "shield", ItemId = "shield", Level = 1, Rank = 1, PresetIndex = 0, SlotNumber = 0, IsAlive = true,
+								Equip = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.PresetMechEquip> { new BattleMechs.Client.Message.PresetMechEquip { ItemId = "gun", Level = 1, Rank = 1 } } },
+						},
+					},
+				},
+			});
 		}
 
 		// The customizable ability of the player's mech of the type, spawned in a match with at
@@ -214,6 +233,64 @@ namespace Tests.Battle
 			var damage = Iface.FindIface<IDamageController>(siege.actor);
 			Press();
 			Assert.True(RunUntil(() => damage.maxHP == 150), Log);
+		}
+
+		// The game server's relay of the RPCs a view's owner sends to the other clients' copy of it.
+		private class Relay : MonoBehaviour
+		{
+			public PhotonView to;
+
+			[RPC]
+			private void RemoteExecuteActorEvent(int index, byte[] args, int version, int activateTime)
+			{
+				to.RPC("RemoteExecuteActorEvent", PhotonTargets.All, index, args, version, activateTime);
+			}
+		}
+
+		// In an online match, the player turns the shield on past the middle of a second of the
+		// server's clock: another client's copy of the mech, which the server's relay of the change
+		// reaches at once, has its shield on for as long as the player's.
+		[AppJob]
+		public void AnotherClientsCopyOfTheShieldStaysOnAsLongAsThePlayers()
+		{
+			BootMenu(Replies);
+			HudJobTests.LeftBotMatch();
+			int bots = PlayerPrefs.GetInt("EnableBots");
+			PlayerPrefs.SetInt("EnableBots", 0);
+			try
+			{
+				KOHMatch match = OnlineMatchJobTests.ConnectedMatch<KOHMatch>();
+				try
+				{
+					Assert.True(RunUntil(() => Game.Actor.PlayerActor.instance is Mech && Control() != null), Log);
+					var player = (Mech)Game.Actor.PlayerActor.instance;
+					var shield = player.GetComponent<NetworkAbilityCustomizable>();
+					GameObject control = Control();
+					var copy = Object.Instantiate(Resources.Load<GameObject>("Mechs/shield"), new Vector3(0, 0, 20), Quaternion.identity).GetComponent<Mech>();
+					copy.GetComponent<PhotonView>().viewID = 2 * PhotonNetwork.MAX_VIEW_IDS + 1;
+					Game.Team.TeamManager.GetTeamWithIndex(1 - match.team.index).Add(copy);
+					copy.Start();
+					var copyShield = copy.GetComponent<NetworkAbilityCustomizable>();
+					player.gameObject.AddComponent<Relay>().to = copy.GetComponent<PhotonView>();
+					Assert.True(RunUntil(() => copyShield.CurrentState != null && PhotonNetwork.time % 1 > 0.5 && PhotonNetwork.time % 1 < 0.8), Log);
+
+					Assert.True(UnityEngine.EventSystems.EventSystem.Click(control));
+
+					var on = (Game.Abilities.States.AbilityStateWithDuration)shield.CurrentState;
+					var copyOn = copyShield.CurrentState as Game.Abilities.States.AbilityStateWithDuration;
+					Assert.Equal("Shield", copyOn?.Id);
+					Assert.InRange(copyOn.TimeRemaining, on.TimeRemaining - 0.05f, on.TimeRemaining + 0.05f);
+				}
+				finally
+				{
+					OnlineMatchJobTests.Finish();
+				}
+			}
+			finally
+			{
+				System.IO.File.Delete(System.IO.Path.Combine(AppJobs.Replies, "matchmaking", "join.event." + (int)BattleMechs.Client.Api.V1.NotificationType.GameRoomCreated + ".bin"));
+				PlayerPrefs.SetInt("EnableBots", bots);
+			}
 		}
 	}
 

@@ -276,21 +276,21 @@ namespace Game.Abilities
                 // Stamps the send time so receivers can measure lag against PhotonNetwork.time.
                 _stateChangePhotonTime = GetPhotonTimeSeconds();
 
-                // This value holds seconds from PhotonNetwork.time, and the int
-                // cast drops the fraction.
+                // Sent in milliseconds, as NetworkAbility sends this RPC, so the fraction of a
+                // second is kept.
                 _actorNetwork.photonView.RPC(
                     "RemoteExecuteActorEvent",
                     target,
                     _actorEventIndex,
                     _cachedArgs,
                     _version,
-                    (int)_stateChangePhotonTime
+                    (int)(uint)(_stateChangePhotonTime * 1000f)
                 );
             }
         }
 
         [RPC]
-        protected void RemoteExecuteActorEvent(int index, byte[] args, int version, int activateTimeSeconds)
+        protected void RemoteExecuteActorEvent(int index, byte[] args, int version, int activateTimeMilliSeconds)
         {
 
             // Only versions newer than the local one are applied, so duplicates and buffered
@@ -298,7 +298,8 @@ namespace Game.Abilities
             if (version > _version)
             {
 
-                _stateChangePhotonTime = activateTimeSeconds;
+                // Read as unsigned, as the sender wrote it, then converted to seconds.
+                _stateChangePhotonTime = (uint)activateTimeMilliSeconds / 1000f;
                 SetVersion(version);
             }
             else
