@@ -123,9 +123,9 @@ namespace GameUI {
 		private Dictionary<string, CacheEntry> _mechInstances	= new Dictionary<string, CacheEntry>();
 
 		private string GetMechInfoString(MechFullInfo mechInfo) {
-			// Key is plain concatenation, e.g. Id "12" with TypeId "3" gives "123", the same as Id
-			// "1" with TypeId "23".
-			return mechInfo.Id + mechInfo.TypeId;
+			// The separator keeps Id "12" with TypeId "3" apart from Id "1" with TypeId "23"; type ids
+			// hold no '|'.
+			return mechInfo.Id + "|" + mechInfo.TypeId;
 		}
 
 		public MechResourceHolder GetMechInstance(MechFullInfo mechInfo, Action<IHasRoot> onFinished) {
@@ -180,7 +180,7 @@ namespace GameUI {
 		}
 
 		/// <summary>
-		/// mechId must be the concatenated cache key, not the bare mech id.
+		/// mechId must be the cache key (mech id, '|', type id), not the bare mech id.
 		/// </summary>
 		public void DestroyCache(string mechId) {
 			CacheEntry mechEntry = null;

@@ -377,6 +377,27 @@ namespace Tests.Screens
 			Assert.True(RunUntil(() => shown().Length == 2), shown().Length + "\n" + Log);
 		}
 
+		// An update of a mech whose id and type id run together as those of a shown mech ("mech-1w"
+		// and "alker", "mech-1" and "walker") leaves the shown mech's model in its slot.
+		[AppJob]
+		public void AnUpdateOfAnotherMechKeepsTheShownMechsModel()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Func<Garage3DSlot[]> shown = () => UnityEngine.Object.FindObjectsOfType<Garage3DSlot>().Where(slot => slot.mechInstance != null && slot.mechInstance.root.gameObject.activeInHierarchy).ToArray();
+			Assert.True(RunUntil(() => shown().Length == 2), Log);
+			var models = shown().ToDictionary(slot => slot, slot => slot.mechInstance);
+
+			Game.Mail.ItemUpdatedMessage.Send(new MechFullInfo(new BattleMechs.Client.Message.MechMessage { id = "mech-1w", itemId = "alker", level = 1, rank = 1 }));
+			EngineLoop.Step();
+
+			foreach (var model in models)
+			{
+				Assert.Same(model.Value, model.Key.mechInstance);
+				Assert.True(model.Value.root != null);
+			}
+		}
+
 		// A garage slot given a target size scales the mech it loads to that height: a model 1 m
 		// high, in a slot of 2 m, is 2 m high once the list puts its mechs in again.
 		[AppJob]
