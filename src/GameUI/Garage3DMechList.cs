@@ -71,14 +71,14 @@ namespace GameUI
 			scrollPerioud = settings.scrollPerioud;
 			selectionMarkPrefab = settings.selectionMarkPrefab;
 			setNeightborsGhost = settings.setNeightborsGhost;
-			// Awake is called again so slot step, zero positions and the selection mark are
-			// recomputed from the new settings; each call instantiates another selection mark.
-			Awake();
 			foreach (Garage3DSlot slot in slots)
 			{
-				// Runs after Awake, so the spawn points read there still have their old z.
 				slot.SetSpawnPointZ(settings.mechZshift);
 			}
+			// Awake is called again so slot step, zero positions and the selection mark are
+			// recomputed from the new settings and the shifted spawn points; each call instantiates
+			// another selection mark.
+			Awake();
 		}
 
 		private void ClearSettings()

@@ -424,6 +424,26 @@ namespace Tests.Screens
 			list.mechs = list.mechs;
 		}
 
+		// A garage mech list given the garage's settings with a mech z shift, as a screen attaching
+		// it gives them, puts its slot points at the shifted spawn points of its slots.
+		[AppJob]
+		public void AGarageMechListPutsItsSlotPointsAtTheShiftedSpawnPoints()
+		{
+			Menu = BootMenu(Replies);
+			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+			Garage3DMechList list = UnityEngine.Object.Instantiate(((GameObject)Resources.Load("UI/Screens/Garage3D")).GetComponent<GarageUI3DScreen>().MechList);
+			Garage3DMechListSettings settings = UnityEngine.Object.Instantiate(Hangar().settings);
+			settings.mechZshift = 1.5f;
+
+			list.ApplySettings(settings);
+
+			Garage3DSlot[] slots = list.bgRootTransform.GetComponentsInChildren<Garage3DSlot>(true);
+			Assert.True(Vector3.Distance(slots[7].spawnPoint, list.GetSlotSpawnPoint(0)) < 0.001f, slots[7].spawnPoint + " " + list.GetSlotSpawnPoint(0));
+			UnityEngine.Object.Destroy(list.gameObject);
+			UnityEngine.Object.Destroy(settings.gameObject);
+			EngineLoop.Step();
+		}
+
 		// A garage mech list with no background root set keeps its slots under itself.
 		[AppJob]
 		public void AGarageMechListWithoutABackgroundRootKeepsItsSlotsUnderItself()
