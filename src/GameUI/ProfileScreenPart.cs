@@ -281,7 +281,6 @@ namespace GameUI
 			_level.text = profile.level.ToString();
 			_name.text = profile.name;
 			_id.text = Localization.GetText(PlayerIdTag, true) + profile.tag;
-			_activityPoints.text = Localization.GetText(ActivityPointsTag) + UIUtils.GetFormattedStringForMoney(profile.damageRecord);
 
 			_winCount.text = profile.winsByYear.ToString();
 			_maxDestroy.text = profile.destroyedMechRecord.ToString();
@@ -345,6 +344,8 @@ namespace GameUI
 		{
 			_clanLoadRequest = null;
 			_clanThrobber.SetActive(false);
+			// The activity points come with the player's clan data; the profile view holds none.
+			_activityPoints.text = Localization.GetText(ActivityPointsTag) + UIUtils.GetFormattedStringForMoney(profile.Player.ActivityScores.PreviousWeekScores);
 
 			if (profile.Clan != null)
 			{

@@ -198,6 +198,14 @@ namespace Tests.Screens
 			ReplyHangar("v1/duels/unready", "");
 			ReplyHangar("matchmaking/join", new BattleMechs.Client.Api.V1.Matchmaking2.JoinMatchmakingResponse { MillisTillEstimatedMatchingFinish = 1000 });
 			ReplyHangar("matchmaking/leave", "");
+			// The player's profile, with a damage record, and its clan data, with last week's
+			// activity points.
+			Reply("player/viewinfo/standin-player-1", new BattleMechs.Client.Message.PlayerViewMessage { name = "Pilot", tag = "PILOT", level = 2, damageRecord = 12345,
+				mechs = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.MechViewMessage> { new BattleMechs.Client.Message.MechViewMessage { typeId = global::Host.GameHost.MechType, level = 1, rank = 1, equipments = new BattleMechs.Client.Message.Collection<BattleMechs.Client.Message.IdWithType>() } } });
+			ReplyHangar("v1/player/get-player-info", new BattleMechs.Client.Api.V1.Clans.GetPlayersResponse { Players = new List<BattleMechs.Client.Api.V1.Clans.PlayerProfile>
+			{
+				new BattleMechs.Client.Api.V1.Clans.PlayerProfile { Player = new BattleMechs.Client.Api.V1.Players.Player { Id = "standin-player-1", Name = "Pilot", Level = 2, ActivityScores = new BattleMechs.Client.Api.V1.Server.ActivityScores { PreviousWeekScores = 321 } } },
+			} });
 		}
 
 		// The quests the server gives, by the label of their kind (none: a common one; TUTORIAL: one
@@ -304,6 +312,21 @@ namespace Tests.Screens
 			Assert.Equal("", Exceptions(from));
 			Input.PressKey(KeyCode.Escape);
 			Assert.True(RunUntil(() => Showing(Screen.Garage)), Log);
+		}
+
+		// The profile, as the garage's player name opens it, shows the player's activity points from
+		// the player's clan data, not the damage record.
+		[AppJob]
+		public void TheProfileShowsThePlayersActivityPoints()
+		{
+			FromTheGarage(() =>
+			{
+				Tests.Menu.PopupJobTests.Click(Hangar(), "_playerName");
+
+				Assert.True(RunUntil(() => Showing(Screen.Profile) && Manager.currentScreen.GetComponentInChildren<ProfileScreenPart>().transform.Find("_name").GetComponent<UnityEngine.UI.Text>().text == "Pilot"), Log);
+				Func<string> activity = () => Manager.currentScreen.GetComponentInChildren<ProfileScreenPart>().transform.Find("_activityPoints").GetComponent<UnityEngine.UI.Text>().text;
+				Assert.True(RunUntil(() => activity().EndsWith("321")), activity() + "\n" + Log);
+			});
 		}
 
 		// The squad screen, as the garage's squad button opens it, shows the player's active buff.
